@@ -1,0 +1,22 @@
+using App.Threading;
+using Logging;
+using Nodes;
+using Sessions;
+using TutorialSteps;
+
+namespace App.Scenes
+{
+    public static partial class ResourceLoader
+    {
+        /// <summary>
+        /// The new logger is wrapped in a HubLogSink and registered as a log appender before it is
+        /// returned.
+        /// </summary>
+        public static Logger CreateLogger(CallbackScheduler scheduler)
+        {
+            Logger logger = new Logger(null, new ObserverRegistry(scheduler), null);
+            Log.RegisterAppenders(new IAppender[] { new HubLogSink(logger) });
+            return logger;
+        }
+    }
+}

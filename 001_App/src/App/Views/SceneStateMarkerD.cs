@@ -1,0 +1,9 @@
+namespace App.Views
+{
+    /// <summary>
+    /// Message without a payload; only its type carries meaning.
+    /// </summary>
+    public sealed class SceneStateMarkerD : App.Actions.DataModel<SceneStateMarkerD>
+    {
+    }
+}

@@ -1,0 +1,52 @@
+using App.Actions;
+using App.Threading;
+using Logging;
+
+using Sessions;
+
+namespace Collections
+{
+	internal sealed class ConnectionHandler : CommandHandler
+	{
+		private readonly CacheSession session;
+
+		public ConnectionHandler (CacheSession session)
+		{
+			this.session = session;
+		}
+
+		public override void Handle (IRequest message)
+		{
+			try
+			{
+				// c precedes the work and d runs only if it succeeds; D runs in finally on every
+				// path, failures included.
+				this.session.Cache ().c ();
+
+				// The envelope key picks the branch; with neither key, only c, d and D run.
+				if (((Envelope)message).A () == EventKey<global::Messages.ConnectRequest>.BCc)
+				{
+					global::Messages.ConnectRequest item = message as global::Messages.ConnectRequest;
+
+					this.session.Save (item.source, item.secondaryTarget, item.primaryTarget);
+				}
+				else if (((Envelope)message).A () == EventKey<global::Messages.DisconnectRequest>.BCc)
+				{
+					global::Messages.DisconnectRequest item = message as global::Messages.DisconnectRequest;
+
+					this.session.Remove ((Nodes.MapItem)item.node);
+				}
+
+				this.session.Cache ().d ();
+			}
+			catch (System.Exception exception)
+			{
+				throw new global::Messages.SessionException (Text2.Messages2.aBB () + exception.Message, exception);
+			}
+			finally
+			{
+				this.session.Cache ().D ();
+			}
+		}
+	}
+}

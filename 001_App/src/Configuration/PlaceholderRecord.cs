@@ -1,0 +1,9 @@
+namespace Configuration
+{
+    /// <summary>
+    /// Declares no members, so instances carry no state.
+    /// </summary>
+    public sealed class PlaceholderRecord
+    {
+    }
+}

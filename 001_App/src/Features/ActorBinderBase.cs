@@ -1,0 +1,154 @@
+using System;
+using Algorithms;
+using App.Scenes;
+using App.Threading;
+using Behaviors;
+using Configuration;
+using Core;
+using Handlers;
+using Sessions;
+using TutorialSteps;
+
+namespace Features {
+	/// <summary>
+	/// Counterpart of ActionBinderBase for a LevelUpRewardController. It keeps no selection state,
+	/// so each action depends only on its own message and Target().
+	/// </summary>
+	public abstract class ActorBinderBase {
+		private LevelUpRewardController target;
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public abstract RuleNode<object> Behaviors();
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public LevelUpRewardController Target() {
+			return target;
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public void SetTarget(LevelUpRewardController value) {
+			target = value;
+		}
+
+        internal sealed class HasValidPathFilter : ObjectGuard {
+            private static Func<object, bool> cachedMatch;
+
+            private static bool Matches(object value) {
+                ChildAttached attached = (value as ComponentMessage).component as ChildAttached;
+                // C() is checked for null before it is scoped, so FilterByScope is never given a
+                // null from that side.
+                return (object)attached.Parent.C() != null && Enumerables.A<MappedEntry>(ScopeExtensions.FilterByScope(attached.Parent.C(), ((Sessions.MessageBase)attached.Child).GetParent()));
+            }
+        }
+
+        internal sealed class IsActiveKindFilter : ObjectGuard {
+            private static Func<object, bool> cachedMatch;
+
+            private static bool Matches(object value) {
+                ChildAttached attached = (value as ComponentMessage).component as ChildAttached;
+                // Child is null-checked before c() is read from it. The category must be Jr.
+                return null != (Sessions.MessageBase)attached.Child && ((ModelEntity)attached.Child.c()).Category == ShortcutKey.Jr;
+            }
+        }
+
+        internal sealed class NameEqualsBehavior : ObjectGuard {
+            private sealed class NameEqualsFilter {
+                public string Name;
+
+                public NameEqualsFilter() {
+                }
+
+                public bool Matches(object value) {
+                    ChildAttached attached = (value as ComponentMessage).component as ChildAttached;
+                    // Uses the static string.Equals, so a null Name matches a null DisplayName
+                    // without throwing.
+                    return string.Equals(Name, ((RequirementNode)attached.Child.c()).DisplayName);
+                }
+            }
+        }
+
+        internal sealed class OwnerCheckBehavior : ObjectGuard {
+            private sealed class OwnerCheckFilter {
+                public ActorBinderBase Owner;
+
+                public OwnerCheckFilter() {
+                }
+
+                public bool Matches(object value) {
+                    ItemReceived received = (value as ComponentMessage).component as ItemReceived;
+                    // The object cast forces reference equality with this controller.
+                    return (object)Owner.Target() == received.Tag;
+                }
+            }
+        }
+
+        internal sealed class SetUnitLabelAction : ObjectActionRule {
+            private sealed class SetUnitLabelHandler {
+                public ActorBinderBase Owner;
+                public string Label;
+
+                public SetUnitLabelHandler() {
+                }
+
+                public void Run(object value) {
+                    ChildAttached attached = (value as ComponentMessage).component as ChildAttached;
+                    // Each matching attachment enqueues one level-up for the child under its
+                    // parent, with this rule's Label.
+                    Owner.Target().EnqueueLevelUp(attached.Child, attached.Parent, Label);
+                }
+            }
+        }
+
+        internal sealed class StopAction : ObjectActionRule {
+            private sealed class StopHandler {
+                public ActorBinderBase Owner;
+
+                public StopHandler() {
+                }
+
+                public void Run(object value) {
+                    Owner.Target().GetName();
+                }
+            }
+        }
+
+        internal sealed class WaitAction : ObjectActionRule {
+            private sealed class WaitHandler {
+                public ActorBinderBase Owner;
+
+                public WaitHandler() {
+                }
+
+                public void Run(object value) {
+                    Owner.Target().GetTag();
+                }
+            }
+        }
+
+        internal sealed class PassTurnAction : ObjectActionRule {
+            private sealed class PassTurnHandler {
+                public ActorBinderBase Owner;
+
+                public PassTurnHandler() {
+                }
+
+                public void Run(object value) {
+                    Owner.Target().Deactivate();
+                }
+            }
+        }
+
+        internal sealed class AbortAction : ObjectActionRule {
+            private sealed class AbortHandler {
+                public ActorBinderBase Owner;
+
+                public AbortHandler() {
+                }
+
+                public void Run(object value) {
+                    Owner.Target().NotifyListeners();
+                }
+            }
+        }
+	}
+}

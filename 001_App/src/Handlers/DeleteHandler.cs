@@ -1,0 +1,40 @@
+using App.Threading;
+
+using Sessions;
+
+namespace Handlers
+{
+	internal sealed class DeleteHandler : CommandHandler
+	{
+		private readonly CacheSession session;
+
+		public DeleteHandler (CacheSession session)
+		{
+			this.session = session;
+		}
+
+		public override void Handle (IRequest message)
+		{
+			try
+			{
+				// The cast result is not checked: a message of another type throws on item.node
+				// after c has run, and that ends wrapped in SessionException.
+				global::Messages.DeleteRequest item = message as global::Messages.DeleteRequest;
+
+				this.session.Cache ().c ();
+				this.session.Discard (item.node);
+				this.session.Cache ().d ();
+			}
+			catch (System.Exception exception)
+			{
+				throw new global::Messages.SessionException (Text2.Messages2.aBd () + exception.Message, exception);
+			}
+			finally
+			{
+				this.session.Cache ().D ();
+			}
+
+		}
+
+	}
+}

@@ -1,0 +1,71 @@
+using App.Actions;
+using App.Threading;
+using Logging;
+
+using Sessions;
+
+namespace Handlers
+{
+	internal sealed class PlaceHandler : CommandHandler
+	{
+		private readonly CacheSession session;
+
+		public PlaceHandler (CacheSession session)
+		{
+			this.session = session;
+		}
+
+		public override void Handle (IRequest message)
+		{
+			try
+			{
+				// c comes first; each handled branch calls d after its session call, and D runs in
+				// finally on every path.
+				this.session.Cache ().c ();
+
+				if (((Envelope)message).A () == EventKey<global::Messages.PlaceRequest>.BCc)
+				{
+					global::Messages.PlaceRequest item = message as global::Messages.PlaceRequest;
+
+					Nodes.MapItem entity = this.session.Fetch (item.source, item.location, item.target, item.persist);
+
+					// d runs before Dispatch; a Dispatch failure is still wrapped, and D still
+					// runs.
+					this.session.Cache ().d ();
+
+					this.session.Dispatch (entity);
+				}
+				else if (((Envelope)message).A () == EventKey<global::Messages.PlaceManyRequest>.BCc)
+				{
+					global::Messages.PlaceManyRequest item = message as global::Messages.PlaceManyRequest;
+
+					var entities = this.session.Load (item.source, item.location, item.count, item.step, item.flags);
+
+					this.session.Cache ().d ();
+
+					foreach (Nodes.MapItem en in entities)
+					{
+						this.session.Dispatch (en);
+					}
+				}
+				else if (((Envelope)message).A () == EventKey<global::Messages.RemoveRequest>.BCc)
+				{
+					global::Messages.RemoveRequest item = message as global::Messages.RemoveRequest;
+
+					// Removal calls d after Remove and dispatches nothing.
+					this.session.Remove (item.node);
+
+					this.session.Cache ().d ();
+				}
+			}
+			catch (System.Exception exception)
+			{
+				throw new global::Messages.SessionException (Text2.Messages2.aBc () + exception.Message, exception);
+			}
+			finally
+			{
+				this.session.Cache ().D ();
+			}
+		}
+	}
+}

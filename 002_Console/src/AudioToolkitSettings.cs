@@ -1,0 +1,4 @@
+/// This is the AudioToolkit implementation of the AudioToolkitSettingBase class.
+public sealed class AudioToolkitSettings : LifeViewMonoBehaviour.AudioToolkitSettingBase
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// An implementation of the MeshColliderBase Class using Bounds class collisions.
+/// </summary>
+public sealed class MeshBoundsCollider : LifeViewMonoBehaviour.MeshBoundsColliderBase
+{
+}

@@ -3,15 +3,8 @@ using UnityEngine;
 using Life.Develop.Console;
 
 /// <summary>
-/// Unity calls the empty Awake and OnGUI declared here instead of the base class ones.
+/// Unity calls the base class's Awake and OnGUI, which open and draw the console window.
 /// </summary>
 class ConsoleUnityGUIBehaviour : ConsoleUnityGUIReal
 {
-    void Awake()
-    {
-    }
-
-    void OnGUI()
-    {
-    }
 }

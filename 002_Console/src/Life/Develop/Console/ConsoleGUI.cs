@@ -306,13 +306,14 @@ namespace Life.Develop.Console
         }
 
         /// <summary>
-        /// The arrows browse history only while no suggestions are listed.
+        /// The arrows browse history only while no suggestions are listed; there Up goes to older
+        /// lines.
         /// </summary>
         private void OnSelect(bool next)
         {
             if (autocompleteList.Count == 0)
             {
-                SelectHistoryCommand(next);
+                SelectHistoryCommand(!next);
             }
             else
             {
@@ -359,8 +360,8 @@ namespace Life.Develop.Console
         }
 
         /// <summary>
-        /// Down moves to older lines because index 0 is the newest. Up past the newest line returns
-        /// to an empty input.
+        /// Next moves to older lines because index 0 is the newest. Going back past the newest line
+        /// returns to an empty input.
         /// </summary>
         private void SelectHistoryCommand(bool next)
         {

@@ -32,6 +32,12 @@ namespace Life.Develop.Console
         [ConsoleCommandAttribute("ent_list", "MonoBehaviour")]
         public static void ListEntitiesOfType(string type)
         {
+            Type found = typeof(MonoBehaviour).Assembly.GetType("UnityEngine." + type) ?? Type.GetType(type);
+            if (found == null) return;
+            foreach (UnityEngine.Object entity in UnityEngine.Object.FindObjectsOfType(found))
+            {
+                ConsoleLogger.Instance.Log(entity.name);
+            }
         }
     }
 }

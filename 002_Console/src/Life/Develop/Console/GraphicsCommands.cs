@@ -14,6 +14,7 @@ namespace Life.Develop.Console
         [ConsoleCommandAttribute("gfx_quality", "2")]
         public static void GFXSetQualiyLevel(int qualitySetting)
         {
+            QualitySettings.SetQualityLevel(qualitySetting);
         }
 
         /// <summary>

@@ -1,0 +1,500 @@
+// Stand-in for the Unity engine (UnityEngine.dll): objects, game objects, components, the
+// transform hierarchy, behaviours and coroutines, doing the engine's plain work in memory.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    public class Object
+    {
+        internal bool destroyed;
+        private string objectName;
+
+        public virtual string name
+        {
+            get { return objectName; }
+            set { objectName = value; }
+        }
+
+        public static implicit operator bool(Object o)
+        {
+            return !ReferenceEquals(o, null) && !o.destroyed;
+        }
+
+        public static bool operator ==(Object a, Object b)
+        {
+            bool aNull = ReferenceEquals(a, null) || a.destroyed;
+            bool bNull = ReferenceEquals(b, null) || b.destroyed;
+            if (aNull || bNull) return aNull && bNull;
+            return ReferenceEquals(a, b);
+        }
+
+        public static bool operator !=(Object a, Object b)
+        {
+            return !(a == b);
+        }
+
+        public override bool Equals(object other)
+        {
+            return other is Object ? this == (Object)other : (other == null && destroyed);
+        }
+
+        public override int GetHashCode()
+        {
+            return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
+        }
+
+        /// <summary>Destroys at the end of the current frame, as the engine does.</summary>
+        public static void Destroy(Object obj)
+        {
+            if (obj) Engine.pendingDestroy.Add(obj);
+        }
+
+        public static void DestroyImmediate(Object obj)
+        {
+            Engine.DestroyNow(obj);
+        }
+
+        public static void DontDestroyOnLoad(Object target)
+        {
+        }
+
+        public static Object Instantiate(Object original)
+        {
+            if (original is GameObject) return ((GameObject)original).Clone();
+            if (original is Component)
+            {
+                Component c = (Component)original;
+                return c.gameObject.Clone().GetComponent(c.GetType());
+            }
+            Object copy = (Object)original.MemberwiseClone();
+            copy.destroyed = false;
+            return copy;
+        }
+
+        /// <summary>The active scene objects that carry a component of the type.</summary>
+        public static Object[] FindObjectsOfType(Type type)
+        {
+            List<Object> found = new List<Object>();
+            foreach (GameObject go in Engine.objects)
+                if (go.activeInHierarchy) found.AddRange(go.GetComponents(type));
+            return found.ToArray();
+        }
+    }
+
+    public enum SendMessageOptions
+    {
+        RequireReceiver,
+        DontRequireReceiver
+    }
+
+    public sealed class GameObject : Object
+    {
+        internal readonly List<Component> components = new List<Component>();
+        private bool activeSelfValue = true;
+        private readonly Transform transformValue;
+
+        public GameObject() : this("New Game Object")
+        {
+        }
+
+        public GameObject(string name)
+        {
+            this.name = name;
+            transformValue = new Transform();
+            Attach(transformValue);
+            Engine.objects.Add(this);
+        }
+
+        /// <summary>An object that an asset bundle holds: outside the scene until instantiated.</summary>
+        internal static GameObject Asset(string name)
+        {
+            GameObject asset = new GameObject(name);
+            Engine.objects.Remove(asset);
+            return asset;
+        }
+
+        public Transform transform { get { return transformValue; } }
+        public GameObject gameObject { get { return this; } }
+        public int layer { get; set; }
+        /// <summary>The player tags its main camera "MainCamera", which Camera.main looks for.</summary>
+        public string tag { get; set; }
+        public bool activeSelf { get { return activeSelfValue; } }
+        public Renderer renderer { get { return GetComponent<Renderer>(); } }
+        public Collider collider { get { return GetComponent<Collider>(); } }
+
+        public bool activeInHierarchy
+        {
+            get
+            {
+                for (Transform t = transformValue; t != null; t = t.parent)
+                    if (!t.gameObject.activeSelfValue) return false;
+                return !destroyed;
+            }
+        }
+
+        public void SetActive(bool value)
+        {
+            if (value == activeSelfValue) return;
+            bool wasActive = activeInHierarchy;
+            activeSelfValue = value;
+            if (!wasActive && activeInHierarchy) Engine.Activate(this);
+            else if (wasActive && !activeInHierarchy) Engine.Deactivate(this);
+        }
+
+        public Component AddComponent(Type componentType)
+        {
+            Component c = (Component)Activator.CreateInstance(componentType, true);
+            Attach(c);
+            if (c is Behaviour && activeInHierarchy) Engine.Awaken((Behaviour)c);
+            return c;
+        }
+
+        public T AddComponent<T>() where T : Component
+        {
+            return (T)AddComponent(typeof(T));
+        }
+
+        private void Attach(Component c)
+        {
+            c.owner = this;
+            components.Add(c);
+        }
+
+        public Component GetComponent(Type type)
+        {
+            foreach (Component c in components)
+                if (type.IsInstanceOfType(c) && !c.destroyed) return c;
+            return null;
+        }
+
+        public T GetComponent<T>()
+        {
+            object c = GetComponent(typeof(T));
+            return c == null ? default(T) : (T)c;
+        }
+
+        internal Component[] GetComponents(Type type)
+        {
+            return components.FindAll(c => type.IsInstanceOfType(c) && !c.destroyed).ToArray();
+        }
+
+        public Component GetComponentInChildren(Type type)
+        {
+            Component[] all = GetComponentsInChildren(type, false);
+            return all.Length > 0 ? all[0] : null;
+        }
+
+        public T GetComponentInChildren<T>()
+        {
+            object c = GetComponentInChildren(typeof(T));
+            return c == null ? default(T) : (T)c;
+        }
+
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
+        {
+            List<Component> found = new List<Component>();
+            CollectInChildren(this, type, includeInactive, found);
+            return found.ToArray();
+        }
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
+        {
+            return Array.ConvertAll(GetComponentsInChildren(typeof(T), includeInactive), c => (T)(object)c);
+        }
+
+        private static void CollectInChildren(GameObject go, Type type, bool includeInactive, List<Component> found)
+        {
+            if (!includeInactive && !go.activeInHierarchy) return;
+            found.AddRange(go.GetComponents(type));
+            foreach (Transform child in go.transform.children)
+                CollectInChildren(child.gameObject, type, includeInactive, found);
+        }
+
+        public T[] GetComponentsInParent<T>(bool includeInactive = false)
+        {
+            List<T> found = new List<T>();
+            for (Transform t = transform; t != null; t = t.parent)
+                if (includeInactive || t.gameObject.activeInHierarchy)
+                    found.AddRange(Array.ConvertAll(t.gameObject.GetComponents(typeof(T)), c => (T)(object)c));
+            return found.ToArray();
+        }
+
+        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        {
+            bool received = false;
+            foreach (Component c in components.ToArray())
+                if (c is MonoBehaviour) received |= Engine.Invoke(c, methodName, value);
+            if (!received && options == SendMessageOptions.RequireReceiver)
+                Debug.LogError("SendMessage " + methodName + " has no receiver!");
+        }
+
+        public void SendMessage(string methodName, SendMessageOptions options)
+        {
+            SendMessage(methodName, null, options);
+        }
+
+        public void SendMessageUpwards(string methodName, SendMessageOptions options)
+        {
+            for (Transform t = transform; t != null; t = t.parent)
+                t.gameObject.SendMessage(methodName, null, SendMessageOptions.DontRequireReceiver);
+        }
+
+        public void BroadcastMessage(string methodName, SendMessageOptions options)
+        {
+            SendMessage(methodName, null, SendMessageOptions.DontRequireReceiver);
+            foreach (Transform child in transform.children.ToArray())
+                child.gameObject.BroadcastMessage(methodName, options);
+        }
+
+        public static GameObject Find(string name)
+        {
+            foreach (GameObject go in Engine.objects)
+                if (go.name == name && go.activeInHierarchy) return go;
+            return null;
+        }
+
+        /// <summary>Copies this object and its children; references inside the copied hierarchy
+        /// are pointed at the copies, as the engine's Instantiate does.</summary>
+        internal GameObject Clone()
+        {
+            Dictionary<Object, Object> map = new Dictionary<Object, Object>();
+            GameObject copy = CloneTree(null, map);
+            foreach (Object o in map.Values)
+                if (o is Behaviour) Remap((Component)o, map);
+            copy.RunAwake();
+            return copy;
+        }
+
+        private GameObject CloneTree(Transform parent, Dictionary<Object, Object> map)
+        {
+            GameObject copy = new GameObject(parent == null ? name + "(Clone)" : name);
+            copy.activeSelfValue = activeSelfValue;
+            copy.layer = layer;
+            copy.tag = tag;
+            map[this] = copy;
+            map[transform] = copy.transform;
+            copy.transform.CopyLocal(transform);
+            copy.transform.parent = parent;
+            foreach (Component c in components)
+            {
+                if (c is Transform) continue;
+                Component cc = c.ShallowCopy();
+                copy.Attach(cc);
+                map[c] = cc;
+            }
+            foreach (Transform child in transform.children)
+                child.gameObject.CloneTree(copy.transform, map);
+            return copy;
+        }
+
+        private static void Remap(Component c, Dictionary<Object, Object> map)
+        {
+            for (Type t = c.GetType(); t != typeof(Component); t = t.BaseType)
+            {
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    Object value = f.GetValue(c) as Object;
+                    Object mapped;
+                    if (!ReferenceEquals(value, null) && map.TryGetValue(value, out mapped)) f.SetValue(c, mapped);
+                }
+            }
+        }
+
+        private void RunAwake()
+        {
+            if (!activeInHierarchy) return;
+            foreach (Component c in components.ToArray())
+                if (c is Behaviour) Engine.Awaken((Behaviour)c);
+            foreach (Transform child in transform.children.ToArray())
+                child.gameObject.RunAwake();
+        }
+    }
+
+    public class Component : Object
+    {
+        internal GameObject owner;
+        /// <summary>0 new, 1 awake, 2 started.</summary>
+        internal int state;
+
+        public override string name
+        {
+            get { return owner != null ? owner.name : base.name; }
+            set { if (owner != null) owner.name = value; else base.name = value; }
+        }
+
+        internal Component ShallowCopy()
+        {
+            Component copy = (Component)MemberwiseClone();
+            copy.destroyed = false;
+            copy.state = 0;
+            return copy;
+        }
+
+        public GameObject gameObject { get { return owner; } }
+        public Transform transform { get { return owner != null ? owner.transform : null; } }
+        public Renderer renderer { get { return GetComponent<Renderer>(); } }
+        public Animation animation { get { return GetComponent<Animation>(); } }
+        public GUIText guiText { get { return GetComponent<GUIText>(); } }
+
+        public Component GetComponent(Type type) { return owner.GetComponent(type); }
+        public T GetComponent<T>() { return owner.GetComponent<T>(); }
+        public T GetComponentInChildren<T>() { return owner.GetComponentInChildren<T>(); }
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return owner.GetComponentsInChildren(type, includeInactive); }
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return owner.GetComponentsInChildren<T>(includeInactive); }
+        public T[] GetComponentsInParent<T>(bool includeInactive = false) { return owner.GetComponentsInParent<T>(includeInactive); }
+    }
+
+    public class Behaviour : Component
+    {
+        private bool enabledValue = true;
+
+        public bool enabled
+        {
+            get { return enabledValue; }
+            set
+            {
+                if (value == enabledValue) return;
+                enabledValue = value;
+                if (owner != null && owner.activeInHierarchy && state > 0)
+                    Engine.Invoke(this, value ? "OnEnable" : "OnDisable", null);
+            }
+        }
+    }
+
+    public sealed class Coroutine
+    {
+        internal readonly IEnumerator routine;
+        internal readonly MonoBehaviour owner;
+        internal object waitingFor;
+        internal float resumeAt;
+        internal bool done;
+
+        internal Coroutine(MonoBehaviour owner, IEnumerator routine)
+        {
+            this.owner = owner;
+            this.routine = routine;
+        }
+    }
+
+    public class YieldInstruction
+    {
+    }
+
+    public sealed class WaitForSeconds : YieldInstruction
+    {
+        internal readonly float seconds;
+
+        public WaitForSeconds(float seconds)
+        {
+            this.seconds = seconds;
+        }
+    }
+
+    public sealed class WaitForEndOfFrame : YieldInstruction
+    {
+    }
+
+    public sealed class WaitForFixedUpdate : YieldInstruction
+    {
+    }
+
+    public class MonoBehaviour : Behaviour
+    {
+        public Coroutine StartCoroutine(IEnumerator routine)
+        {
+            Coroutine c = new Coroutine(this, routine);
+            Engine.coroutines.Add(c);
+            Engine.Step(c);
+            return c;
+        }
+
+        public void StopAllCoroutines()
+        {
+            foreach (Coroutine c in Engine.coroutines)
+                if (c.owner == this) c.done = true;
+        }
+    }
+
+    public class Transform : Component, IEnumerable
+    {
+        internal readonly List<Transform> children = new List<Transform>();
+        private Transform parentValue;
+        private Vector3 localPositionValue = Vector3.zero;
+        private Quaternion localRotationValue = Quaternion.identity;
+        private Vector3 localScaleValue = Vector3.one;
+
+        /// <summary>Setting the parent keeps the world position, as the engine does.</summary>
+        public Transform parent
+        {
+            get { return parentValue; }
+            set
+            {
+                Vector3 pos = position;
+                if (parentValue != null) parentValue.children.Remove(this);
+                parentValue = value;
+                if (value != null) value.children.Add(this);
+                position = pos;
+            }
+        }
+
+        internal void CopyLocal(Transform other)
+        {
+            localPositionValue = other.localPositionValue;
+            localRotationValue = other.localRotationValue;
+            localScaleValue = other.localScaleValue;
+        }
+
+        public int childCount { get { return children.Count; } }
+
+        public Transform GetChild(int index)
+        {
+            return children[index];
+        }
+
+        public IEnumerator GetEnumerator()
+        {
+            return children.ToArray().GetEnumerator();
+        }
+
+        public Vector3 localPosition { get { return localPositionValue; } set { localPositionValue = value; } }
+        public Quaternion localRotation { get { return localRotationValue; } set { localRotationValue = value; } }
+        public Vector3 localScale { get { return localScaleValue; } set { localScaleValue = value; } }
+
+        public Vector3 position
+        {
+            get { return parentValue == null ? localPositionValue : parentValue.TransformPoint(localPositionValue); }
+            set { localPositionValue = parentValue == null ? value : parentValue.InverseTransformPoint(value); }
+        }
+
+        public Vector3 lossyScale
+        {
+            get { return parentValue == null ? localScaleValue : Vector3.Scale(parentValue.lossyScale, localScaleValue); }
+        }
+
+        internal Quaternion rotation
+        {
+            get { return parentValue == null ? localRotationValue : parentValue.rotation * localRotationValue; }
+        }
+
+        internal Vector3 TransformPoint(Vector3 point)
+        {
+            Vector3 local = localRotationValue * Vector3.Scale(localScaleValue, point) + localPositionValue;
+            return parentValue == null ? local : parentValue.TransformPoint(local);
+        }
+
+        public Vector3 InverseTransformPoint(Vector3 point)
+        {
+            Vector3 inParent = parentValue == null ? point : parentValue.InverseTransformPoint(point);
+            Vector3 unrotated = Quaternion.Inverse(localRotationValue) * (inParent - localPositionValue);
+            return new Vector3(Divide(unrotated.x, localScaleValue.x), Divide(unrotated.y, localScaleValue.y), Divide(unrotated.z, localScaleValue.z));
+        }
+
+        private static float Divide(float a, float b)
+        {
+            return b == 0f ? 0f : a / b;
+        }
+    }
+}

@@ -59,7 +59,7 @@ public partial class ApplicationViewMonoBehaviour
             this.RaiseLoadStarted();
             // The key-to-category map is passed as the callback parameter so the callback can map
             // texture keys back to categories.
-            this.pendingTextureRequest = this.GetFacade().Store().A<global::UnityEngine.Texture2D>(global::Core2.Enumerables.I<global::System.String>(categoriesByTexture.Keys), new global::App.Views.Callback<global::UnityEngine.Texture2D>(this.ApplyCategoryTextures), new global::System.Object[]
+            this.pendingTextureRequest = this.GetFacade().Store().A<global::UnityEngine.Texture2D>(global::Algorithms.Enumerables.I<global::System.String>(categoriesByTexture.Keys), new global::App.Views.Callback<global::UnityEngine.Texture2D>(this.ApplyCategoryTextures), new global::System.Object[]
             {
                 categoriesByTexture
             }, true);
@@ -92,7 +92,7 @@ public partial class ApplicationViewMonoBehaviour
 
                     // Only textures named TextureName receive the icon, and other UITextures on
                     // the tile are left alone.
-                    global::System.Collections.Generic.IEnumerable<UITexture> namedTextures = global::Core2.Enumerables.H<UITexture>(foundTextures, textureFilter);
+                    global::System.Collections.Generic.IEnumerable<UITexture> namedTextures = global::Algorithms.Enumerables.H<UITexture>(foundTextures, textureFilter);
                     foreach (UITexture texture in namedTextures)
                     {
                         texture.mainTexture = entry.Value;
@@ -153,7 +153,7 @@ public partial class ApplicationViewMonoBehaviour
         {
             // The filtered entries go through Enumerables.I before the loop writes into offers.
             // Writing into a Dictionary while enumerating that same Dictionary throws.
-            foreach (global::System.Collections.Generic.KeyValuePair<global::Nodes.Unit, global::System.String> entry in global::Core2.Enumerables.I(global::Core2.Enumerables.H(offers, new global::System.Func<global::System.Collections.Generic.KeyValuePair<global::Nodes.Unit, global::System.String>, global::System.Boolean>(this.A))))
+            foreach (global::System.Collections.Generic.KeyValuePair<global::Nodes.Unit, global::System.String> entry in global::Algorithms.Enumerables.I(global::Algorithms.Enumerables.H(offers, new global::System.Func<global::System.Collections.Generic.KeyValuePair<global::Nodes.Unit, global::System.String>, global::System.Boolean>(this.A))))
             {
                 offers[entry.Key] = this.ResolveOfferTag(entry.Key, entry.Value);
             }
@@ -192,7 +192,7 @@ public partial class ApplicationViewMonoBehaviour
 
         public override void Customize(global::System.Collections.Generic.Dictionary<global::Nodes.Unit, global::System.String> offers, global::App.Actions.ContactPresenter presenter)
         {
-            foreach (global::System.Collections.Generic.KeyValuePair<global::Nodes.Unit, global::System.String> entry in global::Core2.Enumerables.I(global::Core2.Enumerables.H(offers, new global::System.Func<global::System.Collections.Generic.KeyValuePair<global::Nodes.Unit, global::System.String>, global::System.Boolean>(this.MatchesPaymentIdentifier))))
+            foreach (global::System.Collections.Generic.KeyValuePair<global::Nodes.Unit, global::System.String> entry in global::Algorithms.Enumerables.I(global::Algorithms.Enumerables.H(offers, new global::System.Func<global::System.Collections.Generic.KeyValuePair<global::Nodes.Unit, global::System.String>, global::System.Boolean>(this.MatchesPaymentIdentifier))))
             {
                 // Every matching offer gets the same Tag, whatever its current value.
                 offers[entry.Key] = this.Tag;
@@ -202,7 +202,7 @@ public partial class ApplicationViewMonoBehaviour
         private global::System.Boolean MatchesPaymentIdentifier(global::System.Collections.Generic.KeyValuePair<global::Nodes.Unit, global::System.String> entry)
         {
             // Matches the bonus Label against the PaymentIdentifier entries.
-            return global::Core2.Enumerables.A(this.PaymentIdentifier, entry.Key.GetBonus().Label);
+            return global::Algorithms.Enumerables.A(this.PaymentIdentifier, entry.Key.GetBonus().Label);
         }
     }
 
@@ -214,7 +214,7 @@ public partial class ApplicationViewMonoBehaviour
         public override void Customize(global::System.Collections.Generic.Dictionary<global::Nodes.Unit, global::System.String> offers, global::App.Actions.ContactPresenter presenter)
         {
             // Every offer is visited and written back, and most keep their current tag.
-            foreach (global::Nodes.Unit offer in global::Core2.Enumerables.I(offers.Keys))
+            foreach (global::Nodes.Unit offer in global::Algorithms.Enumerables.I(offers.Keys))
             {
                 offers[offer] = this.ApplyTileLock(offer, offers[offer], presenter);
             }
@@ -234,14 +234,14 @@ public partial class ApplicationViewMonoBehaviour
                 return fallback;
             }
 
-            global::Handlers.CostedNode tileCost = global::Core2.Enumerables.C(offer.GetBonus().GetSecondaryNodes(), new global::System.Func<global::Handlers.CostedNode, global::System.Boolean>(IsTileBuilding));
+            global::Handlers.CostedNode tileCost = global::Algorithms.Enumerables.C(offer.GetBonus().GetSecondaryNodes(), new global::System.Func<global::Handlers.CostedNode, global::System.Boolean>(IsTileBuilding));
             if (null != tileCost)
             {
                 global::Nodes.StatisticsRecord record = presenter.Context().Pages().C(TileBuildingId);
                 if (null == record || 0L >= record.GetParent())
                 {
-                    global::System.Boolean built = global::Core2.Enumerables.a(presenter.Context().Tags(), new global::System.Func<global::AnimationData.PrimaryItem, global::System.Boolean>(entry => entry.GetParent().Id == RequiredBuildingId
-                        || global::Core2.Enumerables.a(entry.T(), new global::System.Func<global::Nodes.MapItem, global::System.Boolean>(child => child.GetFootprint().Id == RequiredBuildingId))));
+                    global::System.Boolean built = global::Algorithms.Enumerables.a(presenter.Context().Tags(), new global::System.Func<global::AnimationData.PrimaryItem, global::System.Boolean>(entry => entry.GetParent().Id == RequiredBuildingId
+                        || global::Algorithms.Enumerables.a(entry.T(), new global::System.Func<global::Nodes.MapItem, global::System.Boolean>(child => child.GetFootprint().Id == RequiredBuildingId))));
                     if (!built)
                     {
                         global::Handlers.Block requiredBuilding = presenter.Store().g().A(RequiredBuildingId);
@@ -273,7 +273,7 @@ public partial class ApplicationViewMonoBehaviour
         public global::System.String NoRequiredNpcQuestTag;
         public override void Customize(global::System.Collections.Generic.Dictionary<global::Nodes.Unit, global::System.String> offers, global::App.Actions.ContactPresenter presenter)
         {
-            foreach (global::System.Collections.Generic.KeyValuePair<global::Nodes.Unit, global::System.String> entry in global::Core2.Enumerables.I(global::Core2.Enumerables.H(offers, new global::System.Func<global::System.Collections.Generic.KeyValuePair<global::Nodes.Unit, global::System.String>, global::System.Boolean>(this.NeedsNpcQuestTag))))
+            foreach (global::System.Collections.Generic.KeyValuePair<global::Nodes.Unit, global::System.String> entry in global::Algorithms.Enumerables.I(global::Algorithms.Enumerables.H(offers, new global::System.Func<global::System.Collections.Generic.KeyValuePair<global::Nodes.Unit, global::System.String>, global::System.Boolean>(this.NeedsNpcQuestTag))))
             {
                 offers[entry.Key] = this.ResolveNpcQuestTag(entry.Key, entry.Value, presenter);
             }
@@ -393,7 +393,7 @@ public partial class ApplicationViewMonoBehaviour
                 {
                     // offers is enumerated again for every offer, so it must be re-enumerable. The
                     // work grows with the square of its count.
-                    global::Nodes.Unit certificateOffer = global::Core2.Enumerables.C(offers, isSameCertificate);
+                    global::Nodes.Unit certificateOffer = global::Algorithms.Enumerables.C(offers, isSameCertificate);
                     // When the owner has no certificate offer, the plain offer is kept.
                     if (null != certificateOffer && global::Archive.EffectTable.mx == certificateOffer.GetParent())
                     {
@@ -502,11 +502,11 @@ public partial class ApplicationViewMonoBehaviour
                 // code. A bridge without one gets Enumerables.D of the whole list instead.
                 if (0 < bridge.OfferFamiliesFilter.Length)
                 {
-                    bridge.GetCustomEventButton().ObjectParameter = global::Core2.Enumerables.C(this.offerItems2, o => global::Core2.Enumerables.A(bridge.OfferFamiliesFilter, global::Game2.EventCodes.ToEventCode(o.GetBonus().Category)));
+                    bridge.GetCustomEventButton().ObjectParameter = global::Algorithms.Enumerables.C(this.offerItems2, o => global::Algorithms.Enumerables.A(bridge.OfferFamiliesFilter, global::Game2.EventCodes.ToEventCode(o.GetBonus().Category)));
                 }
                 else
                 {
-                    bridge.GetCustomEventButton().ObjectParameter = global::Core2.Enumerables.D(this.offerItems2);
+                    bridge.GetCustomEventButton().ObjectParameter = global::Algorithms.Enumerables.D(this.offerItems2);
                 }
             }
         }
@@ -515,7 +515,7 @@ public partial class ApplicationViewMonoBehaviour
         {
             // Containers are hidden when there are no offers. Either way, they are still added to
             // the child dialogues.
-            global::System.Boolean hasOffers = 0 < global::Core2.Enumerables.B(this.offerItems2);
+            global::System.Boolean hasOffers = 0 < global::Algorithms.Enumerables.B(this.offerItems2);
             foreach (global::LifeViewMonoBehaviour.DialogueBase container in this.OfferItemsContainers)
             {
                 if (hasOffers)
@@ -589,7 +589,7 @@ public partial class ApplicationViewMonoBehaviour
 
         public void SetHarvestLevel(global::System.Collections.Generic.IEnumerable<global::Nodes.SceneNode> levels)
         {
-            this.harvestLevel = global::Core2.Enumerables.c(levels);
+            this.harvestLevel = global::Algorithms.Enumerables.c(levels);
         }
 
         /// <summary>
@@ -652,7 +652,7 @@ public partial class ApplicationViewMonoBehaviour
             // whichever state is showing.
             global::System.Action<global::UnityEngine.GameObject> bindButtons = this.BindButtonLevel;
             this.GetPropertyBag().a(global::Text2.Messages2.fI(), this.harvestLevel.Level);
-            this.GetPropertyBag().a(global::Text2.Messages2.LY(), global::Core2.Enumerables.c(this.harvestLevel.GetOwner()).Multiplier);
+            this.GetPropertyBag().a(global::Text2.Messages2.LY(), global::Algorithms.Enumerables.c(this.harvestLevel.GetOwner()).Multiplier);
             bindButtons(this.LockedItem);
             bindButtons(this.UnselectedItem);
             bindButtons(this.SelectedItem);
@@ -663,7 +663,7 @@ public partial class ApplicationViewMonoBehaviour
                 // parent.
                 sprite.SetSprites(new[]
                 {
-                    global::Core2.Enumerables.c(this.harvestLevel.GetOwner()).GetParent().DisplayName
+                    global::Algorithms.Enumerables.c(this.harvestLevel.GetOwner()).GetParent().DisplayName
                 });
             }
 
@@ -768,7 +768,7 @@ public partial class ApplicationViewMonoBehaviour
 
             // The cast yields null when the matched item is not a TimedNode, which clears
             // building.
-            this.building = global::Core2.Enumerables.b(items, selectedLevelFilter) as global::AnimationData.TimedNode;
+            this.building = global::Algorithms.Enumerables.b(items, selectedLevelFilter) as global::AnimationData.TimedNode;
         }
 
         public void Show(global::System.Collections.Generic.IEnumerable<global::System.Object> items)
@@ -780,7 +780,7 @@ public partial class ApplicationViewMonoBehaviour
 
             // The cast yields null when the matched object is not a SceneNode, which clears
             // currentLevel.
-            this.currentLevel = global::Core2.Enumerables.b(items, levelObjectFilter) as global::Nodes.SceneNode;
+            this.currentLevel = global::Algorithms.Enumerables.b(items, levelObjectFilter) as global::Nodes.SceneNode;
         }
 
         protected override void NotifyFinished()

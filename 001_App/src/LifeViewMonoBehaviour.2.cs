@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Algorithms;
-using C;
+using Common2;
 using Game2;
 using Life.Unity.Application;
 using Life.Unity.Utility;

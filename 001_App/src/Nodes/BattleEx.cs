@@ -962,7 +962,7 @@ namespace Sessions
 			var status = Archive.EffectTable.mV;
 			var component = o.GetBonus();
 			var count = o.GetNode();
-			var scaled = C.FloatMath.e((float)count);
+			var scaled = Common2.FloatMath.e((float)count);
 			if (0 < count && null != component)
 			{
 				if(!this.MeetsRequirements((RequirementNode)component))

@@ -7,7 +7,7 @@ using Commands;
 using Configuration;
 using Core;
 using Handlers;
-using LifeViewMonoBehaviour;
+using static LifeViewMonoBehaviour;
 using Models;
 using AnimationData;
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using App.Actions;
 using App.Scenes;
 using Core;
-using LifeViewMonoBehaviour;
+using static LifeViewMonoBehaviour;
 
 namespace Nodes
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-using LifeViewMonoBehaviour;
+using static LifeViewMonoBehaviour;
 
 using Algorithms;
 using Logging;

@@ -2,7 +2,7 @@ using App.Actions;
 using Configuration;
 using Core;
 using Features;
-using LifeViewMonoBehaviour;
+using static LifeViewMonoBehaviour;
 using Life.Unity.Utility;
 using Nodes;
 using Text2;

@@ -1,6 +1,6 @@
-using ApplicationViewMonoBehaviour;
+using static ApplicationViewMonoBehaviour;
 using App.Actions;
-using LifeViewMonoBehaviour;
+using static LifeViewMonoBehaviour;
 
 namespace Views
 {

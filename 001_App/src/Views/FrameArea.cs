@@ -9,7 +9,7 @@ namespace Views
 
         private ushort duration;
 
-        private C.AreaRect area;
+        private Common2.AreaRect area;
 
         #endregion
 
@@ -34,13 +34,13 @@ namespace Views
             get { return (float[])GetArea(); }
             // The JSON form is four floats passed to AreaRect in array order. A shorter array
             // throws IndexOutOfRangeException, and extra elements are dropped.
-            set { SetArea(new C.AreaRect(value[0], value[1], value[2], value[3])); }
+            set { SetArea(new Common2.AreaRect(value[0], value[1], value[2], value[3])); }
         }
 
         /// <summary>
         /// Area of the frame in the atlas.
         /// </summary>
-        public C.AreaRect GetArea()
+        public Common2.AreaRect GetArea()
         {
             return area;
         }
@@ -48,7 +48,7 @@ namespace Views
         /// <summary>
         /// Area of the frame in the atlas.
         /// </summary>
-        public void SetArea(C.AreaRect value)
+        public void SetArea(Common2.AreaRect value)
         {
             area = value;
         }

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 
-using ApplicationViewMonoBehaviour;
-using LifeViewMonoBehaviour;
+using static ApplicationViewMonoBehaviour;
+using static LifeViewMonoBehaviour;
 
 using Algorithms;
 using Logging;

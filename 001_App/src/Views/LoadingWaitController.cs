@@ -1,6 +1,6 @@
 using System;
 using App.Actions;
-using LifeViewMonoBehaviour;
+using static LifeViewMonoBehaviour;
 
 namespace Views
 {

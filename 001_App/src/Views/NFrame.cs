@@ -5,15 +5,15 @@ namespace Views
 {
     /// <summary>
     /// Size and Position are serialized as float arrays through protected properties; other code
-    /// reads them as C.Complex through the getters.
+    /// reads them as Common2.Complex through the getters.
     /// </summary>
     public class SizedFrame: App.Actions.AssetBase
     {
         #region VARIABLE
 
-        private C.Complex size;
+        private Common2.Complex size;
 
-        private C.Complex position;
+        private Common2.Complex position;
 
         #endregion
 
@@ -28,13 +28,13 @@ namespace Views
             get { return (float[])GetSize(); }
             // Reads value[0] and value[1] only. Fewer than two elements throws
             // IndexOutOfRangeException; extra elements are ignored.
-            set { SetSize(new C.Complex(value[0], value[1])); }
+            set { SetSize(new Common2.Complex(value[0], value[1])); }
         }
 
         /// <summary>
         /// Size for the frame.
         /// </summary>
-        public C.Complex GetSize()
+        public Common2.Complex GetSize()
         {
             return size;
         }
@@ -42,7 +42,7 @@ namespace Views
         /// <summary>
         /// Size for the frame.
         /// </summary>
-        public void SetSize(C.Complex value)
+        public void SetSize(Common2.Complex value)
         {
             size = value;
         }
@@ -55,13 +55,13 @@ namespace Views
         {
             get { return (float[])GetPosition(); }
             // Same two-element rule as Size: only value[0] and value[1] are read.
-            set { SetPosition(new C.Complex(value[0], value[1])); }
+            set { SetPosition(new Common2.Complex(value[0], value[1])); }
         }
 
         /// <summary>
         /// Position of the frame.
         /// </summary>
-        public C.Complex GetPosition()
+        public Common2.Complex GetPosition()
         {
             return position;
         }
@@ -69,7 +69,7 @@ namespace Views
         /// <summary>
         /// Position of the frame.
         /// </summary>
-        public void SetPosition(C.Complex value)
+        public void SetPosition(Common2.Complex value)
         {
             position = value;
         }
@@ -122,7 +122,7 @@ namespace Game2
 	/// </summary>
 	public class SpriteRecord
 	{
-		public C.ClientConfig Sprite;
+		public Common2.ClientConfig Sprite;
 
 		public string SpriteName;
 
@@ -219,10 +219,10 @@ namespace Game2
 		private string[] tags;
 
 		/// <summary>
-		/// Stored as C.Complex but serialized only through the private string property
+		/// Stored as Common2.Complex but serialized only through the private string property
 		/// LocalPosition.
 		/// </summary>
-		private C.Complex localPosition;
+		private Common2.Complex localPosition;
 
         #endregion
 
@@ -261,15 +261,15 @@ namespace Game2
 			// character of the second. The text therefore needs one wrapper character at each end.
 			// Without a comma this throws IndexOutOfRangeException; parts after the second are
 			// ignored.
-			set { var v = value.Split(new char[] { ',' }); SetLocalPosition(new C.Complex(float.Parse(v[0].Substring(1), System.Globalization.NumberFormatInfo.InvariantInfo), float.Parse(v[1].Substring(0, v[1].Length - 1), System.Globalization.NumberFormatInfo.InvariantInfo))); }
+			set { var v = value.Split(new char[] { ',' }); SetLocalPosition(new Common2.Complex(float.Parse(v[0].Substring(1), System.Globalization.NumberFormatInfo.InvariantInfo), float.Parse(v[1].Substring(0, v[1].Length - 1), System.Globalization.NumberFormatInfo.InvariantInfo))); }
 		}
 
-        public C.Complex GetLocalPosition()
+        public Common2.Complex GetLocalPosition()
         {
             return localPosition;
         }
 
-        public void SetLocalPosition(C.Complex value)
+        public void SetLocalPosition(Common2.Complex value)
         {
             localPosition = value;
         }

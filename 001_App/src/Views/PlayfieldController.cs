@@ -12,7 +12,7 @@ using Configuration;
 using Game2;
 using Life.Unity.Application;
 using Life.Unity.Utility;
-using LifeViewMonoBehaviour;
+using static LifeViewMonoBehaviour;
 using Nodes;
 using TutorialSteps;
 using UnityEngine;

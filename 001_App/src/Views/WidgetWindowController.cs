@@ -4,7 +4,7 @@ using App.Core;
 using App.Views;
 using Game2;
 using Life.Unity.Utility;
-using LifeViewMonoBehaviour;
+using static LifeViewMonoBehaviour;
 using UnityEngine;
 
 namespace Views

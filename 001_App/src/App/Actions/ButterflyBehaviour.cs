@@ -7,7 +7,7 @@ namespace App.Actions
     using Game2;
     using Life.Unity.Model;
     using Life.Unity.Utility;
-    using LifeViewMonoBehaviour;
+    using static LifeViewMonoBehaviour;
     using SmoothMoves;
     using System;
     using System.Collections.Generic;

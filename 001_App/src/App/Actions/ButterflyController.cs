@@ -11,7 +11,7 @@ namespace App.Actions
     using Handlers;
     using Life.Unity.Model;
     using Life.Unity.Utility;
-    using LifeViewMonoBehaviour;
+    using static LifeViewMonoBehaviour;
     using Logging;
     using Nodes;
     using System;

@@ -9,7 +9,7 @@ using App.Core;
 using App.Scenery;
 using App.Threading;
 using App.Views;
-using ApplicationViewMonoBehaviour;
+using static ApplicationViewMonoBehaviour;
 using Archive;
 using Configuration;
 using Core;

@@ -11,7 +11,7 @@ using Game2;
 using Handlers;
 using Life.Unity.Application;
 using Life.Unity.Utility;
-using LifeViewMonoBehaviour;
+using static LifeViewMonoBehaviour;
 using Nodes;
 using TutorialSteps;
 using UnityEngine;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using UnityEngine;
-using LifeViewMonoBehaviour;
+using static LifeViewMonoBehaviour;
 using Life.Unity.Utility;
 using Algorithms;
 using App.Scenes;

@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using LifeViewMonoBehaviour;
+using static LifeViewMonoBehaviour;
 
 namespace Life.Unity.Utility
 {

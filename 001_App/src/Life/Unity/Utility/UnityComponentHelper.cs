@@ -1,5 +1,5 @@
 using UnityEngine;
-using LifeViewMonoBehaviour;
+using static LifeViewMonoBehaviour;
 using App.Scenes;
 
 namespace Life.Unity.Utility

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
-using LifeViewMonoBehaviour;
+using static LifeViewMonoBehaviour;
 
 namespace Life.Unity.Utility
 {

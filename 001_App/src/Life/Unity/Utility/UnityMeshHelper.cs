@@ -1,5 +1,5 @@
 using UnityEngine;
-using LifeViewMonoBehaviour;
+using static LifeViewMonoBehaviour;
 
 namespace Life.Unity.Utility
 {

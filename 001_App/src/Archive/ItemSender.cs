@@ -58,7 +58,7 @@ namespace Archive {
                     u.Add(y);
                 }
             }
-            this.DispatchBatch((ICollection<Unit>) new ReadOnlyList<Unit>(u), r);
+            this.DispatchBatch((ICollection<Unit>) new ReadOnlyList2<Unit>(u), r);
 
             return u;
         }
@@ -895,14 +895,14 @@ namespace App.Scenery {
             try {
                 if (0 < this.addedTypes.Count) {
                     TypesAdded added = new TypesAdded {
-                        Types = new ReadOnlyList<Type>(this.addedTypes)
+                        Types = new ReadOnlyList2<Type>(this.addedTypes)
                     };
                     ((Dispatcher) this.GetService()).Post((IMessage) added);
                     this.addedTypes = new ItemBuffer<Type>();
                 }
                 if (0 < this.removedTypes.Count) {
                     TypesRemoved removed = new TypesRemoved {
-                        Types = new ReadOnlyList<Type>(this.removedTypes)
+                        Types = new ReadOnlyList2<Type>(this.removedTypes)
                     };
                     ((Dispatcher) this.GetService()).Post((IMessage) removed);
                     this.removedTypes = new ItemBuffer<Type>();

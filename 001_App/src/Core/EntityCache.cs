@@ -218,8 +218,8 @@ namespace Core {
 					// before active ones.
 					lock (itemsLock)
 					{
-						activeItems = new ReadOnlyList<T0>(active);
-						allItems = new ConcatCollection<T0>(inactive, active);
+						activeItems = new ReadOnlyList2<T0>(active);
+						allItems = new ConcatenatedCollection<T0>(inactive, active);
 						first = head;
 					}
 				}

@@ -427,7 +427,7 @@ namespace Handlers {
                             if (x != null)
                                 instance.Add(x);
                         }
-                        this.targets = new global::Algorithms.ReadOnlyList<global::Sessions.RequirementNode>(instance);
+                        this.targets = new global::Algorithms.ReadOnlyList2<global::Sessions.RequirementNode>(instance);
                     }
                 }
             }
@@ -495,7 +495,7 @@ namespace Handlers {
                             if (x != null)
                                 instance.Add(x);
                         }
-                        this.groups = new global::Algorithms.ReadOnlyList<global::Handlers.ReferenceSet>(instance);
+                        this.groups = new global::Algorithms.ReadOnlyList2<global::Handlers.ReferenceSet>(instance);
                     }
                 }
             }
@@ -814,7 +814,7 @@ namespace Handlers {
                             if (x != null)
                                 instance.Add(x);
                         }
-                        this.entries = new global::Algorithms.ReadOnlyList<global::Handlers.LinkedNode>(instance);
+                        this.entries = new global::Algorithms.ReadOnlyList2<global::Handlers.LinkedNode>(instance);
                     }
                 }
             }

@@ -262,12 +262,12 @@ namespace Handlers {
 
         IEnumerable<QuantifiedNode> Sessions.IEntityContainer.A(bool filtered) {
             if (filtered) {
-                var items = Algorithms.Enumerables.B<QuantifiedNode>(cache.GetAllItems());
+                var items = Algorithms.Enumerables.B<QuantifiedNode>((System.Collections.IEnumerable)cache.GetAllItems());
                 return Algorithms.Enumerables.H(items
                     , (item) => item.GetType() == typeof (T0));
             }
 
-            return Algorithms.Enumerables.B<QuantifiedNode>(cache.GetAllItems());
+            return Algorithms.Enumerables.B<QuantifiedNode>((System.Collections.IEnumerable)cache.GetAllItems());
         }
 
         void Sessions.IEntityContainer.c() {

@@ -58,7 +58,7 @@ namespace Handlers {
 								found.Add(value);
 							}
 						}
-						this.members = new ReadOnlyList<Anchor>(found);
+						this.members = new ReadOnlyList2<Anchor>(found);
 					}
 				}
 			}

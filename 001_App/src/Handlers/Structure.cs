@@ -123,7 +123,7 @@ namespace Handlers
 						}
 						// Cached for good: ids set or nodes added after the first read are not
 						// picked up.
-						this.linkedNodes = new global::Algorithms.ReadOnlyList<global::Sessions.RequirementNode>( buffer );
+						this.linkedNodes = new global::Algorithms.ReadOnlyList2<global::Sessions.RequirementNode>( buffer );
 					}
 				}
 			}

@@ -124,7 +124,7 @@ namespace Models
                                 p.Add(r);
                             }
                         }
-                        this.linkedNodes = new Algorithms.ReadOnlyList<Handlers.ValueRange>(p);
+                        this.linkedNodes = new Algorithms.ReadOnlyList2<Handlers.ValueRange>(p);
                     }
                 }
             }

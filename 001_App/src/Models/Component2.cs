@@ -152,7 +152,7 @@ namespace Models
                                 p.Add(r);
                             }
                         }
-                        this.children = new Algorithms.ReadOnlyList<Sessions.RequirementNode>(p);
+                        this.children = new Algorithms.ReadOnlyList2<Sessions.RequirementNode>(p);
                     }
                 }
             }
@@ -234,7 +234,7 @@ namespace Models
                                 p.Add(r);
                             }
                         }
-                        this.tags = new Algorithms.ReadOnlyList<Handlers.LinkedNode>(p);
+                        this.tags = new Algorithms.ReadOnlyList2<Handlers.LinkedNode>(p);
                     }
                 }
             }

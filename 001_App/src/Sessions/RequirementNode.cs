@@ -591,7 +591,7 @@ namespace Handlers {
                             }
                         }
 
-                        children=new ReadOnlyList<LinkedNode>(list);
+                        children=new ReadOnlyList2<LinkedNode>(list);
                     }
                 }
             }

@@ -16,7 +16,7 @@ namespace Behaviors {
 		/// writers.
 		/// </summary>
 		private readonly Algorithms.SynchronizedDictionary<System.Type, ValueConverter2> writers = new Algorithms.SynchronizedDictionary<System.Type, ValueConverter2>();
-		private readonly Algorithms.SynchronizedDictionary<System.Type, ValueConverter> readers = new Algorithms.SynchronizedDictionary<System.Type, ValueConverter>();
+		private readonly Algorithms.SynchronizedDictionary<System.Type, StringParser> readers = new Algorithms.SynchronizedDictionary<System.Type, StringParser>();
 
 		/// <summary>
 		/// Creates a serializer
@@ -32,7 +32,7 @@ namespace Behaviors {
 		/// <param name="type">The type</param>
 		/// <param name="serializationCallback"></param>
 		/// <param name="parserFunction"></param>
-		public void RegisterConverter(Type type, ValueConverter2 serializationCallback, ValueConverter parserFunction) {
+		public void RegisterConverter(Type type, ValueConverter2 serializationCallback, StringParser parserFunction) {
 			// All three arguments are checked before either dictionary is touched, so a null never
 			// leaves half a pair.
 			if (type == null) {

@@ -48,9 +48,9 @@ namespace Configuration
 					// FormatException. That exception, like any from decryption or parsing, leaves
 					// instance null.
 					byte[] bytes = Convert.FromBase64String(textAsset.text);
-					Ba protoBuf = new Ba();
+					Serializer protoBuf = new Serializer();
 					string json = CipherHelper.a(bytes, AppConfig.CipherPassword, AppConfig.CipherSalt, AppConfig.CipherKey, AppConfig.CipherKey, 1000);
-					AppConfig.instance = protoBuf.b<AppConfig>(json);
+					AppConfig.instance = protoBuf.DeserializeTyped<AppConfig>(json);
 					// context is not part of the JSON, so it is set after parsing. GetStoreKind
 					// depends on it.
 					AppConfig.instance.context = applicationContext;

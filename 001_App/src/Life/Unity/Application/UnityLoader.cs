@@ -131,7 +131,7 @@ namespace Life.Unity.Application
 			this.Settings.SetSupportedLocales(packagePathCollection);
 			this.Settings.SetCulture(locale);
 
-			Log.Notice(P31Tag.Localization, this.Settings.GetTwoLetterLanguage(), this.Settings.GetCultureSuffix());
+			Log.Notice(Tag.Localization, this.Settings.GetTwoLetterLanguage(), this.Settings.GetCultureSuffix());
 
 			this.Settings.AddFormatter(new MessageFormatter());
 			this.Settings.GetSettings().A("타이틀", applicationContext.GetApplicationLabel()
@@ -484,7 +484,7 @@ namespace Life.Unity.Application
 					brick.OnViewLoaded();
 			} catch (Exception e) {
 				// A tag with no loaded group ends up here as a missing-key exception.
-				Log.Error(P31Tag.Model, "[{0}] FAIL TO LOAD VIEW GRAPH", mediator, mediatorCollectionName);
+				Log.Error(Tag.Model, "[{0}] FAIL TO LOAD VIEW GRAPH", mediator, mediatorCollectionName);
 				this.HandleError(ErrorSource.ViewLoaded, e);
 			}
 		}

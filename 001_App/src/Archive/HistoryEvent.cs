@@ -54,7 +54,7 @@ namespace Archive
 				file.Tags;
 
 		internal
-			ReadStatus
+			SerializationFormat
 			GetStorageKind()
 			=>
 				file
@@ -302,7 +302,7 @@ namespace Archive
 			Record(
 				Stream
 					content,
-				ReadStatus
+				SerializationFormat
 					format,
 				long
 					version,

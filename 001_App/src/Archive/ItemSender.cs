@@ -354,15 +354,21 @@ namespace Configuration {
     }
 
     public sealed class Notifier : ServiceLocator<Notifier> {
-        public void AddHandler(Action<SettingKind, Action<Context>, SettingRecord, SettingRecord> o) {
+        public void AddHandler(Action<SyncNotice, Action<Context>, SettingRecord, SettingRecord> o) {
             this.handlers += o;
         }
 
-        public void RemoveHandler(Action<SettingKind, Action<Context>, SettingRecord, SettingRecord> o) {
+        public void RemoveHandler(Action<SyncNotice, Action<Context>, SettingRecord, SettingRecord> o) {
             this.handlers -= o;
         }
 
-        public SettingsArchive Current { get; set; }
+        public SettingsArchive Current() {
+            return this.archive;
+        }
+
+        public void SetArchive(SettingsArchive o) {
+            this.archive = o;
+        }
 
         public void NotifyReady() {
             ((Dispatcher) this.GetService()).Post((IMessage) new RootLoaded());
@@ -392,13 +398,14 @@ namespace Configuration {
         /// Multicast handlers run in the order they were added. An exception from one stops the
         /// ones after it.
         /// </summary>
-        public void Raise(SettingKind o, Action<Context> p, SettingRecord q = null, SettingRecord r = null) {
+        public void Raise(SyncNotice o, Action<Context> p, SettingRecord q = null, SettingRecord r = null) {
             if (this.handlers != null) {
                 this.handlers(o, p, q, r);
             }
         }
 
-        private Action<SettingKind, Action<Context>, SettingRecord, SettingRecord> handlers;
+        private Action<SyncNotice, Action<Context>, SettingRecord, SettingRecord> handlers;
+        private SettingsArchive archive;
     }
 
     public sealed class ElementStyled : DataModel<ElementStyled> {

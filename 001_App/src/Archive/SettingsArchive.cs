@@ -101,13 +101,13 @@ namespace Archive
         /// <summary>
         /// Any kind other than Snapshots or Gallery resolves to the files storage.
         /// </summary>
-        StorageProvider GetStorage(ProviderKind kind)
+        StorageProvider GetStorage(SendStatus kind)
         {
             switch (kind)
             {
-                case ProviderKind.Snapshots:
+                case SendStatus.Snapshots:
                     return snapshotsStorage;
-                case ProviderKind.Gallery:
+                case SendStatus.Gallery:
                     return galleryStorage;
                 default:
                     return filesStorage;
@@ -124,7 +124,7 @@ namespace Archive
         /// Returns the first history entry owned by that place's storage. Returns null before the
         /// history is loaded or when the place has none.
         /// </summary>
-        public SettingRecord FindEntry(ProviderKind kind)
+        public SettingRecord FindEntry(SendStatus kind)
         {
             if (IsDirty())
             {
@@ -167,7 +167,7 @@ namespace Archive
         }
 
 
-        public void RemoveEntries(ProviderKind kind)
+        public void RemoveEntries(SendStatus kind)
         {
             lock (syncLock)
             {
@@ -283,7 +283,7 @@ namespace Archive
 
             return result;
         }
-        public void WatchEntries(Action<bool, SettingRecord, ProviderKind> onComplete, ProviderKind source)
+        public void WatchEntries(Action<bool, SettingRecord, SendStatus> onComplete, SendStatus source)
         {
             lock (syncLock)
             {
@@ -335,7 +335,7 @@ namespace Archive
         /// <summary>
         /// Both entry points turn any exception into an Error result instead of throwing.
         /// </summary>
-        public OperationResult ProcessRequest(ProviderKind kind, ObjectContext context)
+        public OperationResult ProcessRequest(SendStatus kind, ObjectContext context)
         {
             try { return WriteRequest(CreateRequest(kind, context, null)); }
             catch (Exception e) { var result = new OperationResult(); result.AddException(e, OperationResult.SeverityLevel.Error); return result; }
@@ -345,7 +345,7 @@ namespace Archive
             try { return WriteRequest(request); }
             catch (Exception e) { var result = new OperationResult(); result.AddException(e, OperationResult.SeverityLevel.Error); return result; }
         }
-        public SessionState CreateRequest(ProviderKind slot, ObjectContext context, Action<OperationResult> completed)
+        public SessionState CreateRequest(SendStatus slot, ObjectContext context, Action<OperationResult> completed)
         {
             var x = new SessionState();
             x.ItemsByKey = CollectItems(context);
@@ -460,7 +460,7 @@ namespace Archive
         /// Keys cycle through 0..13 over two weeks (UTC). For example, Wednesday is 3 in an even
         /// week and 10 in an odd week. So each key's backup is overwritten every 14 days.
         /// </summary>
-        public void RotateBackupFolder(ProviderKind kind)
+        public void RotateBackupFolder(SendStatus kind)
         {
             var now = System.DateTime.UtcNow;
             var week = UnixTime.GetWeekOfYear(now);
@@ -474,7 +474,7 @@ namespace Archive
             }
         }
 
-        public RoutingTable CreateRoute(ProviderKind source, ProviderKind destination)
+        public RoutingTable CreateRoute(SendStatus source, SendStatus destination)
         {
             var x = new RoutingTable();
             x.Primary = source;
@@ -485,7 +485,7 @@ namespace Archive
         /// The destination is cleared only if the source opened. The copy is recorded with version
         /// 0, no label and the current settings.
         /// </summary>
-        public OperationResult CopyBetween(ProviderKind source, ProviderKind destination, params string[] subfolders)
+        public OperationResult CopyBetween(SendStatus source, SendStatus destination, params string[] subfolders)
         {
             var result = new OperationResult();
 
@@ -532,7 +532,7 @@ namespace Archive
         /// <summary>
         /// Clears the place's storage but keeps its history entries; RemoveEntries drops those.
         /// </summary>
-        public void FlushProvider(ProviderKind kind)
+        public void FlushProvider(SendStatus kind)
         {
             lock (syncLock)
             {
@@ -614,8 +614,8 @@ namespace Archive
         {
             public List<SyncEntry> Collected;
             public Counter PendingCount;
-            public Action<bool, SettingRecord, ProviderKind> Callback;
-            public ProviderKind Scope;
+            public Action<bool, SettingRecord, SendStatus> Callback;
+            public SendStatus Scope;
         }
     }
 }

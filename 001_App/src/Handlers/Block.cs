@@ -18,9 +18,9 @@ namespace Handlers {
     /// deserialize as the wrong type.
     /// </summary>
     [ProtoContract]
-    [ProtoInclude(10005, typeof(PageBlock))]
-    [ProtoInclude(10012, typeof(LinkBlock))]
-    [ProtoInclude(10053, typeof(ShapeBlock))]
+    [ProtoInclude(10005, typeof(Nodes.NodeGroup))]
+    [ProtoInclude(10012, typeof(Nodes.Connector))]
+    [ProtoInclude(10053, typeof(Nodes.SceneNode))]
     public class Block : RequirementNode {
         private uint leftExtent = 1;
         

@@ -348,12 +348,12 @@ namespace Sessions
 			// the requirements get source mP, the rest get mp.
 			if(!o.GetKind().MeetsRequirements(context, new Core.ShortcutKey[0]))
 			{
-				o.SetSource(Archive.Ep.mp);
+				o.SetSource(Archive.SourceInfo.mp);
 
 				return;
 			}
 
-			o.SetSource(Archive.Ep.mP);
+			o.SetSource(Archive.SourceInfo.mP);
 		}
 	}
 }

@@ -19,7 +19,7 @@ namespace Sessions
 		class
 		CloudSyncManager
 		:
-		IStorage
+		StorageProvider
 	{
 		private ArchiveOptions
 			settings;
@@ -120,8 +120,8 @@ namespace Sessions
 		/// upload or download result arrives.
 		/// </summary>
 		public
-			void
-		SetSettings(ArchiveOptions
+			override void
+		Configure(ArchiveOptions
 			settings)
 		{
 			this.settings =
@@ -133,7 +133,7 @@ namespace Sessions
 		/// away. A connected one gets a later call from OnDataReceived.
 		/// </summary>
 		public
-			void
+			override void
 		Download(
 			Action<
 					IEnumerable<
@@ -278,7 +278,7 @@ namespace Sessions
 		}
 
 		public
-			void
+			override void
 			Upload(
 				Stream
 					source,
@@ -461,7 +461,7 @@ namespace Sessions
 			}
 		}
 
-		public void Remove(
+		public override void Backup(
 			IEnumerable<
 				SyncEntry
 			>
@@ -472,17 +472,17 @@ namespace Sessions
 		}
 
 		public
-			bool
-		TryGetStream(
+			override bool
+		TryOpen(
 			out Stream
 				result,
-			out ReadStatus
+			out SerializationFormat
 				provider,
 			params string[] 
 				subfolders)
 		{
 			provider =
-				ReadStatus.lx;
+				SerializationFormat.lx;
 			result =
 				null;
 			
@@ -491,8 +491,8 @@ namespace Sessions
 		}
 
 		public
-			void
-		Flush()
+			override void
+		Clear()
 		{
 		}
 
@@ -505,6 +505,11 @@ namespace Sessions
 				return
 					providers.Count;
 			}
+		}
+
+		public override int GetCount()
+		{
+			return ProviderCount;
 		}
 		
 		/// <summary>

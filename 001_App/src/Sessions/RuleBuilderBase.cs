@@ -260,7 +260,7 @@ namespace Sessions
 		{
 			private static bool Matches(RuleContext context)
 			{
-				return context.GetSession().GetServices().Get<Notifier>().Current.IsDirty();
+				return context.GetSession().GetServices().Get<Notifier>().Current().IsDirty();
 			}
 		}
 
@@ -268,7 +268,7 @@ namespace Sessions
 		{
 			private static bool Matches(RuleContext context)
 			{
-				return context.GetSession().GetServices().Get<Notifier>().Current.HasMixedLabels();
+				return context.GetSession().GetServices().Get<Notifier>().Current().HasMixedLabels();
 			}
 		}
 
@@ -280,7 +280,7 @@ namespace Sessions
 
 				public void ApplyPick(RuleContext context)
 				{
-					context.GetSession().GetServices().Get<Notifier>().Current.RemoveEntries(pick);
+					context.GetSession().GetServices().Get<Notifier>().Current().RemoveEntries(pick);
 				}
 			}
 		}
@@ -370,7 +370,7 @@ namespace Sessions
 		{
 			private static void Apply(RuleContext context)
 			{
-				SettingsArchive archive = context.GetSession().GetServices().Get<Notifier>().Current;
+				SettingsArchive archive = context.GetSession().GetServices().Get<Notifier>().Current();
 				// Both lookups are stored before ApplyModeAction passes them on.
 				context.GetState().Current = archive.FindEntry(SendStatus.Committed);
 				context.GetState().Pending = archive.FindEntry(SendStatus.Pending);

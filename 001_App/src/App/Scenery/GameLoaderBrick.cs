@@ -148,19 +148,19 @@ namespace App.Scenery
       this.syncStatus = new SyncStatus( this.cloudService );
       syncRequest = new Commands.ExtendedRequest();
       syncRequest.Target = this.syncStatus;
-      syncRequest.Origin = new Collections.InitialPipeline();
+      syncRequest.Origin = new Collections.SyncPipeline();
       this.loader.Hub.GetNotifications().Notify( syncRequest );
       
       // Polls once per frame until the sync request reports paused. LastError is checked only
       // after that, so an error is never reported while the sync is still running.
-      while ( !this.syncStatus.IsPaused() )
+      while ( !this.syncStatus.IsPaused )
       {
         yield return new UnityEngine.WaitForEndOfFrame();
       }
       
-      if ( this.syncStatus.LastError() != null )
+      if ( this.syncStatus.LastError != null )
       {
-        ( this.loader as Game ).HandleLoadError( Life.Unity.Application.UnityLoader.ErrorSource.Start, this.syncStatus.LastError() );
+        ( this.loader as Game ).HandleLoadError( Life.Unity.Application.UnityLoader.ErrorSource.Start, this.syncStatus.LastError );
         yield break;
       }
       

@@ -53,7 +53,7 @@ namespace TutorialSteps
 		/// [public] Begin the assetbundle loading process that includes downloads from a web server, from the file system.
 		/// </summary>
 		/// <param name="observer">the reader waiting for this bundle</param>
-		public bool Enqueue(IStreamReader observer)
+		public bool Start(IStreamReader observer)
 		{
 			// Only the first observer starts the download and becomes the current owner. Every
 			// observer, the first included, joins the waiting list.
@@ -68,7 +68,7 @@ namespace TutorialSteps
 
 		/// <summary>
 		/// Callers only call MoveNext once, which creates the request. Completion is detected by
-		/// polling isDone in OnRequestCompleted, not by resuming this iterator.
+		/// polling isDone in Update, not by resuming this iterator.
 		/// </summary>
 		private IEnumerator DownloadAssetBundle()
 		{
@@ -84,7 +84,7 @@ namespace TutorialSteps
 		/// <summary>
 		/// [public] 웹통신이 끝난 시점에 호출됩니다.
 		/// </summary>
-		public void OnRequestCompleted(IStreamReader observer)
+		public void Update(IStreamReader observer)
 		{
 			if (null == base.b())
 				base.A(observer);
@@ -117,7 +117,7 @@ namespace TutorialSteps
 			}
 		}
 
-		public bool TryComplete()
+		public bool Release()
 		{
 			// Resources are released only after the asset has loaded and no observer is still
 			// waiting.
@@ -143,7 +143,7 @@ namespace TutorialSteps
 			}
 		}
 
-		public bool CompleteRequest(IStreamReader observer)
+		public bool Cancel(IStreamReader observer)
 		{
 			// When the owner finishes, ownership passes to the oldest waiting observer, or to
 			// none.
@@ -154,7 +154,7 @@ namespace TutorialSteps
 				else
 					base.A((IStreamReader)null);
 			}
-			return this.TryComplete();
+			return this.Release();
 		}
 
 		public void RemovePending(IStreamReader observer)
@@ -177,7 +177,7 @@ namespace TutorialSteps
 		}
 		#endregion
 
-		string IAssetHandle.B()
+		string IAssetHandle.GetName()
 		{
 			return base.A();
 		}
@@ -185,7 +185,7 @@ namespace TutorialSteps
 		{
 			return base.a();
 		}
-		bool? IAssetHandle.C()
+		bool? IAssetHandle.GetSucceeded()
 		{
 			return base.B();
 		}

@@ -15,7 +15,7 @@ namespace App.Threading
     /// </summary>
     public interface IStreamReader : IDeliverable, System.IDisposable
     {
-        StreamSource GetSource();
+        IJobManager GetSource();
         long GetLength();
         bool IsOpen();
         AssetLoadOptions GetEncoding();

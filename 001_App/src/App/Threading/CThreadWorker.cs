@@ -286,9 +286,9 @@ namespace App.Threading {
 			IDeliverable twbf=null;
 			if(0<pending.Count){
 				twbf=pending.Peek();
-				// A head request whose A() is false is dropped without being dispatched. Only one
-				// head is examined per call.
-				if(!twbf.A()) {
+				// A head request whose GetSource() is false is dropped without being dispatched. Only
+				// one head is examined per call.
+				if(!twbf.GetSource()) {
 					pending.Dequeue();
 					return false;
 				}

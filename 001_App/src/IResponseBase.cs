@@ -1,0 +1,6 @@
+/// <summary>
+/// Base of the HTTP replies.
+/// </summary>
+public interface IResponseBase
+{
+}

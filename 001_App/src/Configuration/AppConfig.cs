@@ -193,6 +193,15 @@ namespace Configuration
 			#endregion
 		}
 
+        /// <summary>
+        /// A section that is only switched on or off.
+        /// </summary>
+        public sealed class StoreSettings
+        {
+            [JsonMember("enabled")]
+            public bool Enabled;
+        }
+
         public sealed class EncryptionSettings
         {
             [JsonMember("encrypt")]
@@ -213,6 +222,50 @@ namespace Configuration
             public WebPageSettings Web = new WebPageSettings();
 			[JsonMember("analytics")]
 			public AnalyticsSettings Analytics = new AnalyticsSettings();
+            [JsonMember("server")]
+            public ServerSettings Server = new ServerSettings();
+            [JsonMember("links")]
+            public LinkSettings Links = new LinkSettings();
+            [JsonMember("features")]
+            public FeatureSettings Features = new FeatureSettings();
+
+            public sealed class ServerSettings
+            {
+                [JsonMember("scheme")]
+                public string Scheme;
+                [JsonMember("host")]
+                public string Host;
+                [JsonMember("port")]
+                public ushort Port;
+                [JsonMember("servicekey")]
+                public string ServiceKey;
+                [JsonMember("crafting")]
+                public bool CraftingEnabled;
+            }
+
+            public sealed class LinkSettings
+            {
+                [JsonMember("helpurl")]
+                public string HelpUrl;
+                [JsonMember("messagesurlformat")]
+                public string MessagesUrlFormat;
+                [JsonMember("settingsurlformat")]
+                public string SettingsUrlFormat;
+            }
+
+            public sealed class FeatureSettings
+            {
+                [JsonMember("deviceinfo")]
+                public bool DeviceInfo;
+                [JsonMember("pollfeedback")]
+                public bool PollFeedback;
+                [JsonMember("ratingpoll")]
+                public bool RatingPoll;
+                [JsonMember("serverevents")]
+                public bool ServerEvents;
+                [JsonMember("serverlogging")]
+                public bool ServerLogging;
+            }
 			
 			public sealed class WebPageSettings
 			{
@@ -259,6 +312,8 @@ namespace Configuration
         {
             [JsonMember("payment")]
             public AmazonPaymentSettings Payment = new AmazonPaymentSettings();
+            [JsonMember("store")]
+            public StoreSettings Store = new StoreSettings();
 
 			public sealed class AmazonPaymentSettings
 			{
@@ -275,6 +330,18 @@ namespace Configuration
             public GameServicesSettings GameServices = new GameServicesSettings();
             [JsonMember("payment")]
             public GooglePaymentSettings Payment = new GooglePaymentSettings();
+            [JsonMember("enabled")]
+            public bool Enabled;
+            [JsonMember("store")]
+            public StoreSettings Store = new StoreSettings();
+            [JsonMember("cloud")]
+            public CloudSettings Cloud = new CloudSettings();
+
+            public sealed class CloudSettings
+            {
+                [JsonMember("sync")]
+                public StoreSettings Sync = new StoreSettings();
+            }
 
             public sealed class GameServicesSettings
             {
@@ -317,6 +384,12 @@ namespace Configuration
             public CloudSettings Cloud = new CloudSettings();
             [JsonMember("payment")]
             public ApplePaymentSettings Payment = new ApplePaymentSettings();
+            [JsonMember("enabled")]
+            public bool Enabled;
+            [JsonMember("appid")]
+            public string AppId;
+            [JsonMember("store")]
+            public StoreSettings Store = new StoreSettings();
             [JsonMember("itunesappid")]
             public string ItunesAppId;
 
@@ -358,6 +431,70 @@ namespace Configuration
 			public FacebookSettings Facebook = new FacebookSettings();
 			[JsonMember("honkytonk")]
 			public HonkyTonkSettings HonkyTonk = new HonkyTonkSettings();
+            [JsonMember("androidid")]
+            public StoreSettings AndroidId = new StoreSettings();
+            [JsonMember("devicelogin")]
+            public StoreSettings DeviceLogin = new StoreSettings();
+            [JsonMember("rewards")]
+            public RewardSettings Rewards = new RewardSettings();
+            [JsonMember("unityanalytics")]
+            public UnityAnalyticsSettings UnityAnalytics = new UnityAnalyticsSettings();
+            [JsonMember("servertracking")]
+            public ServerTrackingSettings ServerTracking = new ServerTrackingSettings();
+            [JsonMember("sessionanalytics")]
+            public SessionAnalyticsSettings SessionAnalytics = new SessionAnalyticsSettings();
+            [JsonMember("pricedisplay")]
+            public PriceDisplaySettings PriceDisplay = new PriceDisplaySettings();
+
+            public sealed class RewardSettings
+            {
+                [JsonMember("enabled")]
+                public bool Enabled;
+                [JsonMember("rewardid")]
+                public string RewardId;
+            }
+
+            public sealed class UnityAnalyticsSettings
+            {
+                [JsonMember("enabled")]
+                public bool Enabled;
+                [JsonMember("projectid")]
+                public string ProjectId;
+                [JsonMember("apikey")]
+                public string ApiKey;
+                [JsonMember("secret")]
+                public string Secret;
+            }
+
+            public sealed class ServerTrackingSettings
+            {
+                [JsonMember("enabled")]
+                public bool Enabled;
+                [JsonMember("endpoint")]
+                public string Endpoint;
+            }
+
+            public sealed class SessionAnalyticsSettings
+            {
+                [JsonMember("enabled")]
+                public bool Enabled;
+                [JsonMember("apikey")]
+                public string ApiKey;
+                [JsonMember("appid")]
+                public string AppId;
+                [JsonMember("channel")]
+                public string Channel;
+                [JsonMember("sessiontimeout")]
+                public int SessionTimeout;
+            }
+
+            public sealed class PriceDisplaySettings
+            {
+                [JsonMember("enabled")]
+                public bool Enabled;
+                [JsonMember("key")]
+                public string Key;
+            }
 
             public sealed class FlurrySettings
             {
@@ -460,6 +597,8 @@ namespace Configuration
                 public string SiteId;
                 [JsonMember("verifypurchases")]
                 public bool VerifyPurchases;
+                [JsonMember("packagename")]
+                public string PackageName;
 			}
 
             public sealed class FacebookSettings
@@ -472,6 +611,10 @@ namespace Configuration
                 public string AppUrl;
                 [JsonMember("iconurl")]
                 public string IconUrl;
+                [JsonMember("permissions")]
+                public string Permissions;
+                [JsonMember("urlformat")]
+                public string UrlFormat;
 			}
 
             public sealed class HonkyTonkSettings

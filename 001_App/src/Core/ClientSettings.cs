@@ -15,6 +15,16 @@ namespace Core
 
 		public string ApiSecret;
 
+		/// <summary>
+		/// Version code; the app version is kept in Port.
+		/// </summary>
+		public int Value { get { return Port; } }
+
+		/// <summary>
+		/// Version name; the app version is kept in Host.
+		/// </summary>
+		public string Name { get { return Host; } }
+
 		#endregion
 	}
 }

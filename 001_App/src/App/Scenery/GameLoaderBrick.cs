@@ -15,8 +15,8 @@ namespace App.Scenery
     bool duplicateReported = false;
     Configuration.AppConfig config;
     global::Core.IAccountService cloudService;
-    Game2.CoroutineScheduler assetScheduler;
-    Game2.CoroutineScheduler mainScheduler;
+    TutorialSteps.CoroutineScheduler assetScheduler;
+    TutorialSteps.CoroutineScheduler mainScheduler;
     App.Views.WidgetManager widgetManager;
     global::Core.ISceneLoader store;
     SyncStatus syncStatus;
@@ -40,10 +40,10 @@ namespace App.Scenery
     {
       // Both schedulers run on the host behaviour but are ticked separately. The main one gets
       // range 25 to 25 and the asset one 0 to 25.
-      this.mainScheduler = new Game2.CoroutineScheduler( this.loader.HostBehaviour, Game2.CoroutineScheduler.WorkPriority.Never );
+      this.mainScheduler = new TutorialSteps.CoroutineScheduler( this.loader.HostBehaviour, TutorialSteps.CoroutineScheduler.WorkPriority.Never );
       this.mainScheduler.SetRange( 25, 25 );
       this.mainScheduler.Open();
-      this.assetScheduler = new Game2.CoroutineScheduler( this.loader.HostBehaviour, Game2.CoroutineScheduler.WorkPriority.Never );
+      this.assetScheduler = new TutorialSteps.CoroutineScheduler( this.loader.HostBehaviour, TutorialSteps.CoroutineScheduler.WorkPriority.Never );
       this.assetScheduler.SetRange( 0, 25 );
       this.assetScheduler.Open();
     }
@@ -200,7 +200,7 @@ namespace App.Scenery
     
     void ConfigureModules()
     {
-      Life.Unity.Application.UnityConfig.SetQualitySettings( this.config.Resources.GetQualityLevel() );
+      Life.Unity.Application.UnityConfig.SetQualitySettings( this.config.Resources.ReadOnlyResolutions() );
       
       this.loader.AddModule( new Sessions.AccountSession( this.loader.Hub, ItemTracker.TypeName, this.loader.UpdateTicker, this.loader.SettingsLookup, new System.UriBuilder( this.config.Online.Server.Scheme, this.config.Online.Server.Host, (int)this.config.Online.Server.Port ).Uri, this.config.Online.Server.ServiceKey, this.loader.AppVersion, this.localizer.GetTwoLetterLanguage(), this.loader.AppContext.GetUniqueId() ) );
       
@@ -253,10 +253,10 @@ namespace App.Scenery
       
       // The primary key is always added first when encryption is on. The fallback is added only
       // when both its id and key are non-empty; with encryption off no key is added.
-      if ( this.config.Encryption.Enabled )
+      if ( this.config.Encryption.Encrypt )
       {
-        archiveOptions.AddKey( this.config.Encryption.KeyId, this.config.Encryption.Key );
-        if ( !String.IsNullOrEmpty( this.config.Encryption.FallbackKeyId ) && !String.IsNullOrEmpty( this.config.Encryption.FallbackKey ) ) archiveOptions.AddKey( this.config.Encryption.FallbackKeyId, this.config.Encryption.FallbackKey );
+        archiveOptions.AddKey( this.config.Encryption.EncryptIv, this.config.Encryption.EncryptKey );
+        if ( !String.IsNullOrEmpty( this.config.Encryption.SecondaryEncryptIv ) && !String.IsNullOrEmpty( this.config.Encryption.SecondaryEncryptKey ) ) archiveOptions.AddKey( this.config.Encryption.SecondaryEncryptIv, this.config.Encryption.SecondaryEncryptKey );
       }
       
       // Google cloud sync is preferred over Apple. With neither enabled, cloudService stays null
@@ -271,9 +271,9 @@ namespace App.Scenery
       }
       
       Archive.SettingsArchive archive = new Archive.SettingsArchive( archiveOptions, this.loader.SettingsLookup, new Sessions.FileCache( 4, 2, new[]{ this.loader.AppContext.GetPersistentDataPath(), Text2.Messages2.qW() } ), new RemoteStorage( this.loader.Hub.GetServices().Resolve<Configuration.Channel>() ), new Sessions.CloudSyncManager( new global::Core.IAccountService[]{ this.cloudService } ) );
-      // Size providers are evaluated per context. IsContextValid comes first so the duplicate
-      // check runs before the page size lookup.
-      archive.AddSizeProvider( (global::Core.ObjectContext ctx) => this.IsContextValid( ctx ) );
+      // IsContextValid checks each restored context for duplicates; the page size is recorded
+      // with each save.
+      archive.AddValidator( (global::Core.ObjectContext ctx) => this.IsContextValid( ctx ) );
       archive.AddSizeProvider( (global::Core.ObjectContext ctx) => ctx.Pages().GetSize( 14 ) );
       // Registered as a loading step so loading waits for the archive type to finish.
       this.loader.RegisterLoadingStep( archive.GetType(), true );
@@ -595,7 +595,7 @@ namespace App.Scenery
     }
     
     /// <summary>
-    /// Fails the size check when the context holds more than one rank entry for 110; zero or one
+    /// Fails the validation when the context holds more than one rank entry for 110; zero or one
     /// passes. The StopRequest is sent only on the first failure, because duplicateReported is
     /// never cleared.
     /// </summary>

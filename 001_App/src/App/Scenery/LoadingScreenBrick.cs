@@ -52,7 +52,7 @@ namespace App.Scenery
                         loadingScreen.SetProgress(0.5f);
                         // A missing or non-string setting becomes null here. The prefix is then
                         // skipped and the labels receive that null or empty value.
-                        System.String contact = loader.SettingsLookup.A(Setting.ContactId) as System.String;
+                        System.String contact = loader.SettingsLookup.GetValue(Setting.ContactId) as System.String;
                         if (!System.String.IsNullOrEmpty(contact))
                         {
                             contact = Messages2.ub() + contact;

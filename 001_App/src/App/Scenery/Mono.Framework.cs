@@ -115,9 +115,9 @@ namespace App.Scenery
                 this.priceDisplay = new IPriceDisplay(this.config.Plugins.PriceDisplay.Key);
                 this.priceDisplay.Start();
             }
-            if (this.config.Plugins.MatTracking.Enabled)
+            if (this.config.Plugins.MobileAppTracking.Enabled)
             {
-                this.matTracker = new MatTracker(this.config.Plugins.MatTracking.AdvertiserId, this.config.Plugins.MatTracking.ConversionKey, this.config.Plugins.MatTracking.PackageName, this.config.Plugins.MatTracking.SiteId);
+                this.matTracker = new MatTracker(this.config.Plugins.MobileAppTracking.AdvertiserId, this.config.Plugins.MobileAppTracking.AdvertiserKey, this.config.Plugins.MobileAppTracking.PackageName, this.config.Plugins.MobileAppTracking.SiteId);
                 this.matTracker.MeasureSession();
             }
             if (this.config.Plugins.Chartboost.Enabled)

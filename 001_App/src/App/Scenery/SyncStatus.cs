@@ -2,7 +2,7 @@ namespace App.Scenery
 {
 	using System;
 	using Archive;
-	using Core;
+	using global::Core;
 	using Sessions;
 
 	/// <summary>

@@ -15,8 +15,8 @@ namespace App.Scenery
     bool duplicateReported = false;
     Configuration.AppConfig config;
     global::Core.IAccountService cloudService;
-    TutorialSteps.CoroutineScheduler assetScheduler;
-    TutorialSteps.CoroutineScheduler mainScheduler;
+    Game2.CoroutineScheduler assetScheduler;
+    Game2.CoroutineScheduler mainScheduler;
     App.Views.WidgetManager widgetManager;
     global::Core.ISceneLoader store;
     SyncStatus syncStatus;
@@ -40,10 +40,10 @@ namespace App.Scenery
     {
       // Both schedulers run on the host behaviour but are ticked separately. The main one gets
       // range 25 to 25 and the asset one 0 to 25.
-      this.mainScheduler = new TutorialSteps.CoroutineScheduler( this.loader.HostBehaviour, TutorialSteps.CoroutineScheduler.WorkPriority.Never );
+      this.mainScheduler = new Game2.CoroutineScheduler( this.loader.HostBehaviour, Game2.CoroutineScheduler.WorkPriority.Never );
       this.mainScheduler.SetRange( 25, 25 );
       this.mainScheduler.Open();
-      this.assetScheduler = new TutorialSteps.CoroutineScheduler( this.loader.HostBehaviour, TutorialSteps.CoroutineScheduler.WorkPriority.Never );
+      this.assetScheduler = new Game2.CoroutineScheduler( this.loader.HostBehaviour, Game2.CoroutineScheduler.WorkPriority.Never );
       this.assetScheduler.SetRange( 0, 25 );
       this.assetScheduler.Open();
     }

@@ -479,7 +479,7 @@ namespace UnityEngine
             get { return parentValue == null ? localRotationValue : parentValue.rotation * localRotationValue; }
         }
 
-        internal Vector3 TransformPoint(Vector3 point)
+        public Vector3 TransformPoint(Vector3 point)
         {
             Vector3 local = localRotationValue * Vector3.Scale(localScaleValue, point) + localPositionValue;
             return parentValue == null ? local : parentValue.TransformPoint(local);

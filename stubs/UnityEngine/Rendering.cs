@@ -434,5 +434,24 @@ namespace UnityEngine
         }
 
         public Keyframe[] keys { get; set; }
+
+        /// <summary>The curve's value at the time: cubic Hermite between the keys around it, the
+        /// end keys' values outside them.</summary>
+        public float Evaluate(float time)
+        {
+            if (keys == null || keys.Length == 0) return 0f;
+            if (time <= keys[0].time) return keys[0].value;
+            for (int i = 1; i < keys.Length; i++)
+            {
+                Keyframe a = keys[i - 1], b = keys[i];
+                if (time > b.time) continue;
+                float dt = b.time - a.time;
+                if (dt <= 0f) return b.value;
+                float t = (time - a.time) / dt, t2 = t * t, t3 = t2 * t;
+                return (2f * t3 - 3f * t2 + 1f) * a.value + (t3 - 2f * t2 + t) * dt * a.outTangent
+                    + (-2f * t3 + 3f * t2) * b.value + (t3 - t2) * dt * b.inTangent;
+            }
+            return keys[keys.Length - 1].value;
+        }
     }
 }

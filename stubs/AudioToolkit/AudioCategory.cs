@@ -1,0 +1,6 @@
+// Stand-in for the Audio Toolkit's AudioCategory: a named group of sounds and its volume.
+public class AudioCategory
+{
+    public string Name;
+    public float Volume = 1f;
+}

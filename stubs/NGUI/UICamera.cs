@@ -1,0 +1,43 @@
+// Stand-in for NGUI's UICamera: the cameras that pick UI objects; a raycast finds the nearest
+// collider under a screen point.
+using System.Collections.Generic;
+using UnityEngine;
+
+public class UICamera : MonoBehaviour
+{
+    private static readonly List<UICamera> list = new List<UICamera>();
+
+    private void OnEnable()
+    {
+        list.Add(this);
+    }
+
+    private void OnDisable()
+    {
+        list.Remove(this);
+    }
+
+    /// <summary>Casts the screen point through each enabled UI camera that sees it and returns the
+    /// nearest hit on an object of a layer the camera draws.</summary>
+    public static bool Raycast(Vector3 inPos, out RaycastHit hit)
+    {
+        foreach (UICamera ui in list.ToArray())
+        {
+            Camera cam = ui.GetComponent<Camera>();
+            if (cam == null || !cam.enabled) continue;
+            Vector3 viewport = cam.ScreenToViewportPoint(inPos);
+            if (viewport.x < 0f || viewport.x > 1f || viewport.y < 0f || viewport.y > 1f) continue;
+            bool found = false;
+            hit = new RaycastHit();
+            foreach (RaycastHit h in Physics.RaycastAll(cam.ScreenPointToRay(inPos)))
+            {
+                if ((cam.cullingMask & (1 << h.transform.gameObject.layer)) == 0) continue;
+                if (!found || h.distance < hit.distance) hit = h;
+                found = true;
+            }
+            if (found) return true;
+        }
+        hit = new RaycastHit();
+        return false;
+    }
+}

@@ -1,0 +1,8 @@
+// Stand-in for SmoothMoves' AnimationClipSM_Lite: the name of one of a bone animation's clips.
+namespace SmoothMoves
+{
+    public class AnimationClipSM_Lite
+    {
+        public string animationName;
+    }
+}

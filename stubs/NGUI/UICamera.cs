@@ -1,11 +1,14 @@
-// Stand-in for NGUI's UICamera: the cameras that pick UI objects; a raycast finds the nearest
-// collider under a screen point.
+// Stand-in for NGUI's UICamera: the cameras that pick UI objects. A raycast finds the nearest
+// collider under a screen point; the mouse over and pressed on objects sends them NGUI's OnHover,
+// OnPress and OnClick messages.
 using System.Collections.Generic;
 using UnityEngine;
 
 public class UICamera : MonoBehaviour
 {
     private static readonly List<UICamera> list = new List<UICamera>();
+    private static GameObject hovered;
+    private static GameObject pressed;
 
     private void OnEnable()
     {
@@ -15,6 +18,36 @@ public class UICamera : MonoBehaviour
     private void OnDisable()
     {
         list.Remove(this);
+    }
+
+    /// <summary>The first UI camera handles the mouse for all of them.</summary>
+    private void Update()
+    {
+        if (list.Count == 0 || list[0] != this) return;
+        RaycastHit hit;
+        GameObject over = Raycast(Input.mousePosition, out hit) ? hit.transform.gameObject : null;
+        if (over != hovered)
+        {
+            Notify(hovered, "OnHover", false);
+            Notify(over, "OnHover", true);
+            hovered = over;
+        }
+        if (Input.GetMouseButtonDown(0))
+        {
+            pressed = over;
+            Notify(pressed, "OnPress", true);
+        }
+        if (Input.GetMouseButtonUp(0))
+        {
+            Notify(pressed, "OnPress", false);
+            if (pressed != null && pressed == over) Notify(pressed, "OnClick", null);
+            pressed = null;
+        }
+    }
+
+    private static void Notify(GameObject go, string message, object arg)
+    {
+        if (go != null) go.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
     }
 
     /// <summary>Casts the screen point through each enabled UI camera that sees it and returns the

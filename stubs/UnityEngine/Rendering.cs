@@ -100,7 +100,10 @@ namespace UnityEngine
             mainTexture = source.mainTexture;
             mainTextureScale = source.mainTextureScale;
             renderQueue = source.renderQueue;
+            color = source.color;
         }
+
+        public Color color { get; set; } = Color.white;
 
         public Texture mainTexture { get; set; }
         public Vector2 mainTextureScale { get; set; } = Vector2.one;

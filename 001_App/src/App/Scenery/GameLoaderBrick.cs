@@ -209,7 +209,7 @@ namespace App.Scenery
       // StateSynchronizer is not added, and the SMS payment mediator is not registered.
       if ( this.config.Google.Store.Enabled )
       {
-        this.store = new App.Actions.GooglePlayStore( null );
+        this.store = new App.Actions.GoogleBillingProvider( null );
       }
       else if ( this.config.Amazon.Store.Enabled )
       {

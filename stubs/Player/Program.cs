@@ -1,7 +1,8 @@
 // Stands in for the Unity player: builds the first scene, then runs frames, sending the engine's
 // messages. Standard input is the keyboard: each line is typed into the focused text field and
-// ended with Return; <Tab>, <Up>, <Down>, <Esc> and <Return> in a line press those keys, and a
-// line that ends with one of them is not ended with Return. The text lines that the GUI draws are
+// ended with Return; <Tab>, <Up>, <Down>, <Esc> and <Return> in a line press those keys,
+// <Button label> presses the button of that label on the native dialog that is up, and a line
+// that ends with one of them is not ended with Return. The text lines that the GUI draws are
 // written to standard output as they change. It ends at the end of input or when the code calls
 // Application.Quit.
 using System;
@@ -50,12 +51,13 @@ namespace Player
         private static void Press(string line)
         {
             bool endsWithKey = false;
-            foreach (string part in Regex.Split(line, "(<Tab>|<Up>|<Down>|<Esc>|<Return>)"))
+            foreach (string part in Regex.Split(line, "(<Tab>|<Up>|<Down>|<Esc>|<Return>|<Button [^>]*>)"))
             {
                 if (part.Length == 0) continue;
                 KeyCode key;
-                endsWithKey = keys.TryGetValue(part, out key);
-                if (endsWithKey) Engine.Press(key);
+                endsWithKey = keys.TryGetValue(part, out key) || part.StartsWith("<Button ");
+                if (part.StartsWith("<Button ")) Prime31.AbstractManager.Press(part.Substring(8, part.Length - 9));
+                else if (endsWithKey) Engine.Press(key);
                 else Engine.Type(part);
             }
             if (!endsWithKey) Engine.Press(KeyCode.Return);

@@ -31,7 +31,7 @@ public partial class ApplicationViewMonoBehaviour {
 					rewardTypeFilter = IsMatchingReward;
 				}
 
-				// Uses the first summary whose node passes TypeUtil.B<ValueRange>; with none, no
+				// Uses the first summary whose node passes TypeUtil.Is<ValueRange>; with none, no
 				// counts are set.
 				var currentSummary = summaries.FirstOrDefault(rewardTypeFilter);
 				
@@ -70,7 +70,7 @@ public partial class ApplicationViewMonoBehaviour {
 		}
 
 		private static bool IsMatchingReward(CostedNode.CostSummary summary) {
-			return TypeUtil.B<ValueRange>(summary.GetNode());
+			return TypeUtil.Is<ValueRange>(summary.GetNode());
 		}
 
         /// <summary>

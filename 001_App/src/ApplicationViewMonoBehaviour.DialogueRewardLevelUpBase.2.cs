@@ -276,7 +276,7 @@ public partial class ApplicationViewMonoBehaviour
 		/// <param name="reward">Reward.</param>
 		private static bool IsNotRestricted(MappedEntry reward)
 		{
-			return !App.Core.TypeUtil.B<RestrictedNode>(reward);
+			return !App.Core.TypeUtil.Is<RestrictedNode>(reward);
 		}
 
 		/// <summary>
@@ -286,7 +286,7 @@ public partial class ApplicationViewMonoBehaviour
 		/// <param name="definition">Definition.</param>
 		private bool HasUnlockableCondition(RequirementNode definition)
 		{
-			return !App.Core.TypeUtil.B<RestrictedNode>(definition) && 
+			return !App.Core.TypeUtil.Is<RestrictedNode>(definition) && 
 				Enumerables.a<Query>(definition.GetLinkedNodes(), MatchesRequirement);
 		}
 

@@ -156,12 +156,12 @@ public partial class ApplicationViewMonoBehaviour
 
 		private static bool IsBuildingJob(global::Nodes.MapItem o)
 		{
-			return global::App.Core.TypeUtil.B<global::AnimationData.TimedNode>(o);
+			return global::App.Core.TypeUtil.Is<global::AnimationData.TimedNode>(o);
 		}
 
 		private static bool IsDefinitionObject(object o)
 		{
-			return global::App.Core.TypeUtil.B<global::Nodes.SceneNode>(o);
+			return global::App.Core.TypeUtil.Is<global::Nodes.SceneNode>(o);
 		}
 
 		private static int CompareBuildings(global::AnimationData.TimedNode o, global::AnimationData.TimedNode p)

@@ -290,12 +290,12 @@ public abstract partial class ApplicationViewMonoBehaviour : BaseMonoBehaviour
 		{
 			// Order matters: a range node with an upper bound takes the limited prefab even if it
 			// is also a map item. Note that the map check tests the item, not its node.
-			if(App.Core.TypeUtil.B<Handlers.ValueRange>(item.GetNode())
+			if(App.Core.TypeUtil.Is<Handlers.ValueRange>(item.GetNode())
 			    && ((object)item.GetNode() as Handlers.ValueRange).HasUpper())
 			{
 				return LimitedItemPrefab;
 			}
-			if(App.Core.TypeUtil.B<Nodes.MapItem>(item))
+			if(App.Core.TypeUtil.Is<Nodes.MapItem>(item))
 			{
 				return TileObjectPrefab;
 			}
@@ -314,7 +314,7 @@ public abstract partial class ApplicationViewMonoBehaviour : BaseMonoBehaviour
 		private long GetQuantity(Handlers.QuantifiedNode item)
 		{
 			// Ranges take their count from the context. Every other node counts as 1.
-			if(App.Core.TypeUtil.B<Handlers.ValueRange>(item.GetNode()))
+			if(App.Core.TypeUtil.Is<Handlers.ValueRange>(item.GetNode()))
 			{
 				return ((Configuration.TrackerBase)this.GetFacade()).Context().C().A((object)item.GetNode() as Handlers.ValueRange);
 			}

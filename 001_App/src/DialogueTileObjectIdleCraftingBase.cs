@@ -250,7 +250,7 @@ public partial class ApplicationViewMonoBehaviour
 
 		private static bool IsDefinition(object o)
 		{
-			return global::App.Core.TypeUtil.B<global::Nodes.SceneNode>(o);
+			return global::App.Core.TypeUtil.Is<global::Nodes.SceneNode>(o);
 		}
 
 		private object GetTimeText(object o)

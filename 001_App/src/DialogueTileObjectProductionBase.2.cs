@@ -83,7 +83,7 @@ public partial class ApplicationViewMonoBehaviour
         /// </summary>
         private void BindProductionInfo(MapItem objectTypeDate)
         {
-            if (!TypeUtil.B<TimedNode>(objectTypeDate))
+            if (!TypeUtil.Is<TimedNode>(objectTypeDate))
             {
                 return;
             }
@@ -122,7 +122,7 @@ public partial class ApplicationViewMonoBehaviour
         /// </summary>
         protected override float GetPropertyBag()
         {
-            if (TypeUtil.B<TimedNode>(base.GetContentItems()))
+            if (TypeUtil.Is<TimedNode>(base.GetContentItems()))
             {
                 return (base.GetContentItems() as TimedNode).FractionAt(((TrackerBase)GetFacade()).Context().GetTotalBytes());
             }

@@ -400,7 +400,7 @@ public partial class LifeViewMonoBehaviour
                 loadHandle = GetFacade().Store().LoadAssets<Texture2D>(new string[] { definition.DisplayName }, OnTextureLoaded, null, true);
                 return;
             }
-            else if (null != definitionMediaContainer && null != definitionMediaContainer.GetOwner() && TypeUtil.B<Block>(definitionMediaContainer.GetOwner()))
+            else if (null != definitionMediaContainer && null != definitionMediaContainer.GetOwner() && TypeUtil.Is<Block>(definitionMediaContainer.GetOwner()))
             {
                 if (!string.IsNullOrEmpty(definition.DisplayName))
                 {
@@ -414,7 +414,7 @@ public partial class LifeViewMonoBehaviour
                     definitionMediaContainer.GetOwner() as Block }, OnTextureLoaded, null, GetFacade().Store()));
                 return;
             }
-            else if (TypeUtil.B<Block>(definition))
+            else if (TypeUtil.Is<Block>(definition))
             {
                 base.GetContentItems().Add(TileLoader.LoadTextures(new Block[] {
                     definition as Block }, OnTextureLoaded, null, GetFacade().Store()));

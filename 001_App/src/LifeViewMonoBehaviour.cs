@@ -563,7 +563,7 @@ public partial class LifeViewMonoBehaviour
                 }
                 else
                 {
-                    cachedSize = Common2.ClientConfig.Fq;
+                    cachedSize = Common2.ClientConfig.Zero;
                 }
             }
 
@@ -572,7 +572,7 @@ public partial class LifeViewMonoBehaviour
 
         public Common2.ClientConfig GetDefaultSize()
         {
-            return Common2.ClientConfig.Fq;
+            return Common2.ClientConfig.Zero;
         }
 
         public UnityEngine.Transform GetTransform()

@@ -8,7 +8,7 @@ namespace Algorithms
 		private global::Common2.ClientConfig value;
 
 		/// <summary>
-		/// Returns null until SetValue has been called.
+		/// Returns ClientConfig.Zero until SetValue has been called.
 		/// </summary>
 		public global::Common2.ClientConfig GetValue()
 		{

@@ -282,8 +282,8 @@ namespace Collections {
                     // The span is the Floor-to-Ceiling range scaled by Rate. With Floor 2, Ceiling
                     // 12 and Rate 0.5 the span is 5.
                     double span = (this.Ceiling - this.Floor) * this.Rate;
-                    double lower = MathUtil.A((double)this.Floor, this.Floor + span);
-                    double threshold = MathUtil.A(lower, (double)this.Ceiling);
+                    double lower = MathUtil.Random((double)this.Floor, this.Floor + span);
+                    double threshold = MathUtil.Random(lower, (double)this.Ceiling);
                     return (context.GetChannelState().GetGroup() > threshold);
                 }
             }

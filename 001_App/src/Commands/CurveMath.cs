@@ -28,7 +28,7 @@ namespace Commands
 
         private static void MeasureArc(Common2.ClientConfig start, Common2.ClientConfig end, float ratio, out float perimeter, out float height)
         {
-            float chord = Common2.Geometry.a(start, end);
+            float chord = Common2.Geometry.A(start, end);
             // Half the chord is one radius and height is the other. Chord 4 with ratio 0.5 gives
             // radii 2 and 2, a perimeter of about 12.566.
             height = chord * ratio;
@@ -37,7 +37,7 @@ namespace Commands
 
         public static float ChordArcLength(Common2.ClientConfig start, Common2.ClientConfig end, float ratio)
         {
-            float chord = Common2.Geometry.a(start, end);
+            float chord = Common2.Geometry.A(start, end);
             float height = chord * ratio;
             // This is the same full-ellipse value MeasureArc gives as perimeter.
             float perimeter = EllipsePerimeter(chord / 2f, height);

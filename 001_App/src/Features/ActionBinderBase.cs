@@ -505,7 +505,7 @@ namespace Features {
                 }
 
                 private static bool IsBlock(RequirementNode node) {
-                    return TypeUtil.B<Block>(node);
+                    return TypeUtil.Is<Block>(node);
                 }
             }
         }

@@ -145,7 +145,7 @@ namespace Features {
 
 				// Each sample is combined with the fixed (-0.5, 0, 0.5) before it reaches the
 				// view.
-				state.view.A( ClientConfig.A( state.curve.PointAt( state.progress ), new ClientConfig( -0.5f, 0f, 0.5f ) ) );
+				state.view.A( ClientConfig.Add( state.curve.PointAt( state.progress ), new ClientConfig( -0.5f, 0f, 0.5f ) ) );
 
 				// tangent.A() decides first, and tangent.B() only when A() is exactly 0. A
 				// negative value gives 0; otherwise the value is 0.7853982, which is pi/4 radians
@@ -401,7 +401,7 @@ namespace Features {
 																|| 8124u == ((ModelEntity)p.GetFootprint()).Id );
 
 			foreach ( var cellPoint in cellPoints ) {
-				((Dispatcher)((Context<PlacementWatcher>)this).B()).A( new ViewAttachRequest() { TargetKind = cellPoint, PrefabPath = Messages2.gX(), Position = ClientConfig.Fq } );
+				((Dispatcher)((Context<PlacementWatcher>)this).B()).A( new ViewAttachRequest() { TargetKind = cellPoint, PrefabPath = Messages2.gX(), Position = ClientConfig.Zero } );
 			}
 
 			// The next reminder is due reminderInterval after the current context time, so hints

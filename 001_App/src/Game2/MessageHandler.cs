@@ -169,7 +169,7 @@ namespace Game2
                     viewCustomDataSet.Add(Text2.Messages2.ia(), executor.References);
                     // viewName is read when the message is handled, so it must be assigned before
                     // the first message arrives. If it is unset, null is passed on.
-                    Owner.GetTarget().PlaceWithTarget(executor.Target, viewCustomDataSet, viewName, Text2.Messages2.iL(), Common2.ClientConfig.Fq, App.Views.DirectionOffsets.UpBack);
+                    Owner.GetTarget().PlaceWithTarget(executor.Target, viewCustomDataSet, viewName, Text2.Messages2.iL(), Common2.ClientConfig.Zero, App.Views.DirectionOffsets.UpBack);
                 }
             }
         }

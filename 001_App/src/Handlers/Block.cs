@@ -194,7 +194,7 @@ namespace Handlers {
                     RequirementNode v = u;
                     MapItem w = Enumerables.C(p, ((Func<QuantifiedNode, bool>)(delegate (QuantifiedNode x) {
                                 return ((x.GetNode() == v) 
-                                            || (TypeUtil.B<MapItem>(x) 
+                                            || (TypeUtil.Is<MapItem>(x) 
                                                 && Enumerables.a((x as MapItem).GetPathNodes(), ((Func<MapItem, bool>)(delegate (MapItem y) {
                                                     return ((null != y) 
                                                                 && (y.GetFootprint() == v));
@@ -686,7 +686,7 @@ namespace Handlers {
         
         private bool MatchesNodeOrPath(QuantifiedNode o) {
             return ((o.GetNode() == this) 
-                        || (TypeUtil.B<MapItem>(o) 
+                        || (TypeUtil.Is<MapItem>(o) 
                             && Enumerables.a((o as MapItem).GetPathNodes(), ((Func<MapItem, bool>)(delegate (MapItem p) {
                                 return this.MatchesFootprint(p);
                             })))));
@@ -704,7 +704,7 @@ namespace Handlers {
         
         private bool IsNodeOrPath(QuantifiedNode o) {
             return ((o.GetNode() == this) 
-                        || (TypeUtil.B<MapItem>(o) 
+                        || (TypeUtil.Is<MapItem>(o) 
                             && Enumerables.a((o as MapItem).GetPathNodes(), ((Func<MapItem, bool>)(delegate (MapItem p) {
                                 return this.IsFootprint(p);
                             })))));
@@ -716,7 +716,7 @@ namespace Handlers {
         }
         
         private static bool IsBlock(RequirementNode o) {
-            return TypeUtil.B<Block>(o);
+            return TypeUtil.Is<Block>(o);
         }
     }
 }

@@ -781,7 +781,7 @@ namespace Sessions
 				{
 					results.AddRange(s);
 					
-					foreach(var item in Algorithms.Enumerables.H<QuantifiedNode>(results, t => !App.Core.TypeUtil.B<Nodes.StatisticsRecord>(t)))
+					foreach(var item in Algorithms.Enumerables.H<QuantifiedNode>(results, t => !App.Core.TypeUtil.Is<Nodes.StatisticsRecord>(t)))
 					{
 						this.host.A().Notify(new Commands.UpdateItemCommand()
 						{

@@ -63,7 +63,7 @@ namespace Views {
 											new BehaviourNode.SetLayerAction(this, Messages2.Im(), false)
 									})),
 									new BehaviourNode.ProducingStateFilter(this, new ObjectAllOf(new RuleNode<object>[] {
-											new BehaviourNode.ActionTypeFilter(SlotKind.TK, new BehaviourNode.ShowPositionedMessageAction(this, Messages2.abG(), ClientConfig.Fq, DirectionOffsets.UpBack))
+											new BehaviourNode.ActionTypeFilter(SlotKind.TK, new BehaviourNode.ShowPositionedMessageAction(this, Messages2.abG(), ClientConfig.Zero, DirectionOffsets.UpBack))
 									}))
 							})),
 							new BehaviourNode.BuildingPlacementBehaviour(this),

@@ -18,10 +18,10 @@ namespace Nodes {
 		/// </summary>
 		public static ICollection<Common2.ClientConfig> BuildPath(IEnumerable<SvgPathParser.PathCommandData> commands) {
 			var points = new List<Common2.ClientConfig>();
-			// Returns the last point added, or Fq while the list is empty.
+			// Returns the last point added, or Zero while the list is empty.
 			Func<Common2.ClientConfig> nextPoint = () => {
 				if (0 > points.Count - 1) {
-					return Common2.ClientConfig.Fq;
+					return Common2.ClientConfig.Zero;
 				}
 				return points[points.Count - 1];
 			};

@@ -271,10 +271,10 @@ namespace Sessions
 
             if(0 == hash.Count) return;
 
-            // The filtered weights and the shared Random go to MathUtil.A, and recursion continues
+            // The filtered weights and the shared Random go to MathUtil.Random, and recursion continues
             // from its result with the same slotted setting. There is no depth limit: the chain
             // ends only with no follow-ups, the chance check or an empty filter.
-            MappedEntry selected = MathUtil.A(hash, this.random);
+            MappedEntry selected = MathUtil.Random(hash, this.random);
 
             this.CollectChain(selected, atchs, slotted);
         }

@@ -44,7 +44,7 @@ namespace Sessions {
 
         internal bool HasPayloadOf<T>() where T: Context {
             // A null payload never matches.
-            return ((this.GetPayload() != null) && TypeUtil.A<T>(this.GetPayload()));
+            return ((this.GetPayload() != null) && TypeUtil.Is<T>(this.GetPayload()));
         }
 
         internal T PayloadAs<T>() where T: class, Context {

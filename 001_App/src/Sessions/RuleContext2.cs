@@ -35,7 +35,7 @@ namespace Sessions
 		/// State must be set and have a parent; a null State throws.
 		/// </summary>
 		public long GetTicks() { return ((MessageBase)State).GetParent().GetTotalBytes(); }
-		internal bool HasHolderOfType<T>() where T : global::Core.Context { return Holder != null && global::App.Core.TypeUtil.A<T>((object)Holder); }
+		internal bool HasHolderOfType<T>() where T : global::Core.Context { return Holder != null && global::App.Core.TypeUtil.Is<T>((object)Holder); }
 		/// <summary>
 		/// PopPending clears this after each move.
 		/// </summary>

@@ -221,7 +221,7 @@ namespace TutorialSteps {
 					if ( ( (aJ)current ).a().Length == 1 ) {
 						return grid.CellAt( ( (aJ)current ).a()[0] );
 					}
-					return grid.CellAt( MathUtil.A<int>( Enumerables.H<int>( ( (aJ)current ).a(), neighbor => neighbor != ( (aJ)previous ).A() ) ) );
+					return grid.CellAt( MathUtil.PickRandom<int>( Enumerables.H<int>( ( (aJ)current ).a(), neighbor => neighbor != ( (aJ)previous ).A() ) ) );
 				};
 
 				// At most 10 cells, including the start. The walk stops early at a cell with 1, 3

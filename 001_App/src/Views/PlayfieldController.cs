@@ -374,7 +374,7 @@ namespace Views
             foreach (var n in placements)
                 {
                 var path = SvgPathParser.ParsePath(n.GetNode().Bxf);
-                var layerValue = ClientConfig.Fq;
+                var layerValue = ClientConfig.Zero;
                 ICollection<ClientConfig> points = PathBuilder.BuildPath(path);
                 var mesh = MeshFactory.CreateOverlayMesh(points, layerValue, this.gridMaterial, ClientConfig.FR);
 				
@@ -407,7 +407,7 @@ namespace Views
                 colors.Add(this.validColor);
                 colors.Add(this.validColor);
                 colors.Add(this.validColor);
-                GameObject positive = MeshFactory.CreateRegionMesh(right, forward, ClientConfig.Fq, this.tileGridMaterial, ClientConfig.FR);
+                GameObject positive = MeshFactory.CreateRegionMesh(right, forward, ClientConfig.Zero, this.tileGridMaterial, ClientConfig.FR);
                 positive.GetComponent<MeshFilter>().mesh.colors = colors.ToArray();
                 this.validTiles.Add(positive);
                 colors.Clear();
@@ -415,7 +415,7 @@ namespace Views
                 colors.Add(this.invalidColor);
                 colors.Add(this.invalidColor);
                 colors.Add(this.invalidColor);
-                GameObject negative = MeshFactory.CreateRegionMesh(right, forward, ClientConfig.Fq, this.tileGridMaterial, ClientConfig.FR);
+                GameObject negative = MeshFactory.CreateRegionMesh(right, forward, ClientConfig.Zero, this.tileGridMaterial, ClientConfig.FR);
                 negative.GetComponent<MeshFilter>().mesh.colors = colors.ToArray();
                 this.invalidTiles.Add(negative);
                 }

@@ -498,7 +498,7 @@ namespace Views
 
     /// <summary>
     /// Under building type iP, two action kinds are handled. TK notifies the named tile abi. TL
-    /// with data type il shows a positioned message at ClientConfig.Fq. This step has no main
+    /// with data type il shows a positioned message at ClientConfig.Zero. This step has no main
     /// sequence.
     /// </summary>
     public class ResourceNodeSet : global::TutorialSteps.BehaviourNode
@@ -530,7 +530,7 @@ namespace Views
                                     new global::TutorialSteps.BehaviourNode.ShowPositionedMessageAction(
                                         this,
                                         Text2.Messages2.abJ(),
-                                        global::Common2.ClientConfig.Fq,
+                                        global::Common2.ClientConfig.Zero,
                                         global::App.Views.DirectionOffsets.UpBack
                                     )
                                 )

@@ -307,7 +307,7 @@ namespace App.Scenes
             // preferred entry yet; otherwise a random bag is used. Entries without a Node never
             // count as preferred.
             var available = offers.Any(HasPreferredEntry) || !candidates.ContainsKey(preferredRange)
-                ? MathUtil.Random(candidates).Value
+                ? MathUtil.PickRandom(candidates).Value
                 : candidates[preferredRange];
             available.Prepare();
             var max = available.Max(candidate => candidate.Score);
@@ -667,7 +667,7 @@ namespace App.Scenes
             var stocks = ((EntityRegistry<Component2>)((TrackerBase)GetName()).Store().Components()).GetItem().Where(IsLabelCandidate);
             // Draws only from descriptions that are in the cache and not already used as an
             // offer's label.
-            return ((RequirementNode)MathUtil.Random(stocks.Where(IsUnusedLabel))).Description;
+            return ((RequirementNode)MathUtil.PickRandom(stocks.Where(IsUnusedLabel))).Description;
         }
 
         private static bool IsStock(Component2 p_item)

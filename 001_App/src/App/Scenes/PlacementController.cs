@@ -57,13 +57,13 @@ namespace App.Scenes
                 {
                     // An ActionEvent confirms and returns, so the stop check is only reached for
                     // other event types.
-                    if (TypeUtil.IsInstanceOf<ActionEvent>(display.displayInfo))
+                    if (TypeUtil.Is<ActionEvent>(display.displayInfo))
                     {
                         ActionEvent action = display.displayInfo as ActionEvent;
                         Confirm(display.owner as MapItem, action);
                         return;
                     }
-                    if (TypeUtil.IsInstanceOf<StopEvent>(display.displayInfo))
+                    if (TypeUtil.Is<StopEvent>(display.displayInfo))
                     {
                         Cancel(display.owner as MapItem);
                     }

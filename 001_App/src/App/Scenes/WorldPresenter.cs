@@ -77,7 +77,7 @@ namespace App.Scenes
                 {
                     ViewReadyMessage ready = message as ViewReadyMessage;
                     // Enter is sent only for a map item location with an empty label.
-                    if (null != ready.Location() && TypeUtil.IsType<MapItem>(ready.Location()) && string.IsNullOrEmpty(ready.Label()))
+                    if (null != ready.Location() && TypeUtil.Is<MapItem>(ready.Location()) && string.IsNullOrEmpty(ready.Label()))
                     {
                         router.Dispatch(ready.Location() as MapItem, new TargetedEvent(SlotKind.Enter));
                     }

@@ -995,7 +995,7 @@ namespace App.Views
 			{
 				if (this.AttachedView == null)
 				{
-					if (App.Core.TypeUtil.B<Nodes.MapItem>(this.ViewKind))
+					if (App.Core.TypeUtil.Is<Nodes.MapItem>(this.ViewKind))
 					{
 						Nodes.MapItem item = this.ViewKind as Nodes.MapItem;
 						Common2.ClientConfig result = new Common2.ClientConfig((float)item.GetX(), 0f, (float)item.GetY());
@@ -1012,7 +1012,7 @@ namespace App.Views
 					Common2.ClientConfig position = this.AttachedView.A() + new Common2.ClientConfig(this.Position.A() * this.AttachedView.B().A(), this.Position.a() * this.AttachedView.B().a(), this.Position.B() * this.AttachedView.B().B());
 					return position;
 				}
-				return Common2.ClientConfig.Fq;
+				return Common2.ClientConfig.Zero;
 			}
 		}
 

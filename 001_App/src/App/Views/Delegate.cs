@@ -349,7 +349,7 @@ namespace Hud {
 		/// </summary>
 		private GridCoord FindNearestTile(ClientConfig o) {
 			IEnumerable<MapRegion> p = MapRegion.Load(((Configuration.TrackerBase)presenter).Context());
-			GridCoord q = UnityConversionHelper.FloatToTile(o.GetX(), 0f, o.GetZ());
+			GridCoord q = UnityConversionHelper.FloatToTile(o.X, 0f, o.Z);
 			List<TileCandidate> r = new List<TileCandidate>();
 			foreach (MapRegion s in p) {
 				for (int t = (int)s.HasModelType().GetMinX(); t <= s.HasModelType().GetMaxX(); t++) {

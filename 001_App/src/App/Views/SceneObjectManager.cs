@@ -775,10 +775,10 @@ namespace App.Views
             private global::Common2.ClientConfig BasePosition()
             {
                 // Without a bound view, a MapItem owner gives (X, 0, Y) with its footprint's BxZ
-                // added through a(). For any other owner, Common2.ClientConfig.Fq is returned.
+                // added through a(). For any other owner, Common2.ClientConfig.Zero is returned.
                 if (null == this.BoundView)
                 {
-                    if (App.Core.TypeUtil.B<Nodes.MapItem>(this.Owner))
+                    if (App.Core.TypeUtil.Is<Nodes.MapItem>(this.Owner))
                     {
                         Nodes.MapItem item = this.Owner as Nodes.MapItem;
                         global::Common2.ClientConfig itemPosition = new global::Common2.ClientConfig(item.GetX(), 0f, item.GetY());
@@ -794,7 +794,7 @@ namespace App.Views
                     boundPosition += new global::Common2.ClientConfig(this.Anchor.A() * this.BoundView.B().A(), this.Anchor.a() * this.BoundView.B().a(), this.Anchor.B() * this.BoundView.B().B());
                     return boundPosition;
                 }
-                return global::Common2.ClientConfig.Fq;
+                return global::Common2.ClientConfig.Zero;
             }
 
             private Game2.ButterflyBody view;

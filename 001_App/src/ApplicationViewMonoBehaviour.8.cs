@@ -438,7 +438,7 @@ public partial class ApplicationViewMonoBehaviour {
                 var email = data[Constant.Intercommunication.EMAIL] as string;
 
                 // Codes below 400 count as success: the email is stored for labels, labels are
-                // refreshed, and the upload prompt is shown. CONFLICT and every other code show
+                // refreshed, and the upload prompt is shown. Conflict and every other code show
                 // the same failed-register frame.
                 if((int)upload < 400) {
                     this.GetPropertyBag().SetValue(Constant.Intercommunication.EMAIL, email);
@@ -446,7 +446,7 @@ public partial class ApplicationViewMonoBehaviour {
                     this.InitializeChildren();
 
                     this.ShowOnly(this.DialoguePromptUpload);
-                } else if(EventKind.CONFLICT == upload) {
+                } else if(EventKind.Conflict == upload) {
                     this.ShowOnly(this.DialogueFailedRegister);
                 } else {
                     this.ShowOnly(this.DialogueFailedRegister);

@@ -88,6 +88,14 @@ namespace Common2
 		}
 
 		/// <summary>
+		/// Length of the vector.
+		/// </summary>
+		public float Magnitude()
+		{
+			return (float)Math.Sqrt(x * x + y * y + z * z);
+		}
+
+		/// <summary>
 		/// Component-wise sum.
 		/// </summary>
 		public static ClientConfig Add(ClientConfig left, ClientConfig right)

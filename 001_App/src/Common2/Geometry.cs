@@ -1,5 +1,3 @@
-using System;
-
 namespace Common2
 {
 	/// <summary>
@@ -12,10 +10,7 @@ namespace Common2
 		/// </summary>
 		public static float A(ClientConfig from, ClientConfig to)
 		{
-			float dx = to.A() - from.A();
-			float dy = to.a() - from.a();
-			float dz = to.B() - from.B();
-			return (float)Math.Sqrt(dx * dx + dy * dy + dz * dz);
+			return (to - from).Magnitude();
 		}
 	}
 }

@@ -46,7 +46,7 @@ namespace Configuration
 		/// the same four values. With no nextView, the level falls back to 1, the same floor
 		/// ComputeLevel returns when no threshold is reached.
 		/// </summary>
-		public void Dispatch(Ei viewName, Action<Context> callback, SettingRecord previousView, SettingRecord nextView)
+		public void Dispatch(SettingKind viewName, Action<Context> callback, SettingRecord previousView, SettingRecord nextView)
 		{
 			PropertyBag parameter = new PropertyBag();
 			parameter.Put(Text2.Messages2.fH(), previousView != null ? previousView.Note : string.Empty);
@@ -55,26 +55,26 @@ namespace Configuration
 			parameter.Put(Text2.Messages2.fi(), nextView != null ? this.ComputeProgress(nextView.Version) : 0L);
 			switch (viewName)
 			{
-				case Ei.MT:
+				case SettingKind.MT:
 					this.ShowStartPrompt(callback, previousView, nextView, parameter);
 					return;
-				case Ei.Mt:
+				case SettingKind.Mt:
 					this.ShowSkipPrompt(callback, previousView, nextView, parameter);
 					return;
 				// This branch quits the application and never invokes the callback.
-				case Ei.Ms:
+				case SettingKind.Ms:
 					global::UnityEngine.Application.Quit();
 					return;
-				case Ei.MV:
+				case SettingKind.MV:
 					this.ShowBlockingNotice(callback, previousView, nextView, parameter);
 					return;
-				case Ei.MU:
+				case SettingKind.MU:
 					this.ShowChoicePrompt(callback, previousView, nextView, parameter);
 					return;
-				case Ei.Mu:
+				case SettingKind.Mu:
 					this.ShowResolutionPrompt(callback, previousView, nextView, parameter);
 					return;
-				case Ei.Mv:
+				case SettingKind.Mv:
 					this.ShowOptionalPrompt(callback, previousView, nextView, parameter);
 					return;
 				// Unlisted values show nothing and never invoke the callback.

@@ -13,8 +13,9 @@ namespace Configuration
 
     }
     /// <summary>
-    /// 400 to 407 carry the HTTP status codes they are named after, so such a status can be cast in
-    /// directly. 401 to 403 have no member, and Unknown at 1000 lies past every status.
+    /// Members named after HTTP statuses carry those codes (200, 400, 401, 404 to 407, 409, 500),
+    /// so such a status can be cast in directly; 402 and 403 have no member. Unknown at 1000 lies
+    /// past every status, and the other members stay out of the HTTP range.
     /// </summary>
     [Serializable]
     public enum EventKind
@@ -28,7 +29,22 @@ namespace Configuration
         MethodNotAllowed = 405,
         NotAcceptable = 406,
         ProxyAuthenticationRequired = 407,
-        Unknown = 1000
+        Unknown = 1000,
+        Success = 200,
+        Unauthorized = 401,
+        Conflict = 409,
+        InternalServerError = 500,
+        Error = 1001,
+        Failed = 1002,
+        nt = 4,
+        nU = 5,
+        nu = 6,
+        nV = 7,
+        nv = 8,
+        nw = 9,
+        nX = 10,
+        nx = 11,
+        nY = 12
     }
     public interface IStringMatcher
     {
@@ -41,10 +57,13 @@ namespace Configuration
     {
         None=0,
         Forward=1,
-        Backward=2
+        Backward=2,
+        oD=3,
+        os=4,
+        ot=5
     }
     /// <summary>
-    /// Numbers rise with seriousness, so numeric comparison orders severities; 500 has no name.
+    /// Numbers rise with seriousness, so numeric comparison orders severities.
     /// </summary>
     [Serializable]
     public enum Severity
@@ -52,7 +71,12 @@ namespace Configuration
         Info=200,
         Warning=300,
         Error=400,
-        Fatal=600
+        Fatal=600,
+        of=100,
+        Accepted=110,
+        oH=150,
+        High=350,
+        og=500
     }
     public interface INamed
     {

@@ -25,9 +25,9 @@ namespace Features
             if (((global::Logging.Envelope)message).A() == global::App.Actions.EventKey<global::Configuration.OptionsMessage>.BCc)
             {
                 var options = message as global::Configuration.OptionsMessage;
-                if (global::Core.ErrorCode.UT == options.Status)
+                if (global::Configuration.EventKind.nt == options.Status)
                 {
-                    // The widget shows only when status is UT and BXn is positive and strictly
+                    // The widget shows only when status is nt and BXn is positive and strictly
                     // greater than requiredLevel. For example, a requiredLevel of 10 shows it from
                     // 11.
                     if (0 < options.Options.BXn)

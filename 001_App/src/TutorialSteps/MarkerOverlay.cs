@@ -268,7 +268,7 @@ namespace TutorialSteps
 						{
 							ex,
 							frameObject,
-							CollectionExtensions.Join(regions, Text2.Messages2.Jo()),
+							Behaviors.CollectionExtensions.Join(regions, Text2.Messages2.Jo()),
 							region
 						});
 						throw;

@@ -449,7 +449,8 @@ namespace App.Actions
 		{
 			Main = 0,
 			Secondary = 1,
-			Tertiary = 2
+			Tertiary = 2,
+			BNp = 3
 		}
 
 		public enum PaymentStepEvent : int
@@ -460,7 +461,12 @@ namespace App.Actions
 			Waiting = 3,
 			Pending = 4,
 			Requested = 5,
-			Cancelled = 6
+			Cancelled = 6,
+			BNT = 7,
+			BNt = 8,
+			BNU = 9,
+			BNu = 10,
+			BNv = 11
 		}
 
 		private enum UnlockState : int

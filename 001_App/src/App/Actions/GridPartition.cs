@@ -93,7 +93,7 @@ namespace App.Actions
             {
                 // The cell's Y goes into the third component with 0 in the second, so the grid is
                 // measured on the horizontal plane.
-                float distance = (position - new ClientConfig(cell.X(), 0.0f, cell.Y())).e();
+                float distance = (position - new ClientConfig(cell.X(), 0.0f, cell.Y())).Magnitude();
                 if (distance < best)
                 {
                     best = distance;

@@ -83,6 +83,12 @@ namespace App.Core
         Extended187 = 187,
         Extended175 = 175,
         Extended165 = 165,
+        Not = 256,
+        Power = 257,
+        FloorDivide = 258,
+        FloorDivideAssign = 259,
+        GreaterOrEqual = 260,
+        LessOrEqual = 261
     }
     public enum LoadState
     {

@@ -218,7 +218,7 @@ if (false != enumerator.MoveNext ()) {
 break;
 }
 var pair=enumerator.Current;
-var onStack = CollectionExtensions.IsNotBottom<IStackableView> (pair.Value,o);
+var onStack = Behaviors.CollectionExtensions.IsNotBottom<IStackableView> (pair.Value,o);
 if (onStack.GetValueOrDefault () != false && onStack.HasValue) {
 return  true;
 }

@@ -1,0 +1,7 @@
+/// <summary>
+/// Ad location passed to the Chartboost calls.
+/// </summary>
+public enum Ht
+{
+	Xo
+}

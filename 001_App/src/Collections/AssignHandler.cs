@@ -13,7 +13,7 @@ namespace Collections
 			this.session = session;
 		}
 
-		public override void Handle (IRequest message)
+		public override void A (IRequest message)
 		{
 			global::Messages.AssignRequest item = message as global::Messages.AssignRequest;
 

@@ -14,7 +14,7 @@ namespace Collections
 			this.session = session;
 		}
 
-		public override void Handle (IRequest message)
+		public override void A (IRequest message)
 		{
 			global::Messages.BatchRequest item = message as global::Messages.BatchRequest;
 

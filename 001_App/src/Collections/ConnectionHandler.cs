@@ -15,7 +15,7 @@ namespace Collections
 			this.session = session;
 		}
 
-		public override void Handle (IRequest message)
+		public override void A (IRequest message)
 		{
 			try
 			{
@@ -24,13 +24,13 @@ namespace Collections
 				this.session.Cache ().c ();
 
 				// The envelope key picks the branch; with neither key, only c, d and D run.
-				if (((Envelope)message).A () == EventKey<global::Messages.ConnectRequest>.BCc)
+				if (((IMessage)message).GetKey () == EventKey<global::Messages.ConnectRequest>.BCc)
 				{
 					global::Messages.ConnectRequest item = message as global::Messages.ConnectRequest;
 
 					this.session.Save (item.source, item.secondaryTarget, item.primaryTarget);
 				}
-				else if (((Envelope)message).A () == EventKey<global::Messages.DisconnectRequest>.BCc)
+				else if (((IMessage)message).GetKey () == EventKey<global::Messages.DisconnectRequest>.BCc)
 				{
 					global::Messages.DisconnectRequest item = message as global::Messages.DisconnectRequest;
 

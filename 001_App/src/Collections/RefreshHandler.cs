@@ -13,7 +13,7 @@ namespace Collections
 			this.session = session;
 		}
 
-		public override void Handle (IRequest message)
+		public override void A (IRequest message)
 		{
 			// Any failure from Refresh is rethrown as SessionException with the original as inner
 			// exception.

@@ -15,9 +15,9 @@ namespace Features
             ((global::App.Actions.Context<AndroidIdProvider>)this).B().Attach(this, new[] { global::App.Actions.EventKey<global::Hud.EventPayload>.BCc });
         }
 
-        public override void OnMessage(global::App.Threading.IMessage message)
+        public override void HandleMessage(global::App.Threading.IMessage message)
         {
-            if (global::App.Actions.EventKey<global::Hud.EventPayload>.BCc == ((global::Logging.Envelope)message).A())
+            if (global::App.Actions.EventKey<global::Hud.EventPayload>.BCc == ((global::App.Threading.IMessage)message).GetKey())
             {
                 var payload = message as global::Hud.EventPayload;
                 if (string.Equals(eventName, payload.Name))

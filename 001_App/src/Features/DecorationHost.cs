@@ -53,7 +53,7 @@ namespace Features {
         /// <param name="o">The message.</param>
         public override void HandleMessage( IMessage o )
         {
-			if ( EventKey<Refreshed>.BCc == ( (Envelope)o ).A() )
+			if ( EventKey<Refreshed>.BCc == ( (IMessage)o ).GetKey() )
 			{
 				// Each Refreshed builds a new spawner and overwrites the field. Every spawner
 				// starts its own asset load in its constructor.

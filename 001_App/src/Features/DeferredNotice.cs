@@ -12,7 +12,7 @@ namespace Features
             ((global::App.Actions.Context<DeferredNotice>)this).B().Attach((global::App.Threading.IEntity)this, new[] { global::App.Actions.EventKey<global::Configuration.TypesAdded>.BCc });
         }
 
-        public override void Handle(global::App.Threading.IMessage message)
+        public override void HandleMessage(global::App.Threading.IMessage message)
         {
             // 처리 완료 유무
             if (shown == false)

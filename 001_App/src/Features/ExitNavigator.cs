@@ -54,7 +54,7 @@ namespace Features {
 		/// <param name="o">	The message. </param>
 		/// ====================================================================================================================
 		public override void HandleMessage( IMessage o ) {
-			if ( EventKey<GroupAssigned>.BCc == ( (Envelope)o ).A() ) {
+			if ( EventKey<GroupAssigned>.BCc == ( (IMessage)o ).GetKey() ) {
 				var datum = o as GroupAssigned;
 
 				// Any group kind other than lK or lk counts as an exit with no detail. Under
@@ -65,7 +65,7 @@ namespace Features {
 					return;
 				}
 			}
-			else if ( EventKey<StatusChanged>.BCc == ( (Envelope)o ).A() ) {
+			else if ( EventKey<StatusChanged>.BCc == ( (IMessage)o ).GetKey() ) {
 				var datum = o as StatusChanged;
 
 				var status = datum.Status;

@@ -18,10 +18,10 @@ namespace Features
             ((global::App.Actions.Context<FeatureHub>)this).B().Attach(this, new[] { global::App.Actions.EventKey<global::Configuration.Refreshed>.BCc, global::App.Actions.EventKey<global::Archive.ItemWithTagMessage>.BCc, global::App.Actions.EventKey<global::Configuration.ChildAttached>.BCc, global::App.Actions.EventKey<global::Configuration.TypesAdded>.BCc, });
         }
 
-        public override void Dispatch(global::App.Threading.IMessage message)
+        public override void HandleMessage(global::App.Threading.IMessage message)
         {
             // Refreshed only resumes features. It is never passed on to OnMessage.
-            if (((global::Logging.Envelope)message).A() == global::App.Actions.EventKey<global::Configuration.Refreshed>.BCc)
+            if (((global::App.Threading.IMessage)message).GetKey() == global::App.Actions.EventKey<global::Configuration.Refreshed>.BCc)
             {
                 foreach (var feature in features)
                     feature.Resume();

@@ -64,7 +64,7 @@ namespace Features {
 		/// </summary>
 		/// <param name="o">The message.</param>
 		public override void HandleMessage( IMessage o ) {
-			if ( EventKey<ElementStyled>.BCc == ( (Envelope)o ).A() ) {
+			if ( EventKey<ElementStyled>.BCc == ( (IMessage)o ).GetKey() ) {
 				var datum = o as ElementStyled;
 				// Reported only for elements of kind ii or ij whose Index equals TargetIndex.
 				if ( ( datum.Element.GetKind() == Quality.ii
@@ -73,7 +73,7 @@ namespace Features {
 						tracker.MeasureDefaultAction();
 					}
 			}
-			else if ( EventKey<TicksSet>.BCc == ( (Envelope)o ).A() ) {
+			else if ( EventKey<TicksSet>.BCc == ( (IMessage)o ).GetKey() ) {
 				var datum = o as TicksSet;
 				// Only values below 6 are reported, each formatted into the message. 6 and above
 				// are ignored.

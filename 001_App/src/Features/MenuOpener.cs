@@ -23,7 +23,7 @@ namespace Features
 
 		public override void HandleMessage(IMessage o)
 		{
-			if (EventKey<EventPayload>.Key == ((Envelope)o).GetKey())
+			if (EventKey<EventPayload>.Key == ((IMessage)o).GetKey())
 			{
 				var _o = (EventPayload)o;
 				// Names must match exactly; other events and descriptor messages are ignored.

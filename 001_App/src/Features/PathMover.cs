@@ -242,7 +242,7 @@ namespace Features {
 
 			// This is not chained with else, so a TypesRemoved rebuild still passes through the
 			// checks below, which do not match it.
-			if ( EventKey<TypesRemoved>.BCc == ( (Envelope)o ).A() ) {
+			if ( EventKey<TypesRemoved>.BCc == ( (IMessage)o ).GetKey() ) {
 				var datum = o as TypesRemoved;
 
 				if ( datum.Types.Contains( typeof( EntityBase ) ) ) {
@@ -250,7 +250,7 @@ namespace Features {
 				}
 			}
 
-			if ( EventKey<StyleApplied>.BCc == ( (Envelope)o ).A() ) {
+			if ( EventKey<StyleApplied>.BCc == ( (IMessage)o ).GetKey() ) {
 				var datum = o as StyleApplied;
 
 				// Hints are shown before Rebuild, because Rebuild may set finished and
@@ -265,7 +265,7 @@ namespace Features {
 					return;
 				}
 			}
-			else if ( EventKey<TypesAdded>.BCc == ( (Envelope)o ).A() ) {
+			else if ( EventKey<TypesAdded>.BCc == ( (IMessage)o ).GetKey() ) {
 				var datum = o as TypesAdded;
 
 				if ( datum.Types.Contains( typeof( SecondaryItem ) ) ) {
@@ -275,7 +275,7 @@ namespace Features {
 					return;
 				}
 			}
-			else if ( EventKey<Refreshed>.BCc == ( (Envelope)o ).A() ) {
+			else if ( EventKey<Refreshed>.BCc == ( (IMessage)o ).GetKey() ) {
 				Rebuild();
 			}
 		}

@@ -31,9 +31,9 @@ namespace Features
             NotifyListeners();
         }
 
-        public override void OnMessage(global::App.Threading.IMessage message)
+        public override void HandleMessage(global::App.Threading.IMessage message)
         {
-            if (((global::Logging.Envelope)message).A() == global::App.Actions.EventKey<global::Archive.StyleApplied>.BCc)
+            if (((global::App.Threading.IMessage)message).GetKey() == global::App.Actions.EventKey<global::Archive.StyleApplied>.BCc)
             {
                 var styled = message as global::Archive.StyleApplied;
                 if (null != styled.Element)
@@ -47,7 +47,7 @@ namespace Features
                     }
                 }
             }
-            else if (((((global::Logging.Envelope)message).A() == global::App.Actions.EventKey<global::Hud.StartRequest>.BCc) && pendingCheck))
+            else if (((((global::App.Threading.IMessage)message).GetKey() == global::App.Actions.EventKey<global::Hud.StartRequest>.BCc) && pendingCheck))
             {
                 pendingCheck = false;
                 // Keeps nodes of kind ip or iO whose ByL is above 840.

@@ -45,12 +45,12 @@ namespace Features
             }
         }
 
-        public override void OnMessage(global::App.Threading.IMessage message)
+        public override void HandleMessage(global::App.Threading.IMessage message)
         {
             // handled makes the poll fire at most once per instance.
             if (handled)
                 return;
-            if (((global::Logging.Envelope)message).A() == global::App.Actions.EventKey<global::Configuration.TypesAdded>.BCc)
+            if (((global::App.Threading.IMessage)message).GetKey() == global::App.Actions.EventKey<global::Configuration.TypesAdded>.BCc)
             {
                 var added = message as global::Configuration.TypesAdded;
                 if (null != added && added.Types.Contains(typeof(global::Nodes.StatisticsRecord)))

@@ -52,7 +52,7 @@ namespace Features
 			bool isDismissed = this.dismissed;
 			if (!isDismissed)
 			{
-				bool isStarted = ((Logging.Envelope)message).A() == EventKey<RequestStarted>.BCc;
+				bool isStarted = ((App.Threading.IMessage)message).GetKey() == EventKey<RequestStarted>.BCc;
 				if (isStarted)
 				{
 					RequestStarted started = message as RequestStarted;
@@ -60,14 +60,14 @@ namespace Features
 				}
 				else
 				{
-					bool isDetached = ((Logging.Envelope)message).A() == EventKey<ItemsDetached>.BCc;
+					bool isDetached = ((App.Threading.IMessage)message).GetKey() == EventKey<ItemsDetached>.BCc;
 					if (isDetached)
 					{
 						this.ShowDetachedPopup();
 					}
 					else
 					{
-						bool isFailed = ((Logging.Envelope)message).A() == EventKey<LoadFailed>.BCc;
+						bool isFailed = ((App.Threading.IMessage)message).GetKey() == EventKey<LoadFailed>.BCc;
 						if (isFailed)
 						{
 							LoadFailed failed = message as LoadFailed;
@@ -81,7 +81,7 @@ namespace Features
 						}
 						else
 						{
-							bool isQueued = ((Logging.Envelope)message).A() == EventKey<RequestQueued>.BCc;
+							bool isQueued = ((App.Threading.IMessage)message).GetKey() == EventKey<RequestQueued>.BCc;
 							if (isQueued)
 							{
 								bool hasCallback = this.onSettingQueued != null;
@@ -99,7 +99,7 @@ namespace Features
 							}
 							else
 							{
-								bool isRefreshed = ((Logging.Envelope)message).A() == EventKey<Refreshed>.BCc;
+								bool isRefreshed = ((App.Threading.IMessage)message).GetKey() == EventKey<Refreshed>.BCc;
 								if (isRefreshed)
 								{
 									// Each Refreshed restarts the timer and resets the interval to

@@ -20,9 +20,9 @@ namespace Features
             ((global::App.Actions.Context<ReviewGate>)this).B().Attach(this, new[] { global::App.Actions.EventKey<global::Hud.EventPayload>.BCc, global::App.Actions.EventKey<global::Configuration.OptionsMessage>.BCc });
         }
 
-        public override void OnMessage(global::App.Threading.IMessage message)
+        public override void HandleMessage(global::App.Threading.IMessage message)
         {
-            if (((global::Logging.Envelope)message).A() == global::App.Actions.EventKey<global::Configuration.OptionsMessage>.BCc)
+            if (((global::App.Threading.IMessage)message).GetKey() == global::App.Actions.EventKey<global::Configuration.OptionsMessage>.BCc)
             {
                 var options = message as global::Configuration.OptionsMessage;
                 if (global::Core.ErrorCode.UT == options.Status)
@@ -39,7 +39,7 @@ namespace Features
                     }
                 }
             }
-            else if (((global::Logging.Envelope)message).A() == global::App.Actions.EventKey<global::Hud.EventPayload>.BCc)
+            else if (((global::App.Threading.IMessage)message).GetKey() == global::App.Actions.EventKey<global::Hud.EventPayload>.BCc)
             {
                 var payload = message as global::Hud.EventPayload;
                 // This matches only payloads from the widget created with this instance.

@@ -48,9 +48,9 @@ namespace Features
 		/// <summary>
 		/// Read and show events both open the window; only read sets readOnOpen.
 		/// </summary>
-		public override void HandleEvent(IMessage o)
+		public override void HandleMessage(IMessage o)
 		{
-			if (EventKey<EventPayload>.Key == ((Envelope)o).GetKey())
+			if (EventKey<EventPayload>.Key == ((IMessage)o).GetKey())
 			{
 				var _o = (EventPayload)o;
 				if (String.Compare(Text2.Messages2.ReadEventName(), _o.Name) == 0)
@@ -64,7 +64,7 @@ namespace Features
 					OpenWindow();
 				}
 			}
-			else if (EventKey<RequestQueued>.Key == ((Envelope)o).GetKey() && null != window)
+			else if (EventKey<RequestQueued>.Key == ((IMessage)o).GetKey() && null != window)
 			{
 				var _o = (RequestQueued)o;
 				// Only succeeded sends change the state.

@@ -16,7 +16,7 @@ namespace Features
         /// Every FeatureMarker message shows the notice again. Nothing here limits it to one
         /// showing.
         /// </summary>
-        public override void Apply(global::App.Threading.IMessage message)
+        public override void HandleMessage(global::App.Threading.IMessage message)
         {
             var localizer = ((global::Configuration.TrackerBase)GetName()).Cache();
             listener.A(localizer.Localize(titleKey), localizer.Localize(messageKey));

@@ -52,7 +52,7 @@ namespace Features
 		/// </summary>
 		public override void HandleMessage(IMessage o)
 		{
-			if (EventKey<StartSignal>.Key == ((Envelope)o).GetKey())
+			if (EventKey<StartSignal>.Key == ((IMessage)o).GetKey())
 			{
 				((Context<TaskController>)this).GetContext().Attach(this, new[]
 				          {
@@ -67,14 +67,14 @@ namespace Features
 					HandleRecord(item);
 				}
 			}
-			else if (EventKey<TickSignal>.Key == ((Envelope)o).GetKey())
+			else if (EventKey<TickSignal>.Key == ((IMessage)o).GetKey())
 			{
 				((Context<TaskController>)this).GetContext().Register(EventKey<ElementStyled>.Key, this);
 				((Context<TaskController>)this).GetContext().Register(EventKey<TypesAdded>.Key, this);
 				((Context<TaskController>)this).GetContext().Register(EventKey<TypesRemoved>.Key, this);
 				((Context<TaskController>)this).GetContext().Register(EventKey<StyleApplied>.Key, this);
 			}
-			else if (EventKey<ElementStyled>.Key == ((Envelope)o).GetKey())
+			else if (EventKey<ElementStyled>.Key == ((IMessage)o).GetKey())
 			{
 				var _o = (ElementStyled)o;
 				HandleRecord(_o.Element);

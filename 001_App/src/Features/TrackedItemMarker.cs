@@ -77,9 +77,8 @@ namespace Features {
 		/// ========================================================================================================
 		public override void HandleMessage( IMessage o )
 		{
-			// Every message is cast to Envelope, so anything routed here must be one or the cast
-			// throws.
-			if ( EventKey<EventPayload>.BCc == ( (Envelope)o ).A() )
+			// Routing is by the message's key.
+			if ( EventKey<EventPayload>.BCc == ( (IMessage)o ).GetKey() )
 			{
 				// This relies on messages with this key being EventPayload. `as` would give null
 				// and datum.Name would then throw.

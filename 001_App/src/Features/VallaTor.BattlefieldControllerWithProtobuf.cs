@@ -67,7 +67,7 @@ namespace Features
         public override void HandleMessage(App.Threading.IMessage pEvent)
         {
             // A type removal triggers a refresh only when it includes one of trackedTypes.
-            if (App.Actions.EventKey<Configuration.TypesRemoved>.BCc == ((Logging.Envelope)pEvent).A())
+            if (App.Actions.EventKey<Configuration.TypesRemoved>.BCc == ((App.Threading.IMessage)pEvent).GetKey())
             {
                 Configuration.TypesRemoved eI = pEvent as Configuration.TypesRemoved;
                 bool a = global::Algorithms.Enumerables.a<Type>((IEnumerable<Type>)eI.Types, new Func<Type, bool>(this.IsTrackedType));
@@ -79,7 +79,7 @@ namespace Features
             }
             else
             {
-                if (App.Actions.EventKey<Archive.StyleApplied>.BCc == ((Logging.Envelope)pEvent).A())
+                if (App.Actions.EventKey<Archive.StyleApplied>.BCc == ((App.Threading.IMessage)pEvent).GetKey())
                 {
                     Archive.StyleApplied eX = pEvent as Archive.StyleApplied;
                     // An applied style may complete any batch linked to the element's requirement
@@ -87,7 +87,7 @@ namespace Features
                     this.CompleteBatchesFor((Sessions.RequirementNode)eX.Element.F());
                     return;
                 }
-                if (App.Actions.EventKey<Archive.GroupAssigned>.BCc == ((Logging.Envelope)pEvent).A())
+                if (App.Actions.EventKey<Archive.GroupAssigned>.BCc == ((App.Threading.IMessage)pEvent).GetKey())
                 {
                     Archive.GroupAssigned eT = pEvent as Archive.GroupAssigned;
                     // Only assignments tagged with a ResultBatch are forwarded to that batch's
@@ -101,13 +101,13 @@ namespace Features
                 }
                 else
                 {
-                    if (App.Actions.EventKey<TrackedItemLabel>.BCc == ((Logging.Envelope)pEvent).A())
+                    if (App.Actions.EventKey<TrackedItemLabel>.BCc == ((App.Threading.IMessage)pEvent).GetKey())
                     {
                         TrackedItemLabel p = pEvent as TrackedItemLabel;
                         this.OpenScreen(p.Target, p.Label);
                         return;
                     }
-                    if (App.Actions.EventKey<Configuration.Refreshed>.BCc == ((Logging.Envelope)pEvent).A())
+                    if (App.Actions.EventKey<Configuration.Refreshed>.BCc == ((App.Threading.IMessage)pEvent).GetKey())
                     {
                         this.RefreshBatches();
                     }

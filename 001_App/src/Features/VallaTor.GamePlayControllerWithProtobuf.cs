@@ -37,14 +37,14 @@ namespace Features
         /// </summary>
         public override void HandleMessage(App.Threading.IMessage pEvent)
         {
-            if (App.Actions.EventKey<TrackedItemMarker>.BCc == ((Logging.Envelope)pEvent).A())
+            if (App.Actions.EventKey<TrackedItemMarker>.BCc == ((App.Threading.IMessage)pEvent).GetKey())
             {
                 TrackedItemMarker tMarker = pEvent as TrackedItemMarker;
                 this.AddMarker(tMarker.Target);
                 return;
             }
 
-            if (App.Actions.EventKey<TrackedItemFlag>.BCc == ((Logging.Envelope)pEvent).A())
+            if (App.Actions.EventKey<TrackedItemFlag>.BCc == ((App.Threading.IMessage)pEvent).GetKey())
             {
                 TrackedItemFlag tFlag = pEvent as TrackedItemFlag;
                 this.RemoveMarker(tFlag.Target);

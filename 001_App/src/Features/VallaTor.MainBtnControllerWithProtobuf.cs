@@ -24,13 +24,13 @@ namespace Features
 
         public override void HandleMessage(App.Threading.IMessage pEvent)
         {
-            if (App.Actions.EventKey<TrackedItemMarker>.BCc == ((Logging.Envelope)pEvent).A())
+            if (App.Actions.EventKey<TrackedItemMarker>.BCc == ((App.Threading.IMessage)pEvent).GetKey())
             {
                 TrackedItemMarker tMarker = pEvent as TrackedItemMarker;
                 this.OpenDialog(tMarker.Target);
                 return;
             }
-            if (App.Actions.EventKey<TrackedItemFlag>.BCc == ((Logging.Envelope)pEvent).A())
+            if (App.Actions.EventKey<TrackedItemFlag>.BCc == ((App.Threading.IMessage)pEvent).GetKey())
             {
                 TrackedItemFlag tFlag = pEvent as TrackedItemFlag;
                 this.CloseDialog(tFlag.Target);

@@ -15,9 +15,9 @@ namespace Handlers
         /// Requests with any other key are ignored. Activate notifies only on success, so a failed
         /// watch stays silent; only synchronous throws are wrapped here.
         /// </summary>
-        public override void Handle(App.Threading.IRequest request)
+        public override void A(App.Threading.IRequest request)
         {
-            if (((Logging.Envelope)request).GetKey() == App.Actions.EventKey<CommitRequest>.Key)
+            if (((App.Threading.IMessage)request).GetKey() == App.Actions.EventKey<CommitRequest>.Key)
             {
                 try
                 {

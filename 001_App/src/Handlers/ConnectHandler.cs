@@ -23,12 +23,12 @@ namespace Handlers
 			try {
 				// One handler serves three keys. Each branch casts to its own message type, and an
 				// unmatched key does nothing.
-				if (((Envelope)evt).A() == EventKey<SaveMessage>.BCc)
+				if (((IMessage)evt).GetKey() == EventKey<SaveMessage>.BCc)
 				{
 					SaveMessage actual = evt as SaveMessage;
 					session.SendSocialConnect(actual.Key, actual.Value, actual.Tag);
 				}
-				else if (((Envelope)evt).A() == EventKey<ReadStateMessage>.BCc)
+				else if (((IMessage)evt).GetKey() == EventKey<ReadStateMessage>.BCc)
 				{
 					ReadStateMessage actual = evt as ReadStateMessage;
 					String value;
@@ -36,7 +36,7 @@ namespace Handlers
 					if (actual.Callback != null)
 						actual.Callback.Invoke(status, value);
 				}
-				else if (((Envelope)evt).A() == EventKey<ConnectMessage>.BCc)
+				else if (((IMessage)evt).GetKey() == EventKey<ConnectMessage>.BCc)
 				{
 					ConnectMessage actual = evt as ConnectMessage;
 					session.SaveAccountContext(actual.Source, actual.Destination, null);

@@ -13,7 +13,7 @@ namespace Handlers
 			this.session = session;
 		}
 
-		public override void Handle (IRequest message)
+		public override void A (IRequest message)
 		{
 			try
 			{

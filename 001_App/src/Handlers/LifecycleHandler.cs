@@ -14,23 +14,23 @@ namespace Handlers
         }
 
         /// <summary>
-        /// Routing is by envelope key, so the request must be a Logging.Envelope, and a failed cast
+        /// Routing is by the request's key, and a failure while handling it
         /// is wrapped too. Start and Stop go through Attempt; Abort queues Stopped on the
         /// dispatcher.
         /// </summary>
-        public override void Handle(App.Threading.IRequest request)
+        public override void A(App.Threading.IRequest request)
         {
             try
             {
-                if (((Logging.Envelope)request).GetKey() == App.Actions.EventKey<StartRequest>.Key)
+                if (((App.Threading.IMessage)request).GetKey() == App.Actions.EventKey<StartRequest>.Key)
                 {
                     session.Attempt(Archive.SendStatus.Started);
                 }
-                else if (((Logging.Envelope)request).GetKey() == App.Actions.EventKey<StopRequest>.Key)
+                else if (((App.Threading.IMessage)request).GetKey() == App.Actions.EventKey<StopRequest>.Key)
                 {
                     session.Attempt(Archive.SendStatus.Stopped);
                 }
-                else if (((Logging.Envelope)request).GetKey() == App.Actions.EventKey<AbortRequest>.Key)
+                else if (((App.Threading.IMessage)request).GetKey() == App.Actions.EventKey<AbortRequest>.Key)
                 {
                     this.session.Enqueue(Archive.SendStatus.Stopped);
                 }

@@ -24,14 +24,14 @@ namespace Handlers
 			{
 				// Handles two keys. Callbacks are optional and run only after the session call
 				// returns, so they never see a failed lookup.
-				if (((Envelope)evt).A() == EventKey<LookupMessage>.BCc)
+				if (((IMessage)evt).GetKey() == EventKey<LookupMessage>.BCc)
 				{
 					LookupMessage actual = evt as LookupMessage;
 					String value = session.FetchContactId(actual.Key);
 					if (actual.Callback != null)
 						actual.Callback.Invoke(actual.Key, value);
 				}
-				else if (((Envelope)evt).A() == EventKey<DetailsMessage>.BCc)
+				else if (((IMessage)evt).GetKey() == EventKey<DetailsMessage>.BCc)
 				{
 					DetailsMessage actual = evt as DetailsMessage;
 					SyncOptions value = session.LoadAccountDetails(actual.Scope, actual.Key, actual.Label);

@@ -15,7 +15,7 @@ namespace Handlers
 			this.session = session;
 		}
 
-		public override void Handle (IRequest message)
+		public override void A (IRequest message)
 		{
 			try
 			{
@@ -23,7 +23,7 @@ namespace Handlers
 				// finally on every path.
 				this.session.Cache ().c ();
 
-				if (((Envelope)message).A () == EventKey<global::Messages.PlaceRequest>.BCc)
+				if (((IMessage)message).GetKey () == EventKey<global::Messages.PlaceRequest>.BCc)
 				{
 					global::Messages.PlaceRequest item = message as global::Messages.PlaceRequest;
 
@@ -35,7 +35,7 @@ namespace Handlers
 
 					this.session.Dispatch (entity);
 				}
-				else if (((Envelope)message).A () == EventKey<global::Messages.PlaceManyRequest>.BCc)
+				else if (((IMessage)message).GetKey () == EventKey<global::Messages.PlaceManyRequest>.BCc)
 				{
 					global::Messages.PlaceManyRequest item = message as global::Messages.PlaceManyRequest;
 
@@ -48,7 +48,7 @@ namespace Handlers
 						this.session.Dispatch (en);
 					}
 				}
-				else if (((Envelope)message).A () == EventKey<global::Messages.RemoveRequest>.BCc)
+				else if (((IMessage)message).GetKey () == EventKey<global::Messages.RemoveRequest>.BCc)
 				{
 					global::Messages.RemoveRequest item = message as global::Messages.RemoveRequest;
 

@@ -23,7 +23,7 @@ namespace Handlers
 		{
 			// Matches on the envelope key, not the type, so only requests keyed for QueryMessage
 			// are handled.
-			if (((Envelope)evt).A() == EventKey<QueryMessage>.BCc)
+			if (((IMessage)evt).GetKey() == EventKey<QueryMessage>.BCc)
 			{
 				try {
 					session.Document.IsMuted();

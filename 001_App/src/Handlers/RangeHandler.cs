@@ -23,7 +23,7 @@ namespace Handlers
 			{
 				// Requests with another key are ignored without error; failures inside are wrapped
 				// as RequestException.
-				if (((Envelope)evt).A() == EventKey<RangeMessage>.BCc)
+				if (((IMessage)evt).GetKey() == EventKey<RangeMessage>.BCc)
 				{
 					RangeMessage actual = evt as RangeMessage;
 					session.RequestStatus(actual.Start, actual.Length);

@@ -11,14 +11,14 @@ namespace Handlers
             session = owner;
         }
 
-        public override void Handle(App.Threading.IRequest request)
+        public override void A(App.Threading.IRequest request)
         {
             try
             {
                 // Flush(false) stops the dispatcher without processing pending work and removes
                 // four subscriptions, including this one. Reset then queues Stopped followed by
                 // Started.
-                if (((Logging.Envelope)request).GetKey() == App.Actions.EventKey<ResetStateRequest>.Key)
+                if (((App.Threading.IMessage)request).GetKey() == App.Actions.EventKey<ResetStateRequest>.Key)
                 {
                     session.Flush(false);
                     session.Reset(0L);

@@ -26,7 +26,7 @@ namespace Handlers
         /// A request of another type leaves apply null; that NullReferenceException is wrapped like
         /// any failure from Process.
         /// </summary>
-        public override void Handle(App.Threading.IRequest request)
+        public override void A(App.Threading.IRequest request)
         {
             try
             {

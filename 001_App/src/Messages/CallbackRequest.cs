@@ -39,25 +39,25 @@ namespace Handlers
             session = owner;
         }
 
-        public override void Handle(App.Threading.IRequest request)
+        public override void A(App.Threading.IRequest request)
         {
             try
             {
                 // For a commit with an error callback, storage is muted first. The caller's
                 // delegate is combined ahead of OnCommitted, so it runs first, and a throw from it
                 // skips OnCommitted.
-                if (((Logging.Envelope)request).GetKey() == App.Actions.EventKey<ErrorCallbackRequest>.Key)
+                if (((App.Threading.IMessage)request).GetKey() == App.Actions.EventKey<ErrorCallbackRequest>.Key)
                 {
                     session.Storage.IsMuted();
                     var errorRequest = request as ErrorCallbackRequest;
                     session.Commit(errorRequest.Callback + new Action<bool, Exception>(this.OnCommitted));
                 }
-                else if (((Logging.Envelope)request).GetKey() == App.Actions.EventKey<CallbackRequest>.Key)
+                else if (((App.Threading.IMessage)request).GetKey() == App.Actions.EventKey<CallbackRequest>.Key)
                 {
                     var callbackRequest = request as CallbackRequest;
                     session.Commit(callbackRequest.Callback);
                 }
-                else if (((Logging.Envelope)request).GetKey() == App.Actions.EventKey<ResultCallbackRequest>.Key)
+                else if (((App.Threading.IMessage)request).GetKey() == App.Actions.EventKey<ResultCallbackRequest>.Key)
                 {
                     var resultRequest = request as ResultCallbackRequest;
                     session.Read(resultRequest.Callback, resultRequest.Mode);
@@ -67,7 +67,7 @@ namespace Handlers
             {
                 // Only this path muted storage, so only this path restores playing before wrapping
                 // the error.
-                if (((Logging.Envelope)request).GetKey() == App.Actions.EventKey<ErrorCallbackRequest>.Key)
+                if (((App.Threading.IMessage)request).GetKey() == App.Actions.EventKey<ErrorCallbackRequest>.Key)
                 {
                     session.Storage.IsPlaying();
                 }

@@ -21,7 +21,7 @@ namespace Handlers
         /// <summary>
         /// Close starts the dispatcher, building it from Storage and Journal on first use.
         /// </summary>
-        public override void Handle(App.Threading.IRequest request)
+        public override void A(App.Threading.IRequest request)
         {
             try
             {

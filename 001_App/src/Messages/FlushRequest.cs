@@ -22,7 +22,7 @@ namespace Handlers
             session = owner;
         }
 
-        public override void Handle(App.Threading.IRequest request)
+        public override void A(App.Threading.IRequest request)
         {
             if (((request as FlushRequest)).Enabled || 0 < session.PendingCount)
             {

@@ -80,7 +80,7 @@ namespace Handlers {
 			try {
 				// Only requests whose envelope key is the SyncRequestMessage key are queued;
 				// anything else is ignored without error.
-				if (((Envelope)args).A() == EventKey<SyncRequestMessage>.BCc) {
+				if (((App.Threading.IMessage)args).GetKey() == EventKey<SyncRequestMessage>.BCc) {
 					SyncRequestMessage msg = args as SyncRequestMessage;
 					SyncCommand command = new SyncCommand();
 					command.SetKey(msg.accountId);
@@ -210,7 +210,7 @@ namespace Handlers {
 			#region Private Member Variables
 			private Sessions.CommandQueue _queue;
 			private string _key;
-			private Callback _callback;
+			private App.Threading.CommandHandler _callback;
 			#endregion
 			public string GetKey() {
 				return this._key;
@@ -218,10 +218,10 @@ namespace Handlers {
 			public void SetKey(string p) {
 				this._key = p;
 			}
-			public Callback GetCallback() {
+			public App.Threading.CommandHandler GetCallback() {
 				return this._callback;
 			}
-			public void SetCallback(Callback p) {
+			public void SetCallback(App.Threading.CommandHandler p) {
 				this._callback = p;
 			}
 			/// <summary>
@@ -341,7 +341,7 @@ namespace Handlers {
 		internal class ConflictCommand : Messages.DZ {
 			#region Private Member Variables
 			private string _key;
-			private Callback _callback;
+			private App.Threading.CommandHandler _callback;
 			#endregion
 			public string GetKey() {
 				return this._key;
@@ -349,10 +349,10 @@ namespace Handlers {
 			public void SetKey(string p) {
 				this._key = p;
 			}
-			public Callback GetCallback() {
+			public App.Threading.CommandHandler GetCallback() {
 				return this._callback;
 			}
-			public void SetCallback(Callback p) {
+			public void SetCallback(App.Threading.CommandHandler p) {
 				this._callback = p;
 			}
 			/// <summary>
@@ -448,7 +448,7 @@ namespace Handlers {
 		public override void A(App.Threading.IRequest args) {
 			try {
 				// Only requests whose envelope key is the CallbackMessage key are queued.
-				if (((Envelope)args).A() == EventKey<CallbackMessage>.BCc) {
+				if (((App.Threading.IMessage)args).GetKey() == EventKey<CallbackMessage>.BCc) {
 					CallbackMessage msg = args as CallbackMessage;
 					CallbackCommand command = new CallbackCommand();
 					command.SetKey(msg.callbackKey);

@@ -22,7 +22,7 @@ namespace Handlers
             session = owner;
         }
 
-        public override void Handle(App.Threading.IRequest request)
+        public override void A(App.Threading.IRequest request)
         {
             var query = request as QueryRequest;
             if (null != query)

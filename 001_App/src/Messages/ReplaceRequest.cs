@@ -30,7 +30,7 @@ namespace Handlers
         /// Requests of any other type are ignored. Engine failures surface as SessionException: the
         /// ReplaceFailed text plus the original message, with the original as the inner exception.
         /// </summary>
-        public override void Handle(App.Threading.IRequest request)
+        public override void A(App.Threading.IRequest request)
         {
             var replace = request as ReplaceRequest;
             if (null != replace)

@@ -26,7 +26,7 @@ namespace Handlers
         /// Rollback swallows its own errors, so this wrap only sees failures reading the request,
         /// such as a request of another type.
         /// </summary>
-        public override void Handle(App.Threading.IRequest request)
+        public override void A(App.Threading.IRequest request)
         {
             try
             {

@@ -23,7 +23,7 @@ namespace Handlers
             session = owner;
         }
 
-        public override void Handle(App.Threading.IRequest request)
+        public override void A(App.Threading.IRequest request)
         {
             try
             {

@@ -59,7 +59,7 @@ namespace Collections
 			{
 				// Any request whose key is not BasicRequest's is handled as an ExtendedRequest, so
 				// this handler must only be registered for those two types.
-				if (((Logging.Envelope)o).A() == App.Actions.EventKey<Commands.BasicRequest>.BCc)
+				if (((App.Threading.IMessage)o).GetKey() == App.Actions.EventKey<Commands.BasicRequest>.BCc)
 				{
 					var request = o as Commands.BasicRequest;
 
@@ -491,7 +491,7 @@ namespace Collections
 			try
 			{
 				// Requests with any other key are ignored, and no callback is called.
-				if (((Logging.Envelope)o).A() == App.Actions.EventKey<Commands.ItemRequest>.BCc)
+				if (((App.Threading.IMessage)o).GetKey() == App.Actions.EventKey<Commands.ItemRequest>.BCc)
 				{
 					var request = o as Commands.ItemRequest;
 
@@ -502,7 +502,7 @@ namespace Collections
 						request.Callback(result);
 					}
 				}
-				else if(((Logging.Envelope)o).A() == App.Actions.EventKey<Commands.BatchItemRequest>.BCc)
+				else if(((App.Threading.IMessage)o).GetKey() == App.Actions.EventKey<Commands.BatchItemRequest>.BCc)
 				{
 					var request = o as Commands.BatchItemRequest;
 
@@ -603,7 +603,7 @@ namespace Collections
 
 		public override void A(App.Threading.IRequest o)
 		{
-			if (((Logging.Envelope)o).A() == App.Actions.EventKey<Commands.ItemUpdateRequest>.BCc)
+			if (((App.Threading.IMessage)o).GetKey() == App.Actions.EventKey<Commands.ItemUpdateRequest>.BCc)
 			{
 				var request = o as Commands.ItemUpdateRequest;
 
@@ -621,7 +621,7 @@ namespace Collections
 					throw new Commands.ProcessorException(Text2.Messages2.aap() + e.Message, e);
 				}
 			}
-			else if(((Logging.Envelope)o).A() == App.Actions.EventKey<Commands.BatchUpdateRequest>.BCc)
+			else if(((App.Threading.IMessage)o).GetKey() == App.Actions.EventKey<Commands.BatchUpdateRequest>.BCc)
 			{
 				var request = o as Commands.BatchUpdateRequest;
 

@@ -97,7 +97,7 @@ namespace Nodes
 		/// [public] 등록 시 할당된 인덱스 값을 리턴합니다.
 		/// </summary>
 		/// <returns>Int64</returns>
-		public Int64 Activate()
+		Int64 ISession.Activate()
 		{
 			return _zProgressStepIndex;
 		}

@@ -53,7 +53,7 @@ namespace TutorialSteps
             if (null == window)
                 return;
             // Only a window that is not yet viewed reacts to TypesAdded.
-            if (false == window.View() && global::App.Actions.EventKey<global::Configuration.TypesAdded>.BCc == ((global::Logging.Envelope)message).A())
+            if (false == window.View() && global::App.Actions.EventKey<global::Configuration.TypesAdded>.BCc == ((global::App.Threading.IMessage)message).GetKey())
             {
                 if (CanShow())
                 {
@@ -61,7 +61,7 @@ namespace TutorialSteps
                     return;
                 }
             }
-            else if (global::App.Actions.EventKey<global::Archive.ItemWithTagMessage>.BCc == ((global::Logging.Envelope)message).A())
+            else if (global::App.Actions.EventKey<global::Archive.ItemWithTagMessage>.BCc == ((global::App.Threading.IMessage)message).GetKey())
             {
                 var tagged = message as global::Archive.ItemWithTagMessage;
                 // A tagged item for this component ends the feature, whether or not the window was
@@ -73,7 +73,7 @@ namespace TutorialSteps
                     return;
                 }
             }
-            else if (global::App.Actions.EventKey<global::Configuration.ChildAttached>.BCc == ((global::Logging.Envelope)message).A())
+            else if (global::App.Actions.EventKey<global::Configuration.ChildAttached>.BCc == ((global::App.Threading.IMessage)message).GetKey())
             {
                 var attached = message as global::Configuration.ChildAttached;
                 // Only children attached to this group change visibility. The window is hidden

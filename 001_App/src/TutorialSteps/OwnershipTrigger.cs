@@ -25,7 +25,7 @@ namespace TutorialSteps
         }
         public void OnMessage(global::App.Threading.IMessage message)
         {
-            if (((global::Logging.Envelope)message).A() != global::App.Actions.EventKey<global::Archive.ItemWithTagMessage>.BCc)
+            if (((global::App.Threading.IMessage)message).GetKey() != global::App.Actions.EventKey<global::Archive.ItemWithTagMessage>.BCc)
                 return;
             var tagged = message as global::Archive.ItemWithTagMessage;
             // This is true when any linked node has any target with the matching Id.

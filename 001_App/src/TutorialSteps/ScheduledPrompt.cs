@@ -58,7 +58,7 @@ namespace TutorialSteps
         {
             if (null == window)
                 return;
-            if (((global::Logging.Envelope)message).A() != global::App.Actions.EventKey<global::Archive.ItemWithTagMessage>.BCc)
+            if (((global::App.Threading.IMessage)message).GetKey() != global::App.Actions.EventKey<global::Archive.ItemWithTagMessage>.BCc)
                 return;
             var tagged = message as global::Archive.ItemWithTagMessage;
             // Only a tagged item that resolves to this component closes the window and finishes

@@ -347,7 +347,7 @@ namespace Views
 			this.presenter = presenter;
 		}
 
-		public override void Handle(App.Threading.IRequest request)
+		public override void A(App.Threading.IRequest request)
 		{
 			Log.Notice(Text2.Messages2.aDi());
 			this.presenter.NotifyListeners();
@@ -371,7 +371,7 @@ namespace Views
 			this.presenter = presenter;
 		}
 
-		public override void Handle(App.Threading.IRequest request)
+		public override void A(App.Threading.IRequest request)
 		{
 			presenter.Simulation.Refresh();
 		}

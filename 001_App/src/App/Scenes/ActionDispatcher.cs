@@ -33,7 +33,7 @@ namespace App.Scenes
 
         public override void HandleMessage(IMessage message)
         {
-            if (((Envelope)message).GetKey() == EventKey<UnitPartHolder>.Key)
+            if (((IMessage)message).GetKey() == EventKey<UnitPartHolder>.Key)
             {
                 UnitPartHolder holder = message as UnitPartHolder;
                 switch (holder.part)

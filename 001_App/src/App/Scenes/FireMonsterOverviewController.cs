@@ -212,7 +212,7 @@ namespace App.Scenes
 
 		public override void HandleMessage(IMessage o)
 		{
-			if (EventKey<Refreshed>.BCc == ((Envelope)o).A()) {
+			if (EventKey<Refreshed>.BCc == ((IMessage)o).GetKey()) {
 				waitController.View();
 			}
 		}

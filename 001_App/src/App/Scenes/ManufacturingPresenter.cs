@@ -114,7 +114,7 @@ public override void HandleMessage (IMessage o)
 {
 // Reward updates go only to the relay of their own slot; they are dropped when the slot is null or
 // not managed. Every other subscribed message is wrapped and sent to all relays.
-if (((Envelope)o).GetKey () == EventKey<RewardUpdateMessage>.Name) {
+if (((IMessage)o).GetKey () == EventKey<RewardUpdateMessage>.Name) {
 var message = o as RewardUpdateMessage;
 if (null != message.Reward && this.relays.ContainsKey (message.Reward) != false) {
 this.relays [message.Reward].Push (new PayloadEventArgs (message.Kind,message.Key,message.Arguments));

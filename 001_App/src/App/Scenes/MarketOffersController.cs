@@ -80,7 +80,7 @@ namespace App.Scenes
         /// <inheritdoc />
         public override void HandleMessage(IMessage p_message)
         {
-            if (((Envelope)p_message).GetKey() == EventKey<TypesAdded>.Key)
+            if (((IMessage)p_message).GetKey() == EventKey<TypesAdded>.Key)
             {
                 // Before the first Refreshed, TypesAdded goes straight to UpdateOffers.
                 if (ready)
@@ -104,11 +104,11 @@ namespace App.Scenes
                     }
                 }
             }
-            else if (((Envelope)p_message).GetKey() == EventKey<PlaceholderController>.Key)
+            else if (((IMessage)p_message).GetKey() == EventKey<PlaceholderController>.Key)
             {
                 if (ready == true) ShowDialog();
             }
-            else if (((Envelope)p_message).GetKey() == EventKey<Refreshed>.Key)
+            else if (((IMessage)p_message).GetKey() == EventKey<Refreshed>.Key)
             {
                 // The flag keeps OnTick from being scheduled twice when Refreshed arrives again.
                 if (!scheduled) scheduler.Schedule(new CallbackScheduler.TickHandler(OnTick));

@@ -37,11 +37,11 @@ namespace App.Scenes
 
 		public override void HandleMessage(IMessage value)
 		{
-			if (EventKey<StopRequest>.BCc == ((Envelope)value).A()) {
+			if (EventKey<StopRequest>.BCc == ((IMessage)value).GetKey()) {
 				CompleteCurrent();
 				return;
 			}
-			if (EventKey<CallbackRequest>.BCc == ((Envelope)value).A()) {
+			if (EventKey<CallbackRequest>.BCc == ((IMessage)value).GetKey()) {
 				CallbackRequest request = value as CallbackRequest;
 				// When this check passes, the request is queued but no link is opened, and
 				// OnComplete runs right away.

@@ -104,7 +104,7 @@ namespace App.Scenes
     /// </summary>
     public override void HandleMessage(IMessage o)
     {
-      if (((Envelope) o).GetKey() == EventKey<TypesRemoved>.Name)
+      if (((IMessage) o).GetKey() == EventKey<TypesRemoved>.Name)
       {
         TypesRemoved p = (o as TypesRemoved);
         // Only removal of ExtendedEntity types matters here, because the tracked task is of that
@@ -112,14 +112,14 @@ namespace App.Scenes
         if (p.Types.Contains(typeof(ExtendedEntity))) { SyncTask(); }
         return;
       }
-      if (((Envelope) o).GetKey() == EventKey<StopRequest>.Name)
+      if (((IMessage) o).GetKey() == EventKey<StopRequest>.Name)
       {
         // On stop the coin delta is requested first, then readiness is re-evaluated from scratch.
         sponsorPay.RequestCoinDelta(placementId);
         ResetReadiness();
         return;
       }
-      if (((Envelope) o).GetKey() == EventKey<RewardResultData>.Name)
+      if (((IMessage) o).GetKey() == EventKey<RewardResultData>.Name)
       {
         UInt32 p = (o as RewardResultData).rewardResult.GetModel().Id;
         // Only reward result 5310 opens the offer wall; every other id is ignored.
@@ -130,7 +130,7 @@ namespace App.Scenes
         }
         return;
       }
-      if (((Envelope) o).GetKey() == EventKey<Refreshed>.Name)
+      if (((IMessage) o).GetKey() == EventKey<Refreshed>.Name)
       {
         sponsorPay.RequestCoinDelta(placementId);
         // With no tracked task there is nothing to re-check, so only the coin delta is requested.

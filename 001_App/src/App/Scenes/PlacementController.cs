@@ -39,18 +39,18 @@ namespace App.Scenes
 
         public override void HandleMessage(IMessage message)
         {
-            if (EventKey<UnitEffectHolder>.Key == ((Envelope)message).GetKey())
+            if (EventKey<UnitEffectHolder>.Key == ((IMessage)message).GetKey())
             {
                 UnitEffectHolder holder = message as UnitEffectHolder;
                 BeginPlacement(holder.unit);
                 return;
             }
             // ItemRefreshed is subscribed to but has no effect.
-            if (EventKey<ItemRefreshed>.Key == ((Envelope)message).GetKey())
+            if (EventKey<ItemRefreshed>.Key == ((IMessage)message).GetKey())
             {
                 return;
             }
-            if (EventKey<OwnerDisplayHolder>.Key == ((Envelope)message).GetKey())
+            if (EventKey<OwnerDisplayHolder>.Key == ((IMessage)message).GetKey())
             {
                 OwnerDisplayHolder display = message as OwnerDisplayHolder;
                 if (display.owner == current)

@@ -53,7 +53,7 @@ namespace App.Scenes
         /// </summary>
         public override void HandleMessage(IMessage _event)
         {
-            if (EventKey<EventPayload>.BCc == (_event as Envelope).A())
+            if (EventKey<EventPayload>.BCc == (_event as IMessage).GetKey())
             {
                 EventPayload _e = _event as EventPayload;
 

@@ -12,9 +12,9 @@ namespace App.Scenes
         /// The new logger is wrapped in a HubLogSink and registered as a log appender before it is
         /// returned.
         /// </summary>
-        public static Logger CreateLogger(CallbackScheduler scheduler)
+        public static Host CreateLogger(CallbackScheduler scheduler)
         {
-            Logger logger = new Logger(null, new ObserverRegistry(scheduler), null);
+            Host logger = new Host(null, new ObserverRegistry(scheduler), null);
             Log.RegisterAppenders(new IAppender[] { new HubLogSink(logger) });
             return logger;
         }

@@ -40,7 +40,7 @@ namespace App.Scenes
 
         public override void HandleMessage(IMessage e)
         {
-            if (((Envelope)e).GetKey() == EventKey<OptionsMessage>.Id)
+            if (((IMessage)e).GetKey() == EventKey<OptionsMessage>.Id)
             {
                 OptionsMessage evt = e as OptionsMessage;
 
@@ -50,7 +50,7 @@ namespace App.Scenes
                 {
                     this.OpenWindow();
                 }
-            } else if (EventKey<RequestQueued>.Id == ((Envelope)e).GetKey() && this.window != null)
+            } else if (EventKey<RequestQueued>.Id == ((IMessage)e).GetKey() && this.window != null)
             {
                 RequestQueued queued = e as RequestQueued;
                 // Only sent requests update the window. These messages are skipped while no window

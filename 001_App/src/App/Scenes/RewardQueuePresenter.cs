@@ -63,13 +63,13 @@ namespace App.Scenes
 
     public override void HandleMessage(IMessage o)
     {
-      if (((Envelope) o).GetKey() == EventKey<StopRequest>.Name) { tapjoy.RequestTapPoints(); }
-      else if (((Envelope) o).GetKey() == EventKey<RewardResultData>.Name)
+      if (((IMessage) o).GetKey() == EventKey<StopRequest>.Name) { tapjoy.RequestTapPoints(); }
+      else if (((IMessage) o).GetKey() == EventKey<RewardResultData>.Name)
       {
         // Only reward result 8052 opens the Tapjoy offers.
         if ((o as RewardResultData).rewardResult.GetModel().Id == 8052U) { tapjoy.ShowOffers(); }
       }
-      else if (((Envelope) o).GetKey() == EventKey<Refreshed>.Name)
+      else if (((IMessage) o).GetKey() == EventKey<Refreshed>.Name)
       {
         // On refresh it reconnects before asking for the point balance.
         tapjoy.Connect();

@@ -56,7 +56,7 @@ namespace App.Scenes
 
         public override void HandleMessage(IMessage o)
         {
-            if (((Envelope) o).A() == EventKey<TokenRequest>.BCc)
+            if (((IMessage) o).GetKey() == EventKey<TokenRequest>.BCc)
             {
                 // The presenter is created once. Later token requests reuse it until CloseMenu
                 // clears it.
@@ -66,7 +66,7 @@ namespace App.Scenes
                     presenter.AddItemsChangedHandler(OnMenuEvent);
                 }
             }
-            else if (((Envelope) o).A() == EventKey<TextMessage>.BCc)
+            else if (((IMessage) o).GetKey() == EventKey<TextMessage>.BCc)
             {
                 var entity = o as TextMessage;
                 // Status 0 counts as acceptance and any other value as rejection.
@@ -79,7 +79,7 @@ namespace App.Scenes
                     OnNameRejected(entity.Text);
                 }
             }
-            else if (EventKey<EventPayload>.BCc == ((Envelope) o).A())
+            else if (EventKey<EventPayload>.BCc == ((IMessage) o).GetKey())
             {
                 var hh = o as EventPayload;
                 // Only payloads this flow sent itself with category TradeClick lead on. All others
@@ -92,12 +92,12 @@ namespace App.Scenes
                 GetContext();
                 ((Context<SettingsMenuFlow>) this).b().A(new LevelStartedSignal());
             }
-            else if (EventKey<DescriptorMessage>.BCc == ((Envelope) o).A())
+            else if (EventKey<DescriptorMessage>.BCc == ((IMessage) o).GetKey())
             {
                 if (null != presenter)
                     presenter.RefreshComponents();
             }
-            else if (EventKey<ElementStyled>.BCc == ((Envelope) o).A())
+            else if (EventKey<ElementStyled>.BCc == ((IMessage) o).GetKey())
             {
                 var p = o as ElementStyled;
                 // Only styling of element ij triggers the eligibility check.
@@ -106,7 +106,7 @@ namespace App.Scenes
                     NotifyIfEligible();
                 }
             }
-            else if (((Envelope) o).A() == EventKey<Refreshed>.BCc)
+            else if (((IMessage) o).GetKey() == EventKey<Refreshed>.BCc)
             {
                 NotifyIfEligible();
             }

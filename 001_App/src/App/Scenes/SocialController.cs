@@ -64,7 +64,7 @@ namespace App.Scenes
         /// </summary>
         public override void HandleMessage(IMessage _event)
         {
-            if (EventKey<EventPayload>.BCc == (_event as Envelope).A())
+            if (EventKey<EventPayload>.BCc == (_event as IMessage).GetKey())
             {
                 EventPayload _e = _event as EventPayload;
 
@@ -89,7 +89,7 @@ namespace App.Scenes
                     }
                 }
             }
-            else if (EventKey<DescriptorMessage>.BCc == (_event as Envelope).A())
+            else if (EventKey<DescriptorMessage>.BCc == (_event as IMessage).GetKey())
             {
                 // フレンド一覧取得
                 DescriptorMessage _e = _event as DescriptorMessage;
@@ -97,7 +97,7 @@ namespace App.Scenes
                 // Either of two statuses counts as having friend data.
                 this.HandleFriendsLoaded(_e.Status == EventKind.nU || _e.Status == EventKind.nu);
             }
-            else if (EventKey<EntriesMessage>.BCc == (_event as Envelope).A())
+            else if (EventKey<EntriesMessage>.BCc == (_event as IMessage).GetKey())
             {
                 // ユーザー一覧のみのリストデータ取得
                 EntriesMessage _e = _event as EntriesMessage;

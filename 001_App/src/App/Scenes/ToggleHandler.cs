@@ -53,7 +53,7 @@ namespace App.Scenes
     {
       // Each marker acts only when the playfield's View state differs, so a repeated marker does
       // not toggle again.
-      if (((Envelope) o).GetKey() == EventKey<SceneStateMarkerB>.Name)
+      if (((IMessage) o).GetKey() == EventKey<SceneStateMarkerB>.Name)
       {
         if (false == playfield.View())
         {
@@ -69,7 +69,7 @@ namespace App.Scenes
         base.GetName().Cache().SetFlag(Messages2.ThirdHintKey(), false);
         }
       }
-      else if (((Envelope) o).GetKey() == EventKey<SceneStateMarkerA>.Name)
+      else if (((IMessage) o).GetKey() == EventKey<SceneStateMarkerA>.Name)
       {
         if (playfield.View())
         {
@@ -83,12 +83,12 @@ namespace App.Scenes
         base.GetName().Cache().SetFlag(Messages2.ThirdHintKey(), true);
         }
       }
-      else if (((Envelope) o).GetKey() == EventKey<UnitRouteHolder>.Name)
+      else if (((IMessage) o).GetKey() == EventKey<UnitRouteHolder>.Name)
       {
         UnitRouteHolder p = (o as UnitRouteHolder);
         playfield.ShowRoute(p.unit, p.routePoints);
       }
-      else if (((Envelope) o).GetKey() == EventKey<UnitRefHolder>.Name)
+      else if (((IMessage) o).GetKey() == EventKey<UnitRefHolder>.Name)
       {
         // A null unit and null points clear the shown route.
         playfield.ShowRoute(null, null);

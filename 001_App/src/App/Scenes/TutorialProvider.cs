@@ -108,7 +108,7 @@ namespace App.Scenes
         /// </summary>
         public override void HandleMessage(IMessage message)
         {
-            if (EventKey<EventPayload>.BCc == ((Envelope)message).A())
+            if (EventKey<EventPayload>.BCc == ((IMessage)message).GetKey())
             {
                 var transition = message as EventPayload;
 
@@ -131,7 +131,7 @@ namespace App.Scenes
                     this._currentTutorialState.onMessage.Invoke(transition.Category, transition.Name, transition.Parameters, transition.Value);
                 }
             }
-            else if (EventKey<ElementStyled>.BCc == ((Envelope)message).A())
+            else if (EventKey<ElementStyled>.BCc == ((IMessage)message).GetKey())
             {
                 var msgScreenOpened = message as ElementStyled;
 
@@ -178,7 +178,7 @@ namespace App.Scenes
                     this.UpdateExpansionTutorial(false);
                 }
             }
-            else if (EventKey<ChildAttached>.BCc == ((Envelope)message).A())
+            else if (EventKey<ChildAttached>.BCc == ((IMessage)message).GetKey())
             {
                 var msgScrnOpnBtnTap = message as ChildAttached;
 
@@ -192,7 +192,7 @@ namespace App.Scenes
                     this._dictionaries[((ModelEntity)msgScrnOpnBtnTap.Child.GetContainer()).Id].onEventId.Invoke(((ModelEntity)msgScrnOpnBtnTap.Parent).Id);
                 }
             }
-            else if (EventKey<StyleApplied>.BCc == ((Envelope)message).A())
+            else if (EventKey<StyleApplied>.BCc == ((IMessage)message).GetKey())
             {
                 var achievementEvent = message as StyleApplied;
                 // Condition events go only to the current state; other registered steps receive
@@ -202,7 +202,7 @@ namespace App.Scenes
                     this._currentTutorialState.onEvent.Invoke(achievementEvent);
                 }
             }
-            else if (EventKey<ItemPlaced>.BCc == ((Envelope)message).A())
+            else if (EventKey<ItemPlaced>.BCc == ((IMessage)message).GetKey())
             {
                 // One record starting at New is requested only when three things hold: the
                 // placement matches its container, the tutorial popup is open, and that record is
@@ -564,7 +564,7 @@ namespace App.Scenes
 
         public override void HandleMessage(IMessage message)
         {
-            if (EventKey<ElementStyled>.BCc == ((Envelope) message).A())
+            if (EventKey<ElementStyled>.BCc == ((IMessage) message).GetKey())
             {
                 var msgScreenOpened = message as ElementStyled;
 
@@ -574,7 +574,7 @@ namespace App.Scenes
                     tutorial.NotifyListener(msgScreenOpened.Element, msgScreenOpened.Style);
                 }
             }
-            else if (EventKey<ChildAttached>.BCc == ((Envelope) message).A())
+            else if (EventKey<ChildAttached>.BCc == ((IMessage) message).GetKey())
             {
                 var msgScreenOpenButtonTap = message as ChildAttached;
 
@@ -586,7 +586,7 @@ namespace App.Scenes
                     this.MarkHintShown();
                 }
             }
-            else if (EventKey<Refreshed>.BCc == ((Envelope) message).A())
+            else if (EventKey<Refreshed>.BCc == ((IMessage) message).GetKey())
             {
                 foreach (var tutorial in this._widgets)
                 {

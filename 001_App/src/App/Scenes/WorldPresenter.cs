@@ -73,7 +73,7 @@ namespace App.Scenes
         {
             try
             {
-                if (((Envelope)message).GetKey() == EventKey<ViewReadyMessage>.Key)
+                if (((IMessage)message).GetKey() == EventKey<ViewReadyMessage>.Key)
                 {
                     ViewReadyMessage ready = message as ViewReadyMessage;
                     // Enter is sent only for a map item location with an empty label.
@@ -82,7 +82,7 @@ namespace App.Scenes
                         router.Dispatch(ready.Location() as MapItem, new TargetedEvent(SlotKind.Enter));
                     }
                 }
-                else if (((Envelope)message).GetKey() == EventKey<ItemsChanged>.Key)
+                else if (((IMessage)message).GetKey() == EventKey<ItemsChanged>.Key)
                 {
                     // While paused, changes are dropped and trackedObjects keeps its old list. The
                     // first change after resuming is diffed against the list from before the
@@ -105,7 +105,7 @@ namespace App.Scenes
                         trackedObjects = current;
                     }
                 }
-                else if (((Envelope)message).GetKey() == EventKey<StyleApplied>.Key)
+                else if (((IMessage)message).GetKey() == EventKey<StyleApplied>.Key)
                 {
                     StyleApplied styled = message as StyleApplied;
                     // An Inactive style also queues the element for refresh. In GetTransform that
@@ -117,12 +117,12 @@ namespace App.Scenes
                     }
                     pendingStyles.Add(styled);
                 }
-                else if (((Envelope)message).GetKey() == EventKey<AppearanceApplied>.Key)
+                else if (((IMessage)message).GetKey() == EventKey<AppearanceApplied>.Key)
                 {
                     AppearanceApplied applied = message as AppearanceApplied;
                     router.Dispatch(applied.Element, new TargetedEvent(SlotKind.Appearance, applied.Appearance));
                 }
-                else if (((Envelope)message).GetKey() == EventKey<ItemPlaced>.Key)
+                else if (((IMessage)message).GetKey() == EventKey<ItemPlaced>.Key)
                 {
                     ItemPlaced placed = message as ItemPlaced;
                     // An item already registered with the loader only has its view repositioned
@@ -141,7 +141,7 @@ namespace App.Scenes
                         pendingRefreshes.Add(placed.Next);
                     }
                 }
-                else if (((Envelope)message).GetKey() == EventKey<UnitNamedHolder>.Key)
+                else if (((IMessage)message).GetKey() == EventKey<UnitNamedHolder>.Key)
                 {
                     UnitNamedHolder named = message as UnitNamedHolder;
                     // A prefab is requested only for a non-empty name and a unit the router still
@@ -151,7 +151,7 @@ namespace App.Scenes
                         loader.RequestPrefab(named.unit, named.name, named.index);
                     }
                 }
-                else if (((Envelope)message).GetKey() == EventKey<UnitQueueHolder>.Key)
+                else if (((IMessage)message).GetKey() == EventKey<UnitQueueHolder>.Key)
                 {
                     UnitQueueHolder queued = message as UnitQueueHolder;
                     // The queue gets its own dispatcher rather than a shared one, and only then is
@@ -159,17 +159,17 @@ namespace App.Scenes
                     this.RegisterQueue(queued.unit, queued.queue);
                     router.Dispatch(queued.unit, new CompleteEvent());
                 }
-                else if (((Envelope)message).GetKey() == EventKey<UnitHolderY>.Key)
+                else if (((IMessage)message).GetKey() == EventKey<UnitHolderY>.Key)
                 {
                     UnitHolderY holder = message as UnitHolderY;
                     this.Unregister(holder.unit);
                 }
-                else if (((Envelope)message).GetKey() == EventKey<OwnerDisplayHolder>.Key)
+                else if (((IMessage)message).GetKey() == EventKey<OwnerDisplayHolder>.Key)
                 {
                     OwnerDisplayHolder display = message as OwnerDisplayHolder;
                     router.Dispatch(display.owner as MapItem, display.displayInfo);
                 }
-                else if (((Envelope)message).GetKey() == EventKey<EventPayload>.Key)
+                else if (((IMessage)message).GetKey() == EventKey<EventPayload>.Key)
                 {
                     EventPayload payload = message as EventPayload;
                     if (payload.Name == Messages2.PauseTracking())
@@ -181,7 +181,7 @@ namespace App.Scenes
                         trackingEnabled = true;
                     }
                 }
-                else if (((Envelope)message).GetKey() == EventKey<ItemBatchMessage>.Key)
+                else if (((IMessage)message).GetKey() == EventKey<ItemBatchMessage>.Key)
                 {
                     ItemBatchMessage batch = message as ItemBatchMessage;
                     MapItem target = batch.context as MapItem;

@@ -408,13 +408,13 @@ namespace App.Views
 		{
 			// A ScreenRequest removes the view named by Target on node Level. Spawn requests
 			// always create transient views with their own offset.
-			if (App.Actions.EventKey<Hud.ScreenRequest>.BCc == ((Logging.Envelope)message).A())
+			if (App.Actions.EventKey<Hud.ScreenRequest>.BCc == ((App.Threading.IMessage)message).GetKey())
 			{
 				Hud.ScreenRequest request = message as Hud.ScreenRequest;
 				viewManager.RemoveView(request.Level, request.Target);
 				return;
 			}
-			if (App.Actions.EventKey<ViewSpawnRequest>.BCc == ((Logging.Envelope)message).A())
+			if (App.Actions.EventKey<ViewSpawnRequest>.BCc == ((App.Threading.IMessage)message).GetKey())
 			{
 				ViewSpawnRequest spawn = message as ViewSpawnRequest;
 				viewManager.AddCustomViewWithOffset(spawn.ViewKind, spawn.CustomData, spawn.PrefabPath, spawn.InstanceName, spawn.Position, spawn.Offset);

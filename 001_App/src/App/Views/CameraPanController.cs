@@ -57,9 +57,9 @@ namespace App.Views
             ((Context<MoveTweenHandler>)this).GetContext().Attach(this, new string[] { EventKey<MoveTweenData>.Id });
         }
 
-        public override void HandleEvent(IMessage message)
+        public override void HandleMessage(IMessage message)
         {
-            if(((Envelope)message).GetKey() == EventKey<MoveTweenData>.Id)
+            if(((IMessage)message).GetKey() == EventKey<MoveTweenData>.Id)
             {
                 MoveTweenData data = message as MoveTweenData;
                 // Strength and Loop are passed through to the driver.

@@ -17,7 +17,7 @@ namespace App.Views
         public override void HandleMessage(App.Threading.IMessage message)
         {
             // The key check guards the cast below.
-            if (((Logging.Envelope)message).A() == App.Actions.EventKey<Archive.StatusChanged>.BCc)
+            if (((App.Threading.IMessage)message).GetKey() == App.Actions.EventKey<Archive.StatusChanged>.BCc)
             {
                 Archive.StatusChanged change = message as Archive.StatusChanged;
                 if (change.Status == Archive.PurchaseStatus.lK && change.Cause.A())

@@ -477,7 +477,7 @@ namespace Hud {
 		}
 
 		public sealed override void HandleMessage(IMessage o) {
-			if ((((Envelope)o).GetKey() == EventKey<SceneRequest>.Id)) {
+			if ((((IMessage)o).GetKey() == EventKey<SceneRequest>.Id)) {
 				SceneRequest p = (((object)o as SceneRequest));
 				this.Register(p.Target(), p.Payload(), p.Arguments());
 			}

@@ -27,7 +27,7 @@ namespace App.Views
             ((Context<EntityRef>)this).GetContext().Subscribe((IEntity)this, new string[] { EventKey<Refreshed>.Id, EventKey<BatchMessage>.Id, EventKey<ElementStyled>.Id, EventKey<ReferenceAdded>.Id, EventKey<ViewReadyMessage>.Id });
         }
 
-        public override void OnMessage(IMessage message)
+        public override void HandleMessage(IMessage message)
         {
             // Messages that arrive before GetSettings has built the relay are dropped, so node
             // relays see nothing of them either.
@@ -345,11 +345,11 @@ namespace App.Views
             ((Context<ButterflyMediator>)this).GetContext().Subscribe((IEntity)this, new string[] { EventKey<TypesAdded>.Id, EventKey<Refreshed>.Id, EventKey<NamedMessage>.Id, EventKey<SignalMessage>.Id, EventKey<NamedProducerMessage>.Id, EventKey<NamedProducerNotice>.Id });
         }
 
-        public override void OnMessage(IMessage message)
+        public override void HandleMessage(IMessage message)
         {
             // Refreshed is handled here and not forwarded, and it needs GetSettings to have
-            // created the controller. Every message must be an Envelope, or the cast throws.
-            if (((Envelope) message).GetKey() == EventKey<Refreshed>.Id)
+            // created the controller. Every message carries its key.
+            if (((IMessage) message).GetKey() == EventKey<Refreshed>.Id)
             {
                 // The flag is set first, since Refresh rebuilds only when a refresh was requested.
                 this.controller.RequestRefresh();

@@ -52,9 +52,9 @@ namespace App.Views
     /// Handle the incoming network message.
     /// </summary>
     /// <param name="pMsg">Network message object.</param>
-    public override void HandleEvent(IMessage pMsg)
+    public override void HandleMessage(IMessage pMsg)
     {
-      if (((Envelope)pMsg).GetKey() == EventKey<DescriptorMessage>.Id)
+      if (((IMessage)pMsg).GetKey() == EventKey<DescriptorMessage>.Id)
       {
         var descriptorMessage = pMsg as DescriptorMessage;
 

@@ -326,8 +326,8 @@ public partial class ApplicationViewMonoBehaviour
 
             // 無料アイテム判定
             var loginBonusId = Messages2.UN();
-            var isPaymentStamp = ((ServiceLocator<TrackerBase>)shopContext).A().B<OfferWallPresenter>();
-            var isTapjoyReward = ((ServiceLocator<TrackerBase>)shopContext).A().B<RewardQueuePresenter>();
+            var isPaymentStamp = ((ServiceLocator<TrackerBase>)shopContext).A().Has<OfferWallPresenter>();
+            var isTapjoyReward = ((ServiceLocator<TrackerBase>)shopContext).A().Has<RewardQueuePresenter>();
             
             // The SponsorPay offer is kept only when isPaymentStamp is set and isReachMaxCount is
             // not. The Tapjoy offer is kept only when both isTapjoyReward and isReachMaxCount are
@@ -364,7 +364,7 @@ public partial class ApplicationViewMonoBehaviour
             }
 
             //ペイメンツ表示タイミング判定
-            if (((ServiceLocator<TrackerBase>)shopContext).A().B<PixtelSmsPaymentController>())
+            if (((ServiceLocator<TrackerBase>)shopContext).A().Has<PixtelSmsPaymentController>())
             {
                 // With SMS payment active, offers outside EffectTable.mY always stay. Offers under
                 // mY stay only if their BYI is listed in PixtelSmsIncludesByPaymentIdentifier.

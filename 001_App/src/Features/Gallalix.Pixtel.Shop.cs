@@ -356,7 +356,7 @@ namespace Features
 
     public override void HandleMessage(IMessage message)
     {
-      if (message.A() == EventKey<GroupAssigned>.BCc)
+      if (message.GetKey() == EventKey<GroupAssigned>.BCc)
       {
         GroupAssigned groupAssigned = message as GroupAssigned;
         // Only lK groups change the region. Any other group kind leaves it as it is.
@@ -376,7 +376,7 @@ namespace Features
           return;
         }
       }
-      else if (message.A() == EventKey<StatusChanged>.BCc)
+      else if (message.GetKey() == EventKey<StatusChanged>.BCc)
       {
         StatusChanged statusChanged = message as StatusChanged;
         // Only lK statuses whose Cause.a() is false are reported. The tier is always lI, so

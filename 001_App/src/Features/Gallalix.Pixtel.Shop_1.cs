@@ -348,7 +348,7 @@ namespace Features
 
     public override void HandleMessage(IMessage message)
     {
-      if (message.A() != EventKey<StatusChanged>.BCc)
+      if (message.GetKey() != EventKey<StatusChanged>.BCc)
         return;
       StatusChanged statusChanged = message as StatusChanged;
       // Uses the same filter as PurchaseTracker: lK status with Cause.a() false.

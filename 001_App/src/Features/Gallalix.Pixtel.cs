@@ -45,7 +45,7 @@ namespace Features
 
     public override void HandleMessage(IMessage message)
     {
-      if (message.A() != EventKey<StopRequest>.BCc)
+      if (message.GetKey() != EventKey<StopRequest>.BCc)
         return;
       this.eventBus.a();
     }

@@ -44,6 +44,11 @@ namespace Logging
             return this.commands;
         }
 
+        public Command GetRequestQueue()
+        {
+            return this.commands;
+        }
+
         public NotificationContext a()
         {
             return this.services;

@@ -28,7 +28,7 @@ namespace App.Scenes
     {
         public override void Activate()
         {
-            ((Context<ActionDispatcher>)this).GetEvents().Subscribe(this, new string[] { EventKey<UnitPartHolder>.Key });
+            ((Context<ActionDispatcher>)this).GetEvents().Attach(this, new string[] { EventKey<UnitPartHolder>.Key });
         }
 
         public override void HandleMessage(IMessage message)

@@ -45,7 +45,7 @@ namespace App.Scenes
 				CallbackRequest request = value as CallbackRequest;
 				// When this check passes, the request is queued but no link is opened, and
 				// OnComplete runs right away.
-				if (((Context<MessageQueueController>)this).B().B<PixtelSmsPaymentController>()) {
+				if (((Context<MessageQueueController>)this).B().Has<PixtelSmsPaymentController>()) {
 					lock (syncRoot) {
 						pending.Enqueue(request);
 					}

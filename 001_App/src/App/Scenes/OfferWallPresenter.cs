@@ -93,7 +93,7 @@ namespace App.Scenes
     /// </summary>
     public override void Activate()
     {
-      ((Context<OfferWallPresenter>) this).GetContext().Subscribe(this, new String[] {
+      ((Context<OfferWallPresenter>) this).GetContext().Attach(this, new String[] {
         EventKey<Refreshed>.Name, EventKey<TypesRemoved>.Name,
         EventKey<RewardResultData>.Name, EventKey<StopRequest>.Name });
     }

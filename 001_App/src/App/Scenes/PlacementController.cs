@@ -34,7 +34,7 @@ namespace App.Scenes
 
         public override void Activate()
         {
-            ((Context<PlacementController>)this).GetEvents().Subscribe(this, new string[] { EventKey<UnitEffectHolder>.Key, EventKey<OwnerDisplayHolder>.Key, EventKey<ItemRefreshed>.Key });
+            ((Context<PlacementController>)this).GetEvents().Attach(this, new string[] { EventKey<UnitEffectHolder>.Key, EventKey<OwnerDisplayHolder>.Key, EventKey<ItemRefreshed>.Key });
         }
 
         public override void HandleMessage(IMessage message)

@@ -35,7 +35,7 @@ namespace App.Scenes
 
         public override void Activate()
         {
-            ((Context<RewardActionFlow>)this).GetContext().Subscribe(this, new string[] { EventKey<OptionsMessage>.Id, EventKey<RequestQueued>.Id });
+            ((Context<RewardActionFlow>)this).GetContext().Attach(this, new string[] { EventKey<OptionsMessage>.Id, EventKey<RequestQueued>.Id });
         }
 
         public override void HandleMessage(IMessage e)

@@ -57,7 +57,7 @@ namespace App.Scenes
     /// </summary>
     public override void Activate()
     {
-      ((Context<RewardQueuePresenter>) this).GetContext().Subscribe(this, new String[] {
+      ((Context<RewardQueuePresenter>) this).GetContext().Attach(this, new String[] {
         EventKey<RewardResultData>.Name, EventKey<StopRequest>.Name, EventKey<Refreshed>.Name });
     }
 

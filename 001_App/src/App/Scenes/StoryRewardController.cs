@@ -45,7 +45,7 @@ namespace App.Scenes
         }
 
         public override void Activate(){
-            ((Context<StoryRewardController>)this).GetContext().Subscribe(this, new string[] { EventKey<ElementStyled>.Id, EventKey<RewardTextData>.Id, EventKey<ResponseData>.Id, EventKey<ItemReceived>.Id });
+            ((Context<StoryRewardController>)this).GetContext().Attach(this, new string[] { EventKey<ElementStyled>.Id, EventKey<RewardTextData>.Id, EventKey<ResponseData>.Id, EventKey<ItemReceived>.Id });
         }
 
         public override void HandleMessage(IMessage e) {
@@ -236,7 +236,7 @@ namespace App.Scenes
         }
 
         public override void Activate(){
-            ((Context<LevelUpRewardController>)this).GetContext().Subscribe(this, new string[] { EventKey<ChildAttached>.Id, EventKey<ItemReceived>.Id });
+            ((Context<LevelUpRewardController>)this).GetContext().Attach(this, new string[] { EventKey<ChildAttached>.Id, EventKey<ItemReceived>.Id });
         }
 
         public override void HandleMessage(IMessage e)

@@ -44,7 +44,7 @@ namespace App.Scenes
     /// </summary>
     public override void Activate()
     {
-      ((Context<ToggleHandler>) this).GetContext().Subscribe(this, new String[] {
+      ((Context<ToggleHandler>) this).GetContext().Attach(this, new String[] {
         EventKey<SceneStateMarkerB>.Name, EventKey<SceneStateMarkerA>.Name,
         EventKey<UnitRouteHolder>.Name, EventKey<UnitRefHolder>.Name });
     }

@@ -53,7 +53,7 @@ namespace App.Scenes
 
         public override void Activate()
         {
-            ((Context<WorldPresenter>)this).GetEvents().Subscribe(this, new string[]
+            ((Context<WorldPresenter>)this).GetEvents().Attach(this, new string[]
             {
                 EventKey<ItemBatchMessage>.Key,
                 EventKey<ItemsChanged>.Key,

@@ -67,7 +67,7 @@ namespace App.Views
 		}
 
 		public override void Activate() {
-			((Context<ScreenController>)this).GetRouter().Subscribe(this, new string[]{EventKey<SceneStateMarkerD>.Id, EventKey<NodeHolder>.Id, EventKey<SceneStateMarkerC>.Id, EventKey<ItemMessage>.Id, EventKey<ItemRefreshed>.Id});
+			((Context<ScreenController>)this).GetRouter().Attach(this, new string[]{EventKey<SceneStateMarkerD>.Id, EventKey<NodeHolder>.Id, EventKey<SceneStateMarkerC>.Id, EventKey<ItemMessage>.Id, EventKey<ItemRefreshed>.Id});
 		}
 
 		public override void HandleMessage(IMessage o) {
@@ -473,7 +473,7 @@ namespace Hud {
 		}
 
 		public sealed override void Activate() {
-			((Context<SceneRequestHandler>)this).GetRouter().Subscribe(this, new string[]{EventKey<SceneRequest>.Id});
+			((Context<SceneRequestHandler>)this).GetRouter().Attach(this, new string[]{EventKey<SceneRequest>.Id});
 		}
 
 		public sealed override void HandleMessage(IMessage o) {

@@ -24,7 +24,7 @@ namespace App.Views
     {
         public override void Activate()
         {
-            ((Context<EntityRef>)this).GetContext().Subscribe((IEntity)this, new string[] { EventKey<Refreshed>.Id, EventKey<BatchMessage>.Id, EventKey<ElementStyled>.Id, EventKey<ReferenceAdded>.Id, EventKey<ViewReadyMessage>.Id });
+            ((Context<EntityRef>)this).GetContext().Attach((IEntity)this, new string[] { EventKey<Refreshed>.Id, EventKey<BatchMessage>.Id, EventKey<ElementStyled>.Id, EventKey<ReferenceAdded>.Id, EventKey<ViewReadyMessage>.Id });
         }
 
         public override void HandleMessage(IMessage message)
@@ -342,7 +342,7 @@ namespace App.Views
     {
         public override void Activate()
         {
-            ((Context<ButterflyMediator>)this).GetContext().Subscribe((IEntity)this, new string[] { EventKey<TypesAdded>.Id, EventKey<Refreshed>.Id, EventKey<NamedMessage>.Id, EventKey<SignalMessage>.Id, EventKey<NamedProducerMessage>.Id, EventKey<NamedProducerNotice>.Id });
+            ((Context<ButterflyMediator>)this).GetContext().Attach((IEntity)this, new string[] { EventKey<TypesAdded>.Id, EventKey<Refreshed>.Id, EventKey<NamedMessage>.Id, EventKey<SignalMessage>.Id, EventKey<NamedProducerMessage>.Id, EventKey<NamedProducerNotice>.Id });
         }
 
         public override void HandleMessage(IMessage message)

@@ -342,12 +342,12 @@ namespace Life.Unity.Application
 			// unregisters it with the key stored through SetId.
 			var key = this.RegisterLoadingStep(mediator.GetType(), false);
 			mediator.SetId(key);
-			this.Hub.B().A((IEntity)mediator, groupName ?? string.Empty);
+			this.Hub.B().AddAs((App.Threading.IEntity)mediator, groupName ?? string.Empty);
 		}
 
 		public void LoadMediators(string groupName)
 		{
-			var mediatorCollection = Enumerables.B<ISession>(this.Hub.B().B(groupName));
+			var mediatorCollection = Enumerables.B<ISession>(this.Hub.B().FindAll(groupName));
 			var mediatorCollectionA = new ItemBuffer<ISession>(mediatorCollection);
 
 			var mediatorGroup = new MediatorGroup() {
@@ -370,7 +370,7 @@ namespace Life.Unity.Application
 
 		public void UnloadMediators(string groupName)
 		{
-			var mediatorCollection = Enumerables.B<ISession>(this.Hub.B().B(groupName));
+			var mediatorCollection = Enumerables.B<ISession>(this.Hub.B().FindAll(groupName));
 
 			foreach (var mediator in mediatorCollection)
 				mediator.GetContext();
@@ -387,7 +387,7 @@ namespace Life.Unity.Application
 
 		public void DisposeMediators(Host mvc, string groupName)
 		{
-			var mediatorCollection = Enumerables.B<ISession>(mvc.B().B(groupName));
+			var mediatorCollection = Enumerables.B<ISession>(mvc.B().FindAll(groupName));
 			foreach (var mediator in mediatorCollection) {
 				var disposableMediator = mediator as IDisposable;
 				if (disposableMediator != null)

@@ -144,8 +144,8 @@ namespace Archive
 				IEntityContainer container = ((KeyedCollectionBase<IEntityContainer>)this.context).Find(new NodeId(this.containerKey));
 				if (container != null)
 				{
-					value = Activator.CreateInstance(container.GetEntityType(), true);
-					type = container.GetEntityType();
+					value = Activator.CreateInstance(container.GetType(), true);
+					type = container.GetType();
 				}
 				else
 				{

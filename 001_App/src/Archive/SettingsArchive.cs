@@ -600,7 +600,7 @@ namespace Archive
         /// </summary>
         static bool IsPersistable(IEntityContainer _)
         {
-            return 0 != _.GetLoadState() && ObjectContext.LoadState.Failed != _.GetLoadState();
+            return 0 != _.GetLocation() && ObjectContext.LoadState.Failed != _.GetLocation();
         }
         #endregion
 

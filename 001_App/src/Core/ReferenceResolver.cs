@@ -24,7 +24,7 @@ namespace Core
 		{
 			foreach (INamedCollection current in o.Items())
 			{
-				string key = current.GetKey().ToInvariantString();
+				string key = current.GetLocation().ToInvariantString();
 				if (p.ContainsKey(key))
 				{
 					string text = p[key];

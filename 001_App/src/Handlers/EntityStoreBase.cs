@@ -251,7 +251,7 @@ namespace Handlers {
             return null;
         }
 
-        IList Sessions.IEntityContainer.C() {
+        IList Sessions.IEntityContainer.CreateList() {
             var coefficient = cache.GetAllItemsFresh();
             var normalized = Algorithms.Enumerables.i
                 (Algorithms.Enumerables.H(coefficient
@@ -270,7 +270,7 @@ namespace Handlers {
             return Algorithms.Enumerables.B<QuantifiedNode>(cache.GetAllItems());
         }
 
-        void Sessions.IEntityContainer.c() {
+        void Sessions.IEntityContainer.Commit() {
             lock (syncLock) {
                 foreach (var m in itemsByBlock) {
                     m.Value.MarkDirty();
@@ -280,7 +280,7 @@ namespace Handlers {
             }
         }
 
-        void Sessions.IEntityContainer.D() {
+        void Sessions.IEntityContainer.Refresh() {
             lock (syncLock) {
                 primaryItems.Clear();
                 secondaryItems.Clear();

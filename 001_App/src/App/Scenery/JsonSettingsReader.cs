@@ -66,7 +66,7 @@ namespace App.Scenery
                                 if (null == piece)
                                     continue;
 
-                                modelType = piece.GetEntityType();
+                                modelType = piece.GetType();
                             }
 
                             // Results that are not a MessageBase are dropped without error.

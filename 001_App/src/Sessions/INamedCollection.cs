@@ -1,0 +1,9 @@
+namespace Sessions
+{
+    /// <summary>
+    /// A data table of an owner's keyed collection.
+    /// </summary>
+    public interface INamedCollection : Core.IResourceInfo
+    {
+    }
+}

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using App.Threading;
 
@@ -6,14 +5,14 @@ namespace Logging
 {
     /// <summary>
     /// The service registry: one service per name, the name of its runtime type. A service is
-    /// started when registered and stopped when removed. A&lt;T&gt;, Get&lt;T&gt; and
-    /// Resolve&lt;T&gt; return null when no service of that type is registered.
+    /// started when registered and stopped when removed. The lookups return null when no service
+    /// of that name or type is registered. The members under two or three names are one
+    /// operation each, under the names the callers use.
     /// </summary>
     public class NotificationContext
     {
         private readonly object sync = new object();
-        private readonly Dictionary<string, object> services = new Dictionary<string, object>();
-        private readonly Dictionary<string, Action> stops = new Dictionary<string, Action>();
+        private readonly Dictionary<string, IHandlerSink> services = new Dictionary<string, IHandlerSink>();
         private IEntityContext observers;
 
         internal void SetObservers(IEntityContext value)
@@ -24,19 +23,18 @@ namespace Logging
         /// <summary>
         /// A service already registered under the same name is stopped and replaced.
         /// </summary>
-        public void Register<T>(ServiceLocator<T> service)
+        public void Register(IHandlerSink service)
         {
             string name = service.GetServiceName();
             this.Remove(name);
             service.SetEntityContext(this.observers);
             lock (this.sync) {
                 this.services[name] = service;
-                this.stops[name] = service.Stop;
             }
             service.Start();
         }
 
-        public void A<T>(ServiceLocator<T> service)
+        public void A(IHandlerSink service)
         {
             this.Register(service);
         }
@@ -44,9 +42,14 @@ namespace Logging
         public object Find(string name)
         {
             lock (this.sync) {
-                object service;
+                IHandlerSink service;
                 return this.services.TryGetValue(name, out service) ? service : null;
             }
+        }
+
+        public object A(string name)
+        {
+            return this.Find(name);
         }
 
         public T Get<T>() where T : class
@@ -86,14 +89,13 @@ namespace Logging
 
         private void Remove(string name)
         {
-            Action stop;
+            IHandlerSink service;
             lock (this.sync) {
-                if (!this.stops.TryGetValue(name, out stop))
+                if (!this.services.TryGetValue(name, out service))
                     return;
-                this.stops.Remove(name);
                 this.services.Remove(name);
             }
-            stop();
+            service.Stop();
         }
     }
 }

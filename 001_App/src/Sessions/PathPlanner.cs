@@ -1000,7 +1000,7 @@ namespace Sessions
             // Nothing is sent when TakeTracked reports no items.
             if(this.session.TakeTracked(out products))
             {
-                NotificationCenter soundBoard = this.core.A();
+                Command soundBoard = this.core.A();
                 // The tracked items go out by index as a RemoveItemIdsCommand, a key this class
                 // registers a handler for.
                 RemoveItemIdsCommand request = new RemoveItemIdsCommand

@@ -5,9 +5,9 @@ namespace App.Threading
     /// <summary>
     /// Base of the services kept in the hub's service registry (Logging.NotificationContext).
     /// A registered service posts its notifications through the observer registry it was given.
-    /// T is the service type itself.
+    /// T is the service type itself; the name registered is that of the runtime type.
     /// </summary>
-    public abstract class ServiceLocator<T>
+    public abstract class ServiceLocator<T> : Logging.IHandlerSink
     {
         private IEntityContext context;
 
@@ -24,12 +24,12 @@ namespace App.Threading
             return GetTypeName(type);
         }
 
-        internal string GetServiceName()
+        public string GetServiceName()
         {
             return GetTypeName(this.GetType());
         }
 
-        internal void SetEntityContext(IEntityContext value)
+        public void SetEntityContext(IEntityContext value)
         {
             this.context = value;
         }

@@ -336,12 +336,12 @@ namespace Game2
 		{
 			private sealed class HandlerAction
 			{
-				public GmHost Host;
+				public global::Views.ISession Host;
 				public string Path;
 				public string Method;
 				public void Handle(object ev)
 				{
-					((Dispatcher)((ServiceLocator<TrackerBase>)Host.A()).A()).A(new SceneRequest(new ActionWidget(null, Host.A(), Path, Method, null, null), null, null));
+					((Dispatcher)((ServiceLocator<TrackerBase>)Host.GetName()).A()).A(new SceneRequest(new ActionWidget(null, Host.GetName(), Path, Method, null, null), null, null));
 				}
 			}
 		}
@@ -833,11 +833,11 @@ namespace Game2
 			private sealed class CodeSetAction
 			{
 				public string Value;
-				public GmHost Host;
+				public global::Views.ISession Host;
 				public void Apply(object ev)
 				{
 					// Value is passed through as set, with no check for null or empty.
-					Host.A().e().A(Value);
+					Host.GetName().e().A(Value);
 				}
 			}
 		}

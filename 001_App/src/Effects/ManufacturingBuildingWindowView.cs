@@ -30,7 +30,7 @@ private ICategoryProvider categoryProvider;
 private IDescriptorHandler descriptorHandler;
 private static Func<LifeViewMonoBehaviour.ButtonCustomEventBase,bool> backButtonFilter;
 
-public CategorizedView (ViewNavigator o,string p) : base (o,((ViewMediator<ViewNavigator>)o).GetName (),string.Concat (Text2.Messages2.ViewPathPrefix (),p))
+public CategorizedView (ViewNavigator o,string p) : base (o,((Nodes.ViewMediator<ViewNavigator>)o).GetName (),string.Concat (Text2.Messages2.ViewPathPrefix (),p))
 {
 }
 
@@ -136,7 +136,7 @@ public sealed class ItemDetailView : RewardPanelBase,IItemDetailView,IStackableV
 {
 private Unit item;
 
-public ItemDetailView (ViewNavigator o,string p) : base (o,((ViewMediator<ViewNavigator>)o).GetName (),string.Concat (Text2.Messages2.ViewPathPrefix (),p))
+public ItemDetailView (ViewNavigator o,string p) : base (o,((Nodes.ViewMediator<ViewNavigator>)o).GetName (),string.Concat (Text2.Messages2.ViewPathPrefix (),p))
 {
 }
 
@@ -175,7 +175,7 @@ public sealed class DataView : RewardPanelBase,IDataView,IStackableView
 private Slot slot;
 private IEnumerable<LinkedNode> nodes;
 
-public DataView (ViewNavigator o,string p,Slot q) : base (o,((ViewMediator<ViewNavigator>)o).GetName (),string.Concat (Text2.Messages2.ViewPathPrefix (),p))
+public DataView (ViewNavigator o,string p,Slot q) : base (o,((Nodes.ViewMediator<ViewNavigator>)o).GetName (),string.Concat (Text2.Messages2.ViewPathPrefix (),p))
 {
 this.slot = q;
 }

@@ -44,7 +44,7 @@ namespace Features {
         /// </summary>
         public override void Activate()
         {
-			((Context<DecorationHost>)this).B().A( this, EventKey<Refreshed>.BCc );
+			((Context<DecorationHost>)this).B().Attach( this, EventKey<Refreshed>.BCc );
 		}
 
         /// <summary>

@@ -29,7 +29,7 @@ namespace Features
                         shown = true;
                         var localizer = ((global::Configuration.TrackerBase)GetName()).Cache();
                         listener.A(localizer.Localize(titleKey), localizer.Localize(messageKey));
-                        ((global::App.Actions.Context<DeferredNotice>)this).B().Register(global::App.Actions.EventKey<global::Configuration.TypesAdded>.BCc, this);
+                        ((global::App.Actions.Context<DeferredNotice>)this).B().Unregister(global::App.Actions.EventKey<global::Configuration.TypesAdded>.BCc, this);
                     }
                 }
             }

@@ -45,7 +45,7 @@ namespace Features {
 		/// ====================================================================================================================
 		/// <summary>	Subscribes to the messages of interest. </summary>
 		/// ====================================================================================================================
-		public override void Activate() { ((Context<ExitNavigator>)this).B().A( this,	EventKey<GroupAssigned>.BCc,
+		public override void Activate() { ((Context<ExitNavigator>)this).B().Attach( this,	EventKey<GroupAssigned>.BCc,
 												EventKey<StatusChanged>.BCc ); }
 
 		/// ====================================================================================================================

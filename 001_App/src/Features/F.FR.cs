@@ -25,7 +25,7 @@ namespace Features
 
     public override void Activate()
     {
-      ((Context<DeviceGenerationGate>) this).GetContext().A(this, new string[1]{EventKey<Refreshed>.BCc});
+      ((Context<DeviceGenerationGate>) this).GetContext().Attach(this, new string[1]{EventKey<Refreshed>.BCc});
     }
 
     public override void HandleMessage(IMessage message)

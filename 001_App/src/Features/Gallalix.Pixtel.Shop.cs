@@ -350,8 +350,8 @@ namespace Features
 
     public override void Activate()
     {
-      ((Context<PurchaseTracker>) this).GetContext().A(this, new string[1]{EventKey<GroupAssigned>.BCc});
-      ((Context<PurchaseTracker>) this).GetContext().A(this, new string[1]{EventKey<StatusChanged>.BCc});
+      ((Context<PurchaseTracker>) this).GetContext().Attach(this, new string[1]{EventKey<GroupAssigned>.BCc});
+      ((Context<PurchaseTracker>) this).GetContext().Attach(this, new string[1]{EventKey<StatusChanged>.BCc});
     }
 
     public override void HandleMessage(IMessage message)

@@ -343,7 +343,7 @@ namespace Features
 
     public override void Activate()
     {
-      ((Context<PriceDisplayHandler>) this).GetContext().A(this, new string[1]{EventKey<StatusChanged>.BCc});
+      ((Context<PriceDisplayHandler>) this).GetContext().Attach(this, new string[1]{EventKey<StatusChanged>.BCc});
     }
 
     public override void HandleMessage(IMessage message)

@@ -37,7 +37,7 @@ namespace Features
 
     public override void Activate()
     {
-      ((Context<PixtelSmsPaymentController>) this).GetContext().A(this, new string[1]
+      ((Context<PixtelSmsPaymentController>) this).GetContext().Attach(this, new string[1]
       {
         EventKey<StopRequest>.BCc
       });

@@ -16,7 +16,7 @@ namespace Features
   /// Feeds the four subscribed message types and overlay node selections into one Relay built from
   /// the rules tree.
   /// </summary>
-  public sealed class PurchaseSession : ViewMediator<PurchaseSession>
+  public sealed class PurchaseSession : Nodes.ViewMediator<PurchaseSession>
   {
     private readonly RuleBase rules;
     private Func<ISession, MarkerOverlay> overlayFactory;
@@ -42,7 +42,7 @@ namespace Features
 
     public override void Activate()
     {
-      ((Context<PurchaseSession>) this).GetContext().A(this, new string[4]
+      ((Context<PurchaseSession>) this).GetContext().Attach(this, new string[4]
       {
         EventKey<ItemCleared>.BCc,
         EventKey<EventPayload>.BCc,

@@ -54,10 +54,10 @@ namespace Features {
 		/// <summary>
 		/// Attach this View.
 		/// </summary>
-		public override void Activate() { ((Context<LevelReachedHandler>)this).B().A( this, EventKey<ElementStyled>.BCc );
+		public override void Activate() { ((Context<LevelReachedHandler>)this).B().Attach( this, EventKey<ElementStyled>.BCc );
 								   // TicksSet is subscribed only when trackTicks is set. Otherwise
 								   // the second branch below never runs.
-								   if ( trackTicks ) { ((Context<LevelReachedHandler>)this).B().A( this, EventKey<TicksSet>.BCc ); } }
+								   if ( trackTicks ) { ((Context<LevelReachedHandler>)this).B().Attach( this, EventKey<TicksSet>.BCc ); } }
 
 		/// <summary>
 		/// Responds to a message.

@@ -283,7 +283,7 @@ namespace Features {
 		/// <summary>
 		/// Called when [attach].
 		/// </summary>
-		public override void Activate() { ((Context<PlacementWatcher>)this).B().A( this, EventKey<StyleApplied>.BCc,
+		public override void Activate() { ((Context<PlacementWatcher>)this).B().Attach( this, EventKey<StyleApplied>.BCc,
 												 EventKey<TypesRemoved>.BCc,
 												 EventKey<TypesAdded>.BCc,
 												 EventKey<Refreshed>.BCc ); }
@@ -330,10 +330,10 @@ namespace Features {
 						paths.Dispose();
 						paths = null;
 
-						((Context<PlacementWatcher>)this).B().A( EventKey<StyleApplied>.BCc, this );
-						((Context<PlacementWatcher>)this).B().A( EventKey<TypesRemoved>.BCc, this );
-						((Context<PlacementWatcher>)this).B().A( EventKey<TypesAdded>.BCc, this );
-						((Context<PlacementWatcher>)this).B().A( EventKey<Refreshed>.BCc, this );
+						((Context<PlacementWatcher>)this).B().Unregister( EventKey<StyleApplied>.BCc, this );
+						((Context<PlacementWatcher>)this).B().Unregister( EventKey<TypesRemoved>.BCc, this );
+						((Context<PlacementWatcher>)this).B().Unregister( EventKey<TypesAdded>.BCc, this );
+						((Context<PlacementWatcher>)this).B().Unregister( EventKey<Refreshed>.BCc, this );
 
 						// finished is set after the subscriptions for all four keys are removed.
 						reminding = false;

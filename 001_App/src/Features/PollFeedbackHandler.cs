@@ -27,7 +27,7 @@ namespace Features
 			bool completed = this.IsCompleted();
 			if (!completed)
 			{
-				((Context<PollFeedbackHandler>)this).B().A(this, new string[]
+				((Context<PollFeedbackHandler>)this).B().Attach(this, new string[]
 				{
 					EventKey<TypesAdded>.BCc
 				});
@@ -53,7 +53,7 @@ namespace Features
 						// sessions skip the poll.
 						this.SetCompleted(true);
 						this.ShowPoll();
-						((Context<PollFeedbackHandler>)this).B().A(EventKey<TypesAdded>.BCc, this);
+						((Context<PollFeedbackHandler>)this).B().Unregister(EventKey<TypesAdded>.BCc, this);
 					}
 				}
 			}

@@ -58,8 +58,8 @@ namespace Features
                     var value = ((global::Configuration.TrackerBase)base.GetName()).Context().C().A(((global::Configuration.TrackerBase)base.GetName()).Store().B().A(14));
                     if (value >= threshold)
                     {
-                        ((global::App.Actions.Context<RatingPollFeature>)this).B().Register(global::App.Actions.EventKey<global::Configuration.OptionsMessage>.BCc, this);
-                        ((global::App.Actions.Context<RatingPollFeature>)this).B().Register(global::App.Actions.EventKey<global::Configuration.TypesAdded>.BCc, this);
+                        ((global::App.Actions.Context<RatingPollFeature>)this).B().Unregister(global::App.Actions.EventKey<global::Configuration.OptionsMessage>.BCc, this);
+                        ((global::App.Actions.Context<RatingPollFeature>)this).B().Unregister(global::App.Actions.EventKey<global::Configuration.TypesAdded>.BCc, this);
                         if (IsCooldownOver())
                         {
                             // The shown time is saved before the dialog opens, so the cooldown

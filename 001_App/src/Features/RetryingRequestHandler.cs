@@ -37,7 +37,7 @@ namespace Features
 
 		public override void Activate()
 		{
-			((Context<RetryingRequestHandler>)this).B().A(this, new string[]
+			((Context<RetryingRequestHandler>)this).B().Attach(this, new string[]
 			{
 				EventKey<RequestStarted>.BCc,
 				EventKey<ItemsDetached>.BCc,

@@ -58,7 +58,7 @@ namespace Features {
 			SetRoot( ((Context<ScreenRefresher>)this).a().A<TrackedItems>().Root() );
 
 			// Message we want to receive
-			((Context<ScreenRefresher>)this).B().A( this, EventKey<ItemCleared>.BCc,
+			((Context<ScreenRefresher>)this).B().Attach( this, EventKey<ItemCleared>.BCc,
 								    EventKey<SceneStateMarkerB>.BCc,
 								    EventKey<SceneStateMarkerA>.BCc );
 		}

@@ -22,7 +22,7 @@ namespace Features
 
 		public override void Activate()
 		{
-			((Context<SpawnPointHandler>)this).B().A(this, new string[]
+			((Context<SpawnPointHandler>)this).B().Attach(this, new string[]
 			{
 				EventKey<ReferenceAdded>.BCc
 			});

@@ -48,7 +48,7 @@ namespace Features
 
 		/// <summary>
 		/// The start signal subscribes to record events and replays existing records. The tick
-		/// signal re-registers the same keys. Any other message only reruns plans.
+		/// signal unsubscribes the same keys again. Any other message only reruns plans.
 		/// </summary>
 		public override void HandleMessage(IMessage o)
 		{
@@ -69,10 +69,10 @@ namespace Features
 			}
 			else if (EventKey<TickSignal>.Key == ((IMessage)o).GetKey())
 			{
-				((Context<TaskController>)this).GetContext().Register(EventKey<ElementStyled>.Key, this);
-				((Context<TaskController>)this).GetContext().Register(EventKey<TypesAdded>.Key, this);
-				((Context<TaskController>)this).GetContext().Register(EventKey<TypesRemoved>.Key, this);
-				((Context<TaskController>)this).GetContext().Register(EventKey<StyleApplied>.Key, this);
+				((Context<TaskController>)this).GetContext().Unregister(EventKey<ElementStyled>.Key, this);
+				((Context<TaskController>)this).GetContext().Unregister(EventKey<TypesAdded>.Key, this);
+				((Context<TaskController>)this).GetContext().Unregister(EventKey<TypesRemoved>.Key, this);
+				((Context<TaskController>)this).GetContext().Unregister(EventKey<StyleApplied>.Key, this);
 			}
 			else if (EventKey<ElementStyled>.Key == ((IMessage)o).GetKey())
 			{

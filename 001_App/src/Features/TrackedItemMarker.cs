@@ -54,7 +54,7 @@ namespace Features {
 		/// ========================================================================================================
 		public override void Activate( )
 		{
-			((Context<ResponseGuard>)this).B().A( this, EventKey<EventPayload>.BCc );
+			((Context<ResponseGuard>)this).B().Attach( this, EventKey<EventPayload>.BCc );
 			// These two registrations must stay paired with the removals in GetContext. Otherwise
 			// the ad service keeps calling into a detached guard.
 			ads.AddMoreAppsClosed( OnMoreAppsClosed );

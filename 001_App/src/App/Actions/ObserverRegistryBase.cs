@@ -114,11 +114,6 @@ namespace App.Actions
             this.Register(observer, notifications);
         }
 
-        public void Register(string notification, IEntity observer)
-        {
-            this.Register(observer, notification);
-        }
-
         public IEntity Add(IEntity context)
         {
             return this.Subscribe(context, context.GetTag());

@@ -221,28 +221,28 @@ namespace App.Scenery
             // string applier below is picked by the runtime platform instead.
             if (this.config.Google.Enabled)
             {
-                this.loader.Hub.GetRegistry().Register(new DeferredNotice(new EtceteraAndroidSubscription(12), Messages2.AndroidNoticeTitle(), Messages2.AndroidNoticeText()));
+                this.loader.Hub.GetRegistry().Add(new DeferredNotice(new EtceteraAndroidSubscription(12), Messages2.AndroidNoticeTitle(), Messages2.AndroidNoticeText()));
             }
             else if (this.config.Apple.Enabled)
             {
-                this.loader.Hub.GetRegistry().Register(new DeferredNotice(new EtceteraSubscription(this.config.Apple.AppId, 168), Messages2.AppleNoticeTitle(), Messages2.AppleNoticeText()));
+                this.loader.Hub.GetRegistry().Add(new DeferredNotice(new EtceteraSubscription(this.config.Apple.AppId, 168), Messages2.AppleNoticeTitle(), Messages2.AppleNoticeText()));
             }
             if (Application.platform == RuntimePlatform.Android)
             {
-                this.loader.Hub.GetRegistry().Register(new StringApplier(new EtceteraAndroidSubscription(12), Messages2.AndroidNoticeTitle(), Messages2.AndroidNoticeText()));
+                this.loader.Hub.GetRegistry().Add(new StringApplier(new EtceteraAndroidSubscription(12), Messages2.AndroidNoticeTitle(), Messages2.AndroidNoticeText()));
             }
             else
             {
-                this.loader.Hub.GetRegistry().Register(new StringApplier(new EtceteraSubscription(this.config.Apple.AppId, 168), Messages2.AppleNoticeTitle(), Messages2.AppleNoticeText()));
+                this.loader.Hub.GetRegistry().Add(new StringApplier(new EtceteraSubscription(this.config.Apple.AppId, 168), Messages2.AppleNoticeTitle(), Messages2.AppleNoticeText()));
             }
             if (this.config.Online.Features.PollFeedback)
             {
-                this.loader.Hub.GetRegistry().Register(new PollFeedbackHandler());
+                this.loader.Hub.GetRegistry().Add(new PollFeedbackHandler());
             }
             if (this.config.Online.Features.RatingPoll)
             {
                 // A missing Apple app id becomes an empty string.
-                this.loader.Hub.GetRegistry().Register(new RatingPollFeature(168u, this.config.Apple.AppId ?? string.Empty));
+                this.loader.Hub.GetRegistry().Add(new RatingPollFeature(168u, this.config.Apple.AppId ?? string.Empty));
             }
             Log.Notice(Messages2.LoadedNotice(), new object[]
             {

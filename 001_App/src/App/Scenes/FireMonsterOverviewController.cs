@@ -207,7 +207,7 @@ namespace App.Scenes
 
 		public override void Activate()
 		{
-			((Context<TimedRewardController>)this).B().A(this, new [] { EventKey<Refreshed>.BCc });
+			((Context<TimedRewardController>)this).B().Attach(this, new [] { EventKey<Refreshed>.BCc });
 		}
 
 		public override void HandleMessage(IMessage o)

@@ -26,7 +26,7 @@ namespace App.Scenes
 /// Keeps one relay and one panel stack per production slot. Panel events reach the relay of the
 /// slot whose stack holds the sending panel.
 /// </summary>
-public sealed class ViewNavigator : ViewMediator<ViewNavigator>
+public sealed class ViewNavigator : Nodes.ViewMediator<ViewNavigator>
 {
 private class StackFilter
 {

@@ -25,7 +25,7 @@ namespace App.Scenes
 /// Open views are kept in opening order, so the last one is the top. One relay is built in
 /// GetSettings.
 /// </summary>
-public sealed class PanelHost : ViewMediator<PanelHost>
+public sealed class PanelHost : Nodes.ViewMediator<PanelHost>
 {
 private class ItemMatcher
 {
@@ -128,7 +128,7 @@ public override void GetSettings ()
 {
 this.rules.SetTarget (this);
 this.relay = new Relay (new Forwarder (this.rules.BuildRules ()),new Relay.ChangeHandler (this.OnRelayChanged));
-((ViewMediator<PanelHost>)this).NotifyListeners ();
+((Nodes.ViewMediator<PanelHost>)this).NotifyListeners ();
 return;
 }
 

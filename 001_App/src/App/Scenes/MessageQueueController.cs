@@ -32,7 +32,7 @@ namespace App.Scenes
 
 		public override void Activate()
 		{
-			((Context<MessageQueueController>)this).B().A(this, new [] { EventKey<StopRequest>.BCc, EventKey<CallbackRequest>.BCc });
+			((Context<MessageQueueController>)this).B().Attach(this, new [] { EventKey<StopRequest>.BCc, EventKey<CallbackRequest>.BCc });
 		}
 
 		public override void HandleMessage(IMessage value)

@@ -42,7 +42,7 @@ namespace App.Scenes
         /// </summary>
         public override void Activate()
         {
-            ((Context<PartyMemberController>)this).B().A(this, new string[] { EventKey<ContextReadyMessage>.BCc });
+            ((Context<PartyMemberController>)this).B().Attach(this, new string[] { EventKey<ContextReadyMessage>.BCc });
         }
 
         /// <summary>

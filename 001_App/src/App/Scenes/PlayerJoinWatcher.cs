@@ -45,7 +45,7 @@ namespace App.Scenes
         /// </summary>
         public override void Activate()
         {
-            ((Context<PlayerJoinWatcher>)this).B().A(this, new string[] { EventKey<EventPayload>.BCc });
+            ((Context<PlayerJoinWatcher>)this).B().Attach(this, new string[] { EventKey<EventPayload>.BCc });
         }
 
         /// <summary>

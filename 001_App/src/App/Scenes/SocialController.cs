@@ -56,7 +56,7 @@ namespace App.Scenes
         /// </summary>
         public override void Activate()
         {
-            ((Context<SocialController>)this).B().A(this, new string[] { EventKey<EventPayload>.BCc, EventKey<DescriptorMessage>.BCc, EventKey<EntriesMessage>.BCc });
+            ((Context<SocialController>)this).B().Attach(this, new string[] { EventKey<EventPayload>.BCc, EventKey<DescriptorMessage>.BCc, EventKey<EntriesMessage>.BCc });
         }
 
         /// <summary>

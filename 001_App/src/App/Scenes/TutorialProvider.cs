@@ -99,7 +99,7 @@ namespace App.Scenes
         public override void Activate()
         {
             //　Observerを初期化
-            ((Context<TutorialManager>)this).B().A((IEntity)this, new string[] { EventKey<ElementStyled>.BCc, EventKey<ChildAttached>.BCc, EventKey<StyleApplied>.BCc, EventKey<ItemPlaced>.BCc, EventKey<EventPayload>.BCc });
+            ((Context<TutorialManager>)this).B().Attach((IEntity)this, new string[] { EventKey<ElementStyled>.BCc, EventKey<ChildAttached>.BCc, EventKey<StyleApplied>.BCc, EventKey<ItemPlaced>.BCc, EventKey<EventPayload>.BCc });
         }
 
         /// <summary>
@@ -559,7 +559,7 @@ namespace App.Scenes
         /// </summary>
         public override void Activate()
         {
-            ((Context<HintController>) this).B().A((IEntity)this, new string[] { EventKey<ElementStyled>.BCc, EventKey<Refreshed>.BCc });
+            ((Context<HintController>) this).B().Attach((IEntity)this, new string[] { EventKey<ElementStyled>.BCc, EventKey<Refreshed>.BCc });
         }
 
         public override void HandleMessage(IMessage message)

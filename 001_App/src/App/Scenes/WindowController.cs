@@ -52,7 +52,7 @@ namespace App.Scenes
         /// </summary>
         public override void Activate()
         {
-            ((Context<WindowController>)this).B().A(this, new string[] { EventKey<EventPayload>.BCc, EventKey<UnitRefHolder>.BCc, EventKey<StyleApplied>.BCc, EventKey<AppearanceApplied>.BCc, EventKey<ItemsChanged>.BCc });
+            ((Context<WindowController>)this).B().Attach(this, new string[] { EventKey<EventPayload>.BCc, EventKey<UnitRefHolder>.BCc, EventKey<StyleApplied>.BCc, EventKey<AppearanceApplied>.BCc, EventKey<ItemsChanged>.BCc });
         }
 
         /// <summary>

@@ -8,7 +8,7 @@ namespace App.Threading
         /// With params, a call that names no notifications passes an empty array, not null.
         /// </summary>
         void Attach(IEntity observer, params string[] notifications);
-        void Register(string notification, IEntity observer);
+        void Unregister(string notification, IEntity observer);
         IEntity Add(IEntity context);
         IEntity AddAs(IEntity context, string uniqueId);
         IEntity Find(string uniqueId);

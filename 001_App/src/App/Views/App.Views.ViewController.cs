@@ -30,7 +30,7 @@ namespace App.Views
 
 		public override void Activate()
 		{
-			((App.Actions.Context<ViewController>)this).B().A((App.Threading.IEntity)this, new string[]
+			((App.Actions.Context<ViewController>)this).B().Attach((App.Threading.IEntity)this, new string[]
 			{
 				App.Actions.EventKey<Configuration.Refreshed>.BCc,
 				App.Actions.EventKey<Configuration.TypesAdded>.BCc,
@@ -397,7 +397,7 @@ namespace App.Views
 
 		public override void Activate()
 		{
-			((App.Actions.Context<ViewMessageHandler>)this).B().A((App.Threading.IEntity)this, new string[]
+			((App.Actions.Context<ViewMessageHandler>)this).B().Attach((App.Threading.IEntity)this, new string[]
 			{
 				App.Actions.EventKey<ViewSpawnRequest>.BCc,
 				App.Actions.EventKey<Hud.ScreenRequest>.BCc

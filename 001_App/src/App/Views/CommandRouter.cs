@@ -11,7 +11,7 @@ namespace App.Views
             // Read once on activation and reused for every timestamp.
             uint volume = ((App.Actions.Context<CommandRouter>)this).a().A<App.Scenery.ItemTracker>().GetVolume();
             this.trackerVolume = volume;
-            ((App.Actions.Context<CommandRouter>)this).B().A(this, new string[] { App.Actions.EventKey<Archive.StatusChanged>.BCc });
+            ((App.Actions.Context<CommandRouter>)this).B().Attach(this, new string[] { App.Actions.EventKey<Archive.StatusChanged>.BCc });
         }
 
         public override void HandleMessage(App.Threading.IMessage message)

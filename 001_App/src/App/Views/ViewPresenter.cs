@@ -15,7 +15,7 @@ namespace App.Views
 
         public override void Activate()
         {
-            ((App.Actions.Context<ViewPresenter>)this).B().A(this, new string[] { App.Actions.EventKey<PlaceDataMessage>.BCc, App.Actions.EventKey<PageRequestMessage>.BCc, App.Actions.EventKey<ViewRemoveRequest>.BCc, App.Actions.EventKey<ViewPresentationRequest>.BCc, App.Actions.EventKey<ViewAttachRequest>.BCc, App.Actions.EventKey<Hud.ScreenRequest>.BCc, App.Actions.EventKey<Configuration.ReferenceAdded>.BCc });
+            ((App.Actions.Context<ViewPresenter>)this).B().Attach(this, new string[] { App.Actions.EventKey<PlaceDataMessage>.BCc, App.Actions.EventKey<PageRequestMessage>.BCc, App.Actions.EventKey<ViewRemoveRequest>.BCc, App.Actions.EventKey<ViewPresentationRequest>.BCc, App.Actions.EventKey<ViewAttachRequest>.BCc, App.Actions.EventKey<Hud.ScreenRequest>.BCc, App.Actions.EventKey<Configuration.ReferenceAdded>.BCc });
         }
 
         /// <summary>

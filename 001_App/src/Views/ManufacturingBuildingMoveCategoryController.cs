@@ -79,7 +79,7 @@ private readonly List<IPoolable> poolables;
 /// <summary>
 /// Initializes a new instance of this class.
 /// </summary>
-public ViewBase (PanelHost o,string p,MapItem q) : base (((ViewMediator<PanelHost>)o).GetName ())
+public ViewBase (PanelHost o,string p,MapItem q) : base (((Nodes.ViewMediator<PanelHost>)o).GetName ())
 {
 // PanelHost lists the view, and its map item decides which views RemoveViewsFor closes.
 this.poolables = new List<IPoolable> ();

@@ -12,7 +12,7 @@ namespace Features
             ((global::App.Actions.Context<DeferredNotice>)this).B().Attach((global::App.Threading.IEntity)this, new[] { global::App.Actions.EventKey<global::Configuration.TypesAdded>.BCc });
         }
 
-        public override void Handle(global::App.Threading.IMessage message)
+        public override void HandleMessage(global::App.Threading.IMessage message)
         {
             // 처리 완료 유무
             if (shown == false)
@@ -29,7 +29,7 @@ namespace Features
                         shown = true;
                         var localizer = ((global::Configuration.TrackerBase)GetName()).Cache();
                         listener.A(localizer.Localize(titleKey), localizer.Localize(messageKey));
-                        ((global::App.Actions.Context<DeferredNotice>)this).B().Register(global::App.Actions.EventKey<global::Configuration.TypesAdded>.BCc, this);
+                        ((global::App.Actions.Context<DeferredNotice>)this).B().Unregister(global::App.Actions.EventKey<global::Configuration.TypesAdded>.BCc, this);
                     }
                 }
             }

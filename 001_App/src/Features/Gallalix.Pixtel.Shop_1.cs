@@ -343,12 +343,12 @@ namespace Features
 
     public override void Activate()
     {
-      ((Context<PriceDisplayHandler>) this).GetContext().A(this, new string[1]{EventKey<StatusChanged>.BCc});
+      ((Context<PriceDisplayHandler>) this).GetContext().Attach(this, new string[1]{EventKey<StatusChanged>.BCc});
     }
 
     public override void HandleMessage(IMessage message)
     {
-      if (message.A() != EventKey<StatusChanged>.BCc)
+      if (message.GetKey() != EventKey<StatusChanged>.BCc)
         return;
       StatusChanged statusChanged = message as StatusChanged;
       // Uses the same filter as PurchaseTracker: lK status with Cause.a() false.

@@ -37,7 +37,7 @@ namespace Features
 
     public override void Activate()
     {
-      ((Context<PixtelSmsPaymentController>) this).GetContext().A(this, new string[1]
+      ((Context<PixtelSmsPaymentController>) this).GetContext().Attach(this, new string[1]
       {
         EventKey<StopRequest>.BCc
       });
@@ -45,7 +45,7 @@ namespace Features
 
     public override void HandleMessage(IMessage message)
     {
-      if (message.A() != EventKey<StopRequest>.BCc)
+      if (message.GetKey() != EventKey<StopRequest>.BCc)
         return;
       this.eventBus.a();
     }

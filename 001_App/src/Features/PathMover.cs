@@ -242,7 +242,7 @@ namespace Features {
 
 			// This is not chained with else, so a TypesRemoved rebuild still passes through the
 			// checks below, which do not match it.
-			if ( EventKey<TypesRemoved>.BCc == ( (Envelope)o ).A() ) {
+			if ( EventKey<TypesRemoved>.BCc == ( (IMessage)o ).GetKey() ) {
 				var datum = o as TypesRemoved;
 
 				if ( datum.Types.Contains( typeof( EntityBase ) ) ) {
@@ -250,7 +250,7 @@ namespace Features {
 				}
 			}
 
-			if ( EventKey<StyleApplied>.BCc == ( (Envelope)o ).A() ) {
+			if ( EventKey<StyleApplied>.BCc == ( (IMessage)o ).GetKey() ) {
 				var datum = o as StyleApplied;
 
 				// Hints are shown before Rebuild, because Rebuild may set finished and
@@ -265,7 +265,7 @@ namespace Features {
 					return;
 				}
 			}
-			else if ( EventKey<TypesAdded>.BCc == ( (Envelope)o ).A() ) {
+			else if ( EventKey<TypesAdded>.BCc == ( (IMessage)o ).GetKey() ) {
 				var datum = o as TypesAdded;
 
 				if ( datum.Types.Contains( typeof( SecondaryItem ) ) ) {
@@ -275,7 +275,7 @@ namespace Features {
 					return;
 				}
 			}
-			else if ( EventKey<Refreshed>.BCc == ( (Envelope)o ).A() ) {
+			else if ( EventKey<Refreshed>.BCc == ( (IMessage)o ).GetKey() ) {
 				Rebuild();
 			}
 		}
@@ -283,7 +283,7 @@ namespace Features {
 		/// <summary>
 		/// Called when [attach].
 		/// </summary>
-		public override void Activate() { ((Context<PlacementWatcher>)this).B().A( this, EventKey<StyleApplied>.BCc,
+		public override void Activate() { ((Context<PlacementWatcher>)this).B().Attach( this, EventKey<StyleApplied>.BCc,
 												 EventKey<TypesRemoved>.BCc,
 												 EventKey<TypesAdded>.BCc,
 												 EventKey<Refreshed>.BCc ); }
@@ -330,10 +330,10 @@ namespace Features {
 						paths.Dispose();
 						paths = null;
 
-						((Context<PlacementWatcher>)this).B().A( EventKey<StyleApplied>.BCc, this );
-						((Context<PlacementWatcher>)this).B().A( EventKey<TypesRemoved>.BCc, this );
-						((Context<PlacementWatcher>)this).B().A( EventKey<TypesAdded>.BCc, this );
-						((Context<PlacementWatcher>)this).B().A( EventKey<Refreshed>.BCc, this );
+						((Context<PlacementWatcher>)this).B().Unregister( EventKey<StyleApplied>.BCc, this );
+						((Context<PlacementWatcher>)this).B().Unregister( EventKey<TypesRemoved>.BCc, this );
+						((Context<PlacementWatcher>)this).B().Unregister( EventKey<TypesAdded>.BCc, this );
+						((Context<PlacementWatcher>)this).B().Unregister( EventKey<Refreshed>.BCc, this );
 
 						// finished is set after the subscriptions for all four keys are removed.
 						reminding = false;

@@ -45,12 +45,12 @@ namespace Features
             }
         }
 
-        public override void OnMessage(global::App.Threading.IMessage message)
+        public override void HandleMessage(global::App.Threading.IMessage message)
         {
             // handled makes the poll fire at most once per instance.
             if (handled)
                 return;
-            if (((global::Logging.Envelope)message).A() == global::App.Actions.EventKey<global::Configuration.TypesAdded>.BCc)
+            if (((global::App.Threading.IMessage)message).GetKey() == global::App.Actions.EventKey<global::Configuration.TypesAdded>.BCc)
             {
                 var added = message as global::Configuration.TypesAdded;
                 if (null != added && added.Types.Contains(typeof(global::Nodes.StatisticsRecord)))
@@ -58,8 +58,8 @@ namespace Features
                     var value = ((global::Configuration.TrackerBase)base.GetName()).Context().C().A(((global::Configuration.TrackerBase)base.GetName()).Store().B().A(14));
                     if (value >= threshold)
                     {
-                        ((global::App.Actions.Context<RatingPollFeature>)this).B().Register(global::App.Actions.EventKey<global::Configuration.OptionsMessage>.BCc, this);
-                        ((global::App.Actions.Context<RatingPollFeature>)this).B().Register(global::App.Actions.EventKey<global::Configuration.TypesAdded>.BCc, this);
+                        ((global::App.Actions.Context<RatingPollFeature>)this).B().Unregister(global::App.Actions.EventKey<global::Configuration.OptionsMessage>.BCc, this);
+                        ((global::App.Actions.Context<RatingPollFeature>)this).B().Unregister(global::App.Actions.EventKey<global::Configuration.TypesAdded>.BCc, this);
                         if (IsCooldownOver())
                         {
                             // The shown time is saved before the dialog opens, so the cooldown

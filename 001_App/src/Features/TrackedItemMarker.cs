@@ -54,7 +54,7 @@ namespace Features {
 		/// ========================================================================================================
 		public override void Activate( )
 		{
-			((Context<ResponseGuard>)this).B().A( this, EventKey<EventPayload>.BCc );
+			((Context<ResponseGuard>)this).B().Attach( this, EventKey<EventPayload>.BCc );
 			// These two registrations must stay paired with the removals in GetContext. Otherwise
 			// the ad service keeps calling into a detached guard.
 			ads.AddMoreAppsClosed( OnMoreAppsClosed );
@@ -77,9 +77,8 @@ namespace Features {
 		/// ========================================================================================================
 		public override void HandleMessage( IMessage o )
 		{
-			// Every message is cast to Envelope, so anything routed here must be one or the cast
-			// throws.
-			if ( EventKey<EventPayload>.BCc == ( (Envelope)o ).A() )
+			// Routing is by the message's key.
+			if ( EventKey<EventPayload>.BCc == ( (IMessage)o ).GetKey() )
 			{
 				// This relies on messages with this key being EventPayload. `as` would give null
 				// and datum.Name would then throw.

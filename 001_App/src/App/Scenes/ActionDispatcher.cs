@@ -28,12 +28,12 @@ namespace App.Scenes
     {
         public override void Activate()
         {
-            ((Context<ActionDispatcher>)this).GetEvents().Subscribe(this, new string[] { EventKey<UnitPartHolder>.Key });
+            ((Context<ActionDispatcher>)this).GetEvents().Attach(this, new string[] { EventKey<UnitPartHolder>.Key });
         }
 
         public override void HandleMessage(IMessage message)
         {
-            if (((Envelope)message).GetKey() == EventKey<UnitPartHolder>.Key)
+            if (((IMessage)message).GetKey() == EventKey<UnitPartHolder>.Key)
             {
                 UnitPartHolder holder = message as UnitPartHolder;
                 switch (holder.part)

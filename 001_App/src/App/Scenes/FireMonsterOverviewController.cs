@@ -207,12 +207,12 @@ namespace App.Scenes
 
 		public override void Activate()
 		{
-			((Context<TimedRewardController>)this).B().A(this, new [] { EventKey<Refreshed>.BCc });
+			((Context<TimedRewardController>)this).B().Attach(this, new [] { EventKey<Refreshed>.BCc });
 		}
 
 		public override void HandleMessage(IMessage o)
 		{
-			if (EventKey<Refreshed>.BCc == ((Envelope)o).A()) {
+			if (EventKey<Refreshed>.BCc == ((IMessage)o).GetKey()) {
 				waitController.View();
 			}
 		}

@@ -32,20 +32,20 @@ namespace App.Scenes
 
 		public override void Activate()
 		{
-			((Context<MessageQueueController>)this).B().A(this, new [] { EventKey<StopRequest>.BCc, EventKey<CallbackRequest>.BCc });
+			((Context<MessageQueueController>)this).B().Attach(this, new [] { EventKey<StopRequest>.BCc, EventKey<CallbackRequest>.BCc });
 		}
 
 		public override void HandleMessage(IMessage value)
 		{
-			if (EventKey<StopRequest>.BCc == ((Envelope)value).A()) {
+			if (EventKey<StopRequest>.BCc == ((IMessage)value).GetKey()) {
 				CompleteCurrent();
 				return;
 			}
-			if (EventKey<CallbackRequest>.BCc == ((Envelope)value).A()) {
+			if (EventKey<CallbackRequest>.BCc == ((IMessage)value).GetKey()) {
 				CallbackRequest request = value as CallbackRequest;
 				// When this check passes, the request is queued but no link is opened, and
 				// OnComplete runs right away.
-				if (((Context<MessageQueueController>)this).B().B<PixtelSmsPaymentController>()) {
+				if (((Context<MessageQueueController>)this).B().Has<PixtelSmsPaymentController>()) {
 					lock (syncRoot) {
 						pending.Enqueue(request);
 					}

@@ -45,7 +45,7 @@ namespace App.Scenes
         /// </summary>
         public override void Activate()
         {
-            ((Context<PlayerJoinWatcher>)this).B().A(this, new string[] { EventKey<EventPayload>.BCc });
+            ((Context<PlayerJoinWatcher>)this).B().Attach(this, new string[] { EventKey<EventPayload>.BCc });
         }
 
         /// <summary>
@@ -53,7 +53,7 @@ namespace App.Scenes
         /// </summary>
         public override void HandleMessage(IMessage _event)
         {
-            if (EventKey<EventPayload>.BCc == (_event as Envelope).A())
+            if (EventKey<EventPayload>.BCc == (_event as IMessage).GetKey())
             {
                 EventPayload _e = _event as EventPayload;
 

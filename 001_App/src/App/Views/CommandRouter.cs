@@ -11,13 +11,13 @@ namespace App.Views
             // Read once on activation and reused for every timestamp.
             uint volume = ((App.Actions.Context<CommandRouter>)this).a().A<App.Scenery.ItemTracker>().GetVolume();
             this.trackerVolume = volume;
-            ((App.Actions.Context<CommandRouter>)this).B().A(this, new string[] { App.Actions.EventKey<Archive.StatusChanged>.BCc });
+            ((App.Actions.Context<CommandRouter>)this).B().Attach(this, new string[] { App.Actions.EventKey<Archive.StatusChanged>.BCc });
         }
 
         public override void HandleMessage(App.Threading.IMessage message)
         {
             // The key check guards the cast below.
-            if (((Logging.Envelope)message).A() == App.Actions.EventKey<Archive.StatusChanged>.BCc)
+            if (((App.Threading.IMessage)message).GetKey() == App.Actions.EventKey<Archive.StatusChanged>.BCc)
             {
                 Archive.StatusChanged change = message as Archive.StatusChanged;
                 if (change.Status == Archive.PurchaseStatus.lK && change.Cause.A())

@@ -89,6 +89,7 @@ namespace Collections {
         }
 
         protected sealed partial class PayloadPresenceCheck : FilterNode<PolicyContext> {
+            public PayloadPresenceCheck(RuleNode<PolicyContext> child) : base(HasPage, child) { }
             private static bool HasPage(PolicyContext context)
             {
                 return context.HasPayloadOf<PageReference>();
@@ -96,6 +97,7 @@ namespace Collections {
         }
 
         protected sealed partial class ZeroTimeCheck : FilterNode<PolicyContext> {
+            public ZeroTimeCheck(CachePolicy owner, RuleNode<PolicyContext> child) : base(IsPhaseZero, child) { }
             private static bool IsPhaseZero(PolicyContext context)
             {
                 // Only a phase of exactly zero matches; any nonzero phase, negative included, does
@@ -105,6 +107,7 @@ namespace Collections {
         }
 
         protected sealed partial class ModeUpdater : ActionRule<PolicyContext> {
+            public ModeUpdater(CachePolicy owner, UpdateMode mode) : base(new ModeUpdateStep { Mode = mode }.Apply) { }
             private sealed class ModeUpdateStep {
                 public UpdateMode Mode;
 
@@ -150,6 +153,7 @@ namespace Collections {
         }
 
         protected sealed partial class ResetCounterPolicy : GatedPredicateNode<PolicyContext> {
+            public ResetCounterPolicy() : base(HasPendingNode, ApplyPendingNode) { }
             private static bool HasPendingNode(PolicyContext context)
             {
                 TimedNode node = Enumerables.D<TimedNode>(Enumerables.B<TimedNode>(context.GetChannelState().GetPathNodes()));
@@ -170,6 +174,7 @@ namespace Collections {
         }
 
         protected sealed partial class PositiveTimeCheck : ConditionalNode<PolicyContext> {
+            public PositiveTimeCheck(CachePolicy owner, RuleNode<PolicyContext> whenTrue, RuleNode<PolicyContext> whenFalse) : base(HasDeadline, whenTrue, whenFalse) { }
             private static bool HasDeadline(PolicyContext context)
             {
                 // A Describe() value of zero or less means no deadline is set.
@@ -178,6 +183,7 @@ namespace Collections {
         }
 
         protected sealed partial class ClockAdvancePolicy : ActionRule<PolicyContext> {
+            public ClockAdvancePolicy(CachePolicy owner) : base(HasProgressEvent, Advance) { }
             private static bool HasProgressEvent(PolicyContext context)
             {
                 return context.HasPayloadOf<ProgressEvent>();
@@ -202,6 +208,7 @@ namespace Collections {
         }
 
         protected sealed partial class ElapsedCheck : FilterNode<PolicyContext> {
+            public ElapsedCheck(CachePolicy owner, RuleNode<PolicyContext> child) : base(IsElapsed, child) { }
             private static bool IsElapsed(PolicyContext context)
             {
                 // The check is inclusive, so reaching the exact deadline tick counts as elapsed.
@@ -210,6 +217,7 @@ namespace Collections {
         }
 
         protected sealed partial class ElapsedRangeCheck : FilterNode<PolicyContext> {
+            public ElapsedRangeCheck(CachePolicy owner, float factor, RuleNode<PolicyContext> child) : base(new ElapsedRangeStep { Factor = factor }.IsWithinRange, child) { }
             private sealed class ElapsedRangeStep {
                 public float Factor;
 
@@ -230,6 +238,7 @@ namespace Collections {
         }
 
         protected sealed partial class ClockResetPolicy : ActionRule<PolicyContext> {
+            public ClockResetPolicy() : base(ResetClock) { }
             private static void ResetClock(PolicyContext context)
             {
                 context.GetChannelState().SetBonus(0L);
@@ -238,6 +247,7 @@ namespace Collections {
         }
 
         protected sealed partial class RecordRefreshPolicy : ActionRule<PolicyContext> {
+            public RecordRefreshPolicy(CachePolicy owner) : base(new RecordRefreshStep { Owner = owner }.RecordRefresh) { }
             private sealed class RecordRefreshStep {
                 public CachePolicy Owner;
 
@@ -267,6 +277,7 @@ namespace Collections {
         }
 
         protected sealed partial class ProbabilisticCheck : ConditionalNode<PolicyContext> {
+            public ProbabilisticCheck(double rate, int floor, int ceiling, RuleNode<PolicyContext> whenTrue, RuleNode<PolicyContext> whenFalse) : base(new ProbabilisticStep { Rate = rate, Floor = floor, Ceiling = ceiling }.RollProbability, whenTrue, whenFalse) { }
             private sealed class ProbabilisticStep {
                 public double Rate;
                 public int Floor;
@@ -290,6 +301,7 @@ namespace Collections {
         }
 
         protected sealed partial class ZeroHCheck : FilterNode<PolicyContext> {
+            public ZeroHCheck(RuleNode<PolicyContext> child) : base(IsClipOffsetZero, child) { }
             private static bool IsClipOffsetZero(PolicyContext context)
             {
                 return (0L == context.GetChannelState().GetClipOffset());
@@ -297,6 +309,7 @@ namespace Collections {
         }
 
         protected sealed partial class ElapsedGCheck : FilterNode<PolicyContext> {
+            public ElapsedGCheck(RuleNode<PolicyContext> child) : base(IsParentEnded, child) { }
             private static bool IsParentEnded(PolicyContext context)
             {
                 // This is inclusive like ElapsedCheck, but against the parent end time.
@@ -305,6 +318,7 @@ namespace Collections {
         }
 
         protected sealed partial class PositiveGCheck : ConditionalNode<PolicyContext> {
+            public PositiveGCheck(RuleNode<PolicyContext> whenTrue, RuleNode<PolicyContext> whenFalse) : base(HasParentEndTime, whenTrue, whenFalse) { }
             private static bool HasParentEndTime(PolicyContext context)
             {
                 // A parent end time of zero or less means none is set.
@@ -313,6 +327,7 @@ namespace Collections {
         }
 
         protected sealed partial class ClockStampPolicy : ActionRule<PolicyContext> {
+            public ClockStampPolicy() : base(StampClock) { }
             private static void StampClock(PolicyContext context)
             {
                 // The cooldown ends ByM seconds after now; with ByM 45 that is 45 s from now.
@@ -323,6 +338,7 @@ namespace Collections {
         }
 
         protected sealed partial class CounterAdvancePolicy : GatedPredicateNode<PolicyContext> {
+            public CounterAdvancePolicy() : base(HasProgressEvent, AdvanceCounter) { }
             private static bool HasProgressEvent(PolicyContext context)
             {
                 return context.HasPayloadOf<ProgressEvent>();
@@ -342,6 +358,7 @@ namespace Collections {
         }
 
         protected sealed partial class ResetFPolicy : ActionRule<PolicyContext> {
+            public ResetFPolicy(CachePolicy owner) : base(ResetProgress) { }
             private static void ResetProgress(PolicyContext context)
             {
                 context.GetChannelState().SetProgress(context.GetChannelState().GetParentEndTime());
@@ -357,6 +374,7 @@ namespace Collections {
         }
 
         protected sealed partial class ClearTimersPolicy : ActionRule<PolicyContext> {
+            public ClearTimersPolicy() : base(ClearTimers) { }
             private static void ClearTimers(PolicyContext context)
             {
                 context.GetChannelState().SetDelay(0L);
@@ -368,6 +386,7 @@ namespace Collections {
         }
 
         protected sealed partial class ReportingPolicy : GatedPredicateNode<PolicyContext> {
+            public ReportingPolicy(CachePolicy owner) : base(IsFootprintZero, new ReportingStep { Owner = owner }.Report) { }
             private static bool IsFootprintZero(PolicyContext context)
             {
                 return (0L == context.GetChannelState().GetFootprint());

@@ -52,6 +52,7 @@ namespace Features {
 		}
 
 		internal sealed class FJTargetFilter : ObjectGuard {
+            public FJTargetFilter(RuleNode<object> child) : base(Matches, child) { }
             private static Func<object, bool> cachedMatch;
 
             /// <summary>
@@ -64,6 +65,7 @@ namespace Features {
         }
 
         internal sealed class MatchNodeBehavior : ObjectGuard {
+            public MatchNodeBehavior(Quality kind, RuleNode<object> child) : base(new MatchNodeFilter { Kind = kind }.Matches, child) { }
             private sealed class MatchNodeFilter {
                 public Quality Kind;
 
@@ -85,6 +87,7 @@ namespace Features {
         }
 
         internal sealed class HasNamedNodeFilter : ObjectGuard {
+            public HasNamedNodeFilter(RuleNode<object> child) : base(Matches, child) { }
             private static Func<object, bool> cachedMatch;
 
             /// <summary>
@@ -101,6 +104,7 @@ namespace Features {
         }
 
         internal sealed class IsGroupNodeFilter : ObjectGuard {
+            public IsGroupNodeFilter(RuleNode<object> child) : base(Matches, child) { }
             private static Func<object, bool> cachedMatch;
 
             /// <summary>
@@ -113,6 +117,7 @@ namespace Features {
         }
 
         internal sealed class IsNodeFilter : ObjectGuard {
+            public IsNodeFilter(RuleNode<object> child) : base(Matches, child) { }
             private static Func<object, bool> cachedMatch;
 
             private static bool Matches(object value) {
@@ -121,6 +126,7 @@ namespace Features {
         }
 
         internal sealed class NameMatchBehavior : ObjectGuard {
+            public NameMatchBehavior(string text, RuleNode<object> child) : base(new NameMatchFilter { Text = text }.Matches, child) { }
             private sealed class NameMatchFilter {
                 public string Text;
 
@@ -139,6 +145,7 @@ namespace Features {
         }
 
         internal sealed class FlagCheckBehavior : ObjectGuard {
+            public FlagCheckBehavior(ActionBinderBase owner, bool flag, RuleNode<object> child) : base(new FlagCheckFilter { Owner = owner, Flag = flag }.Matches, child) { }
             private sealed class FlagCheckFilter {
                 public ActionBinderBase Owner;
                 public bool Flag;
@@ -157,6 +164,8 @@ namespace Features {
         }
 
         internal sealed class EmptyPartsBehavior : ObjectGuard {
+            public EmptyPartsBehavior(ActionBinderBase owner, string key, RuleNode<object> child) : base(new EmptyCheckFilter { Owner = owner, Key = key }.Matches, child) { }
+            public EmptyPartsBehavior(ActionBinderBase owner, string[] keys, RuleNode<object> child) : base(new AllEmptyFilter { Owner = owner, Keys = keys }.Matches, child) { }
             private sealed class EmptyCheckFilter {
                 public ActionBinderBase Owner;
                 public string Key;
@@ -195,6 +204,7 @@ namespace Features {
         }
 
         internal sealed class OwnerMatchBehavior : ObjectGuard {
+            public OwnerMatchBehavior(ActionBinderBase owner, RuleNode<object> child) : base(new OwnerMatchFilter { Owner = owner }.Matches, child) { }
             private sealed class OwnerMatchFilter {
                 public ActionBinderBase Owner;
 
@@ -213,6 +223,7 @@ namespace Features {
         }
 
         internal sealed class IsHGTargetFilter : ObjectGuard {
+            public IsHGTargetFilter(RuleNode<object> child) : base(Matches, child) { }
             private static Func<object, bool> cachedMatch;
 
             private static bool Matches(object value) {
@@ -222,6 +233,7 @@ namespace Features {
         }
 
         internal sealed class ApplyValueAction : ObjectActionRule {
+            public ApplyValueAction(ActionBinderBase owner) : base(new ApplyValueHandler { Owner = owner }.Run) { }
             private sealed class ApplyValueHandler {
                 public ActionBinderBase Owner;
 
@@ -236,6 +248,7 @@ namespace Features {
         }
 
         internal sealed class SubmitAction : ObjectActionRule {
+            public SubmitAction(ActionBinderBase owner) : base(new SubmitHandler { Owner = owner }.Run) { }
             private sealed class SubmitHandler {
                 public ActionBinderBase Owner;
 
@@ -249,6 +262,7 @@ namespace Features {
         }
 
         internal sealed class CancelAction : ObjectActionRule {
+            public CancelAction(ActionBinderBase owner) : base(new CancelHandler { Owner = owner }.Run) { }
             private sealed class CancelHandler {
                 public ActionBinderBase Owner;
 
@@ -262,6 +276,7 @@ namespace Features {
         }
 
         internal sealed class ResetAction : ObjectActionRule {
+            public ResetAction(ActionBinderBase owner) : base(new ResetHandler { Owner = owner }.Run) { }
             private sealed class ResetHandler {
                 public ActionBinderBase Owner;
 
@@ -275,6 +290,7 @@ namespace Features {
         }
 
         internal sealed class SelectNodeAction : ObjectActionRule {
+            public SelectNodeAction(ActionBinderBase owner) : base(new SelectNodeHandler { Owner = owner }.Run) { }
             private sealed class SelectNodeHandler {
                 public ActionBinderBase Owner;
 
@@ -291,6 +307,7 @@ namespace Features {
         }
 
         internal sealed class SelectEntryAction : ObjectActionRule {
+            public SelectEntryAction(ActionBinderBase owner) : base(new SelectEntryHandler { Owner = owner }.Run) { }
             private sealed class SelectEntryHandler {
                 public ActionBinderBase Owner;
 
@@ -305,6 +322,7 @@ namespace Features {
         }
 
         internal sealed class IssueRequestAction : ObjectActionRule {
+            public IssueRequestAction(ActionBinderBase owner) : base(new IssueRequestHandler { Owner = owner }.Run) { }
             private sealed class IssueRequestHandler {
                 public ActionBinderBase Owner;
 
@@ -325,6 +343,7 @@ namespace Features {
         }
 
         internal sealed class IssueNodeRequestAction : ObjectActionRule {
+            public IssueNodeRequestAction(ActionBinderBase owner) : base(new IssueNodeRequestHandler { Owner = owner }.Run) { }
             private sealed class IssueNodeRequestHandler {
                 public ActionBinderBase Owner;
 
@@ -344,6 +363,7 @@ namespace Features {
         }
 
         internal sealed class ApplyNodeLabelAction : ObjectActionRule {
+            public ApplyNodeLabelAction(ActionBinderBase owner, string label) : base(new ApplyNodeLabelHandler { Owner = owner, Label = label }.Run) { }
             private sealed class ApplyNodeLabelHandler {
                 public ActionBinderBase Owner;
                 public string Label;
@@ -359,6 +379,7 @@ namespace Features {
         }
 
         internal sealed class ApplyHGAction : ObjectActionRule {
+            public ApplyHGAction(ActionBinderBase owner) : base(new ApplyHGHandler { Owner = owner }.Run) { }
             private sealed class ApplyHGHandler {
                 public ActionBinderBase Owner;
 
@@ -376,6 +397,7 @@ namespace Features {
         }
 
         internal sealed class ApplyEntryLabelAction : ObjectActionRule {
+            public ApplyEntryLabelAction(ActionBinderBase owner, string label) : base(new ApplyEntryLabelHandler { Owner = owner, Label = label }.Run) { }
             private sealed class ApplyEntryLabelHandler {
                 public ActionBinderBase Owner;
                 public string Label;
@@ -391,6 +413,7 @@ namespace Features {
         }
 
         internal sealed class SetNodeLabelAction : ObjectActionRule {
+            public SetNodeLabelAction(ActionBinderBase owner, string label) : base(new SetNodeLabelHandler { Owner = owner, Label = label }.Run) { }
             private sealed class SetNodeLabelHandler {
                 public ActionBinderBase Owner;
                 public string Label;
@@ -406,6 +429,7 @@ namespace Features {
         }
 
         internal sealed class SetEntryLabelAction : ObjectActionRule {
+            public SetEntryLabelAction(ActionBinderBase owner, string label) : base(new SetEntryLabelHandler { Owner = owner, Label = label }.Run) { }
             private sealed class SetEntryLabelHandler {
                 public ActionBinderBase Owner;
                 public string Label;
@@ -421,6 +445,7 @@ namespace Features {
         }
 
         internal sealed class SpawnUnitAction : ObjectActionRule {
+            public SpawnUnitAction(ActionBinderBase owner) : base(new SpawnUnitHandler { Owner = owner }.Run) { }
             private sealed class SpawnUnitHandler {
                 public ActionBinderBase Owner;
 
@@ -442,6 +467,7 @@ namespace Features {
         }
 
         internal sealed class CastSkillAction : ObjectActionRule {
+            public CastSkillAction(ActionBinderBase owner) : base(new CastSkillHandler { Owner = owner }.Run) { }
             private sealed class CastSkillHandler {
                 public ActionBinderBase Owner;
                 private static Func<RequirementNode, bool> blockFilter;
@@ -511,6 +537,7 @@ namespace Features {
         }
 
         internal sealed class SetActiveNodeAction : ObjectActionRule {
+            public SetActiveNodeAction(ActionBinderBase owner) : base(new SetActiveNodeHandler { Owner = owner }.Run) { }
             private sealed class SetActiveNodeHandler {
                 public ActionBinderBase Owner;
 
@@ -525,6 +552,7 @@ namespace Features {
         }
 
         internal sealed class HideAction : ObjectActionRule {
+            public HideAction(ActionBinderBase owner) : base(new HideHandler { Owner = owner }.Run) { }
             private sealed class HideHandler {
                 public ActionBinderBase Owner;
 
@@ -538,6 +566,7 @@ namespace Features {
         }
 
         internal sealed class ShowAction : ObjectActionRule {
+            public ShowAction(ActionBinderBase owner) : base(new ShowHandler { Owner = owner }.Run) { }
             private sealed class ShowHandler {
                 public ActionBinderBase Owner;
 
@@ -551,6 +580,7 @@ namespace Features {
         }
 
         public sealed class OpenMenuAction : ObjectActionRule {
+            public OpenMenuAction(ActionBinderBase owner) : base(new OpenMenuHandler { Owner = owner }.Run) { }
             private sealed class OpenMenuHandler {
                 public ActionBinderBase Owner;
 

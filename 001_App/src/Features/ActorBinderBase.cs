@@ -31,6 +31,7 @@ namespace Features {
 		}
 
         internal sealed class HasValidPathFilter : ObjectGuard {
+            public HasValidPathFilter(RuleNode<object> child) : base(Matches, child) { }
             private static Func<object, bool> cachedMatch;
 
             private static bool Matches(object value) {
@@ -42,6 +43,7 @@ namespace Features {
         }
 
         internal sealed class IsActiveKindFilter : ObjectGuard {
+            public IsActiveKindFilter(RuleNode<object> child) : base(Matches, child) { }
             private static Func<object, bool> cachedMatch;
 
             private static bool Matches(object value) {
@@ -52,6 +54,7 @@ namespace Features {
         }
 
         internal sealed class NameEqualsBehavior : ObjectGuard {
+            public NameEqualsBehavior(string name, RuleNode<object> child) : base(new NameEqualsFilter { Name = name }.Matches, child) { }
             private sealed class NameEqualsFilter {
                 public string Name;
 
@@ -68,6 +71,7 @@ namespace Features {
         }
 
         internal sealed class OwnerCheckBehavior : ObjectGuard {
+            public OwnerCheckBehavior(ActorBinderBase owner, RuleNode<object> child) : base(new OwnerCheckFilter { Owner = owner }.Matches, child) { }
             private sealed class OwnerCheckFilter {
                 public ActorBinderBase Owner;
 
@@ -83,6 +87,7 @@ namespace Features {
         }
 
         internal sealed class SetUnitLabelAction : ObjectActionRule {
+            public SetUnitLabelAction(ActorBinderBase owner, string label) : base(new SetUnitLabelHandler { Owner = owner, Label = label }.Run) { }
             private sealed class SetUnitLabelHandler {
                 public ActorBinderBase Owner;
                 public string Label;
@@ -100,6 +105,7 @@ namespace Features {
         }
 
         internal sealed class StopAction : ObjectActionRule {
+            public StopAction(ActorBinderBase owner) : base(new StopHandler { Owner = owner }.Run) { }
             private sealed class StopHandler {
                 public ActorBinderBase Owner;
 
@@ -113,6 +119,7 @@ namespace Features {
         }
 
         internal sealed class WaitAction : ObjectActionRule {
+            public WaitAction(ActorBinderBase owner) : base(new WaitHandler { Owner = owner }.Run) { }
             private sealed class WaitHandler {
                 public ActorBinderBase Owner;
 
@@ -126,6 +133,7 @@ namespace Features {
         }
 
         internal sealed class PassTurnAction : ObjectActionRule {
+            public PassTurnAction(ActorBinderBase owner) : base(new PassTurnHandler { Owner = owner }.Run) { }
             private sealed class PassTurnHandler {
                 public ActorBinderBase Owner;
 
@@ -139,6 +147,7 @@ namespace Features {
         }
 
         internal sealed class AbortAction : ObjectActionRule {
+            public AbortAction(ActorBinderBase owner) : base(new AbortHandler { Owner = owner }.Run) { }
             private sealed class AbortHandler {
                 public ActorBinderBase Owner;
 

@@ -51,6 +51,7 @@ namespace Game2
 
         public sealed class KindMatchCondition : Behaviors.ObjectGuard
         {
+            public KindMatchCondition(ActionNodeBase owner, global::App.Threading.RuleNode<object> child) : base(new KindMatchState { Owner = owner }.Evaluate, child) { }
             private sealed class KindMatchState
             {
                 public ActionNodeBase Owner;
@@ -71,6 +72,7 @@ namespace Game2
 
         public sealed class ValueMatchCondition : Behaviors.ObjectGuard
         {
+            public ValueMatchCondition(ActionNodeBase owner, Core.Quality expected, global::App.Threading.RuleNode<object> child) : base(new ValueMatchState { Owner = owner, Expected = expected }.Evaluate, child) { }
             private sealed class ValueMatchState
             {
                 public ActionNodeBase Owner;
@@ -87,6 +89,7 @@ namespace Game2
 
         public sealed class NameNotEmptyCondition : Behaviors.ObjectGuard
         {
+            public NameNotEmptyCondition(ActionNodeBase owner, global::App.Threading.RuleNode<object> child) : base(new NameNotEmptyState { Owner = owner }.Evaluate, child) { }
             private sealed class NameNotEmptyState
             {
                 public ActionNodeBase Owner;
@@ -101,6 +104,7 @@ namespace Game2
 
         public class TypeMatchCondition : Behaviors.ObjectGuard
         {
+            public TypeMatchCondition(ActionNodeBase owner, global::App.Threading.RuleNode<object> child) : base(new TypeMatchState { Owner = owner }.Evaluate, child) { }
             private sealed class TypeMatchState
             {
                 public ActionNodeBase Owner;
@@ -116,6 +120,7 @@ namespace Game2
 
         public sealed class FlagMatchCondition : Behaviors.ObjectGuard
         {
+            public FlagMatchCondition(ActionNodeBase owner, global::App.Threading.RuleNode<object> child) : base(new FlagMatchState { Owner = owner }.Evaluate, child) { }
             private sealed class FlagMatchState
             {
                 public ActionNodeBase Owner;
@@ -131,6 +136,7 @@ namespace Game2
 
         public sealed class ApplyValueAction : Behaviors.ObjectActionRule
         {
+            public ApplyValueAction(ActionNodeBase owner) : base(new ApplyValueState { Owner = owner }.Execute) { }
             private sealed class ApplyValueState
             {
                 public ActionNodeBase Owner;
@@ -144,6 +150,7 @@ namespace Game2
 
         public sealed class SendNamedMessageAction : Behaviors.ObjectActionRule
         {
+            public SendNamedMessageAction(ActionNodeBase owner, string name) : base(new SendNamedMessageState { Owner = owner, Name = name }.Execute) { }
             private sealed class SendNamedMessageState
             {
                 public ActionNodeBase Owner;
@@ -163,6 +170,7 @@ namespace Game2
 
         public sealed class SendSignalAction : Behaviors.ObjectActionRule
         {
+            public SendSignalAction(ActionNodeBase owner) : base(new SendSignalState { Owner = owner }.Execute) { }
             private sealed class SendSignalState
             {
                 public ActionNodeBase Owner;
@@ -176,6 +184,7 @@ namespace Game2
 
         public sealed class SendDataMessageAction : Behaviors.ObjectActionRule
         {
+            public SendDataMessageAction(ActionNodeBase owner, string title) : base(new SendDataMessageState { Owner = owner, Title = title }.Execute) { }
             private sealed class SendDataMessageState
             {
                 public ActionNodeBase Owner;
@@ -194,6 +203,7 @@ namespace Game2
 
         public sealed class SendStatusMessageAction : Behaviors.ObjectActionRule
         {
+            public SendStatusMessageAction(ActionNodeBase owner) : base(new SendStatusMessageState { Owner = owner }.Execute) { }
             private sealed class SendStatusMessageState
             {
                 public ActionNodeBase Owner;
@@ -210,6 +220,7 @@ namespace Game2
 
         public sealed class ConditionalSendAction : Behaviors.ObjectActionRule
         {
+            public ConditionalSendAction(ActionNodeBase owner, string prefabPath) : base(new ConditionalSendState { Owner = owner, PrefabPath = prefabPath }.Execute) { }
             private sealed class ConditionalSendState
             {
                 public ActionNodeBase Owner;
@@ -237,6 +248,7 @@ namespace Game2
 
         public sealed class SendTextMessageAction : Behaviors.ObjectActionRule
         {
+            public SendTextMessageAction(ActionNodeBase owner, string tag) : base(new SendTextMessageState { Owner = owner, Tag = tag }.Execute) { }
             private sealed class SendTextMessageState
             {
                 public ActionNodeBase Owner;
@@ -255,6 +267,7 @@ namespace Game2
 
         public sealed class SendCustomDataAction : Behaviors.ObjectActionRule
         {
+            public SendCustomDataAction(ActionNodeBase owner, string prefabPath) : base(new SendCustomDataState { Owner = owner, PrefabPath = prefabPath }.Execute) { }
             private sealed class SendCustomDataState
             {
                 public ActionNodeBase Owner;

@@ -29,6 +29,7 @@ public abstract class BehaviourContext{
 private ViewController TI;
 private MoveCommand Ti;
 public sealed class TargetEqualsCondition:ObjectGuard{
+public TargetEqualsCondition(BehaviourContext context, RuleNode<object> child) : base(new TargetEqualsFilter { Context = context }.Matches, child) { }
 private sealed class TargetEqualsFilter{
 
 public BehaviourContext Context;
@@ -42,6 +43,7 @@ public TargetEqualsFilter(){}
 public bool Matches(object o){return (object)Context.GetSecondaryTarget()==(object)((o as MoveOrderEvent)).GetMove(); }}
 }
 public sealed class HasSameRefCondition:ObjectGuard{
+public HasSameRefCondition(BehaviourContext context, RuleNode<object> child) : base(new HasSameRefFilter { Context = context }.Matches, child) { }
 private sealed class HasSameRefFilter{
 
 public BehaviourContext Context;
@@ -51,6 +53,7 @@ public HasSameRefFilter(){}
 public bool Matches(object o){return (object)Context.GetSecondaryTarget()==(((o as ComponentMessage)).component as ItemBatchMessage).context; }}
 }
 public sealed class IsAvailableCondition:ObjectGuard{
+public IsAvailableCondition(BehaviourContext context, RuleNode<object> child) : base(new IsAvailableFilter { Context = context }.Matches, child) { }
 private sealed class IsAvailableFilter{
 
 public BehaviourContext Context;
@@ -60,6 +63,7 @@ public IsAvailableFilter(){}
 public bool Matches(object o){return Context.GetSecondaryTarget().HasTarget(); }}
 }
 public sealed class IsSameAsSourceCondition:ObjectGuard{
+public IsSameAsSourceCondition(BehaviourContext context, RuleNode<object> child) : base(new IsSameAsSourceFilter { Context = context }.Matches, child) { }
 private sealed class IsSameAsSourceFilter{
 
 public BehaviourContext Context;
@@ -69,6 +73,7 @@ public IsSameAsSourceFilter(){}
 public bool Matches(object o){return (object)Context.GetSecondaryTarget()==(object)(((o as MoveEvent)).GetMove()); }}
 }
 public sealed class HasStateCondition:ObjectGuard{
+public HasStateCondition(BehaviourContext context, RuleNode<object> child) : base(new HasStateFilter { Context = context }.Matches, child) { }
 private sealed class HasStateFilter{
 
 public BehaviourContext Context;
@@ -78,6 +83,7 @@ public HasStateFilter(){}
 public bool Matches(object o){return Context.GetSecondaryTarget().IsBackward(); }}
 }
 public sealed class IsNotFrozenCondition:ObjectGuard{
+public IsNotFrozenCondition(BehaviourContext owner, RuleNode<object> child) : base(Matches, child) { }
 private static Func<object, bool> filterCache;
       /// <summary>
       /// True when the event's move is not queued. SetFlagTrueAction and SetFlagFalseAction set
@@ -86,6 +92,7 @@ private static Func<object, bool> filterCache;
       private static bool Matches(object o){ return !((o as MoveEvent)).GetMove().IsQueued();
      }}
 public sealed class CanActCondition:ObjectGuard{
+public CanActCondition(BehaviourContext context, RuleNode<object> child) : base(new CanActFilter { Context = context }.Matches, child) { }
 private sealed class CanActFilter{
 
 public BehaviourContext Context;
@@ -95,6 +102,7 @@ public CanActFilter(){}
 public bool Matches(object o){return Context.GetSecondaryTarget().IsLocked(); }}
 }
 public sealed class HasMatchingJobCondition:ObjectGuard{
+public HasMatchingJobCondition(BehaviourContext context, RuleNode<object> child) : base(new HasMatchingJobFilter { Context = context }.Matches, child) { }
 private sealed class HasMatchingJobFilter{
 
 public BehaviourContext Context;
@@ -108,6 +116,7 @@ public HasMatchingJobFilter(){}
 public bool Matches(object o){return (global::Sessions.MessageBase)Context.GetSecondaryTarget().GetEntity()==(global::Sessions.MessageBase)((((o as ComponentMessage)).component as ViewReadyMessage).Location()); }}
 }
 public sealed class HasSameOwnerCondition:ObjectGuard{
+public HasSameOwnerCondition(BehaviourContext context, RuleNode<object> child) : base(new HasSameOwnerFilter { Context = context }.Matches, child) { }
 private sealed class HasSameOwnerFilter{
 
 public BehaviourContext Context;
@@ -117,6 +126,7 @@ public HasSameOwnerFilter(){}
 public bool Matches(object o){return (object)Context.GetSecondaryTarget()==(((o as ComponentMessage)).component as EventPayload).Value; }}
 }
 public sealed class InRangeCondition:ObjectGuard{
+public InRangeCondition(BehaviourContext context, string name, int minValue, int maxValue, RuleNode<object> child) : base(new InRangeFilter { Context = context, Name = name, MinValue = minValue, MaxValue = maxValue }.Evaluate, child) { }
 private sealed class InRangeFilter{
 
 public BehaviourContext Context;
@@ -139,6 +149,7 @@ public bool Evaluate(object o){ValueRange range=Enumerables.FirstOrDefault<Value
 public bool MatchesName(ValueRange o){return 0==string.Compare(((RequirementNode)o).DisplayName, Name); }}
 }
 public sealed class HasMatchingClassCondition:ObjectGuard{
+public HasMatchingClassCondition(BehaviourContext context, RuleNode<object> child) : base(new HasMatchingClassFilter { Context = context }.Matches, child) { }
 private sealed class HasMatchingClassFilter{
 
 public BehaviourContext Context;
@@ -148,6 +159,7 @@ public HasMatchingClassFilter(){}
 public bool Matches(object o){return (global::Sessions.MessageBase)Context.GetSecondaryTarget().GetTarget()==(global::Sessions.MessageBase)((((o as ComponentMessage)).component as ItemWithTagMessage).item); }}
 }
 public sealed class HasSameTargetRefCondition:ObjectGuard{
+public HasSameTargetRefCondition(BehaviourContext context, RuleNode<object> child) : base(new HasSameTargetRefFilter { Context = context }.Matches, child) { }
 private sealed class HasSameTargetRefFilter{
 
 public BehaviourContext Context;
@@ -157,6 +169,7 @@ public HasSameTargetRefFilter(){}
 public bool Matches(object o){return (object)Context.GetSecondaryTarget()==(((o as ComponentMessage)).component as ItemMessage).context; }}
 }
 public sealed class Behaviours:ObjectGuard{
+public Behaviours(BehaviourContext context, RuleNode<object> child) : base(new HasEqualRefFilter { Context = context }.Matches, child) { }
 private sealed class HasEqualRefFilter{
 
 public BehaviourContext Context;
@@ -170,6 +183,7 @@ public HasEqualRefFilter(){}
 public bool Matches(object o){return Context.GetSecondaryTarget().GetEntity().Equals((((o as ComponentMessage)).component as ItemMessage).context); }}
 }
 public sealed class HasNamedItemInRangeCondition:ObjectGuard{
+public HasNamedItemInRangeCondition(BehaviourContext context, string name, int value, RuleNode<object> child) : base(new HasNamedItemInRangeFilter { Context = context, Name = name, Value = value }.Evaluate, child) { }
 private sealed class HasNamedItemInRangeFilter{
 
 public BehaviourContext Context;
@@ -191,6 +205,7 @@ public bool Evaluate(object o){Query match=Enumerables.FirstOrDefault<Query>((IE
 public bool MatchesName(Query o){return 0==string.Compare(Enumerables.First<RequirementNode>((IEnumerable<RequirementNode>)o.Targets()).DisplayName, Name); }}
 }
 public sealed class BroadcastEventAction:ObjectActionRule{
+public BroadcastEventAction(BehaviourContext context) : base(new BroadcastEventWorker { Context = context }.Execute) { }
 private sealed class BroadcastEventWorker{
 
 public BehaviourContext Context;
@@ -203,6 +218,7 @@ public BroadcastEventWorker(){}
 public void Execute(object o){var items=((EntityRegistry<Component2>)((TrackerBase)Context.GetTarget().GetName()).Store().GetRegistry()).FindByCategory(ShortcutKey.JP);((global::App.Actions.Context<ViewController>)Context.GetTarget()).GetRequestQueue().Enqueue((IRequest)new BatchItemRequest{Items=items, State=Context.GetSecondaryTarget()}); }}
 }
 public sealed class PickRandomItemAction:ObjectActionRule{
+public PickRandomItemAction(BehaviourContext context, float amount) : base(new PickRandomItemWorker { Context = context, Amount = amount }.Execute) { }
 private sealed class PickRandomItemWorker{
 
 public BehaviourContext Context;
@@ -222,6 +238,7 @@ public void Execute(object o){var message=(o as ComponentMessage).component as I
 private static bool IsEligible(Unit o){return EffectTable.my==o.GetParent(); }}
 }
 public sealed class NotifyEntityInfoAction:ObjectActionRule{
+public NotifyEntityInfoAction(BehaviourContext context) : base(new NotifyEntityInfoWorker { Context = context }.Execute) { }
 private sealed class NotifyEntityInfoWorker{
 
 public BehaviourContext Context;
@@ -231,6 +248,7 @@ public NotifyEntityInfoWorker(){}
 public void Execute(object o){((global::App.Actions.Context<ViewController>)Context.GetTarget()).GetRequestQueue().Enqueue((IRequest)new ItemQueryRequest{Item=Context.GetSecondaryTarget().GetTarget(),State=Context.GetSecondaryTarget().GetEntity()}); }}
 }
 public sealed class DropItemAction:ObjectActionRule{
+public DropItemAction(BehaviourContext context) : base(new DropItemWorker { Context = context }.Execute) { }
 private sealed class DropItemWorker{
 
 public BehaviourContext Context;
@@ -240,6 +258,7 @@ public DropItemWorker(){}
 public void Execute(object o){Context.GetTarget().DeactivateEntity((Context.GetSecondaryTarget().GetEntity() as ProducerEffect)); }}
 }
 public sealed class SetFlagTrueAction:ObjectActionRule{
+public SetFlagTrueAction(BehaviourContext context) : base(new SetFlagTrueWorker { Context = context }.Execute) { }
 private sealed class SetFlagTrueWorker{
 
 public BehaviourContext Context;
@@ -249,6 +268,7 @@ public SetFlagTrueWorker(){}
 public void Execute(object o){Context.GetSecondaryTarget().SetQueued(true); }}
 }
 public sealed class SetFlagFalseAction:ObjectActionRule{
+public SetFlagFalseAction(BehaviourContext context) : base(new SetFlagFalseWorker { Context = context }.Execute) { }
 private sealed class SetFlagFalseWorker{
 
 public BehaviourContext Context;
@@ -258,6 +278,7 @@ public SetFlagFalseWorker(){}
 public void Execute(object o){Context.GetSecondaryTarget().SetQueued(false); }}
 }
 public sealed class ShowMessageAction:ObjectActionRule{
+public ShowMessageAction(BehaviourContext context, string message) : base(new ShowMessageWorker { Context = context, Message = message }.Execute) { }
 private sealed class ShowMessageWorker{
 
 public BehaviourContext Context;
@@ -268,6 +289,7 @@ public ShowMessageWorker(){}
 public void Execute(object o){((Dispatcher)((global::App.Actions.Context<ViewController>)Context.GetTarget()).GetDispatcher()).Dispatch((IMessage)new PlaceDataMessage{Location=Context.GetSecondaryTarget().GetEntity(),Title=Message}); }}
 }
 public sealed class CreateHBAction:ObjectActionRule{
+public CreateHBAction(BehaviourContext context, string firstName, string secondName) : base(new CreateHBWorker { Context = context, FirstName = firstName, SecondName = secondName }.Execute) { }
 private sealed class CreateHBWorker{
 
 public BehaviourContext Context;
@@ -282,6 +304,7 @@ public CreateHBWorker(){}
 public void Execute(object o){((Dispatcher)((global::App.Actions.Context<ViewController>)Context.GetTarget()).GetDispatcher()).Dispatch((IMessage)(new SceneRequest(new PageWidget(Context.GetTarget(),Context.GetTarget().GetName(),FirstName,SecondName,Context.GetSecondaryTarget().GetTarget()),Context.GetSecondaryTarget(),new object[]{Context.GetSecondaryTarget()}))); }}
 }
 public sealed class SetValueAction:ObjectActionRule{
+public SetValueAction(BehaviourContext context) : base(new SetValueWorker { Context = context }.Execute) { }
 private sealed class SetValueWorker{
 
 public BehaviourContext Context;
@@ -291,6 +314,7 @@ public SetValueWorker(){}
 public void Execute(object o){((Dispatcher)((global::App.Actions.Context<ViewController>)Context.GetTarget()).GetDispatcher()).Dispatch((IMessage)new PageRequestMessage{Location=Context.GetSecondaryTarget().GetEntity()}); }}
 }
 public sealed class SetNodeValueAction:ObjectActionRule{
+public SetNodeValueAction(BehaviourContext context, string value) : base(new SetNodeValueWorker { Context = context, Value = value }.Execute) { }
 private sealed class SetNodeValueWorker{
 
 public BehaviourContext Context;
@@ -301,6 +325,7 @@ public SetNodeValueWorker(){}
 public void Execute(object o){((Dispatcher)((global::App.Actions.Context<ViewController>)Context.GetTarget()).GetDispatcher()).Dispatch((IMessage)new NodeValueMessage{Node=(Context.GetSecondaryTarget().GetEntity() as ProducerEffect),Value=Value}); }}
 }
 public sealed class SetItemValueAction:ObjectActionRule{
+public SetItemValueAction(BehaviourContext context, string value) : base(new SetItemValueWorker { Context = context, Value = value }.Execute) { }
 private sealed class SetItemValueWorker{
 
 public BehaviourContext Context;
@@ -311,6 +336,7 @@ public SetItemValueWorker(){}
 public void Execute(object o){((Dispatcher)((global::App.Actions.Context<ViewController>)Context.GetTarget()).GetDispatcher()).Dispatch((IMessage)new ItemValueMessage{Node=(Context.GetSecondaryTarget().GetEntity() as ProducerEffect),Value=Value}); }}
 }
 public sealed class CreateNAAction:ObjectActionRule{
+public CreateNAAction(BehaviourContext context, string firstName, string secondName) : base(new CreateNAWorker { Context = context, FirstName = firstName, SecondName = secondName }.Execute) { }
 private sealed class CreateNAWorker{
 
 public BehaviourContext Context;
@@ -326,6 +352,7 @@ public CreateNAWorker(){}
 public void Execute(object o){((Dispatcher)((global::App.Actions.Context<ViewController>)Context.GetTarget()).GetDispatcher()).Dispatch((IMessage)(new SceneRequest(new ActionWidget(Context.GetSecondaryTarget(),Context.GetTarget().GetName(),FirstName,SecondName,null,null),Context.GetSecondaryTarget(), new object[0]))); }}
 }
 public sealed class NotifyAction:ObjectActionRule{
+public NotifyAction(BehaviourContext context) : base(new NotifyWorker { Context = context }.Execute) { }
 private sealed class NotifyWorker{
 
 public BehaviourContext Context;

@@ -36,6 +36,7 @@ namespace Game2
         /// </summary>
         public class QueueMessageFilter : Behaviors.ObjectGuard
         {
+            public QueueMessageFilter(global::App.Threading.RuleNode<object> child) : base(IsMatch, child) { }
             /// <summary>
             /// Static, so it is shared by every instance of this filter.
             /// </summary>
@@ -51,6 +52,7 @@ namespace Game2
 
         public class PendingMessageFilter : Behaviors.ObjectGuard
         {
+            public PendingMessageFilter(global::App.Threading.RuleNode<object> child) : base(IsMatch, child) { }
             private static Func<object, bool> _matchCache;
 
             private static bool IsMatch(object o)
@@ -61,6 +63,7 @@ namespace Game2
 
         public class OrderMessageFilter : Behaviors.ObjectGuard
         {
+            public OrderMessageFilter(global::App.Threading.RuleNode<object> child) : base(IsMatch, child) { }
             private static Func<object, bool> _matchCache;
 
             private static bool IsMatch(object o)
@@ -71,6 +74,7 @@ namespace Game2
 
         public class ObjectMessageFilter : Behaviors.ObjectGuard
         {
+            public ObjectMessageFilter(global::App.Threading.RuleNode<object> child) : base(IsMatch, child) { }
             private static Func<object, bool> _matchCache;
 
             private static bool IsMatch(object o)
@@ -81,6 +85,7 @@ namespace Game2
 
         public class NotifyMessageFilter : Behaviors.ObjectGuard
         {
+            public NotifyMessageFilter(global::App.Threading.RuleNode<object> child) : base(IsMatch, child) { }
             private static Func<object, bool> _matchCache;
 
             private static bool IsMatch(object o)
@@ -91,6 +96,7 @@ namespace Game2
 
         public sealed class QueueMessageHandler : Behaviors.ObjectActionRule
         {
+            public QueueMessageHandler(MessageHandler owner) : base(new QueueMessageContext { Owner = owner }.Handle) { }
             private sealed class QueueMessageContext
             {
                 public MessageHandler Owner;
@@ -112,6 +118,7 @@ namespace Game2
 
         public sealed class PendingMessageHandler : Behaviors.ObjectActionRule
         {
+            public PendingMessageHandler(MessageHandler owner) : base(new PendingMessageContext { Owner = owner }.Handle) { }
             private sealed class PendingMessageContext
             {
                 public MessageHandler Owner;
@@ -130,6 +137,7 @@ namespace Game2
 
         public sealed class OrderMessageHandler : Behaviors.ObjectActionRule
         {
+            public OrderMessageHandler(MessageHandler owner) : base(new OrderMessageContext { Owner = owner }.Handle) { }
             private sealed class OrderMessageContext
             {
                 public MessageHandler Owner;
@@ -148,6 +156,7 @@ namespace Game2
 
         public sealed class ViewDataHandler : Behaviors.ObjectActionRule
         {
+            public ViewDataHandler(MessageHandler owner, string viewName) : base(new ViewDataContext { Owner = owner, viewName = viewName }.Handle) { }
             private sealed class ViewDataContext
             {
                 public MessageHandler Owner;
@@ -176,6 +185,7 @@ namespace Game2
 
         public sealed class DataMessageHandler : Behaviors.ObjectActionRule
         {
+            public DataMessageHandler(MessageHandler owner) : base(new DataMessageContext { Owner = owner }.Handle) { }
             private sealed class DataMessageContext
             {
                 public MessageHandler Owner;
@@ -196,6 +206,7 @@ namespace Game2
 
         public sealed class ObjectMessageHandler : Behaviors.ObjectActionRule
         {
+            public ObjectMessageHandler(MessageHandler owner) : base(new ObjectMessageContext { Owner = owner }.Handle) { }
             private sealed class ObjectMessageContext
             {
                 public MessageHandler Owner;
@@ -214,6 +225,7 @@ namespace Game2
 
         public sealed class NotifyMessageHandler : Behaviors.ObjectActionRule
         {
+            public NotifyMessageHandler(MessageHandler owner) : base(new NotifyMessageContext { Owner = owner }.Handle) { }
             private sealed class NotifyMessageContext
             {
                 public MessageHandler Owner;

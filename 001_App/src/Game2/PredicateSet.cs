@@ -22,6 +22,7 @@ namespace Game2
 	{
 		public sealed class GsFilter : ObjectGuard
 		{
+			public GsFilter(RuleNode<object> child) : base(Matches, child) { }
 			private static Func<object, bool> predicate;
 			private static bool Matches(object ev)
 			{
@@ -33,6 +34,7 @@ namespace Game2
 
 		public sealed class GsCodeFilter : ObjectGuard
 		{
+			public GsCodeFilter(ButtonAction expectedCode, RuleNode<object> child) : base(new CodeMatcher { ExpectedCode = expectedCode }.Matches, child) { }
 			private sealed class CodeMatcher
 			{
 				public ButtonAction ExpectedCode;
@@ -50,6 +52,7 @@ namespace Game2
 
 		public sealed class GsNameFilter : ObjectGuard
 		{
+			public GsNameFilter(string expectedName, RuleNode<object> child) : base(new NameMatcher { ExpectedName = expectedName }.Matches, child) { }
 			private sealed class NameMatcher
 			{
 				public string ExpectedName;
@@ -70,6 +73,7 @@ namespace Game2
 
 		public sealed class KyFilter : ObjectGuard
 		{
+			public KyFilter(RuleNode<object> child) : base(Matches, child) { }
 			private static Func<object, bool> predicate;
 			private static bool Matches(object ev)
 			{
@@ -79,6 +83,7 @@ namespace Game2
 
 		public sealed class JrFilter : ObjectGuard
 		{
+			public JrFilter(RuleNode<object> child) : base(Matches, child) { }
 			private static Func<object, bool> predicate;
 			private static bool Matches(object ev)
 			{
@@ -88,6 +93,7 @@ namespace Game2
 
 		public sealed class JpFilter : ObjectGuard
 		{
+			public JpFilter(RuleNode<object> child) : base(Matches, child) { }
 			private static Func<object, bool> predicate;
 			private static bool Matches(object ev)
 			{
@@ -97,6 +103,7 @@ namespace Game2
 
 		public sealed class KuFilter : ObjectGuard
 		{
+			public KuFilter(RuleNode<object> child) : base(Matches, child) { }
 			private static Func<object, bool> predicate;
 			private static bool Matches(object ev)
 			{
@@ -106,6 +113,7 @@ namespace Game2
 
 		public sealed class KxItemFilter : ObjectGuard
 		{
+			public KxItemFilter(RuleNode<object> child) : base(Matches, child) { }
 			private static Func<object, bool> predicate;
 			private static bool Matches(object ev)
 			{
@@ -115,6 +123,7 @@ namespace Game2
 
 		public sealed class KxOrKyFilter : ObjectGuard
 		{
+			public KxOrKyFilter(RuleNode<object> child) : base(Matches, child) { }
 			private static Func<object, bool> predicate;
 			private static bool Matches(object ev)
 			{
@@ -130,6 +139,7 @@ namespace Game2
 
 		public sealed class KtFilter2 : ObjectGuard
 		{
+			public KtFilter2(RuleNode<object> child) : base(Matches, child) { }
 			private static Func<object, bool> predicate;
 			private static bool Matches(object ev)
 			{
@@ -139,6 +149,7 @@ namespace Game2
 
 		public sealed class KuItemFilter : ObjectGuard
 		{
+			public KuItemFilter(RuleNode<object> child) : base(Matches, child) { }
 			private static Func<object, bool> predicate;
 			private static bool Matches(object ev)
 			{
@@ -148,6 +159,7 @@ namespace Game2
 
 		public sealed class KxFilter : ObjectGuard
 		{
+			public KxFilter(RuleNode<object> child) : base(Matches, child) { }
 			private static Func<object, bool> predicate;
 			private static bool Matches(object ev)
 			{
@@ -157,6 +169,7 @@ namespace Game2
 
 		public sealed class EkWrappedFilter : ObjectGuard
 		{
+			public EkWrappedFilter(RuleNode<object> child) : base(Matches, child) { }
 			private static Func<object, bool> predicate;
 			private static bool Matches(object ev)
 			{
@@ -168,6 +181,7 @@ namespace Game2
 
 		public sealed class EpWrappedFilter : ObjectGuard
 		{
+			public EpWrappedFilter(RuleNode<object> child) : base(Matches, child) { }
 			private static Func<object, bool> predicate;
 			private static bool Matches(object ev)
 			{
@@ -177,6 +191,7 @@ namespace Game2
 
 		public sealed class GpWrappedFilter : ObjectGuard
 		{
+			public GpWrappedFilter(RuleNode<object> child) : base(Matches, child) { }
 			private static Func<object, bool> predicate;
 			private static bool Matches(object ev)
 			{
@@ -186,6 +201,7 @@ namespace Game2
 
 		public sealed class EiWrappedFilter : ObjectGuard
 		{
+			public EiWrappedFilter(RuleNode<object> child) : base(Matches, child) { }
 			private static Func<object, bool> predicate;
 			private static bool Matches(object ev)
 			{
@@ -195,6 +211,7 @@ namespace Game2
 
 		public sealed class NeAttributeFilter : ObjectGuard
 		{
+			public NeAttributeFilter(RuleNode<object> child) : base(Matches, child) { }
 			private static Func<object, bool> predicate;
 			private static bool Matches(object ev)
 			{
@@ -209,6 +226,7 @@ namespace Game2
 
 		public sealed class EcWrappedFilter : ObjectGuard
 		{
+			public EcWrappedFilter(RuleNode<object> child) : base(Matches, child) { }
 			private static Func<object, bool> predicate;
 			private static bool Matches(object ev)
 			{
@@ -218,6 +236,7 @@ namespace Game2
 
 		public sealed class ECWrappedFilter : ObjectGuard
 		{
+			public ECWrappedFilter(RuleNode<object> child) : base(Matches, child) { }
 			private static Func<object, bool> predicate;
 			private static bool Matches(object ev)
 			{
@@ -227,6 +246,7 @@ namespace Game2
 
 		public sealed class DpOwnerFilter : ObjectGuard
 		{
+			public DpOwnerFilter(Quality expectedOwner, RuleNode<object> child) : base(new OwnerMatcher { ExpectedOwner = expectedOwner }.Matches, child) { }
 			private sealed class OwnerMatcher
 			{
 				public Quality ExpectedOwner;
@@ -243,6 +263,7 @@ namespace Game2
 
 		public sealed class DpNotOwnerFilter : ObjectGuard
 		{
+			public DpNotOwnerFilter(Quality excludedOwner, RuleNode<object> child) : base(new NotOwnerMatcher { ExcludedOwner = excludedOwner }.Matches, child) { }
 			private sealed class NotOwnerMatcher
 			{
 				public Quality ExcludedOwner;
@@ -258,6 +279,7 @@ namespace Game2
 
 		public sealed class DpNameFilter : ObjectGuard
 		{
+			public DpNameFilter(Quality expectedOwnerType, RuleNode<object> child) : base(new OwnerNameMatcher { ExpectedOwnerType = expectedOwnerType }.Matches, child) { }
 			private sealed class OwnerNameMatcher
 			{
 				public Quality ExpectedOwnerType;
@@ -273,6 +295,7 @@ namespace Game2
 
 		public sealed class DtListFilter : ObjectGuard
 		{
+			public DtListFilter(ShortcutKey[] items, RuleNode<object> child) : base(new ListMatcher { Items = items }.Matches, child) { }
 			private sealed class ListMatcher
 			{
 				public ShortcutKey[] Items;
@@ -291,6 +314,7 @@ namespace Game2
 
 		public sealed class NameTextFilter : ObjectGuard
 		{
+			public NameTextFilter(RuleNode<object> child) : base(Matches, child) { }
 			private static Func<object, bool> predicate;
 			private static bool Matches(object ev)
 			{
@@ -302,6 +326,7 @@ namespace Game2
 
 		public sealed class EsFilter : ObjectGuard
 		{
+			public EsFilter(RuleNode<object> child) : base(Matches, child) { }
 			private static Func<object, bool> predicate;
 			private static bool Matches(object ev)
 			{
@@ -311,6 +336,7 @@ namespace Game2
 
 		public sealed class EgFilter : ObjectGuard
 		{
+			public EgFilter(RuleNode<object> child) : base(Matches, child) { }
 			private static Func<object, bool> predicate;
 			private static bool Matches(object ev)
 			{
@@ -320,6 +346,7 @@ namespace Game2
 
 		public sealed class EgModeFilter : ObjectGuard
 		{
+			public EgModeFilter(bool expectedFlag, RuleNode<object> child) : base(new ModeMatcher { ExpectedFlag = expectedFlag }.Matches, child) { }
 			private sealed class ModeMatcher
 			{
 				public bool ExpectedFlag;
@@ -334,6 +361,7 @@ namespace Game2
 
 		public sealed class RequestHandler : ObjectActionRule
 		{
+			public RequestHandler(GmHost host, string path, string method) : base(new HandlerAction { Host = host, Path = path, Method = method }.Handle) { }
 			private sealed class HandlerAction
 			{
 				public GmHost Host;
@@ -348,6 +376,7 @@ namespace Game2
 
 		public sealed class DsListFilter : ObjectGuard
 		{
+			public DsListFilter(ObjectContext scope, ReportOptions source, IEnumerable<uint> codes, RuleNode<object> child) : base(new ListItemMatcher { Scope = scope, Source = source, Codes = codes }.Matches, child) { }
 			private sealed class ListItemMatcher
 			{
 				public ObjectContext Scope;
@@ -367,6 +396,7 @@ namespace Game2
 
 		public sealed class HhFilter : ObjectGuard
 		{
+			public HhFilter(RuleNode<object> child) : base(Matches, child) { }
 			private static Func<object, bool> predicate;
 			private static bool Matches(object ev)
 			{
@@ -376,6 +406,7 @@ namespace Game2
 
 		public sealed class HhCodeFilter : ObjectGuard
 		{
+			public HhCodeFilter(ButtonAction expectedCode, RuleNode<object> child) : base(new CodeValueMatcher { ExpectedCode = expectedCode }.Matches, child) { }
 			private sealed class CodeValueMatcher
 			{
 				public ButtonAction ExpectedCode;
@@ -390,6 +421,7 @@ namespace Game2
 
 		public sealed class HhNameFilter : ObjectGuard
 		{
+			public HhNameFilter(string expectedName, RuleNode<object> child) : base(new NameValueMatcher { ExpectedName = expectedName }.Matches, child) { }
 			private sealed class NameValueMatcher
 			{
 				public string ExpectedName;
@@ -404,6 +436,7 @@ namespace Game2
 
 		public sealed class HhTypeFilter : ObjectGuard
 		{
+			public HhTypeFilter(Type expectedType, RuleNode<object> child) : base(new TypeMatcher { ExpectedType = expectedType }.Matches, child) { }
 			private sealed class TypeMatcher
 			{
 				public Type ExpectedType;
@@ -420,6 +453,7 @@ namespace Game2
 
 		public sealed class EvFilter : ObjectGuard
 		{
+			public EvFilter(RuleNode<object> child) : base(Matches, child) { }
 			private static Func<object, bool> predicate;
 			private static bool Matches(object ev)
 			{
@@ -429,6 +463,7 @@ namespace Game2
 
 		public sealed class KwFilter : ObjectGuard
 		{
+			public KwFilter(RuleNode<object> child) : base(Matches, child) { }
 			private static Func<object, bool> predicate;
 			private static bool Matches(object ev)
 			{
@@ -438,6 +473,7 @@ namespace Game2
 
 		public sealed class ExFilter : ObjectGuard
 		{
+			public ExFilter(RuleNode<object> child) : base(Matches, child) { }
 			private static Func<object, bool> predicate;
 			private static bool Matches(object ev)
 			{
@@ -447,6 +483,7 @@ namespace Game2
 
 		public sealed class ExAltFilter : ObjectGuard
 		{
+			public ExAltFilter(RuleNode<object> child) : base(Matches, child) { }
 			private static Func<object, bool> predicate;
 			private static bool Matches(object ev)
 			{
@@ -456,6 +493,7 @@ namespace Game2
 
 		public sealed class ErFilter : ObjectGuard
 		{
+			public ErFilter(RuleNode<object> child) : base(Matches, child) { }
 			private static Func<object, bool> predicate;
 			private static bool Matches(object ev)
 			{
@@ -465,6 +503,7 @@ namespace Game2
 
 		public sealed class ErNjLuFilter : ObjectGuard
 		{
+			public ErNjLuFilter(RuleNode<object> child) : base(Matches, child) { }
 			private static Func<object, bool> predicate;
 			private static bool Matches(object ev)
 			{
@@ -483,6 +522,7 @@ namespace Game2
 
 		public sealed class ErMemberFilter : ObjectGuard
 		{
+			public ErMemberFilter(EffectTable expectedMember, RuleNode<object> child) : base(new MemberMatcher { ExpectedMember = expectedMember }.Matches, child) { }
 			private sealed class MemberMatcher
 			{
 				public EffectTable ExpectedMember;
@@ -498,6 +538,7 @@ namespace Game2
 
 		public sealed class ErNameListFilter : ObjectGuard
 		{
+			public ErNameListFilter(string[] names, RuleNode<object> child) : base(new NameListMatcher { Names = names }.Matches, child) { }
 			private sealed class NameListMatcher
 			{
 				public string[] Names;
@@ -520,6 +561,7 @@ namespace Game2
 
 		public sealed class KvNameListFilter : ObjectGuard
 		{
+			public KvNameListFilter(string[] names, RuleNode<object> child) : base(new NameListMatcher { Names = names }.Matches, child) { }
 			private sealed class NameListMatcher
 			{
 				public string[] Names;
@@ -542,6 +584,7 @@ namespace Game2
 
 		public sealed class ErRnFilter : ObjectGuard
 		{
+			public ErRnFilter(RuleNode<object> child) : base(Matches, child) { }
 			private static Func<object, bool> predicate;
 			private static bool Matches(object ev)
 			{
@@ -551,6 +594,7 @@ namespace Game2
 
 		public sealed class KvMemberFilter : ObjectGuard
 		{
+			public KvMemberFilter(EffectTable expectedMember, RuleNode<object> child) : base(new MemberMatcher { ExpectedMember = expectedMember }.Matches, child) { }
 			private sealed class MemberMatcher
 			{
 				public EffectTable ExpectedMember;
@@ -565,6 +609,7 @@ namespace Game2
 
 		public sealed class KtFilter : ObjectGuard
 		{
+			public KtFilter(RuleNode<object> child) : base(Matches, child) { }
 			private static Func<object, bool> predicate;
 			private static bool Matches(object ev)
 			{
@@ -574,6 +619,7 @@ namespace Game2
 
 		public sealed class KtCountFilter : ObjectGuard
 		{
+			public KtCountFilter(RuleNode<object> child) : base(Matches, child) { }
 			private static Func<object, bool> predicate;
 			private static bool Matches(object ev)
 			{
@@ -585,6 +631,7 @@ namespace Game2
 
 		public sealed class KvFilter : ObjectGuard
 		{
+			public KvFilter(RuleNode<object> child) : base(Matches, child) { }
 			private static Func<object, bool> predicate;
 			private static bool Matches(object ev)
 			{
@@ -594,6 +641,7 @@ namespace Game2
 
 		public sealed class ErMemberMatchFilter : ObjectGuard
 		{
+			public ErMemberMatchFilter(EffectTable expectedMember, RuleNode<object> child) : base(new MemberMatcher { ExpectedMember = expectedMember }.Matches, child) { }
 			private sealed class MemberMatcher
 			{
 				public EffectTable ExpectedMember;
@@ -609,6 +657,7 @@ namespace Game2
 
 		public sealed class ErCountFilter : ObjectGuard
 		{
+			public ErCountFilter(RuleNode<object> child) : base(Matches, child) { }
 			private static Func<object, bool> predicate;
 			private static bool Matches(object ev)
 			{
@@ -620,6 +669,7 @@ namespace Game2
 
 		public sealed class ErNameListMatchFilter : ObjectGuard
 		{
+			public ErNameListMatchFilter(string[] names, RuleNode<object> child) : base(new NameListMatcher { Names = names }.Matches, child) { }
 			private sealed class NameListMatcher
 			{
 				public string[] Names;
@@ -640,6 +690,7 @@ namespace Game2
 
 		public sealed class NjMemberFilter : ObjectGuard
 		{
+			public NjMemberFilter(EffectTable expectedMember, RuleNode<object> child) : base(new MemberMatcher { ExpectedMember = expectedMember }.Matches, child) { }
 			private sealed class MemberMatcher
 			{
 				public EffectTable ExpectedMember;
@@ -655,6 +706,7 @@ namespace Game2
 
 		public sealed class NjTypeFilter : ObjectGuard
 		{
+			public NjTypeFilter(RuleNode<object> child) : base(Matches, child) { }
 			private static Func<object, bool> predicate;
 			private static bool Matches(object ev)
 			{
@@ -666,6 +718,7 @@ namespace Game2
 
 		public sealed class NjIdListFilter : ObjectGuard
 		{
+			public NjIdListFilter(uint[] ids, RuleNode<object> child) : base(new IdListMatcher { Ids = ids }.Matches, child) { }
 			private sealed class IdListMatcher
 			{
 				public uint[] Ids;
@@ -682,6 +735,7 @@ namespace Game2
 
 		public sealed class NjCodeFilter : ObjectGuard
 		{
+			public NjCodeFilter(uint expectedCode, RuleNode<object> child) : base(new CodeMatcher { ExpectedCode = expectedCode }.Matches, child) { }
 			private sealed class CodeMatcher
 			{
 				public uint ExpectedCode;
@@ -698,6 +752,7 @@ namespace Game2
 
 		public sealed class NjNameListFilter : ObjectGuard
 		{
+			public NjNameListFilter(ObjectContext context, string[] names, RuleNode<object> child) : base(new NameListMatcher { Names = names }.Matches, child) { }
 			private sealed class NameListMatcher
 			{
 				public string[] Names;
@@ -718,6 +773,7 @@ namespace Game2
 
 		public sealed class EiItemFilter : ObjectGuard
 		{
+			public EiItemFilter(RuleNode<object> child) : base(Matches, child) { }
 			private static Func<object, bool> predicate;
 			private static bool Matches(object ev)
 			{
@@ -727,6 +783,8 @@ namespace Game2
 
 		public abstract partial class TypeArgFilter<T> : ObjectGuard where T : QuantifiedNode
 		{
+			protected TypeArgFilter(RuleNode<object> rule) : base(Matches, rule) { }
+			public TypeArgFilter(RuleNode<object> child) : base(Matches, child) { }
 			/// <summary>
 			/// Each closed type such as TypeArgFilter&lt;Placement&gt; gets its own static
 			/// predicate field, so filters for different T never share a cached delegate.
@@ -754,6 +812,7 @@ namespace Game2
 
 		public sealed class EjFilter : ObjectGuard
 		{
+			public EjFilter(RuleNode<object> child) : base(Matches, child) { }
 			private static Func<object, bool> predicate;
 			private static bool Matches(object ev)
 			{
@@ -763,6 +822,7 @@ namespace Game2
 
 		public sealed class HhWrapperFilter : ObjectGuard
 		{
+			public HhWrapperFilter(RuleNode<object> child) : base(Matches, child) { }
 			private static Func<object, bool> predicate;
 			private static bool Matches(object ev)
 			{
@@ -772,6 +832,7 @@ namespace Game2
 
 		public sealed class ExNmFilter : ObjectGuard
 		{
+			public ExNmFilter(Mode expectedValue, RuleNode<object> child) : base(new NmMatcher { ExpectedValue = expectedValue }.Matches, child) { }
 			private sealed class NmMatcher
 			{
 				public Mode ExpectedValue;
@@ -786,6 +847,7 @@ namespace Game2
 
 		public sealed class EtFilter : ObjectGuard
 		{
+			public EtFilter(RuleNode<object> child) : base(Matches, child) { }
 			private static Func<object, bool> predicate;
 			private static bool Matches(object ev)
 			{
@@ -795,6 +857,7 @@ namespace Game2
 
 		public sealed class EtNbFilter : ObjectGuard
 		{
+			public EtNbFilter(PurchaseStatus expectedValue, RuleNode<object> child) : base(new NbMatcher { ExpectedValue = expectedValue }.Matches, child) { }
 			private sealed class NbMatcher
 			{
 				public PurchaseStatus ExpectedValue;
@@ -808,6 +871,7 @@ namespace Game2
 
 		public sealed class EuFilter : ObjectGuard
 		{
+			public EuFilter(RuleNode<object> child) : base(Matches, child) { }
 			private static Func<object, bool> predicate;
 			private static bool Matches(object ev)
 			{
@@ -817,6 +881,7 @@ namespace Game2
 
 		public sealed class EuNcFilter : ObjectGuard
 		{
+			public EuNcFilter(PurchaseStatus expectedValue, RuleNode<object> child) : base(new NcMatcher { ExpectedValue = expectedValue }.Matches, child) { }
 			private sealed class NcMatcher
 			{
 				public PurchaseStatus ExpectedValue;
@@ -830,6 +895,7 @@ namespace Game2
 
 		public sealed class SetCodeHandler : ObjectActionRule
 		{
+			public SetCodeHandler(string value, GmHost host) : base(new CodeSetAction { Value = value, Host = host }.Apply) { }
 			private sealed class CodeSetAction
 			{
 				public string Value;
@@ -844,6 +910,7 @@ namespace Game2
 
 		public sealed class NoOpHandler : ObjectActionRule
 		{
+			public NoOpHandler() : base(Apply) { }
 			private static Action<object> action;
 			/// <summary>
 			/// The event is ignored, and null is accepted, so this rule performs no action whatever
@@ -856,6 +923,7 @@ namespace Game2
 
 		public sealed class ScriptHandler : ObjectActionRule
 		{
+			public ScriptHandler(RuleBase host) : base(new ScriptAction { Host = host }.Apply) { }
 			private sealed class ScriptAction
 			{
 				public RuleBase Host;
@@ -868,6 +936,7 @@ namespace Game2
 
 		public sealed class ScriptGsHandler : ObjectActionRule
 		{
+			public ScriptGsHandler(RuleBase host) : base(new ScriptGsAction { Host = host }.Apply) { }
 			private sealed class ScriptGsAction
 			{
 				public RuleBase Host;

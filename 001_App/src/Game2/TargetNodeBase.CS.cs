@@ -27,6 +27,7 @@ namespace Game2
 
         public sealed class ContainsTypeCondition : Behaviors.ObjectGuard
         {
+            public ContainsTypeCondition(global::App.Threading.RuleNode<object> child) : base(Evaluate, child) { }
             private static bool Evaluate(object o)
             {
                 // A component other than TypesAdded makes added null, and reading Types throws.
@@ -38,6 +39,7 @@ namespace Game2
 
         public sealed class SameTargetCondition : Behaviors.ObjectGuard
         {
+            public SameTargetCondition(TargetNodeBase owner, global::App.Threading.RuleNode<object> child) : base(new SameTargetState { Owner = owner }.Evaluate, child) { }
             private sealed class SameTargetState
             {
                 public TargetNodeBase Owner;
@@ -53,6 +55,7 @@ namespace Game2
 
         public sealed class HasPendingCountCondition : Behaviors.ObjectGuard
         {
+            public HasPendingCountCondition(TargetNodeBase owner, global::App.Threading.RuleNode<object> child) : base(new HasPendingCountState { Owner = owner }.Evaluate, child) { }
             private sealed class HasPendingCountState
             {
                 public TargetNodeBase Owner;
@@ -67,6 +70,7 @@ namespace Game2
 
         public sealed class RandomizeValueAction : Behaviors.ObjectActionRule
         {
+            public RandomizeValueAction(TargetNodeBase owner, float min, float max) : base(new RandomizeValueState { Owner = owner, Min = min, Max = max }.Execute) { }
             private sealed class RandomizeValueState
             {
                 public TargetNodeBase Owner;
@@ -84,6 +88,7 @@ namespace Game2
 
         public sealed class PickRandomEntryAction : Behaviors.ObjectActionRule
         {
+            public PickRandomEntryAction(TargetNodeBase owner) : base(new PickRandomEntryState { Owner = owner }.Execute) { }
             private sealed class PickRandomEntryState
             {
                 public TargetNodeBase Owner;
@@ -125,6 +130,7 @@ namespace Game2
 
         public sealed class RebalancePopulationAction : Behaviors.ObjectActionRule
         {
+            public RebalancePopulationAction(TargetNodeBase owner) : base(new RebalancePopulationState { Owner = owner }.Execute) { }
             private sealed class RebalancePopulationState
             {
                 public TargetNodeBase Owner;
@@ -514,6 +520,7 @@ namespace Game2
 
         public sealed class RemoveAllAction : Behaviors.ObjectActionRule
         {
+            public RemoveAllAction(TargetNodeBase owner) : base(new RemoveAllState { Owner = owner }.Execute) { }
             private sealed class RemoveAllState
             {
                 public TargetNodeBase Owner;
@@ -536,6 +543,7 @@ namespace Game2
 
         public sealed class SendToAllAction : Behaviors.ObjectActionRule
         {
+            public SendToAllAction(TargetNodeBase owner, string name) : base(new SendToAllState { Owner = owner, Name = name }.Execute) { }
             private sealed class SendToAllState
             {
                 public TargetNodeBase Owner;

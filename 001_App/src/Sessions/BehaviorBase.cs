@@ -38,6 +38,7 @@ namespace Sessions
 
 		protected sealed class ZeroDurationProcessor : Behaviors.GatedPredicateNode<CommandState>
 		{
+			public ZeroDurationProcessor(BehaviorBase owner) : base(HasNoValue, new ItemForwarder { Owner = owner }.ForwardItem) { }
 			private static bool HasNoValue(CommandState state)
 			{
 				return 0L == state.GetHost().GetValue();

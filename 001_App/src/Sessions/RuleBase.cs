@@ -51,6 +51,7 @@ namespace Sessions
 		protected sealed class RequiresJo :
 			global::Behaviors.FilterNode<RuleContext2>
 		{
+			public RequiresJo(global::App.Threading.RuleNode<RuleContext2> child) : base(Test, child) { }
 			private static bool Test(RuleContext2 context)
 			{
 				// With the context argument omitted, Holder is null and this check and the other
@@ -62,6 +63,7 @@ namespace Sessions
 		protected sealed class RequiresJp :
 			global::Behaviors.FilterNode<RuleContext2>
 		{
+			public RequiresJp(global::App.Threading.RuleNode<RuleContext2> child) : base(Test, child) { }
 			private static bool Test(RuleContext2 context)
 			{
 				return context.HasHolderOfType<StopEvent>();
@@ -71,6 +73,7 @@ namespace Sessions
 		protected sealed class RequiresJiWithMatchingKind :
 			global::Behaviors.FilterNode<RuleContext2>
 		{
+			public RequiresJiWithMatchingKind(global::App.Threading.RuleNode<RuleContext2> child) : base(Test, child) { }
 			private static bool Test(RuleContext2 context)
 			{
 				// The cast cannot yield null here because HasHolderOfType has already confirmed
@@ -82,6 +85,7 @@ namespace Sessions
 		protected sealed class NoStackValueZero :
 			global::Behaviors.FilterNode<RuleContext2>
 		{
+			public NoStackValueZero(RuleBase owner, global::App.Threading.RuleNode<RuleContext2> child) : base(Test, child) { }
 			private static bool Test(RuleContext2 context)
 			{
 				return 0L == context.State.GetOffset();
@@ -91,6 +95,7 @@ namespace Sessions
 		protected sealed class ApplyOrMatchDt :
 			global::Behaviors.FilterNode<RuleContext2>
 		{
+			public ApplyOrMatchDt(RuleBase owner, global::App.Threading.RuleNode<RuleContext2> child) : base(new ApplyOrMatchSteps { owner = owner }.Execute, child) { }
 			private sealed class ApplyOrMatchSteps
 			{
 				public RuleBase owner;
@@ -116,6 +121,7 @@ namespace Sessions
 		protected sealed class ZeroCountCheck :
 			global::Behaviors.FilterNode<RuleContext2>
 		{
+			public ZeroCountCheck(RuleBase owner, global::App.Threading.RuleNode<RuleContext2> child) : base(Test, child) { }
 			private static bool Test(RuleContext2 context)
 			{
 				return 0L == context.State.GetLength();
@@ -125,6 +131,7 @@ namespace Sessions
 		protected sealed class FlagSetCheck :
 			global::Behaviors.ConditionalNode<RuleContext2>
 		{
+			public FlagSetCheck(RuleBase owner, global::App.Threading.RuleNode<RuleContext2> whenTrue, global::App.Threading.RuleNode<RuleContext2> whenFalse) : base(Test, whenTrue, whenFalse) { }
 			private static bool Test(RuleContext2 context)
 			{
 				System.Nullable<bool> flag = context.State.GetContainer().Bxk;
@@ -136,6 +143,7 @@ namespace Sessions
 		protected sealed class NoOptionalValueCheck :
 			global::Behaviors.FilterNode<RuleContext2>
 		{
+			public NoOptionalValueCheck(RuleBase owner, global::App.Threading.RuleNode<RuleContext2> child) : base(Test, child) { }
 			private static bool Test(RuleContext2 context)
 			{
 				// Passes only while IsActive is unset. ScheduleNext resets it to unset.
@@ -146,6 +154,8 @@ namespace Sessions
 		protected sealed class KindAssignment :
 			global::Behaviors.GatedPredicateNode<RuleContext2>
 		{
+			public KindAssignment(RuleBase owner, global::Core.Quality quality) : this(new KindAssignmentSteps { owner = owner, quality = quality }) { }
+			private KindAssignment(KindAssignmentSteps gate) : base(gate.Test, gate.Add3) { }
 			private sealed class KindAssignmentSteps
 			{
 				public RuleBase owner;
@@ -172,6 +182,7 @@ namespace Sessions
 		protected sealed class SetFlag :
 			global::Behaviors.ActionRule<RuleContext2>
 		{
+			public SetFlag(RuleBase owner, bool value) : base(new SetFlagSteps { value = value }.Run) { }
 			private sealed class SetFlagSteps
 			{
 				public bool value;
@@ -186,6 +197,7 @@ namespace Sessions
 		protected sealed class FlagHasValue :
 			global::Behaviors.ConditionalNode<RuleContext2>
 		{
+			public FlagHasValue(global::App.Threading.RuleNode<RuleContext2> whenTrue, global::App.Threading.RuleNode<RuleContext2> whenFalse) : base(Test, whenTrue, whenFalse) { }
 			private static bool Test(RuleContext2 context)
 			{
 				// IsActive must hold a value here; reading it while unset throws
@@ -197,6 +209,7 @@ namespace Sessions
 		protected sealed class CounterBelowLimit :
 			global::Behaviors.FilterNode<RuleContext2>
 		{
+			public CounterBelowLimit(RuleBase owner, global::App.Threading.RuleNode<RuleContext2> child) : base(Test, child) { }
 			private static bool Test(RuleContext2 context)
 			{
 				// Length holds the next run time set by ScheduleNext, so this passes until that
@@ -208,6 +221,7 @@ namespace Sessions
 		protected sealed class PositiveCountCheck :
 			global::Behaviors.FilterNode<RuleContext2>
 		{
+			public PositiveCountCheck(RuleBase owner, global::App.Threading.RuleNode<RuleContext2> child) : base(Test, child) { }
 			private static bool Test(RuleContext2 context)
 			{
 				return 0L < context.State.GetTicks();
@@ -217,6 +231,7 @@ namespace Sessions
 		protected sealed class PastDeadlineCheck :
 			global::Behaviors.ConditionalNode<RuleContext2>
 		{
+			public PastDeadlineCheck(RuleBase owner, global::App.Threading.RuleNode<RuleContext2> whenTrue, global::App.Threading.RuleNode<RuleContext2> whenFalse) : base(Test, whenTrue, whenFalse) { }
 			private static bool Test(RuleContext2 context)
 			{
 				global::Nodes.TimedRecord record = context.State;
@@ -228,6 +243,7 @@ namespace Sessions
 		protected sealed class SetDeadline :
 			global::Behaviors.ActionRule<RuleContext2>
 		{
+			public SetDeadline() : base(Apply) { }
 			private static void Apply(RuleContext2 context)
 			{
 				global::Nodes.TimedRecord record = context.State;
@@ -239,6 +255,7 @@ namespace Sessions
 		protected sealed class SetTimestamp :
 			global::Behaviors.ActionRule<RuleContext2>
 		{
+			public SetTimestamp(RuleBase owner) : base(Apply) { }
 			private static void Apply(RuleContext2 context)
 			{
 				context.State.SetTicks(context.GetTicks());
@@ -248,6 +265,7 @@ namespace Sessions
 		protected sealed class AddCompletionNotice :
 			global::Behaviors.ActionRule<RuleContext2>
 		{
+			public AddCompletionNotice(RuleBase owner) : base(new AddCompletionNoticeSteps { owner = owner }.Run) { }
 			private sealed class AddCompletionNoticeSteps
 			{
 				public RuleBase owner;
@@ -265,6 +283,7 @@ namespace Sessions
 		protected sealed class ScheduleNext :
 			global::Behaviors.ActionRule<RuleContext2>
 		{
+			public ScheduleNext(RuleBase owner) : base(Apply) { }
 			private static void Apply(RuleContext2 context)
 			{
 				global::Nodes.TimedRecord record = context.State;
@@ -293,6 +312,7 @@ namespace Sessions
 		protected sealed class WithinWindowCheck :
 			global::Behaviors.ConditionalNode<RuleContext2>
 		{
+			public WithinWindowCheck(global::App.Threading.RuleNode<RuleContext2> whenTrue, global::App.Threading.RuleNode<RuleContext2> whenFalse) : base(Test, whenTrue, whenFalse) { }
 			private static bool Test(RuleContext2 context)
 			{
 				// Passes for versions 0 through BxH; e.g. BxH = 3 admits versions 0 to 3. A BxH of
@@ -304,6 +324,7 @@ namespace Sessions
 		protected sealed class HasPendingNodes :
 			global::Behaviors.FilterNode<RuleContext2>
 		{
+			public HasPendingNodes(bool includeAll, global::App.Threading.RuleNode<RuleContext2> child) : base(new PendingNodesSteps { includeAll = includeAll }.Test, child) { }
 			private sealed class PendingNodesSteps
 			{
 				public bool includeAll;
@@ -325,6 +346,7 @@ namespace Sessions
 		protected sealed class FinishLoop :
 			global::Behaviors.ActionRule<RuleContext2>
 		{
+			public FinishLoop(RuleBase owner) : base(Test, new FinishLoopSteps { owner = owner }.Execute) { }
 			private static bool Test(RuleContext2 context)
 			{
 				// A revision of zero or below means the loop has not been finished yet.
@@ -357,6 +379,7 @@ namespace Sessions
 		protected sealed class NotifyDirectNodes :
 			global::Behaviors.ActionRule<RuleContext2>
 		{
+			public NotifyDirectNodes(RuleBase owner) : base(new NotifyDirectNodesSteps { owner = owner }.Execute) { }
 			private sealed class NotifyDirectNodesSteps
 			{
 				public RuleBase owner;
@@ -380,6 +403,7 @@ namespace Sessions
 		protected sealed class NotifyEdgeNodes :
 			global::Behaviors.ActionRule<RuleContext2>
 		{
+			public NotifyEdgeNodes(RuleBase owner) : base(new NotifyEdgeNodesSteps { owner = owner }.Execute) { }
 			private sealed class NotifyEdgeNodesSteps
 			{
 				public RuleBase owner;
@@ -403,6 +427,7 @@ namespace Sessions
 		protected sealed class PropagateNode :
 			global::Behaviors.ActionRule<RuleContext2>
 		{
+			public PropagateNode(RuleBase owner) : base(new PropagateNodeSteps { owner = owner }.Execute) { }
 			private sealed class PropagateNodeSteps
 			{
 				public RuleBase owner;
@@ -481,6 +506,7 @@ namespace Sessions
 		protected sealed class ProcessedCheck :
 			global::Behaviors.FilterNode<RuleContext2>
 		{
+			public ProcessedCheck(RuleBase owner, global::App.Threading.RuleNode<RuleContext2> child) : base(Test, child) { }
 			private static bool Test(RuleContext2 context)
 			{
 				// The label set records processed groups. The tag set, read by VisitedCheck,
@@ -492,6 +518,7 @@ namespace Sessions
 		protected sealed class VisitedCheck :
 			global::Behaviors.FilterNode<RuleContext2>
 		{
+			public VisitedCheck(RuleBase owner, global::App.Threading.RuleNode<RuleContext2> child) : base(Test, child) { }
 			private static bool Test(RuleContext2 context)
 			{
 				return context.State.GetTagSet().Contains(((global::Core.ModelEntity)context.Current).Id);
@@ -501,6 +528,7 @@ namespace Sessions
 		protected sealed class KindSelector :
 			global::Behaviors.KeyedSwitch<RuleContext2, global::Core.ShortcutKey>
 		{
+			public KindSelector(RuleBase owner, global::App.Threading.RuleNode<RuleContext2> child) : base(SelectKey, child) { }
 			private static global::Core.ShortcutKey SelectKey(RuleContext2 context)
 			{
 				return ((global::Core.ModelEntity)context.Current).Category;
@@ -510,6 +538,7 @@ namespace Sessions
 		protected sealed class KindEqualsCheck :
 			global::Behaviors.FilterNode<RuleContext2>
 		{
+			public KindEqualsCheck(RuleBase owner, global::Core.ShortcutKey key, global::App.Threading.RuleNode<RuleContext2> child) : base(new KindEqualsSteps { key = key }.Test, child) { }
 			private sealed class KindEqualsSteps
 			{
 				public global::Core.ShortcutKey key;
@@ -524,6 +553,7 @@ namespace Sessions
 		protected sealed class ExecuteCheck :
 			global::Behaviors.GatedPredicateNode<RuleContext2>
 		{
+			public ExecuteCheck(RuleBase owner, global::App.Threading.RuleNode<RuleContext2> child) : base(new ExecuteCheckSteps { owner = owner }.Test, child) { }
 			private sealed class ExecuteCheckSteps
 			{
 				public RuleBase owner;
@@ -539,6 +569,7 @@ namespace Sessions
 		protected sealed class ExecuteLoopCheck :
 			global::Behaviors.PredicateNode<RuleContext2>
 		{
+			public ExecuteLoopCheck(RuleBase owner, global::App.Threading.RuleNode<RuleContext2> child) : base(new ExecuteLoopCheckSteps { owner = owner }.Test, child) { }
 			private sealed class ExecuteLoopCheckSteps
 			{
 				public RuleBase owner;
@@ -553,6 +584,7 @@ namespace Sessions
 		protected sealed class MarkProcessed :
 			global::Behaviors.ActionRule<RuleContext2>
 		{
+			public MarkProcessed(RuleBase owner) : base(Apply) { }
 			private static void Apply(RuleContext2 context)
 			{
 				global::Nodes.GroupRecord current = context.Current;
@@ -572,6 +604,7 @@ namespace Sessions
 		protected sealed class PopPending :
 			global::Behaviors.ActionRule<RuleContext2>
 		{
+			public PopPending(RuleBase owner) : base(new PopPendingSteps { owner = owner }.Execute) { }
 			private sealed class PopPendingSteps
 			{
 				public RuleBase owner;

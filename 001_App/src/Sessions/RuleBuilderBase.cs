@@ -41,6 +41,7 @@ namespace Sessions
 
 		protected sealed partial class JoFilter : FilterNode<RuleContext>
 		{
+			public JoFilter(RuleNode<RuleContext> child) : base(Matches, child) { }
 			/// <summary>
 			/// Each event filter tests only the attached handler's type. This one matches start
 			/// events.
@@ -53,6 +54,7 @@ namespace Sessions
 
 		protected sealed partial class JRFilter : FilterNode<RuleContext>
 		{
+			public JRFilter(RuleNode<RuleContext> child) : base(Matches, child) { }
 			private static bool Matches(RuleContext context)
 			{
 				return context.HasHandler<CompleteEvent>();
@@ -61,6 +63,7 @@ namespace Sessions
 
 		protected sealed partial class JpFilter : FilterNode<RuleContext>
 		{
+			public JpFilter(RuleNode<RuleContext> child) : base(Matches, child) { }
 			private static bool Matches(RuleContext context)
 			{
 				return context.HasHandler<StopEvent>();
@@ -69,6 +72,7 @@ namespace Sessions
 
 		protected sealed partial class JSFilter : FilterNode<RuleContext>
 		{
+			public JSFilter(RuleNode<RuleContext> child) : base(Matches, child) { }
 			private static bool Matches(RuleContext context)
 			{
 				return context.HasHandler<ErrorEvent>();
@@ -77,6 +81,7 @@ namespace Sessions
 
 		protected sealed partial class JrFilter : FilterNode<RuleContext>
 		{
+			public JrFilter(RuleNode<RuleContext> child) : base(Matches, child) { }
 			private static bool Matches(RuleContext context)
 			{
 				return context.HasHandler<SkipEvent>();
@@ -85,6 +90,7 @@ namespace Sessions
 
 		protected sealed partial class ActiveFilter : FilterNode<RuleContext>
 		{
+			public ActiveFilter(RuleNode<RuleContext> child) : base(Matches, child) { }
 			private static bool Matches(RuleContext context)
 			{
 				return context.GetState().IsLoading;
@@ -93,6 +99,7 @@ namespace Sessions
 
 		protected sealed partial class NullableMatchFilter : FilterNode<RuleContext>
 		{
+			public NullableMatchFilter(bool? expectedValue, RuleNode<RuleContext> child) : base(new NullableMatchState { expectedValue = expectedValue }.Matches, child) { }
 			private sealed class NullableMatchState
 			{
 				public bool? expectedValue;
@@ -108,6 +115,7 @@ namespace Sessions
 
 		protected sealed partial class PositiveCountFilter : ConditionalNode<RuleContext>
 		{
+			public PositiveCountFilter(RuleNode<RuleContext> whenTrue, RuleNode<RuleContext> whenFalse) : base(Matches, whenTrue, whenFalse) { }
 			private static bool Matches(RuleContext context)
 			{
 				// The test is strict, so a Limit just reset to 0 fails it.
@@ -117,6 +125,7 @@ namespace Sessions
 
 		protected sealed partial class PositiveBCountFilter : ConditionalNode<RuleContext>
 		{
+			public PositiveBCountFilter(RuleNode<RuleContext> whenTrue, RuleNode<RuleContext> whenFalse) : base(Matches, whenTrue, whenFalse) { }
 			private static bool Matches(RuleContext context)
 			{
 				return context.GetState().Attempts > 0;
@@ -125,6 +134,7 @@ namespace Sessions
 
 		protected sealed partial class EnabledFilter : ConditionalNode<RuleContext>
 		{
+			public EnabledFilter(RuleNode<RuleContext> whenTrue, RuleNode<RuleContext> whenFalse) : base(Matches, whenTrue, whenFalse) { }
 			private static bool Matches(RuleContext context)
 			{
 				return context.GetState().IsAllowed;
@@ -133,6 +143,7 @@ namespace Sessions
 
 		protected sealed partial class FlaggedFilter : ConditionalNode<RuleContext>
 		{
+			public FlaggedFilter(RuleNode<RuleContext> whenTrue, RuleNode<RuleContext> whenFalse) : base(Matches, whenTrue, whenFalse) { }
 			private static bool Matches(RuleContext context)
 			{
 				return context.GetState().IsSameUser;
@@ -141,6 +152,7 @@ namespace Sessions
 
 		protected sealed partial class SetNullableAction : GatedPredicateNode<RuleContext>
 		{
+			public SetNullableAction(bool? nullableValue) : base(new NullableState { nullableValue = nullableValue }.ApplyNullable) { }
 			private sealed class NullableState
 			{
 				public bool? nullableValue;
@@ -156,6 +168,7 @@ namespace Sessions
 
 		protected sealed partial class IncrementBAction : GatedPredicateNode<RuleContext>
 		{
+			public IncrementBAction() : base(Apply) { }
 			private static void Apply(RuleContext context)
 			{
 				SyncStatus state = context.GetState();
@@ -165,6 +178,7 @@ namespace Sessions
 
 		protected sealed partial class IncrementCAction : GatedPredicateNode<RuleContext>
 		{
+			public IncrementCAction() : base(Apply) { }
 			private static void Apply(RuleContext context)
 			{
 				SyncStatus state = context.GetState();
@@ -175,6 +189,7 @@ namespace Sessions
 
 		protected sealed partial class ResetCountAction : GatedPredicateNode<RuleContext>
 		{
+			public ResetCountAction() : base(Apply) { }
 			private static void Apply(RuleContext context)
 			{
 				context.GetState().Limit = 0;
@@ -183,6 +198,7 @@ namespace Sessions
 
 		protected sealed partial class SetFlagAction : GatedPredicateNode<RuleContext>
 		{
+			public SetFlagAction(bool flagValue) : base(new FlagState { flagValue = flagValue }.ApplyFlag) { }
 			private sealed class FlagState
 			{
 				public bool flagValue;
@@ -196,6 +212,7 @@ namespace Sessions
 
 		protected sealed partial class ReportAction : ActionRule<RuleContext>
 		{
+			public ReportAction(bool reportFlag) : base(new ReportState { reportFlag = reportFlag }.ReportWithFlag) { }
 			private sealed class ReportState
 			{
 				public bool reportFlag;
@@ -217,6 +234,7 @@ namespace Sessions
 
 		protected sealed partial class ResetStateAction : ActionRule<RuleContext>
 		{
+			public ResetStateAction() : base(Apply) { }
 			private static void Apply(RuleContext context)
 			{
 				context.GetState().Start();
@@ -225,6 +243,7 @@ namespace Sessions
 
 		protected sealed partial class ToggleFlagAction : GatedPredicateNode<RuleContext>
 		{
+			public ToggleFlagAction(bool toggleValue) : base(new ToggleState { toggleValue = toggleValue }.ApplyToggle) { }
 			private sealed class ToggleState
 			{
 				public bool toggleValue;
@@ -244,6 +263,7 @@ namespace Sessions
 
 		protected sealed partial class NotifyAction : ActionRule<RuleContext>
 		{
+			public NotifyAction() : base(Apply) { }
 			private static void Apply(RuleContext context)
 			{
 				// No Context is set, so if this request reaches Handle again, no event filter
@@ -258,6 +278,7 @@ namespace Sessions
 
 		protected sealed partial class BooleanGateFilter : ConditionalNode<RuleContext>
 		{
+			public BooleanGateFilter(RuleNode<RuleContext> whenTrue, RuleNode<RuleContext> whenFalse) : base(Matches, whenTrue, whenFalse) { }
 			private static bool Matches(RuleContext context)
 			{
 				return context.GetSession().GetServices().Get<Notifier>().Current.IsDirty();
@@ -266,6 +287,7 @@ namespace Sessions
 
 		protected sealed partial class BooleanGateNegFilter : ConditionalNode<RuleContext>
 		{
+			public BooleanGateNegFilter(RuleNode<RuleContext> whenTrue, RuleNode<RuleContext> whenFalse) : base(Matches, whenTrue, whenFalse) { }
 			private static bool Matches(RuleContext context)
 			{
 				return context.GetSession().GetServices().Get<Notifier>().Current.HasMixedLabels();
@@ -274,6 +296,7 @@ namespace Sessions
 
 		protected sealed partial class SetPickAction : ActionRule<RuleContext>
 		{
+			public SetPickAction(SendStatus pick) : base(new PickState { pick = pick }.ApplyPick) { }
 			private sealed class PickState
 			{
 				public SendStatus pick;
@@ -287,6 +310,7 @@ namespace Sessions
 
 		protected sealed partial class SaveAction : ActionRule<RuleContext>
 		{
+			public SaveAction() : base(Apply) { }
 			private static void Apply(RuleContext context)
 			{
 				context.GetSession().GetDispatcher().Dispatch(new ErrorCallbackRequest
@@ -302,6 +326,7 @@ namespace Sessions
 
 		protected sealed partial class CreateDefaultAction : ActionRule<RuleContext>
 		{
+			public CreateDefaultAction() : base(Apply) { }
 			private static void Apply(RuleContext context)
 			{
 				context.GetSession().GetDispatcher().Dispatch(new FlushRequest());
@@ -310,6 +335,7 @@ namespace Sessions
 
 		protected sealed partial class SetPickNoneAction : ActionRule<RuleContext>
 		{
+			public SetPickNoneAction(SendStatus pickValue) : base(new PickNoneState { pickValue = pickValue }.ApplyPickNone) { }
 			private sealed class PickNoneState
 			{
 				public SendStatus pickValue;
@@ -326,6 +352,7 @@ namespace Sessions
 
 		protected sealed partial class ReloadAction : ActionRule<RuleContext>
 		{
+			public ReloadAction() : base(Apply) { }
 			private static void Apply(RuleContext context)
 			{
 				// The reload result is not inspected. When the callback runs, the state is
@@ -344,6 +371,7 @@ namespace Sessions
 
 		protected sealed partial class RefreshAction : ActionRule<RuleContext>
 		{
+			public RefreshAction() : base(Apply) { }
 			private static void Apply(RuleContext context)
 			{
 				context.GetSession().GetDispatcher().Dispatch(new ResultCallbackRequest
@@ -368,6 +396,7 @@ namespace Sessions
 
 		protected sealed partial class PickTwoAction : ActionRule<RuleContext>
 		{
+			public PickTwoAction() : base(Apply) { }
 			private static void Apply(RuleContext context)
 			{
 				SettingsArchive archive = context.GetSession().GetServices().Get<Notifier>().Current;
@@ -379,6 +408,7 @@ namespace Sessions
 
 		protected sealed partial class ApplyModeAction : ActionRule<RuleContext>
 		{
+			public ApplyModeAction(SyncNotice mode) : base(new ModeState { mode = mode }.ApplyMode) { }
 			private sealed class ModeState
 			{
 				public SyncNotice mode;

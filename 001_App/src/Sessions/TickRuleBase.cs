@@ -66,12 +66,14 @@ namespace Sessions {
     }
 
     protected sealed partial class NoPendingCheck : FilterNode<PolicyContext> {
+      public NoPendingCheck(RuleNode<PolicyContext> child) : base(IsHealthEmpty, child) { }
       private static bool IsHealthEmpty(PolicyContext context) {
         return 0L == context.GetStats().GetHealth();
       }
     }
 
     protected sealed partial class ThresholdReachedCheck : FilterNode<PolicyContext> {
+      public ThresholdReachedCheck(TickRuleBase owner, RuleNode<PolicyContext> child) : base(IsThresholdReached, child) { }
       private static bool IsThresholdReached(PolicyContext context) {
         // A begin time of zero counts as reached for any tick that is not negative.
         return context.GetTicks() >= context.GetStats().GetBeginTime();
@@ -79,12 +81,14 @@ namespace Sessions {
     }
 
     protected sealed partial class PositiveJCheck : ConditionalNode<PolicyContext> {
+      public PositiveJCheck(RuleNode<PolicyContext> whenTrue, RuleNode<PolicyContext> whenFalse) : base(IsBeginTimeSet, whenTrue, whenFalse) { }
       private static bool IsBeginTimeSet(PolicyContext context) {
         return 0L < context.GetStats().GetBeginTime();
       }
     }
 
     protected sealed partial class RecalculateExpiryStep : ActionRule<PolicyContext> {
+      public RecalculateExpiryStep() : base(Recalculate) { }
       private static void Recalculate(PolicyContext context) {
         // Expiry is now plus BYA seconds. With BYA = 30 that is 300,000,000 ticks (100 ns each)
         // ahead. AddSeconds throws if the result leaves the DateTime range.
@@ -114,6 +118,7 @@ namespace Sessions {
     }
 
     protected sealed partial class ReduceExpiryStep : GatedPredicateNode<PolicyContext> {
+      public ReduceExpiryStep() : base(IsProgressEvent, Reduce) { }
       private static bool IsProgressEvent(PolicyContext context) {
         return context.HasPayloadOf<ProgressEvent>();
       }
@@ -133,6 +138,7 @@ namespace Sessions {
     }
 
     protected sealed partial class ClearStatusStep : ActionRule<PolicyContext> {
+      public ClearStatusStep(TickRuleBase owner) : base(new StatusGate { owner = owner }.RunGate) { }
       private sealed class StatusGate {
         public TickRuleBase owner;
 
@@ -159,6 +165,7 @@ namespace Sessions {
     }
 
     protected sealed partial class ItemCountStep : GatedPredicateNode<PolicyContext> {
+      public ItemCountStep(TickRuleBase owner) : base(IsDelayEmpty, new DropCollector { owner = owner }.CollectDrops) { }
       private static bool IsDelayEmpty(PolicyContext context) {
         return 0L == context.GetStats().GetDelay();
       }
@@ -179,6 +186,7 @@ namespace Sessions {
     }
 
     protected sealed partial class StatusAddStep : GatedPredicateNode<PolicyContext> {
+      public StatusAddStep(TickRuleBase owner, bool flagValue) : base(IsDurationEmpty, new StatusCollector { owner = owner, flagValue = flagValue }.CollectStatuses) { }
       private static bool IsDurationEmpty(PolicyContext context) {
         return 0L == context.GetStats().GetDuration();
       }
@@ -232,24 +240,28 @@ namespace Sessions {
     }
 
     protected sealed partial class NoStaminaCheck : FilterNode<PolicyContext> {
+      public NoStaminaCheck(RuleNode<PolicyContext> child) : base(IsCostEmpty, child) { }
       private static bool IsCostEmpty(PolicyContext context) {
         return 0L == context.GetStats().GetCost();
       }
     }
 
     protected sealed partial class StaminaReachedCheck : FilterNode<PolicyContext> {
+      public StaminaReachedCheck(TickRuleBase owner, RuleNode<PolicyContext> child) : base(IsEndReached, child) { }
       private static bool IsEndReached(PolicyContext context) {
         return context.GetTicks() >= context.GetStats().GetEndTime();
       }
     }
 
     protected sealed partial class PositiveStaminaCheck : FilterNode<PolicyContext> {
+      public PositiveStaminaCheck(TickRuleBase owner, RuleNode<PolicyContext> child) : base(IsEndTimeSet, child) { }
       private static bool IsEndTimeSet(PolicyContext context) {
         return 0L < context.GetStats().GetEndTime();
       }
     }
 
     protected sealed partial class ExpiryAdvanceStep : ActionRule<PolicyContext> {
+      public ExpiryAdvanceStep(TickRuleBase owner) : base(Advance) { }
       private static void Advance(PolicyContext context) {
         // The end time becomes now plus BYd seconds. With BYd = 5 that is 50,000,000 ticks ahead.
         DateTime endTime = new DateTime(context.GetTicks()).AddSeconds((double)context.GetStats().GetFootprint().BYd);
@@ -258,6 +270,7 @@ namespace Sessions {
     }
 
     protected sealed partial class ReduceStaminaStep : GatedPredicateNode<PolicyContext> {
+      public ReduceStaminaStep(TickRuleBase owner) : base(IsProgressEvent, Reduce) { }
       private static bool IsProgressEvent(PolicyContext context) {
         return context.HasPayloadOf<ProgressEvent>();
       }
@@ -276,6 +289,7 @@ namespace Sessions {
     }
 
     protected sealed partial class StaminaResetStep : ActionRule<PolicyContext> {
+      public StaminaResetStep(TickRuleBase owner) : base(Reset) { }
       private static void Reset(PolicyContext context) {
         // Zero makes PositiveStaminaCheck fail on later ticks.
         context.GetStats().SetEndTime(0L);
@@ -283,6 +297,7 @@ namespace Sessions {
     }
 
     protected sealed partial class StaminaSyncStep : ActionRule<PolicyContext> {
+      public StaminaSyncStep(TickRuleBase owner) : base(Sync) { }
       private static void Sync(PolicyContext context) {
         // Once a nonzero end time is copied here, NoStaminaCheck's IsCostEmpty stops holding.
         context.GetStats().SetCost(context.GetStats().GetEndTime());
@@ -290,6 +305,7 @@ namespace Sessions {
     }
 
     protected sealed partial class GroupItemStep : GatedPredicateNode<PolicyContext> {
+      public GroupItemStep(TickRuleBase owner) : base(IsProgressEmpty, new GroupCollector { owner = owner }.CollectGroup) { }
       private static bool IsProgressEmpty(PolicyContext context) {
         return 0L == context.GetStats().GetProgress();
       }
@@ -308,6 +324,7 @@ namespace Sessions {
     }
 
     protected sealed partial class ExtraItemStep : GatedPredicateNode<PolicyContext> {
+      public ExtraItemStep(TickRuleBase owner) : base(IsCooldownEmpty, new ExtraCollector { owner = owner }.CollectExtra) { }
       private static bool IsCooldownEmpty(PolicyContext context) {
         return 0L == context.GetStats().GetCooldown();
       }
@@ -334,42 +351,50 @@ namespace Sessions {
     }
 
     protected sealed partial class ReadyStateCheck : FilterNode<PolicyContext> {
+      public ReadyStateCheck(RuleNode<PolicyContext> child) : base(IsReady, child) { }
       private static bool IsReady(PolicyContext context) {
         return ((QuantifiedNode)context.GetStats()).GetKind();
       }
     }
 
     protected sealed partial class HasJoCheck : FilterNode<PolicyContext> {
+      public HasJoCheck(RuleNode<PolicyContext> child) : base(IsStartEvent, child) { }
       private static bool IsStartEvent(PolicyContext context) {
         return context.HasPayloadOf<StartEvent>();
       }
     }
 
     protected sealed partial class HasJpCheck : FilterNode<PolicyContext> {
+      public HasJpCheck(RuleNode<PolicyContext> child) : base(IsStopEvent, child) { }
       private static bool IsStopEvent(PolicyContext context) {
         return context.HasPayloadOf<StopEvent>();
       }
     }
 
     protected sealed partial class HasJSCheck : FilterNode<PolicyContext> {
+      public HasJSCheck(RuleNode<PolicyContext> child) : base(IsErrorEvent, child) { }
       private static bool IsErrorEvent(PolicyContext context) {
         return context.HasPayloadOf<ErrorEvent>();
       }
     }
 
     protected sealed partial class HasQuestCheck : FilterNode<PolicyContext> {
+      public HasQuestCheck(RuleNode<PolicyContext> child) : base(IsPauseEvent, child) { }
       private static bool IsPauseEvent(PolicyContext context) {
         return context.HasPayloadOf<PauseEvent>();
       }
     }
 
     protected sealed partial class HasJqCheck : FilterNode<PolicyContext> {
+      public HasJqCheck(RuleNode<PolicyContext> child) : base(IsResumeEvent, child) { }
       private static bool IsResumeEvent(PolicyContext context) {
         return context.HasPayloadOf<ResumeEvent>();
       }
     }
 
     protected sealed partial class DirectionStep : GatedPredicateNode<PolicyContext> {
+      public DirectionStep(TickRuleBase owner, ErrorCode direction) : this(new DirectionGate { owner = owner, direction = direction }) { }
+      private DirectionStep(DirectionGate gate) : base(gate.IsDirectionChanged, gate.SendDirection) { }
       private sealed class DirectionGate {
         public TickRuleBase owner;
         public ErrorCode direction;
@@ -387,6 +412,8 @@ namespace Sessions {
     }
 
     protected sealed partial class ResourceStep : GatedPredicateNode<PolicyContext> {
+      public ResourceStep(TickRuleBase owner, Mode resource) : this(new ResourceGate { owner = owner, resource = resource }) { }
+      private ResourceStep(ResourceGate gate) : base(gate.IsResourceChanged, gate.SendResource) { }
       private sealed class ResourceGate {
         public TickRuleBase owner;
         public Mode resource;
@@ -403,6 +430,7 @@ namespace Sessions {
     }
 
     protected sealed partial class ResourceMatchCheck : FilterNode<PolicyContext> {
+      public ResourceMatchCheck(TickRuleBase owner, Mode expectedResource, RuleNode<PolicyContext> child) : base(new ResourceMatcher { expectedResource = expectedResource }.MatchesResource, child) { }
       private sealed class ResourceMatcher {
         public Mode expectedResource;
 
@@ -415,12 +443,14 @@ namespace Sessions {
     }
 
     protected sealed partial class EnabledCheck : FilterNode<PolicyContext> {
+      public EnabledCheck(TickRuleBase owner, RuleNode<PolicyContext> child) : base(IsEnabled, child) { }
       private static bool IsEnabled(PolicyContext context) {
         return context.GetStats().GetBonus();
       }
     }
 
     protected sealed partial class NotifyStep : ActionRule<PolicyContext> {
+      public NotifyStep(TickRuleBase owner) : base(new NotifyWorker { owner = owner }.SendNotification) { }
       private sealed class NotifyWorker {
         public TickRuleBase owner;
 
@@ -431,6 +461,7 @@ namespace Sessions {
     }
 
     protected sealed partial class ItemGrantStep : ActionRule<PolicyContext> {
+      public ItemGrantStep(TickRuleBase owner) : base(new GrantWorker { owner = owner }.GrantItems) { }
       private sealed class GrantWorker {
         public TickRuleBase owner;
 

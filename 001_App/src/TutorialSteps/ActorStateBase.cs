@@ -50,6 +50,7 @@ namespace TutorialSteps
 
     public sealed class TargetCheckFilter : Behaviors.ObjectGuard
     {
+      public TargetCheckFilter(ActorStateBase owner, Archive.EffectTable expected, global::App.Threading.RuleNode<object> child) : base(new TargetChecker { owner = owner, expected = expected }.Matches, child) { }
       private sealed class TargetChecker
       {
         public ActorStateBase owner;
@@ -64,6 +65,7 @@ namespace TutorialSteps
 
     public sealed class HandlerFilter : Behaviors.ObjectGuard
     {
+      public HandlerFilter(ActorStateBase owner, global::App.Threading.RuleNode<object> child) : base(new HandlerMatcher { owner = owner }.Matches, child) { }
       private sealed class HandlerMatcher
       {
         public ActorStateBase owner;
@@ -78,6 +80,7 @@ namespace TutorialSteps
 
     public sealed class TagFilter : Behaviors.ObjectGuard
     {
+      public TagFilter(ActorStateBase owner, System.String[] tags, global::App.Threading.RuleNode<object> child) : base(new TagMatcher { owner = owner, tags = tags }.Matches, child) { }
       private sealed class TagMatcher
       {
         public ActorStateBase owner;
@@ -103,6 +106,7 @@ namespace TutorialSteps
 
     public sealed class PropsEventHandler : Behaviors.ObjectActionRule
     {
+      public PropsEventHandler(ActorStateBase owner) : base(new PropsSender { owner = owner }.Send) { }
       private sealed class PropsSender
       {
         public ActorStateBase owner;
@@ -116,6 +120,7 @@ namespace TutorialSteps
 
     public sealed class ActorSpawner : Behaviors.ObjectActionRule
     {
+      public ActorSpawner(ActorStateBase owner, System.String name, System.String tag) : base(new ActorSpawnSender { owner = owner, name = name, tag = tag }.Spawn) { }
       private sealed class ActorSpawnSender
       {
         public ActorStateBase owner;
@@ -130,6 +135,7 @@ namespace TutorialSteps
 
     public sealed class MoveHandler : Behaviors.ObjectActionRule
     {
+      public MoveHandler(ActorStateBase owner) : base(new MoveSender { owner = owner }.Send) { }
       private sealed class MoveSender
       {
         public ActorStateBase owner;
@@ -139,6 +145,7 @@ namespace TutorialSteps
 
     public sealed class SkillHandler : Behaviors.ObjectActionRule
     {
+      public SkillHandler(ActorStateBase owner) : base(new SkillSender { owner = owner }.Send) { }
       private sealed class SkillSender
       {
         public ActorStateBase owner;

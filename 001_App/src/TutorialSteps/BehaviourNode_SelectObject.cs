@@ -165,6 +165,7 @@ namespace TutorialSteps
 
         public sealed partial class TileFilterSelector : ObjectConditional
         {
+            public TileFilterSelector(BehaviourNode owner, RuleNode<object> whenTrue, RuleNode<object> whenFalse) : base(new OwnerPresenceFilter { Owner = owner }.Matches, whenTrue, whenFalse) { }
             private sealed class OwnerPresenceFilter
             {
                 public BehaviourNode Owner;
@@ -179,6 +180,7 @@ namespace TutorialSteps
 
         public partial class NotifyTileNameAction : ObjectActionRule
         {
+            public NotifyTileNameAction(BehaviourNode owner) : base(new NotifyTileNameHandler { Owner = owner }.Execute) { }
             private sealed class NotifyTileNameHandler
             {
                 public BehaviourNode Owner;
@@ -197,6 +199,7 @@ namespace TutorialSteps
 
         public partial class NotifyTileNameOffsetAction : ObjectActionRule
         {
+            public NotifyTileNameOffsetAction(BehaviourNode owner) : base(new NotifyTileNameOffsetHandler { Owner = owner }.Execute) { }
             private sealed class NotifyTileNameOffsetHandler
             {
                 public BehaviourNode Owner;
@@ -215,6 +218,7 @@ namespace TutorialSteps
 
         public partial class NotifyTileDisplayAction : ObjectActionRule
         {
+            public NotifyTileDisplayAction(BehaviourNode owner) : base(new NotifyTileDisplayHandler { Owner = owner }.Execute) { }
             private sealed class NotifyTileDisplayHandler
             {
                 public BehaviourNode Owner;
@@ -338,6 +342,7 @@ namespace TutorialSteps
 
         public partial class OpenDetailPanelAction : ObjectActionRule
         {
+            public OpenDetailPanelAction(BehaviourNode owner) : base(new OpenDetailPanelHandler { Owner = owner }.Execute) { }
             private sealed class OpenDetailPanelHandler
             {
                 public BehaviourNode Owner;
@@ -397,6 +402,7 @@ namespace TutorialSteps
 
         public partial class TileFilterAction : ObjectFilter
         {
+            public TileFilterAction(BehaviourNode owner, RuleNode<object> child) : base(new TileFilterHandler { Owner = owner }.Matches, child) { }
             private sealed class TileFilterHandler
             {
                 public BehaviourNode Owner;
@@ -414,6 +420,7 @@ namespace TutorialSteps
 
         public sealed partial class CollectDeliverablesBehaviour : ObjectActionRule
         {
+            public CollectDeliverablesBehaviour(BehaviourNode owner, ButtonAction[] items) : base(new CollectDeliverablesHandler { Owner = owner, Items = items }.Execute) { }
             private sealed class CollectDeliverablesHandler
             {
                 public BehaviourNode Owner;
@@ -454,6 +461,7 @@ namespace TutorialSteps
 
         public sealed partial class ShowBuildingMessageAction : ObjectActionRule
         {
+            public ShowBuildingMessageAction(BehaviourNode owner) : base(new ShowBuildingMessageHandler { Owner = owner }.Execute) { }
             private sealed class ShowBuildingMessageHandler
             {
                 public BehaviourNode Owner;
@@ -470,6 +478,7 @@ namespace TutorialSteps
 
         public sealed partial class UpdateTileInfoAction : ObjectActionRule
         {
+            public UpdateTileInfoAction(BehaviourNode owner) : base(new UpdateTileInfoHandler { Owner = owner }.Execute) { }
             private sealed class UpdateTileInfoHandler
             {
                 public BehaviourNode Owner;
@@ -493,6 +502,7 @@ namespace TutorialSteps
 
         public sealed partial class UpdateTileInfoFromDataAction : ObjectActionRule
         {
+            public UpdateTileInfoFromDataAction(BehaviourNode owner) : base(new UpdateTileInfoFromDataHandler { Owner = owner }.Execute) { }
             private sealed class UpdateTileInfoFromDataHandler
             {
                 public BehaviourNode Owner;
@@ -516,6 +526,7 @@ namespace TutorialSteps
 
         public sealed partial class OpenPanelAction : ObjectActionRule
         {
+            public OpenPanelAction(BehaviourNode owner) : base(new OpenPanelHandler { Owner = owner }.Execute) { }
             private sealed class OpenPanelHandler
             {
                 public BehaviourNode Owner;
@@ -546,6 +557,7 @@ namespace TutorialSteps
 
         public sealed class ReadyStateCheckBehaviour : ObjectPredicateRule
         {
+            public ReadyStateCheckBehaviour(BehaviourNode owner, IEnumerable<EffectTable> entries, RuleNode<object> child) : base(new ReadyStateCheckHandler { Owner = owner, Entries = entries }.Evaluate, child) { }
             private sealed class ReadyStateCheckHandler
             {
                 public BehaviourNode Owner;
@@ -606,6 +618,7 @@ namespace TutorialSteps
 
         public sealed partial class TypeCheckFilter : ObjectGuard
         {
+            public TypeCheckFilter(RuleNode<object> child) : base(IsTargetedEvent, child) { }
             private static Func<object, bool> TypeCheckCache;
 
             private static bool IsTargetedEvent(object value)
@@ -616,6 +629,7 @@ namespace TutorialSteps
 
         public sealed partial class ActionTypeFilter : ObjectGuard
         {
+            public ActionTypeFilter(SlotKind actionType, RuleNode<object> child) : base(new ActionTypeMatcher { ActionType = actionType }.Matches, child) { }
             private sealed class ActionTypeMatcher
             {
                 public SlotKind ActionType;
@@ -631,6 +645,7 @@ namespace TutorialSteps
 
         public sealed class TileIdFilter : ObjectGuard
         {
+            public TileIdFilter(BehaviourNode owner, uint tileId, RuleNode<object> child) : base(new TileIdMatcher { Owner = owner, TileId = tileId }.Matches, child) { }
             private sealed class TileIdMatcher
             {
                 public BehaviourNode Owner;
@@ -646,6 +661,7 @@ namespace TutorialSteps
 
         public sealed class TileCoordinateFilter : ObjectGuard
         {
+            public TileCoordinateFilter(BehaviourNode owner, uint x3, uint y3, RuleNode<object> child) : base(new TileCoordinateMatcher { Owner = owner, X3 = x3, Y3 = y3 }.Matches, child) { }
             private sealed class TileCoordinateMatcher
             {
                 public BehaviourNode Owner;
@@ -665,6 +681,7 @@ namespace TutorialSteps
 
         public sealed partial class TileRectFilter : ObjectGuard
         {
+            public TileRectFilter(BehaviourNode owner, uint minX, uint maxX, uint minY, uint maxY, RuleNode<object> child) : base(new TileRectMatcher { Owner = owner, MinX = minX, MaxX = maxX, MinY = minY, MaxY = maxY }.Matches, child) { }
             private sealed class TileRectMatcher
             {
                 public BehaviourNode Owner;
@@ -689,6 +706,7 @@ namespace TutorialSteps
 
         public sealed partial class TileNameFilter : ObjectGuard
         {
+            public TileNameFilter(BehaviourNode owner, string name, RuleNode<object> child) : base(new TileNameMatcher { Owner = owner, Name = name }.Matches, child) { }
             private sealed class TileNameMatcher
             {
                 public BehaviourNode Owner;
@@ -713,6 +731,7 @@ namespace TutorialSteps
 
         public sealed partial class ItemCountPositiveCheck : ObjectGuard
         {
+            public ItemCountPositiveCheck(BehaviourNode owner, RuleNode<object> child) : base(new ItemCountPositiveMatcher { Owner = owner }.Matches, child) { }
             private sealed class ItemCountPositiveMatcher
             {
                 public BehaviourNode Owner;
@@ -727,6 +746,7 @@ namespace TutorialSteps
 
         public sealed class ItemCountAtLeastFilter : ObjectGuard
         {
+            public ItemCountAtLeastFilter(BehaviourNode owner, int minCount, RuleNode<object> child) : base(new ItemCountMatcher { Owner = owner, MinCount = minCount }.Matches, child) { }
             private sealed class ItemCountMatcher
             {
                 public BehaviourNode Owner;
@@ -743,6 +763,7 @@ namespace TutorialSteps
 
         public sealed class ItemValidityCheck : ObjectGuard
         {
+            public ItemValidityCheck(BehaviourNode owner, RuleNode<object> child) : base(new ItemValidityChecker { Owner = owner }.Matches, child) { }
             private sealed class ItemValidityChecker
             {
                 public BehaviourNode Owner;
@@ -775,6 +796,7 @@ namespace TutorialSteps
 
         public sealed partial class TileNameEqualsFilter : ObjectGuard
         {
+            public TileNameEqualsFilter(BehaviourNode owner, string name, RuleNode<object> child) : base(new TileNameEqualsMatcher { Owner = owner, Name = name }.Matches, child) { }
             private sealed class TileNameEqualsMatcher
             {
                 public BehaviourNode Owner;
@@ -792,6 +814,7 @@ namespace TutorialSteps
 
         public sealed class BuildingTypeFilter : ObjectGuard
         {
+			public BuildingTypeFilter(BehaviourNode owner, ErrorCode type, RuleNode<object> child) : base(new BuildingTypeMatcher { Owner = owner, Type = type }.Matches, child) { }
 			private sealed class BuildingTypeMatcher
 			{
                 public BehaviourNode Owner;
@@ -807,6 +830,7 @@ namespace TutorialSteps
 
         public sealed partial class BuildingTypeExcludeFilter : ObjectGuard
         {
+            public BuildingTypeExcludeFilter(BehaviourNode owner, ErrorCode[] types, RuleNode<object> child) : base(new BuildingTypeExcludeMatcher { Owner = owner, Types = types }.Matches, child) { }
             private sealed class BuildingTypeExcludeMatcher
             {
                 public BehaviourNode Owner;
@@ -823,6 +847,7 @@ namespace TutorialSteps
 
         public sealed class ActionTargetTypeFilter : ObjectGuard
         {
+            public ActionTargetTypeFilter(ErrorCode type, RuleNode<object> child) : base(new ActionTargetMatcher { Type = type }.Matches, child) { }
             private sealed class ActionTargetMatcher
             {
                 public ErrorCode Type;
@@ -839,6 +864,7 @@ namespace TutorialSteps
 
         public sealed partial class BuildingTypeIsFilter : ObjectGuard
         {
+            public BuildingTypeIsFilter(BehaviourNode owner, ErrorCode type, RuleNode<object> child) : base(new BuildingTypeMatcherFilter { Owner = owner, Type = type }.Matches, child) { }
             private sealed class BuildingTypeMatcherFilter
             {
                 public BehaviourNode Owner;
@@ -854,6 +880,7 @@ namespace TutorialSteps
 
         public sealed partial class ActiveStateFilter : ObjectGuard
         {
+            public ActiveStateFilter(BehaviourNode owner, RuleNode<object> child) : base(new ActiveStateMatcher { Owner = owner }.Matches, child) { }
             private sealed class ActiveStateMatcher
             {
                 public BehaviourNode Owner;
@@ -885,6 +912,7 @@ namespace TutorialSteps
 
         public sealed partial class CategoryFilter : ObjectGuard
         {
+            public CategoryFilter(BehaviourNode owner, Mode kind, RuleNode<object> child) : base(new CategoryMatcher { Owner = owner, Kind = kind }.Matches, child) { }
             private sealed class CategoryMatcher
             {
                 public BehaviourNode Owner;
@@ -901,6 +929,7 @@ namespace TutorialSteps
 
         public sealed class BuildingTypeMatchBehaviour : ObjectFilter
         {
+            public BuildingTypeMatchBehaviour(BehaviourNode owner, ErrorCode type, RuleNode<object> child) : base(new BuildingTypeMatchHandler { Owner = owner, Type = type }.Matches, child) { }
             private sealed class BuildingTypeMatchHandler
             {
                 public BehaviourNode Owner;
@@ -916,6 +945,7 @@ namespace TutorialSteps
 
 		public sealed partial class ActionDataTypeFilter : ObjectGuard
 		{
+		    public ActionDataTypeFilter(ErrorCode type, RuleNode<object> child) : base(new ActionDataTypeMatcher { Type = type }.Matches, child) { }
 		    private sealed class ActionDataTypeMatcher
 		    {
 		        public ErrorCode Type;
@@ -931,6 +961,7 @@ namespace TutorialSteps
 
 		public sealed class ActionDataTypeBehaviour : ObjectFilter
 		{
+			public ActionDataTypeBehaviour(ErrorCode type, RuleNode<object> child) : base(new ActionDataTypeChecker { Type = type }.Matches, child) { }
 			private sealed class ActionDataTypeChecker
 			{
 				public ErrorCode Type;
@@ -944,6 +975,7 @@ namespace TutorialSteps
 
 		public sealed class ActionDataTypeExcludeFilter : ObjectGuard
 		{
+			public ActionDataTypeExcludeFilter(ErrorCode type, RuleNode<object> child) : base(new ActionDataTypeExcluder { Type = type }.Matches, child) { }
 			private sealed class ActionDataTypeExcluder
 			{
 				public ErrorCode Type;
@@ -959,6 +991,7 @@ namespace TutorialSteps
 
 		public sealed class ActionDataTypeExcludeBehaviour : ObjectFilter
 		{
+			public ActionDataTypeExcludeBehaviour(ErrorCode type, RuleNode<object> child) : base(new ActionDataTypeExcludeChecker { Type = type }.Matches, child) { }
 			private sealed class ActionDataTypeExcludeChecker
 			{
 				public ErrorCode Type;
@@ -974,6 +1007,7 @@ namespace TutorialSteps
 
         public sealed class RewardContentFilter : ObjectGuard
         {
+            public RewardContentFilter(RuleNode<object> child) : base(IsStyleApplied, child) { }
             private static Func<object, bool> ContentCheckCache;
 
             private static bool IsStyleApplied(object value)
@@ -986,6 +1020,7 @@ namespace TutorialSteps
 
 		public sealed class RewardOwnerFilter : ObjectGuard
         {
+			public RewardOwnerFilter(BehaviourNode owner, RuleNode<object> child) : base(new RewardOwnerMatcher { Owner = owner }.Matches, child) { }
 			private sealed class RewardOwnerMatcher
 			{
 				public BehaviourNode Owner;
@@ -1004,6 +1039,7 @@ namespace TutorialSteps
 
         public sealed class EntityContainsFilter : ObjectGuard
         {
+            public EntityContainsFilter(BehaviourNode owner, RuleNode<object> child) : base(new EntityContainsMatcher { Owner = owner }.Matches, child) { }
             private sealed class EntityContainsMatcher
             {
                 public BehaviourNode Owner;
@@ -1020,6 +1056,7 @@ namespace TutorialSteps
 
 		public sealed partial class ElapsedTimeFilter : ObjectGuard
 		{
+			public ElapsedTimeFilter(BehaviourNode owner, RuleNode<object> child) : base(new ElapsedTimeCheck { Owner = owner }.Matches, child) { }
 			private sealed class ElapsedTimeCheck
 			{
 				public BehaviourNode Owner;
@@ -1047,6 +1084,7 @@ namespace TutorialSteps
 
         public sealed class TileObjectVisibilityFilter : ObjectGuard
         {
+            public TileObjectVisibilityFilter(BehaviourNode owner, string path, RuleNode<object> child) : base(new TileObjectVisibilityCheck { Owner = owner, Path = path }.Matches, child) { }
             private sealed class TileObjectVisibilityCheck
             {
                 public BehaviourNode Owner;
@@ -1070,6 +1108,7 @@ namespace TutorialSteps
 
         public sealed class ClearTileAction : ObjectActionRule
         {
+            public ClearTileAction(BehaviourNode owner) : base(new ClearTileHandler { Owner = owner }.Execute) { }
             private sealed class ClearTileHandler
             {
                 public BehaviourNode Owner;
@@ -1086,6 +1125,7 @@ namespace TutorialSteps
 
         public sealed partial class NotifyNamedTileAction : ObjectActionRule
         {
+            public NotifyNamedTileAction(BehaviourNode owner, string title, string body) : base(new NotifyNamedTileHandler { Owner = owner, Title = title, Body = body }.Execute) { }
             private sealed class NotifyNamedTileHandler
             {
                 public BehaviourNode Owner;
@@ -1111,6 +1151,7 @@ namespace TutorialSteps
 
 		public sealed class ResetTileAction : ObjectActionRule
 		{
+			public ResetTileAction(BehaviourNode owner) : base(new ResetTileHandler { Owner = owner }.Execute) { }
 			private sealed class ResetTileHandler
 			{
 				public BehaviourNode Owner;
@@ -1124,6 +1165,7 @@ namespace TutorialSteps
 
 		public sealed partial class ScaleDownTileAction : ObjectActionRule
 		{
+			public ScaleDownTileAction(BehaviourNode owner) : base(new ScaleDownTileHandler { Owner = owner }.Execute) { }
 			private sealed class ScaleDownTileHandler
 			{
                 public BehaviourNode Owner;
@@ -1148,6 +1190,7 @@ namespace TutorialSteps
 
         public sealed class SendTileDataAction : ObjectActionRule
         {
+            public SendTileDataAction(BehaviourNode owner, string titleKey, string messageKey, string dataKeyA, string dataKeyB) : base(new SendTileDataHandler { Owner = owner, TitleKey = titleKey, MessageKey = messageKey, DataKeyA = dataKeyA, DataKeyB = dataKeyB }.Execute) { }
             private sealed class SendTileDataHandler
             {
                 public BehaviourNode Owner;
@@ -1180,6 +1223,7 @@ namespace TutorialSteps
 
         public sealed class SendGameEventAction : ObjectActionRule
         {
+            public SendGameEventAction(BehaviourNode owner, ButtonAction resource) : base(new SendGameEventHandler { Owner = owner, Resource = resource }.Execute) { }
             private sealed class SendGameEventHandler
             {
                 public BehaviourNode Owner;
@@ -1199,6 +1243,7 @@ namespace TutorialSteps
 
         public sealed partial class ShowEffectAction : ObjectActionRule
         {
+            public ShowEffectAction(BehaviourNode owner, string effectName, ClientConfig offset) : base(new ShowEffectHandler { Owner = owner, EffectName = effectName, Offset = offset }.Execute) { }
             private sealed class ShowEffectHandler
             {
                 public BehaviourNode Owner;
@@ -1232,6 +1277,7 @@ namespace TutorialSteps
 
         public sealed partial class FormatTileNameAction : ObjectActionRule
         {
+            public FormatTileNameAction(BehaviourNode owner, ClientConfig offset) : base(new FormatTileNameHandler { Owner = owner, Offset = offset }.Execute) { }
             private sealed class FormatTileNameHandler
             {
                 public BehaviourNode Owner;
@@ -1271,6 +1317,7 @@ namespace TutorialSteps
 
         public sealed partial class ShowNotificationAction : ObjectActionRule
         {
+            public ShowNotificationAction(BehaviourNode owner) : base(new ShowNotificationHandler { Owner = owner }.Execute) { }
             private sealed class ShowNotificationHandler
             {
                 public BehaviourNode Owner;
@@ -1287,6 +1334,7 @@ namespace TutorialSteps
 
         public sealed partial class ShowPositionedMessageAction : ObjectActionRule
         {
+            public ShowPositionedMessageAction(BehaviourNode owner, string text, ClientConfig position, ClientConfig fallbackOffset) : base(new ShowPositionedMessageHandler { Owner = owner, Text = text, Position = position, FallbackOffset = fallbackOffset }.Execute) { }
             private sealed class ShowPositionedMessageHandler
             {
                 public BehaviourNode Owner;
@@ -1316,6 +1364,7 @@ namespace TutorialSteps
 
         public sealed class ShowCellValueAction : ObjectActionRule
         {
+            public ShowCellValueAction(BehaviourNode owner, string text) : base(new ShowCellValueHandler { Owner = owner, Text = text }.Execute) { }
             private sealed class ShowCellValueHandler
             {
                 public BehaviourNode Owner;
@@ -1344,6 +1393,7 @@ namespace TutorialSteps
 
         public sealed partial class ShowRequirementAction : ObjectActionRule
         {
+            public ShowRequirementAction(BehaviourNode owner) : base(new ShowRequirementHandler { Owner = owner }.Execute) { }
             private sealed class ShowRequirementHandler
             {
                 public BehaviourNode Owner;
@@ -1360,6 +1410,7 @@ namespace TutorialSteps
 
         public sealed partial class SetLayerAction : ObjectActionRule
         {
+            public SetLayerAction(BehaviourNode owner, string layerName, bool includeChildren) : base(new SetLayerHandler { Owner = owner, LayerName = layerName, IncludeChildren = includeChildren }.Execute) { }
             private sealed class SetLayerHandler
             {
                 public BehaviourNode Owner;
@@ -1386,6 +1437,7 @@ namespace TutorialSteps
 
         public sealed partial class SetChildrenActiveAction : ObjectActionRule
         {
+            public SetChildrenActiveAction(BehaviourNode owner, string childName, bool active) : base(new SetChildrenActiveHandler { Owner = owner, ChildName = childName, Active = active }.Execute) { }
             private sealed class SetChildrenActiveHandler
             {
                 public BehaviourNode Owner;
@@ -1415,6 +1467,7 @@ namespace TutorialSteps
 
         public sealed class SetChildrenActiveRecursiveAction : ObjectActionRule
         {
+            public SetChildrenActiveRecursiveAction(BehaviourNode owner, bool active) : base(new SetChildrenActiveRecursiveHandler { Owner = owner, Active = active }.Execute) { }
             private sealed class SetChildrenActiveRecursiveHandler
             {
                 public BehaviourNode Owner;
@@ -1441,6 +1494,7 @@ namespace TutorialSteps
         
         public sealed class RequestProductionAction : ObjectActionRule
         {
+            public RequestProductionAction(BehaviourNode owner, ShortcutKey itemType) : base(new RequestProductionHandler { Owner = owner, ItemType = itemType }.Execute) { }
             private sealed class RequestProductionHandler
             {
             	public BehaviourNode Owner;
@@ -1468,6 +1522,7 @@ namespace TutorialSteps
 
         public sealed class CheckDeliveryAction : ObjectActionRule
         {
+            public CheckDeliveryAction(BehaviourNode owner) : base(new CheckDeliveryHandler { Owner = owner }.Execute) { }
             private sealed class CheckDeliveryHandler
             {
                 public BehaviourNode Owner;
@@ -1511,6 +1566,7 @@ namespace TutorialSteps
 
         public sealed class ShowResultAction : ObjectActionRule
         {
+            public ShowResultAction(BehaviourNode owner, string titleKey, string messageKey) : base(new ShowResultHandler { Owner = owner, TitleKey = titleKey, MessageKey = messageKey }.Execute) { }
             private sealed class ShowResultHandler
             {
                 public BehaviourNode Owner;
@@ -1698,6 +1754,7 @@ namespace TutorialSteps
 
         public sealed partial class ProductionStateFilter : ObjectGuard
         {
+            public ProductionStateFilter(BehaviourNode owner, RuleNode<object> child) : base(new ProductionStateMatcher { Owner = owner }.Matches, child) { }
             private sealed class ProductionStateMatcher
             {
                 public BehaviourNode Owner;
@@ -1712,6 +1769,7 @@ namespace TutorialSteps
 
         public sealed partial class ProducingStateFilter : ObjectPredicateRule
         {
+            public ProducingStateFilter(BehaviourNode owner, RuleNode<object> child) : base(new ProducingStateMatcher { Owner = owner }.Matches, child) { }
             private sealed class ProducingStateMatcher
             {
                 public BehaviourNode Owner;
@@ -1726,6 +1784,7 @@ namespace TutorialSteps
 
         public sealed partial class ClosePopupAction : ObjectActionRule
         {
+            public ClosePopupAction(BehaviourNode owner) : base(new ClosePopupHandler { Owner = owner }.Execute) { }
             private sealed class ClosePopupHandler
             {
                 public BehaviourNode Owner;
@@ -1755,6 +1814,7 @@ namespace TutorialSteps
 
         public sealed partial class EntityPopupTypeFilter : ObjectGuard
         {
+            public EntityPopupTypeFilter(RuleNode<object> child) : base(IsPassiveEvent, child) { }
             private static Func<object, bool> PassiveCheckCache;
 
             private static bool IsPassiveEvent(object value)
@@ -1766,6 +1826,7 @@ namespace TutorialSteps
 
         public sealed class StateCheckBehaviour : ObjectGuard
         {
+            public StateCheckBehaviour(BehaviourNode owner) : base(new StateCheckHandler { Owner = owner }.IsIdle, null) { }
             private sealed class StateCheckHandler
             {
                 public BehaviourNode Owner;
@@ -1784,6 +1845,7 @@ namespace TutorialSteps
 
         public sealed class StateIsBuildingFilter : ObjectPredicateRule
         {
+            public StateIsBuildingFilter(BehaviourNode owner, RuleNode<object> child) : base(new StateIsBuildingMatcher { Owner = owner }.Matches, child) { }
             private sealed class StateIsBuildingMatcher
             {
                 public BehaviourNode Owner;
@@ -1798,6 +1860,7 @@ namespace TutorialSteps
 
         public sealed class OpenBuildingPanelAction : ObjectActionRule
         {
+            public OpenBuildingPanelAction(BehaviourNode owner) : base(new OpenBuildingPanelHandler { Owner = owner }.Execute) { }
             private sealed class OpenBuildingPanelHandler
             {
                 public BehaviourNode Owner;

@@ -27,6 +27,7 @@ namespace TutorialSteps
 
     public sealed class RequestFilter : Behaviors.ObjectGuard
     {
+      public RequestFilter(global::App.Threading.RuleNode<object> child) : base(Matches, child) { }
       /// <summary>
       /// Passes only a ComponentMessage whose component is an Archive.ItemMessage. A null input,
       /// another message type or a null component all fail.
@@ -36,6 +37,7 @@ namespace TutorialSteps
 
     public sealed class ReleaseFilter : Behaviors.ObjectGuard
     {
+      public ReleaseFilter(global::App.Threading.RuleNode<object> child) : base(Matches, child) { }
       /// <summary>
       /// Same test as RequestFilter, for an Archive.ItemRefreshed component.
       /// </summary>
@@ -44,21 +46,25 @@ namespace TutorialSteps
 
     public sealed class StatusFilter : Behaviors.ObjectGuard
     {
+      public StatusFilter(global::App.Threading.RuleNode<object> child) : base(Matches, child) { }
       private static bool Matches(α o) { return o != null && o is ComponentMessage && (o as ComponentMessage).component is App.Views.SceneStateMarkerD; }
     }
 
     public sealed class ConditionFilter : Behaviors.ObjectGuard
     {
+      public ConditionFilter(global::App.Threading.RuleNode<object> child) : base(Matches, child) { }
       private static bool Matches(α o) { return o != null && o is ComponentMessage && (o as ComponentMessage).component is App.Views.NodeHolder; }
     }
 
     public sealed class ModeFilter : Behaviors.ObjectGuard
     {
+      public ModeFilter(global::App.Threading.RuleNode<object> child) : base(Matches, child) { }
       private static bool Matches(α o) { return o != null && o is ComponentMessage && (o as ComponentMessage).component is App.Views.SceneStateMarkerC; }
     }
 
     public sealed class AnimatorFilter : Behaviors.ObjectGuard
     {
+      public AnimatorFilter(global::App.Threading.RuleNode<object> child) : base(Matches, child) { }
       /// <summary>
       /// These casts have no type test. The input must be an EntityMessage whose node is a
       /// Core.ModelEntity, or this throws. It passes for any of the three categories jb, jA and jD.
@@ -68,6 +74,7 @@ namespace TutorialSteps
 
     public sealed class SlotFilter : Behaviors.ObjectGuard
     {
+      public SlotFilter(System.Int32 slot, global::App.Threading.RuleNode<object> child) : base(new SlotMatcher { slot = slot }.Matches, child) { }
       private sealed class SlotMatcher
       {
         public System.Int32 slot;
@@ -81,6 +88,7 @@ namespace TutorialSteps
 
     public sealed class OwnerFilter : Behaviors.ObjectGuard
     {
+      public OwnerFilter(EntityHandlerBase owner, global::App.Threading.RuleNode<object> child) : base(new OwnerMatcher { owner = owner }.Matches, child) { }
       private sealed class OwnerMatcher
       {
         public EntityHandlerBase owner;
@@ -94,6 +102,7 @@ namespace TutorialSteps
 
     public sealed class ResetEventHandler : Behaviors.ObjectActionRule
     {
+      public ResetEventHandler(System.Boolean flag, EntityHandlerBase entity) : base(new FlagSetter { flag = flag, entity = entity }.Apply) { }
       private sealed class FlagSetter
       {
         public System.Boolean flag;
@@ -107,6 +116,7 @@ namespace TutorialSteps
 
     public sealed class SpawnHandler : Behaviors.ObjectActionRule
     {
+      public SpawnHandler(EntityHandlerBase entity) : base(new SpawnSender { entity = entity }.Spawn) { }
       private sealed class SpawnSender
       {
         public EntityHandlerBase entity;
@@ -120,6 +130,7 @@ namespace TutorialSteps
 
     public sealed class HitHandler : Behaviors.ObjectActionRule
     {
+      public HitHandler(EntityHandlerBase entity) : base(new HitSender { entity = entity }.Hit) { }
       private sealed class HitSender
       {
         public EntityHandlerBase entity;
@@ -129,6 +140,7 @@ namespace TutorialSteps
 
     public sealed class CreateHandler : Behaviors.ObjectActionRule
     {
+      public CreateHandler(EntityHandlerBase entity) : base(new CreateSender { entity = entity }.Create) { }
       private sealed class CreateSender
       {
         public EntityHandlerBase entity;
@@ -141,6 +153,7 @@ namespace TutorialSteps
 
     public sealed class RoutineHandler : Behaviors.ObjectActionRule
     {
+      public RoutineHandler(Game2.RuleBase owner) : base(new RoutineSender { owner = owner }.Run) { }
       private sealed class RoutineSender
       {
         public Game2.RuleBase owner;
@@ -154,6 +167,7 @@ namespace TutorialSteps
 
     public sealed class StateHandler : Behaviors.ObjectActionRule
     {
+      public StateHandler(EntityHandlerBase entity) : base(new StateSender { entity = entity }.ApplyState) { }
       private sealed class StateSender
       {
         public EntityHandlerBase entity;
@@ -163,6 +177,7 @@ namespace TutorialSteps
 
     public sealed class ResumeHandler : Behaviors.ObjectActionRule
     {
+      public ResumeHandler(EntityHandlerBase entity) : base(new ResumeSender { entity = entity }.Resume) { }
       private sealed class ResumeSender
       {
         public EntityHandlerBase entity;
@@ -172,6 +187,7 @@ namespace TutorialSteps
 
     public sealed class LayoutHandler : Behaviors.ObjectActionRule
     {
+      public LayoutHandler(Game2.RuleBase owner, Game2.ButtonAction[] routes) : base(new LayoutSender { owner = owner, routes = routes }.Layout) { }
       private sealed class LayoutSender
       {
         public Game2.RuleBase owner;

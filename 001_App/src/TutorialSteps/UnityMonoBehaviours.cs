@@ -872,12 +872,14 @@ namespace Game2
 
 		public sealed class NoOpHandler : Behaviors.ObjectActionRule
 		{
+			public NoOpHandler() : base(Ignore) { }
 			private static void Ignore(object target)
 			{
 			}
 		}
 		public sealed class SpawnHandler : Behaviors.ObjectActionRule
 		{
+			public SpawnHandler(CommandRouterBase owner) : base(new SpawnContext { Owner = owner }.Execute) { }
 			private sealed class SpawnContext
 			{
 				public CommandRouterBase Owner;
@@ -940,6 +942,7 @@ namespace Game2
 
 		public sealed class UnitSpawnHandler : Behaviors.ObjectActionRule
 		{
+			public UnitSpawnHandler(CommandRouterBase owner) : base(new UnitSpawnContext { Owner = owner }.Execute) { }
 			private sealed class UnitSpawnContext
 			{
 				public CommandRouterBase Owner;
@@ -1006,6 +1009,7 @@ namespace Game2
 
 		public sealed class StartGameFilter : Behaviors.ObjectGuard
 		{
+			public StartGameFilter(global::App.Threading.RuleNode<object> child) : base(Matches, child) { }
 			/// <summary>
 			/// True only for a non-null ComponentMessage whose component is a NamedMessage. The
 			/// other filters differ only in the component type.
@@ -1017,6 +1021,7 @@ namespace Game2
 		}
 		public sealed class ResetFilter : Behaviors.ObjectGuard
 		{
+			public ResetFilter(global::App.Threading.RuleNode<object> child) : base(Matches, child) { }
 			private static bool Matches(object target)
 			{
 				return (null != target) && (true == (target is TutorialSteps.ComponentMessage)) && (((target as TutorialSteps.ComponentMessage).component) is App.Views.SignalMessage);
@@ -1024,6 +1029,7 @@ namespace Game2
 		}
 		public sealed class MoveFilter : Behaviors.ObjectGuard
 		{
+			public MoveFilter(global::App.Threading.RuleNode<object> child) : base(Matches, child) { }
 			private static bool Matches(object target)
 			{
 				return (null != target) && (true == (target is TutorialSteps.ComponentMessage)) && (((target as TutorialSteps.ComponentMessage).component) is App.Views.gh);
@@ -1031,6 +1037,7 @@ namespace Game2
 		}
 		public sealed class SwapFilter : Behaviors.ObjectGuard
 		{
+			public SwapFilter(global::App.Threading.RuleNode<object> child) : base(Matches, child) { }
 			private static bool Matches(object target)
 			{
 				return (null != target) && (true == (target is TutorialSteps.ComponentMessage)) && (((target as TutorialSteps.ComponentMessage).component) is App.Views.gI);
@@ -1039,6 +1046,7 @@ namespace Game2
 
 		public sealed class ResetHandler : Behaviors.ObjectActionRule
 		{
+			public ResetHandler(EventRouterBase owner) : base(new ResetContext { Owner = owner }.Execute) { }
 			private sealed class ResetContext
 			{
 				public EventRouterBase Owner;
@@ -1054,6 +1062,7 @@ namespace Game2
 		}
 		public sealed class UnitAddHandler : Behaviors.ObjectActionRule
 		{
+			public UnitAddHandler(EventRouterBase owner) : base(new UnitAddContext { Owner = owner }.Execute) { }
 			private sealed class UnitAddContext
 			{
 				public EventRouterBase Owner;
@@ -1069,6 +1078,7 @@ namespace Game2
 
 		public sealed class MoveHandler : Behaviors.ObjectActionRule
 		{
+			public MoveHandler(EventRouterBase owner) : base(new MoveContext { Owner = owner }.Execute) { }
 			private sealed class MoveContext
 			{
 				public EventRouterBase Owner;
@@ -1082,6 +1092,7 @@ namespace Game2
 		}
 		public sealed class SwapHandler : Behaviors.ObjectActionRule
 		{
+			public SwapHandler(EventRouterBase owner) : base(new SwapContext { Owner = owner }.Execute) { }
 			private sealed class SwapContext
 			{
 				public EventRouterBase Owner;
@@ -1095,6 +1106,7 @@ namespace Game2
 		}
 		public sealed class EndTurnHandler : Behaviors.ObjectActionRule
 		{
+			public EndTurnHandler(EventRouterBase owner) : base(new EndTurnContext { Owner = owner }.Execute) { }
 			private sealed class EndTurnContext
 			{
 				public EventRouterBase Owner;

@@ -93,6 +93,7 @@ namespace App.Scenery
 
         internal class IdMatchFilter : ObjectGuard
         {
+            public IdMatchFilter(RuleDefinition owner, RuleNode<object> child) : base(new IdMatchPredicate { Owner = owner }.Matches, child) { }
             private sealed class IdMatchPredicate
             {
                 public RuleDefinition Owner;
@@ -109,6 +110,7 @@ namespace App.Scenery
 
         internal class NameMatchFilter : ObjectGuard
         {
+            public NameMatchFilter(RuleDefinition owner, RuleNode<object> child) : base(new NameMatchPredicate { Owner = owner }.Matches, child) { }
             private sealed class NameMatchPredicate
             {
                 public RuleDefinition Owner;
@@ -123,6 +125,7 @@ namespace App.Scenery
 
         internal class CodeMatchFilter : ObjectGuard
         {
+            public CodeMatchFilter(RuleDefinition owner, RuleNode<object> child) : base(new CodeMatchPredicate { Owner = owner }.Matches, child) { }
             private sealed class CodeMatchPredicate
             {
                 public RuleDefinition Owner;
@@ -138,6 +141,7 @@ namespace App.Scenery
 
         internal class TagMatchFilter : ObjectGuard
         {
+            public TagMatchFilter(RuleDefinition owner, RuleNode<object> child) : base(new TagMatchPredicate { Owner = owner }.Matches, child) { }
             private sealed class TagMatchPredicate
             {
                 public RuleDefinition Owner;
@@ -152,6 +156,7 @@ namespace App.Scenery
 
         internal class ScopeFilter : ObjectGuard
         {
+            public ScopeFilter(ButtonAction scope, RuleNode<object> child) : base(new ScopePredicate { Scope = scope }.Matches, child) { }
             private sealed class ScopePredicate
             {
                 public ButtonAction Scope;
@@ -167,6 +172,7 @@ namespace App.Scenery
 
         internal class KeyFilter : ObjectGuard
         {
+            public KeyFilter(string key, RuleNode<object> child) : base(new KeyPredicate { Key = key }.Matches, child) { }
             private sealed class KeyPredicate
             {
                 public string Key;
@@ -182,6 +188,7 @@ namespace App.Scenery
 
         internal class PendingItemsFilter : ObjectGuard
         {
+            public PendingItemsFilter(RuleNode<object> child) : base(Matches, child) { }
             private static bool Matches(object u)
             {
                 var message = (u as ComponentMessage).component as ItemBatchMessage;
@@ -199,6 +206,7 @@ namespace App.Scenery
 
         internal class ItemTypeFilter : ObjectGuard
         {
+            public ItemTypeFilter(RuleNode<object> child) : base(Matches, child) { }
             private static bool Matches(object u)
             {
                 // The payload is an object[] with the Unit in its first slot, as in most handlers
@@ -211,6 +219,7 @@ namespace App.Scenery
 
         internal class StatusFilter : ObjectGuard
         {
+            public StatusFilter(ShortcutKey type, RuleNode<object> child) : base(new StatusPredicate { Type = type }.Matches, child) { }
             private sealed class StatusPredicate
             {
                 public ShortcutKey Type;
@@ -230,6 +239,7 @@ namespace App.Scenery
 
         internal class LinkTypeFilter : ObjectGuard
         {
+            public LinkTypeFilter(RuleNode<object> child) : base(Matches, child) { }
             private static bool Matches(object u)
             {
                 var item = ((u as PayloadEventArgs).GetPayload() as object[])[0] as Unit;
@@ -241,6 +251,7 @@ namespace App.Scenery
 
         internal class NestedItemsFilter : ObjectGuard
         {
+            public NestedItemsFilter(RuleNode<object> child) : base(Matches, child) { }
             private static bool Matches(object u)
             {
                 var item = ((u as PayloadEventArgs).GetPayload() as object[])[0] as Unit;
@@ -263,6 +274,7 @@ namespace App.Scenery
 
         internal class EmptyTextFilter : ObjectGuard
         {
+            public EmptyTextFilter(string text, RuleNode<object> child) : base(new EmptyTextPredicate { Text = text }.Matches, child) { }
             private sealed class EmptyTextPredicate
             {
                 public string Text;
@@ -282,6 +294,7 @@ namespace App.Scenery
 
         internal sealed class CounterFilter : ObjectGuard
         {
+            public CounterFilter(uint code, RuleNode<object> child) : base(new CounterPredicate { Code = code }.Matches, child) { }
             private sealed class CounterPredicate
             {
                 public uint Code;
@@ -299,6 +312,7 @@ namespace App.Scenery
 
         internal class ItemRefFilter : ObjectGuard
         {
+            public ItemRefFilter(EffectTable target, RuleNode<object> child) : base(new ItemRefPredicate { Target = target }.Matches, child) { }
             private sealed class ItemRefPredicate
             {
                 public EffectTable Target;
@@ -313,6 +327,7 @@ namespace App.Scenery
 
         internal sealed class ChildCounterFilter : ObjectGuard
         {
+            public ChildCounterFilter(uint code, RuleNode<object> child) : base(new ChildCounterPredicate { Code = code }.Matches, child) { }
             private sealed class ChildCounterPredicate
             {
                 public uint Code;
@@ -333,6 +348,7 @@ namespace App.Scenery
 
         internal class HasItemsFilter : ObjectConditional
         {
+            public HasItemsFilter(RuleDefinition owner, RuleNode<object> whenTrue, RuleNode<object> whenFalse) : base(new HasItemsPredicate { Owner = owner }.Matches, whenTrue, whenFalse) { }
             private sealed class HasItemsPredicate
             {
                 public RuleDefinition Owner;
@@ -348,6 +364,7 @@ namespace App.Scenery
 
         internal class LinkedFilter : ObjectPredicateRule
         {
+            public LinkedFilter(RuleDefinition owner, RuleNode<object> child) : base(Matches, child) { }
             private static bool Matches(object u)
             {
                 // Null or non-PayloadEventArgs input returns false. Otherwise the first payload
@@ -363,6 +380,7 @@ namespace App.Scenery
 
         internal class ValidFilter : ObjectPredicateRule
         {
+            public ValidFilter(RuleDefinition owner, RuleNode<object> child) : base(Matches, child) { }
             private static bool Matches(object u)
             {
                 if (null != u && u is PayloadEventArgs)
@@ -376,6 +394,7 @@ namespace App.Scenery
 
         internal class AttributeTypeFilter : ObjectConditional
         {
+            public AttributeTypeFilter(RuleNode<object> whenTrue, RuleNode<object> whenFalse) : base(Matches, whenTrue, whenFalse) { }
             private static bool Matches(object u)
             {
                 // Tests the type of the first payload slot only.
@@ -385,6 +404,7 @@ namespace App.Scenery
 
         internal class SetTargetsAction : ObjectActionRule
         {
+            public SetTargetsAction(RuleDefinition owner) : base(new SetTargetsHandler { Owner = owner }.Apply) { }
             private sealed class SetTargetsHandler
             {
                 public RuleDefinition Owner;
@@ -411,6 +431,7 @@ namespace App.Scenery
 
         internal sealed class ClearUnlinkedAction : ObjectActionRule
         {
+            public ClearUnlinkedAction(RuleDefinition owner, string key) : base(new ClearUnlinkedHandler { Owner = owner, Key = key }.Apply) { }
             private sealed class ClearUnlinkedHandler
             {
                 public RuleDefinition Owner;
@@ -436,6 +457,7 @@ namespace App.Scenery
 
         internal sealed class SaveEntryAction : ObjectActionRule
         {
+            public SaveEntryAction(RuleDefinition owner, string key) : base(new SaveEntryHandler { Owner = owner, Key = key }.Apply) { }
             private sealed class SaveEntryHandler
             {
                 public RuleDefinition Owner;
@@ -457,6 +479,7 @@ namespace App.Scenery
 
         internal sealed class SaveNodeAction : ObjectActionRule
         {
+            public SaveNodeAction(RuleDefinition owner, string key) : base(new SaveNodeHandler { Owner = owner, Key = key }.Apply) { }
             private sealed class SaveNodeHandler
             {
                 public RuleDefinition Owner;
@@ -473,6 +496,7 @@ namespace App.Scenery
 
         internal sealed class ResolveAction : ObjectActionRule
         {
+            public ResolveAction(RuleDefinition owner) : base(new ResolveHandler { Owner = owner }.Apply) { }
             private sealed class ResolveHandler
             {
                 public RuleDefinition Owner;
@@ -495,6 +519,7 @@ namespace App.Scenery
 
         internal class LinkAction : ObjectActionRule
         {
+            public LinkAction(RuleDefinition owner) : base(new LinkHandler { Owner = owner }.Apply) { }
             internal static void Link(RuleDefinition owner, object value)
             {
                 var args = value as PayloadEventArgs;
@@ -564,6 +589,7 @@ namespace App.Scenery
 
         internal sealed class CreateNodeAction : ObjectActionRule
         {
+            public CreateNodeAction(RuleDefinition owner) : base(new CreateNodeHandler { Owner = owner }.Apply) { }
             private sealed class CreateNodeHandler
             {
                 public RuleDefinition Owner;
@@ -581,6 +607,7 @@ namespace App.Scenery
 
         internal sealed class UpdateLinkAction : ObjectActionRule
         {
+            public UpdateLinkAction(RuleDefinition owner) : base(new UpdateLinkHandler { Owner = owner }.Apply) { }
             private sealed class UpdateLinkHandler
             {
                 public RuleDefinition Owner;
@@ -595,6 +622,7 @@ namespace App.Scenery
 
         internal sealed class SetNodeAction : ObjectActionRule
         {
+            public SetNodeAction(RuleDefinition owner) : base(new SetNodeHandler { Owner = owner }.Apply) { }
             private sealed class SetNodeHandler
             {
                 public RuleDefinition Owner;
@@ -611,6 +639,7 @@ namespace App.Scenery
 
         internal sealed class ApplyAction : ObjectActionRule
         {
+            public ApplyAction(RuleDefinition owner) : base(new ApplyHandler { Owner = owner }.Apply) { }
             private sealed class ApplyHandler
             {
                 public RuleDefinition Owner;
@@ -632,6 +661,7 @@ namespace App.Scenery
 
         internal sealed class AddFormAction : ObjectActionRule
         {
+            public AddFormAction(RuleDefinition owner) : base(new AddFormHandler { Owner = owner }.Apply) { }
             private sealed class AddFormHandler
             {
                 public RuleDefinition Owner;
@@ -649,6 +679,7 @@ namespace App.Scenery
 
         internal sealed class AddHandlerAction : ObjectActionRule
         {
+            public AddHandlerAction(RuleDefinition owner, string name, string label) : base(new AddHandlerHandler { Owner = owner, Name = name, Label = label }.Apply) { }
             private sealed class AddHandlerHandler
             {
                 public RuleDefinition Owner;
@@ -676,6 +707,7 @@ namespace App.Scenery
 
         internal sealed class AddNodeAction : ObjectActionRule
         {
+            public AddNodeAction(RuleDefinition owner) : base(new AddNodeHandler { Owner = owner }.Apply) { }
             private sealed class AddNodeHandler
             {
                 public RuleDefinition Owner;
@@ -697,6 +729,7 @@ namespace App.Scenery
 
         internal sealed class AddNamedAction : ObjectActionRule
         {
+            public AddNamedAction(RuleDefinition owner, string name, string label) : base(new AddNamedHandler { Owner = owner, Name = name, Label = label }.Apply) { }
             private sealed class AddNamedHandler
             {
                 public RuleDefinition Owner;
@@ -726,6 +759,7 @@ namespace App.Scenery
 
         internal sealed class AddNodeNamedAction : ObjectActionRule
         {
+            public AddNodeNamedAction(RuleDefinition owner, string name, string label) : base(new AddNodeNamedHandler { Owner = owner, Name = name, Label = label }.Apply) { }
             private sealed class AddNodeNamedHandler
             {
                 public RuleDefinition Owner;
@@ -755,6 +789,7 @@ namespace App.Scenery
 
         internal sealed class RemoveMatchesAction : ObjectActionRule
         {
+            public RemoveMatchesAction(RuleDefinition owner) : base(new RemoveMatchesHandler { Owner = owner }.Apply) { }
             private sealed class RemoveMatchesHandler
             {
                 public RuleDefinition Owner;
@@ -781,6 +816,7 @@ namespace App.Scenery
 
         internal sealed class UpdateTextAction : ObjectActionRule
         {
+            public UpdateTextAction(RuleDefinition owner) : base(new UpdateTextHandler { Owner = owner }.Apply) { }
             private sealed class UpdateTextHandler
             {
                 public RuleDefinition Owner;
@@ -795,6 +831,7 @@ namespace App.Scenery
 
         internal sealed class ClearAction : ObjectActionRule
         {
+            public ClearAction(RuleDefinition owner) : base(new ClearHandler { Owner = owner }.Apply) { }
             private sealed class ClearHandler
             {
                 public RuleDefinition Owner;
@@ -808,6 +845,7 @@ namespace App.Scenery
 
         internal sealed class AddGvAction : ObjectActionRule
         {
+            public AddGvAction(RuleDefinition owner) : base(new AddGvHandler { Owner = owner }.Apply) { }
             private sealed class AddGvHandler
             {
                 public RuleDefinition Owner;
@@ -823,6 +861,7 @@ namespace App.Scenery
 
         internal sealed class ResetAction : ObjectActionRule
         {
+            public ResetAction(RuleDefinition owner) : base(new ResetHandler { Owner = owner }.Apply) { }
             private sealed class ResetHandler
             {
                 public RuleDefinition Owner;
@@ -836,6 +875,7 @@ namespace App.Scenery
 
         internal sealed class ResetLinksAction : ObjectActionRule
         {
+            public ResetLinksAction(RuleDefinition owner) : base(new ResetLinksHandler { Owner = owner }.Apply) { }
             private sealed class ResetLinksHandler
             {
                 public RuleDefinition Owner;

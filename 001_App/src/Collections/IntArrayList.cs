@@ -11,7 +11,7 @@ namespace Collections
     /// while they run. The nested classes wrap an existing list rather than copy it.
     /// </summary>
     [Serializable]
-    public class IntArrayList : App.Threading.IIntList, Common2.Cm, IList, ICollection, IEnumerable, ICloneable
+    public class IntArrayList : App.Threading.IIntList, Common2.IIntCollection, IList, ICollection, IEnumerable, ICloneable
     {
         /// <summary>
         /// Slots from _count up to the end are unused and kept at 0 by the removal paths.

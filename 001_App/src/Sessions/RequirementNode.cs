@@ -10,6 +10,7 @@ namespace Sessions {
     using ProtoBuf;
 
     using Algorithms;
+    using App.Threading;
     using Behaviors;
     using Core;
     using Handlers;
@@ -1247,7 +1248,7 @@ namespace Handlers {
                 this.factor=factor;
             }
 
-            protected override string ResolveToken(string token){
+            protected override string TranslateValue(string token){
                 if(token=="") {
                     return count.ToString(CultureInfo.InvariantCulture);
                 }

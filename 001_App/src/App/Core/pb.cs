@@ -83,6 +83,15 @@ namespace App.Core
         Extended187 = 187,
         Extended175 = 175,
         Extended165 = 165,
+        /// <summary>
+        /// Operators FormulaCompiler.Compile names directly; they have no character code.
+        /// </summary>
+        Power = 256,
+        FloorDivide = 257,
+        GreaterOrEqual = 258,
+        LessOrEqual = 259,
+        FloorDivideAssign = 260,
+        Not = 261,
     }
     public enum LoadState
     {

@@ -100,7 +100,7 @@ namespace App.Threading {
 		};
 		private FormulaCompiler() {
 		}
-		public System.Collections.Generic.List<FormulaToken> Tokenize(string s) {
+		public override System.Collections.Generic.List<FormulaToken> Tokenize(string s) {
 			System.Collections.Generic.List<FormulaToken> list=new System.Collections.Generic.List<FormulaToken>();
 			System.Collections.Generic.List<string> rawtokens = this.Split(s);
 			FormulaToken fortoken=null;
@@ -461,7 +461,7 @@ namespace App.Threading {
 				}
 			}
 		}
-		public Instruction Compile(FormulaToken t) {
+		public override Instruction Compile(FormulaToken t) {
 			if (t.a() && ((IToken)t).A()==Messages2.SY()) {
 				((IToken)t).A(Messages2.si());
 				t.A(false);

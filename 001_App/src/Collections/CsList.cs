@@ -151,6 +151,7 @@ namespace Collections
             _items[index] = value;
         }
 
+        ClientConfig IVectorList.this[int index] { get { return get_Item(index); } }
         object IList.this[int index] {
             get { return get_Item(index); }
             set { SetVector(index, (ClientConfig)value); }

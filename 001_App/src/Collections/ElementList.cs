@@ -187,6 +187,7 @@ namespace Collections
             m_array[index] = value;
         }
 
+        Common2.Complex App.Threading.IPairList.this[int index] { get { return get_Item(index); } }
         object IList.this[int index]
         {
             get

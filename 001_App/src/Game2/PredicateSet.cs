@@ -784,7 +784,6 @@ namespace Game2
 		public abstract partial class TypeArgFilter<T> : ObjectGuard where T : QuantifiedNode
 		{
 			protected TypeArgFilter(RuleNode<object> rule) : base(Matches, rule) { }
-			public TypeArgFilter(RuleNode<object> child) : base(Matches, child) { }
 			/// <summary>
 			/// Each closed type such as TypeArgFilter&lt;Placement&gt; gets its own static
 			/// predicate field, so filters for different T never share a cached delegate.

@@ -128,6 +128,7 @@ namespace App.Actions {
         _items[index] = value;
         }
 
+        ListItem2 IUnitList.this[int index] { get { return get_Item(index); } }
         object IList.this[int index] {
             get { return get_Item(index); }
             set { SetUnit(index, (ListItem2)value); }

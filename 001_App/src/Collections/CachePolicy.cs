@@ -18,7 +18,7 @@ namespace Collections {
         /// The threshold check guards only the inner group. The final ErrorCode.il direction is a
         /// sibling of that check, not a child of it.
         /// </summary>
-        private sealed class DefaultStalePolicy : CompositeAll<PolicyContext> {
+        protected sealed class DefaultStalePolicy : CompositeAll<PolicyContext> {
             // Methods
             public DefaultStalePolicy(CachePolicy owner, ErrorCode action, bool processAnyway = true) : base(new RuleNode<PolicyContext>[] { new TickRuleBase.ThresholdReachedCheck(owner, new CompositeAny<PolicyContext>(new RuleNode<PolicyContext>[] { new TickRuleBase.ClearStatusStep(owner), 
                 new TickRuleBase.StatusAddStep(owner, processAnyway), new ResetFPolicy(owner), new TickRuleBase.DirectionStep(owner, action) })), new TickRuleBase.DirectionStep(owner, ErrorCode.il) })
@@ -41,6 +41,11 @@ namespace Collections {
         }
 
         protected sealed partial class RangeCheckPolicy : PredicateNode<PolicyContext> {
+            /// <summary>
+            /// Only IsConfigured is in the code base; the tree fEnergyMul and rate were for is not,
+            /// so the policy is a bare check.
+            /// </summary>
+            public RangeCheckPolicy(CachePolicy owner, float fEnergyMul, double rate) : base(IsConfigured, null) { }
             private static bool IsConfigured(PolicyContext context)
             {
                 // Both bounds are inclusive. A kind with ByL 900 and ByM 0 passes; ByL 899 or any

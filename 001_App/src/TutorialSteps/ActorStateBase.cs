@@ -30,6 +30,7 @@ namespace TutorialSteps
     public void SetRoute(App.Actions.ContactPresenter o) {route = o;}
 
     public App.Threading.IEntityContext GetContext() {return context;}
+    public override App.Threading.IEntityContext A() {return GetContext();}
 
     public void SetContext(App.Threading.IEntityContext o) {context = o;}
 

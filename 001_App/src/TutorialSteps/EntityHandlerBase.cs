@@ -22,6 +22,7 @@ namespace TutorialSteps
     /// and throws when B() is called if no entity has been set.
     /// </summary>
     public App.Threading.IEntityContext GetDescriptor() {return ((App.Actions.Context<App.Views.ScreenController>) GetEntity()).B();}
+    public override App.Threading.IEntityContext A() {return GetDescriptor();}
 
     protected EntityHandlerBase() {}
 

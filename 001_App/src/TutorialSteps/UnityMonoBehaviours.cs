@@ -851,6 +851,12 @@ namespace TutorialSteps
 				}
 			}
 		}
+
+		void Game2.GJ.A(string id) { this.PlaySound(id); }
+		void Game2.GJ.Play() { this.PlayMusicPlaylist(); }
+		void Game2.GJ.StopAll() { this.StopMusic(); }
+		bool Game2.GJ.IsPlaying() { return this.IsMusicPlaying(); }
+		void Game2.GJ.SetVolume(string category, float volume) { this.SetCategoryVolume(category, volume); }
 	}
 }
 

@@ -47,6 +47,8 @@ namespace App.Actions
     }
 
     public float GetOrthoSize() {return GetCamera().orthographicSize;}
+    public float GetZoom() {return GetOrthoSize();}
+    public void SetZoom(float o) {SetOrthoSize(o);}
 
     /// <summary>
     /// The size is clamped first and the position after it, because a larger view needs more margin
@@ -64,6 +66,7 @@ namespace App.Actions
     public float GetFarClip() {return GetCamera().farClipPlane;}
     public void SetFarClip(float o) {GetCamera().farClipPlane = o;}
     public int GetCullingMask() {return GetCamera().cullingMask;}
+    public int GetLayerMask() {return GetCullingMask();}
     /// <summary>
     /// The mask is a bit field with bit n standing for layer n (see CameraLayers).
     /// </summary>
@@ -72,7 +75,7 @@ namespace App.Actions
     /// <summary>
     /// Thin passthroughs to the Unity camera methods of the same names.
     /// </summary>
-    public Ray ScreenPointToRay2(Vector3 o) {return GetCamera().ScreenPointToRay(o);}
+    public Ray ScreenPointToRay(Vector3 o) {return GetCamera().ScreenPointToRay(o);}
     public Vector3 ScreenToViewport(Vector3 o) {return GetCamera().ScreenToViewportPoint(o);}
     public Vector3 ScreenToWorld(Vector3 o) {return GetCamera().ScreenToWorldPoint(o);}
     public Ray ViewportToRay(Vector3 o) {return GetCamera().ViewportPointToRay(o);}

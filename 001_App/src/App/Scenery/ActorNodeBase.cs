@@ -32,6 +32,7 @@ namespace App.Scenery
         {
             return ((global::App.Actions.Context<global::App.Scenes.WindowController>)this.GetContext()).B();
         }
+        public override global::App.Threading.IEntityContext A() { return this.BuildResult(); }
 
         /// <summary>
         /// Passes only when at least one tracked MapItem exists and the first one fits the tracked

@@ -43,6 +43,7 @@ namespace App.Scenery
         {
             return ((App.Actions.Context<ViewNavigator>)this.GetContext()).B();
         }
+        public override IEntityContext A() { return this.GetRoot(); }
         private ViewNavigator context;
         public ViewNavigator GetContext()
         {

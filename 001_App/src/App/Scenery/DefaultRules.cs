@@ -1,0 +1,31 @@
+namespace App.Scenery
+{
+    using global::App.Scenes;
+    using global::App.Threading;
+    using global::Behaviors;
+    using global::Game2;
+
+    /// <summary>
+    /// PanelHost rules: a RequestData opens a view, a StyleApplied updates or closes the item's
+    /// views, item batches and tagged items the host asked for go to the top view, a view's item
+    /// request is sent on with the host as context, and a chained actor event shows the action
+    /// dialog. The first matching branch handles a message.
+    /// </summary>
+    public sealed class DefaultRules : RuleBase2
+    {
+        public override RuleNode<object> BuildRules()
+        {
+            return new ObjectAllOf(new RuleNode<object>[] {
+                new RuleBase2.ViewRequestFilter(new RuleBase2.OpenViewAction(this)),
+                new PredicateSet.ExFilter(new RuleBase2.StateChangeAction(this)),
+                new PredicateSet.ErFilter(new RuleBase2.BatchOwnerFilter(this, new RuleBase2.TopItemsAction(this))),
+                new PredicateSet.EsFilter(new RuleBase2.TaggedOwnerFilter(this, new RuleBase2.TopItemAction(this))),
+                new PredicateSet.KtFilter(new ObjectAllOf(new RuleNode<object>[] {
+                    new PredicateSet.KtCountFilter(new RuleBase2.EmptySelectionAction(this)),
+                    new RuleBase2.RequestItemsAction(this)
+                })),
+                new PredicateSet.KvFilter(new RuleBase2.ActionDialogAction(this))
+            });
+        }
+    }
+}

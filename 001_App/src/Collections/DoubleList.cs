@@ -148,7 +148,7 @@ namespace Collections
 			version++;
 			items[ index ] = value;
 		}
-		double IDoubleList.this[int index] { get { return get_Item(index); } }
+		double global::App.Threading.IDoubleList.this[int index] { get { return get_Item(index); } }
 		object global::System.Collections.IList.this[int index] {
 			get {
 				return get_Item( index );

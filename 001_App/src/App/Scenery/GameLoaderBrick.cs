@@ -549,7 +549,7 @@ namespace App.Scenery
       float minSize = 8f + ( ( 4f * ( System.Math.Min( 1f, ( Life.Unity.Application.UnityConfig.GetPhysicalSizeInInch() - minInches ) / ( maxInches - minInches ) ) ) ) );
       // 16 matches the upper camera size given to CameraWrapper in ConfigureModules; only the
       // lower bound depends on the screen.
-      this.loader.Hub.GetServices().Resolve<App.Actions.ContactPresenter>().Cache().GetCameraWrapper().SetSizeRange( minSize, 16f );
+      this.loader.Hub.GetServices().Resolve<App.Actions.ContactPresenter>().Cache().GetCamera().SetSizeRange( minSize, 16f );
       App.Scenes.TutorialManager tutorial = new App.Scenes.TutorialManager();
       observers.Register( tutorial );
       tutorial.GetSettings();

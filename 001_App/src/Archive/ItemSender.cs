@@ -658,13 +658,22 @@ namespace Configuration {
     }
 
     public abstract class TrackerBase : ServiceLocator<TrackerBase> {
-        public ReportOptions Store { get; set; }
+        private ReportOptions store;
+        private ObjectContext context;
+        private Localizer cache;
+        private Life.Model.IApplicationContext appContext;
 
-        public ObjectContext Context { get; set; }
+        public ReportOptions Store() { return this.store; }
+        public void A(ReportOptions o) { this.store = o; }
 
-        public Localizer Cache { get; set; }
+        public ObjectContext Context() { return this.context; }
+        public void A(ObjectContext o) { this.context = o; }
 
-        public Life.Model.IApplicationContext AppContext { get; set; }
+        public Localizer Cache() { return this.cache; }
+        public void A(Localizer o) { this.cache = o; }
+
+        public Life.Model.IApplicationContext AppContext() { return this.appContext; }
+        public void A(Life.Model.IApplicationContext o) { this.appContext = o; }
 
         public virtual void Refresh() {
             ((Dispatcher) this.GetService()).Post((IMessage) new Refreshed());

@@ -10,6 +10,7 @@ using Core;
 using Game2;
 using Handlers;
 using Models;
+using Nodes;
 using TutorialSteps;
 using Views;
 

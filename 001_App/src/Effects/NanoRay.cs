@@ -1,4 +1,4 @@
-namespace Effects {
+namespace Nodes {
     /// <summary>
     /// A timed record attached to an object context. The Set* methods change a value and, once the
     /// record has a parent context, raise an Attached change for it. The plain property setters,
@@ -258,7 +258,7 @@ namespace Effects {
         /// <summary>
         /// The same array is returned to every caller, so callers must not modify it.
         /// </summary>
-        private static global::System.Type[] bindingTypes = new global::System.Type[] {typeof(global::Handlers.QuantifiedNode), typeof(global::Effects.TimedRecord)};
+        private static global::System.Type[] bindingTypes = new global::System.Type[] {typeof(global::Handlers.QuantifiedNode), typeof(global::Nodes.TimedRecord)};
         internal override global::System.Type[] GetBindingTypes() {
             return bindingTypes;
         }
@@ -350,7 +350,7 @@ namespace Effects {
         internal override global::Core.ObjectContext.LoadState GetBinding() {
             return global::Core.ObjectContext.LoadState.Stale;
         }
-        private static global::System.Type[] bindingTypes = new global::System.Type[] {typeof(global::Handlers.QuantifiedNode), typeof(global::Effects.NodeGroup2)};
+        private static global::System.Type[] bindingTypes = new global::System.Type[] {typeof(global::Handlers.QuantifiedNode), typeof(global::Nodes.NodeGroup2)};
         internal override global::System.Type[] GetBindingTypes() {
             return bindingTypes;
         }
@@ -393,7 +393,7 @@ namespace Handlers {
     /// A rule that counts items matched by target nodes and key ids, optionally filters them by
     /// group and category, checks the count against Minimum..Maximum and then combines child rules.
     /// </summary>
-    [global::ProtoBuf.ProtoIncludeAttribute(10040, typeof(global::Effects.GroupRecord))]
+    [global::ProtoBuf.ProtoIncludeAttribute(10040, typeof(global::Nodes.GroupRecord))]
     [global::ProtoBuf.ProtoContractAttribute()]
     public class Query : global::Sessions.RequirementNode {
         private uint limit;
@@ -742,8 +742,8 @@ namespace Handlers {
         /// Groups. Every group in the context is scanned for each node.
         /// </summary>
         private bool IsInGroup(global::Handlers.QuantifiedNode o) {
-            System.Collections.Generic.ICollection<global::Effects.NodeGroup2> groupList = ((global::Sessions.MessageBase) o).GetParent().Ranks().E();
-            foreach (global::Effects.NodeGroup2 group in groupList) {
+            System.Collections.Generic.ICollection<global::Nodes.NodeGroup2> groupList = ((global::Sessions.MessageBase) o).GetParent().Ranks().E();
+            foreach (global::Nodes.NodeGroup2 group in groupList) {
                 // The cheaper reference-set test runs first, so Contains2 is called only for
                 // relevant groups.
                 if (this.Groups().Contains(group.GetNode()) && group.Contains2(o))
@@ -884,7 +884,7 @@ namespace Handlers {
             }
         }
         public override global::System.Type GetModelType() {
-            return typeof(global::Effects.StatisticsRecord);
+            return typeof(global::Nodes.StatisticsRecord);
         }
         public global::Models.ChannelTable GetSchedule() {
             return ((global::Core.ModelEntity)this).GetOwner()?.Section2();

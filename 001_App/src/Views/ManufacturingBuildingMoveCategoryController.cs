@@ -13,6 +13,7 @@ using Effects;
 using Game2;
 using Handlers;
 using Models;
+using Nodes;
 using Sessions;
 using Views;
 

@@ -1,6 +1,6 @@
 namespace App.Actions
 {
-    public sealed class MessageFormatter: Core.CustomFormatter
+    public sealed class MessageFormatter: global::Core.CustomFormatter
     {
         #region FUNCTION
 

@@ -421,7 +421,7 @@ namespace App.Scenery
       App.Scenes.HintController hints = new App.Scenes.HintController( ( App.Scenes.HintController hintHost, Nodes.NodeGroup2 node ) => new global::Views.HudButtonWidget( hintHost, node, config.Online.Links.HelpUrl ) );
       this.loader.RegisterMediator( hints, loaderKey );
       
-      App.Scenes.ViewNavigator viewNavigator = new App.Scenes.ViewNavigator( ( App.Scenes.ViewNavigator navigator , string name , Models.Slot slot ) => new Nodes.DataView( navigator, name, slot ), ( App.Scenes.ViewNavigator navigator , string name ) => new Nodes.CategorizedView( navigator, name ), ( App.Scenes.ViewNavigator navigator , string name ) => new Nodes.ItemDetailView( navigator, name ), () => new global::Views.StandardRuleSet() );
+      App.Scenes.ViewNavigator viewNavigator = new App.Scenes.ViewNavigator( ( App.Scenes.ViewNavigator navigator , string name , Models.Slot slot ) => new Effects.DataView( navigator, name, slot ), ( App.Scenes.ViewNavigator navigator , string name ) => new Effects.CategorizedView( navigator, name ), ( App.Scenes.ViewNavigator navigator , string name ) => new Effects.ItemDetailView( navigator, name ), () => new global::Views.StandardRuleSet() );
       this.loader.RegisterMediator( viewNavigator, loaderKey );
       
       App.Scenes.MarketOffersController offers = new App.Scenes.MarketOffersController( this.loader.UpdateTicker );
@@ -469,7 +469,7 @@ namespace App.Scenery
           if ( kind == Text2.Messages2.UV() || kind == Text2.Messages2.Uv() ) return new Nodes.ChoiceDialogueState( host, title, item, true );
           if ( kind == Text2.Messages2.UW() ) return new Nodes.PartnerDialogueState( host, title, item );
           if ( kind == Text2.Messages2.Uw() ) return new Nodes.SimpleDialogueState( host, title, item );
-          if ( kind == Text2.Messages2.UX() ) return new Nodes.ItemListView( host, title, item );
+          if ( kind == Text2.Messages2.UX() ) return new Effects.ItemListView( host, title, item );
           return null;
         }, new DefaultRules());
       this.loader.RegisterMediator( panelHost, loaderKey );

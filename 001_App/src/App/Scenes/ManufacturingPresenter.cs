@@ -16,6 +16,7 @@ using Handlers;
 using Hud;
 using Logging;
 using Models;
+using Nodes;
 using TutorialSteps;
 using Views;
 

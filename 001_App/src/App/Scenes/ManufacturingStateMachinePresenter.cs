@@ -15,6 +15,7 @@ using Handlers;
 using Hud;
 using Messages;
 using Models;
+using Nodes;
 using Sessions;
 using TutorialSteps;
 using Views;

@@ -199,7 +199,7 @@ namespace Archive
 				// or setter being creatable.
 				if (propertyInfo.CanWrite || !this.options.IncludeReadOnly)
 				{
-					ProtoMemberAttribute protoMemberAttribute = TypeExtensions.GetAttribute<ProtoMemberAttribute>(propertyInfo);
+					ProtoMemberAttribute protoMemberAttribute = App.Core.TypeExtensions.GetAttribute<ProtoMemberAttribute>(propertyInfo);
 					if (protoMemberAttribute != null)
 					{
 						TypeHelper.GetterDelegate getter = TypeHelper.CreatePropertyGetter(type, propertyInfo);
@@ -222,7 +222,7 @@ namespace Archive
 			for (int j = 0; j < array2.Length; j++)
 			{
 				FieldInfo fieldInfo = array2[j];
-				ProtoMemberAttribute protoMemberAttribute = TypeExtensions.GetAttribute<ProtoMemberAttribute>(fieldInfo);
+				ProtoMemberAttribute protoMemberAttribute = App.Core.TypeExtensions.GetAttribute<ProtoMemberAttribute>(fieldInfo);
 				if (protoMemberAttribute != null)
 				{
 					TypeHelper.GetterDelegate getter = TypeHelper.CreateFieldGetter(type, fieldInfo);
@@ -262,7 +262,7 @@ namespace Archive
 				PropertyInfo propertyInfo = array[i];
 				if (propertyInfo.CanWrite || !this.options.IncludeReadOnly)
 				{
-					ProtoMemberAttribute protoMemberAttribute = TypeExtensions.GetAttribute<ProtoMemberAttribute>(propertyInfo);
+					ProtoMemberAttribute protoMemberAttribute = App.Core.TypeExtensions.GetAttribute<ProtoMemberAttribute>(propertyInfo);
 					if (protoMemberAttribute != null)
 					{
 						TypeHelper.SetterDelegate setter = TypeHelper.CreatePropertySetter(type, propertyInfo);
@@ -283,7 +283,7 @@ namespace Archive
 			for (int j = 0; j < array2.Length; j++)
 			{
 				FieldInfo fieldInfo = array2[j];
-				ProtoMemberAttribute protoMemberAttribute = TypeExtensions.GetAttribute<ProtoMemberAttribute>(fieldInfo);
+				ProtoMemberAttribute protoMemberAttribute = App.Core.TypeExtensions.GetAttribute<ProtoMemberAttribute>(fieldInfo);
 				if (protoMemberAttribute != null)
 				{
 					TypeHelper.SetterDelegate setter = TypeHelper.CreateFieldSetter(type, fieldInfo);

@@ -51,7 +51,7 @@ namespace Sessions
 			this.host.A().A(EventKey<MoveNodeMessage>.BCc, new MoveNodeHandler(this));
 			this.host.A().A(EventKey<QueryMessage>.BCc, new QueryHandler2(this));
 			this.host.A().A(EventKey<LinkMessage>.BCc, new LinkHandler(this));
-			this.host.A().A(EventKey<RefreshMessage>.BCc, new RefreshHandler(this));
+			this.host.A().A(EventKey<RefreshMessage>.BCc, new Handlers.RefreshHandler(this));
 		}
 
 		public void Dispose()

@@ -304,7 +304,7 @@ namespace Sessions
 		{
 			private static void Apply(RuleContext context)
 			{
-				context.GetSession().GetDispatcher().Dispatch(new FlushRequest());
+				context.GetSession().GetDispatcher().Dispatch(new Messages.FlushRequest());
 			}
 		}
 

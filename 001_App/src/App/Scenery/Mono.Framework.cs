@@ -129,7 +129,7 @@ namespace App.Scenery
         public override void OnLoad()
         {
             // Either sink in this array is null when its plugin is disabled.
-            PurchaseTracker tracker = new PurchaseTracker(this.loader.Hub, new IMessageSink[]
+            Sessions.PurchaseTracker tracker = new Sessions.PurchaseTracker(this.loader.Hub, new IMessageSink[]
             {
                 this.matTracker,
                 this.unityTracker
@@ -1062,7 +1062,7 @@ namespace Features
             {
                 EventKey<PeerUpdateMessage>.Key,
                 EventKey<ItemWithTagMessage>.Key,
-                EventKey<StartRequest>.Key
+                EventKey<Hud.StartRequest>.Key
             });
         }
 
@@ -1090,7 +1090,7 @@ namespace Features
                     return;
                 }
             }
-            else if (message.GetKey() == EventKey<StartRequest>.Key)
+            else if (message.GetKey() == EventKey<Hud.StartRequest>.Key)
             {
                 this.FlushMetrics();
             }

@@ -95,7 +95,7 @@ namespace App.Scenes
     {
       ((Context<OfferWallPresenter>) this).GetContext().Attach(this, new String[] {
         EventKey<Refreshed>.Name, EventKey<TypesRemoved>.Name,
-        EventKey<RewardResultData>.Name, EventKey<StopRequest>.Name });
+        EventKey<RewardResultData>.Name, EventKey<Hud.StopRequest>.Name });
     }
 
     /// <summary>
@@ -112,7 +112,7 @@ namespace App.Scenes
         if (p.Types.Contains(typeof(ExtendedEntity))) { SyncTask(); }
         return;
       }
-      if (((IMessage) o).GetKey() == EventKey<StopRequest>.Name)
+      if (((IMessage) o).GetKey() == EventKey<Hud.StopRequest>.Name)
       {
         // On stop the coin delta is requested first, then readiness is re-evaluated from scratch.
         sponsorPay.RequestCoinDelta(placementId);

@@ -58,12 +58,12 @@ namespace App.Scenes
     public override void Activate()
     {
       ((Context<RewardQueuePresenter>) this).GetContext().Attach(this, new String[] {
-        EventKey<RewardResultData>.Name, EventKey<StopRequest>.Name, EventKey<Refreshed>.Name });
+        EventKey<RewardResultData>.Name, EventKey<Hud.StopRequest>.Name, EventKey<Refreshed>.Name });
     }
 
     public override void HandleMessage(IMessage o)
     {
-      if (((IMessage) o).GetKey() == EventKey<StopRequest>.Name) { tapjoy.RequestTapPoints(); }
+      if (((IMessage) o).GetKey() == EventKey<Hud.StopRequest>.Name) { tapjoy.RequestTapPoints(); }
       else if (((IMessage) o).GetKey() == EventKey<RewardResultData>.Name)
       {
         // Only reward result 8052 opens the Tapjoy offers.

@@ -190,7 +190,7 @@ namespace App.Scenes
                         // callback request completes.
                         GetName().Catalog()
                             .A(this);
-                        ((Dispatcher) ((Context<SettingsMenuFlow>) this).B()).A(new CallbackRequest
+                        ((Dispatcher) ((Context<SettingsMenuFlow>) this).B()).A(new Hud.CallbackRequest
                         {
                             State = this,
                             OnComplete = ReleaseCatalog
@@ -245,7 +245,7 @@ namespace App.Scenes
                     Text2.Messages2.iu(), Text2.Messages2.iV(), Text2.Messages2.gz(), Text2.Messages2.HA(), Text2.Messages2.Ha()),
                 this, null));
             if (null != presenter) presenter.View();
-            ((Context<SettingsMenuFlow>) this).b().A(new StopRequest());
+            ((Context<SettingsMenuFlow>) this).b().A(new Messages.StopRequest());
         }
 
         private void OnNameRejected(string o)

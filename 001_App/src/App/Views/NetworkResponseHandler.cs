@@ -251,7 +251,7 @@ namespace App.Views
     /// <param name="pInfo">Response data.</param>
     private void Connect(ResponseInfo pInfo)
     {
-      ((Context<NetworkResponseHandler>)this).GetTransform().Send(new ConnectMessage { Source = pInfo.AppId, Destination = pInfo.ClientId });
+      ((Context<NetworkResponseHandler>)this).GetTransform().Send(new Messages.ConnectMessage { Source = pInfo.AppId, Destination = pInfo.ClientId });
       ((Context<NetworkResponseHandler>)this).GetTransform().Send(new ResetStateRequest());
     }
 

@@ -15,6 +15,8 @@ public partial class ApplicationViewMonoBehaviour
 
         private static readonly global::System.String TextureName = global::Text2.Messages2.acU();
 
+        private static global::System.Func<UITexture, global::System.Boolean> textureFilter;
+
         /// <summary>
         /// Hides the template prefabs, adds one tile per mapped category, then requests all icons
         /// in one batch.

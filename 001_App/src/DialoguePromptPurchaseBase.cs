@@ -16,7 +16,7 @@ public abstract partial class DialoguePromptPurchaseBase : DialoguePromptBase, I
 	/// <summary>
 	/// Returns itemSource, which stays null until it is assigned.
 	/// </summary>
-	public Unit GetContentItems()
+	public new Unit GetContentItems()
 	{
 		return itemSource;
 	}

@@ -148,6 +148,55 @@ public partial class ApplicationViewMonoBehaviour
       }
     }
 
+    /// <summary>
+    /// State of one ShowOffers call: the offers shown for the category and the row to scroll to
+    /// once the grid has been repositioned.
+    /// </summary>
+    protected sealed class OfferScrollContext
+    {
+      public GameObject scrollTo;
+      public Dictionary<Nodes.Unit, string> offerItems;
+
+      public bool IsNotInOffers(Nodes.Unit a_Offer)
+      {
+        return !offerItems.ContainsKey(a_Offer);
+      }
+
+      /// <summary>
+      /// Springs the scroll view above scrollTo so that the row is moved to the panel's center.
+      /// </summary>
+      public void ScrollToTarget()
+      {
+        UnityUIHelper.SpringPanelTo(scrollTo);
+      }
+    }
+
+    /// <summary>
+    /// Matches offers to one payment product by the rule of FindPaymentProduct.
+    /// </summary>
+    protected sealed class PaymentProductFilter
+    {
+      public Core.TextEntry paymentProduct;
+
+      public bool MatchesProduct(Nodes.Unit a_Offer)
+      {
+        return 0 == string.Compare(paymentProduct.Text, a_Offer.GetBonus().Label);
+      }
+    }
+
+    /// <summary>
+    /// Collects the tag of each offer from the first category that lists it.
+    /// </summary>
+    protected sealed class TagFilter
+    {
+      public Dictionary<Nodes.Unit, string> tagsByOfferItems;
+
+      public bool IsUntagged(KeyValuePair<Nodes.Unit, string> a_OfferTag)
+      {
+        return !tagsByOfferItems.ContainsKey(a_OfferTag.Key);
+      }
+    }
+
     readonly List<string> offerTags = new List<string>();
     readonly Dictionary<Nodes.Unit, GridItem> gridItemsByOffer = new Dictionary<Nodes.Unit, GridItem>();
     readonly List<Nodes.Unit> addedOffers = new List<Nodes.Unit>();

@@ -127,6 +127,11 @@ public partial class LifeViewMonoBehaviour
 		{
 		}
 
+		private IEnumerator CreateFadeRoutine ()
+		{
+			return new TrajectoryFlowIterator (0) { Owner = this };
+		}
+
 		internal sealed class TransformSelectionFilter
 		{
 			public Transform selectedObject;

@@ -140,6 +140,15 @@ public partial class LifeViewMonoBehaviour
             SetFacade(facade);
         }
 
+        ContactPresenter IDialogueCallbacks.a() { return GetFacade(); }
+        PropertyBag IDialogueCallbacks.A() { return GetPropertyBag(); }
+        void IDialogueCallbacks.A(ContactPresenter facade) { AssignFacade(facade); }
+        void IDialogueCallbacks.Load(ContactPresenter facade) { AssignFacade(facade); }
+        void IDialogueCallbacks.SetDepthGroup(ContactPresenter facade) { AssignFacade(facade); }
+        void IDialogueCallbacks.B() { ReleaseChildren(); }
+        void IDialogueLifecycle.Configure(PropertyBag parameters) { AddCustomData(parameters); }
+        void IDialogueTriggers.A(Life.Unity.Model.ViewCustomDataSet data) { ApplyCustomData(data); }
+
         #endregion
     }
 }

@@ -292,6 +292,11 @@ public partial class LifeViewMonoBehaviour
 			}
 		}
 
+		void IDataBindable.A() { this.GetPosition(); }
+		void IDataBindable.a() { this.GetHeading(); }
+		void ISelectable.B() { this.GetBounds(); }
+		void IDialogueTriggers.A(ViewCustomDataSet data) { this.ReadRewardDataSet(data); }
+
 		/// <summary>
 		/// Handle the specified dataBundle.
 		/// </summary>

@@ -414,5 +414,22 @@ public partial class LifeViewMonoBehaviour
 			// carrying the tag. The controller must already be set.
 			return Life.Unity.Utility.UnityComponentHelper.FindComponentsInChilds<Transform>(this, true).Where(transform => this.GetController().Sprites.Any(sprite => null != sprite.Tags && transform.name.StartsWith(System.IO.Path.GetFileName(sprite.Asset)) && sprite.Tags.Any(name => string.Equals(name, tag))));
 		}
+
+		#region ButterflyBody
+
+		ClientConfig ButterflyBody.A() { return this.GetPosition(); }
+		void ButterflyBody.A(ClientConfig position) { this.ApplyPosition(position); }
+		void ButterflyBody.A(float heading) { this.ApplyHeading(heading); }
+		void ButterflyBody.A(IAnimationSink sink) { this.AttachToContainer(sink); }
+		void ButterflyBody.A(Action<ButterflyBody> listener) { this.AddChanged(listener); }
+		void ButterflyBody.a(Action<ButterflyBody> listener) { this.RemoveChanged(listener); }
+		ClientConfig ButterflyBody.B() { return this.GetBounds(); }
+		ClientConfig ButterflyBody.b() { return this.GetSize(); }
+		Transform ButterflyBody.C() { return this.GetTransform(); }
+		IAnimationSink ButterflyBody.c() { return this.GetContainer(); }
+		bool ButterflyBody.D() { return this.IsAlive(); }
+		void ButterflyBody.d() { this.Remove4(); }
+
+		#endregion
 	}
 }

@@ -267,6 +267,10 @@ public partial class LifeViewMonoBehaviour
 		{
 		}
 
+		void IDataBindable.A () { GetPosition (); }
+		void IDataBindable.a () { GetHeading (); }
+		void ISelectable.B () { GetBounds (); }
+
 		public void GetBounds ()
 		{
 			foreach (Animation spriteAnimationObject in UnityComponentHelper.FindComponentsRecursively<Animation>(this, true))

@@ -690,6 +690,37 @@ public partial class LifeViewMonoBehaviour
             return visible;
         }
 
+        #region ButterflyBody
+
+        Common2.ClientConfig ButterflyBody.A() { return GetSize(); }
+        void ButterflyBody.A(Common2.ClientConfig position) { MoveTo(position); }
+        void ButterflyBody.A(float heading) { SetFacing(heading); }
+        void ButterflyBody.A(IAnimationSink sink) { AttachToOwner(sink); }
+        void ButterflyBody.A(System.Action<ButterflyBody> listener) { AddChangeListener(listener); }
+        void ButterflyBody.a(System.Action<ButterflyBody> listener) { RemoveChangeListener(listener); }
+        Common2.ClientConfig ButterflyBody.B() { return GetBounds(); }
+        Common2.ClientConfig ButterflyBody.b() { return GetDefaultSize(); }
+        UnityEngine.Transform ButterflyBody.C() { return GetTransform(); }
+        IAnimationSink ButterflyBody.c() { return GetOwner(); }
+        bool ButterflyBody.D() { return IsVisible(); }
+        void ButterflyBody.d() { Remove3(); }
+        Common2.ClientConfig ButterflyBody.GetPosition() { return GetSize(); }
+        void ButterflyBody.ApplyPosition(Common2.ClientConfig pos) { MoveTo(pos); }
+        void ButterflyBody.ApplyHeading(float angle) { SetFacing(angle); }
+        void ButterflyBody.AttachToContainer(IAnimationSink follower) { AttachToOwner(follower); }
+        void ButterflyBody.Remove4() { Remove3(); }
+
+        /// <summary>
+        /// The heading of the current facing, in radians: EAST is 0 and each step
+        /// counter-clockwise adds 45 degrees, as SetFacing maps them.
+        /// </summary>
+        float ButterflyBody.GetHeading()
+        {
+            return UnityEngine.Mathf.Deg2Rad * ((450 - 45 * (int)facing) % 360);
+        }
+
+        #endregion
+
         private float ComputeDepth()
         {
             if (null != GetOwner())
@@ -786,7 +817,7 @@ public partial class LifeViewMonoBehaviour
             // Only the default controller receives the facing callback. An unknown or null type
             // falls through to it.
             data[Text2.Messages2.vF()] = directionChanged;
-            return new CharacterControlDefault(target, data);
+            return new ButterflyBehaviour(target, data);
         }
 
         private void UpdateFacing(Common2.ClientConfig velocity)

@@ -194,7 +194,7 @@ namespace App.Actions
                     this.state.zoomSpeed = 0f;
                 }
                 // The body sits half a unit off the route point, at -0.5 on x and +0.5 on z.
-                this.state.focus.SetPosition(ClientConfig.Add(this.state.zoom.PointAt(this.state.zoomSpeed), new ClientConfig(-0.5f, 0f, 0.5f)));
+                this.state.focus.ApplyPosition(ClientConfig.Add(this.state.zoom.PointAt(this.state.zoomSpeed), new ClientConfig(-0.5f, 0f, 0.5f)));
                 ClientConfig heading = this.state.zoom.TangentAt(this.state.zoomSpeed);
                 this.headingChanged(heading);
                 return true;

@@ -171,7 +171,7 @@ namespace App.Actions
                 points.SetValue(new ClientConfig((float) cell.X(), 0f, (float) cell.Y()), i);
             }
             CameraFollowState state = new CameraFollowState {
-                characterController = UnityComponentHelper.FindComponentRecursively<CharacterControllerDefaultBase>(body.GetRoot(), true),
+                characterController = UnityComponentHelper.FindComponentRecursively<CharacterControllerDefaultBase>(body.GetTransform(), true),
                 input = effect,
                 focus = body,
                 zoom = new Polyline(points),
@@ -186,7 +186,7 @@ namespace App.Actions
                 this.behaviours.Add(state.input, this.CreateBehaviour(state.input, state, behaviour));
                 this.queues.Add(state.input, new Queue<ITransformSource>());
                 this.presenter.Context().Register((QuantifiedNode) state.input, state.focus);
-                state.focus.Attach(this.animationSink);
+                state.focus.AttachToContainer(this.animationSink);
                 this.behaviours[state.input].Reset();
             }
         }

@@ -477,14 +477,14 @@ namespace App.Scenery
       this.loader.RegisterMediator( screenActions, loaderKey );
       this.loader.RegisterMediator( new Features.ReviewGate( this.loader.AppVersion.Value ), loaderKey );
       this.loader.RegisterMediator( new Features.SceneBootstrap( ( global::Views.ISession session ) => new BackgroundLoader( session, new App.Core.FloatRange( 3662f, 3663f ) ) ), loaderKey );
-      this.loader.RegisterMediator( new App.Views.SceneController( ( session ) => new App.Actions.SceneModel( session, mainCurve ), this.loader.UpdateTicker, new SceneTreeBuilder() ), loaderKey );
+      this.loader.RegisterMediator( new App.Views.ButterflyMediator( ( session ) => new App.Actions.ButterflyController( session, mainCurve ), this.loader.UpdateTicker, new SceneTreeBuilder() ), loaderKey );
       this.loader.RegisterMediator( new App.Views.ViewController( ( global::Views.ISession session ) => new App.Views.TimedEntityRegistry( session ), this.loader.UpdateTicker, new ReportTreeBuilder(), ( controller , move ) => {
           PanelTreeBuilder panelBuilder = new PanelTreeBuilder();
           panelBuilder.SetTarget( controller );
           panelBuilder.SetSecondaryTarget( move );
           return panelBuilder;
         } ), loaderKey );
-      this.loader.RegisterMediator( new App.Views.EntityRef( ( global::Views.ISession session ) => new App.Views.EntityRouter( session ), new ConditionedTreeBuilder(), ( entity , record , effect ) => {
+      this.loader.RegisterMediator( new App.Views.EntityRef( ( global::Views.ISession session ) => new App.Views.MoveCommandTracker( session ), new ConditionedTreeBuilder(), ( entity , record , effect ) => {
           FormTreeBuilder formBuilder = new FormTreeBuilder();
           formBuilder.SetSubject( entity );
           formBuilder.SetBlackboard( record );

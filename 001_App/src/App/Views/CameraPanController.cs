@@ -132,7 +132,7 @@ namespace App.Views
                     progress = 1f - progress * progress;
 
                     Vector3 destination = UnityConversionHelper.CommonToUnity(
-                        Life.Unity.Application.UnityConfig.IsometricTransform.Project(body.GetLocation()) + tween.Offset);
+                        Life.Unity.Application.UnityConfig.IsometricTransform.Project(body.GetPosition()) + tween.Offset);
                     // Only x and y are tweened. The camera keeps its starting z.
                     destination.z = tween.StartPosition.z;
 

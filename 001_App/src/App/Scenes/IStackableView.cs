@@ -1,0 +1,6 @@
+namespace App.Scenes
+{
+    public interface IStackableView
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace App.Threading
+{
+    public interface IViewBase
+    {
+    }
+}

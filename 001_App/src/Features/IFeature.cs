@@ -1,0 +1,6 @@
+namespace Features
+{
+    public interface IFeature
+    {
+    }
+}

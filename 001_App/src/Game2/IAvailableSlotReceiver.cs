@@ -1,0 +1,6 @@
+namespace Game2
+{
+    public interface IAvailableSlotReceiver
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Hud
+{
+    public interface INativeCallback
+    {
+    }
+}

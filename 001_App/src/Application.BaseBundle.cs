@@ -450,6 +450,10 @@ public partial class ApplicationViewMonoBehaviour
             this.tabOfferItems = offers;
         }
 
+        void global::Game2.IOfferBinder.A(global::System.Collections.Generic.IEnumerable<global::Nodes.Unit> offers) { this.Show(offers); }
+        void global::Game2.IOfferBinder.SetOffers(global::System.Collections.Generic.IEnumerable<global::Nodes.Unit> offers) { this.Show(offers); }
+        void global::Game2.IAvailableSlotReceiver.a(global::System.Collections.Generic.IEnumerable<global::Nodes.Unit> offers) { this.SetOfferItems(offers); }
+
         public override void InitializeChildren()
         {
             this.BindButtonEvents();
@@ -784,6 +788,8 @@ public partial class ApplicationViewMonoBehaviour
             // currentLevel.
             this.currentLevel = global::Algorithms.Enumerables.b(items, levelObjectFilter) as global::Nodes.SceneNode;
         }
+
+        void global::Hud.IOfferReceiver.A(global::System.Collections.Generic.IEnumerable<global::System.Object> items) { this.Show(items); }
 
         protected override void NotifyFinished()
         {

@@ -685,6 +685,8 @@ public partial class ApplicationViewMonoBehaviour {
             this.dataByKey = model;
         }
 
+        void IResourceHolder.SetResources(IDictionary<string, object> resources) { SetResourceValues(resources); }
+
         protected override void NotifyFinished() {
             base.NotifyFinished();
             this.RaiseLoadCompleted();

@@ -103,6 +103,8 @@ public abstract class DialogueOfferItemStatesContainerBase : DialogueBase, IAvai
 		SetOfferItem (Enumerables.SingleOrDefault (offerItem));
 	}
 
+	void IAvailableSlotReceiver.a (IEnumerable<Unit> offerItem) { SetOfferItems (offerItem); }
+
 	protected override void NotifyFinished()
 	{
         RaiseLoadCompleted();

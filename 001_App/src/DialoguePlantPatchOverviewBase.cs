@@ -141,6 +141,9 @@ public partial class ApplicationViewMonoBehaviour
 				this.offerViews.Add(nj, (ApplicationViewMonoBehaviour.DialogueShopOfferTileObjectBase) null);
 		}
 
+		void global::Game2.IOfferBinder.A(System.Collections.Generic.IEnumerable<global::Nodes.Unit> o) { this.Show(o); }
+		void global::Game2.IOfferBinder.SetOffers(System.Collections.Generic.IEnumerable<global::Nodes.Unit> o) { this.Show(o); }
+
 		private static int GetSortIndex(global::Nodes.Unit o)
 		{
 			// Sort key is the bonus's Score.

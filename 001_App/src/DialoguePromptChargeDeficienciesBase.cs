@@ -73,6 +73,8 @@ public abstract class DialoguePromptChargeDeficienciesBase : DialoguePromptBase,
         this.deficiencies = Deficiencies;
 	}
 
+    void IChargeDeficiencyPrompt.SetEntries(ICollection<CostedNode.CostSummary> entries) { SetDeficiencies(entries); }
+
 
     protected override void NotifyFinished()
     {

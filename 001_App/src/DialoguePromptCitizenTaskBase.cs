@@ -62,6 +62,8 @@ public abstract class DialoguePromptCitizenTaskBase : DialoguePromptBase, IDialo
         rewardRootItem = rewardRoot;
     }
 
+    void IDialoguePrompt.SetSubject(Unit offer, QuantifiedNode target) { SetOffer(offer, target); }
+
 	public override void ReleaseChildren ()
 	{
         citizenOffer = null;

@@ -48,6 +48,8 @@ public abstract class DialoguePromptDefinitionBase : DialoguePromptBase, IPrompt
 		definition = Enumerables.FirstOrDefault(value);
 	}
 
+    void IPromptDefinition.SetRequirements(IEnumerable<RequirementNode> requirements) { SetDefinition(requirements); }
+
 
     protected override void NotifyFinished()
     {

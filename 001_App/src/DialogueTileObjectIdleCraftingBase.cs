@@ -96,6 +96,12 @@ public partial class ApplicationViewMonoBehaviour
 			base.GetChildDialogues();
 		}
 
+		void global::Game2.IOfferBinder.A(IEnumerable<global::Nodes.Unit> o) { this.Show(o); }
+		void global::Game2.IOfferBinder.SetOffers(IEnumerable<global::Nodes.Unit> o) { this.Show(o); }
+		void global::Hud.IProduceOffers.a(IEnumerable<global::Nodes.Unit> o) { this.SetProduceOffers(o); }
+		void global::Hud.IUpgradeOffers.B(IEnumerable<global::Nodes.Unit> o) { this.SetUpgradeOffers(o); }
+		void global::Hud.IOfferReceiver.A(IEnumerable<object> o) { this.Show(o); }
+
 		/// <summary>
 		/// Same binding as AssignFacade, without reassigning the facade, then passes initialization
 		/// down to every container.

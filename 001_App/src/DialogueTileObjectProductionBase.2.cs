@@ -266,6 +266,9 @@ public partial class ApplicationViewMonoBehaviour
             RepairSlots = o;
         }
 
+        void IOfferBinder.A(IEnumerable<Unit> o) { this.Show(o); }
+        void IOfferBinder.SetOffers(IEnumerable<Unit> o) { this.Show(o); }
+
         private void BindRepairSlots()
         {
             if ((null == RepairSlots) || 0 == RepairSlots.Count())

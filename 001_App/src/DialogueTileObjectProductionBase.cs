@@ -33,6 +33,10 @@ public partial class ApplicationViewMonoBehaviour
 			this.upgradeOffers = o;
 		}
 
+		void global::Game2.IOfferBinder.A(IEnumerable<global::Nodes.Unit> o) { this.Show(o); }
+		void global::Game2.IOfferBinder.SetOffers(IEnumerable<global::Nodes.Unit> o) { this.Show(o); }
+		void global::Hud.IProductionHandler.a(IEnumerable<global::Nodes.Unit> o) { this.SetUpgradeOffers(o); }
+
 		public override void Show(IEnumerable<global::Nodes.MapItem> o)
 		{
 			base.Show(o);

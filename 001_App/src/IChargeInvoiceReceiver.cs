@@ -1,3 +1,9 @@
+using Handlers;
+
+/// <summary>
+/// An item view that shows one cost summary.
+/// </summary>
 public interface IChargeInvoiceReceiver
 {
+    void SetChargeInvoice(CostedNode.CostSummary chargeInvoice);
 }

@@ -52,7 +52,7 @@ public partial class LifeViewMonoBehaviour
         }
     }  
  
-    public abstract class DialoguePromptBase : DialogueBase, IPromptKeyReceiver
+    public abstract class DialoguePromptBase : DialogueBase, IDialogueTitle
     {
         private string promptKey = string.Empty;
         public UIRepositionGrid ItemsGrid;
@@ -84,6 +84,8 @@ public partial class LifeViewMonoBehaviour
         {
             promptKey = PromptAssetName;
         }
+
+        void IDialogueTitle.SetTitle(string title) { SetPromptKey(title); }
     }
 
     public abstract class DialogueChargeInvoiceContainerBase : DialogueBase, IChargeInvoiceReceiver, IOfferBinder
@@ -171,6 +173,9 @@ public partial class LifeViewMonoBehaviour
                 isDirty = true;
             offers = activeOffers;
         }
+
+        void IOfferBinder.A(IEnumerable<Unit> offers) { SetOffers(offers); }
+        void IOfferBinder.Show(IEnumerable<Unit> offers) { SetOffers(offers); }
 
         protected override void NotifyFinished()
         {
@@ -575,6 +580,11 @@ public partial class LifeViewMonoBehaviour
             else
                 filteredOffers = offers;
         }
+
+        void IOfferBinder.A(IEnumerable<Unit> offers) { SetOffers(offers); }
+        void IOfferBinder.Show(IEnumerable<Unit> offers) { SetOffers(offers); }
+        void IAvailableSlotReceiver.a(IEnumerable<Unit> offers) { SetFilteredOffers(offers); }
+        void IAvailableSlotReceiver.SetOfferItems(IEnumerable<Unit> offers) { SetFilteredOffers(offers); }
 
         protected override void NotifyFinished()
         {

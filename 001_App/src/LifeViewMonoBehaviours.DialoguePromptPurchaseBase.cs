@@ -53,6 +53,8 @@ public partial class LifeViewMonoBehaviour
             purchaseContext = p;
         }
 
+        void IDialoguePrompt.SetSubject(Unit offer, QuantifiedNode target) { Configure(offer, target); }
+
         public override void ReleaseChildren()
         {
             // Clean list generation prefabs

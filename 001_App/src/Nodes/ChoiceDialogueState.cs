@@ -136,8 +136,8 @@ namespace Nodes
 
         protected override void NotifyReady()
         {
-            var p = ((WidgetBase) this).View().FindComponent<Hud.HC>(false) as Hud.HC;
-            p.A(primaryItems.AsReadOnly());
+            var p = ((WidgetBase) this).View().FindComponent<Hud.IOfferUpdateSource>(false) as Hud.IOfferUpdateSource;
+            p.SetOffers(primaryItems.AsReadOnly());
 
             var dv = ((WidgetBase) this).View().FindComponent<Game2.IOfferBinder>(false) as Game2.IOfferBinder;
             dv.A(secondaryItems.AsReadOnly());

@@ -36,8 +36,8 @@ namespace Nodes
 
         protected override void NotifyReady()
         {
-            var p = ((WidgetBase) this).View().FindComponent<Hud.HC>(false) as Hud.HC;
-            p.A(offers);
+            var p = ((WidgetBase) this).View().FindComponent<Hud.IOfferUpdateSource>(false) as Hud.IOfferUpdateSource;
+            p.SetOffers(offers);
             p.TriggerOfferUpdate += OnTriggerOfferUpdate;
             base.NotifyReady();
         }

@@ -48,6 +48,9 @@ namespace TutorialSteps
             return IsFinished() == false;
         }
 
+        void global::Features.IFeature.Resume() { StartDialog(); }
+        bool global::Features.IFeature.IsPending() { return IsIdle(); }
+
         public void OnMessage(global::App.Threading.IMessage message)
         {
             if (null == window)

@@ -38,6 +38,8 @@ namespace TutorialSteps
         {
             return requirement.IsSatisfiedBy(((global::Configuration.TrackerBase)session.GetName()).Context()) == false;
         }
+
+        bool global::Features.IFeature.IsPending() { return NeedsItem(); }
         public void OnMessage(global::App.Threading.IMessage message)
         {
         }

@@ -54,6 +54,8 @@ namespace TutorialSteps
         {
             return IsLimitReached() == false;
         }
+
+        bool global::Features.IFeature.IsPending() { return HasRoom(); }
         public void OnMessage(global::App.Threading.IMessage message)
         {
             if (null == window)

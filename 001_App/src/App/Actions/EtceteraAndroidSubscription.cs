@@ -42,6 +42,11 @@ namespace App.Actions
             FacebookIntegration.AndroidPlugin.ConfigureSession(0, 0, points, message, gameName, false);
         }
 
+        public override void A(String title, String message)
+        {
+            HandleResult(title, message);
+        }
+
         /// <summary>
         /// Passes itself to k, the same call Dispose makes.
         /// </summary>

@@ -46,6 +46,11 @@ namespace App.Actions
             Log.Notice("sent achievement for: " + name);
         }
 
+        public override void A(String title, String message)
+        {
+            HandleEvent(title, message);
+        }
+
         /// <summary>
         /// Passes itself to d, the same call Dispose makes, so one event ends the handling.
         /// </summary>

@@ -1,6 +1,0 @@
-namespace Hud
-{
-    public interface HC
-    {
-    }
-}

@@ -21,6 +21,8 @@ namespace Game2
         /// <summary>The custom data, as GetPropertyBag.</summary>
         PropertyBag A();
 
+        /// <summary>Sets the facade and runs the load-finishing step, without building the content.</summary>
+        void Init(ContactPresenter facade);
         /// <summary>Sets the facade and builds the content; OnLoadComplete follows.</summary>
         void AssignFacade(ContactPresenter facade);
         void A(ContactPresenter facade);

@@ -56,7 +56,7 @@ return;
 
 }
 
-private readonly Func<string,PanelHost,string,QuantifiedNode,HudElement> createView;
+private readonly Func<string,PanelHost,string,QuantifiedNode,ViewBase> createView;
 private readonly RuleBase2 rules;
 private List<ViewBase> views;
 internal List<ViewBase> GetName ()
@@ -87,7 +87,7 @@ return;
 }
 
 private Relay relay;
-public PanelHost (Func<string,PanelHost,string,QuantifiedNode,HudElement> o,RuleBase2 p)
+public PanelHost (Func<string,PanelHost,string,QuantifiedNode,ViewBase> o,RuleBase2 p)
 {
 this.SetViews (new List<ViewBase> ());
 this.createView = o;

@@ -666,9 +666,9 @@ namespace App.Actions {
 
 		private void OnViewLoaded(WidgetWindow o) {
 			this.SetView(o);
-			((Table<WidgetWindow, LifeViewMonoBehaviour.WidgetWindowBase>)this.View()).WindowComponent().Init(this.scope);
-			((Table<WidgetWindow, LifeViewMonoBehaviour.WidgetWindowBase>)this.View()).WindowComponent().OnTriggerEvent += this.OnEvent;
-			((Table<WidgetWindow, LifeViewMonoBehaviour.WidgetWindowBase>)this.View()).StateChanged(this.OnEscapeKey);
+			this.View().WindowComponent().Init(this.scope);
+			this.View().WindowComponent().OnTriggerEvent += this.OnEvent;
+			this.View().StateChanged(this.OnEscapeKey);
 			// A state requested through SetActive2 before the view arrived is applied here.
 			if (this.pendingActive.HasValue)
 			{

@@ -124,7 +124,7 @@ namespace App.Views
         /// <summary>
         /// Gets the window component attached to the widget's game object.
         /// </summary>
-        public Game2.IDialogueCallbacks WindowComponent()
+        public new Game2.IDialogueCallbacks WindowComponent()
         {
 
             // Looked up on first use and cached; until it is found, every call searches the game
@@ -169,6 +169,51 @@ namespace App.Views
             }
 
             return component;
+        }
+
+        /// <summary>
+        /// The window component, as WindowComponent. The view itself is reached through the base
+        /// class: ((Table<WidgetWindow, WidgetWindowBase>)window).B().
+        /// </summary>
+        public new Game2.IDialogueCallbacks B()
+        {
+            return this.WindowComponent();
+        }
+
+        public Game2.IDialogueCallbacks GetLoader()
+        {
+            return this.WindowComponent();
+        }
+
+        public UnityEngine.Component A<T>(System.Boolean optional = false)
+        {
+            return this.FindComponent<T>(optional);
+        }
+
+        public UnityEngine.Component GetRequiredComponent<T>(System.Boolean optional = false)
+        {
+            return this.FindComponent<T>(optional);
+        }
+
+        /// <summary>
+        /// As SetAttached.
+        /// </summary>
+        public void B(System.Boolean attached)
+        {
+            this.SetAttached(attached);
+        }
+
+        public void SetLoading(System.Boolean attached)
+        {
+            this.SetAttached(attached);
+        }
+
+        /// <summary>
+        /// As SetEnabled.
+        /// </summary>
+        public void c(System.Boolean enabled)
+        {
+            this.SetEnabled(enabled);
         }
 
         /// <summary>

@@ -1,0 +1,6 @@
+namespace App.Actions
+{
+    public abstract class WidgetHost
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace TutorialSteps
+{
+    public abstract class TutorialStepBase
+    {
+    }
+}

@@ -127,6 +127,11 @@ public partial class LifeViewMonoBehaviour
 		{
 		}
 
+		private IEnumerator CreateFadeRoutine ()
+		{
+			return new TrajectoryFlowIterator (0) { Owner = this };
+		}
+
 		internal sealed class TransformSelectionFilter
 		{
 			public Transform selectedObject;
@@ -261,6 +266,10 @@ public partial class LifeViewMonoBehaviour
 		public void OnSelected (Transform selectedObject)
 		{
 		}
+
+		void IDataBindable.A () { GetPosition (); }
+		void IDataBindable.a () { GetHeading (); }
+		void ISelectable.B () { GetBounds (); }
 
 		public void GetBounds ()
 		{

@@ -329,7 +329,7 @@ namespace Sessions
 			public CreateDefaultAction() : base(Apply) { }
 			private static void Apply(RuleContext context)
 			{
-				context.GetSession().GetDispatcher().Dispatch(new FlushRequest());
+				context.GetSession().GetDispatcher().Dispatch(new Messages.FlushRequest());
 			}
 		}
 

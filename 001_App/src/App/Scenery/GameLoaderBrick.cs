@@ -421,7 +421,7 @@ namespace App.Scenery
       App.Scenes.HintController hints = new App.Scenes.HintController( ( App.Scenes.HintController hintHost, Nodes.NodeGroup2 node ) => new global::Views.HudButtonWidget( hintHost, node, config.Online.Links.HelpUrl ) );
       this.loader.RegisterMediator( hints, loaderKey );
       
-      App.Scenes.ViewNavigator viewNavigator = new App.Scenes.ViewNavigator( ( App.Scenes.ViewNavigator navigator , string name , Models.Slot slot ) => new Nodes.DataView( navigator, name, slot ), ( App.Scenes.ViewNavigator navigator , string name ) => new Nodes.CategorizedView( navigator, name ), ( App.Scenes.ViewNavigator navigator , string name ) => new Nodes.ItemDetailView( navigator, name ), () => new global::Views.StandardRuleSet() );
+      App.Scenes.ViewNavigator viewNavigator = new App.Scenes.ViewNavigator( ( App.Scenes.ViewNavigator navigator , string name , Models.Slot slot ) => new Effects.DataView( navigator, name, slot ), ( App.Scenes.ViewNavigator navigator , string name ) => new Effects.CategorizedView( navigator, name ), ( App.Scenes.ViewNavigator navigator , string name ) => new Effects.ItemDetailView( navigator, name ), () => new global::Views.StandardRuleSet() );
       this.loader.RegisterMediator( viewNavigator, loaderKey );
       
       App.Scenes.MarketOffersController offers = new App.Scenes.MarketOffersController( this.loader.UpdateTicker );
@@ -469,7 +469,7 @@ namespace App.Scenery
           if ( kind == Text2.Messages2.UV() || kind == Text2.Messages2.Uv() ) return new Nodes.ChoiceDialogueState( host, title, item, true );
           if ( kind == Text2.Messages2.UW() ) return new Nodes.PartnerDialogueState( host, title, item );
           if ( kind == Text2.Messages2.Uw() ) return new Nodes.SimpleDialogueState( host, title, item );
-          if ( kind == Text2.Messages2.UX() ) return new Nodes.ItemListView( host, title, item );
+          if ( kind == Text2.Messages2.UX() ) return new Effects.ItemListView( host, title, item );
           return null;
         }, new DefaultRules());
       this.loader.RegisterMediator( panelHost, loaderKey );
@@ -477,14 +477,14 @@ namespace App.Scenery
       this.loader.RegisterMediator( screenActions, loaderKey );
       this.loader.RegisterMediator( new Features.ReviewGate( this.loader.AppVersion.Value ), loaderKey );
       this.loader.RegisterMediator( new Features.SceneBootstrap( ( global::Views.ISession session ) => new BackgroundLoader( session, new App.Core.FloatRange( 3662f, 3663f ) ) ), loaderKey );
-      this.loader.RegisterMediator( new App.Views.SceneController( ( session ) => new App.Actions.SceneModel( session, mainCurve ), this.loader.UpdateTicker, new SceneTreeBuilder() ), loaderKey );
+      this.loader.RegisterMediator( new App.Views.ButterflyMediator( ( session ) => new App.Actions.ButterflyController( session, mainCurve ), this.loader.UpdateTicker, new SceneTreeBuilder() ), loaderKey );
       this.loader.RegisterMediator( new App.Views.ViewController( ( global::Views.ISession session ) => new App.Views.TimedEntityRegistry( session ), this.loader.UpdateTicker, new ReportTreeBuilder(), ( controller , move ) => {
           PanelTreeBuilder panelBuilder = new PanelTreeBuilder();
           panelBuilder.SetTarget( controller );
           panelBuilder.SetSecondaryTarget( move );
           return panelBuilder;
         } ), loaderKey );
-      this.loader.RegisterMediator( new App.Views.EntityRef( ( global::Views.ISession session ) => new App.Views.EntityRouter( session ), new ConditionedTreeBuilder(), ( entity , record , effect ) => {
+      this.loader.RegisterMediator( new App.Views.EntityRef( ( global::Views.ISession session ) => new App.Views.MoveCommandTracker( session ), new ConditionedTreeBuilder(), ( entity , record , effect ) => {
           FormTreeBuilder formBuilder = new FormTreeBuilder();
           formBuilder.SetSubject( entity );
           formBuilder.SetBlackboard( record );

@@ -15,6 +15,7 @@ using Handlers;
 using Hud;
 using Messages;
 using Models;
+using Nodes;
 using Sessions;
 using TutorialSteps;
 using Views;
@@ -55,7 +56,7 @@ return;
 
 }
 
-private readonly Func<string,PanelHost,string,QuantifiedNode,HudElement> createView;
+private readonly Func<string,PanelHost,string,QuantifiedNode,ViewBase> createView;
 private readonly RuleBase2 rules;
 private List<ViewBase> views;
 internal List<ViewBase> GetName ()
@@ -86,7 +87,7 @@ return;
 }
 
 private Relay relay;
-public PanelHost (Func<string,PanelHost,string,QuantifiedNode,HudElement> o,RuleBase2 p)
+public PanelHost (Func<string,PanelHost,string,QuantifiedNode,ViewBase> o,RuleBase2 p)
 {
 this.SetViews (new List<ViewBase> ());
 this.createView = o;

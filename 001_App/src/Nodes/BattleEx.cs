@@ -1118,7 +1118,7 @@ namespace Collections
 			{
 				var request = o as Commands.ReleaseAllRequest;
 
-				synchronizer.GetTracker().A(request.Items, request.State);
+				synchronizer.GetTracker().PublishGroup(request.Items, request.State);
 			}
 			catch (Exception e)
 			{

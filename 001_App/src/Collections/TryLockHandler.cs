@@ -22,7 +22,7 @@ namespace Collections
 				var request = o as Commands.TryLockCommand;
 
 				// ProcessRoute publishes after each map it loads; AutoRelease publishes once more
-				// when none was loaded.
+				// after them, or once when no map was loaded.
 				planner.ProcessRoute(request.Key, request.Timeout);
 
 				if (request.AutoRelease)

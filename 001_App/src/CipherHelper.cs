@@ -9,9 +9,10 @@ public static class CipherHelper
 {
 	/// <summary>
 	/// The AES key is 32 bytes of PBKDF2 (Rfc2898, HMAC-SHA1) over the UTF-8 password followed by
-	/// the key bytes, salted with the UTF-8 salt, for the given iterations. vector is the IV and
-	/// must be 16 bytes. The plain bytes are read as UTF-8. A wrong password, salt, key or IV
-	/// throws CryptographicException (bad padding) or gives garbled text.
+	/// the key bytes, salted with the UTF-8 salt, for the given iterations; the IV is 16 bytes of
+	/// PBKDF2 over the vector bytes with the same salt and iterations. The plain bytes are read as
+	/// UTF-8. A wrong password, salt, key or vector throws CryptographicException (bad padding) or
+	/// gives garbled text.
 	/// </summary>
 	public static string a(byte[] data, string password, string salt, byte[] key, byte[] vector, int iterations)
 	{
@@ -20,12 +21,13 @@ public static class CipherHelper
 		passwordBytes.CopyTo(secret, 0);
 		key.CopyTo(secret, passwordBytes.Length);
 		using (Rfc2898DeriveBytes derive = new Rfc2898DeriveBytes(secret, Encoding.UTF8.GetBytes(salt), iterations, HashAlgorithmName.SHA1))
+		using (Rfc2898DeriveBytes deriveVector = new Rfc2898DeriveBytes(vector, Encoding.UTF8.GetBytes(salt), iterations, HashAlgorithmName.SHA1))
 		using (Aes aes = Aes.Create())
 		{
 			aes.Mode = CipherMode.CBC;
 			aes.Padding = PaddingMode.PKCS7;
 			aes.Key = derive.GetBytes(32);
-			aes.IV = vector;
+			aes.IV = deriveVector.GetBytes(16);
 			using (ICryptoTransform decryptor = aes.CreateDecryptor())
 			using (MemoryStream input = new MemoryStream(data))
 			using (CryptoStream crypto = new CryptoStream(input, decryptor, CryptoStreamMode.Read))

@@ -24,6 +24,16 @@ public sealed class Game : UnityLoader
 
     #endregion
 
+	#region Constructors
+
+	public Game(Life.Model.IApplicationContext applicationContext, UnityEngine.MonoBehaviour monoBehaviourAdapter,
+		int targetFrameRate, string[] packagePathCollection, params UnityLoaderBrickBase[] bricksBase)
+		: base(applicationContext, monoBehaviourAdapter, targetFrameRate, packagePathCollection, bricksBase)
+	{
+	}
+
+	#endregion
+
 	#region Methods
 
 	protected override void Configure()

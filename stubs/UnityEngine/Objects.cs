@@ -426,12 +426,19 @@ namespace UnityEngine
         private Quaternion localRotationValue = Quaternion.identity;
         private Vector3 localScaleValue = Vector3.one;
 
-        /// <summary>Setting the parent keeps the world position, as the engine does.</summary>
+        /// <summary>Setting the parent keeps the world position, as the engine does; a parent
+        /// that is this transform or one of its children is refused, since a tree has no cycles.</summary>
         public Transform parent
         {
             get { return parentValue; }
             set
             {
+                for (Transform t = value; t != null; t = t.parentValue)
+                {
+                    if (t != this) continue;
+                    Debug.LogError("Cannot make " + name + " a child of its own child " + value.name + ".");
+                    return;
+                }
                 Vector3 pos = position;
                 if (parentValue != null) parentValue.children.Remove(this);
                 parentValue = value;

@@ -1,0 +1,36 @@
+// Stands in for the game's server: the console program. It listens on 127.0.0.1 at the port given
+// on its command line (by default the port of the game's config, 18080) until it is stopped with
+// Ctrl+C, writing one line per request.
+using System;
+using System.Globalization;
+using System.Threading;
+
+namespace GameServer
+{
+    public static class Program
+    {
+        public const int DefaultPort = 18080;
+
+        public static int Main(string[] args)
+        {
+            int port = DefaultPort;
+            if (args.Length > 0 && !int.TryParse(args[0], NumberStyles.None, CultureInfo.InvariantCulture, out port))
+            {
+                Console.Error.WriteLine("usage: GameServer [port]");
+                return 2;
+            }
+
+            ManualResetEvent stopped = new ManualResetEvent(false);
+            Console.CancelKeyPress += (sender, e) => { e.Cancel = true; stopped.Set(); };
+            AppDomain.CurrentDomain.ProcessExit += (sender, e) => stopped.Set();
+
+            Server server = new Server();
+            server.Log = Console.Out;
+            server.Start(port);
+            Console.WriteLine("Listening on http://127.0.0.1:" + port.ToString(CultureInfo.InvariantCulture) + "/");
+            stopped.WaitOne();
+            server.Stop();
+            return 0;
+        }
+    }
+}

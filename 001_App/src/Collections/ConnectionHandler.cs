@@ -21,7 +21,7 @@ namespace Collections
 			{
 				// c precedes the work and d runs only if it succeeds; D runs in finally on every
 				// path, failures included.
-				this.session.Cache ().c ();
+				this.session.Cache.c ();
 
 				// The envelope key picks the branch; with neither key, only c, d and D run.
 				if (((IMessage)message).GetKey () == EventKey<global::Messages.ConnectRequest>.BCc)
@@ -37,7 +37,7 @@ namespace Collections
 					this.session.Remove ((Nodes.MapItem)item.node);
 				}
 
-				this.session.Cache ().d ();
+				this.session.Cache.d ();
 			}
 			catch (System.Exception exception)
 			{
@@ -45,7 +45,7 @@ namespace Collections
 			}
 			finally
 			{
-				this.session.Cache ().D ();
+				this.session.Cache.D ();
 			}
 		}
 	}

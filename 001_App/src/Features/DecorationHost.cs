@@ -81,7 +81,7 @@ namespace Features {
 		/// <param name="o">The o.</param>
 		private void ReleaseRelay( Relay o ) {
 			// Release is called only on a relay that is not empty.
-			if ( !o.IsEmpty() ) {
+			if ( !o.IsEmpty ) {
 				o.Release();
 			}
 		}

@@ -85,7 +85,7 @@ namespace Features
     private void OnRelayChanged(Relay changedRelay)
     {
       // A relay is released only when it still holds something.
-      if (changedRelay.IsEmpty())
+      if (changedRelay.IsEmpty)
         return;
       changedRelay.Release();
     }

@@ -21,9 +21,9 @@ namespace Handlers
 				// after c has run, and that ends wrapped in SessionException.
 				global::Messages.DeleteRequest item = message as global::Messages.DeleteRequest;
 
-				this.session.Cache ().c ();
+				this.session.Cache.c ();
 				this.session.Discard (item.node);
-				this.session.Cache ().d ();
+				this.session.Cache.d ();
 			}
 			catch (System.Exception exception)
 			{
@@ -31,7 +31,7 @@ namespace Handlers
 			}
 			finally
 			{
-				this.session.Cache ().D ();
+				this.session.Cache.D ();
 			}
 
 		}

@@ -112,7 +112,7 @@ namespace Handlers
 			// the first read are not picked up.
 			if ( (global::System.Collections.Generic.ICollection<Handlers.MappedEntry>)null == this.links )
 			{
-				lock ( global::Handlers.MapRegion.syncLock() )
+				lock ( this.syncLock )
 				{
 					if ( (global::System.Collections.Generic.ICollection<Handlers.MappedEntry>)null == this.links )
 					{

@@ -25,11 +25,11 @@ namespace Handlers
 
 			try
 			{
-				this.session.Cache ().c ();
+				this.session.Cache.c ();
 
 				this.session.Insert (item.node, item.location, item.x, item.y, item.flags, null);
 
-				this.session.Cache ().d ();
+				this.session.Cache.d ();
 
 				// Dispatch happens only for persisted moves, after d.
 				if (item.persist)
@@ -46,7 +46,7 @@ namespace Handlers
 			}
 			finally
 			{
-				this.session.Cache ().D ();
+				this.session.Cache.D ();
 			}
 		}
 	}

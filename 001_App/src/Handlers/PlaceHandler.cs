@@ -21,7 +21,7 @@ namespace Handlers
 			{
 				// c comes first; each handled branch calls d after its session call, and D runs in
 				// finally on every path.
-				this.session.Cache ().c ();
+				this.session.Cache.c ();
 
 				if (((IMessage)message).GetKey () == EventKey<global::Messages.PlaceRequest>.BCc)
 				{
@@ -31,7 +31,7 @@ namespace Handlers
 
 					// d runs before Dispatch; a Dispatch failure is still wrapped, and D still
 					// runs.
-					this.session.Cache ().d ();
+					this.session.Cache.d ();
 
 					this.session.Dispatch (entity);
 				}
@@ -41,7 +41,7 @@ namespace Handlers
 
 					var entities = this.session.Load (item.source, item.location, item.count, item.step, item.flags);
 
-					this.session.Cache ().d ();
+					this.session.Cache.d ();
 
 					foreach (Nodes.MapItem en in entities)
 					{
@@ -55,7 +55,7 @@ namespace Handlers
 					// Removal calls d after Remove and dispatches nothing.
 					this.session.Remove (item.node);
 
-					this.session.Cache ().d ();
+					this.session.Cache.d ();
 				}
 			}
 			catch (System.Exception exception)
@@ -64,7 +64,7 @@ namespace Handlers
 			}
 			finally
 			{
-				this.session.Cache ().D ();
+				this.session.Cache.D ();
 			}
 		}
 	}

@@ -208,7 +208,7 @@ namespace Messages
 			OperationResult request = notifier.Current().A(context);
 			// Runs on a pool thread; the Mz notice is sent after the operation and before the
 			// callback.
-			notifier.NotifyQueued(MigrationState.Mz, context.Owner(), null);
+			notifier.NotifyQueued(MigrationState.Mz, context.Owner, null);
 			if (context.Callback() != null)
 				context.Callback().Invoke(request);
 		}
@@ -246,7 +246,7 @@ namespace Messages
 		private void Deliver(Object o)
 		{
 			RoutingTable context = o as RoutingTable;
-			OperationResult request = notifier.Current().A(context.Primary(), context.Secondary(), new string[0]);
+			OperationResult request = notifier.Current().A(context.Primary, context.Secondary, new string[0]);
 			// An Error result throws on the pool thread, so Mz and NotifyCompleted are not sent
 			// for it.
 			if (request.GetSeverity() == OperationResult.SeverityLevel.Error)

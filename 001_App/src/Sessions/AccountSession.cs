@@ -480,9 +480,9 @@ namespace Sessions {
 			// The result is filled from the arguments first, so a failed request still returns
 			// them with every flag and value left at its default.
 			SyncOptions result = new SyncOptions();
-			result.RefreshToken(accountId);
-			result.Scope(anonymousAccountToken);
-			result.Endpoint(contactFirstName);
+			result.RefreshToken = accountId;
+			result.Scope = anonymousAccountToken;
+			result.Endpoint = contactFirstName;
 
 			try
 			{
@@ -502,44 +502,44 @@ namespace Sessions {
 				// failing key stay unset.
 				if (Convert.ToBoolean(results[Messages2.gF()]))
 				{
-					result.IsEnabled(true);
+					result.IsEnabled = true;
 				}
 
 				if (results.ContainsKey(Messages2.Tg()) && Convert.ToBoolean(results[Messages2.Tg()]))
 				{
-					result.IsReadOnly(true);
+					result.IsReadOnly = true;
 				}
 
 				if (results.ContainsKey(Messages2.TH()))
 				{
-					result.ClientSecret(results[Messages2.TH()] as string);
+					result.ClientSecret = results[Messages2.TH()] as string;
 				}
 
 				if (results.ContainsKey(Messages2.Th()))
 				{
-					result.AccessToken(results[Messages2.Th()] as string);
+					result.AccessToken = results[Messages2.Th()] as string;
 				}
 
 				if (results.ContainsKey(Messages2.TI()))
 				{
-					result.RemotePath(results[Messages2.TI()] as string);
+					result.RemotePath = results[Messages2.TI()] as string;
 				}
 
 				if (results.ContainsKey(Messages2.Ti()))
 				{
 					// Convert.ToInt64 accepts any numeric JSON value, e.g. 1024.0 gives 1024; a
 					// non-numeric string throws.
-					result.MaxBytes(Convert.ToInt64(results[Messages2.Ti()]));
+					result.MaxBytes = Convert.ToInt64(results[Messages2.Ti()]);
 				}
 
 				if (results.ContainsKey(Messages2.TJ()))
 				{
-					result.ClientId(results[Messages2.TJ()] as string);
+					result.ClientId = results[Messages2.TJ()] as string;
 				}
 
 				if (results.ContainsKey(Messages2.Tj()))
 				{
-					result.MinBytes(Convert.ToInt64(results[Messages2.Tj()]));
+					result.MinBytes = Convert.ToInt64(results[Messages2.Tj()]);
 				}
 			}
 			catch (Exception)
@@ -774,7 +774,7 @@ namespace Sessions {
 
 								//	track event for analytics reporting
 								this.FindAccount().GetMixer().A(Messages2.Tl(), item.TraceCategory, item.TraceId);
-								this._dispatcher.A().A(new TryLockCommand() { Key = Messages2.Tl(), Timeout = item.ExpiryTicks(), AutoRelease = true });
+								this._dispatcher.A().A(new TryLockCommand() { Key = Messages2.Tl(), Timeout = item.ExpiryTicks, AutoRelease = true });
 							}
 						}
 					}

@@ -173,8 +173,8 @@ namespace Sessions
 			{
 				// The shared rule is pointed at the current command sink and clip just before it
 				// goes into the request.
-				rule.Filter((Command)host.A());
-				rule.Source(Document.GetClip());
+				rule.Filter = (Command)host.A();
+				rule.Source = Document.GetClip();
 				host.A().A(new LinkRequest { Link = record, Options = rule });
 			}
 		}

@@ -85,14 +85,14 @@ namespace Sessions
 				// written, only a null one is skipped.
 				var channelName = string.Empty;
 				if (this.host.Services ().Has<Channel> ()) {
-					channelName = this.host.Services ().Get<Channel> ().Name ();
+					channelName = this.host.Services ().Get<Channel> ().Name;
 				}
 
 				/// Populate and track purchases
 				foreach (var tracker in this.trackers) {
 					// Read-only options reach only open trackers; writable options reach every
 					// tracker.
-					if (!options.IsReadOnly () || tracker.IsOpen ()) {
+					if (!options.IsReadOnly || tracker.IsOpen ()) {
 						if (null != channelName) {
 							((IValueSink)tracker).WriteText (channelName);
 						}
@@ -100,28 +100,28 @@ namespace Sessions
 						((IValueSink)tracker).WriteNumber (level);
 						// The remote path is tried first; the client id is tried only if the path
 						// is refused, so each tracker gets at most one Deliver.
-						if (tracker.Accept (options.RemotePath ())) {
+						if (tracker.Accept (options.RemotePath)) {
 							/// Verified Purchase
-							tracker.Deliver (options.AccessToken (), options.RemotePath (), options.MaxBytes (), options.Endpoint (), options.Scope ());
-						} else if (tracker.Accept (options.ClientId ())) {
+							tracker.Deliver (options.AccessToken, options.RemotePath, options.MaxBytes, options.Endpoint, options.Scope);
+						} else if (tracker.Accept (options.ClientId)) {
 							/// Verified Subscription
-							tracker.Deliver (options.AccessToken (), options.ClientId (), options.MinBytes (), options.Endpoint (), options.Scope ());
+							tracker.Deliver (options.AccessToken, options.ClientId, options.MinBytes, options.Endpoint, options.Scope);
 						}
 					}
 				}
 
 				/// Dispatch Metrics
-				if (this.host.Events ().HasSubscribers (EventKey<SelectionMessage>.Key) && !options.IsReadOnly ()) {
+				if (this.host.Events ().HasSubscribers (EventKey<SelectionMessage>.Key) && !options.IsReadOnly) {
 					// Sent only when something listens for SelectionMessage and the options are
 					// writable. Byte counts become millions: MinBytes 2,500,000 gives Revision
 					// 2.5.
 					var update = new PackageUpdateEvent {
-						Package = options.AccessToken (),
-						ObjectId = options.ClientSecret (),
-						Revision = (float)options.MinBytes () / 1e6f,
-						Current = options.ClientId (),
-						RemoteRevision = (float)options.MaxBytes () / 1e6f,
-						RemoteCurrent = options.RemotePath (),
+						Package = options.AccessToken,
+						ObjectId = options.ClientSecret,
+						Revision = (float)options.MinBytes / 1e6f,
+						Current = options.ClientId,
+						RemoteRevision = (float)options.MaxBytes / 1e6f,
+						RemoteCurrent = options.RemotePath,
 						Level = level
 					};
 

@@ -199,7 +199,7 @@ return;
 private void OnRelayChanged (Relay o)
 {
 // The relay is released only when it holds something and is open.
-if (o.IsEmpty () != false || o.IsOpen () != true) {
+if (o.IsEmpty != false || o.IsOpen != true) {
 return;
 }
 o.Release ();

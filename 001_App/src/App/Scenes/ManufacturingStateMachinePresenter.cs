@@ -330,7 +330,7 @@ private void OnRelayChanged (Relay o)
 {
 // Releases whenever the relay holds something. Unlike ViewNavigator, it does not check whether the
 // relay is open.
-if (o.IsEmpty () != false) {
+if (o.IsEmpty != false) {
 return;
 }
 o.Release ();

@@ -71,7 +71,7 @@ namespace App.Scenes
 
         private void Add(Relay comp) {
             // An empty relay is left as is; only a non-empty one is released.
-            if (!comp.IsEmpty()) {
+            if (!comp.IsEmpty) {
                 comp.Release();
             }
         }
@@ -255,7 +255,7 @@ namespace App.Scenes
 
         private void Add(Relay comp)
         {
-            if (!comp.IsEmpty())
+            if (!comp.IsEmpty)
             {
                 comp.Release();
             }

@@ -117,7 +117,7 @@ namespace App.Scenes
         /// </summary>
         private void ReleasePending(Relay that)
         {
-            if (!that.IsEmpty())
+            if (!that.IsEmpty)
             {
                 that.Release();
             }

@@ -98,7 +98,7 @@ namespace App.Views
 		private void OnRelayChanged(App.Scenes.Relay relay)
 		{
 			// A relay is released once it is not empty; an empty relay is left untouched.
-			if (!relay.IsEmpty())
+			if (!relay.IsEmpty)
 			{
 				relay.Release();
 			}
@@ -184,7 +184,7 @@ namespace App.Views
 			List<App.Scenes.Relay> list = Algorithms.Enumerables.i<App.Scenes.Relay>(this.relays.Values);
 			foreach (App.Scenes.Relay current in list)
 			{
-				if (current.IsOpen())
+				if (current.IsOpen)
 				{
 					current.Push(message);
 				}

@@ -124,7 +124,7 @@ namespace App.Views
 		}
 
 		private void OnRelayChanged(Relay o) {
-			if (!o.IsEmpty()) {
+			if (!o.IsEmpty) {
 				o.Release();
 			}
 		}

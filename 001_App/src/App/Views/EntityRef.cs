@@ -81,7 +81,7 @@ namespace App.Views
         private void OnRelayChanged(Relay changed)
         {
             // A relay is released whenever it reports content. Empty changes are ignored.
-            if (!changed.IsEmpty())
+            if (!changed.IsEmpty)
             {
                 changed.Release();
             }
@@ -93,7 +93,7 @@ namespace App.Views
             // Closed relays are skipped, not removed.
             foreach (Relay nodeRelay in Enumerables.ToList<Relay>(this.relays.Values))
             {
-                if (nodeRelay.IsOpen())
+                if (nodeRelay.IsOpen)
                 {
                     nodeRelay.Push(message);
                 }
@@ -382,7 +382,7 @@ namespace App.Views
 
         private void OnRelayChanged(Relay changed)
         {
-            if (!changed.IsEmpty())
+            if (!changed.IsEmpty)
             {
                 changed.Release();
             }

@@ -78,7 +78,7 @@ namespace App.Views
         private void OnRelayChanged(App.Scenes.Relay changed)
         {
             // The relay is released only when it is not empty.
-            if (!changed.IsEmpty())
+            if (!changed.IsEmpty)
             {
                 changed.Release();
             }

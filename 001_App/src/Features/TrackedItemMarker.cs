@@ -57,8 +57,8 @@ namespace Features {
 			((Context<ResponseGuard>)this).B().Attach( this, EventKey<EventPayload>.BCc );
 			// These two registrations must stay paired with the removals in GetContext. Otherwise
 			// the ad service keeps calling into a detached guard.
-			ads.AddMoreAppsClosed( OnMoreAppsClosed );
-			ads.AddMoreAppsDismissed( OnMoreAppsDismissed );
+			ads.MoreAppsClosed += OnMoreAppsClosed;
+			ads.MoreAppsDismissed += OnMoreAppsDismissed;
 		}
 
 		/// ========================================================================================================
@@ -66,8 +66,8 @@ namespace Features {
 		/// ========================================================================================================
 		public override void GetContext( )
 		{
-			ads.RemoveMoreAppsClosed( OnMoreAppsClosed );
-			ads.RemoveMoreAppsDismissed( OnMoreAppsDismissed );
+			ads.MoreAppsClosed -= OnMoreAppsClosed;
+			ads.MoreAppsDismissed -= OnMoreAppsDismissed;
 		}
 
 		/// ========================================================================================================

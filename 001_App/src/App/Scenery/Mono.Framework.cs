@@ -838,7 +838,7 @@ namespace Features
                     Score = this.GetName().Context().GetCounters().GetValue(12u),
                     HitCount = this.GetName().Context().GetCounters().GetValue(13u),
                     MatchTime = this.GetName().Context().GetCounters().GetValue(17u),
-                    AdId = this.GetName().AppContext().GetAdvertiserId(),
+                    AdId = ((TrackerBase)this.GetName()).AppContext().GetAdvertiserId(),
                     ClientTime = DateTime.UtcNow.Ticks
                 }
             });
@@ -874,7 +874,7 @@ namespace Features
                     {
                         {
                             Messages2.DataPathParameter(),
-                            this.GetName().AppContext().GetPersistentDataPath()
+                            ((TrackerBase)this.GetName()).AppContext().GetPersistentDataPath()
                         }
                     }
                 };

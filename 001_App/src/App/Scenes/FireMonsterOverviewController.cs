@@ -73,18 +73,18 @@ namespace App.Scenes
 		public RewardLoader(AnalyticsBridge o)
 		{
 			bridge = o;
-			bridge.AddErrorReceived(OnFinished);
-			bridge.AddErrorReceived(OnProgress);
-			bridge.AddOpened(OnFailed);
+			bridge.ErrorReceived += OnFinished;
+			bridge.ErrorReceived += OnProgress;
+			bridge.Opened += OnFailed;
 			// Reset pauses the bridge, so a new loader starts with the bridge paused.
 			Reset();
 		}
 
 		public void Dispose()
 		{
-			bridge.RemoveErrorReceived(OnFinished);
-			bridge.RemoveErrorReceived(OnProgress);
-			bridge.RemoveOpened(OnFailed);
+			bridge.ErrorReceived -= OnFinished;
+			bridge.ErrorReceived -= OnProgress;
+			bridge.Opened -= OnFailed;
 		}
 
 		public void Reset()
@@ -233,13 +233,13 @@ namespace App.Scenes
 			CloseWindow();
 			if (null != bridge) {
 				bridge.Pause();
-				bridge.RemoveStarted(OnStarted);
-				bridge.RemoveStopped(OnStopped);
-				bridge.RemoveErrorReceived(OnErrorReceived);
-				bridge.RemoveCompleted(OnCompleted);
-				bridge.RemoveSkipped(OnSkipped);
-				bridge.RemoveRewarded(OnRewarded);
-				bridge.RemoveClosed(OnClosed);
+				bridge.Started -= OnStarted;
+				bridge.Stopped -= OnStopped;
+				bridge.ErrorReceived -= OnErrorReceived;
+				bridge.Completed -= OnCompleted;
+				bridge.Skipped -= OnSkipped;
+				bridge.Rewarded -= OnRewarded;
+				bridge.Closed -= OnClosed;
 				// The loader is disposed before the bridge because it unsubscribes from that
 				// bridge.
 				loader.Dispose();
@@ -293,13 +293,13 @@ namespace App.Scenes
 				// The bridge is created once, with its handlers, and reused on later opens.
 				if (null == bridge) {
 					bridge = new AnalyticsBridge(adUnitId);
-					bridge.AddStarted(OnStarted);
-					bridge.AddStopped(OnStopped);
-					bridge.AddErrorReceived(OnErrorReceived);
-					bridge.AddCompleted(OnCompleted);
-					bridge.AddSkipped(OnSkipped);
-					bridge.AddRewarded(OnRewarded);
-					bridge.AddClosed(OnClosed);
+					bridge.Started += OnStarted;
+					bridge.Stopped += OnStopped;
+					bridge.ErrorReceived += OnErrorReceived;
+					bridge.Completed += OnCompleted;
+					bridge.Skipped += OnSkipped;
+					bridge.Rewarded += OnRewarded;
+					bridge.Closed += OnClosed;
 				}
 				loader = new RewardLoader(bridge);
 			}

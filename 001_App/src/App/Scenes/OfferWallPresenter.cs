@@ -145,15 +145,15 @@ namespace App.Scenes
     public override void GetSettings()
     {
       // All handlers are attached before Start runs; GetContext removes this same set.
-      sponsorPay.AddInterstitialClosed(OnOfferWallResult);
-      sponsorPay.AddDeltaOfCoinsReceived(OnDeltaOfCoins);
+      sponsorPay.OfferWallResultReceived += OnOfferWallResult;
+      sponsorPay.DeltaOfCoinsReceived += OnDeltaOfCoins;
 
       sponsorPay.ShowBrandEngageReward(true);
       sponsorPay.ShowVcsNotifications(true);
 
-      sponsorPay.AddBrandEngageCompleted(OnBrandEngageCompleted);
-      sponsorPay.AddInterstitialClosed(OnOffersAvailable);
-      sponsorPay.AddInterstitialError(OnRequestError);
+      sponsorPay.BrandEngageRequestFailed += OnBrandEngageCompleted;
+      sponsorPay.InterstitialClosed += OnOffersAvailable;
+      sponsorPay.InterstitialError += OnRequestError;
 
       // Инициализация перед использованием.
       sponsorPay.Start();
@@ -168,12 +168,12 @@ namespace App.Scenes
     public override void GetContext()
     {
       // Mirrors GetSettings: every handler added there is removed before the bridge is disposed.
-      sponsorPay.RemoveInterstitialClosed(OnOfferWallResult);
-      sponsorPay.RemoveDeltaOfCoinsReceived(OnDeltaOfCoins);
+      sponsorPay.OfferWallResultReceived -= OnOfferWallResult;
+      sponsorPay.DeltaOfCoinsReceived -= OnDeltaOfCoins;
 
-      sponsorPay.RemoveBrandEngageCompleted(OnBrandEngageCompleted);
-      sponsorPay.RemoveInterstitialClosed(OnOffersAvailable);
-      sponsorPay.RemoveInterstitialError(OnRequestError);
+      sponsorPay.BrandEngageRequestFailed -= OnBrandEngageCompleted;
+      sponsorPay.InterstitialClosed -= OnOffersAvailable;
+      sponsorPay.InterstitialError -= OnRequestError;
 
       sponsorPay.Dispose();
     }

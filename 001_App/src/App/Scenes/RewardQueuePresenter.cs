@@ -83,8 +83,8 @@ namespace App.Scenes
     /// </summary>
     public override void GetSettings()
     {
-      tapjoy.AddTapPointsReceived(OnTapPointsReceived);
-      tapjoy.AddTapPointsSpent(OnTapPointsSpent);
+      tapjoy.TapPointsReceived += OnTapPointsReceived;
+      tapjoy.TapPointsSpent += OnTapPointsSpent;
 
       base.GetSettings();
     }
@@ -95,8 +95,8 @@ namespace App.Scenes
     /// </summary>
     public override void GetContext()
     {
-      tapjoy.RemoveTapPointsReceived(OnTapPointsReceived);
-      tapjoy.RemoveTapPointsSpent(OnTapPointsSpent);
+      tapjoy.TapPointsReceived -= OnTapPointsReceived;
+      tapjoy.TapPointsSpent -= OnTapPointsSpent;
 
       tapjoy.Dispose();
     }

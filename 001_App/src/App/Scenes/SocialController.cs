@@ -164,7 +164,7 @@ namespace App.Scenes
 
         private bool IsNotConnected()
         {
-            return !base.GetName().AppContext().a(global::Life.Model.Setting.SocialFacebookConnected);
+            return !(bool)base.GetName().AppContext().GetValue(global::Life.Model.Setting.SocialFacebookConnected);
         }
 
         private void RequestConnect()

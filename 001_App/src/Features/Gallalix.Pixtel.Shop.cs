@@ -379,9 +379,9 @@ namespace Features
       else if (message.GetKey() == EventKey<StatusChanged>.BCc)
       {
         StatusChanged statusChanged = message as StatusChanged;
-        // Only lK statuses whose Cause.a() is false are reported. The tier is always lI, so
+        // Only lK statuses whose Cause.IsReadOnly is false are reported. The tier is always lI, so
         // TrackPurchase's tier check passes.
-        if (statusChanged.Status == PurchaseStatus.lK && !statusChanged.Cause.a())
+        if (statusChanged.Status == PurchaseStatus.lK && !statusChanged.Cause.IsReadOnly)
           this.TrackPurchase(PriceTier.lI, statusChanged.Description, statusChanged.Reason);
       }
     }

@@ -351,8 +351,8 @@ namespace Features
       if (message.GetKey() != EventKey<StatusChanged>.BCc)
         return;
       StatusChanged statusChanged = message as StatusChanged;
-      // Uses the same filter as PurchaseTracker: lK status with Cause.a() false.
-      if (statusChanged.Status != PurchaseStatus.lK || statusChanged.Cause.a())
+      // Uses the same filter as PurchaseTracker: lK status with Cause.IsReadOnly false.
+      if (statusChanged.Status != PurchaseStatus.lK || statusChanged.Cause.IsReadOnly)
         return;
       this.ReportPurchase(PriceTier.lI, statusChanged.Description);
     }

@@ -31,7 +31,7 @@ namespace Features
       this.eventBus = eventBus;
       // Unsubscribed in GetContext. The removal matches because delegates compare by target and
       // method.
-      this.eventBus.Progress += new Action<EventBus.ResetEvent>(this.OnReset);
+      this.eventBus.PendingPurchaseFound += new Action<EventBus.ResetEvent>(this.OnReset);
       this.dialogFactory = dialogFactory;
     }
 
@@ -47,7 +47,7 @@ namespace Features
     {
       if (message.GetKey() != EventKey<StopRequest>.BCc)
         return;
-      this.eventBus.a();
+      this.eventBus.RefreshInbox();
     }
 
     public override void GetSettings()
@@ -60,7 +60,7 @@ namespace Features
       if (this.dialog != null)
         this.dialog.Dispose();
       this.dialog = (PixtelSmsPaymentDialog) null;
-      this.eventBus.Progress -= new Action<EventBus.ResetEvent>(this.OnReset);
+      this.eventBus.PendingPurchaseFound -= new Action<EventBus.ResetEvent>(this.OnReset);
       PixtelSmsPaymentController.instance = (PixtelSmsPaymentController) null;
       base.GetContext();
     }
@@ -88,9 +88,9 @@ namespace Features
 
     private void ShowConfirmation(TextEntry entry)
     {
-      // If eventBus.a accepts the title, the dialog opens at pending (QS); otherwise it opens at
-      // confirm (QR).
-      if (this.eventBus.a(entry.Title))
+      // If eventBus.IsPurchasePending accepts the title, the dialog opens at pending (QS);
+      // otherwise it opens at confirm (QR).
+      if (this.eventBus.IsPurchasePending(entry.Title))
         this.ShowDialog(DialogStep.QS, entry);
       else
         this.ShowDialog(DialogStep.QR, entry);
@@ -103,7 +103,7 @@ namespace Features
 
     private void ApplySessionChange(EventBus.SessionChangedEvent sessionEvent)
     {
-      this.eventBus.A(sessionEvent);
+      this.eventBus.ShowPortal(sessionEvent);
     }
 
     /// <summary>
@@ -178,7 +178,7 @@ namespace Features
           if (this.GetDialogState() == DialogStep.Qq)
           {
             this.SetDialogState(DialogStep.Qr);
-            this.paymentManager = this.eventBus.A(this.dialog.GetPurchase().Title, new Action<EventBus.PaymentStepEvent>(this.OnPaymentStep));
+            this.paymentManager = this.eventBus.StartPayment(this.dialog.GetPurchase().Title, new Action<EventBus.PaymentStepEvent>(this.OnPaymentStep));
             break;
           }
           if (DialogStep.QS == this.GetDialogState() || DialogStep.Qs == this.GetDialogState())
@@ -188,7 +188,7 @@ namespace Features
           }
           if (DialogStep.QT != this.GetDialogState() && DialogStep.Qt != this.GetDialogState())
             break;
-          if (this.eventBus.B(args.GetLabel()))
+          if (this.eventBus.VerifyCode(args.GetLabel()))
           {
             this.HideDialog();
             break;

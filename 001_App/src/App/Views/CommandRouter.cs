@@ -20,7 +20,7 @@ namespace App.Views
             if (((App.Threading.IMessage)message).GetKey() == App.Actions.EventKey<Archive.StatusChanged>.BCc)
             {
                 Archive.StatusChanged change = message as Archive.StatusChanged;
-                if (change.Status == Archive.PurchaseStatus.lK && change.Cause.A())
+                if (change.Status == Archive.PurchaseStatus.lK && change.Cause.IsEnabled)
                 {
                     ((App.Actions.Context<CommandRouter>)this).b().A(new global::Core.StatusMessage
                     {

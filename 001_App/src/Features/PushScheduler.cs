@@ -69,7 +69,7 @@ namespace Features
                     if (new TimeSpan(latest - now).TotalSeconds > 900.0f /* 15 분 */)
                     {
                         lastEndTime = latest;
-                        scheduler.A(((global::Configuration.TrackerBase)GetName()).Cache().Localize(global::Text2.Messages2.Ie()), ((global::Configuration.TrackerBase)GetName()).Cache().GetMessage(global::Text2.Messages2.IF()), ((global::Configuration.TrackerBase)GetName()).Cache().GetMessage(global::Text2.Messages2.IF()), (int)new TimeSpan(lastEndTime - now).TotalSeconds, ReadyNoticeId);
+                        scheduler.Schedule(((global::Configuration.TrackerBase)GetName()).Cache().Localize(global::Text2.Messages2.Ie()), ((global::Configuration.TrackerBase)GetName()).Cache().GetMessage(global::Text2.Messages2.IF()), ((global::Configuration.TrackerBase)GetName()).Cache().GetMessage(global::Text2.Messages2.IF()), (int)new TimeSpan(lastEndTime - now).TotalSeconds, ReadyNoticeId);
                         return;
                     }
                     // Too close to schedule, so the stored time is cleared and any later end time
@@ -83,10 +83,10 @@ namespace Features
         void RegisterNotifications()
         {
             {
-                this.scheduler.A(new[] { ReadyNoticeId }, new[] { DailyNoticeId });
+                this.scheduler.Cancel(new[] { ReadyNoticeId }, new[] { DailyNoticeId });
                 // 60 × 60 × 24 is 86400 s, one day, used as both delay and interval for
                 // DailyNoticeId.
-                scheduler.A(((global::Configuration.TrackerBase)GetName()).Cache().Localize(global::Text2.Messages2.If()), ((global::Configuration.TrackerBase)GetName()).Cache().GetMessage(global::Text2.Messages2.IG()), ((global::Configuration.TrackerBase)GetName()).Cache().GetMessage(global::Text2.Messages2.IG()), 60 * 60 * 24, 60 * 60 * 24, DailyNoticeId, 14);
+                scheduler.ScheduleRepeating(((global::Configuration.TrackerBase)GetName()).Cache().Localize(global::Text2.Messages2.If()), ((global::Configuration.TrackerBase)GetName()).Cache().GetMessage(global::Text2.Messages2.IG()), ((global::Configuration.TrackerBase)GetName()).Cache().GetMessage(global::Text2.Messages2.IG()), 60 * 60 * 24, 60 * 60 * 24, DailyNoticeId, 14);
             }
         }
     }

@@ -16,19 +16,19 @@ namespace Hud
 			this.javaClass = new AndroidJavaClass(Strings.jV());
 		}
 
-		public void Schedule(string title, string message, string extra, int id, int delay)
+		public void Schedule(string title, string message, string extra, int delay, int id)
 		{
 			if (null != this.javaClass)
 			{
-				this.javaClass.CallStatic(Strings.jv(), title, message, extra, id, delay);
+				this.javaClass.CallStatic(Strings.jv(), title, message, extra, delay, id);
 			}
 		}
 
-		public void ScheduleRepeating(string title, string message, string extra, int id, int delay, int interval, int reserved = 14)
+		public void ScheduleRepeating(string title, string message, string extra, int delay, int interval, int id, int reserved = 14)
 		{
 			if (null != this.javaClass)
 			{
-				this.javaClass.CallStatic(Strings.jW(), title, message, extra, id, delay, interval);
+				this.javaClass.CallStatic(Strings.jW(), title, message, extra, delay, interval, id);
 			}
 		}
 

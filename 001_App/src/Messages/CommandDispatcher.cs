@@ -163,7 +163,7 @@ namespace Messages
 				// IsMuted and IsPlaying in finally bracket tracker use, so they stay paired even
 				// when the send throws.
 				tracker.IsMuted();
-				HandleResult(notifier.Current().A(priority, tracker.GetClip()));
+				HandleResult(notifier.Current().ProcessRequest(priority, tracker.GetClip()));
 			}
 			finally
 			{
@@ -189,7 +189,7 @@ namespace Messages
 				// The queued notice goes out first; if queueing throws, an mA notice follows and
 				// the exception is rethrown.
 				notifier.NotifyQueued(MigrationState.MZ, priority, null);
-				ThreadPool.QueueUserWorkItem(ProcessSend, notifier.Current().A(priority, tracker.GetClip(), new Action<OperationResult>(HandleResult)));
+				ThreadPool.QueueUserWorkItem(ProcessSend, notifier.Current().CreateRequest(priority, tracker.GetClip(), new Action<OperationResult>(HandleResult)));
 			}
 			catch
 			{
@@ -205,12 +205,12 @@ namespace Messages
 		private void ProcessSend(Object o)
 		{
 			SessionState context = o as SessionState;
-			OperationResult request = notifier.Current().A(context);
+			OperationResult request = notifier.Current().ExecuteRequest(context);
 			// Runs on a pool thread; the Mz notice is sent after the operation and before the
 			// callback.
 			notifier.NotifyQueued(MigrationState.Mz, context.Owner, null);
-			if (context.Callback() != null)
-				context.Callback().Invoke(request);
+			if (context.Callback != null)
+				context.Callback.Invoke(request);
 		}
 
 		private void HandleResult(OperationResult request)
@@ -230,7 +230,7 @@ namespace Messages
 			{
 				tracker.IsMuted();
 				notifier.NotifyStarted(MigrationState.MZ);
-				ThreadPool.QueueUserWorkItem(Deliver, notifier.Current().A(priority, fallback));
+				ThreadPool.QueueUserWorkItem(Deliver, notifier.Current().CreateRoute(priority, fallback));
 			}
 			catch
 			{
@@ -246,7 +246,7 @@ namespace Messages
 		private void Deliver(Object o)
 		{
 			RoutingTable context = o as RoutingTable;
-			OperationResult request = notifier.Current().A(context.Primary, context.Secondary, new string[0]);
+			OperationResult request = notifier.Current().CopyBetween(context.Primary, context.Secondary, new string[0]);
 			// An Error result throws on the pool thread, so Mz and NotifyCompleted are not sent
 			// for it.
 			if (request.GetSeverity() == OperationResult.SeverityLevel.Error)

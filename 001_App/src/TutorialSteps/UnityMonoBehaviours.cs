@@ -195,10 +195,10 @@ namespace Game2
 			App.Core.WorkItemBase job = (App.Core.WorkItemBase)data;
 			if (job.Target() != null)
 			{
-				job.Target().b();
-				// HandleItem is skipped only when A() is true and a() is Binary. b() runs for
-				// every job that has a target.
-				if (!job.Target().A() || App.Core.DataKind.Binary != job.Target().a())
+				job.Target().Execute();
+				// HandleItem is skipped only when GetSource() is true and GetLength() is Binary.
+				// Execute() runs for every job that has a target.
+				if (!job.Target().GetSource() || App.Core.DataKind.Binary != job.Target().GetLength())
 				{
 					this.HandleItem(job);
 				}

@@ -309,12 +309,12 @@ namespace App.Threading {
 			if (worker==null) {
 				throw new System.ArgumentNullException(Messages2.SW());
 			}
-			// Returns without Finish when there is no target, or when the target is binary and A()
-			// is true.
-			if (worker.Target()==null||worker.Target().A()&&DataKind.Binary==worker.Target().a()) {
+			// Returns without Finish when there is no target, or when the target is binary and
+			// GetSource() is true.
+			if (worker.Target()==null||worker.Target().GetSource()&&DataKind.Binary==worker.Target().GetLength()) {
 				return;
 			}
-			if (DataKind.Text==worker.Target().a()&&worker.Target().A()) {
+			if (DataKind.Text==worker.Target().GetLength()&&worker.Target().GetSource()) {
 				// Remove calls Contains, so this re-enqueues the request. It returns false once
 				// the pool stops accepting, and throws at MAX_QUEUED.
 				this.Remove(worker.Target());
@@ -375,8 +375,8 @@ namespace App.Core {
 		}
 		protected virtual void ProcessItem(WorkItemBase thr) {
 			do {
-				thr.Target().b();
-			}while (thr.Target().A()&&DataKind.Binary==thr.Target().a()&&this.Backoff());
+				thr.Target().Execute();
+			}while (thr.Target().GetSource()&&DataKind.Binary==thr.Target().GetLength()&&this.Backoff());
 		}
 		protected bool ShouldWait(ThreadTask thr) {
 			WaitResult status = thr.State();

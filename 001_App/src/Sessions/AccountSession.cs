@@ -681,7 +681,7 @@ namespace Sessions {
 								//	track event for analytics reporting
 								if (this.FindAccount().GetMixer() != null)
 								{
-									this.FindAccount().GetMixer().A(Messages2.TK(), item.TraceCategory, item.TraceId);
+									this.FindAccount().GetMixer().Store(Messages2.TK(), item.TraceCategory, item.TraceId);
 									this._dispatcher.A().A(new TryLockCommand() { Key = Messages2.TK() });
 								}
 
@@ -773,7 +773,7 @@ namespace Sessions {
 								_alerts.Add(item.NodeCode);
 
 								//	track event for analytics reporting
-								this.FindAccount().GetMixer().A(Messages2.Tl(), item.TraceCategory, item.TraceId);
+								this.FindAccount().GetMixer().Store(Messages2.Tl(), item.TraceCategory, item.TraceId);
 								this._dispatcher.A().A(new TryLockCommand() { Key = Messages2.Tl(), Timeout = item.ExpiryTicks, AutoRelease = true });
 							}
 						}

@@ -1062,7 +1062,7 @@ namespace Game2
 					// Expects the NamedMessage payload that StartGameFilter accepts. Any other
 					// target throws NullReferenceException.
 					App.Views.NamedMessage message = (target as TutorialSteps.ComponentMessage).component as App.Views.NamedMessage;
-					this.Owner.GetContext().A(message.b(), message.C());
+					this.Owner.GetContext().A(message.GetProducer(), message.GetName());
 				}
 			}
 		}
@@ -1077,7 +1077,7 @@ namespace Game2
 				{
 					// Expects the SignalMessage payload that ResetFilter accepts.
 					App.Views.SignalMessage message = (target as TutorialSteps.ComponentMessage).component as App.Views.SignalMessage;
-					this.Owner.GetContext().A(message.b());
+					this.Owner.GetContext().A(message.GetProducer());
 				}
 			}
 		}

@@ -275,7 +275,7 @@ namespace App.Actions
                 {
                     { "transactionId", transaction.TransactionId },
                     { "productIdentifier", transaction.Title },
-                    { "transactionState", transaction.State.ToString() },
+                    { "transactionState", transaction.Kind.ToString() },
                     { "transactionReceipt", transaction.Message }
                 };
             var result = Resolver(ObjectText.Serialize(info), Encoding.UTF8.GetString(Convert.FromBase64String(transaction.Message)), string.Empty);

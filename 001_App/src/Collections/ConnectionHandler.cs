@@ -19,11 +19,12 @@ namespace Collections
 		{
 			try
 			{
-				// c precedes the work and d runs only if it succeeds; D runs in finally on every
-				// path, failures included.
-				this.session.Cache.c ();
+				// IsMuted precedes the work and Play runs only if it succeeds; IsPlaying runs in
+				// finally on every path, failures included.
+				this.session.Cache.IsMuted ();
 
-				// The envelope key picks the branch; with neither key, only c, d and D run.
+				// The envelope key picks the branch; with neither key, only IsMuted, Play and
+				// IsPlaying run.
 				if (((IMessage)message).GetKey () == EventKey<global::Messages.ConnectRequest>.BCc)
 				{
 					global::Messages.ConnectRequest item = message as global::Messages.ConnectRequest;
@@ -37,7 +38,7 @@ namespace Collections
 					this.session.Remove ((Nodes.MapItem)item.node);
 				}
 
-				this.session.Cache.d ();
+				this.session.Cache.Play ();
 			}
 			catch (System.Exception exception)
 			{
@@ -45,7 +46,7 @@ namespace Collections
 			}
 			finally
 			{
-				this.session.Cache.D ();
+				this.session.Cache.IsPlaying ();
 			}
 		}
 	}

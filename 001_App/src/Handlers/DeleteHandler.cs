@@ -18,12 +18,12 @@ namespace Handlers
 			try
 			{
 				// The cast result is not checked: a message of another type throws on item.node
-				// after c has run, and that ends wrapped in SessionException.
+				// after IsMuted has run, and that ends wrapped in SessionException.
 				global::Messages.DeleteRequest item = message as global::Messages.DeleteRequest;
 
-				this.session.Cache.c ();
+				this.session.Cache.IsMuted ();
 				this.session.Discard (item.node);
-				this.session.Cache.d ();
+				this.session.Cache.Play ();
 			}
 			catch (System.Exception exception)
 			{
@@ -31,7 +31,7 @@ namespace Handlers
 			}
 			finally
 			{
-				this.session.Cache.D ();
+				this.session.Cache.IsPlaying ();
 			}
 
 		}

@@ -25,13 +25,13 @@ namespace Handlers
 
 			try
 			{
-				this.session.Cache.c ();
+				this.session.Cache.IsMuted ();
 
 				this.session.Insert (item.node, item.location, item.x, item.y, item.flags, null);
 
-				this.session.Cache.d ();
+				this.session.Cache.Play ();
 
-				// Dispatch happens only for persisted moves, after d.
+				// Dispatch happens only for persisted moves, after Play.
 				if (item.persist)
 				{
 					this.session.Dispatch (item.node);
@@ -46,7 +46,7 @@ namespace Handlers
 			}
 			finally
 			{
-				this.session.Cache.D ();
+				this.session.Cache.IsPlaying ();
 			}
 		}
 	}

@@ -19,9 +19,9 @@ namespace Handlers
 		{
 			try
 			{
-				// c comes first; each handled branch calls d after its session call, and D runs in
-				// finally on every path.
-				this.session.Cache.c ();
+				// IsMuted comes first; each handled branch calls Play after its session call, and
+				// IsPlaying runs in finally on every path.
+				this.session.Cache.IsMuted ();
 
 				if (((IMessage)message).GetKey () == EventKey<global::Messages.PlaceRequest>.BCc)
 				{
@@ -29,9 +29,9 @@ namespace Handlers
 
 					Nodes.MapItem entity = this.session.Fetch (item.source, item.location, item.target, item.persist);
 
-					// d runs before Dispatch; a Dispatch failure is still wrapped, and D still
-					// runs.
-					this.session.Cache.d ();
+					// Play runs before Dispatch; a Dispatch failure is still wrapped, and IsPlaying
+					// still runs.
+					this.session.Cache.Play ();
 
 					this.session.Dispatch (entity);
 				}
@@ -41,7 +41,7 @@ namespace Handlers
 
 					var entities = this.session.Load (item.source, item.location, item.count, item.step, item.flags);
 
-					this.session.Cache.d ();
+					this.session.Cache.Play ();
 
 					foreach (Nodes.MapItem en in entities)
 					{
@@ -52,10 +52,10 @@ namespace Handlers
 				{
 					global::Messages.RemoveRequest item = message as global::Messages.RemoveRequest;
 
-					// Removal calls d after Remove and dispatches nothing.
+					// Removal calls Play after Remove and dispatches nothing.
 					this.session.Remove (item.node);
 
-					this.session.Cache.d ();
+					this.session.Cache.Play ();
 				}
 			}
 			catch (System.Exception exception)
@@ -64,7 +64,7 @@ namespace Handlers
 			}
 			finally
 			{
-				this.session.Cache.D ();
+				this.session.Cache.IsPlaying ();
 			}
 		}
 	}

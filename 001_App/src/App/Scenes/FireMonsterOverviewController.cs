@@ -73,18 +73,18 @@ namespace App.Scenes
 		public RewardLoader(AnalyticsBridge o)
 		{
 			bridge = o;
-			bridge.ErrorReceived += OnFinished;
+			bridge.Opened += OnFinished;
 			bridge.ErrorReceived += OnProgress;
-			bridge.Opened += OnFailed;
+			bridge.Loaded += OnFailed;
 			// Reset pauses the bridge, so a new loader starts with the bridge paused.
 			Reset();
 		}
 
 		public void Dispose()
 		{
-			bridge.ErrorReceived -= OnFinished;
+			bridge.Opened -= OnFinished;
 			bridge.ErrorReceived -= OnProgress;
-			bridge.Opened -= OnFailed;
+			bridge.Loaded -= OnFailed;
 		}
 
 		public void Reset()
@@ -235,7 +235,7 @@ namespace App.Scenes
 				bridge.Pause();
 				bridge.Started -= OnStarted;
 				bridge.Stopped -= OnStopped;
-				bridge.ErrorReceived -= OnErrorReceived;
+				bridge.Failed -= OnErrorReceived;
 				bridge.Completed -= OnCompleted;
 				bridge.Skipped -= OnSkipped;
 				bridge.Rewarded -= OnRewarded;
@@ -295,7 +295,7 @@ namespace App.Scenes
 					bridge = new AnalyticsBridge(adUnitId);
 					bridge.Started += OnStarted;
 					bridge.Stopped += OnStopped;
-					bridge.ErrorReceived += OnErrorReceived;
+					bridge.Failed += OnErrorReceived;
 					bridge.Completed += OnCompleted;
 					bridge.Skipped += OnSkipped;
 					bridge.Rewarded += OnRewarded;

@@ -46,7 +46,7 @@ namespace Configuration
 		/// the same four values. With no nextView, the level falls back to 1, the same floor
 		/// ComputeLevel returns when no threshold is reached.
 		/// </summary>
-		public void Dispatch(SettingKind viewName, Action<Context> callback, SettingRecord previousView, SettingRecord nextView)
+		public void Dispatch(SyncNotice viewName, Action<Context> callback, SettingRecord previousView, SettingRecord nextView)
 		{
 			PropertyBag parameter = new PropertyBag();
 			parameter.Put(Text2.Messages2.fH(), previousView != null ? previousView.Note : string.Empty);
@@ -55,26 +55,26 @@ namespace Configuration
 			parameter.Put(Text2.Messages2.fi(), nextView != null ? this.ComputeProgress(nextView.Version) : 0L);
 			switch (viewName)
 			{
-				case SettingKind.MT:
+				case SyncNotice.Retried:
 					this.ShowStartPrompt(callback, previousView, nextView, parameter);
 					return;
-				case SettingKind.Mt:
+				case SyncNotice.Completed:
 					this.ShowSkipPrompt(callback, previousView, nextView, parameter);
 					return;
 				// This branch quits the application and never invokes the callback.
-				case SettingKind.Ms:
+				case SyncNotice.Cleared:
 					global::UnityEngine.Application.Quit();
 					return;
-				case SettingKind.MV:
+				case SyncNotice.Failed:
 					this.ShowBlockingNotice(callback, previousView, nextView, parameter);
 					return;
-				case SettingKind.MU:
+				case SyncNotice.Loaded:
 					this.ShowChoicePrompt(callback, previousView, nextView, parameter);
 					return;
-				case SettingKind.Mu:
+				case SyncNotice.Restored:
 					this.ShowResolutionPrompt(callback, previousView, nextView, parameter);
 					return;
-				case SettingKind.Mv:
+				case SyncNotice.UserChanged:
 					this.ShowOptionalPrompt(callback, previousView, nextView, parameter);
 					return;
 				// Unlisted values show nothing and never invoke the callback.

@@ -404,5 +404,18 @@ namespace Archive
 				}
 				
 		}
+
+		/// <summary>
+		/// Removes every entry the predicate matches and keeps the order of the rest.
+		/// </summary>
+		public void RemoveWhere(Predicate<SyncEntry> match) {
+				for (LinkedListNode<SyncEntry> node = First; node != null;)
+				{
+					LinkedListNode<SyncEntry> next = node.Next;
+					if (match(node.Value))
+						Remove(node);
+					node = next;
+				}
+		}
 	}
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
+using System.Linq;
 using System.Text;
 using Algorithms;
 using App.Core;
@@ -439,7 +440,7 @@ namespace Archive
             lock (modelLock)
             {
                 if (null == containers)
-                    containers = context.Items.Where(IsPersistable).ToList().AsReadOnly();
+                    containers = context.Items().Where(IsPersistable).ToList().AsReadOnly();
 
                 var capacity = new Dictionary<IEntityContainer, System.Collections.IList>(containers.Count);
 

@@ -42,7 +42,7 @@ namespace FacebookIntegration
 			{
 				return;
 			}
-			communicator.Call(Messages2.PN(), new Object[] {msg});
+			communicator.Call(Messages2.PN(), new object[] {msg});
 		}
 		
 		public static void InvokeNoArg()

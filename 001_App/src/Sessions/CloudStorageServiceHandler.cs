@@ -155,7 +155,7 @@ namespace Sessions
 						
 				if(
 					cloudStorageImplementor.
-						IsConnected)
+						IsConnected())
 				{
 					cloudStorageImplementor.
 						Store(
@@ -329,11 +329,11 @@ namespace Sessions
 					
 				if(
 					dataServices.
-						IsBusy
+						IsBusy()
 						&&
 						dataServices
 						.
-						IsConnected)
+						IsConnected())
 				{
 					// Filled before sending so the callback reports this upload. Every service
 					// sent to holds the same stream object.

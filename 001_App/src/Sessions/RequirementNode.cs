@@ -923,7 +923,7 @@ namespace Nodes {
                     }
                 }
 
-                ((MessageBase)this).SetParent(context);
+                base.SetParent(context);
 
                 if(0u<this.Depth&&context!=null) {
                     this.SetEntity(link);

@@ -124,7 +124,7 @@ namespace Sessions {
             }
             // Detaching an initiator that is not attached does nothing.
             if (entry != null) {
-                entry.A(false);
+                entry.ReadLine(false);
                 lock (this.sources) {
                     IRecordSource source;
                     this.sources.TryGetValue(entry.Mode, out source);

@@ -27,14 +27,14 @@ namespace Features
                 var options = message as global::Configuration.OptionsMessage;
                 if (global::Configuration.EventKind.nt == options.Status)
                 {
-                    // The widget shows only when status is nt and BXn is positive and strictly
-                    // greater than requiredLevel. For example, a requiredLevel of 10 shows it from
-                    // 11.
-                    if (0 < options.Options.BXn)
+                    // The widget shows only when status is nt and ContentVersion is positive and
+                    // strictly greater than requiredLevel. For example, a requiredLevel of 10 shows
+                    // it from 11.
+                    if (0 < options.Options.ContentVersion)
                     {
-                        if (requiredLevel < options.Options.BXn)
+                        if (requiredLevel < options.Options.ContentVersion)
                         {
-                            ((global::Logging.Dispatcher)((global::App.Actions.Context<ReviewGate>)this).B()).A(new global::Hud.SceneRequest(new global::AnimationData.ActionWidget(this, GetName(), global::Text2.Messages2.Ig(), null, null, null), this));
+                            ((global::Logging.Dispatcher)((global::App.Actions.Context<ReviewGate>)this).B()).A(new global::Hud.SceneRequest(new global::AnimationData.ActionWidget(this, GetName(), global::Text2.Messages2.Ig(), null, null, null), this, null));
                         }
                     }
                 }

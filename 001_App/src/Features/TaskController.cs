@@ -108,7 +108,7 @@ namespace Features
 					//--移除已存在的计划
 					foreach (var _atomCapId in o.GetLabelSet())
 					{
-						var _tryfind = plans.Keys.FindFirst(ins => ins.Id == _atomCapId);
+						var _tryfind = plans.Keys.FirstOrDefault(ins => ins.Id == _atomCapId);
 						if (null != _tryfind)
 						{
 							plans.Remove(_tryfind);
@@ -132,7 +132,7 @@ namespace Features
 		{
 			// Templates already labelled or already planned are skipped, so handling a record
 			// twice never calls Dictionary.Add with a duplicate key, which would throw.
-			foreach (var _item in GetPendingTemplates(o).Filter(IsUnplanned))
+			foreach (var _item in GetPendingTemplates(o).Where(IsUnplanned))
 			{
 				// Limit selects the task kind. Unlisted values get no plan and are checked again
 				// on each later call.
@@ -166,7 +166,7 @@ namespace Features
 				_item.Execute();
 			}
 			//--移除已完成的计划
-			foreach (var _keys in plans.Snapshot())
+			foreach (var _keys in plans.ToList())
 			{
 				if (_keys.Value.IsComplete())
 				{
@@ -180,7 +180,7 @@ namespace Features
 		/// </summary>
 		IEnumerable<GroupRecord> GetPendingTemplates(TimedRecord o)
 		{
-			return o.GetContainer().GetTemplates().Filter(ins => !o.GetLabelSet().Contains(ins.Id));
+			return o.GetContainer().GetTemplates().Where(ins => !o.GetLabelSet().Contains(ins.Id));
 		}
 
 		bool IsUnplanned(GroupRecord o)

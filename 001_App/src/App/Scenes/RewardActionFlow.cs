@@ -46,7 +46,7 @@ namespace App.Scenes
 
                 // Only status 0 with a matching level opens the window. Options for other levels
                 // are ignored.
-                if (evt.Status == 0 && this.levelId == evt.Options.LevelId)
+                if (evt.Status == 0 && this.levelId == evt.Options.Bitrate)
                 {
                     this.OpenWindow();
                 }

@@ -92,7 +92,7 @@ namespace Sessions
 				foreach (var tracker in this.trackers) {
 					// Read-only options reach only open trackers; writable options reach every
 					// tracker.
-					if (!options.IsReadOnly || tracker.IsOpen ()) {
+					if (!options.IsReadOnly || tracker.IsOpen) {
 						if (null != channelName) {
 							((IValueSink)tracker).WriteText (channelName);
 						}

@@ -5,7 +5,7 @@ namespace App.Scenery
     /// </summary>
     public interface IMessageSink : Configuration.IValueSink
     {
-        bool IsOpen();
+        bool IsOpen { get; }
         bool Accept(string dbuid);
         void Deliver(string databaseUID, string rootWebPath, long asOfTimestamp, string schema, string version);
     }

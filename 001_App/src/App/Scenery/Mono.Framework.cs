@@ -117,7 +117,7 @@ namespace App.Scenery
             }
             if (this.config.Plugins.MobileAppTracking.Enabled)
             {
-                this.matTracker = new MatTracker(this.config.Plugins.MobileAppTracking.AdvertiserId, this.config.Plugins.MobileAppTracking.AdvertiserKey, this.config.Plugins.MobileAppTracking.PackageName, this.config.Plugins.MobileAppTracking.SiteId);
+                this.matTracker = new MatTracker(this.config.Plugins.MobileAppTracking.AdvertiserId, this.config.Plugins.MobileAppTracking.AdvertiserKey, this.config.Plugins.MobileAppTracking.SiteId);
                 this.matTracker.MeasureSession();
             }
             if (this.config.Plugins.Chartboost.Enabled)

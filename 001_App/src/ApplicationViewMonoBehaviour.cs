@@ -7,8 +7,6 @@ using System.Reflection;
 using Life;
 using Life.Unity.Application;
 using Life.Unity.Utility;
-using Life.Unity.Localization;
-using Life.Unity.Store;
 
 #pragma warning disable 0109 // silence warnings for specialized "new" identifiers
 
@@ -422,10 +420,10 @@ public partial class ApplicationViewMonoBehaviour
 					isCondition = true;
 					break;
 				case MediatorType.PixtelSmsPayment:
-					isCondition = this.GetPreloader().GetFacade().A().B<Features.PixtelSmsPaymentController>();
+					isCondition = this.GetPreloader().GetFacade().A().Has<Features.PixtelSmsPaymentController>();
 					break;
 				case MediatorType.Softgames:
-					isCondition = this.GetPreloader().GetFacade().A().B<Features.AndroidIdProvider>();
+					isCondition = this.GetPreloader().GetFacade().A().Has<Features.AndroidIdProvider>();
 					break;
 
 			}

@@ -85,7 +85,7 @@ namespace Features
     private void OnRelayChanged(Relay changedRelay)
     {
       // A relay is released only when it still holds something.
-      if (changedRelay.IsEmpty())
+      if (changedRelay.IsEmpty)
         return;
       changedRelay.Release();
     }
@@ -98,7 +98,7 @@ namespace Features
     {
       this.relay.Push((object) new DataEvent()
       {
-        data = args.Node()
+        data = args.Node
       });
     }
 

@@ -27,14 +27,14 @@ namespace Features
                 var options = message as global::Configuration.OptionsMessage;
                 if (global::Configuration.EventKind.nt == options.Status)
                 {
-                    // The widget shows only when status is nt and BXn is positive and strictly
-                    // greater than requiredLevel. For example, a requiredLevel of 10 shows it from
-                    // 11.
-                    if (0 < options.Options.BXn)
+                    // The widget shows only when status is nt and ContentVersion is positive and
+                    // strictly greater than requiredLevel. For example, a requiredLevel of 10 shows
+                    // it from 11.
+                    if (0 < options.Options.ContentVersion)
                     {
-                        if (requiredLevel < options.Options.BXn)
+                        if (requiredLevel < options.Options.ContentVersion)
                         {
-                            ((global::Logging.Dispatcher)((global::App.Actions.Context<ReviewGate>)this).B()).A(new global::Hud.SceneRequest(new global::AnimationData.ActionWidget(this, GetName(), global::Text2.Messages2.Ig(), null, null, null), this));
+                            ((global::Logging.Dispatcher)((global::App.Actions.Context<ReviewGate>)this).B()).A(new global::Hud.SceneRequest(new global::AnimationData.ActionWidget(this, GetName(), global::Text2.Messages2.Ig(), null, null, null), this, null));
                         }
                     }
                 }
@@ -48,7 +48,7 @@ namespace Features
                     // Only TU opens the market. Every answer sends LevelStartedSignal.
                     if (global::Game2.ButtonAction.TU == payload.Category)
                     {
-                        GetName().AppContext().OpenMarket(string.Empty);
+                        ((global::Configuration.TrackerBase)GetName()).AppContext().OpenMarket(string.Empty);
                     }
                     ((global::App.Actions.Context<ReviewGate>)this).b().A(new global::Game2.LevelStartedSignal());
                 }

@@ -195,10 +195,10 @@ namespace Game2
 			App.Core.WorkItemBase job = (App.Core.WorkItemBase)data;
 			if (job.Target() != null)
 			{
-				job.Target().b();
-				// HandleItem is skipped only when A() is true and a() is Binary. b() runs for
-				// every job that has a target.
-				if (!job.Target().A() || App.Core.DataKind.Binary != job.Target().a())
+				job.Target().Execute();
+				// HandleItem is skipped only when GetSource() is true and GetLength() is Binary.
+				// Execute() runs for every job that has a target.
+				if (!job.Target().GetSource() || App.Core.DataKind.Binary != job.Target().GetLength())
 				{
 					this.HandleItem(job);
 				}
@@ -1062,7 +1062,7 @@ namespace Game2
 					// Expects the NamedMessage payload that StartGameFilter accepts. Any other
 					// target throws NullReferenceException.
 					App.Views.NamedMessage message = (target as TutorialSteps.ComponentMessage).component as App.Views.NamedMessage;
-					this.Owner.GetContext().A(message.b(), message.C());
+					this.Owner.GetContext().A(message.GetProducer(), message.GetName());
 				}
 			}
 		}
@@ -1077,7 +1077,7 @@ namespace Game2
 				{
 					// Expects the SignalMessage payload that ResetFilter accepts.
 					App.Views.SignalMessage message = (target as TutorialSteps.ComponentMessage).component as App.Views.SignalMessage;
-					this.Owner.GetContext().A(message.b());
+					this.Owner.GetContext().A(message.GetProducer());
 				}
 			}
 		}

@@ -117,7 +117,7 @@ namespace App.Scenery
             }
             if (this.config.Plugins.MobileAppTracking.Enabled)
             {
-                this.matTracker = new MatTracker(this.config.Plugins.MobileAppTracking.AdvertiserId, this.config.Plugins.MobileAppTracking.AdvertiserKey, this.config.Plugins.MobileAppTracking.PackageName, this.config.Plugins.MobileAppTracking.SiteId);
+                this.matTracker = new MatTracker(this.config.Plugins.MobileAppTracking.AdvertiserId, this.config.Plugins.MobileAppTracking.AdvertiserKey, this.config.Plugins.MobileAppTracking.SiteId);
                 this.matTracker.MeasureSession();
             }
             if (this.config.Plugins.Chartboost.Enabled)
@@ -838,7 +838,7 @@ namespace Features
                     Score = this.GetName().Context().GetCounters().GetValue(12u),
                     HitCount = this.GetName().Context().GetCounters().GetValue(13u),
                     MatchTime = this.GetName().Context().GetCounters().GetValue(17u),
-                    AdId = this.GetName().AppContext().GetAdvertiserId(),
+                    AdId = ((TrackerBase)this.GetName()).AppContext().GetAdvertiserId(),
                     ClientTime = DateTime.UtcNow.Ticks
                 }
             });
@@ -874,7 +874,7 @@ namespace Features
                     {
                         {
                             Messages2.DataPathParameter(),
-                            this.GetName().AppContext().GetPersistentDataPath()
+                            ((TrackerBase)this.GetName()).AppContext().GetPersistentDataPath()
                         }
                     }
                 };

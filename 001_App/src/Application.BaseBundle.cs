@@ -71,7 +71,7 @@ public partial class ApplicationViewMonoBehaviour
         {
             // If no filter component is found, the call on the next line throws.
             global::ApplicationViewMonoBehaviour.DialogueShopCategoryFilterDefaultBase categoryFilter = global::Life.Unity.Utility.UnityComponentHelper.FindComponent<global::ApplicationViewMonoBehaviour.DialogueShopCategoryFilterDefaultBase>(this, true);
-            return categoryFilter.FilterCategories(this.categories, this.filterContext, this.GetFacade().Context());
+            return categoryFilter.FilterCategories(this.categories, this.filterContext, ((Configuration.TrackerBase)this.GetFacade()).Context());
         }
 
         private void ApplyCategoryTextures(global::System.Collections.Generic.Dictionary<global::System.String, global::UnityEngine.Texture2D> textures, global::System.Object[] parameters)
@@ -239,14 +239,14 @@ public partial class ApplicationViewMonoBehaviour
             global::Handlers.CostedNode tileCost = global::Algorithms.Enumerables.C(offer.GetBonus().GetSecondaryNodes(), new global::System.Func<global::Handlers.CostedNode, global::System.Boolean>(IsTileBuilding));
             if (null != tileCost)
             {
-                global::Nodes.StatisticsRecord record = presenter.Context().Pages().C(TileBuildingId);
+                global::Nodes.StatisticsRecord record = ((Configuration.TrackerBase)presenter).Context().Pages().C(TileBuildingId);
                 if (null == record || 0L >= record.GetParent())
                 {
-                    global::System.Boolean built = global::Algorithms.Enumerables.a(presenter.Context().Tags(), new global::System.Func<global::AnimationData.PrimaryItem, global::System.Boolean>(entry => entry.GetParent().Id == RequiredBuildingId
+                    global::System.Boolean built = global::Algorithms.Enumerables.a(((Configuration.TrackerBase)presenter).Context().Tags(), new global::System.Func<global::AnimationData.PrimaryItem, global::System.Boolean>(entry => entry.GetParent().Id == RequiredBuildingId
                         || global::Algorithms.Enumerables.a(entry.T(), new global::System.Func<global::Nodes.MapItem, global::System.Boolean>(child => child.GetFootprint().Id == RequiredBuildingId))));
                     if (!built)
                     {
-                        global::Handlers.Block requiredBuilding = presenter.Store().g().A(RequiredBuildingId);
+                        global::Handlers.Block requiredBuilding = ((Configuration.TrackerBase)presenter).Store().g().A(RequiredBuildingId);
                         // requiredBuilding is used without a null check, so the lookup must find
                         // RequiredBuildingId.
                         if (!global::System.String.IsNullOrEmpty(requiredBuilding.Description))
@@ -287,7 +287,7 @@ public partial class ApplicationViewMonoBehaviour
         /// </summary>
         private global::System.String ResolveNpcQuestTag(global::Nodes.Unit offer, global::System.String fallback, global::App.Actions.ContactPresenter presenter)
         {
-            if (offer.GetBonus().GetOwner().MeetsRequirements(presenter.Context(), new global::Core.ShortcutKey[]
+            if (offer.GetBonus().GetOwner().MeetsRequirements(((Configuration.TrackerBase)presenter).Context(), new global::Core.ShortcutKey[]
             {
                 global::Core.ShortcutKey.jJ
             }))
@@ -657,8 +657,8 @@ public partial class ApplicationViewMonoBehaviour
             // Every button under each state object gets the same level, so a click carries it
             // whichever state is showing.
             global::System.Action<global::UnityEngine.GameObject> bindButtons = this.BindButtonLevel;
-            this.GetPropertyBag().a(global::Text2.Messages2.fI(), this.harvestLevel.Level);
-            this.GetPropertyBag().a(global::Text2.Messages2.LY(), global::Algorithms.Enumerables.c(this.harvestLevel.GetOwner()).Multiplier);
+            this.GetPropertyBag().SetValue(global::Text2.Messages2.fI(), this.harvestLevel.Level);
+            this.GetPropertyBag().SetValue(global::Text2.Messages2.LY(), global::Algorithms.Enumerables.c(this.harvestLevel.GetOwner()).Multiplier);
             bindButtons(this.LockedItem);
             bindButtons(this.UnselectedItem);
             bindButtons(this.SelectedItem);

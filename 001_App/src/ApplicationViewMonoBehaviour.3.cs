@@ -104,7 +104,7 @@ public partial class ApplicationViewMonoBehaviour
                 // shows the account failure panel.
                 if ((int)httpCode < 400)
                 {
-                    GetPropertyBag().Add(Text2.Messages2.gS(), text);
+                    GetPropertyBag().SetValue(Text2.Messages2.gS(), text);
                     InitializeChildren();
                     ShowCodeRequestCompleted();
                 }

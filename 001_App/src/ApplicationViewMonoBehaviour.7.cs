@@ -89,24 +89,24 @@ public partial class ApplicationViewMonoBehaviour
 			{
 				if (threshold.Evaluate(context, achievement.GetLength()))
 				{
-					CustomData.Add(Text2.Messages2.aCV() + index++, string.Empty);
+					CustomData.SetValue(Text2.Messages2.aCV() + index++, string.Empty);
 				}
 			}
 			// These values must be in the bag before the two localized texts below, because
 			// LocalizeWithSettings reads the bag.
-			GetPropertyBag().Add(Text2.Messages2.aCv(), progress);
-			GetPropertyBag().Add(Text2.Messages2.aCW(), total);
-			GetPropertyBag().Add(Text2.Messages2.aCw(), progress);
-			GetPropertyBag().Add(Text2.Messages2.aCX(), total);
-			GetPropertyBag().Add(Text2.Messages2.aCx(), total);
+			GetPropertyBag().SetValue(Text2.Messages2.aCv(), progress);
+			GetPropertyBag().SetValue(Text2.Messages2.aCW(), total);
+			GetPropertyBag().SetValue(Text2.Messages2.aCw(), progress);
+			GetPropertyBag().SetValue(Text2.Messages2.aCX(), total);
+			GetPropertyBag().SetValue(Text2.Messages2.aCx(), total);
 			index = 0;
 			// Target descriptions are numbered from 1.
 			foreach (Sessions.RequirementNode target in ((Handlers.Query)achievementThreshold).Targets())
 			{
-				GetPropertyBag().Add(Text2.Messages2.aCY() + ++index, achievementFormatter.Localize(target.Description));
+				GetPropertyBag().SetValue(Text2.Messages2.aCY() + ++index, achievementFormatter.Localize(target.Description));
 			}
-			GetPropertyBag().Add(Text2.Messages2.ht(), achievementFormatter.LocalizeWithSettings(((Sessions.RequirementNode)achievementThreshold).Description + Text2.Messages2.aCy(), GetPropertyBag()));
-			GetPropertyBag().Add(Text2.Messages2.hu(), achievementFormatter.LocalizeWithSettings(((Sessions.RequirementNode)achievementThreshold).Description + Text2.Messages2.aCZ(), GetPropertyBag()));
+			GetPropertyBag().SetValue(Text2.Messages2.ht(), achievementFormatter.LocalizeWithSettings(((Sessions.RequirementNode)achievementThreshold).Description + Text2.Messages2.aCy(), GetPropertyBag()));
+			GetPropertyBag().SetValue(Text2.Messages2.hu(), achievementFormatter.LocalizeWithSettings(((Sessions.RequirementNode)achievementThreshold).Description + Text2.Messages2.aCZ(), GetPropertyBag()));
 			if (null != RewardPrefab)
 			{
 				index = 0;

@@ -126,7 +126,7 @@ public partial class ApplicationViewMonoBehaviour {
 			// && binds tighter than ||. A line is complete if its id is in the label set, or
 			// GetNode holds and Evaluate with GetLength passes, or Evaluate with the context's
 			// total bytes passes.
-			if (quest.GetLabelSet().Contains(line.Id) || (quest.GetNode() && line.Evaluate(GetFacade().Context(), quest.GetLength()) || line.Evaluate(GetFacade().Context(), GetFacade().Context().GetTotalBytes()))) {
+			if (quest.GetLabelSet().Contains(line.Id) || (quest.GetNode() && line.Evaluate(((Configuration.TrackerBase)GetFacade()).Context(), quest.GetLength()) || line.Evaluate(((Configuration.TrackerBase)GetFacade()).Context(), ((Configuration.TrackerBase)GetFacade()).Context().GetTotalBytes()))) {
 				return UnityUIHelper.CreateChild(TaskGrid.gameObject, TaskCompletedPrefab.gameObject, false);
 			}
 			else if (HasTaskDetails(line)) {

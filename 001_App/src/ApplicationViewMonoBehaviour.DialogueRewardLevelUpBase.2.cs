@@ -138,7 +138,7 @@ public partial class ApplicationViewMonoBehaviour
 			if(null != LevelUpData)
 			{
 				IEnumerable<MappedEntry> rewards = ScopeExtensions.FilterByScope(
-					LevelUpData.GetLinkedNodes(), GetFacade().Context());
+					LevelUpData.GetLinkedNodes(), ((Configuration.TrackerBase)GetFacade()).Context());
 				// Rewards are first narrowed to the facade's scope, and IsNotRestricted is the
 				// predicate applied to them.
 				foreach(MappedEntry reward in Enumerables.H<MappedEntry>(rewards, IsNotRestricted))
@@ -168,7 +168,7 @@ public partial class ApplicationViewMonoBehaviour
 			// Candidates are judged by HasUnlockableCondition. GetItemKey (the owner's model type)
 			// and GetItemType (the category) supply the ordering keys.
 			IEnumerable<RequirementNode> candidates = Enumerables.H<RequirementNode>(
-				GetFacade().Context().Store.a().C(), HasUnlockableCondition);
+				((Configuration.TrackerBase)GetFacade()).Context().Store.a().C(), HasUnlockableCondition);
 			LazySequence<RequirementNode> orderedCandidates = Enumerables.b<RequirementNode, NodeId>(candidates, GetItemKey);
 			List<RequirementNode> unlockedDefinitions = Enumerables.i<RequirementNode>(
 				Enumerables.A<RequirementNode, ShortcutKey>(orderedCandidates, GetItemType));
@@ -200,12 +200,12 @@ public partial class ApplicationViewMonoBehaviour
 						// A component that already meets its requirements is skipped when a
 						// pending-unlock component exists and the buffer lookup for its owner
 						// returns a value.
-						if(!isPending && component.MeetsRequirements(GetFacade().Context(), new ShortcutKey[0]))
+						if(!isPending && component.MeetsRequirements(((Configuration.TrackerBase)GetFacade()).Context(), new ShortcutKey[0]))
 						{
 							Component2 pendingComponent = Enumerables.C<Component2>(
-								GetFacade().Store().G().GetItem(), IsPendingUnlock);
+								((Configuration.TrackerBase)GetFacade()).Store().G().GetItem(), IsPendingUnlock);
 							if(null != pendingComponent && 
-							   null != GetFacade().Context().Buffers().A(component.GetOwner()))
+							   null != ((Configuration.TrackerBase)GetFacade()).Context().Buffers().A(component.GetOwner()))
 							{
 								continue;
 							}
@@ -333,7 +333,7 @@ public partial class ApplicationViewMonoBehaviour
 			// Only level requirements count, and only on exact equality. A requirement whose
 			// Minimum is lower than the value read for its target does not match.
 			return requirement.Category == ShortcutKey.Level &&
-				requirement.Minimum == GetFacade().Context().Pages().A(
+				requirement.Minimum == ((Configuration.TrackerBase)GetFacade()).Context().Pages().A(
 					Enumerables.c<ValueRange>(Enumerables.B<ValueRange>(requirement.Targets())));
 		}
 	}

@@ -140,7 +140,7 @@ public partial class ApplicationViewMonoBehaviour
 		{
 			// Every scoped entry gets a row here; no restriction predicate is applied.
 			IEnumerable<MappedEntry> currencies = 
-				ScopeExtensions.FilterByScope(quest.GetContainer().D(), GetFacade().Context());
+				ScopeExtensions.FilterByScope(quest.GetContainer().D(), ((Configuration.TrackerBase)GetFacade()).Context());
 			UnityUIHelper.HidePrefabs(new GameObject[] { ItemPrefab });
 			foreach(MappedEntry currency in currencies)
 			{
@@ -152,7 +152,7 @@ public partial class ApplicationViewMonoBehaviour
 				// The icon name is a fixed prefix plus the parent's display name.
 				dialogueInfoIconContainer.SetIconName(Text2.Messages2.acQ() + currency.GetParent().DisplayName);
 				GetChildDialogues().Add(dialogueInfoIconContainer);
-				dialogueRewardCurrencyContainer.GetPropertyBag().a(Text2.Messages2.Gx(), currency.Multiplier);
+				dialogueRewardCurrencyContainer.GetPropertyBag().SetValue(Text2.Messages2.Gx(), currency.Multiplier);
 				item.SetActive(true);
 				UnityUIHelper.MakePixelPerfect(item.transform);
 			}

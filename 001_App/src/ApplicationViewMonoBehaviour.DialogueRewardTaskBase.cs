@@ -136,10 +136,10 @@ public partial class ApplicationViewMonoBehaviour
 		{
 			// Placeholder keys are built by appending the tag to the description. For example,
 			// Description "D" with TitleTag "T" gives "DT".
-			GetPropertyBag().a(Text2.Messages2.ht(), PlaceholderExtensions.ToPlaceholder(RewardData.Description + TitleTag, null));
-			GetPropertyBag().a(Text2.Messages2.PQ(), PlaceholderExtensions.ToPlaceholder(RewardData.Description + DescriptionTag, null));
-			GetPropertyBag().a(Text2.Messages2.aCx(), RewardData.Minimum);
-			GetPropertyBag().a(Text2.Messages2.aCU(), RewardData.Maximum);
+			GetPropertyBag().SetValue(Text2.Messages2.ht(), PlaceholderExtensions.ToPlaceholder(RewardData.Description + TitleTag, null));
+			GetPropertyBag().SetValue(Text2.Messages2.PQ(), PlaceholderExtensions.ToPlaceholder(RewardData.Description + DescriptionTag, null));
+			GetPropertyBag().SetValue(Text2.Messages2.aCx(), RewardData.Minimum);
+			GetPropertyBag().SetValue(Text2.Messages2.aCU(), RewardData.Maximum);
 		}
 
 		/// <summary>
@@ -152,7 +152,7 @@ public partial class ApplicationViewMonoBehaviour
 			if(null != this.RewardData)
 			{
 				foreach(MappedEntry currency in 
-					ScopeExtensions.FilterByScope(this.RewardData.GetLinkedNodes(), GetFacade().Context()))
+					ScopeExtensions.FilterByScope(this.RewardData.GetLinkedNodes(), ((Configuration.TrackerBase)GetFacade()).Context()))
 				{
 					GameObject item = UnityUIHelper.CreateChild(
 						ItemsGrid.gameObject, ItemPrefab, false);
@@ -163,7 +163,7 @@ public partial class ApplicationViewMonoBehaviour
 						UnityGameObjectHelper.FindComponentRecursively<LifeViewMonoBehaviour.DialogueInfoIconContainerBase>(item, true);
 					dialogueInfoIconContainer.SetIconName(Text2.Messages2.acQ() + currency.GetParent().DisplayName);
 					GetChildDialogues().Add(dialogueInfoIconContainer);
-					rewardItemContainer.GetPropertyBag().a(
+					rewardItemContainer.GetPropertyBag().SetValue(
 						Text2.Messages2.Gx(), currency.Multiplier);
 					// The facade is assigned only after the row's property bag holds the
 					// multiplier.

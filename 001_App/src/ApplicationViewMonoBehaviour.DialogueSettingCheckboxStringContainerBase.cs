@@ -25,7 +25,7 @@ public partial class ApplicationViewMonoBehaviour
 			base.AssignFacade(facade);
 			// The stored value must be a string or the cast throws. Only the checkbox whose
 			// StringValue equals it is checked, and each checkbox needs a UIToggle.
-			string settingValue = (string)GetFacade().AppContext().A(SettingItem);
+			string settingValue = (string)GetFacade().AppContext().GetValue(SettingItem);
 			UnityGameObjectHelper.Call<DialogueSettingCheckboxItemBase>(this.gameObject, 
 				checkbox => checkbox.GetComponent<UIToggle>().value = string.Equals(checkbox.StringValue, settingValue), true);
 			this.RaiseLoadStarted();
@@ -38,7 +38,7 @@ public partial class ApplicationViewMonoBehaviour
 		/// <param name="checkbox">Checkbox.</param>
 		internal override void ApplyItem(DialogueSettingCheckboxItemBase checkbox)
 		{
-			GetFacade().AppContext().a(SettingItem, checkbox.StringValue);
+			GetFacade().AppContext().SetValue(SettingItem, checkbox.StringValue);
 			// The setting is stored first; the label update only reflects the new choice.
 			this.UpdateRestartLabel(checkbox.StringValue, checkbox.RestartMessage);
 		}
@@ -54,7 +54,7 @@ public partial class ApplicationViewMonoBehaviour
 			{
 				// Only the first two characters are compared, so "abcd" is checked as "ab". A
 				// value shorter than two characters throws in Substring.
-				this.LabelRestart.text = ((GetFacade().Cache().B() == value.Substring(0, 2))) ? string.Empty : restartMessage;
+				this.LabelRestart.text = ((((Configuration.TrackerBase)GetFacade()).Cache().B() == value.Substring(0, 2))) ? string.Empty : restartMessage;
 			}
 		}
 	}

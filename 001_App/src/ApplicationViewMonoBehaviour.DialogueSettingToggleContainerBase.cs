@@ -16,7 +16,7 @@ public partial class ApplicationViewMonoBehaviour
 			// The stored value must be a bool or the cast throws. Every UIToggle found under this
 			// object receives the same value.
 			UnityGameObjectHelper.Call<UIToggle>(this.gameObject, toggle => 
-				toggle.value = (bool)GetFacade().AppContext().A(SettingItem), true);
+				toggle.value = (bool)GetFacade().AppContext().GetValue(SettingItem), true);
 			this.RaiseLoadStarted();
 			RaiseLoadCompleted();
 		}
@@ -24,7 +24,7 @@ public partial class ApplicationViewMonoBehaviour
 		public void OnTrigger()
 		{
 			// Writes the state of the NGUI toggle that is currently firing.
-			GetFacade().AppContext().a(SettingItem, UIToggle.current.value);
+			GetFacade().AppContext().SetValue(SettingItem, UIToggle.current.value);
 		}
 	}
 }

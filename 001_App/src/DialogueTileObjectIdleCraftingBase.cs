@@ -85,7 +85,7 @@ public partial class ApplicationViewMonoBehaviour
 			this.definition2 = global::Algorithms.Enumerables.b<object>(o, ApplicationViewMonoBehaviour.DialogueTileObjectIdleCraftingBase.definitionFilter) as global::Nodes.SceneNode;
 			// The placeholder defers the time text to GetTimeText, which reads definition2 when
 			// the label resolves.
-			this.labelValues.a(global::Text2.Messages2.VK(), (object)global::Core.PlaceholderExtensions.ToPlaceholder((object)this.definition2, new global::System.Func<object, object>(this.GetTimeText)));
+			this.labelValues.SetValue(global::Text2.Messages2.VK(), (object)global::Core.PlaceholderExtensions.ToPlaceholder((object)this.definition2, new global::System.Func<object, object>(this.GetTimeText)));
 			// The definition's details use an empty key; produce offers use numbered keys.
 			this.FillDetails((global::Handlers.Block)this.definition2, string.Empty);
 			foreach (ApplicationViewMonoBehaviour.DialogueHarvestBuildingLevelsContainerBase buildingLevelsContainerBase in this.BuildingLevelsContainers)

@@ -26,7 +26,7 @@ public partial class ApplicationViewMonoBehaviour
 		public override void Show(IEnumerable<global::Nodes.MapItem> o)
 		{
 			base.Show(o);
-			((LifeViewMonoBehaviour.DialogueBase)this).GetPropertyBag().a(global::Text2.Messages2.VK(), (object)global::Core.PlaceholderExtensions.ToPlaceholder((object)global::Algorithms.Enumerables.c<global::Nodes.MapItem>(o), new global::System.Func<object, object>(this.GetRemainingSeconds)));
+			((LifeViewMonoBehaviour.DialogueBase)this).GetPropertyBag().SetValue(global::Text2.Messages2.VK(), (object)global::Core.PlaceholderExtensions.ToPlaceholder((object)global::Algorithms.Enumerables.c<global::Nodes.MapItem>(o), new global::System.Func<object, object>(this.GetRemainingSeconds)));
 		}
 
 		/// <summary>

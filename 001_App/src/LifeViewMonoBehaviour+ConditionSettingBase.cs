@@ -26,11 +26,11 @@ public partial class LifeViewMonoBehaviour
             switch(this.Comparison)
             {
                 case ComparisonType.IsNotDefault:
-                    result = false == this.GetPreloader().GetFacade().AppContext().IsDefaultSetting(this.Setting);
+                    result = false == this.GetPreloader().GetFacade().AppContext().IsDefault(this.Setting);
                 break;
                 
                 case ComparisonType.IsDefault:
-                    result = this.GetPreloader().GetFacade().AppContext().IsDefaultSetting(this.Setting);
+                    result = this.GetPreloader().GetFacade().AppContext().IsDefault(this.Setting);
                 break;
             }
 

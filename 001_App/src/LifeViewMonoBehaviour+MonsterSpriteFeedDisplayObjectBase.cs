@@ -41,14 +41,14 @@ public partial class LifeViewMonoBehaviour
 		public new void GetPosition()
 		{
 			// Does nothing for a tile object the context does not hold.
-			if(!this.dataSource.Context().ContainsObject(this.targetModel))
+			if(!this.dataSource.Context().Contains(this.targetModel))
 			{
 				return;
 			}
 			
 			// Listens for the tile object being shown again so feeding replays on a new display
 			// object, and plays it now as well.
-			this.dataSource.Context().AttachShowTileObjectEvent(this.targetModel, this.HandleFeedEvent);
+			this.dataSource.Context().Watch(this.targetModel, this.HandleFeedEvent);
 			this.PlayFeed();
 		}
 		
@@ -57,16 +57,16 @@ public partial class LifeViewMonoBehaviour
 		/// </summary>
 		public new void GetHeading()
 		{
-			if(!this.dataSource.Context().ContainsObject(this.targetModel))
+			if(!this.dataSource.Context().Contains(this.targetModel))
 			{
 				return;
 			}
 			
 			// Removes the listener added in GetPosition, so both calls must use the same tile
 			// object.
-			this.dataSource.Context().RemoveShowTileObjectEvent(this.targetModel, this.HandleFeedEvent);
+			this.dataSource.Context().ClearWatchers(this.targetModel, this.HandleFeedEvent);
 			
-			ButterflyBody displayObject = this.dataSource.Context().GetTileObjectDisplayObject(this.targetModel);
+			ButterflyBody displayObject = this.dataSource.Context().Fetch(this.targetModel);
 			LifeViewMonoBehaviour.TileObjectMonsterDisplayObjectBase component = Life.Unity.Utility.UnityComponentHelper.FindComponentRecursively<LifeViewMonoBehaviour.TileObjectMonsterDisplayObjectBase>(displayObject.GetTransform(), true);
 		}
 
@@ -116,7 +116,7 @@ public partial class LifeViewMonoBehaviour
 		/// </summary>
 		private void PlayFeed()
 		{
-			ButterflyBody displayObject = this.dataSource.Context().GetTileObjectDisplayObject(this.targetModel);
+			ButterflyBody displayObject = this.dataSource.Context().Fetch(this.targetModel);
 			// The display object must contain a TileObjectMonsterDisplayObjectBase somewhere below
 			// it.
 			LifeViewMonoBehaviour.TileObjectMonsterDisplayObjectBase component = Life.Unity.Utility.UnityComponentHelper.FindComponentRecursively<LifeViewMonoBehaviour.TileObjectMonsterDisplayObjectBase>(displayObject.GetTransform(), true);

@@ -202,10 +202,10 @@ public partial class LifeViewMonoBehaviour
         {
             // chargeInvoice2 is dereferenced without a check, so SetChargeInvoice must run before
             // AssignFacade.
-            CustomData.a(Text2.Messages2.Gx(), PlaceholderExtensions.ToPlaceholder(chargeInvoice2.GetNode().Description, null));
-            CustomData.a(Text2.Messages2.LY(), chargeInvoice2.budget);
-            CustomData.a(Text2.Messages2.aCU(), chargeInvoice2.spent);
-            CustomData.a(Text2.Messages2.aDC(), PlaceholderExtensions.ToPlaceholder(chargeInvoice2.GetNode().Description + Text2.Messages2.aDc(), null));
+            CustomData.SetValue(Text2.Messages2.Gx(), PlaceholderExtensions.ToPlaceholder(chargeInvoice2.GetNode().Description, null));
+            CustomData.SetValue(Text2.Messages2.LY(), chargeInvoice2.budget);
+            CustomData.SetValue(Text2.Messages2.aCU(), chargeInvoice2.spent);
+            CustomData.SetValue(Text2.Messages2.aDC(), PlaceholderExtensions.ToPlaceholder(chargeInvoice2.GetNode().Description + Text2.Messages2.aDc(), null));
             // Each call re-enumerates offers. FindMatchingOffer runs again while picking the state
             // objects, so a lazy offers sequence is evaluated several times per apply.
             Unit exchange = FindMatchingOffer(chargeInvoice2, offers);
@@ -213,7 +213,7 @@ public partial class LifeViewMonoBehaviour
             {
                 // Shows the spend of the offer's first binding. An offer with no bindings throws
                 // here.
-                GetPropertyBag().a(Text2.Messages2.acM(), exchange.bindings.First().spent);
+                GetPropertyBag().SetValue(Text2.Messages2.acM(), exchange.bindings.First().spent);
 
                 ButtonCustomEventBase[] customEventButtons = gameObject.FindComponentsRecursively<ButtonCustomEventBase>(true);
                 // Buttons carry the matched offer as their parameter. When no offer matches, they

@@ -33,6 +33,7 @@ namespace Core
 			object value) => this[
 			name] =
 			value;
+		public void SetValue(string name, object value) => Put(name, value);
 
 		public PropertyBag MergeFrom(
 			params PropertyBag[] otherPlaceholders)
@@ -94,6 +95,7 @@ namespace Core
 			
 			return ret;
 		}
+		public object GetValue(string key) => Get(key);
 		
 		public void Clear()
 		{

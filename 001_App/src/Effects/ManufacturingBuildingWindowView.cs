@@ -183,12 +183,12 @@ this.slot = q;
 
 public void SetData (IEnumerable<LinkedNode> o)
 {
-// First call wins. The panel is a key handler only while loading; OnLoadComplete or Dispose
+// First call wins. The panel holds the catalog registration only while loading; OnLoadComplete or Dispose
 // removes it.
 if (null != this.nodes) {
 return;
 }
-scope.GetKeyHandlers ().Add (this);
+scope.Catalog ().Register (this);
 this.nodes = o;
 base.LoadView (panelKey);
 return;
@@ -196,7 +196,7 @@ return;
 
 public override void Dispose ()
 {
-scope.GetKeyHandlers ().Remove (this);
+scope.Catalog ().Unregister (this);
 base.Dispose ();
 return;
 }
@@ -218,7 +218,7 @@ private void OnLoadComplete (object o,EventArgs p)
 ((WidgetBase)this).View ().WindowComponent ().OnLoadComplete -= new EventHandler<EventArgs> (this.OnLoadComplete);
 ((WidgetBase)this).View ().SetEnabled (true);
 this.Root ();
-scope.GetKeyHandlers ().Remove (this);
+scope.Catalog ().Unregister (this);
 return;
 }
 }

@@ -177,7 +177,7 @@ namespace Features {
                 /// Matches only when the table looked up by Key holds zero entries.
                 /// </summary>
                 public bool Matches(object value) {
-                    return 0 == ((Table<WidgetWindow, LifeViewMonoBehaviour.WidgetWindowBase>)(Owner.Subject() as ViewMediator<StoryRewardController>).GetName().F().b(Key)).a().Count;
+                    return 0 == ((Table<WidgetWindow, LifeViewMonoBehaviour.WidgetWindowBase>)(Owner.Subject() as ViewMediator<StoryRewardController>).GetName().Catalog().FindWidget(Key)).a().Count;
                 }
             }
 
@@ -194,7 +194,7 @@ namespace Features {
                 /// </summary>
                 public bool Matches(object value) {
                     foreach (string key in Keys) {
-                        if (((Table<WidgetWindow, LifeViewMonoBehaviour.WidgetWindowBase>)((ViewMediator<StoryRewardController>)Owner.Subject()).GetName().F().b(key)).a().Count != 0) {
+                        if (((Table<WidgetWindow, LifeViewMonoBehaviour.WidgetWindowBase>)((ViewMediator<StoryRewardController>)Owner.Subject()).GetName().Catalog().FindWidget(key)).a().Count != 0) {
                             return false;
                         }
                     }

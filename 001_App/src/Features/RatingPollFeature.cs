@@ -192,11 +192,11 @@ namespace Features
         }
         void MarkRated()
         {
-            base.GetName().AppContext().a(Life.Model.Setting.ApplicationRated, true);
+            base.GetName().AppContext().SetValue(Life.Model.Setting.ApplicationRated, true);
         }
         bool IsRated()
         {
-            return (bool)base.GetName().AppContext().A(Life.Model.Setting.ApplicationRated);
+            return (bool)base.GetName().AppContext().GetValue(Life.Model.Setting.ApplicationRated);
         }
         bool IsCooldownOver()
         {

@@ -48,7 +48,7 @@ namespace Features
                     // Only TU opens the market. Every answer sends LevelStartedSignal.
                     if (global::Game2.ButtonAction.TU == payload.Category)
                     {
-                        GetName().AppContext().OpenMarket(string.Empty);
+                        ((Configuration.TrackerBase)GetName()).AppContext().OpenMarket(string.Empty);
                     }
                     ((global::App.Actions.Context<ReviewGate>)this).b().A(new global::Game2.LevelStartedSignal());
                 }

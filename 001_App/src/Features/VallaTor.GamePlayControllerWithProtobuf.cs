@@ -131,8 +131,8 @@ namespace Features
             if (TutorialSteps.TapDetector.PressKind.Miss == pEvent.GetPressKind())
             {
                 MarkerSpawner.HitMatcher v = new MarkerSpawner.HitMatcher();
-                UnityEngine.Ray r = this.GetName().Cache().A().a((UnityEngine.Vector3)pEvent.GetPointerScreen());
-                if (App.Scenes.RayPicker.TryPick(r, out v.Hit, this.GetName().Cache().A().E()))
+                UnityEngine.Ray r = this.GetName().Cache().GetCamera().ScreenPointToRay((UnityEngine.Vector3)pEvent.GetPointerScreen());
+                if (App.Scenes.RayPicker.TryPick(r, out v.Hit, this.GetName().Cache().GetCamera().GetLayerMask()))
                 {
                     // Entries whose marker has not finished loading have a null Marker and can
                     // never match a hit.

@@ -175,7 +175,7 @@ namespace Views
             }
             // The placeholder is evaluated through GetRemainingSeconds, so the countdown reads the
             // current time each time it is resolved.
-            this.dialogue.GetPropertyBag().a(Text2.Messages2.VK(), Core.PlaceholderExtensions.ToPlaceholder(this.dialogue, new Func<object, object>(this.GetRemainingSeconds)));
+            this.dialogue.GetPropertyBag().SetValue(Text2.Messages2.VK(), Core.PlaceholderExtensions.ToPlaceholder(this.dialogue, new Func<object, object>(this.GetRemainingSeconds)));
             this.View().WindowComponent().OnLoadComplete += new EventHandler<EventArgs>(this.HandleLoadComplete);
             this.View().WindowComponent().A(this.scope);
             base.NotifyReady();

@@ -902,7 +902,7 @@ namespace Game2
 				public void Apply(object ev)
 				{
 					// Value is passed through as set, with no check for null or empty.
-					Host.GetName().e().A(Value);
+					Host.GetName().Lookups().A(Value);
 				}
 			}
 		}

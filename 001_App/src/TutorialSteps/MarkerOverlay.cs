@@ -256,7 +256,7 @@ namespace TutorialSteps
 						outlineObject.transform.position = new Vector3(outlineObject.transform.position.x, outlineObject.transform.position.y, this.depthRange.Lerp(0.75f));
 						// Mathf.Max lets this cached value only grow, to cover the new outline's z
 						// plus one.
-						this.session.GetName().Cache().A().B(Mathf.Max(this.session.GetName().Cache().A().b(), outlineObject.transform.position.z + 1f - this.session.GetName().Cache().A().A().z));
+						this.session.GetName().Cache().GetCamera().SetFarClip(Mathf.Max(this.session.GetName().Cache().GetCamera().GetFarClip(), outlineObject.transform.position.z + 1f - this.session.GetName().Cache().GetCamera().GetPosition().z));
 						this.outlines.Add(region, outlineObject);
 						frameObject = MeshFactory.CreateFrameMesh(points, ClientConfig.Zero, this.frameMaterial, ClientConfig.FR * 4f);
 						frameObject.transform.position = new Vector3(frameObject.transform.position.x, frameObject.transform.position.y, this.depthRange.Lerp(0.65f));

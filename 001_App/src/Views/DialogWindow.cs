@@ -68,11 +68,11 @@ namespace Views
             // Showing registers the group with the URL on the scope, and hiding unregisters it.
             if (value)
             {
-                this.scope.F().A(this.group, this.webUrl);
+                this.scope.Catalog().A(this.group, this.webUrl);
             }
             else
             {
-                this.scope.F().C(this.group);
+                this.scope.Catalog().C(this.group);
             }
             // The value is stored because NotifyReady applies it again. A visibility set before
             // the view finished loading still takes effect.

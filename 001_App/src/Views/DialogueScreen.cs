@@ -117,7 +117,7 @@ namespace Views {
 
 			// A function is registered rather than a number, so the remaining seconds are worked
 			// out each time the placeholder is read.
-			dialogue.GetPropertyBag().a( Messages2.VK(), PlaceholderExtensions.ToPlaceholder( this, (Func<object, object>)GetRemainingSeconds ) );
+			dialogue.GetPropertyBag().SetValue( Messages2.VK(), PlaceholderExtensions.ToPlaceholder( this, (Func<object, object>)GetRemainingSeconds ) );
 
 			// The handler unsubscribes itself on its first call, so each NotifyReady reacts to
 			// only one load completion.

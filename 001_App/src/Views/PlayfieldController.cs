@@ -70,7 +70,7 @@ namespace Views
             this.uiMeterConverter = uiMeterConverter;
 
             // The materials arrive through AssignMaterials, not as a return value.
-            this.scope.c().LoadAssets<Material>(new[] { GridMaterialPath, TileGridMaterialPath, TileObjectMaterialPath }, new Callback<Material>(this.AssignMaterials), null, true);
+            this.scope.Store().LoadAssets<Material>(new[] { GridMaterialPath, TileGridMaterialPath, TileObjectMaterialPath }, new Callback<Material>(this.AssignMaterials), null, true);
             base.LoadView(HudViewName);
         }
 
@@ -136,9 +136,9 @@ namespace Views
                     this.selectedItem = item;
                     // Only an item that resolves to a display object starts a drag and shows the
                     // HUD.
-                    if (this.scope.D().a(item))
+                    if (this.scope.Context().Contains(item))
                         {
-                        this.SelectTileObject(this.scope.D().B(item));
+                        this.SelectTileObject(this.scope.Context().Fetch(item));
                         }
                     }
                 }
@@ -231,8 +231,8 @@ namespace Views
 			
             this.UpdateTileHighlights(this.selectedItem, this.dragState);
 			
-            this.scope.F().A(this.hudWindow, this.uiPrefabName);
-            this.scope.F().A(base.View(), ((Table<WidgetWindow, WidgetWindowBase>)base.View()).B().TargetParent);
+            this.scope.Catalog().A(this.hudWindow, this.uiPrefabName);
+            this.scope.Catalog().A(base.View(), ((Table<WidgetWindow, WidgetWindowBase>)base.View()).B().TargetParent);
 			
             this.hudWindow.SetEnabled(true);
             base.View().SetEnabled(true);
@@ -504,7 +504,7 @@ namespace Views
                     // deltaSeconds.
                     var previousDistance = (Input.touches[0].position - Input.touches[0].deltaPosition) - (Input.touches[1].position - Input.touches[1].deltaPosition);
                     float screenCameraDelta = touch1.magnitude - previousDistance.magnitude;
-                    this.scope.d().A().A(this.scope.d().A().a() - screenCameraDelta * 3f * deltaSeconds);
+                    this.scope.Cache().GetCamera().SetZoom(this.scope.Cache().GetCamera().GetZoom() - screenCameraDelta * 3f * deltaSeconds);
                     }
 
                 }
@@ -524,7 +524,7 @@ namespace Views
 
                 var scroll = Input.GetAxis("Mouse ScrollWheel");
                 // Scrolling forward raises the value by scroll * 500 * deltaSeconds.
-                this.scope.d().A().A(this.scope.d().A().a() + scroll * 500f * deltaSeconds);
+                this.scope.Cache().GetCamera().SetZoom(this.scope.Cache().GetCamera().GetZoom() + scroll * 500f * deltaSeconds);
                 }
         }
 
@@ -541,7 +541,7 @@ namespace Views
                 var anchor = this.dragState.TileObject.C().renderer.bounds.center;
                 anchor.y += this.dragState.TileObject.C().renderer.bounds.size.y;
                 anchor.y -= this.dragState.TileObject.C().GetComponent<MeshFilter>().mesh.bounds.size.y * 0.5f;
-                var screenPosition = this.scope.d().A().d(anchor);
+                var screenPosition = this.scope.Cache().GetCamera().WorldToScreen(anchor);
                 // Screen coordinates are moved to a centre origin before scaling. On a
                 // 1920-pixel-wide screen, x = 1200 becomes 240.
                 screenPosition.x -= Screen.width * 0.5f;
@@ -574,8 +574,8 @@ namespace Views
         /// </summary>
         private void EndPlacement()
         {
-            this.scope.F().C(base.View());
-            this.scope.F().C(this.hudWindow);
+            this.scope.Catalog().C(base.View());
+            this.scope.Catalog().C(this.hudWindow);
 
             base.View().SetEnabled(false);
             this.hudWindow.SetEnabled(false);

@@ -71,9 +71,9 @@ namespace Views
 			View().c(false);
 			View().B(true);
 			dialogue = View().B() as ApplicationViewMonoBehaviour.DialogueCinemaOverviewBase;
-			dialogue.GetPropertyBag().a(Messages2.LY(), PlaceholderExtensions.ToPlaceholder(this, GetSessionViews));
-			dialogue.GetPropertyBag().a(Messages2.aCU(), PlaceholderExtensions.ToPlaceholder(this, GetMaxShows));
-			dialogue.GetPropertyBag().a(Messages2.aCu(), PlaceholderExtensions.ToPlaceholder(this, GetRemainingTime));
+			dialogue.GetPropertyBag().SetValue(Messages2.LY(), PlaceholderExtensions.ToPlaceholder(this, GetSessionViews));
+			dialogue.GetPropertyBag().SetValue(Messages2.aCU(), PlaceholderExtensions.ToPlaceholder(this, GetMaxShows));
+			dialogue.GetPropertyBag().SetValue(Messages2.aCu(), PlaceholderExtensions.ToPlaceholder(this, GetRemainingTime));
 			View().B().OnLoadComplete += HandleLoadComplete;
 			View().B().A(scope);
 			base.NotifyReady();

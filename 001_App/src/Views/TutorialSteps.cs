@@ -84,9 +84,9 @@ namespace Views
         }
 
         /// <summary>
-        /// Refreshes the target's slot objects from the offer tracks. If D().a(target) returns
-        /// true, the refresh happens at once. Otherwise onChanged is registered with D().A and the
-        /// refresh happens when it is called.
+        /// Refreshes the target's slot objects from the offer tracks. If Context().Contains(target)
+        /// returns true, the refresh happens at once. Otherwise onChanged is registered with
+        /// Context().Watch and the refresh happens when it is called.
         /// </summary>
         public class OwnerSyncAction : global::Behaviors.ObjectActionRule
         {
@@ -97,7 +97,7 @@ namespace Views
                     // whatever display the target has at that time.
                     System.Action<IList<global::Game2.Track>> refresh = delegate (System.Collections.Generic.IList<global::Game2.Track> tracks)
                     {
-                        global::LifeViewMonoBehaviour.TileObjectDisplayObjectBase display = owner.GetScope().D().B(owner.GetTarget()) as global::LifeViewMonoBehaviour.TileObjectDisplayObjectBase;
+                        global::LifeViewMonoBehaviour.TileObjectDisplayObjectBase display = owner.GetScope().Context().Fetch(owner.GetTarget()) as global::LifeViewMonoBehaviour.TileObjectDisplayObjectBase;
 
                         // No display, or a display of another type: there is nothing to update,
                         // and no slot is touched.
@@ -147,26 +147,26 @@ namespace Views
                     // message, not from a later one.
                     IList<global::Game2.Track> offers = (message as global::TutorialSteps.MarketOfferList).Offers;
                     // onChanged is declared as null first so the delegate body can pass itself to
-                    // D().a.
+                    // Context().ClearWatchers.
                     System.Action<global::Handlers.QuantifiedNode, global::Game2.ButterflyBody> onChanged = null;
 
                     onChanged = delegate (global::Handlers.QuantifiedNode node, global::Game2.ButterflyBody body)
                     {
-                        // The handler hands itself to D().a before refreshing with the captured
-                        // offers.
-                        owner.GetScope().D().a(node, onChanged);
+                        // The handler hands itself to Context().ClearWatchers before refreshing
+                        // with the captured offers.
+                        owner.GetScope().Context().ClearWatchers(node, onChanged);
                         refresh(offers);
                     };
 
                     // The explicit casts to QuantifiedNode here and below throw if the target is
                     // of another type.
-                    if (owner.GetScope().D().a((global::Handlers.QuantifiedNode)owner.GetTarget()))
+                    if (owner.GetScope().Context().Contains((global::Handlers.QuantifiedNode)owner.GetTarget()))
                     {
                         refresh(offers);
                         return;
                     }
 
-                    owner.GetScope().D().A((global::Handlers.QuantifiedNode)owner.GetTarget(), onChanged);
+                    owner.GetScope().Context().Watch((global::Handlers.QuantifiedNode)owner.GetTarget(), onChanged);
                 })
             {
             }

@@ -61,7 +61,7 @@ namespace App.Actions
             if (this.behaviours.ContainsKey(effect))
             {
                 ITransformSource source = this.behaviours[effect];
-                this.presenter.Context().Unregister((QuantifiedNode) source.GetPosition().input);
+                this.presenter.Context().Extract((QuantifiedNode) source.GetPosition().input);
                 source.GetPosition().focus.Remove();
                 this.behaviours.Remove(effect);
             }
@@ -185,7 +185,7 @@ namespace App.Actions
                 // every behaviour. A second unit for the same effect throws here.
                 this.behaviours.Add(state.input, this.CreateBehaviour(state.input, state, behaviour));
                 this.queues.Add(state.input, new Queue<ITransformSource>());
-                this.presenter.Context().Register((QuantifiedNode) state.input, state.focus);
+                this.presenter.Context().Store((QuantifiedNode) state.input, state.focus);
                 state.focus.AttachToContainer(this.animationSink);
                 this.behaviours[state.input].Reset();
             }

@@ -835,10 +835,10 @@ namespace Features
                 Payload = new AdvertisingEvent
                 {
                     Level = this.GetLevel(),
-                    Score = this.GetName().Context().GetCounters().GetValue(12u),
-                    HitCount = this.GetName().Context().GetCounters().GetValue(13u),
-                    MatchTime = this.GetName().Context().GetCounters().GetValue(17u),
-                    AdId = this.GetName().AppContext().GetAdvertiserId(),
+                    Score = ((TrackerBase)this.GetName()).Context().GetCounters().GetValue(12u),
+                    HitCount = ((TrackerBase)this.GetName()).Context().GetCounters().GetValue(13u),
+                    MatchTime = ((TrackerBase)this.GetName()).Context().GetCounters().GetValue(17u),
+                    AdId = ((TrackerBase)this.GetName()).AppContext().GetAdvertiserId(),
                     ClientTime = DateTime.UtcNow.Ticks
                 }
             });
@@ -874,7 +874,7 @@ namespace Features
                     {
                         {
                             Messages2.DataPathParameter(),
-                            this.GetName().AppContext().GetPersistentDataPath()
+                            ((TrackerBase)this.GetName()).AppContext().GetPersistentDataPath()
                         }
                     }
                 };
@@ -968,9 +968,9 @@ namespace Features
                     {
                         EventKind = this.BuildEventName(parameters, categories),
                         Level = level,
-                        Score = this.GetName().Context().GetCounters().GetValue(12u),
-                        HitCount = this.GetName().Context().GetCounters().GetValue(13u),
-                        MatchTime = this.GetName().Context().GetCounters().GetValue(17u)
+                        Score = ((TrackerBase)this.GetName()).Context().GetCounters().GetValue(12u),
+                        HitCount = ((TrackerBase)this.GetName()).Context().GetCounters().GetValue(13u),
+                        MatchTime = ((TrackerBase)this.GetName()).Context().GetCounters().GetValue(17u)
                     };
                     this.GetTransform().Send(new SelectionMessage
                     {
@@ -990,7 +990,7 @@ namespace Features
         {
             // The level is the counter whose id comes from the ItemTracker volume.
             uint id = this.GetSettings().Get<ItemTracker>().GetVolume();
-            return this.GetName().Context().GetCounters().GetValue(id);
+            return ((TrackerBase)this.GetName()).Context().GetCounters().GetValue(id);
         }
         private string BuildEventName(Dictionary<string, string> parameters, string[] categories)
         {

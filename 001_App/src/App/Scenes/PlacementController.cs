@@ -86,7 +86,7 @@ namespace App.Scenes
         private void BeginPlacement(MapItem item)
         {
             current = item;
-            GetName().Catalog().Show(window, windowName);
+            GetName().Catalog().AddChildWidget(window, windowName);
             // The previous move is stopped before the new item is attached to the mover.
             mover.Stop(true);
             mover.MoveTo(item, true);
@@ -100,7 +100,7 @@ namespace App.Scenes
             // Confirm and Cancel differ here only in the second argument.
             mover.MoveTo(null, false);
             mover.Stop(false);
-            GetName().Catalog().Hide(window);
+            GetName().Catalog().DetachWidget(window);
         }
 
         private void Cancel(MapItem item)
@@ -110,11 +110,11 @@ namespace App.Scenes
             // Cancel only removes the item's view from the context; nothing here destroys it.
             if (GetName().Context().Contains(item))
             {
-                GetName().Context().Remove(item);
+                GetName().Context().Extract(item);
             }
             mover.MoveTo(null, true);
             mover.Stop(false);
-            GetName().Catalog().Hide(window);
+            GetName().Catalog().DetachWidget(window);
         }
 
         /// <summary>

@@ -186,10 +186,10 @@ namespace App.Scenes
                     }
                     else if (p.GetLabel() == Text2.Messages2.iS())
                     {
-                        // The hold taken with A(this) is released by ReleaseCatalog once the
+                        // The hold taken with Register(this) is released by ReleaseCatalog once the
                         // callback request completes.
                         GetName().Catalog()
-                            .A(this);
+                            .Register(this);
                         ((Dispatcher) ((Context<SettingsMenuFlow>) this).B()).A(new Hud.CallbackRequest
                         {
                             State = this,
@@ -229,7 +229,7 @@ namespace App.Scenes
                 // arrives synchronously finds them set and can release them.
                 isSubmitting = true;
                 GetName().Catalog()
-                    .A(this);
+                    .Register(this);
                 presenter.SaveSettings();
                 ((Context<SettingsMenuFlow>) this).b().A(new NameMessage {Text = o});
             }
@@ -240,7 +240,7 @@ namespace App.Scenes
             // Each reply clears the flag and releases the hold taken in SubmitName.
             isSubmitting = false;
             GetName().Catalog()
-                .a(this);
+                .Unregister(this);
             ((Dispatcher) ((Context<SettingsMenuFlow>) this).B()).A(new SceneRequest(new DataWidget(this, GetName(),
                     Text2.Messages2.iu(), Text2.Messages2.iV(), Text2.Messages2.gz(), Text2.Messages2.HA(), Text2.Messages2.Ha()),
                 this, null));
@@ -252,7 +252,7 @@ namespace App.Scenes
         {
             isSubmitting = false;
             GetName().Catalog()
-                .a(this);
+                .Unregister(this);
             if (null != presenter) presenter.ClearSettings();
         }
 
@@ -286,7 +286,7 @@ namespace App.Scenes
         private void ReleaseCatalog()
         {
             GetName().Catalog()
-                .a(this);
+                .Unregister(this);
         }
     }
 }

@@ -88,7 +88,7 @@ namespace App.Scenes
         {
             if (contacts.Context().Contains(item))
             {
-                ButterflyBody body = contacts.Context().GetView(item);
+                ButterflyBody body = contacts.Context().Fetch(item);
                 // The item's X and Y map to world X and Z with height zero, and the heading comes
                 // from its level.
                 body.ApplyPosition(new ClientConfig(item.GetX(), 0, item.GetY()));
@@ -103,7 +103,7 @@ namespace App.Scenes
 
         internal ButterflyBody GetViewOf(MapItem item)
         {
-            return contacts.Context().GetView(item);
+            return contacts.Context().Fetch(item);
         }
 
         internal void RequestPrefab(MapItem item, string prefabName, ushort variant)
@@ -115,7 +115,7 @@ namespace App.Scenes
         private void AttachView(MapItem item, ButterflyBody view)
         {
             view.AttachToContainer(animationSink);
-            contacts.Context().Register(item, view);
+            contacts.Context().Store(item, view);
         }
 
         private void DetachView(MapItem item, bool destroy)
@@ -123,7 +123,7 @@ namespace App.Scenes
             InvalidateEntry(item);
             if (contacts.Context().Contains(item))
             {
-                ButterflyBody view = contacts.Context().Remove(item);
+                ButterflyBody view = contacts.Context().Extract(item);
                 if (destroy)
                 {
                     view.Remove4();
@@ -135,7 +135,7 @@ namespace App.Scenes
         {
             if (contacts.Context().Contains(from))
             {
-                ButterflyBody view = contacts.Context().GetView(from);
+                ButterflyBody view = contacts.Context().Fetch(from);
                 DetachView(from, false);
                 AttachView(to, view);
             }

@@ -61,12 +61,12 @@ namespace App.Scenes
         // flags. Marker A reverses each of these steps.
         playfield.SetActive2(true);
 
-        base.GetName().Catalog().Find(Messages2.LockedControlKey()).SetEnabled(false);
+        base.GetName().Catalog().FindWidget(Messages2.LockedControlKey()).SetEnabled(false);
 
-        base.GetName().Cache().SetFlag(Messages2.FirstHintKey(), false);
-        base.GetName().Cache().SetFlag(Messages2.SecondHintKey(), false);
+        base.GetName().Cache().SetLayer(Messages2.FirstHintKey(), false);
+        base.GetName().Cache().SetLayer(Messages2.SecondHintKey(), false);
 
-        base.GetName().Cache().SetFlag(Messages2.ThirdHintKey(), false);
+        base.GetName().Cache().SetLayer(Messages2.ThirdHintKey(), false);
         }
       }
       else if (((IMessage) o).GetKey() == EventKey<SceneStateMarkerA>.Name)
@@ -75,12 +75,12 @@ namespace App.Scenes
         {
         playfield.SetActive2(false);
 
-        base.GetName().Catalog().Find(Messages2.LockedControlKey()).SetEnabled(true);
+        base.GetName().Catalog().FindWidget(Messages2.LockedControlKey()).SetEnabled(true);
 
-        base.GetName().Cache().SetFlag(Messages2.FirstHintKey(), true);
-        base.GetName().Cache().SetFlag(Messages2.SecondHintKey(), true);
+        base.GetName().Cache().SetLayer(Messages2.FirstHintKey(), true);
+        base.GetName().Cache().SetLayer(Messages2.SecondHintKey(), true);
 
-        base.GetName().Cache().SetFlag(Messages2.ThirdHintKey(), true);
+        base.GetName().Cache().SetLayer(Messages2.ThirdHintKey(), true);
         }
       }
       else if (((IMessage) o).GetKey() == EventKey<UnitRouteHolder>.Name)

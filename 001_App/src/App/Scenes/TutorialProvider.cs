@@ -688,9 +688,9 @@ namespace App.Scenes
 
         internal void ShowDetails(string text)
         {
-            // The registration through F().A is undone in OnDetailsClosed, and both use this same
+            // The registration through Catalog().Register is undone in OnDetailsClosed, and both use this same
             // instance.
-            base.GetName().F().A((object)this);
+            base.GetName().Catalog().Register((object)this);
 
             ((Dispatcher) ((Context<HintController>) this).B()).A((IMessage) new CallbackRequest()
             {
@@ -734,7 +734,7 @@ namespace App.Scenes
         internal new void GetName()
         {
             // This follows the same registration pairing as ShowDetails, undone in OnListClosed.
-            base.GetName().F().A((object)this);
+            base.GetName().Catalog().Register((object)this);
 
             ((Dispatcher) ((Context<HintController>) this).B()).A((IMessage) new CallbackRequest()
             {
@@ -859,7 +859,7 @@ namespace App.Scenes
         /// </summary>
         private void OnDetailsClosed()
         {
-            base.GetName().F().a((object)this);
+            base.GetName().Catalog().Unregister((object)this);
         }
 
         /// <summary>
@@ -867,7 +867,7 @@ namespace App.Scenes
         /// </summary>
         private void OnListClosed()
         {
-            base.GetName().F().a((object)this);
+            base.GetName().Catalog().Unregister((object)this);
         }
 
         private void HandleActionEvent(object sender, PayloadEventArgs e)

@@ -124,13 +124,13 @@ namespace App.Scenes
             var mediator = (ViewMediator<TutorialManager>)Context;
 
             // Targets without a registered body return without moving the camera.
-            if (!mediator.GetName().GetBodyRegistry().Contains(target))
+            if (!mediator.GetName().Context().Contains(target))
             {
                 return;
             }
 
-            ButterflyBody body = mediator.GetName().GetBodyRegistry().Get(target);
-            CameraWrapper camera = mediator.GetName().GetCameraRig().GetCamera();
+            ButterflyBody body = mediator.GetName().Context().Get(target);
+            CameraWrapper camera = mediator.GetName().Cache().GetCamera();
             UnityEngine.Vector3 cameraPosition = camera.GetPosition();
 
             // The aim point is 85% of the body's height above its position: a body 4 high gives an
@@ -173,12 +173,12 @@ namespace App.Scenes
         {
             var mediator = (ViewMediator<TutorialManager>)Context;
 
-            if (mediator.GetName().GetBodyRegistry().Contains(target))
+            if (mediator.GetName().Context().Contains(target))
             {
-                ButterflyBody body = mediator.GetName().GetBodyRegistry().Get(target);
+                ButterflyBody body = mediator.GetName().Context().Get(target);
                 UnityEngine.Vector3 targetPosition = Life.Unity.Utility.UnityConversionHelper.CommonToUnity(
                     Life.Unity.Application.UnityConfig.IsometricTransform.Apply(body.GetPosition() + new ClientConfig(0f, body.GetBounds().GetHeight() * 0.85f, 0f)));
-                UnityEngine.Vector3 viewportPosition = mediator.GetName().GetCameraRig().GetCamera().WorldToViewport(targetPosition);
+                UnityEngine.Vector3 viewportPosition = mediator.GetName().Cache().GetCamera().WorldToViewport(targetPosition);
 
                 return !(viewportPosition.x < 0.2f) && !(viewportPosition.x > 0.8f) &&
                        !(viewportPosition.y < 0.2f) && !(viewportPosition.y > 0.8f);

@@ -638,9 +638,9 @@ namespace App.Views
 			}
 			// If both checks on the node fail, resolution waits for the presenter context's
 			// callback through LoadContext.
-			if (!this.presenter.Context().a(context.request.viewKind) && !context.request.viewKind.GetKind())
+			if (!this.presenter.Context().Contains(context.request.viewKind) && !context.request.viewKind.GetKind())
 			{
-				this.presenter.Context().A(context.request.viewKind, new Action<Handlers.QuantifiedNode, Game2.ButterflyBody>(context.OnViewLoaded));
+				this.presenter.Context().Watch(context.request.viewKind, new Action<Handlers.QuantifiedNode, Game2.ButterflyBody>(context.OnViewLoaded));
 				return;
 			}
 			this.ResolveView(context.instanceName, context.request);
@@ -701,13 +701,13 @@ namespace App.Views
 				this.pendingByNode[request.viewKind].Remove(request);
 			}
 			// If this condition fails, the request is dropped, since it has already left pending.
-			if (this.presenter.Context().a(request.viewKind) || (request.viewKind.GetKind() && request.isTransient))
+			if (this.presenter.Context().Contains(request.viewKind) || (request.viewKind.GetKind() && request.isTransient))
 			{
 				GameObject gameObject = this.TakeFromPool(prefabPath);
 				Game2.ButterflyBody attachedView;
 				if (!request.viewKind.GetKind())
 				{
-					attachedView = this.presenter.Context().B(request.viewKind);
+					attachedView = this.presenter.Context().Fetch(request.viewKind);
 				}
 				else
 				{

@@ -121,7 +121,7 @@ namespace App.Views
                 // runs and the tween expires as usual.
                 if(this.presenter.Context().Contains((QuantifiedNode)tween.Target))
                 {
-                    ButterflyBody body = this.presenter.Context().GetBody(tween.Target);
+                    ButterflyBody body = this.presenter.Context().Fetch(tween.Target);
 
                     // Ease out the movement.
                     float progress = Mathf.Clamp01(tween.Elapsed / tween.Duration);

@@ -225,7 +225,7 @@ namespace Hud {
 			// raised.
 			if ((null != q.Value)) {
 				body = (object)q.Value.GetComponent(typeof(ButterflyBody)) as ButterflyBody;
-				presenter.Context().Bind(item, body);
+				presenter.Context().Store(item, body);
 				this.RunStep(r);
 				// Raised only after the body is bound and positioned, so listeners see the final
 				// tile.
@@ -258,7 +258,7 @@ namespace Hud {
 		/// </summary>
 		private void AlignToNearest() {
 			ViewportTransform o = Life.Unity.Application.UnityConfig.IsometricTransform;
-			global::UnityEngine.Vector3 p = presenter.Cache().GetFocus().GetPosition();
+			global::UnityEngine.Vector3 p = presenter.Cache().GetCamera().GetPosition();
 			// Height is dropped before the focus is mapped into the isometric plane, so only its
 			// ground position picks the tile.
 			p.z = 0f;

@@ -365,7 +365,7 @@ namespace App.Views
         /// Each owner is counted once. While any owner is retained, the loading indicator is on and
         /// HandleInput ignores all taps, so several controllers can hold the lock independently.
         /// </summary>
-        public void RetainObject(object owner)
+        public void Register(object owner)
         {
             if (!retainedObjects.Contains(owner))
             {
@@ -374,7 +374,7 @@ namespace App.Views
             }
         }
 
-        public void ReleaseObject(object owner)
+        public void Unregister(object owner)
         {
             // Releasing an owner that was never retained changes nothing.
             if (retainedObjects.Remove(owner))

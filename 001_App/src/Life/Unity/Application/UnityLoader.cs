@@ -134,11 +134,11 @@ namespace Life.Unity.Application
 			Log.Notice(Tag.Localization, this.Settings.GetTwoLetterLanguage(), this.Settings.GetCultureSuffix());
 
 			this.Settings.AddFormatter(new MessageFormatter());
-			this.Settings.GetSettings().A("타이틀", applicationContext.GetApplicationLabel()
+			this.Settings.GetSettings().SetValue("타이틀", applicationContext.GetApplicationLabel()
 				?? "APP TITLE MISSING");
-			this.Settings.GetSettings().A("클라이언트 버전", this.AppVersion.Host
+			this.Settings.GetSettings().SetValue("클라이언트 버전", this.AppVersion.Host
 				?? "CLIENT VERSION NOT EXIST");
-			this.Settings.GetSettings().A("에셋 버전", this.AppVersion.Port);
+			this.Settings.GetSettings().SetValue("에셋 버전", this.AppVersion.Port);
 
 			UnityEngine.Application.backgroundLoadingPriority = UnityEngine.ThreadPriority.High;
 			UnityEngine.Application.targetFrameRate = UnityLoader.NormalTargetFrameRate;

@@ -61,7 +61,7 @@ public partial class ApplicationViewMonoBehaviour
             this.RaiseLoadStarted();
             // The key-to-category map is passed as the callback parameter so the callback can map
             // texture keys back to categories.
-            this.pendingTextureRequest = this.GetFacade().Store().A<global::UnityEngine.Texture2D>(global::Algorithms.Enumerables.I<global::System.String>(categoriesByTexture.Keys), new global::App.Views.Callback<global::UnityEngine.Texture2D>(this.ApplyCategoryTextures), new global::System.Object[]
+            this.pendingTextureRequest = this.GetFacade().Store().LoadAssets<global::UnityEngine.Texture2D>(global::Algorithms.Enumerables.I<global::System.String>(categoriesByTexture.Keys), new global::App.Views.Callback<global::UnityEngine.Texture2D>(this.ApplyCategoryTextures), new global::System.Object[]
             {
                 categoriesByTexture
             }, true);

@@ -34,7 +34,7 @@ public partial class ApplicationViewMonoBehaviour {
 
 			// The handle stays set until the callback clears it. ReleaseChildren calls
 			// ReadLine(true) only while it is still set.
-			pendingRequest = context.Store().A<Texture2D>(Text2.Messages2.acQ() + quest.GetContainer().DisplayName, new Callback<Texture2D>(OnTextureLoaded), true);
+			pendingRequest = context.Store().LoadAsset<Texture2D>(Text2.Messages2.acQ() + quest.GetContainer().DisplayName, new Callback<Texture2D>(OnTextureLoaded), true);
 		}
 
 		public override void ReleaseChildren() {

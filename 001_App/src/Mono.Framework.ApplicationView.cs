@@ -127,7 +127,7 @@ public partial class ApplicationViewMonoBehaviour
                 texturePaths.SetValue(string.Format(labelFormat, ((Sessions.RequirementNode)category).DisplayName), iter++);
             }
 
-            pendingTextureRequest = this.GetFacade().Store().A<UnityEngine.Texture2D>(
+            pendingTextureRequest = this.GetFacade().Store().LoadAssets<UnityEngine.Texture2D>(
                 texturePaths,
                 new App.Views.Callback<UnityEngine.Texture2D>(OnTexturesLoaded),
                 new object[] { Algorithms.Enumerables.i(PendingTasks).AsReadOnly() },

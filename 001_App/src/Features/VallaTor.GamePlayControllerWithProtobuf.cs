@@ -122,7 +122,7 @@ namespace Features
             p.Owner = this;
             // LoadContext carries the entry into the callback, so OnLoaded fills in the same entry
             // that is held in entries.
-            p.Entry.LoadRequest = this.GetName().Store().A<UnityEngine.GameObject>(p.Entry.Candidate.AssetPath, new App.Views.Callback<UnityEngine.GameObject>(p.OnLoaded), true);
+            p.Entry.LoadRequest = this.GetName().Store().LoadAsset<UnityEngine.GameObject>(p.Entry.Candidate.AssetPath, new App.Views.Callback<UnityEngine.GameObject>(p.OnLoaded), true);
         }
 
         private void OnTap(TutorialSteps.TapDetector pEvent, float pDuringTime)

@@ -143,7 +143,7 @@ namespace Game2
 
                 public void Execute(object o)
                 {
-                    this.Owner.GetSubject().A(this.Owner.GetBlackboard());
+                    this.Owner.GetSubject().RemoveNode(this.Owner.GetBlackboard());
                 }
             }
         }
@@ -230,11 +230,11 @@ namespace Game2
                 {
                     // The presentation request is sent only when a() accepts the context.
                     // Otherwise nothing is dispatched.
-                    if (this.Owner.GetSubject().C().D().a(this.Owner.GetContext()))
+                    if (this.Owner.GetSubject().GetName().Context().Contains(this.Owner.GetContext()))
                     {
                         // Position comes from the body looked up for the same context that just
                         // passed the check.
-                        ButterflyBody body = this.Owner.GetSubject().C().D().B(this.Owner.GetContext());
+                        ButterflyBody body = this.Owner.GetSubject().GetName().Context().Fetch(this.Owner.GetContext());
 
                         ((Logging.Dispatcher)((App.Actions.Context<App.Views.EntityRef>)this.Owner.GetSubject()).B()).A(new App.Views.ViewPresentationRequest()
                             {
@@ -284,7 +284,7 @@ namespace Game2
                     // and travels with the request as CustomData.
                     data.Add(Text2.Messages2.ia(), added.References);
 
-                    ButterflyBody body = this.Owner.GetSubject().C().D().B(this.Owner.GetContext());
+                    ButterflyBody body = this.Owner.GetSubject().GetName().Context().Fetch(this.Owner.GetContext());
 
                     ((Logging.Dispatcher)((App.Actions.Context<App.Views.EntityRef>)this.Owner.GetSubject()).B()).A(new App.Views.ViewPresentationRequest()
                         {

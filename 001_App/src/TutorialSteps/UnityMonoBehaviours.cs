@@ -892,7 +892,7 @@ namespace Game2
 
 				public void Execute(object target)
 				{
-					Models.NLListDescriptor39 records = ((Configuration.TrackerBase)this.Owner.GetContext().C()).Context().J();
+					Models.NLListDescriptor39 records = ((Configuration.TrackerBase)this.Owner.GetContext().GetName()).Context().J();
 
 					// Keeps only records whose container has category je and whose kind is 3, 4 or
 					// 5.
@@ -939,7 +939,7 @@ namespace Game2
 
 					public void Spawn(Nodes.ProducerEffect effect)
 					{
-						this.Parent.Owner.GetContext().A(this.Tile, effect);
+						this.Parent.Owner.GetContext().AddNode(this.Tile, effect);
 					}
 				}
 			}
@@ -989,7 +989,7 @@ namespace Game2
 
 					public void Spawn(Nodes.ProducerEffect effect)
 					{
-						this.Parent.Owner.GetContext().A(this.Tile, effect);
+						this.Parent.Owner.GetContext().AddNode(this.Tile, effect);
 					}
 				}
 			}

@@ -65,14 +65,15 @@ namespace Views
         [global::System.Runtime.CompilerServices.SpecialName]
         public void SetActive2(bool value)
         {
-            // Showing registers the group with the URL on the scope, and hiding unregisters it.
+            // Showing attaches the group window under the URL group on the scope, and hiding
+            // detaches it.
             if (value)
             {
-                this.scope.Catalog().A(this.group, this.webUrl);
+                this.scope.Catalog().AddChildWidget(this.group, this.webUrl);
             }
             else
             {
-                this.scope.Catalog().C(this.group);
+                this.scope.Catalog().DetachWidget(this.group);
             }
             // The value is stored because NotifyReady applies it again. A visibility set before
             // the view finished loading still takes effect.

@@ -231,8 +231,8 @@ namespace Views
 			
             this.UpdateTileHighlights(this.selectedItem, this.dragState);
 			
-            this.scope.Catalog().A(this.hudWindow, this.uiPrefabName);
-            this.scope.Catalog().A(base.View(), ((Table<WidgetWindow, WidgetWindowBase>)base.View()).B().TargetParent);
+            this.scope.Catalog().AddChildWidget(this.hudWindow, this.uiPrefabName);
+            this.scope.Catalog().AddChildWidget(base.View(), ((Table<WidgetWindow, WidgetWindowBase>)base.View()).B().TargetParent);
 			
             this.hudWindow.SetEnabled(true);
             base.View().SetEnabled(true);
@@ -574,8 +574,8 @@ namespace Views
         /// </summary>
         private void EndPlacement()
         {
-            this.scope.Catalog().C(base.View());
-            this.scope.Catalog().C(this.hudWindow);
+            this.scope.Catalog().DetachWidget(base.View());
+            this.scope.Catalog().DetachWidget(this.hudWindow);
 
             base.View().SetEnabled(false);
             this.hudWindow.SetEnabled(false);

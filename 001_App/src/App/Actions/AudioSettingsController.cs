@@ -48,7 +48,7 @@ namespace App.Actions
             this.session.GetName().AppContext().AddSettingsLoaded(new SettingsManager.SettingsLoadedHandler(this.BoxSettingsChange));
 
             // Load base UiManager.
-            this.uiManagerRef = this.session.GetName().Store().LoadResource<UnityEngine.GameObject>(
+            this.uiManagerRef = this.session.GetName().Store().LoadAsset<UnityEngine.GameObject>(
                 this.uiManagerPath, new Callback<UnityEngine.GameObject>(this.LoadedUiManager), false);
         }
 

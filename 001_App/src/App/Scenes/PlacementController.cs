@@ -74,13 +74,13 @@ namespace App.Scenes
         public override void GetSettings()
         {
             mover = new TileMover(this);
-            mover.AddArrived(OnArrived);
+            mover.AddTileArrived(OnArrived);
             NotifyListeners();
         }
 
         public override void GetContext()
         {
-            mover.RemoveArrived(OnArrived);
+            mover.RemoveTileArrived(OnArrived);
         }
 
         private void BeginPlacement(MapItem item)

@@ -200,7 +200,7 @@ namespace App.Scenes
                         // z is zeroed before the isometric conversion. The item receives the
                         // difference between this point and its view's current position.
                         origin.z = 0;
-                        ClientConfig position = UnityConfig.IsometricTransform.ToIsometric(UnityConversionHelper.UnityToCommon(origin));
+                        ClientConfig position = UnityConfig.IsometricTransform.Transform(UnityConversionHelper.UnityToCommon(origin));
                         presenter.MoveObject(display.GetModel(), position - display.GetPosition());
                         return;
                     }

@@ -86,12 +86,12 @@ namespace App.Scenes
       else if (((IMessage) o).GetKey() == EventKey<UnitRouteHolder>.Name)
       {
         UnitRouteHolder p = (o as UnitRouteHolder);
-        playfield.ShowRoute(p.unit, p.routePoints);
+        playfield.SelectItem(p.unit, p.routePoints);
       }
       else if (((IMessage) o).GetKey() == EventKey<UnitRefHolder>.Name)
       {
         // A null unit and null points clear the shown route.
-        playfield.ShowRoute(null, null);
+        playfield.SelectItem(null, null);
       }
     }
 

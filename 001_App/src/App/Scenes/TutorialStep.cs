@@ -102,7 +102,7 @@ namespace App.Scenes
 
         protected void SetSectionHighlight(bool show, ApplicationViewMonoBehaviour.TutorialConditionBase.UISection section)
         {
-            WidgetManager widgetManager = ((Context<TutorialManager>)Context).GetSettings().Get<ContactPresenter>().Catalog;
+            WidgetManager widgetManager = ((Context<TutorialManager>)Context).GetSettings().Get<ContactPresenter>().Catalog();
             var rootWidget = (Table<WidgetWindow, LifeViewMonoBehaviour.WidgetWindowBase>)widgetManager.RootWidget;
 
             // Toggles every condition component under the root widget's game object whose section
@@ -137,7 +137,7 @@ namespace App.Scenes
             // offset of 3.4.
             var heightOffset = new ClientConfig(0f, body.GetBounds().GetHeight() * 0.85f, 0f);
             UnityEngine.Vector3 targetPosition = Life.Unity.Utility.UnityConversionHelper.CommonToUnity(
-                Life.Unity.Application.UnityConfig.IsometricTransform.Apply(body.GetPosition() + heightOffset));
+                Life.Unity.Application.UnityConfig.IsometricTransform.InverseTransform(body.GetPosition() + heightOffset));
             // Uses the camera's depth so only the position across the screen matters.
             targetPosition.z = cameraPosition.z;
 
@@ -155,7 +155,7 @@ namespace App.Scenes
             UnityEngine.Vector3 focusPosition = camera.ViewportToWorld(focusViewportPosition);
             focusPosition.z = cameraPosition.z;
 
-            ClientConfig isoHeightOffset = Life.Unity.Application.UnityConfig.IsometricTransform.Apply(heightOffset);
+            ClientConfig isoHeightOffset = Life.Unity.Application.UnityConfig.IsometricTransform.InverseTransform(heightOffset);
 
             ((Dispatcher)((Context<TutorialManager>)Context).GetContext()).Dispatch(new MoveTweenData
             {
@@ -177,7 +177,7 @@ namespace App.Scenes
             {
                 ButterflyBody body = mediator.GetName().Context().Get(target);
                 UnityEngine.Vector3 targetPosition = Life.Unity.Utility.UnityConversionHelper.CommonToUnity(
-                    Life.Unity.Application.UnityConfig.IsometricTransform.Apply(body.GetPosition() + new ClientConfig(0f, body.GetBounds().GetHeight() * 0.85f, 0f)));
+                    Life.Unity.Application.UnityConfig.IsometricTransform.InverseTransform(body.GetPosition() + new ClientConfig(0f, body.GetBounds().GetHeight() * 0.85f, 0f)));
                 UnityEngine.Vector3 viewportPosition = mediator.GetName().Cache().GetCamera().WorldToViewport(targetPosition);
 
                 return !(viewportPosition.x < 0.2f) && !(viewportPosition.x > 0.8f) &&

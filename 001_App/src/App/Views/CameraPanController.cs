@@ -132,7 +132,7 @@ namespace App.Views
                     progress = 1f - progress * progress;
 
                     Vector3 destination = UnityConversionHelper.CommonToUnity(
-                        Life.Unity.Application.UnityConfig.IsometricTransform.Project(body.GetPosition()) + tween.Offset);
+                        Life.Unity.Application.UnityConfig.IsometricTransform.InverseTransform(body.GetPosition()) + tween.Offset);
                     // Only x and y are tweened. The camera keeps its starting z.
                     destination.z = tween.StartPosition.z;
 
@@ -253,15 +253,15 @@ namespace App.Views
                     && Input.touches[0].phase != TouchPhase.Ended
                     && Input.touches[0].phase != TouchPhase.Canceled)
                 {
-                    this.dragDistance += args.Input().GetDelta().magnitude;
+                    this.dragDistance += args.Input().GetPointerWorld().magnitude;
                     // The camera moves only once the summed movement exceeds 1. Example: deltas
                     // 0.4, 0.5 and 0.3 start moving on the third event.
                     if(this.dragThreshold < this.dragDistance)
                     {
                         // The last delta is kept as the velocity for inertia after release.
-                        this.velocity = args.Input().GetDelta();
+                        this.velocity = args.Input().GetPointerWorld();
                         handled = true;
-                        this.presenter.Cache().GetCamera().SetPosition(this.presenter.Cache().GetCamera().GetPosition() + args.Input().GetDelta());
+                        this.presenter.Cache().GetCamera().SetPosition(this.presenter.Cache().GetCamera().GetPosition() + args.Input().GetPointerWorld());
                     }
                 }
                 else if(Input.touchCount == 2)
@@ -286,9 +286,9 @@ namespace App.Views
             {
                 if(Input.GetMouseButton(0))
                 {
-                    this.velocity = args.Input().GetDelta();
+                    this.velocity = args.Input().GetPointerWorld();
                     handled = true;
-                    this.presenter.Cache().GetCamera().SetPosition(this.presenter.Cache().GetCamera().GetPosition() + args.Input().GetDelta());
+                    this.presenter.Cache().GetCamera().SetPosition(this.presenter.Cache().GetCamera().GetPosition() + args.Input().GetPointerWorld());
                 }
 
                 float scroll = Input.GetAxis(Messages2.jd());

@@ -98,7 +98,7 @@ namespace Features
     {
       this.relay.Push((object) new DataEvent()
       {
-        data = args.Node()
+        data = args.Node
       });
     }
 

@@ -113,7 +113,7 @@ namespace Game2
                 {
                     // A component that is not a ViewReadyMessage makes the as cast null, and
                     // calling Location() on it throws.
-                    return (Sessions.MessageBase)this.Owner.GetContext() == (Sessions.MessageBase)((o as TutorialSteps.ComponentMessage).component as App.Views.ViewReadyMessage).Location();
+                    return (Sessions.MessageBase)this.Owner.GetContext() == (Sessions.MessageBase)((o as TutorialSteps.ComponentMessage).component as App.Views.ViewReadyMessage).Location;
                 }
             }
         }

@@ -113,7 +113,7 @@ public HasMatchingJobFilter(){}
 /// Both sides are compared as MessageBase, so the == resolved for MessageBase applies, not one from
 /// the more specific types.
 /// </summary>
-public bool Matches(object o){return (global::Sessions.MessageBase)Context.GetSecondaryTarget().GetEntity()==(global::Sessions.MessageBase)((((o as ComponentMessage)).component as ViewReadyMessage).Location()); }}
+public bool Matches(object o){return (global::Sessions.MessageBase)Context.GetSecondaryTarget().GetEntity()==(global::Sessions.MessageBase)((((o as ComponentMessage)).component as ViewReadyMessage).Location); }}
 }
 public sealed class HasSameOwnerCondition:ObjectGuard{
 public HasSameOwnerCondition(BehaviourContext context, RuleNode<object> child) : base(new HasSameOwnerFilter { Context = context }.Matches, child) { }

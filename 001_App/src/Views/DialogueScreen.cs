@@ -110,8 +110,8 @@ namespace Views {
 					// count++ gives each offer view a distinct index, 0, 1, 2 and so on, in
 					// dictionary enumeration order.
 					battler.CreateView(grid.gameObject, uiPrefab.GetPrefab(Messages2.aCq()), string.Format(Messages2.Gz(), count++));
-					dialogue.GetChildDialogues().Add( battler.OfferView() );
-					battler.OfferView().gameObject.SetActive(true);
+					dialogue.GetChildDialogues().Add( battler.OfferView );
+					battler.OfferView.gameObject.SetActive(true);
 				}
 			}
 

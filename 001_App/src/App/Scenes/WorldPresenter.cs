@@ -77,9 +77,9 @@ namespace App.Scenes
                 {
                     ViewReadyMessage ready = message as ViewReadyMessage;
                     // Enter is sent only for a map item location with an empty label.
-                    if (null != ready.Location() && TypeUtil.Is<MapItem>(ready.Location()) && string.IsNullOrEmpty(ready.Label()))
+                    if (null != ready.Location && TypeUtil.Is<MapItem>(ready.Location) && string.IsNullOrEmpty(ready.Label))
                     {
-                        router.Dispatch(ready.Location() as MapItem, new TargetedEvent(SlotKind.Enter));
+                        router.Dispatch(ready.Location as MapItem, new TargetedEvent(SlotKind.Enter));
                     }
                 }
                 else if (((IMessage)message).GetKey() == EventKey<ItemsChanged>.Key)

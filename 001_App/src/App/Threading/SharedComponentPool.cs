@@ -95,12 +95,9 @@ namespace App.Threading
             }
         }
 
-        public static SharedComponentPool GetInstance
+        public static SharedComponentPool GetInstance()
         {
-            get
-            {
-                return instance;
-            }
+            return instance;
         }
 
         private class ComponentEntry

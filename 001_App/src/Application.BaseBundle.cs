@@ -161,6 +161,12 @@ public partial class ApplicationViewMonoBehaviour
             }
         }
 
+        private global::System.Boolean A(global::System.Collections.Generic.KeyValuePair<global::Nodes.Unit, global::System.String> entry)
+        {
+            // Matches the bonus definition Id against the DefinitionIDs entries.
+            return global::Algorithms.Enumerables.A(this.DefinitionIDs, (global::System.Int32)((global::Core.ModelEntity)entry.Key.GetBonus()).Id);
+        }
+
         private global::System.String ResolveOfferTag(global::Nodes.Unit offer, global::System.String fallback)
         {
             // The map is built once on first use, so later changes to OfferStates or Tags are not

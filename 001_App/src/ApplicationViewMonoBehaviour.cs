@@ -422,10 +422,10 @@ public partial class ApplicationViewMonoBehaviour
 					isCondition = true;
 					break;
 				case MediatorType.PixtelSmsPayment:
-					isCondition = this.GetPreloader().GetFacade().A().B<Features.PixtelSmsPaymentController>();
+					isCondition = this.GetPreloader().GetFacade().A().Has<Features.PixtelSmsPaymentController>();
 					break;
 				case MediatorType.Softgames:
-					isCondition = this.GetPreloader().GetFacade().A().B<Features.AndroidIdProvider>();
+					isCondition = this.GetPreloader().GetFacade().A().Has<Features.AndroidIdProvider>();
 					break;
 
 			}

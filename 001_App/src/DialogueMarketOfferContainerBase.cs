@@ -186,12 +186,12 @@ public abstract partial class ApplicationViewMonoBehaviour : BaseMonoBehaviour
                 // clears them.
                 if (this.offer != null && null != (object)this.offer.Entries)
                 {
-                    offerContainer.A(this.offer.Nodes);
+                    offerContainer.SetOffers(this.offer.Nodes);
                     offerContainer.SetFilteredOffers(this.offer.Nodes);
                 }
                 else
                 {
-                    offerContainer.A((IEnumerable<Nodes.Unit>) null);
+                    offerContainer.SetOffers((IEnumerable<Nodes.Unit>) null);
                     offerContainer.SetFilteredOffers((IEnumerable<Nodes.Unit>) null);
                 }
                 

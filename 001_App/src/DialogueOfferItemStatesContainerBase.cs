@@ -88,10 +88,10 @@ public abstract class DialogueOfferItemStatesContainerBase : DialogueBase, IAvai
         // DefaultStateItem is refreshed.
         foreach (GameObject gameObject in stateItemMap.Values)
         {
-            gameObject.RefreshParentPanels();
+            UnityUIHelper.RefreshParentPanels(gameObject);
         }
 
-        DefaultStateItem.RefreshParentPanels();
+        UnityUIHelper.RefreshParentPanels(DefaultStateItem);
 
         base.InitializeChildren();
 	}

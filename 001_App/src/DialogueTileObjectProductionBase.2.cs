@@ -67,7 +67,7 @@ public partial class ApplicationViewMonoBehaviour
                 foreach (var dItem in dList)
                 {
                     long number = dItem.spent;
-                    string icon = dItem.GetNode().DisplayName.GetIconString();
+                    string icon = UnityUIHelper.GetIconString(dItem.GetNode().DisplayName);
                     detailValues.SetValue(itemVariableTag + Messages2.aEU() + (j + 1) + Messages2.acc(), number);
                     detailValues.SetValue(itemVariableTag + Messages2.aEU() + (j + 1) + Messages2.acD(), icon);
                     j++;
@@ -111,7 +111,7 @@ public partial class ApplicationViewMonoBehaviour
                     var item = items[i - 1];
                     labelValues.SetValue(Messages2.acf() + i + Messages2.acc(), item.Multiplier);
                     labelValues.SetValue(Messages2.acf() + i + Messages2.acG(), ((TrackerBase)GetFacade()).Cache().A(item.GetParent().Description, item.Multiplier));
-                    labelValues.SetValue(Messages2.acf() + i + Messages2.acD(), item.GetParent().DisplayName.GetIconString());
+                    labelValues.SetValue(Messages2.acf() + i + Messages2.acD(), UnityUIHelper.GetIconString(item.GetParent().DisplayName));
                 }
             }
         }
@@ -297,7 +297,7 @@ public partial class ApplicationViewMonoBehaviour
                 foreach (var dItem in dList)
                 {
                     long number = dItem.spent;
-                    string icon = dItem.GetNode().DisplayName.GetIconString();
+                    string icon = UnityUIHelper.GetIconString(dItem.GetNode().DisplayName);
                     labelValues.SetValue(Messages2.aEV() + (i + 1) + Messages2.acC() + (j + 1) + Messages2.acc(), number);
                     labelValues.SetValue(Messages2.aEV() + (i + 1) + Messages2.acC() + (j + 1) + Messages2.acD(), icon);
                     j++;

@@ -466,7 +466,7 @@ public partial class LifeViewMonoBehaviour
             this.FindComponent<UIAdvancedTexture>(true).mainTexture = texture;
 
             // Make the sprite pixel-perfect
-            transform.MakePixelPerfect();
+            UnityUIHelper.MakePixelPerfect(transform);
         }
 
         private void OnTextureLoaded(Dictionary<string, Texture2D> disk, object[] ObjectWhateverYouAreGoingToAskOnPurpose)
@@ -719,7 +719,7 @@ public partial class LifeViewMonoBehaviour
                 this.FindComponent<UIAdvancedTexture>(true).mainTexture = texture.Value;
 
                 // Make the sprite pixel-perfect
-                transform.MakePixelPerfect();
+                UnityUIHelper.MakePixelPerfect(transform);
             }
             RaiseLoadStarted();
             RaiseLoadCompleted();

@@ -816,7 +816,7 @@ public partial class LifeViewMonoBehaviour
 
             // Only the default controller receives the facing callback. An unknown or null type
             // falls through to it.
-            data[Text2.Messages2.vF()] = directionChanged;
+            data[Text2.Messages2.HeadingCallbackKey()] = directionChanged;
             return new ButterflyBehaviour(target, data);
         }
 

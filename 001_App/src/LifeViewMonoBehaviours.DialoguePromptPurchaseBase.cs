@@ -1505,6 +1505,14 @@ public partial class LifeViewMonoBehaviour
                 }
             }
         }
+
+        /// <summary>
+        /// The path of the sprite shown, as SetSprites formatted it from Content.
+        /// </summary>
+        public IEnumerable<string> GetSpriteSheetPackageKeys()
+        {
+            return new string[] { sprite.spriteName };
+        }
     }
 
     // Child Class

@@ -181,6 +181,12 @@ namespace UnityEngine
         {
         }
 
+        /// <summary>The box around the vertices in the mesh's own space.</summary>
+        public Bounds bounds
+        {
+            get { return LocalBounds(); }
+        }
+
         internal Bounds LocalBounds()
         {
             if (vertices.Length == 0) return new Bounds(Vector3.zero, Vector3.zero);

@@ -1002,13 +1002,13 @@ namespace Game2
 {
 	public abstract class EventRouterBase
 	{
-		private App.Views.gJ context;
+		private App.Views.ButterflyMediator context;
 		public abstract App.Threading.RuleNode<object> CreateStream();
-		public App.Views.gJ GetContext()
+		public App.Views.ButterflyMediator GetContext()
 		{
 			return this.context;
 		}
-		public void SetContext(App.Views.gJ value)
+		public void SetContext(App.Views.ButterflyMediator value)
 		{
 			this.context = value;
 		}
@@ -1038,7 +1038,7 @@ namespace Game2
 			public MoveFilter(global::App.Threading.RuleNode<object> child) : base(Matches, child) { }
 			private static bool Matches(object target)
 			{
-				return (null != target) && (true == (target is TutorialSteps.ComponentMessage)) && (((target as TutorialSteps.ComponentMessage).component) is App.Views.gh);
+				return (null != target) && (true == (target is TutorialSteps.ComponentMessage)) && (((target as TutorialSteps.ComponentMessage).component) is App.Views.NamedProducerMessage);
 			}
 		}
 		public sealed class SwapFilter : Behaviors.ObjectGuard
@@ -1046,7 +1046,7 @@ namespace Game2
 			public SwapFilter(global::App.Threading.RuleNode<object> child) : base(Matches, child) { }
 			private static bool Matches(object target)
 			{
-				return (null != target) && (true == (target is TutorialSteps.ComponentMessage)) && (((target as TutorialSteps.ComponentMessage).component) is App.Views.gI);
+				return (null != target) && (true == (target is TutorialSteps.ComponentMessage)) && (((target as TutorialSteps.ComponentMessage).component) is App.Views.NamedProducerNotice);
 			}
 		}
 
@@ -1062,7 +1062,7 @@ namespace Game2
 					// Expects the NamedMessage payload that StartGameFilter accepts. Any other
 					// target throws NullReferenceException.
 					App.Views.NamedMessage message = (target as TutorialSteps.ComponentMessage).component as App.Views.NamedMessage;
-					this.Owner.GetContext().A(message.b(), message.C());
+					this.Owner.GetContext().Spawn(message.GetProducer(), message.GetName());
 				}
 			}
 		}
@@ -1077,7 +1077,7 @@ namespace Game2
 				{
 					// Expects the SignalMessage payload that ResetFilter accepts.
 					App.Views.SignalMessage message = (target as TutorialSteps.ComponentMessage).component as App.Views.SignalMessage;
-					this.Owner.GetContext().A(message.b());
+					this.Owner.GetContext().Despawn(message.GetProducer());
 				}
 			}
 		}
@@ -1091,8 +1091,8 @@ namespace Game2
 
 				public void Execute(object target)
 				{
-					App.Views.gh message = (target as TutorialSteps.ComponentMessage).component as App.Views.gh;
-					this.Owner.GetContext().a(message.uK, message.uk);
+					App.Views.NamedProducerMessage message = (target as TutorialSteps.ComponentMessage).component as App.Views.NamedProducerMessage;
+					this.Owner.GetContext().Replace(message.producer, message.name);
 				}
 			}
 		}
@@ -1105,8 +1105,8 @@ namespace Game2
 
 				public void Execute(object target)
 				{
-					App.Views.gI message = (target as TutorialSteps.ComponentMessage).component as App.Views.gI;
-					this.Owner.GetContext().B(message.uL, message.ul);
+					App.Views.NamedProducerNotice message = (target as TutorialSteps.ComponentMessage).component as App.Views.NamedProducerNotice;
+					this.Owner.GetContext().Enqueue(message.producer, message.name);
 				}
 			}
 		}

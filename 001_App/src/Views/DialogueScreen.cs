@@ -103,7 +103,7 @@ namespace Views {
 				var uiPrefab = grid.FindComponent<UIPrefab>( true );
 				// The template prefabs stay hidden. Each offer gets its own instance under the
 				// grid, and that instance is switched on explicitly.
-				uiPrefab.Prefabs.HidePrefabs();
+				UnityUIHelper.HidePrefabs(uiPrefab.Prefabs);
 
 				int count = 0;
 				foreach (var battler in offers.Values) {

@@ -129,13 +129,13 @@ namespace App.Scenes
                 return;
             }
 
-            ButterflyBody body = mediator.GetName().Context().Get(target);
+            ButterflyBody body = mediator.GetName().Context().Fetch(target);
             CameraWrapper camera = mediator.GetName().Cache().GetCamera();
             UnityEngine.Vector3 cameraPosition = camera.GetPosition();
 
             // The aim point is 85% of the body's height above its position: a body 4 high gives an
             // offset of 3.4.
-            var heightOffset = new ClientConfig(0f, body.GetBounds().GetHeight() * 0.85f, 0f);
+            var heightOffset = new ClientConfig(0f, body.GetBounds().Y * 0.85f, 0f);
             UnityEngine.Vector3 targetPosition = Life.Unity.Utility.UnityConversionHelper.CommonToUnity(
                 Life.Unity.Application.UnityConfig.IsometricTransform.InverseTransform(body.GetPosition() + heightOffset));
             // Uses the camera's depth so only the position across the screen matters.
@@ -175,9 +175,9 @@ namespace App.Scenes
 
             if (mediator.GetName().Context().Contains(target))
             {
-                ButterflyBody body = mediator.GetName().Context().Get(target);
+                ButterflyBody body = mediator.GetName().Context().Fetch(target);
                 UnityEngine.Vector3 targetPosition = Life.Unity.Utility.UnityConversionHelper.CommonToUnity(
-                    Life.Unity.Application.UnityConfig.IsometricTransform.InverseTransform(body.GetPosition() + new ClientConfig(0f, body.GetBounds().GetHeight() * 0.85f, 0f)));
+                    Life.Unity.Application.UnityConfig.IsometricTransform.InverseTransform(body.GetPosition() + new ClientConfig(0f, body.GetBounds().Y * 0.85f, 0f)));
                 UnityEngine.Vector3 viewportPosition = mediator.GetName().Cache().GetCamera().WorldToViewport(targetPosition);
 
                 return !(viewportPosition.x < 0.2f) && !(viewportPosition.x > 0.8f) &&

@@ -183,7 +183,7 @@ namespace Hud {
 			// Search instead of Align.
 			if ((null != item && null != body)) {
 				footprints.Add(item.GetFootprint());
-				positions.Add(body.GetPosition().CommonToTile());
+				positions.Add(UnityConversionHelper.CommonToTile(body.GetPosition()));
 				headings.Add(body.GetHeading());
 				q = MoveStep.Search;
 			}else if (0 < footprints.Count){
@@ -262,10 +262,10 @@ namespace Hud {
 			// Height is dropped before the focus is mapped into the isometric plane, so only its
 			// ground position picks the tile.
 			p.z = 0f;
-			GridCoord q = this.FindNearestTile(o.Transform(p.UnityToCommon()));
+			GridCoord q = this.FindNearestTile(o.Transform(UnityConversionHelper.UnityToCommon(p)));
 			item.SetX(q.Column);
 			item.SetY(q.Layer);
-			body.ApplyPosition(q.TileToCommon());
+			body.ApplyPosition(UnityConversionHelper.TileToCommon(q));
 		}
 
 		/// <summary>
@@ -321,7 +321,7 @@ namespace Hud {
 		private void PlaceAt(GridCoord o, float p) {
 			item.SetX(o.Column);
 			item.SetY(o.Layer);
-			body.ApplyPosition(o.TileToCommon());
+			body.ApplyPosition(UnityConversionHelper.TileToCommon(o));
 			item.SetLevel(LifeViewMonoBehaviour.TileObjectDisplayObjectBase.ToFacingIndex(p));
 			body.ApplyHeading(p);
 		}

@@ -293,7 +293,7 @@ public partial class LifeViewMonoBehaviour
 
             public bool CanPlay(Direction facing)
             {
-                return null != GetCurrentAnimation() && State.PLAYING == state && frameIndex < GetCurrentAnimation().Entries[(int)facing].Ta.spriteList.Count;
+                return null != GetCurrentAnimation() && State.PLAYING == state && frameIndex < GetCurrentAnimation().Entries[(int)facing].Atlas.spriteList.Count;
             }
 
             /// <summary>
@@ -336,13 +336,13 @@ public partial class LifeViewMonoBehaviour
 
                     // A ONCE animation stops after its last frame instead of wrapping. Stop also
                     // sets STOPPED, so CanPlay turns false and control returns to the main layer.
-                    if (AnimationWrapMode.ONCE == GetCurrentAnimation().WrapMode && nextSpriteOffset >= GetCurrentAnimation().Entries[(int)direction].Ta.spriteList.Count)
+                    if (AnimationWrapMode.ONCE == GetCurrentAnimation().WrapMode && nextSpriteOffset >= GetCurrentAnimation().Entries[(int)direction].Atlas.spriteList.Count)
                     {
                         Stop();
                         return;
                     }
 
-                    ShowFrame(nextSpriteOffset % GetCurrentAnimation().Entries[(int)direction].Ta.spriteList.Count, direction);
+                    ShowFrame(nextSpriteOffset % GetCurrentAnimation().Entries[(int)direction].Atlas.spriteList.Count, direction);
                 }
             }
 
@@ -363,7 +363,7 @@ public partial class LifeViewMonoBehaviour
                     Direction.EAST == direction ||
                     Direction.SOUTHEAST == direction);
 
-                UIAtlas atlas = GetCurrentAnimation().Entries[(int)direction].Ta;
+                UIAtlas atlas = GetCurrentAnimation().Entries[(int)direction].Atlas;
                 UISpriteData atlasSprite = atlas.spriteList[frameIndex];
                 // The first frame is built into meshA. Once the filter holds any mesh, every later
                 // frame is built into meshB.
@@ -488,7 +488,7 @@ public partial class LifeViewMonoBehaviour
                 // Every frame lasts unitScale seconds, so the length is the frame count for the
                 // current facing times 0.055555556. Eighteen frames give one second. The answer
                 // depends on the current facing, and an unknown name gives 0.
-                return animation.Entries[(int)facing].Ta.spriteList.Count * unitScale;
+                return animation.Entries[(int)facing].Atlas.spriteList.Count * unitScale;
             }
 
             return 0f;

@@ -216,7 +216,7 @@ namespace App.Scenes
     /// </summary>
     private void OnTick(Single o)
     {
-      Boolean p = task.GetParent().IsAvailable(((TrackerBase) base.GetName()).Context(), new ShortcutKey[0]);
+      Boolean p = task.GetParent().MeetsRequirements(((TrackerBase) base.GetName()).Context(), new ShortcutKey[0]);
       if ((false == isReady) && (p != false))
       {
         // Появилась возможность открыть баннер.

@@ -58,7 +58,7 @@ namespace App.Scenes
         public override void GetSettings()
         {
             // The binder must hold this mediator before its behaviors are read for the relay.
-            this.binder.Add(this);
+            this.binder.SetSubject(this);
             this.compositeHandler = new Relay(new Forwarder(this.binder.Behaviors()), new Relay.ChangeHandler(this.Add));
             ((ViewMediator<StoryRewardController>)this).NotifyListeners();
         }
@@ -248,7 +248,7 @@ namespace App.Scenes
 
         public override void GetSettings()
         {
-            this.binder.Add(this);
+            this.binder.SetTarget(this);
             this.compositeHandler = new Relay(new Forwarder(this.binder.Behaviors()), new Relay.ChangeHandler(this.Add));
             ((ViewMediator<LevelUpRewardController>)this).NotifyListeners();
         }

@@ -554,7 +554,7 @@ public partial class ApplicationViewMonoBehaviour
                     container.gameObject.SetActive(false);
                 }
 
-                this.GetChildDialogues().Add(container);
+                ((global::LifeViewMonoBehaviour.DialogueBase)this).GetChildDialogues().Add(container);
             }
         }
     }

@@ -7,8 +7,6 @@ using System.Reflection;
 using Life;
 using Life.Unity.Application;
 using Life.Unity.Utility;
-using Life.Unity.Localization;
-using Life.Unity.Store;
 
 #pragma warning disable 0109 // silence warnings for specialized "new" identifiers
 

@@ -5,7 +5,6 @@ using System.Linq;
 using UnityEngine;
 using Life.Unity.Unity;
 using Life.Unity.Utility;
-using Life.Unity._Generation;
 
 public abstract partial class ApplicationViewMonoBehaviour : BaseMonoBehaviour
 {

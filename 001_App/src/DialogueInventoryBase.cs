@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 using Life.Unity.Utility;
-using Life.Unity._Generation;
 using Life.Unity.Unity;
 
 public abstract partial class ApplicationViewMonoBehaviour : BaseMonoBehaviour

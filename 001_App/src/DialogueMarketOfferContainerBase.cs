@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Life.Unity.Utility;
-using Life.Unity._Generation;
 using Life.Unity.Unity;
 
 public abstract partial class ApplicationViewMonoBehaviour : BaseMonoBehaviour

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Life.Unity.Utility;
-using Life.Unity._Generation;
 using Life.Unity.Unity;
 
 public abstract partial class ApplicationViewMonoBehaviour : BaseMonoBehaviour

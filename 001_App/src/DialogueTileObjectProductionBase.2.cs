@@ -236,7 +236,7 @@ public partial class ApplicationViewMonoBehaviour
 
                 // Every container is added, whether visible or not, so that Release and Initialize
                 // reach it.
-                GetChildDialogues().Add(offerItemContainers);
+                ((LifeViewMonoBehaviour.DialogueBase)this).GetChildDialogues().Add(offerItemContainers);
             }
         }
 

@@ -10,7 +10,6 @@ using Hud;
 using App.Threading;
 using Sessions;
 using App.Actions;
-using Nucleus.U3D;
 
 ///<summary>
 ///Represents the entry point into the hosting Unity application.

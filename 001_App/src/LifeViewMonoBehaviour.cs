@@ -47,14 +47,14 @@ public partial class LifeViewMonoBehaviour
 
         public static IEnumerator CreateWorkerCoroutine(CoroutineTask worker)
         {
-            var iter = CreatePoolCoroutine((CoroutineScheduler)worker.Owner);
+            var iter = CreatePoolCoroutine((CoroutineScheduler)worker.Owner());
 
             // The worker keeps yielding until its State reaches CompletedState.
-            while ((int)worker.State < CompletedState)
+            while ((int)worker.State() < CompletedState)
             {
                 // Re-binds the worker to its owner before every step, then hands Unity the wait
                 // object that the pool iterator produced.
-                worker.Owner.Bind(worker);
+                worker.Owner().Bind(worker);
                 iter.MoveNext();
                 yield return iter.Current;
             }

@@ -246,10 +246,11 @@ namespace UnityEngine
             this.height = height;
         }
 
-        public float xMin { get { return x; } }
-        public float yMin { get { return y; } }
-        public float xMax { get { return x + width; } }
-        public float yMax { get { return y + height; } }
+        // Setting a min edge keeps the max edge where it was, as in Unity.
+        public float xMin { get { return x; } set { width = x + width - value; x = value; } }
+        public float yMin { get { return y; } set { height = y + height - value; y = value; } }
+        public float xMax { get { return x + width; } set { width = value - x; } }
+        public float yMax { get { return y + height; } set { height = value - y; } }
     }
 
     public class RectOffset

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Life.Utility;
 using Life.Unity.Utility;
 using Life.Unity.Application;
 using Common2;

@@ -361,7 +361,7 @@ namespace Game2
 
 		public sealed class RequestHandler : ObjectActionRule
 		{
-			public RequestHandler(GmHost host, string path, string method) : base(new HandlerAction { Host = host, Path = path, Method = method }.Handle) { }
+			public RequestHandler(global::Views.ISession host, string path, string method) : base(new HandlerAction { Host = host, Path = path, Method = method }.Handle) { }
 			private sealed class HandlerAction
 			{
 				public global::Views.ISession Host;
@@ -894,7 +894,7 @@ namespace Game2
 
 		public sealed class SetCodeHandler : ObjectActionRule
 		{
-			public SetCodeHandler(string value, GmHost host) : base(new CodeSetAction { Value = value, Host = host }.Apply) { }
+			public SetCodeHandler(string value, global::Views.ISession host) : base(new CodeSetAction { Value = value, Host = host }.Apply) { }
 			private sealed class CodeSetAction
 			{
 				public string Value;

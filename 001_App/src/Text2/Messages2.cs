@@ -1211,6 +1211,7 @@ namespace Text2
         public static string ip() { return "ip"; }
         public static string iq() { return "iq"; }
         public static string ir() { return "ir"; }
+        public static string @is() { return "is"; }
         public static string it() { return "it"; }
         public static string iu() { return "iu"; }
         public static string iv() { return "iv"; }

@@ -56,7 +56,7 @@ namespace TutorialSteps
             if (null == window)
                 return;
             // Only a window that is not yet viewed reacts to TypesAdded.
-            if (false == window.View() && global::App.Actions.EventKey<global::Configuration.TypesAdded>.BCc == ((global::App.Threading.IMessage)message).GetKey())
+            if (false == window.View && global::App.Actions.EventKey<global::Configuration.TypesAdded>.BCc == ((global::App.Threading.IMessage)message).GetKey())
             {
                 if (CanShow())
                 {

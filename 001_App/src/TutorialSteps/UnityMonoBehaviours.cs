@@ -173,7 +173,7 @@ namespace Game2
 			// dispatches the first item that has no target.
 			while (0 < this.pending.Count)
 			{
-				if (this.liveCount >= this.items.get_Count())
+				if (this.liveCount >= this.items.Count)
 				{
 					break;
 				}

@@ -221,9 +221,9 @@ namespace App.Views
                 // When both checks fail, loading waits for the presenter context's callback for
                 // this owner. The callback arguments are ignored. The captured request is still
                 // checked for isActive when it is placed.
-                if (!this.presenter.Context.a(request.owner) && !request.owner.GetKind())
+                if (!this.presenter.Context().Contains(request.owner) && !request.owner.GetKind())
                 {
-                    this.presenter.Context.A(request.owner, delegate (Handlers.QuantifiedNode node, Game2.ButterflyBody view)
+                    this.presenter.Context().Watch(request.owner, delegate (Handlers.QuantifiedNode node, Game2.ButterflyBody view)
                     {
                         this.LoadOrPlace(assetKey, request);
                     });
@@ -259,7 +259,7 @@ namespace App.Views
                     this.pendingLoads.Add(assetKey, new System.Collections.Generic.List<SceneObjectManager.PlacementRequest>());
                     this.pendingLoads[assetKey].Add(request);
                     // Only the first request of a batch holds the load handle.
-                    request.loadHandle = this.presenter.Store.LoadAssets<UnityEngine.GameObject>(new string[] { assetKey }, this.OnAssetsLoaded, new object[] { request }, true);
+                    request.loadHandle = this.presenter.Store().LoadAssets<UnityEngine.GameObject>(new string[] { assetKey }, this.OnAssetsLoaded, new object[] { request }, true);
                 }
                 else
                 {
@@ -278,7 +278,7 @@ namespace App.Views
             {
                 UnityEngine.GameObject instance = asset.Value;
                 instance.SetActive(false);
-                Game2.AtlasFontCache.GetInstance(this.presenter.Store).EnqueueObject(instance, (objects, parameters) =>
+                Game2.AtlasFontCache.GetInstance(this.presenter.Store()).EnqueueObject(instance, (objects, parameters) =>
                 {
                     // The pool is added before the queue is drained, so any request submitted from
                     // here on is placed directly and is not queued again.
@@ -316,7 +316,7 @@ namespace App.Views
             }
             // If neither condition holds, the request has already been untracked and nothing is
             // shown.
-            if (this.presenter.Context.a(request.owner) || (request.owner.GetKind() && request.isDeferred))
+            if (this.presenter.Context().Contains(request.owner) || (request.owner.GetKind() && request.isDeferred))
             {
                 UnityEngine.GameObject instance = this.TakeFromPool(assetKey);
                 Game2.ButterflyBody boundView;
@@ -324,7 +324,7 @@ namespace App.Views
                 // position from the owner as a MapItem.
                 if (!request.owner.GetKind())
                 {
-                    boundView = this.presenter.Context.B(request.owner);
+                    boundView = this.presenter.Context().Fetch(request.owner);
                 }
                 else
                 {
@@ -432,11 +432,11 @@ namespace App.Views
         private void OnWindowInput(object sender, WidgetWindow.WindowInputEventArgs e)
         {
             // Only presses the tap detector classes as Miss are picked.
-            if (e.Input.GetPressKind() == TutorialSteps.TapDetector.PressKind.Miss)
+            if (e.Input().GetPressKind() == TutorialSteps.TapDetector.PressKind.Miss)
             {
-                UnityEngine.Ray ray = this.presenter.Cache.A().a(e.Input.GetPointerScreen());
+                UnityEngine.Ray ray = this.presenter.Cache().GetCamera().ScreenPointToRay(e.Input().GetPointerScreen());
                 App.Scenes.PickResult hit;
-                bool picked = App.Scenes.RayPicker.TryPick(ray, out hit, this.presenter.Cache.A().E());
+                bool picked = App.Scenes.RayPicker.TryPick(ray, out hit, this.presenter.Cache().GetCamera().GetLayerMask());
                 // Hits on root transforms are ignored.
                 if (picked && null != hit.Target.parent)
                 {

@@ -746,6 +746,9 @@ namespace App.Views
                 // creation.
                 this.IsLocked = true;
             }
+
+            bool IPoolable.IsActive() { return IsActive; }
+            bool IPoolable.IsLocked() { return IsLocked; }
         }
     }
 }

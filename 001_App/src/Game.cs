@@ -23,6 +23,11 @@ public sealed class Game : UnityLoader
 
     #endregion
 
+    public Game(Life.Model.IApplicationContext applicationContext, UnityEngine.MonoBehaviour monoBehaviourAdapter, int targetFrameRate, string[] packagePathCollection, params UnityLoaderBrickBase[] bricksBase)
+        : base(applicationContext, monoBehaviourAdapter, targetFrameRate, packagePathCollection, bricksBase)
+    {
+    }
+
 	#region Methods
 
 	protected override void Configure()

@@ -361,15 +361,15 @@ namespace Game2
 
 		public sealed class RequestHandler : ObjectActionRule
 		{
-			public RequestHandler(global::Views.ISession host, string path, string method) : base(new HandlerAction { Host = host, Path = path, Method = method }.Handle) { }
+			public RequestHandler(global::TutorialSteps.BehaviourNode host, string path, string method) : base(new HandlerAction { Host = host, Path = path, Method = method }.Handle) { }
 			private sealed class HandlerAction
 			{
-				public global::Views.ISession Host;
+				public global::TutorialSteps.BehaviourNode Host;
 				public string Path;
 				public string Method;
 				public void Handle(object ev)
 				{
-					((Dispatcher)((ServiceLocator<TrackerBase>)Host.GetName()).A()).A(new SceneRequest(new ActionWidget(null, Host.GetName(), Path, Method, null, null), null, null));
+					((Dispatcher)((ServiceLocator<TrackerBase>)Host.GetScope()).A()).A(new SceneRequest(new ActionWidget(null, Host.GetScope(), Path, Method, null, null), null, null));
 				}
 			}
 		}
@@ -894,15 +894,15 @@ namespace Game2
 
 		public sealed class SetCodeHandler : ObjectActionRule
 		{
-			public SetCodeHandler(string value, global::Views.ISession host) : base(new CodeSetAction { Value = value, Host = host }.Apply) { }
+			public SetCodeHandler(string value, global::TutorialSteps.BehaviourNode host) : base(new CodeSetAction { Value = value, Host = host }.Apply) { }
 			private sealed class CodeSetAction
 			{
 				public string Value;
-				public global::Views.ISession Host;
+				public global::TutorialSteps.BehaviourNode Host;
 				public void Apply(object ev)
 				{
 					// Value is passed through as set, with no check for null or empty.
-					Host.GetName().Lookups().A(Value);
+					Host.GetScope().Lookups().A(Value);
 				}
 			}
 		}

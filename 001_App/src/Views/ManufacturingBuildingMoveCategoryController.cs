@@ -175,7 +175,7 @@ public void OnItemConfirmed (Unit o)
 this.owner.confirmedUnits.Add (o);
 // With three requests, the view loads on the third confirmation.
 if (this.owner.confirmedUnits.Count == this.choices.Count) {
-((WidgetBase)this.owner).LoadView (this.owner.viewKey);
+this.owner.LoadView (this.owner.viewKey);
 }
 return;
 }
@@ -203,7 +203,7 @@ this.confirmedUnits.Clear ();
 if (0 < requirements.Count) {
 base.RaiseItemsChanged (requirements);
 } else {
-((WidgetBase)this).LoadView (this.viewKey);
+this.LoadView (this.viewKey);
 }
 return;
 }
@@ -249,7 +249,7 @@ Callback = new Action<Unit> (callback.OnItemConfirmed)
 }
 // With no shortfall, the view loads now.
 if (callback.choices.Count == 0) {
-((WidgetBase)this).LoadView (this.viewKey);
+this.LoadView (this.viewKey);
 return;
 }
 var requests = callback.choices.GetEnumerator ();

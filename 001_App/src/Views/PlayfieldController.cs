@@ -61,7 +61,7 @@ namespace Views
         /// <param name="uiPrefabName">The name of the window to load using the UIPrefab Loader.</param>
         /// <param name="playfieldMesh">The playfield Mesh to add tile objects too.</param>
         /// <param name="uiMeterConverter">Converts UI pixels to Unity meters.</param>
-        public PlayfieldController(ToggleHandler screen, WidgetWindow manager, string uiPrefabName, IAnimationSink playfieldMesh, FloatRange uiMeterConverter) : base(screen.GetName())
+        public PlayfieldController(ToggleHandler screen, WidgetWindow manager, string uiPrefabName, IAnimationSink playfieldMesh, FloatRange uiMeterConverter) : base(((ViewMediator<ToggleHandler>)screen).GetName())
         {
             this.screen = screen;
             this.hudWindow = manager;

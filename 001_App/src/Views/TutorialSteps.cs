@@ -199,7 +199,7 @@ namespace Views
                 {
                     new global::TutorialSteps.BehaviourNode.EntityPopupBehaviour(this),
                     new global::TutorialSteps.BehaviourNode.ActionTypeFilter(global::Game2.SlotKind.TK,
-                        new global::Game2.PredicateSet.RequestHandler(this.GetContext(), Text2.Messages2.abR(), Text2.Messages2.fV()))
+                        new global::Game2.PredicateSet.RequestHandler(this, Text2.Messages2.abR(), Text2.Messages2.fV()))
                 }));
         }
     }

@@ -62,7 +62,7 @@ namespace App.Actions
             {
                 ITransformSource source = this.behaviours[effect];
                 this.presenter.Context().Extract((QuantifiedNode) source.GetPosition().input);
-                source.GetPosition().focus.Remove();
+                source.GetPosition().focus.Remove4();
                 this.behaviours.Remove(effect);
             }
             if (this.loads.ContainsKey(effect))

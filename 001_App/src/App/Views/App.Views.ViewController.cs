@@ -406,12 +406,12 @@ namespace App.Views
 
 		public override void HandleMessage(App.Threading.IMessage message)
 		{
-			// A ScreenRequest removes the view named by Target on node Level. Spawn requests
-			// always create transient views with their own offset.
+			// A ScreenRequest reattaches every view on node Level to the display Target. Spawn
+			// requests always create transient views with their own offset.
 			if (App.Actions.EventKey<Hud.ScreenRequest>.BCc == ((App.Threading.IMessage)message).GetKey())
 			{
 				Hud.ScreenRequest request = message as Hud.ScreenRequest;
-				viewManager.RemoveView(request.Level, request.Target);
+				viewManager.RebindViews(request.Level, request.Target);
 				return;
 			}
 			if (App.Actions.EventKey<ViewSpawnRequest>.BCc == ((App.Threading.IMessage)message).GetKey())

@@ -46,7 +46,7 @@ this.rootNode = o;
 this.categories = p;
 this.components = r;
 this.pendingEntries = null;
-((WidgetBase)this).Root ().Lock (this);
+scope.Catalog ().Register (this);
 base.LoadView (panelKey);
 return;
 }
@@ -65,8 +65,8 @@ return;
 
 protected override void NotifyReady ()
 {
-this.categoryProvider = ((WidgetBase)this).View ().FindComponent<ICategoryProvider> (false);
-this.descriptorHandler = ((WidgetBase)this).View ().FindComponent<IDescriptorHandler> (false);
+this.categoryProvider = ((object)((WidgetBase)this).View ().FindComponent<ICategoryProvider> (false) as ICategoryProvider);
+this.descriptorHandler = ((object)((WidgetBase)this).View ().FindComponent<IDescriptorHandler> (false) as IDescriptorHandler);
 this.categoryProvider.Assign (this.categories,this.units);
 // Root node additions and component removals apply only when a root node was given.
 if (null != this.rootNode) {
@@ -109,7 +109,7 @@ private void OnLoadComplete (object o,EventArgs p)
 {
 ((WidgetBase)this).View ().WindowComponent ().OnLoadComplete -= new EventHandler<EventArgs> (this.OnLoadComplete);
 ((WidgetBase)this).View ().SetEnabled (true);
-((WidgetBase)this).Root ().Unlock (this);
+scope.Catalog ().Unregister (this);
 this.Root ();
 return;
 }
@@ -156,7 +156,7 @@ protected override void NotifyReady ()
 {
 ((WidgetBase)this).View ().SetEnabled (false);
 ((WidgetBase)this).View ().SetAttached (true);
-var itemHandler=((WidgetBase)this).View ().FindComponent<IItemHandler> (false);
+var itemHandler=((object)((WidgetBase)this).View ().FindComponent<IItemHandler> (false) as IItemHandler);
 itemHandler.AssignOfferItem (this.item);
 ((WidgetBase)this).View ().WindowComponent ().OnLoadComplete += new EventHandler<EventArgs> (this.OnLoadComplete);
 ((WidgetBase)this).View ().WindowComponent ().Load (scope);
@@ -205,7 +205,7 @@ protected override void NotifyReady ()
 {
 ((WidgetBase)this).View ().SetEnabled (false);
 ((WidgetBase)this).View ().SetAttached (true);
-var meshHandler=((WidgetBase)this).View ().FindComponent<IMeshHandler> (false);
+var meshHandler=((object)((WidgetBase)this).View ().FindComponent<IMeshHandler> (false) as IMeshHandler);
 meshHandler.SetProduct (this.slot);
 meshHandler.SetCategoryList (this.nodes);
 ((WidgetBase)this).View ().WindowComponent ().OnLoadComplete += new EventHandler<EventArgs> (this.OnLoadComplete);

@@ -114,7 +114,7 @@ protected override void NotifyReady ()
 base.NotifyReady ();
 ((WidgetBase)this).View ().SetEnabled (false);
 ((WidgetBase)this).View ().SetAttached (true);
-var entityHandler = ((WidgetBase)this).View ().FindComponent<IEntityHandler> (false);
+var entityHandler = ((object)((WidgetBase)this).View ().FindComponent<IEntityHandler> (false) as IEntityHandler);
 entityHandler.Show (new MapItem[] {
 this.View ()
 });
@@ -277,10 +277,10 @@ return;
 protected override void NotifyReady ()
 {
 // Receivers get the selection and the confirmations before base loading shows the window.
-var receiver = ((WidgetBase)this).View ().FindComponent<IAvailableSlotReceiver> (false);
-receiver.SetAvailable (this.selectedUnits.AsReadOnly ());
-var binder = ((WidgetBase)this).View ().FindComponent<IOfferBinder> (false);
-binder.Bind (this.confirmedUnits);
+var receiver = ((object)((WidgetBase)this).View ().FindComponent<IAvailableSlotReceiver> (false) as IAvailableSlotReceiver);
+receiver.SetOfferItems (this.selectedUnits.AsReadOnly ());
+var binder = ((object)((WidgetBase)this).View ().FindComponent<IOfferBinder> (false) as IOfferBinder);
+binder.SetOffers (this.confirmedUnits);
 base.NotifyReady ();
 return;
 }

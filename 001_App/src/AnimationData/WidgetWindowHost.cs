@@ -47,9 +47,9 @@ namespace AnimationData
         {
             // Dispose can run before any view exists, so the window component is only touched when
             // a view is present.
-            if (base.View() != null)
+            if (((App.Actions.WidgetBase)this).View() != null)
             {
-                base.View().WindowComponent().B();
+                ((App.Actions.WidgetBase)this).View().WindowComponent().B();
             }
 
             base.Dispose();
@@ -59,9 +59,9 @@ namespace AnimationData
         {
             // Once the view exists, data goes straight to the triggers component. If that
             // component is missing, the data is dropped, not queued.
-            if (base.View() != null)
+            if (((App.Actions.WidgetBase)this).View() != null)
             {
-                Game2.IDialogueTriggers triggers = base.View().FindComponent<Game2.IDialogueTriggers>(false) as Game2.IDialogueTriggers;
+                Game2.IDialogueTriggers triggers = ((App.Actions.WidgetBase)this).View().FindComponent<Game2.IDialogueTriggers>(false) as Game2.IDialogueTriggers;
 
                 if (triggers != null)
                 {
@@ -79,7 +79,7 @@ namespace AnimationData
         {
             if (!string.IsNullOrEmpty(this.Title))
             {
-                Game2.GD titleLabel = base.View().FindComponent<Game2.GD>(false) as Game2.GD;
+                Game2.GD titleLabel = ((App.Actions.WidgetBase)this).View().FindComponent<Game2.GD>(false) as Game2.GD;
 
                 if (titleLabel != null)
                 {
@@ -89,7 +89,7 @@ namespace AnimationData
 
             if (0 < this.views.Count)
             {
-                Game2.IDialogueTriggers triggers = base.View().FindComponent<Game2.IDialogueTriggers>(false) as Game2.IDialogueTriggers;
+                Game2.IDialogueTriggers triggers = ((App.Actions.WidgetBase)this).View().FindComponent<Game2.IDialogueTriggers>(false) as Game2.IDialogueTriggers;
 
                 if (triggers != null)
                 {
@@ -108,7 +108,7 @@ namespace AnimationData
             // button sprite whose name matches the message prefix is renamed.
             if (this._properties.SpriteSettings != null && 0 < Algorithms.Enumerables.B<SpriteTarget>(this._properties.SpriteSettings))
             {
-                UIButton button = Life.Unity.Utility.UnityComponentHelper.FindComponentRecursively<UIButton>(((App.Core.Table<App.Views.WidgetWindow, LifeViewMonoBehaviour.WidgetWindowBase>)base.View()).B(), true);
+                UIButton button = Life.Unity.Utility.UnityComponentHelper.FindComponentRecursively<UIButton>(((App.Core.Table<App.Views.WidgetWindow, LifeViewMonoBehaviour.WidgetWindowBase>)((App.Actions.WidgetBase)this).View()).B(), true);
 
                 if (null != button)
                 {
@@ -127,7 +127,7 @@ namespace AnimationData
 
             if (this._properties.TargetParent != null)
             {
-                ((App.Core.Table<App.Views.WidgetWindow, LifeViewMonoBehaviour.WidgetWindowBase>)base.View()).B().TargetParent = this._properties.TargetParent;
+                ((App.Core.Table<App.Views.WidgetWindow, LifeViewMonoBehaviour.WidgetWindowBase>)((App.Actions.WidgetBase)this).View()).B().TargetParent = this._properties.TargetParent;
             }
 
             base.NotifyReady();

@@ -183,8 +183,8 @@ this.slot = q;
 
 public void SetData (IEnumerable<LinkedNode> o)
 {
-// First call wins. The panel holds the catalog registration only while loading; OnLoadComplete or Dispose
-// removes it.
+// First call wins. The panel holds the catalog registration only while loading; OnLoadComplete
+// or Dispose removes it.
 if (null != this.nodes) {
 return;
 }

@@ -392,7 +392,7 @@ namespace Features
         private readonly string viewPrefab = Messages2.GameStateViewPrefab();
         public override void Activate()
         {
-            GetContext().Subscribe(this, new string[]
+            ((Context<GameStateMediator>)this).GetContext().Attach(this, new string[]
             {
                 EventKey<HomeState>.Key,
                 EventKey<EventPayload>.Key
@@ -418,7 +418,7 @@ namespace Features
                     {
                         return;
                     }
-                    GetTransform().Send(new LevelStartedSignal());
+                    ((Context<GameStateMediator>)this).GetTransform().Send(new LevelStartedSignal());
                 }
             }
         }
@@ -426,7 +426,7 @@ namespace Features
         private void ShowView()
         {
             // Passes the start button name that HandleMessage later compares against.
-            this.GetContext().Dispatch(new SceneRequest(new ActionWidget(this, this.GetName(), this.viewName, this.viewPrefab, null, null), this, new string[]
+            ((Context<GameStateMediator>)this).GetContext().Dispatch(new SceneRequest(new ActionWidget(this, this.GetName(), this.viewName, this.viewPrefab, null, null), this, new string[]
             {
                 this.startButtonName
             }));
@@ -652,7 +652,7 @@ namespace Features
         }
         public override void Activate()
         {
-            GetContext().Subscribe(this, new string[]
+            ((Context<AnalyticsMediator>)this).GetContext().Attach(this, new string[]
             {
                 EventKey<StyleApplied>.Key,
                 EventKey<TypesAdded>.Key,
@@ -830,7 +830,7 @@ namespace Features
 
         private void OnRefreshed()
         {
-            this.GetTransform().Send(new PayloadMessage
+            ((Context<AnalyticsMediator>)this).GetTransform().Send(new PayloadMessage
             {
                 Payload = new AdvertisingEvent
                 {
@@ -886,7 +886,7 @@ namespace Features
                     systemInfo.Graphics = SystemInfo.graphicsDeviceName;
                     systemInfo.Extras.Add(Messages2.ScreenParameter(), string.Format(Messages2.ScreenSizeFormat(), UnityConfig.DisplayMetrics.WidthPixels, UnityConfig.DisplayMetrics.HeightPixels));
                 }
-                this.GetTransform().Send(new SelectionMessage
+                ((Context<AnalyticsMediator>)this).GetTransform().Send(new SelectionMessage
                 {
                     Selection = systemInfo
                 });
@@ -962,7 +962,7 @@ namespace Features
             {
                 // Gameplay events go out only when enabled and when the transform has
                 // SelectionMessage registered.
-                if (this.sendGameplayEvents && this.GetTransform().IsRegistered(EventKey<SelectionMessage>.Key))
+                if (this.sendGameplayEvents && ((Context<AnalyticsMediator>)this).GetTransform().HasSubscribers(EventKey<SelectionMessage>.Key))
                 {
                     GameplayEvent gameplayEvent = new GameplayEvent
                     {
@@ -972,7 +972,7 @@ namespace Features
                         HitCount = ((TrackerBase)this.GetName()).Context().GetCounters().GetValue(13u),
                         MatchTime = ((TrackerBase)this.GetName()).Context().GetCounters().GetValue(17u)
                     };
-                    this.GetTransform().Send(new SelectionMessage
+                    ((Context<AnalyticsMediator>)this).GetTransform().Send(new SelectionMessage
                     {
                         Selection = gameplayEvent
                     });
@@ -989,7 +989,7 @@ namespace Features
         public long GetLevel()
         {
             // The level is the counter whose id comes from the ItemTracker volume.
-            uint id = this.GetSettings().Get<ItemTracker>().GetVolume();
+            uint id = ((Context<AnalyticsMediator>)this).GetSettings().Get<ItemTracker>().GetVolume();
             return ((TrackerBase)this.GetName()).Context().GetCounters().GetValue(id);
         }
         private string BuildEventName(Dictionary<string, string> parameters, string[] categories)
@@ -1058,7 +1058,7 @@ namespace Features
         private readonly Dictionary<string, MetricEvent> metrics = new Dictionary<string, MetricEvent>();
         public override void Activate()
         {
-            GetContext().Subscribe(this, new string[]
+            ((Context<ItemCraftingMediator>)this).GetContext().Attach(this, new string[]
             {
                 EventKey<PeerUpdateMessage>.Key,
                 EventKey<ItemWithTagMessage>.Key,
@@ -1070,7 +1070,7 @@ namespace Features
         {
             // Every message is dropped while SelectionMessage is not registered, including
             // StartRequest. Metrics gathered earlier stay until a later flush.
-            if (!GetTransform().IsRegistered(EventKey<SelectionMessage>.Key))
+            if (!((Context<ItemCraftingMediator>)this).GetTransform().HasSubscribers(EventKey<SelectionMessage>.Key))
             {
                 return;
             }
@@ -1225,7 +1225,7 @@ namespace Features
                 {
                     foreach (KeyValuePair<string, MetricEvent> current in this.metrics)
                     {
-                        this.GetTransform().Send(new SelectionMessage
+                        ((Context<ItemCraftingMediator>)this).GetTransform().Send(new SelectionMessage
                         {
                             Selection = current.Value
                         });

@@ -688,8 +688,8 @@ namespace App.Scenes
 
         internal void ShowDetails(string text)
         {
-            // The registration through Catalog().Register is undone in OnDetailsClosed, and both use this same
-            // instance.
+            // The registration through Catalog().Register is undone in OnDetailsClosed, and both use
+            // this same instance.
             base.GetName().Catalog().Register((object)this);
 
             ((Dispatcher) ((Context<HintController>) this).B()).A((IMessage) new CallbackRequest()

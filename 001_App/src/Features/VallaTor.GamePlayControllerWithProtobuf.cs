@@ -122,7 +122,7 @@ namespace Features
             p.Owner = this;
             // LoadContext carries the entry into the callback, so OnLoaded fills in the same entry
             // that is held in entries.
-            p.Entry.LoadRequest = this.GetName().Store().A<UnityEngine.GameObject>(p.Entry.Candidate.AssetPath, new App.Views.Callback<UnityEngine.GameObject>(p.OnLoaded), true);
+            p.Entry.LoadRequest = this.GetName().Store().LoadAsset<UnityEngine.GameObject>(p.Entry.Candidate.AssetPath, new App.Views.Callback<UnityEngine.GameObject>(p.OnLoaded), true);
         }
 
         private void OnTap(TutorialSteps.TapDetector pEvent, float pDuringTime)
@@ -131,8 +131,8 @@ namespace Features
             if (TutorialSteps.TapDetector.PressKind.Miss == pEvent.GetPressKind())
             {
                 MarkerSpawner.HitMatcher v = new MarkerSpawner.HitMatcher();
-                UnityEngine.Ray r = this.GetName().Cache().A().a((UnityEngine.Vector3)pEvent.GetPointerScreen());
-                if (App.Scenes.RayPicker.TryPick(r, out v.Hit, this.GetName().Cache().A().E()))
+                UnityEngine.Ray r = this.GetName().Cache().GetCamera().ScreenPointToRay((UnityEngine.Vector3)pEvent.GetPointerScreen());
+                if (App.Scenes.RayPicker.TryPick(r, out v.Hit, this.GetName().Cache().GetCamera().GetLayerMask()))
                 {
                     // Entries whose marker has not finished loading have a null Marker and can
                     // never match a hit.

@@ -902,7 +902,7 @@ namespace Game2
 				public void Apply(object ev)
 				{
 					// Value is passed through as set, with no check for null or empty.
-					Host.GetScope().e().A(Value);
+					Host.GetScope().Lookups().A(Value);
 				}
 			}
 		}

@@ -103,21 +103,21 @@ namespace Views {
 				var uiPrefab = grid.FindComponent<UIPrefab>( true );
 				// The template prefabs stay hidden. Each offer gets its own instance under the
 				// grid, and that instance is switched on explicitly.
-				uiPrefab.Prefabs.HidePrefabs();
+				UnityUIHelper.HidePrefabs(uiPrefab.Prefabs);
 
 				int count = 0;
 				foreach (var battler in offers.Values) {
 					// count++ gives each offer view a distinct index, 0, 1, 2 and so on, in
 					// dictionary enumeration order.
 					battler.CreateView(grid.gameObject, uiPrefab.GetPrefab(Messages2.aCq()), string.Format(Messages2.Gz(), count++));
-					dialogue.GetChildDialogues().Add( battler.OfferView() );
-					battler.OfferView().gameObject.SetActive(true);
+					dialogue.GetChildDialogues().Add( battler.OfferView );
+					battler.OfferView.gameObject.SetActive(true);
 				}
 			}
 
 			// A function is registered rather than a number, so the remaining seconds are worked
 			// out each time the placeholder is read.
-			dialogue.GetPropertyBag().a( Messages2.VK(), PlaceholderExtensions.ToPlaceholder( this, (Func<object, object>)GetRemainingSeconds ) );
+			dialogue.GetPropertyBag().SetValue( Messages2.VK(), PlaceholderExtensions.ToPlaceholder( this, (Func<object, object>)GetRemainingSeconds ) );
 
 			// The handler unsubscribes itself on its first call, so each NotifyReady reacts to
 			// only one load completion.

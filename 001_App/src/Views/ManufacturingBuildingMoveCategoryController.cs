@@ -114,7 +114,7 @@ protected override void NotifyReady ()
 base.NotifyReady ();
 ((WidgetBase)this).View ().SetEnabled (false);
 ((WidgetBase)this).View ().SetAttached (true);
-var entityHandler = ((WidgetBase)this).View ().FindComponent<IEntityHandler> (false);
+var entityHandler = ((object)((WidgetBase)this).View ().FindComponent<IEntityHandler> (false) as IEntityHandler);
 entityHandler.Show (new MapItem[] {
 this.View ()
 });
@@ -175,7 +175,7 @@ public void OnItemConfirmed (Unit o)
 this.owner.confirmedUnits.Add (o);
 // With three requests, the view loads on the third confirmation.
 if (this.owner.confirmedUnits.Count == this.choices.Count) {
-((WidgetBase)this.owner).LoadView (this.owner.viewKey);
+this.owner.LoadView (this.owner.viewKey);
 }
 return;
 }
@@ -203,7 +203,7 @@ this.confirmedUnits.Clear ();
 if (0 < requirements.Count) {
 base.RaiseItemsChanged (requirements);
 } else {
-((WidgetBase)this).LoadView (this.viewKey);
+this.LoadView (this.viewKey);
 }
 return;
 }
@@ -249,7 +249,7 @@ Callback = new Action<Unit> (callback.OnItemConfirmed)
 }
 // With no shortfall, the view loads now.
 if (callback.choices.Count == 0) {
-((WidgetBase)this).LoadView (this.viewKey);
+this.LoadView (this.viewKey);
 return;
 }
 var requests = callback.choices.GetEnumerator ();
@@ -277,10 +277,10 @@ return;
 protected override void NotifyReady ()
 {
 // Receivers get the selection and the confirmations before base loading shows the window.
-var receiver = ((WidgetBase)this).View ().FindComponent<IAvailableSlotReceiver> (false);
-receiver.SetAvailable (this.selectedUnits.AsReadOnly ());
-var binder = ((WidgetBase)this).View ().FindComponent<IOfferBinder> (false);
-binder.Bind (this.confirmedUnits);
+var receiver = ((object)((WidgetBase)this).View ().FindComponent<IAvailableSlotReceiver> (false) as IAvailableSlotReceiver);
+receiver.SetOfferItems (this.selectedUnits.AsReadOnly ());
+var binder = ((object)((WidgetBase)this).View ().FindComponent<IOfferBinder> (false) as IOfferBinder);
+binder.SetOffers (this.confirmedUnits);
 base.NotifyReady ();
 return;
 }

@@ -209,7 +209,7 @@ public partial class ApplicationViewMonoBehaviour {
         /// passed.
         /// </summary>
         private object GetRemainingSeconds(object o) {
-            return (int)(new TimeSpan((o as Track).StartTime - ((TrackerBase)this.GetFacade()).Context().GetTimestamp())).TotalSeconds;
+            return (int)(new TimeSpan((o as Track).StartTime - ((TrackerBase)this.GetFacade()).Context().GetTotalBytes())).TotalSeconds;
         }
         private void HidePrefabInstances() {
             if(null != this.OfferedPrefab) {

@@ -298,7 +298,7 @@ public partial class ApplicationViewMonoBehaviour
 		private static NodeId GetItemKey(RequirementNode definition)
 		{
 			// GetOwner() must be non-null for every candidate, since it is dereferenced directly.
-			return definition.GetOwner().GetModelType();
+			return definition.GetTable().GetLocation();
 		}
 
 		/// <summary>

@@ -42,7 +42,7 @@ public abstract partial class ApplicationViewMonoBehaviour : BaseMonoBehaviour
             {
                 var isAvailable = item.GetKind();
                 pendingCount = Algorithms.Enumerables.B<Nodes.TimedRecord>(
-                    (IEnumerable<Nodes.TimedRecord>)((Configuration.TrackerBase)GetFacade()).Context().J(),
+                    (IEnumerable<Nodes.TimedRecord>)((Configuration.TrackerBase)GetFacade()).Context().Segments(),
                     qi => Core.ShortcutKey.JS == ((Core.ModelEntity)qi.GetContainer()).Category
                     && (qi.GetKind() == Core.Quality.iH || qi.GetKind() == Core.Quality.iI || qi.GetKind() == Core.Quality.ii));
                 // No state change means the icon is left as it is.

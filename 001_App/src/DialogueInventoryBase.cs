@@ -316,7 +316,7 @@ public abstract partial class ApplicationViewMonoBehaviour : BaseMonoBehaviour
 			// Ranges take their count from the context. Every other node counts as 1.
 			if(App.Core.TypeUtil.Is<Handlers.ValueRange>(item.GetNode()))
 			{
-				return ((Configuration.TrackerBase)this.GetFacade()).Context().C().A((object)item.GetNode() as Handlers.ValueRange);
+				return ((Configuration.TrackerBase)this.GetFacade()).Context().Pages().SetHandle((object)item.GetNode() as Handlers.ValueRange);
 			}
 			return 1L;
 		}

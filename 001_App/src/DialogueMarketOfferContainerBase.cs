@@ -127,7 +127,7 @@ public abstract partial class ApplicationViewMonoBehaviour : BaseMonoBehaviour
             // when there is none: ok for my, pending for NA, nocharge for any other result.
             if (this.offer != null)
             {
-                var x = offer.EvaluateAt(((Configuration.TrackerBase)GetFacade()).Context().a());
+                var x = offer.EvaluateAt(((Configuration.TrackerBase)GetFacade()).Context().GetTotalBytes());
                 ok = Archive.EffectTable.my == x;
                 nocharge = Archive.EffectTable.my != x && Archive.EffectTable.NA != x;
                 pending = Archive.EffectTable.NA == x;
@@ -210,7 +210,7 @@ public abstract partial class ApplicationViewMonoBehaviour : BaseMonoBehaviour
         {
             // TimeSpan reads the difference as ticks; the int cast truncates toward zero. E.g.
             // 600,000,000 ticks gives 60. The result is negative once StartTime has passed.
-            return (int)new TimeSpan((source as Game2.Track).StartTime - ((Configuration.TrackerBase)GetFacade()).Context().a()).TotalSeconds;
+            return (int)new TimeSpan((source as Game2.Track).StartTime - ((Configuration.TrackerBase)GetFacade()).Context().GetTotalBytes()).TotalSeconds;
         }
     }
 }

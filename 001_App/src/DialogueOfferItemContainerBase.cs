@@ -97,7 +97,7 @@ public abstract partial class ApplicationViewMonoBehaviour : BaseMonoBehaviour
         /// </summary>
         private object BuildDashes(Core.PlaceholderValue value)
         {
-            var sign = (int)(((Configuration.TrackerBase)GetFacade()).Context().a() / 10000000L % 3L) * 2 - 1;
+            var sign = (int)(((Configuration.TrackerBase)GetFacade()).Context().GetTotalBytes() / 10000000L % 3L) * 2 - 1;
             if(sign < 1)
             {
                 sign = 5;

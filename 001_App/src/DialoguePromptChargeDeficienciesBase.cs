@@ -163,7 +163,7 @@ public abstract class DialoguePromptChargeDeficienciesBase : DialoguePromptBase,
 
     private LinkedNode FindTakeMeThereCategory(CostedNode.CostSummary deficiency)
     {
-        LabelList labels = ((TrackerBase)this.GetFacade()).Store().GetLabels();
+        LabelList labels = ((TrackerBase)this.GetFacade()).Store().Section12();
         RequirementNode definition = deficiency.GetNode();
         // The label owned by the definition whose Category is TakeMeThere.
         Component2 shortcut = labels.FindByOwner(definition, c => ((ModelEntity)c).Category == ShortcutKey.TakeMeThere);

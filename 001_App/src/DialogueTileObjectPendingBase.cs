@@ -38,12 +38,12 @@ public partial class ApplicationViewMonoBehaviour
 			switch (this.Popup)
 			{
 			case ApplicationViewMonoBehaviour.DialogueTileObjectPendingBase.PopupType.Constructing:
-				return this.GetContentItems().SetValue(((global::Configuration.TrackerBase) this.GetFacade()).Context().a());
+				return this.GetContentItems().SetValue(((global::Configuration.TrackerBase) this.GetFacade()).Context().GetTotalBytes());
 			case ApplicationViewMonoBehaviour.DialogueTileObjectPendingBase.PopupType.Destructing:
-				return this.GetContentItems().FractionAt(((global::Configuration.TrackerBase) this.GetFacade()).Context().a());
+				return this.GetContentItems().FractionAt(((global::Configuration.TrackerBase) this.GetFacade()).Context().GetTotalBytes());
 			case ApplicationViewMonoBehaviour.DialogueTileObjectPendingBase.PopupType.Repairing:
 				// Repairing requires the content item to be a TimedNode.
-				return ((object)this.GetContentItems() as global::AnimationData.TimedNode).SetValue(((global::Configuration.TrackerBase) this.GetFacade()).Context().a());
+				return ((object)this.GetContentItems() as global::AnimationData.TimedNode).SetValue(((global::Configuration.TrackerBase) this.GetFacade()).Context().GetTotalBytes());
 			default:
 				return 1f;
 			}
@@ -71,7 +71,7 @@ public partial class ApplicationViewMonoBehaviour
 				break;
 			}
 			// Fractions of a second are dropped by the long cast.
-			return (object)(long)new TimeSpan(Math.Max(num - ((global::Configuration.TrackerBase) this.GetFacade()).Context().a(), 0L)).TotalSeconds;
+			return (object)(long)new TimeSpan(Math.Max(num - ((global::Configuration.TrackerBase) this.GetFacade()).Context().GetTotalBytes(), 0L)).TotalSeconds;
 		}
 
 		[Serializable]

@@ -108,19 +108,19 @@ public partial class LifeViewMonoBehaviour
 				{
 					// Collectables use the TimedNode view of the model; the other two kinds call
 					// the model directly.
-					float ratio = this.progressCalculator.SetValue(((TrackerBase)this.dataSource).Context().GetCurrentTick());
+					float ratio = this.progressCalculator.SetValue(((TrackerBase)this.dataSource).Context().GetTotalBytes());
 					this.ProgressIndicator.fillAmount = ratio;
 					break;
 				}
 				case ErrorCode.REFILLABLE:
 				{
-					float ratio = this.targetModel.SetValue(((TrackerBase)this.dataSource).Context().GetCurrentTick());
+					float ratio = this.targetModel.SetValue(((TrackerBase)this.dataSource).Context().GetTotalBytes());
 					this.ProgressIndicator.fillAmount = ratio;
 					break;
 				}
 				case ErrorCode.BATTLEABLE:
 				{
-					float ratio = this.targetModel.FractionAt(((TrackerBase)this.dataSource).Context().GetCurrentTick());
+					float ratio = this.targetModel.FractionAt(((TrackerBase)this.dataSource).Context().GetTotalBytes());
 					this.ProgressIndicator.fillAmount = ratio;
 					break;
 				}

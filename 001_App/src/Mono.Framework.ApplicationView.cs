@@ -449,7 +449,7 @@ public partial class ApplicationViewMonoBehaviour
         {
             // The value divided by 10,000,000, modulo 3, is -2 to 2, giving a length of -5, -3,
             // -1, 1 or 3; anything below 1 becomes 5, e.g. a remainder of 2 gives "---".
-            int length = (int)(((Configuration.TrackerBase)this.GetFacade()).Context().a() / 10000000L % 3L) * 2 - 1;
+            int length = (int)(((Configuration.TrackerBase)this.GetFacade()).Context().GetTotalBytes() / 10000000L % 3L) * 2 - 1;
 
             if (length < 1)
             {
@@ -529,7 +529,7 @@ public partial class ApplicationViewMonoBehaviour
                 // the loop ends with page still null and the production section is skipped.
                 while (null == page)
                 {
-                    childDefinition = Algorithms.Enumerables.C(((Handlers.EntityRegistry<Models.Component2>)((Core.ModelEntity)childDefinition.GetOwner()).GetOwner().Inputs()).FindByCategory(Core.ShortcutKey.JN), i => i.Children().Contains(childDefinition.GetOwner()));
+                    childDefinition = Algorithms.Enumerables.C(((Handlers.EntityRegistry<Models.Component2>)((Core.ModelEntity)childDefinition.GetOwner()).GetOwner().Section12()).FindByCategory(Core.ShortcutKey.JN), i => i.Children().Contains(childDefinition.GetOwner()));
 
                     if (null == childDefinition)
                     {

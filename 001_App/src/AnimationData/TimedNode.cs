@@ -143,7 +143,7 @@ namespace AnimationData {
 			if (context != null) {
 				SceneNode knownDuplicate = null;
 				if (0u < this.Depth) {
-					knownDuplicate = context.Store.L().Find(this.Depth);
+					knownDuplicate = context.Store.Section22().Find(this.Depth);
 					if (null == knownDuplicate) {
 						return;
 					}

@@ -812,7 +812,7 @@ namespace App.Scenery {
         }
 
         public T Resolve<T>(ModelEntity p) where T : QuantifiedNode {
-            return this.GetClip().Find<T>(p);
+            return this.GetClip().Create<T>(p);
         }
 
         public T Fetch<T>() where T : QuantifiedNode {
@@ -836,7 +836,7 @@ namespace App.Scenery {
         /// set.
         /// </summary>
         public void Schedule(QuantifiedNode l, int o = 0) {
-            if (l.GetParent() == this.GetClip()) {
+            if (((MessageBase) l).GetParent() == this.GetClip()) {
                 long z = this.GetClip().GetTotalBytes();
                 // With o zero or negative the node is stamped with the current clock unchanged.
                 // The clock value must be a valid DateTime tick count, or the DateTime constructor
@@ -862,7 +862,7 @@ namespace App.Scenery {
         }
 
         public void Remove(QuantifiedNode l) {
-            if (l.GetParent() == this.GetClip()) {
+            if (((MessageBase) l).GetParent() == this.GetClip()) {
                 this.GetClip().Add4(l);
                 ItemBuffer<QuantifiedNode> trackedLock;
                 Monitor.Enter(trackedLock = this.tracked);

@@ -127,7 +127,7 @@ namespace Archive
 			// Zero falls back to the entity type of the container under this model's key.
 			if (0u < num)
 			{
-				RequirementNode node = this.context.Store.GetRequirements().Find(num);
+				RequirementNode node = this.context.Store.Section1().Find(num);
 				if ((ModelEntity)null != (ModelEntity)node)
 				{
 					// The true argument allows non-public parameterless constructors.

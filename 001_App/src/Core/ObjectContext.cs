@@ -246,6 +246,35 @@ namespace Core
 			return result;
 		}
 
+		/// <summary>
+		/// A new node for the entity, attached to this context under a reserved index.
+		/// </summary>
+		internal T Create<T>(ModelEntity o) where T : QuantifiedNode
+		{
+			T message = (T)TypeFactory.CreateInstance(o.GetModelType());
+			this.AssignIndex(message, o.Id);
+			return message;
+		}
+
+		/// <summary>
+		/// A new node of type T with no entity (Depth 0), attached under a reserved index.
+		/// </summary>
+		internal T Fetch<T>() where T : QuantifiedNode
+		{
+			T message = (T)TypeFactory.CreateInstance(typeof(T));
+			this.AssignIndex(message, 0u);
+			return message;
+		}
+
+		/// <summary>
+		/// Attaches a node built elsewhere, keeping its Depth.
+		/// </summary>
+		internal T Add4<T>(T o) where T : QuantifiedNode
+		{
+			this.AssignIndex(o, o.Depth);
+			return o;
+		}
+
 		internal void Add4(uint o)
 		{
 			lock (this.idLock)

@@ -236,7 +236,7 @@ namespace Nodes {
             if (o != null) {
                 global::Handlers.Structure capacity = null;
                 if (0u < ((global::Sessions.MessageBase)this).Depth) {
-                    capacity = o.Store.J().A(((global::Sessions.MessageBase)this).Depth);
+                    capacity = o.Store.Section18().Find(((global::Sessions.MessageBase)this).Depth);
                     if (capacity == null)
                         return;
                 }
@@ -374,7 +374,7 @@ namespace Nodes {
             if (o != null) {
                 global::Handlers.ReferenceSet capacity = null;
                 if (0u < ((global::Sessions.MessageBase)this).Depth) {
-                    capacity = o.Store.C().A(((global::Sessions.MessageBase)this).Depth);
+                    capacity = o.Store.Section4().Find(((global::Sessions.MessageBase)this).Depth);
                     if (capacity == null)
                         return;
                 }

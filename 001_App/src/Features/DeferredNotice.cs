@@ -20,7 +20,7 @@ namespace Features
                 var added = message as global::Configuration.TypesAdded;
                 if ((null != added) && added.Types.Contains(typeof(global::Nodes.StatisticsRecord)))
                 {
-                    var value = ((global::Configuration.TrackerBase)GetName()).Context().C().A(((global::Configuration.TrackerBase)GetName()).Store().B().A(14));
+                    var value = ((global::Configuration.TrackerBase)GetName()).Context().Pages().SetHandle(((global::Configuration.TrackerBase)GetName()).Store().Section2().Find(14));
                     // The threshold is inclusive, so a value of exactly 2500 shows the notice.
                     if (value >= threshold)
                     {

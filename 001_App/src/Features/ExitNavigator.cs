@@ -95,7 +95,7 @@ namespace Features {
 		/// <summary>	Queues the recovery items. </summary>
 		/// ========================================================================================================
 		private void QueueRecoveryItems() {
-			((Context<ExitNavigator>)this).b().A( new AddItemsCommand() { Entries = new List<MappedEntry>() { ((TrackerBase)GetName()).Store().D().A( 8322u ) } } );
+			((Context<ExitNavigator>)this).b().A( new AddItemsCommand() { Entries = new List<MappedEntry>() { ((TrackerBase)GetName()).Store().Section6().Find( 8322u ) } } );
 		}
 
 		/// ========================================================================================================

@@ -416,7 +416,7 @@ namespace Features
         packageEvent.Revision = (float) numArray[0] / 100f;
         packageEvent.ObjectId = reference;
         packageEvent.Current = Text2.Messages2.db();
-        packageEvent.Level = ((TrackerBase) this.GetName()).Context().C().B(100U);
+        packageEvent.Level = ((TrackerBase) this.GetName()).Context().Pages().Store(100U);
         ((Context<PurchaseTracker>) this).GetTransform().A((IRequest) new SelectionMessage()
         {
           Selection = packageEvent

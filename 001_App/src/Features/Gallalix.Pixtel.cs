@@ -123,7 +123,7 @@ namespace Features
       {
         // With an entry, the dialog appears only once the ItemRequest callback supplies the unit.
         // If no item is found, nothing is shown.
-        Component2 item = ((TrackerBase) base.GetName()).Store().G().A(entry.Text);
+        Component2 item = ((TrackerBase) base.GetName()).Store().Section12().SetHandle(entry.Text);
         if (item != null)
         {
           ((Context<PixtelSmsPaymentController>) this).GetTransform().A((IRequest) new ItemRequest()

@@ -294,9 +294,9 @@ namespace Features {
 		public override void GetSettings() {
 			// The same binding is looked up twice, and the list holds numBinMesh references to
 			// that one binding.
-			int numBinMesh = ((TrackerBase)GetName()).Store().k().A(8271u).BXV;
+			int numBinMesh = ((TrackerBase)GetName()).Store().Section21().Find(8271u).BXV;
 
-			LinkBinding	binMesh = ((TrackerBase)GetName()).Store().k().A(8271u);
+			LinkBinding	binMesh = ((TrackerBase)GetName()).Store().Section21().Find(8271u);
 
 			List<LinkBinding>	binMeshCollection = new List<LinkBinding>(numBinMesh);
 			for(int i = 0; i < numBinMesh; i++) {
@@ -362,7 +362,7 @@ namespace Features {
 		private void OnTick( float o ) {
 			// nextReminder starts at 0, so the first tick after reminding turns on shows the hints
 			// unless ShowHints has already set a later time.
-			if ( reminding && nextReminder < ( (TrackerBase)GetName() ).Context().a() ) {
+			if ( reminding && nextReminder < ( (TrackerBase)GetName() ).Context().GetTotalBytes() ) {
 				ShowHints();
 			}
 		}
@@ -406,7 +406,7 @@ namespace Features {
 
 			// The next reminder is due reminderInterval after the current context time, so hints
 			// repeat about every 30 seconds while reminding is on.
-			nextReminder = ((TrackerBase)GetName()).Context().a() + reminderInterval;
+			nextReminder = ((TrackerBase)GetName()).Context().GetTotalBytes() + reminderInterval;
 		}
 
 		/// <summary>

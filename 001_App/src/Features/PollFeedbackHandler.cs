@@ -45,7 +45,7 @@ namespace Features
 				bool hasStatistics = typesAdded != null && typesAdded.Types.Contains(typeof(StatisticsRecord));
 				if (hasStatistics)
 				{
-					long value = ((TrackerBase)base.GetName()).Context().C().A(((TrackerBase)base.GetName()).Store().B().A(14u));
+					long value = ((TrackerBase)base.GetName()).Context().Pages().SetHandle(((TrackerBase)base.GetName()).Store().Section2().Find(14u));
 					bool reached = value >= this.threshold;
 					if (reached)
 					{

@@ -111,7 +111,7 @@ namespace Features {
 			if ( entries.MoveNext() )
 			{
 				material = entries.Current.Value;
-				SetOverlaysVisible( (IEnumerable<MapRegion>)((TrackerBase)presenter).Store().I().C(), true );
+				SetOverlaysVisible( (IEnumerable<MapRegion>)((TrackerBase)presenter).Store().Section16().GetItem(), true );
 				// This switches on every stored overlay, including ones for regions outside the
 				// list just passed.
 				foreach ( var entry in overlays )

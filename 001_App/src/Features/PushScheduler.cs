@@ -51,7 +51,7 @@ namespace Features
             {
                 pendingCheck = false;
                 // Keeps nodes of kind ip or iO whose ByL is above 840.
-                var nodes = global::Algorithms.Enumerables.H<global::AnimationData.TimedNode>((IEnumerable<global::AnimationData.TimedNode>)((global::Configuration.TrackerBase)GetName()).Context().k(), node => ((((global::Nodes.MapItem)node).GetNode() == global::Core.ErrorCode.ip || ((global::Nodes.MapItem)node).GetNode() == global::Core.ErrorCode.iO) && node.GetParent().ByL > 840.0f));
+                var nodes = global::Algorithms.Enumerables.H<global::AnimationData.TimedNode>((IEnumerable<global::AnimationData.TimedNode>)((global::Configuration.TrackerBase)GetName()).Context().Layers(), node => ((((global::Nodes.MapItem)node).GetNode() == global::Core.ErrorCode.ip || ((global::Nodes.MapItem)node).GetNode() == global::Core.ErrorCode.iO) && node.GetParent().ByL > 840.0f));
 
                 long latest = 0L;
                 long now = DateTime.UtcNow.Ticks;

@@ -55,7 +55,7 @@ namespace Features
                 var added = message as global::Configuration.TypesAdded;
                 if (null != added && added.Types.Contains(typeof(global::Nodes.StatisticsRecord)))
                 {
-                    var value = ((global::Configuration.TrackerBase)base.GetName()).Context().C().A(((global::Configuration.TrackerBase)base.GetName()).Store().B().A(14));
+                    var value = ((global::Configuration.TrackerBase)base.GetName()).Context().Pages().SetHandle(((global::Configuration.TrackerBase)base.GetName()).Store().Section2().Find(14));
                     if (value >= threshold)
                     {
                         ((global::App.Actions.Context<RatingPollFeature>)this).B().Unregister(global::App.Actions.EventKey<global::Configuration.OptionsMessage>.BCc, this);
@@ -65,7 +65,7 @@ namespace Features
                             // The shown time is saved before the dialog opens, so the cooldown
                             // counts from the display even if it is closed at once.
                             handled = true;
-                            SaveShownTime(((global::Configuration.TrackerBase)base.GetName()).Context().a());
+                            SaveShownTime(((global::Configuration.TrackerBase)base.GetName()).Context().GetTotalBytes());
                             ShowDialog();
                         }
                     }
@@ -207,7 +207,7 @@ namespace Features
             }
             long shownTime = 0L;
             // A stored value that cannot be parsed counts as the cooldown being over.
-            return !long.TryParse(stored, out shownTime) || (((global::Configuration.TrackerBase)base.GetName()).Context().a() >= shownTime + cooldownTicks);
+            return !long.TryParse(stored, out shownTime) || (((global::Configuration.TrackerBase)base.GetName()).Context().GetTotalBytes() >= shownTime + cooldownTicks);
         }
         void SaveShownTime(long time)
         {
@@ -235,7 +235,7 @@ namespace Features
                 // Back-dates the shown time so the poll becomes due 28 days from now. With a 72 h
                 // cooldown, now + 25 days + 72 h gives now + 28 days.
                 if (string.IsNullOrEmpty(stored))
-                    SaveShownTime(((global::Configuration.TrackerBase)base.GetName()).Context().a() + TimeSpan.FromDays(28).Ticks - cooldownTicks);
+                    SaveShownTime(((global::Configuration.TrackerBase)base.GetName()).Context().GetTotalBytes() + TimeSpan.FromDays(28).Ticks - cooldownTicks);
             }
         }
         void ShowReviewPrompt()

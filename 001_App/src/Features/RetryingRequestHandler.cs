@@ -170,7 +170,7 @@ namespace Features
 		private void StartRetryTimer()
 		{
 			this.retryInterval = this.initialRetryInterval;
-			this.nextRetryTicks = ((TrackerBase)base.GetName()).Context().a() + TimeSpan.FromSeconds(this.retryInterval).Ticks;
+			this.nextRetryTicks = ((TrackerBase)base.GetName()).Context().GetTotalBytes() + TimeSpan.FromSeconds(this.retryInterval).Ticks;
 			this.scheduler.Schedule(new CallbackScheduler.TickHandler(this.OnTick), 1f, (float)this.initialRetryInterval, 0);
 		}
 
@@ -185,11 +185,11 @@ namespace Features
 		/// </summary>
 		private void OnTick(float elapsed)
 		{
-			bool notDue = this.nextRetryTicks > ((TrackerBase)base.GetName()).Context().a();
+			bool notDue = this.nextRetryTicks > ((TrackerBase)base.GetName()).Context().GetTotalBytes();
 			if (!notDue)
 			{
 				this.retryInterval *= 2.0;
-				this.nextRetryTicks = ((TrackerBase)base.GetName()).Context().a() + TimeSpan.FromSeconds(this.retryInterval).Ticks;
+				this.nextRetryTicks = ((TrackerBase)base.GetName()).Context().GetTotalBytes() + TimeSpan.FromSeconds(this.retryInterval).Ticks;
 				((Context<RetryingRequestHandler>)this).b().A(new CommitRequest());
 			}
 		}

@@ -168,7 +168,7 @@ namespace Features
 			// _over changes only inside the callbacks, so stopping the loop and the return value
 			// depend on callbacks that have already run.
 			var _over = false;
-			foreach (var item in ((EntityRegistry<Component2>)((TrackerBase)GetWorld()).Store().GetRegistry()).FindByCategory(ShortcutKey.Builder).Filter(ins => (ModelEntity)ins.GetOwner() == o))
+			foreach (var item in ((EntityRegistry<Component2>)((TrackerBase)GetWorld()).Store().Section12()).FindByCategory(ShortcutKey.Builder).Filter(ins => (ModelEntity)ins.GetOwner() == o))
 			{
 				if (_over)
 				{
@@ -202,7 +202,7 @@ namespace Features
 				if (_ponit.GetNode() == ErrorCode.Blocked || _ponit.GetNode() == ErrorCode.Distant || _ponit.GetNode() == ErrorCode.Reachable || _ponit.GetNode() == ErrorCode.Adjacent)
 				{
 					// Movers qualify when their children include the hit's footprint.
-					foreach (var item in ((EntityRegistry<Component2>)((TrackerBase)GetWorld()).Store().GetRegistry()).FindByCategory(ShortcutKey.Mover).Filter(ins => ins.Children().Contains((RequirementNode)_ponit.GetFootprint())))
+					foreach (var item in ((EntityRegistry<Component2>)((TrackerBase)GetWorld()).Store().Section12()).FindByCategory(ShortcutKey.Mover).Filter(ins => ins.Children().Contains((RequirementNode)_ponit.GetFootprint())))
 					{
 						if (_over)
 						{
@@ -225,7 +225,7 @@ namespace Features
 			else
 			{
 				// With no hit, falls back to the same placement as TryAssignNearby.
-				foreach (var item in ((EntityRegistry<Component2>)((TrackerBase)GetWorld()).Store().GetRegistry()).FindByCategory(ShortcutKey.Builder).Filter(ins => (ModelEntity)ins.GetOwner() == o))
+				foreach (var item in ((EntityRegistry<Component2>)((TrackerBase)GetWorld()).Store().Section12()).FindByCategory(ShortcutKey.Builder).Filter(ins => (ModelEntity)ins.GetOwner() == o))
 				{
 					if (_over)
 					{
@@ -270,7 +270,7 @@ namespace Features
 				{
 					case ErrorCode.Distant:
 						// Only the first scout is used; with none, nothing is sent.
-						var _range = ((EntityRegistry<Component2>)((TrackerBase)GetWorld()).Store().GetRegistry()).FindByCategory(ShortcutKey.Scout).FirstItem();
+						var _range = ((EntityRegistry<Component2>)((TrackerBase)GetWorld()).Store().Section12()).FindByCategory(ShortcutKey.Scout).FirstItem();
 						if (null != _range)
 						{
 							GetCommandQueue().Send(new ItemRequest
@@ -322,7 +322,7 @@ namespace Features
 					{
 						break;
 					}
-					foreach (var __item in ((EntityRegistry<Component2>)((TrackerBase)GetWorld()).Store().GetRegistry()).FindByCategory(ShortcutKey.Keeper).Filter(ins => ins.Children().Contains((RequirementNode)item.GetFootprint())))
+					foreach (var __item in ((EntityRegistry<Component2>)((TrackerBase)GetWorld()).Store().Section12()).FindByCategory(ShortcutKey.Keeper).Filter(ins => ins.Children().Contains((RequirementNode)item.GetFootprint())))
 					{
 						//--已经有确定了,后续不是计算
 						if (null != _newpoint)
@@ -359,7 +359,7 @@ namespace Features
 			{
 				return node.GetLength();
 			}
-			return ((Sessions.MessageBase)node).GetParent().GetCapacity();
+			return ((Sessions.MessageBase)node).GetParent().GetTotalBytes();
 		}
 
 		private static bool IsActionable(MapItem o)

@@ -62,7 +62,7 @@ namespace Features
 				          	EventKey<StyleApplied>.Key
 				          });
 				// Records that exist before the subscription would otherwise never get a plan.
-				foreach (var item in ((TrackerBase)GetName()).Context().GetRecords())
+				foreach (var item in ((TrackerBase)GetName()).Context().Segments())
 				{
 					HandleRecord(item);
 				}

@@ -147,7 +147,7 @@ namespace Features
             {
                 // New batches are created only for context units that have no batch yet and pass
                 // IsEligible.
-                IEnumerable<Nodes.EntityBase> ns = global::Algorithms.Enumerables.H<Nodes.EntityBase>((IEnumerable<Nodes.EntityBase>)((Configuration.TrackerBase)base.GetName()).Context().L(), new Func<Nodes.EntityBase, bool>(this.IsUntracked));
+                IEnumerable<Nodes.EntityBase> ns = global::Algorithms.Enumerables.H<Nodes.EntityBase>((IEnumerable<Nodes.EntityBase>)((Configuration.TrackerBase)base.GetName()).Context().Frames(), new Func<Nodes.EntityBase, bool>(this.IsUntracked));
                 ns = global::Algorithms.Enumerables.H<Nodes.EntityBase>(ns, new Func<Nodes.EntityBase, bool>(this.IsEligible));
                 foreach (Nodes.EntityBase nq in ns)
                 {
@@ -228,7 +228,7 @@ namespace Features
             {
                 SelectionController.TargetResultHandler tHandler = new SelectionController.TargetResultHandler();
                 tHandler.Filter = tFilter;
-                ICollection<Models.Component2> tComponents = ((Handlers.EntityRegistry<Models.Component2>)((Configuration.TrackerBase)base.GetName()).Store().G()).GetItem();
+                ICollection<Models.Component2> tComponents = ((Handlers.EntityRegistry<Models.Component2>)((Configuration.TrackerBase)base.GetName()).Store().Section12()).GetItem();
                 List<Models.Component2> tTargets = global::Algorithms.Enumerables.i<Models.Component2>(global::Algorithms.Enumerables.H<Models.Component2>((IEnumerable<Models.Component2>)tComponents, new Func<Models.Component2, bool>(tFilter.Matches)));
                 // HasNoTargets starts as true and only the request callback clears it. The title
                 // chosen below reflects the callback only if it has already run by that point.
@@ -482,7 +482,7 @@ namespace Features
 
         private bool IsStale(Nodes.EntityBase pTask)
         {
-            return !global::Algorithms.Enumerables.A<Nodes.EntityBase>((System.Collections.Generic.IEnumerable<Nodes.EntityBase>)((Configuration.TrackerBase)base.GetName()).Context().L(), pTask);
+            return !global::Algorithms.Enumerables.A<Nodes.EntityBase>((System.Collections.Generic.IEnumerable<Nodes.EntityBase>)((Configuration.TrackerBase)base.GetName()).Context().Frames(), pTask);
         }
 
         private bool IsUntracked(Nodes.EntityBase pTask)

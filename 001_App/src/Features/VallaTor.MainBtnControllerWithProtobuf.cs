@@ -205,7 +205,7 @@ namespace Views
         /// </summary>
         private object GetRemainingSeconds(object pUserToken)
         {
-            long value = ((Configuration.TrackerBase)this.scope).Context().a();
+            long value = ((Configuration.TrackerBase)this.scope).Context().GetTotalBytes();
             long ticks = System.Math.Max(0L, this.task.e() - value);
             return (long)System.TimeSpan.FromTicks(ticks).TotalSeconds;
         }

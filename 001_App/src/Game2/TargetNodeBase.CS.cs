@@ -281,13 +281,13 @@ namespace Game2
                     // Both ranges come from the same collection and are told apart only by
                     // DisplayName. An element that is not a Sessions.RequirementNode throws
                     // InvalidCastException in the predicates.
-                    System.Collections.Generic.ICollection<Handlers.ValueRange> primaryRanges = ((Configuration.TrackerBase)((Nodes.ViewMediator<App.Views.ViewController>)this.Owner.GetSubject()).GetName()).Store().B().C();
+                    System.Collections.Generic.ICollection<Handlers.ValueRange> primaryRanges = ((Configuration.TrackerBase)((Nodes.ViewMediator<App.Views.ViewController>)this.Owner.GetSubject()).GetName()).Store().Section2().GetItem();
                     Handlers.ValueRange primaryRange = Algorithms.Enumerables.C(primaryRanges, IsPrimaryRange);
-                    long primaryValue = ((Configuration.TrackerBase)((Nodes.ViewMediator<App.Views.ViewController>)this.Owner.GetSubject()).GetName()).Context().C().A(primaryRange);
+                    long primaryValue = ((Configuration.TrackerBase)((Nodes.ViewMediator<App.Views.ViewController>)this.Owner.GetSubject()).GetName()).Context().Pages().SetHandle(primaryRange);
 
-                    System.Collections.Generic.ICollection<Handlers.ValueRange> secondaryRanges = ((Configuration.TrackerBase)((Nodes.ViewMediator<App.Views.ViewController>)this.Owner.GetSubject()).GetName()).Store().B().C();
+                    System.Collections.Generic.ICollection<Handlers.ValueRange> secondaryRanges = ((Configuration.TrackerBase)((Nodes.ViewMediator<App.Views.ViewController>)this.Owner.GetSubject()).GetName()).Store().Section2().GetItem();
                     Handlers.ValueRange secondaryRange = Algorithms.Enumerables.C(secondaryRanges, IsSecondaryRange);
-                    long secondaryValue = ((Configuration.TrackerBase)((Nodes.ViewMediator<App.Views.ViewController>)this.Owner.GetSubject()).GetName()).Context().C().A(secondaryRange);
+                    long secondaryValue = ((Configuration.TrackerBase)((Nodes.ViewMediator<App.Views.ViewController>)this.Owner.GetSubject()).GetName()).Context().Pages().SetHandle(secondaryRange);
 
                     // Fill values above 100 keep the last factor, 1.0. For example, 85 stops at
                     // limit 90 and gives 0.75, while 60 gives 0.25.
@@ -356,7 +356,7 @@ namespace Game2
                         }
 
                         RandomSeedHolder seed = new RandomSeedHolder();
-                        System.Collections.Generic.ICollection<Models.LinkBinding> links = ((Configuration.TrackerBase)((Nodes.ViewMediator<App.Views.ViewController>)this.Owner.GetSubject()).GetName()).Store().k().C();
+                        System.Collections.Generic.ICollection<Models.LinkBinding> links = ((Configuration.TrackerBase)((Nodes.ViewMediator<App.Views.ViewController>)this.Owner.GetSubject()).GetName()).Store().Section21().GetItem();
                         // Only links that meet the tracker's requirements and have category jf are
                         // offered in the batch requests.
                         System.Collections.Generic.List<Models.LinkBinding> candidates = Algorithms.Enumerables.i(Algorithms.Enumerables.H(links, context.MatchesMarker));

@@ -155,7 +155,7 @@ namespace Handlers
 			// The regions of all placements are buffered here, once per call, and every store
 			// region is tested against that buffer.
 			filter.exclusions = new global::Algorithms.ItemBuffer<Handlers.MapRegion>( Handlers.MapRegion.Load( o ) );
-			return global::Algorithms.Enumerables.H<Handlers.MapRegion>( o.Store.I().C(), new global::System.Func<Handlers.MapRegion, bool>( filter.Accepts ) );
+			return global::Algorithms.Enumerables.H<Handlers.MapRegion>( o.Store.Section16().GetItem(), new global::System.Func<Handlers.MapRegion, bool>( filter.Accepts ) );
 		}
 
 		internal override void AttachTo( global::Core.ReportOptions o )

@@ -49,7 +49,7 @@ namespace Nodes {
         // A positive Depth names a stored value range. If it cannot be found, the method returns
         // before SetParent, leaving the record unattached and unregistered.
         if (((Sessions.MessageBase)this).Depth > (int)(0U)) {
-          p = o.Store.B().A(((Sessions.MessageBase)this).Depth);
+          p = o.Store.Section2().Find(((Sessions.MessageBase)this).Depth);
           if ((Core.ModelEntity)null == (Core.ModelEntity)p) {
             return;
           }

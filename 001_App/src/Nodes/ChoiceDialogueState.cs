@@ -103,15 +103,15 @@ namespace Nodes
                 foreach (var mo in marge)
                 foreach (var mr in Enumerables.H(mo.bindings, HasShortfall))
                 {
-                    var c = ((TrackerBase) scope).Store().G()
-                        .A(mr.GetNode());
+                    var c = ((TrackerBase) scope).Store().Section12()
+                        .FindByOwner(mr.GetNode());
                     if (null == c) continue;
                     // One request per resolvable shortfall binding, with the deficit cast to
                     // ushort.
                     targetCards.Add(new ItemRequest
                     {
-                        Item = ((TrackerBase) scope).Store().G()
-                            .A(mr.GetNode()),
+                        Item = ((TrackerBase) scope).Store().Section12()
+                            .FindByOwner(mr.GetNode()),
                         Count = (ushort) mr.GetDeficit(),
                         Callback = o =>
                         {

@@ -99,7 +99,7 @@ namespace Nodes
             if (context != null) {
                 Block owner = null;
                 if (0u < Depth) {
-                    owner = context.Store.Blocks().Get(Depth);
+                    owner = context.Store.Section13().Find(Depth);
                     if (owner == null) {
                         return;
                     }
@@ -252,7 +252,7 @@ namespace Nodes
         /// region in the store is enough.
         /// </summary>
         public new bool GetBonus() {
-            return IsInRegions((IEnumerable<MapRegion>)((MessageBase)this).GetParent().Store.Regions().All());
+            return IsInRegions((IEnumerable<MapRegion>)((MessageBase)this).GetParent().Store.Section16().GetItem());
         }
 
         /// <summary>

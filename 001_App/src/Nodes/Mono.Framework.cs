@@ -64,7 +64,7 @@ namespace Nodes
                 // detached and in no list, and GetKind keeps returning null.
                 if(0u < this.Depth)
                 {
-                    node = context.Store.l().A(this.Depth);
+                    node = context.Store.Section23().Find(this.Depth);
                     if((global::Core.ModelEntity)null == (global::Core.ModelEntity)node)
                         return;
                 }
@@ -131,7 +131,7 @@ namespace AnimationData
                 global::Nodes.NodeBinding node = null;
                 if(0u < this.Depth)
                 {
-                    node = context.Store.M().A(this.Depth);
+                    node = context.Store.Section24().Find(this.Depth);
                     if((global::Core.ModelEntity)null == (global::Core.ModelEntity)node)
                         return;
                 }
@@ -206,7 +206,7 @@ namespace Nodes
                 global::Handlers.CostedNode node = null;
                 if(0u < this.Depth)
                 {
-                    node = context.Store.d().A(this.Depth);
+                    node = context.Store.Section7().Find(this.Depth);
                     if((global::Core.ModelEntity)null == (global::Core.ModelEntity)node)
                         return;
                 }
@@ -400,7 +400,7 @@ namespace AnimationData
                 global::Nodes.NodeGroup node = null;
                 if(0u < this.Depth)
                 {
-                    node = context.Store.b().A(this.Depth);
+                    node = context.Store.Section3().Find(this.Depth);
                     if((global::Core.ModelEntity)null == (global::Core.ModelEntity)node)
                         return;
                 }
@@ -460,7 +460,7 @@ namespace AnimationData
                 global::Nodes.PathBuilder node = null;
                 if(0u < this.Depth)
                 {
-                    node = context.Store.H().A(this.Depth);
+                    node = context.Store.Section14().Find(this.Depth);
                     if((global::Core.ModelEntity)null == (global::Core.ModelEntity)node)
                         return;
                 }
@@ -523,7 +523,7 @@ namespace Nodes
                 global::Models.Limit node = null;
                 if(0u < this.Depth)
                 {
-                    node = context.Store.m().A(this.Depth);
+                    node = context.Store.Section25().Find(this.Depth);
                     if((global::Core.ModelEntity)null == (global::Core.ModelEntity)node)
                         return;
                 }
@@ -585,7 +585,7 @@ namespace Nodes
                 global::Handlers.MappedEntry node = null;
                 if(0u < this.Depth)
                 {
-                    node = context.Store.D().A(this.Depth);
+                    node = context.Store.Section6().Find(this.Depth);
                     if((global::Core.ModelEntity)null == (global::Core.ModelEntity)node)
                         return;
                 }
@@ -734,7 +734,7 @@ namespace AnimationData
                 global::Nodes.Connector node = null;
                 if(0u < this.Depth)
                 {
-                    node = context.Store.F().A(this.Depth);
+                    node = context.Store.Section10().Find(this.Depth);
                     if((global::Core.ModelEntity)null == (global::Core.ModelEntity)node)
                         return;
                 }
@@ -810,7 +810,7 @@ namespace Nodes
                 global::Models.Channel node = null;
                 if(0u < this.Depth)
                 {
-                    node = context.Store.i().A(this.Depth);
+                    node = context.Store.Section17().Find(this.Depth);
                     if((global::Core.ModelEntity)null == (global::Core.ModelEntity)node)
                         return;
                 }
@@ -1168,7 +1168,7 @@ namespace Nodes
                 global::Models.Anchor node = null;
                 if(0u < this.Depth)
                 {
-                    node = context.Store.h().A(this.Depth);
+                    node = context.Store.Section15().Find(this.Depth);
                     if((global::Core.ModelEntity)null == (global::Core.ModelEntity)node)
                         return;
                 }

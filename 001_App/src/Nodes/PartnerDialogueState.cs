@@ -104,14 +104,14 @@ namespace Nodes
                 foreach (var mo in marge)
                 foreach (var mr in Enumerables.H(mo.bindings, HasShortfall))
                 {
-                    var c = ((TrackerBase) scope).Store().G()
-                        .A(mr.GetNode());
+                    var c = ((TrackerBase) scope).Store().Section12()
+                        .FindByOwner(mr.GetNode());
                     if (null == c) continue;
                     // The deficit is cast to ushort, so it has to fit 0 to 65535.
                     targetCards.Add(new ItemRequest
                     {
-                        Item = ((TrackerBase) scope).Store().G()
-                            .A(mr.GetNode()),
+                        Item = ((TrackerBase) scope).Store().Section12()
+                            .FindByOwner(mr.GetNode()),
                         Count = (ushort) mr.GetDeficit(),
                         Callback = o =>
                         {

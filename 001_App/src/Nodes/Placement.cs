@@ -120,7 +120,7 @@ namespace Nodes
 				// region.
 				if ( 0u < ((global::Sessions.MessageBase)this).Depth )
 				{
-					region = o.Store.I().A( ((global::Sessions.MessageBase)this).Depth );
+					region = o.Store.Section16().Find( ((global::Sessions.MessageBase)this).Depth );
 					// An unknown region id ends attachment before SetParent, so the placement
 					// stays unattached.
 					if ( (global::Core.ModelEntity)null == (global::Core.ModelEntity)region )

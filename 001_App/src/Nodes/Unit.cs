@@ -93,7 +93,7 @@ namespace Nodes {
 			if (context != null) {
 				Component2 knownDuplicate = null;
 				if (0u < this.Depth) {
-					knownDuplicate = ((EntityRegistry<Component2>)context.Store.G()).Find(this.Depth);
+					knownDuplicate = ((EntityRegistry<Component2>)context.Store.Section12()).Find(this.Depth);
 					if (null == knownDuplicate) {
 						return;
 					}

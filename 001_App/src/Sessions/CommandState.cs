@@ -37,7 +37,7 @@ namespace Sessions
 		/// </summary>
 		public long GetTicks()
 		{
-			return ((MessageBase)GetHost()).GetParent().GetTimestamp();
+			return ((MessageBase)GetHost()).GetParent().GetTotalBytes();
 		}
 	}
 }

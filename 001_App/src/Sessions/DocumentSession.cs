@@ -129,7 +129,7 @@ namespace Sessions
 		{
 			lock (sync)
 			{
-				NLListDescriptor39 records = Document.GetClip().J();
+				NLListDescriptor39 records = Document.GetClip().Segments();
 				foreach (TimedRecord record in records)
 				{
 					// Only records with an offset of zero or less are written.

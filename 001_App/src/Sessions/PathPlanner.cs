@@ -341,7 +341,7 @@ namespace Sessions
         /// </summary>
         private List<QuantifiedNode> SpawnInstances(UInt32 type, Int64 quantity, Int64 owner)
         {
-            RequirementNode node = this.session.GetClip().Store.a().A(type);
+            RequirementNode node = this.session.GetClip().Store.Section1().Find(type);
 
             if(null == node) throw new ArgumentException(string.Format(Text2.Messages2.ss(), type, owner));
 
@@ -895,7 +895,7 @@ namespace Sessions
                     throw new StackOverflowException(String.Format(Text2.Messages2.aaZ(), PathPlanner.MaxDepth));
                 }
 
-                RequirementNode product = this.session.GetClip().Store.a().A(current);
+                RequirementNode product = this.session.GetClip().Store.Section1().Find(current);
 
                 if(null == product)
                 {

@@ -39,7 +39,7 @@ namespace Sessions {
         /// this throws NullReferenceException.
         /// </summary>
         public long GetTicks() {
-            return ((MessageBase)this.GetStats()).GetParent().a();
+            return ((MessageBase)this.GetStats()).GetParent().GetTotalBytes();
         }
 
         internal bool HasPayloadOf<T>() where T: Context {

@@ -320,14 +320,14 @@ namespace Sessions {
             if(null!=owner) {
                 base.SetOwner(owner);
 
-                GetOwner().SetHandle(this);
+                GetTable().SetHandle(this);
             }
         }
 
         /// <summary>
         /// Returns null until an owner has been set.
         /// </summary>
-        public ComponentTable GetOwner(){
+        public ComponentTable GetTable(){
             if(base.GetOwner()==null) {
                 return null;
             }

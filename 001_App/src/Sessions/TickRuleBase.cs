@@ -473,13 +473,13 @@ namespace Sessions {
           // footprint, and a matching parent rule.
           if (0 < filter.target.GetStats().GetPathNodes().Count) {
             // These casts throw if the footprint, owner registry or stats are not of these types.
-            ICollection<Component2> components = ((EntityRegistry<Component2>)((ModelEntity)filter.target.GetStats().GetFootprint()).GetOwner().G()).FindByCategory(ShortcutKey.JN);
+            ICollection<Component2> components = ((EntityRegistry<Component2>)((ModelEntity)filter.target.GetStats().GetFootprint()).GetOwner().Section12()).FindByCategory(ShortcutKey.JN);
             Component2 component = Enumerables.C<Component2>(components, new Func<Component2, bool>(filter.MatchesBundle));
             if (null != component) {
               GrantResult result = new GrantResult();
               result.filter = filter;
               result.grantWorker = this;
-              NeListDescriptor17 rules = ((MessageBase)filter.target.GetStats()).GetParent().g();
+              NeListDescriptor17 rules = ((MessageBase)filter.target.GetStats()).GetParent().Counters();
               result.rule = Enumerables.C<SecondaryItem>(rules, new Func<SecondaryItem, bool>(filter.MatchesRule));
               if (null != result.rule) {
                 ItemRequest request = new ItemRequest();

@@ -515,7 +515,7 @@ namespace TutorialSteps
                     this.Owner.GetController().Execute(new MoveRequest
                     {
                         node = this.Owner.GetTarget(), 
-                        location = ((Sessions.MessageBase)this.Owner.GetTarget()).GetParent().GetArea().GetLocation(), 
+                        location = ((Sessions.MessageBase)this.Owner.GetTarget()).GetParent().Counters().GetItem(), 
                         x = this.Owner.GetTarget().GetX(), 
                         y = this.Owner.GetTarget().GetY(), 
                         flags = this.Owner.GetTarget().GetLevel()
@@ -1076,7 +1076,7 @@ namespace TutorialSteps
 					// Interval of 60 seconds it falls 54 seconds before that time. Equal ticks do
 					// not pass because the comparison is strict.
 					threshold = start.AddSeconds((double)(interval * 0.1f)).Ticks;
-					now = ((TrackerBase)this.Owner.GetScope()).Context().GetCurrentTicks();
+					now = ((TrackerBase)this.Owner.GetScope()).Context().GetTotalBytes();
 					return now > threshold;
 				}
 			}

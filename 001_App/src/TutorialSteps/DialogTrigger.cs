@@ -26,10 +26,10 @@ namespace TutorialSteps
         {
             this.session = session;
             this.createWindow = createWindow;
-            component = ((global::Handlers.EntityRegistry<global::Models.Component2>)((global::Configuration.TrackerBase)this.session.GetName()).Store().G()).Find(componentId);
-            chunk = ((global::Configuration.TrackerBase)this.session.GetName()).Store().K().A(chunkId);
-            linkedNode = ((global::Configuration.TrackerBase)this.session.GetName()).Store().c().A(linkedNodeId);
-            group = ((global::Configuration.TrackerBase)this.session.GetName()).Store().j().A(groupId);
+            component = ((global::Handlers.EntityRegistry<global::Models.Component2>)((global::Configuration.TrackerBase)this.session.GetName()).Store().Section12()).Find(componentId);
+            chunk = ((global::Configuration.TrackerBase)this.session.GetName()).Store().Section20().Find(chunkId);
+            linkedNode = ((global::Configuration.TrackerBase)this.session.GetName()).Store().Section5().Find(linkedNodeId);
+            group = ((global::Configuration.TrackerBase)this.session.GetName()).Store().Section19().Find(groupId);
         }
         public void StartDialog()
         {
@@ -116,7 +116,7 @@ namespace TutorialSteps
         }
         bool IsFinished()
         {
-            var count = ((global::Configuration.TrackerBase)session.GetName()).Context().j().A(chunk, false).Count;
+            var count = ((global::Configuration.TrackerBase)session.GetName()).Context().Buffers().GetGroupByKey(chunk, false).Count;
             // This is true after any claim in this instance, or when the count has reached Limit2.
             return claimCount > 0 || false == (count < chunk.Limit2);
         }

@@ -24,7 +24,7 @@ namespace TutorialSteps
         const long MinEndTicks = 600000000L; // 60 seconds
         public IntervalReminder(uint requirementId, global::Views.ISession session)
         {
-            requirement = ((global::Configuration.TrackerBase)session.GetName()).Store().l().A(requirementId);
+            requirement = ((global::Configuration.TrackerBase)session.GetName()).Store().Section23().Find(requirementId);
             this.session = session;
             // nextTime is read only here. long.MinValue means no stored value, so the first
             // Schedule can fire at once.
@@ -50,8 +50,8 @@ namespace TutorialSteps
         #endregion
         void Schedule()
         {
-            var now = ((global::Configuration.TrackerBase)session.GetName()).Context().a();
-            var pending = ((global::Configuration.TrackerBase)session.GetName()).Context().L().A(requirement);
+            var now = ((global::Configuration.TrackerBase)session.GetName()).Context().GetTotalBytes();
+            var pending = ((global::Configuration.TrackerBase)session.GetName()).Context().Frames().GetByKey(requirement);
             // This fires only when the interval has passed, nothing is pending and the requirement
             // is still unmet. An existing pending record is checked instead.
             if (nextTime < now && null == pending && requirement.IsSatisfiedBy(((global::Configuration.TrackerBase)session.GetName()).Context()) == false)

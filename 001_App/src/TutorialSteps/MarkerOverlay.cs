@@ -103,7 +103,7 @@ namespace TutorialSteps
 			float maxDistance = Mathf.Pow(1.00001f, 2f);
 			ICollection<ClientConfig> referencePoints = PathBuilder.BuildPath(SvgPathParser.ParsePath(region.Label));
 			List<MapRegion> list = new List<MapRegion>();
-			NkListDescriptor21 placements = ((Sessions.MessageBase)this.item).GetParent().h();
+			NkListDescriptor21 placements = ((Sessions.MessageBase)this.item).GetParent().Queues();
 			foreach (Placement placement in placements)
 			{
 				// The region never counts as overlapping itself.
@@ -318,7 +318,7 @@ namespace TutorialSteps
 		/// </summary>
 		private IEnumerable<MapRegion> GetPickedRegions()
 		{
-			NkListDescriptor21 placements = ((Sessions.MessageBase)this.item).GetParent().h();
+			NkListDescriptor21 placements = ((Sessions.MessageBase)this.item).GetParent().Queues();
 			IEnumerable<Placement> picked = Enumerables.H<Placement>((IEnumerable<Placement>)placements, new Func<Placement, bool>(this.HasCollider));
 			return Enumerables.c<Placement, MapRegion>(picked, new Func<Placement, MapRegion>(MarkerOverlay.GetRegion));
 		}

@@ -39,8 +39,8 @@ namespace TutorialSteps
             this.createWindow = createWindow;
             // The component and the chunk are resolved once here. Every later comparison uses
             // these same references.
-            component = ((global::Handlers.EntityRegistry<global::Models.Component2>)((global::Configuration.TrackerBase)this.session.GetName()).Store().G()).Find(componentId);
-            chunk = ((global::Configuration.TrackerBase)this.session.GetName()).Store().K().A(chunkId);
+            component = ((global::Handlers.EntityRegistry<global::Models.Component2>)((global::Configuration.TrackerBase)this.session.GetName()).Store().Section12()).Find(componentId);
+            chunk = ((global::Configuration.TrackerBase)this.session.GetName()).Store().Section20().Find(chunkId);
         }
         public void Resume()
         {
@@ -84,7 +84,7 @@ namespace TutorialSteps
         const int StateIdle = 0;
         void Evaluate()
         {
-            var now = ((global::Configuration.TrackerBase)session.GetName()).Context().a();
+            var now = ((global::Configuration.TrackerBase)session.GetName()).Context().GetTotalBytes();
             var state = LoadState();
             // With no stored deadline, LoadDeadline returns long.MinValue, so this is true on a
             // first run.
@@ -130,7 +130,7 @@ namespace TutorialSteps
                         var delay = 10000000L * UnityEngine.Random.Range(minDelaySeconds, maxDelaySeconds);
                         // Fetches the time again and moves back to idle with a new deadline 48 to
                         // 60 h from now.
-                        SaveState(0, ((global::Configuration.TrackerBase)session.GetName()).Context().a() + delay);
+                        SaveState(0, ((global::Configuration.TrackerBase)session.GetName()).Context().GetTotalBytes() + delay);
                         return;
                     }
                     else
@@ -149,7 +149,7 @@ namespace TutorialSteps
         }
         void CheckPendingItem()
         {
-            var record = ((global::Configuration.TrackerBase)session.GetName()).Context().C().C(recordId);
+            var record = ((global::Configuration.TrackerBase)session.GetName()).Context().Pages().GetByHandle(recordId);
             // If no record exists for recordId, nothing is sent.
             if (null != record)
                 ((global::App.Threading.IEntity)session).GetTransform().A((new global::Commands.CheckItemCommand
@@ -194,7 +194,7 @@ namespace TutorialSteps
         }
         bool IsLimitReached()
         {
-            var count = ((global::Configuration.TrackerBase)session.GetName()).Context().j().A(chunk, false).Count;
+            var count = ((global::Configuration.TrackerBase)session.GetName()).Context().Buffers().GetGroupByKey(chunk, false).Count;
             // The limit is reached once the count equals or passes Limit2. HasRoom is the negation
             // of this check.
             return count >= chunk.Limit2;
@@ -263,7 +263,7 @@ namespace TutorialSteps
             {
                 // 43200 s × 10,000,000 gives 432,000,000,000 ticks, which is 12 h.
                 var duration = 10000000L * activeSeconds;
-                SaveState(1, ((global::Configuration.TrackerBase)session.GetName()).Context().a() + duration);
+                SaveState(1, ((global::Configuration.TrackerBase)session.GetName()).Context().GetTotalBytes() + duration);
                 ShowWindow();
                 return;
             }
@@ -276,7 +276,7 @@ namespace TutorialSteps
             if (null != unit && global::Archive.EffectTable.mY == unit.GetParent())
             {
                 var duration = 10000000L * activeSeconds;
-                SaveState(1, ((global::Configuration.TrackerBase)session.GetName()).Context().a() + duration);
+                SaveState(1, ((global::Configuration.TrackerBase)session.GetName()).Context().GetTotalBytes() + duration);
                 ShowWindow();
                 return;
             }
@@ -294,7 +294,7 @@ namespace TutorialSteps
 
         object GetRemainingSeconds(object state)
         {
-            var now = ((global::Configuration.TrackerBase)session.GetName()).Context().a();
+            var now = ((global::Configuration.TrackerBase)session.GetName()).Context().GetTotalBytes();
             // This is clamped at 0 once the deadline has passed. For example, a deadline 90 s ago
             // shows 0.
             return Math.Max(0, (int)new TimeSpan(LoadDeadline() - now).TotalSeconds);

@@ -33,7 +33,7 @@ namespace TutorialSteps
             {
                 // The slot is the button whose display name equals the label. When none matches,
                 // the message carries a null reward.
-                Slot slot = Enumerables.FirstOrDefault<Slot>(((TrackerBase)this.GetName()).Store().Slots().All(), item => ((ModelEntity)item).Category == ShortcutKey.Button && item.DisplayName.Equals(e.GetLabel()));
+                Slot slot = Enumerables.FirstOrDefault<Slot>(((TrackerBase)this.GetName()).Store().Section11().GetItem(), item => ((ModelEntity)item).Category == ShortcutKey.Button && item.DisplayName.Equals(e.GetLabel()));
                 ((Dispatcher)((Context<SceneRequestHandler>)this).GetContext()).Dispatch(new RewardUpdateMessage { Kind = e.GetSource(), Reward = slot, Arguments = new object[] { e.GetPayload() } });
             }
             else if (ButtonAction.Command == e.GetSource())
@@ -44,18 +44,18 @@ namespace TutorialSteps
                     ((Dispatcher)((Context<SceneRequestHandler>)this).GetContext()).Dispatch(new EventPayload { Category = ButtonAction.Confirm, Parameters = entry.args, Value = entry.State });
                     // After the confirm, the handler re-enters as a Select with the target node as
                     // payload, so a slot update follows.
-                    LinkedNode target = Enumerables.FirstOrDefault<LinkedNode>(((TrackerBase)this.GetName()).Store().Nodes().All(), node => ((RequirementNode)node).DisplayName == Text2.Messages2.TargetNodeName());
+                    LinkedNode target = Enumerables.FirstOrDefault<LinkedNode>(((TrackerBase)this.GetName()).Store().Section5().GetItem(), node => ((RequirementNode)node).DisplayName == Text2.Messages2.TargetNodeName());
                     this.OnEvent(sender, new PayloadEventArgs(ButtonAction.Select, Text2.Messages2.SelectLabel(), target));
                 }
                 else if (label == Text2.Messages2.InsertPrimaryAction())
                 {
-                    PrimaryItem primary = Enumerables.FirstOrDefault<PrimaryItem>(((TrackerBase)this.GetName()).Context().PrimaryItems(), item => ((RequirementNode)item.GetParent()).DisplayName == Text2.Messages2.PrimaryItemName());
+                    PrimaryItem primary = Enumerables.FirstOrDefault<PrimaryItem>(((TrackerBase)this.GetName()).Context().Tags(), item => ((RequirementNode)item.GetParent()).DisplayName == Text2.Messages2.PrimaryItemName());
                     ((Context<SceneRequestHandler>)this).GetTransform().Send(new BatchRequest { kind = BatchRequest.OperationKind.Insert, nodes = new QuantifiedNode[] { primary } });
                     ((Dispatcher)((Context<SceneRequestHandler>)this).GetContext()).Dispatch(new RewardUpdateMessage { Kind = ButtonAction.Confirm, Reward = entry.State as Slot, Arguments = entry.args, Result = entry.State });
                 }
                 else if (label == Text2.Messages2.InsertOptionalAction())
                 {
-                    PrimaryItem optional = Enumerables.FirstOrDefault<PrimaryItem>(((TrackerBase)this.GetName()).Context().PrimaryItems(), item => ((RequirementNode)item.GetParent()).DisplayName == Text2.Messages2.OptionalItemName());
+                    PrimaryItem optional = Enumerables.FirstOrDefault<PrimaryItem>(((TrackerBase)this.GetName()).Context().Tags(), item => ((RequirementNode)item.GetParent()).DisplayName == Text2.Messages2.OptionalItemName());
                     // The optional item may be absent. Then nothing is sent, but the sender is
                     // still unregistered.
                     if (optional != null)
@@ -67,7 +67,7 @@ namespace TutorialSteps
                 else
                 {
                     // Any other command label inserts the default item.
-                    PrimaryItem fallback = Enumerables.First<PrimaryItem>(((TrackerBase)this.GetName()).Context().PrimaryItems(), item => ((RequirementNode)item.GetParent()).DisplayName == Text2.Messages2.DefaultItemName());
+                    PrimaryItem fallback = Enumerables.First<PrimaryItem>(((TrackerBase)this.GetName()).Context().Tags(), item => ((RequirementNode)item.GetParent()).DisplayName == Text2.Messages2.DefaultItemName());
                     ((Context<SceneRequestHandler>)this).GetTransform().Send(new BatchRequest { kind = BatchRequest.OperationKind.Insert, nodes = new QuantifiedNode[] { fallback } });
                     ((Dispatcher)((Context<SceneRequestHandler>)this).GetContext()).Dispatch(new RewardUpdateMessage { Kind = ButtonAction.Confirm, Reward = entry.State as Slot, Arguments = entry.args, Result = entry.State });
                 }

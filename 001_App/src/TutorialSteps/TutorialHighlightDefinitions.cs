@@ -243,7 +243,7 @@ namespace TutorialSteps
                 //
                 foreach (CategoryId categoryId in categoryIds)
                 {
-                    LinkedNode category = base.PrimaryDataService.Store.GetCategories().Get((uint)categoryId);
+                    LinkedNode category = base.PrimaryDataService.Store.Section5().Find((uint)categoryId);
                     // All components the category can reach, across every map entry, go into one
                     // batch request per category.
                     IDictionary<LinkedNode, IEnumerable<Component2>> reachableComponents = category.GetReachabilityMap((RequirementNode)Context.GetName());

@@ -144,7 +144,7 @@ namespace Views {
 		/// ================================================================================================================
 		private object GetRemainingSeconds( object o )
 		{
-			var seconds = ( (TrackerBase)scope ).Context().a();
+			var seconds = ( (TrackerBase)scope ).Context().GetTotalBytes();
 			// The cast to long truncates, so 2.9 seconds left shows as 2.
 			return (long)(TimeSpan.FromTicks( View().GetRemainingTicks( seconds ) )).TotalSeconds;
 		}

@@ -235,13 +235,13 @@ if (!summaries.MoveNext ()) {
 break;
 }
 var summary=summaries.Current;
-var component = ((TrackerBase)scope).Store ().Components ().Find (summary.GetNode (),(Func<Component2,bool>)null);
+var component = ((TrackerBase)scope).Store ().Section12 ().FindByOwner (summary.GetNode (),(Func<Component2,bool>)null);
 // Bindings with no stored component are skipped.
 if (null == component) {
 continue;
 }
 callback.choices.Add (new ItemRequest () {
-Item = ((TrackerBase)scope).Store ().Components ().Find (summary.GetNode (),(Func<Component2,bool>)null),
+Item = ((TrackerBase)scope).Store ().Section12 ().FindByOwner (summary.GetNode (),(Func<Component2,bool>)null),
 Count = (ushort)summary.GetDeficit (),
 Callback = new Action<Unit> (callback.OnItemConfirmed)
 });

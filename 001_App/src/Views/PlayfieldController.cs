@@ -368,7 +368,7 @@ namespace Views
         {
             // Only placements without a cached mesh are built, so showing the regions again reuses
             // the existing meshes.
-            var placements = (from Placement n in ((TrackerBase)this.scope).Context().h()
+            var placements = (from Placement n in ((TrackerBase)this.scope).Context().Queues()
                        where !this.regionMeshes.ContainsKey(n)
                        select n);
             foreach (var n in placements)

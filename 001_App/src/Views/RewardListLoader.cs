@@ -36,7 +36,7 @@ namespace Views
         protected override void NotifyReady()
         {
             IListHandler popLoad = this.View().FindComponent<IListHandler>(false) as IListHandler;
-            NLListDescriptor39 records = ((TrackerBase)this.scope).Context().TimedRecords();
+            NLListDescriptor39 records = ((TrackerBase)this.scope).Context().Segments();
             // Only records whose container has the Quest category are listed.
             List<TimedRecord> popList = Enumerables.ToList<TimedRecord>(Enumerables.Where<TimedRecord>(records, record => ((ModelEntity)record.GetContainer()).Category == ShortcutKey.Quest));
             popLoad.SetQuests(popList);

@@ -99,7 +99,7 @@ namespace Views
 
 		private object GetRemainingTime(object o)
 		{
-			long p = ((TrackerBase)scope).Context().a();
+			long p = ((TrackerBase)scope).Context().GetTotalBytes();
 			// Shown in whole seconds: 300,000,000 ticks left shows 30 s. After the cooldown the
 			// value goes negative.
 			return UnityUIHelper.GetTimeString((int)new TimeSpan(progress.NextAvailableTicks - p).TotalSeconds);

@@ -133,7 +133,7 @@ namespace Views
                             global::Game2.Track track = tracks[index];
                             // Each offer is evaluated at the value taken from the scope's context.
                             // Only EffectTable.my shows its slot; every other result hides it.
-                            global::Archive.EffectTable effect = track.EvaluateAt(((global::Configuration.TrackerBase)owner.GetScope()).Context().a());
+                            global::Archive.EffectTable effect = track.EvaluateAt(((global::Configuration.TrackerBase)owner.GetScope()).Context().GetTotalBytes());
                             bool active = global::Archive.EffectTable.my == effect;
 
                             foreach (UnityEngine.Transform slot in display.FindChildrenByTag(string.Format(Text2.Messages2.aef(), number)))

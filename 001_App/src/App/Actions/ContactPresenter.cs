@@ -167,7 +167,7 @@ namespace App.Actions
             base.Start();
             // Every state is written once on start. The null value makes SaveState read the
             // current value from Pages().
-            foreach (ValueRange range in base.Context().Store.B().C())
+            foreach (ValueRange range in base.Context().Store.Section2().GetItem())
             {
                 SaveState(range, null);
             }
@@ -193,7 +193,7 @@ namespace App.Actions
         public override void Refresh()
         {
             // States are rewritten before base.Refresh runs.
-            foreach (ValueRange range in base.Context().Store.B().C())
+            foreach (ValueRange range in base.Context().Store.Section2().GetItem())
             {
                 SaveState(range, null);
             }

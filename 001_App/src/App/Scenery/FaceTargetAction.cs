@@ -9,7 +9,7 @@ namespace App.Scenery
         public FaceTargetAction(uint componentId, global::TutorialSteps.BehaviourNode owner)
             : base(message =>
             {
-                global::Models.Component2 component = ((global::Handlers.EntityRegistry<global::Models.Component2>)((global::Configuration.TrackerBase)owner.GetScope()).Store().G()).Find(componentId);
+                global::Models.Component2 component = ((global::Handlers.EntityRegistry<global::Models.Component2>)((global::Configuration.TrackerBase)owner.GetScope()).Store().Section12()).Find(componentId);
 
                 owner.GetController().A((global::App.Threading.IRequest)new global::Commands.ItemRequest()
                 {
@@ -17,7 +17,7 @@ namespace App.Scenery
                     Callback = unit => owner.GetController().A((global::App.Threading.IRequest)new global::Messages.PlaceRequest()
                     {
                         source = unit,
-                        location = ((global::Configuration.TrackerBase)owner.GetScope()).Context().g().C(),
+                        location = ((global::Configuration.TrackerBase)owner.GetScope()).Context().Counters().GetItem(),
                         target = owner.GetTarget()
                     })
                 });

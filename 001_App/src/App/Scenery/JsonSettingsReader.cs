@@ -51,13 +51,13 @@ namespace App.Scenery
 
                             if (0 < node.Depth)
                             {
-                                var registered = header.Store.GetRegistry().Find(node.Depth);
+                                var registered = header.Store.Section1().Find(node.Depth);
 
                                 //Расширение не существует!!! Экстренное завершение, чтобы не разваливать дефолтную структуру header
                                 if (null == registered)
                                     continue;
 
-                                modelType = header.Store.GetRegistry().Find(node.Depth).GetModelType();
+                                modelType = header.Store.Section1().Find(node.Depth).GetModelType();
                             }
                             else
                             {

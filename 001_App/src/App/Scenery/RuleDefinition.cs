@@ -441,13 +441,13 @@ namespace App.Scenery
                 public void Apply(object u)
                 {
                     // The source must be a ModelEntity; the nodes are reached through its owner.
-                    ICollection<LinkedNode> nodes = ((ModelEntity)Owner.GetSource()).GetOwner().c().C();
+                    ICollection<LinkedNode> nodes = ((ModelEntity)Owner.GetSource()).GetOwner().Section5().GetItem();
                     // IsUnlinked selects nodes that have no model type; the result of H goes
                     // straight to I.
                     Enumerables.I<LinkedNode>(Enumerables.H<LinkedNode>(nodes, IsUnlinked));
                     // The collection is fetched again after the previous step rather than reusing
                     // nodes.
-                    Owner.GetContext().ShowDataView(((ModelEntity)Owner.GetSource()).GetOwner().c().C(), Owner.GetSource(), Key);
+                    Owner.GetContext().ShowDataView(((ModelEntity)Owner.GetSource()).GetOwner().Section5().GetItem(), Owner.GetSource(), Key);
                 }
                 private static bool IsUnlinked(LinkedNode node)
                 {

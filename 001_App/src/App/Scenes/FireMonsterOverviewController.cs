@@ -353,10 +353,10 @@ namespace App.Scenes
 			progress.SessionViews = 0;
 			// With CooldownTicks at 450,000,000 (45 s), a clock of 1,000,000,000 gives a next
 			// availability of 1,450,000,000.
-			progress.NextAvailableTicks = ((TrackerBase)base.GetName()).Context().a() + config.CooldownTicks;
+			progress.NextAvailableTicks = ((TrackerBase)base.GetName()).Context().GetTotalBytes() + config.CooldownTicks;
 			SaveProgress(progress);
 			((Context<TimedRewardController>)this).b().A(new AddItemsCommand {
-				  Entries = new MappedEntry[] { ((TrackerBase)base.GetName()).Store().D().A(config.RewardItemId) }
+				  Entries = new MappedEntry[] { ((TrackerBase)base.GetName()).Store().Section6().Find(config.RewardItemId) }
 			}
 			          );
 			UpdatePhase();
@@ -369,7 +369,7 @@ namespace App.Scenes
 
 		private bool IsCooldownOver
 		{
-			get { return ((TrackerBase)base.GetName()).Context().a() >= progress.NextAvailableTicks; }
+			get { return ((TrackerBase)base.GetName()).Context().GetTotalBytes() >= progress.NextAvailableTicks; }
 		}
 
 		private void OnStarted()

@@ -137,7 +137,7 @@ return;
 public override void GetSettings ()
 {
 this.SetSlotNodes (new Dictionary<Slot,List<LinkedNode>> ());
-ICollection<Slot> slots = ((TrackerBase)base.GetName ()).Context ().Registry.GetCatalog ().GetSlots ();
+ICollection<Slot> slots = ((TrackerBase)base.GetName ()).Context ().Store.Section11 ().GetItem ();
 // The filter delegate is created once and cached in a static field.
 if (null == ViewNavigator.productionSlotFilter) {
 ViewNavigator.productionSlotFilter = ViewNavigator.IsProductionSlot;

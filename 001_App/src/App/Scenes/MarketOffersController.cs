@@ -128,8 +128,8 @@ namespace App.Scenes
         /// <inheritdoc />
         public override void GetSettings()
         {
-            viewTarget = ((TrackerBase)GetName()).Context().Catalog().GetPrimary(ViewTargetId);
-            preferredRange = ((TrackerBase)GetName()).Store().Ranges().Find(PreferredRangeId);
+            viewTarget = ((TrackerBase)GetName()).Context().Tags().GetByHandle(ViewTargetId);
+            preferredRange = ((TrackerBase)GetName()).Store().Section2().Find(PreferredRangeId);
             NotifyListeners();
         }
 
@@ -156,7 +156,7 @@ namespace App.Scenes
         private void SchedulePublish()
         {
             // Now() is read as DateTime ticks; 1000 ms adds 10,000,000 ticks.
-            publishAt = new System.DateTime(((TrackerBase)GetName()).Context().Now()).AddMilliseconds(PublishDelayMilliseconds).Ticks;
+            publishAt = new System.DateTime(((TrackerBase)GetName()).Context().GetTotalBytes()).AddMilliseconds(PublishDelayMilliseconds).Ticks;
         }
 
         /// <summary>
@@ -188,8 +188,8 @@ namespace App.Scenes
         /// </summary>
         private void ComputeCandidates()
         {
-            var level = ((TrackerBase)GetName()).Context().Attributes().GetValue(LevelAttributeId);
-            var stocks = ((EntityRegistry<Component2>)((TrackerBase)GetName()).Store().Components()).GetItem().Where(IsStock);
+            var level = ((TrackerBase)GetName()).Context().Pages().Store(LevelAttributeId);
+            var stocks = ((EntityRegistry<Component2>)((TrackerBase)GetName()).Store().Section12()).GetItem().Where(IsStock);
             int i = 0;
             candidates.Clear();
 
@@ -260,7 +260,7 @@ namespace App.Scenes
         {
             ((Context<MarketOffersController>)this).GetCommandSender().Send(new ItemRequest()
             {
-                Item = ((EntityRegistry<Component2>)((TrackerBase)GetName()).Store().Components()).Find(HeadquarterId),
+                Item = ((EntityRegistry<Component2>)((TrackerBase)GetName()).Store().Section12()).Find(HeadquarterId),
                 Callback = node => p_offer.SetNode(node)
             });
 
@@ -270,7 +270,7 @@ namespace App.Scenes
                 {
                     ((Context<MarketOffersController>)this).GetCommandSender().Send(new ItemRequest()
                     {
-                        Item = ((EntityRegistry<Component2>)((TrackerBase)GetName()).Store().Components()).Find(entry.Delay),
+                        Item = ((EntityRegistry<Component2>)((TrackerBase)GetName()).Store().Section12()).Find(entry.Delay),
                         Callback = node => entry.Node = node,
                         Count = entry.Count,
                         Weight = entry.Scale
@@ -284,7 +284,7 @@ namespace App.Scenes
 
             // An expired offer is recomposed and refreshed again, so its new entries are requested
             // too.
-            if (p_offer.EvaluateAt(((TrackerBase)GetName()).Context().Now()) == EffectTable.Expired)
+            if (p_offer.EvaluateAt(((TrackerBase)GetName()).Context().GetTotalBytes()) == EffectTable.Expired)
             {
                 ComposeOffer(p_offer, GetEntryCount());
                 RefreshOffer(p_offer);
@@ -466,14 +466,14 @@ namespace App.Scenes
 
         private int GetOfferCount()
         {
-            long level = ((TrackerBase)GetName()).Context().Attributes().GetValue(LevelAttributeId);
+            long level = ((TrackerBase)GetName()).Context().Pages().Store(LevelAttributeId);
             int count = System.Math.Min((int)System.Math.Floor(MinOfferCount + (level - MinOfferCount) * 0.5d), MaxOfferCount);
             return count;
         }
 
         private int GetEntryCount()
         {
-            int level = (int)((TrackerBase)GetName()).Context().Attributes().GetValue(LevelAttributeId);
+            int level = (int)((TrackerBase)GetName()).Context().Pages().Store(LevelAttributeId);
             // Level 3 always gets one entry, and levels 4 to 6 draw from small ranges. Every other
             // level, including those below 3, draws by weight.
             switch (level)
@@ -587,7 +587,7 @@ namespace App.Scenes
                     case ButtonAction.Show:
                         ComposeOffer(offer, GetEntryCount());
                         // Set after ComposeOffer, which resets StartTime to 0.
-                        offer.StartTime = new System.DateTime(((TrackerBase)GetName()).Context().Now()).AddSeconds(OfferRenewalSeconds).Ticks;
+                        offer.StartTime = new System.DateTime(((TrackerBase)GetName()).Context().GetTotalBytes()).AddSeconds(OfferRenewalSeconds).Ticks;
                         UpdateOffers();
                         dialog.OnOfferChanged(offer);
                         break;
@@ -625,7 +625,7 @@ namespace App.Scenes
                         {
                             // A successful sale stamps the offer with the current time and flags
                             // it.
-                            p_le.StartTime = ((TrackerBase)GetName()).Context().Now();
+                            p_le.StartTime = ((TrackerBase)GetName()).Context().GetTotalBytes();
                             p_le.Enabled = true;
                         }
                     }
@@ -641,7 +641,7 @@ namespace App.Scenes
         private void OnTick(float p_em)
         {
             // publishAt of 0 means no publish is pending.
-            if (0 < publishAt && publishAt <= ((TrackerBase)GetName()).Context().Now())
+            if (0 < publishAt && publishAt <= ((TrackerBase)GetName()).Context().GetTotalBytes())
             {
                 PublishOffers();
                 publishAt = 0;
@@ -654,7 +654,7 @@ namespace App.Scenes
             long timePrecision = (long)(p_em * 10000000);
             foreach (var offer in offers)
             {
-                if (offer.StartTime <= ((TrackerBase)GetName()).Context().Now() && offer.StartTime > ((TrackerBase)GetName()).Context().Now() - timePrecision)
+                if (offer.StartTime <= ((TrackerBase)GetName()).Context().GetTotalBytes() && offer.StartTime > ((TrackerBase)GetName()).Context().GetTotalBytes() - timePrecision)
                 {
                     dialog.SetOffers(offers);
                     break;
@@ -664,7 +664,7 @@ namespace App.Scenes
 
         private string PickLabel()
         {
-            var stocks = ((EntityRegistry<Component2>)((TrackerBase)GetName()).Store().Components()).GetItem().Where(IsLabelCandidate);
+            var stocks = ((EntityRegistry<Component2>)((TrackerBase)GetName()).Store().Section12()).GetItem().Where(IsLabelCandidate);
             // Draws only from descriptions that are in the cache and not already used as an
             // offer's label.
             return ((RequirementNode)MathUtil.PickRandom(stocks.Where(IsUnusedLabel))).Description;

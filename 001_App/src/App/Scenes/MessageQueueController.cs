@@ -50,7 +50,7 @@ namespace App.Scenes
 						pending.Enqueue(request);
 					}
 					PixtelSmsPaymentController.OnSessionChanged(EventBus.SessionChangedEvent.BNp);
-					if (request.State is HintController && null == (Sessions.MessageBase)((TrackerBase)base.GetName()).Context().j().C(HintRecordId)) {
+					if (request.State is HintController && null == (Sessions.MessageBase)((TrackerBase)base.GetName()).Context().Buffers().GetByHandle(HintRecordId)) {
 						((Context<MessageQueueController>)this).b().A(new FetchRecordsCommand {
 						      StartIndex = HintRecordId,
 						      Step = 1L
@@ -62,7 +62,7 @@ namespace App.Scenes
 					}
 				} else {
 					Log.Notice(Messages2.JD() + request.Title);
-					if (request.State is HintController && null == (Sessions.MessageBase)((TrackerBase)base.GetName()).Context().j().C(HintRecordId)) {
+					if (request.State is HintController && null == (Sessions.MessageBase)((TrackerBase)base.GetName()).Context().Buffers().GetByHandle(HintRecordId)) {
 						((Context<MessageQueueController>)this).b().A(new FetchRecordsCommand {
 						      StartIndex = HintRecordId,
 						      Step = 1L

@@ -189,7 +189,7 @@ namespace App.Scenes
     {
       // The task is looked up by taskId on every sync, and the result decides whether polling
       // starts or stops.
-      ExtendedEntity p = ((TrackerBase) base.GetName()).Context().Entities().Find(taskId);
+      ExtendedEntity p = ((TrackerBase) base.GetName()).Context().Batches().GetByHandle(taskId);
       if (null == task)
       {
         if (null != p)

@@ -68,7 +68,7 @@ namespace App.Scenes
 
                     // Candidates are Jv-category entries that meet their requirements with no
                     // extra shortcut keys.
-                    foreach (var group in ((TrackerBase)base.GetName()).Context().D().Where(_ => ((ModelEntity)_.GetNode()).Category == ShortcutKey.Jv))
+                    foreach (var group in ((TrackerBase)base.GetName()).Context().Ranks().Where(_ => ((ModelEntity)_.GetNode()).Category == ShortcutKey.Jv))
                     {
                         if (group.GetNode().MeetsRequirements(((TrackerBase)base.GetName()).Context(), new ShortcutKey[0]))
                         {
@@ -102,10 +102,10 @@ namespace App.Scenes
         {
             // Finds the entry whose id is 9120. The next line calls Describe on it without a null
             // check, so it must exist.
-            var friends = ((TrackerBase)base.GetName()).Context().D().FirstOrDefault(_ => 9120u == ((ModelEntity)_.GetNode()).Id);
+            var friends = ((TrackerBase)base.GetName()).Context().Ranks().FirstOrDefault(_ => 9120u == ((ModelEntity)_.GetNode()).Id);
             // Members whose kind is false, which are not in the tracked root and not already under
             // that entry. Each gets a SetItemCommand that moves it there with AutoRelease.
-            var members = ((TrackerBase)base.GetName()).Context().G().E().Where(_ => ((QuantifiedNode)_).GetKind() == false && false == ((Context<PartyMemberController>)this).a().A<TrackedItems>().Root().D().Contains(_) && false == friends.Describe().Contains(_));
+            var members = ((TrackerBase)base.GetName()).Context().Labels().GetAllMembers().Where(_ => ((QuantifiedNode)_).GetKind() == false && false == ((Context<PartyMemberController>)this).a().A<TrackedItems>().Root().D().Contains(_) && false == friends.Describe().Contains(_));
 
             foreach (var _member in members)
             {

@@ -117,7 +117,7 @@ namespace App.Scenes
             // Pairs with the removal in GetContext. The query must be loaded here before
             // NotifyIfEligible can run.
             GetName().AppContext().AddSettingChanged(OnSettingChanged);
-            eligibilityQuery = ((TrackerBase) GetName()).Store().E().A(queryId);
+            eligibilityQuery = ((TrackerBase) GetName()).Store().Section8().Find(queryId);
             base.GetSettings();
         }
 

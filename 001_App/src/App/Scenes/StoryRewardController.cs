@@ -138,7 +138,7 @@ namespace App.Scenes
                         IEnumerable<MappedEntry> candidates = ScopeExtensions.FilterByScope(node.GetContainer().Targets(), ((TrackerBase)((ViewMediator<StoryRewardController>)this).GetName()).Context());
                         List<MappedEntry> rewards = Enumerables.ToList<MappedEntry>(Enumerables.Where<MappedEntry>(candidates, entry =>
                             TypeUtil.Is<ValueRange>(entry.GetParent()) &&
-                            Enumerables.Any<uint>(this.compositeRewardRules, id => (entry.GetParent() as ValueRange).Entries().Contains(((TrackerBase)((ViewMediator<StoryRewardController>)this).GetName()).Store().Nodes().Find(id)))));
+                            Enumerables.Any<uint>(this.compositeRewardRules, id => (entry.GetParent() as ValueRange).Entries().Contains(((TrackerBase)((ViewMediator<StoryRewardController>)this).GetName()).Store().Section5().Find(id)))));
                         ((Context<StoryRewardController>)this).GetTransform().Send(new AddItemsCommand { Entries = rewards, Ratio = 0.1f, Item = node });
                     }
                 }
@@ -342,7 +342,7 @@ namespace App.Scenes
                 PendingLevelUp popParallaxBoxData = this.popDatas.Peek();
                 List<MappedEntry> rewards = Enumerables.ToList<MappedEntry>(Enumerables.Where<MappedEntry>(popParallaxBoxData.rewardSet.GetLinkedNodes(), entry =>
                     TypeUtil.Is<ValueRange>(entry.GetParent()) &&
-                    Enumerables.Any<uint>(this.compositeRewardRules, id => (entry.GetParent() as ValueRange).Entries().Contains(((TrackerBase)((ViewMediator<LevelUpRewardController>)this).GetName()).Store().Nodes().Find(id)))));
+                    Enumerables.Any<uint>(this.compositeRewardRules, id => (entry.GetParent() as ValueRange).Entries().Contains(((TrackerBase)((ViewMediator<LevelUpRewardController>)this).GetName()).Store().Section5().Find(id)))));
                 ((Context<LevelUpRewardController>)this).GetTransform().Send(new AddItemsCommand { Entries = rewards, Ratio = 0.1f, Item = popParallaxBoxData.entry });
             }
             this.PopDequeue();

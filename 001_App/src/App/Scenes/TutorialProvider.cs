@@ -211,7 +211,7 @@ namespace App.Scenes
 
                 // 配置先が一致し、ポップアップが開いていて、記録が未取得なら取得を要求する
                 if (null != trackingResourceCollectEvent.Container && trackingResourceCollectEvent.Container.Equals((Sessions.MessageBase)trackingResourceCollectEvent.Position)
-                    && this.Deactivate() && null == ((TrackerBase)base.GetName()).Context().j().C(New))
+                    && this.Deactivate() && null == ((TrackerBase)base.GetName()).Context().Buffers().GetByHandle(New))
                 {
                     ((Context<TutorialManager>)this).b().A((IRequest)new FetchRecordsCommand { StartIndex = New, Step = 1L });
                 }
@@ -223,7 +223,7 @@ namespace App.Scenes
         {
             // Dictionary.Add throws on a duplicate key, so each container Id below may be
             // registered only once.
-            var features = ((TrackerBase)base.GetName()).Context().iu.f().C();
+            var features = ((TrackerBase)base.GetName()).Context().Store.Section11().GetItem();
 
             this.SetFacilityExtensionAsset(Enumerables.b<Slot>((IEnumerable<Slot>)features, IsFacilityExtension));
 
@@ -442,7 +442,7 @@ namespace App.Scenes
         /// </summary>
         private void ShowInitialFacilityTutorial()
         {
-            PrimaryItem member = ((TrackerBase)base.GetName()).Context().c().C(4121u);
+            PrimaryItem member = ((TrackerBase)base.GetName()).Context().Tags().GetByHandle(4121u);
 
             // If the lookup finds nothing, no message is sent. UnitHolderY goes out before the
             // popup queue for the same unit.
@@ -463,8 +463,8 @@ namespace App.Scenes
         /// </summary>
         private void UpdateExpansionTutorial(bool isOpen)
         {
-            TimedRecord star = ((TrackerBase)base.GetName()).Context().J().C(6653u);
-            PrimaryItem roomFacility = ((TrackerBase)base.GetName()).Context().c().C(5185u);
+            TimedRecord star = ((TrackerBase)base.GetName()).Context().Segments().GetByHandle(6653u);
+            PrimaryItem roomFacility = ((TrackerBase)base.GetName()).Context().Tags().GetByHandle(5185u);
 
             // A missing record or GetNode false queues the first popup on every call. Otherwise
             // the other popup is queued only for calls from screen changes, where isOpen is false.
@@ -600,7 +600,7 @@ namespace App.Scenes
         /// </summary>
         public override void GetSettings()
         {
-            var achievements = ((TrackerBase)base.GetName()).Context().D();
+            var achievements = ((TrackerBase)base.GetName()).Context().Ranks();
 
             List<NodeGroup2> asset = Enumerables.i<NodeGroup2>(
                 Enumerables.H<NodeGroup2>((IEnumerable<NodeGroup2>)achievements, IsBusinessType));
@@ -704,7 +704,7 @@ namespace App.Scenes
         {
             // Only slots of category JW are searched. Names are compared with string.Equals, which
             // is ordinal and case-sensitive.
-            var asset = Enumerables.C<Slot>((IEnumerable<Slot>)((TrackerBase)base.GetName()).Store().f().C(),
+            var asset = Enumerables.C<Slot>((IEnumerable<Slot>)((TrackerBase)base.GetName()).Store().Section11().GetItem(),
                 x => ((ModelEntity)x).Category == ShortcutKey.JW && x.DisplayName.Equals(_buildingAssets));
 
             if (null == _attr)
@@ -719,7 +719,7 @@ namespace App.Scenes
             {
                 // With _attr set, the matched node is sent as the single extra argument under kind
                 // Tv instead of Tw.
-                ICollection<LinkedNode> q = ((TrackerBase)base.GetName()).Store().c().C();
+                ICollection<LinkedNode> q = ((TrackerBase)base.GetName()).Store().Section5().GetItem();
 
                 var subItem = Enumerables.C<LinkedNode>((IEnumerable<LinkedNode>)q, x => ((RequirementNode)x).DisplayName.Equals(_attr));
                 ((Dispatcher)((Context<HintController>)this).B()).A((IMessage)new RewardUpdateMessage()

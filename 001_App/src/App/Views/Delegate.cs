@@ -823,11 +823,11 @@ namespace AnimationData {
 			ValueRange p = ((((object)requirement) as ValueRange));
 			// A requirement that is a ValueRange containing the entry found under this fixed id
 			// takes the first branch below.
-			bool q = null != p && p.Entries().Contains(((TrackerBase)scope).Store().LinkRegistry().Find(9117u));
-			foreach (SceneNode r in Enumerables.Where<SceneNode>(((TrackerBase)scope).Store().NodeRegistry().GetItem(), this.IsOwnedTarget))
+			bool q = null != p && p.Entries().Contains(((TrackerBase)scope).Store().Section5().Find(9117u));
+			foreach (SceneNode r in Enumerables.Where<SceneNode>(((TrackerBase)scope).Store().Section22().GetItem(), this.IsOwnedTarget))
 			{
 				// Only the first component owned by each matching node is taken.
-				Component2 s = Enumerables.FirstOrDefault<Component2>(((EntityRegistry<Component2>)((TrackerBase)scope).Store().ComponentRegistry()).GetItem(), c => (ModelEntity)c.GetOwner() == (ModelEntity)r);
+				Component2 s = Enumerables.FirstOrDefault<Component2>(((EntityRegistry<Component2>)((TrackerBase)scope).Store().Section12()).GetItem(), c => (ModelEntity)c.GetOwner() == (ModelEntity)r);
 				if (null != s)
 				{
 					o.Add(s);

@@ -155,9 +155,9 @@ namespace AnimationData {
 					base.SetEntity(knownDuplicate);
 				}
 
-				this.GetNode().a(this);
-				context.Labels().a((MapItem)this);
-				context.Indexes().a((QuantifiedNode)this);
+				this.GetNode().Register(this);
+				context.Labels().Register((MapItem)this);
+				context.Indexes().Register((QuantifiedNode)this);
 			}
 		}
 
@@ -322,8 +322,8 @@ namespace AnimationData {
 		/// the context is read without a null check.
 		/// </summary>
 		public new TimedNode GetEndTime() {
-			if (0u < ParentId && ((MessageBase)this).GetParent().Layers().B(ParentId)) {
-				return ((MessageBase)this).GetParent().Layers().b(ParentId);
+			if (0u < ParentId && ((MessageBase)this).GetParent().Layers().Store(ParentId)) {
+				return ((MessageBase)this).GetParent().Layers().Lookup(ParentId);
 			}
 			return null;
 		}

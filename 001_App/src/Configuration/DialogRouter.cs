@@ -310,7 +310,7 @@ namespace Configuration
         private int ComputeLevel(long value)
         {
             ReportOptions store = ((TrackerBase)_loader.Hub.a().A<ContactPresenter>()).Store();
-            ICollection<Structure> all = store.Section18().A(ShortcutKey.Jr);
+            ICollection<Structure> all = store.Section18().FindByCategory(ShortcutKey.Jr);
 			// FirstOrDefault yields null when no entry has the name, and the null check below
 			// covers that. The cast to RequirementNode throws InvalidCastException for any element
 			// that is not one.
@@ -344,7 +344,7 @@ namespace Configuration
         private long ComputeProgress(long value)
         {
             ReportOptions store = ((TrackerBase)_loader.Hub.a().A<ContactPresenter>()).Store();
-            ICollection<Structure> all = store.Section18().A(ShortcutKey.Jr);
+            ICollection<Structure> all = store.Section18().FindByCategory(ShortcutKey.Jr);
 			Structure gameData = System.Linq.Enumerable.FirstOrDefault<Structure>((IEnumerable<Structure>)all, (x) =>
 			                                                 ((RequirementNode)x).DisplayName.Equals(Text2.Messages2.ft()));
 

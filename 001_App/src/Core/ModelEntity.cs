@@ -78,7 +78,7 @@ namespace Core
 		/// Initialize with specified agent.
 		/// </summary>
 		/// <param name="options">Owner.</param>
-		protected void SetOwner (ReportOptions options)
+		protected internal void SetOwner (ReportOptions options)
 		{
 			owner = options;
 		}

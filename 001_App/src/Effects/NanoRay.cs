@@ -248,7 +248,7 @@ namespace Nodes {
                     base.SetEntity(capacity);
                 // This must follow SetParent, because Describe reaches the segment list through
                 // the parent just set.
-                this.Describe().a(this);
+                this.Describe().Register(this);
                 o.Indexes().Register(this);
             }
         }
@@ -382,7 +382,7 @@ namespace Nodes {
                 ((global::Sessions.MessageBase)this).SetParent(o);
                 if (0u < ((global::Sessions.MessageBase)this).Depth && o != null)
                     base.SetEntity(capacity);
-                this.GetContainer().a(this);
+                this.GetContainer().Register(this);
                 o.Indexes().Register(this);
             }
         }
@@ -420,7 +420,7 @@ namespace Handlers {
                         int num = this.TargetIds != null ? this.TargetIds.Length : 0;
                         global::Algorithms.ItemBuffer<global::Sessions.RequirementNode> instance = new global::Algorithms.ItemBuffer<global::Sessions.RequirementNode>(num);
                         for (int index = 0; index < num; ++index) {
-                            global::Sessions.RequirementNode x = ((global::Core.ModelEntity)this).GetOwner().Section1().A(this.TargetIds[index]);
+                            global::Sessions.RequirementNode x = ((global::Core.ModelEntity)this).GetOwner().Section1().Find(this.TargetIds[index]);
                             // Ids the owner cannot resolve are dropped, so Count can be smaller
                             // than the number of ids. For example, ids {4, 9} with only 4 known
                             // gives Count 1.
@@ -451,8 +451,8 @@ namespace Handlers {
             if (o != null) {
                 ((global::Core.ModelEntity)this).SetOwner(o);
                 // The owner must be set first, because GetOwner reads it.
-                this.GetOwner().A(this);
-                o.Section1().A(this);
+                this.GetOwner().SetHandle(this);
+                o.Section1().SetHandle(this);
             }
         }
         public System.Collections.Generic.ICollection<Query> Children() {
@@ -462,7 +462,7 @@ namespace Handlers {
                         int num = this.ChildIds != null ? this.ChildIds.Length : 0;
                         System.Collections.Generic.List<Query> objList = new System.Collections.Generic.List<Query>(num);
                         for (int index = 0; index < num; ++index) {
-                            Query x = ((global::Core.ModelEntity)this).GetOwner().Section8().A(this.ChildIds[index]);
+                            Query x = ((global::Core.ModelEntity)this).GetOwner().Section8().Find(this.ChildIds[index]);
                             if (x != null)
                                 objList.Add(x);
                         }
@@ -491,7 +491,7 @@ namespace Handlers {
                         int num = this.GroupIds != null ? this.GroupIds.Length : 0;
                         global::Algorithms.ItemBuffer<global::Handlers.ReferenceSet> instance = new global::Algorithms.ItemBuffer<global::Handlers.ReferenceSet>(num);
                         for (int index = 0; index < num; ++index) {
-                            global::Handlers.ReferenceSet x = ((global::Core.ModelEntity)this).GetOwner().Section4().A(this.GroupIds[index]);
+                            global::Handlers.ReferenceSet x = ((global::Core.ModelEntity)this).GetOwner().Section4().Find(this.GroupIds[index]);
                             if (x != null)
                                 instance.Add(x);
                         }
@@ -742,7 +742,7 @@ namespace Handlers {
         /// Groups. Every group in the context is scanned for each node.
         /// </summary>
         private bool IsInGroup(global::Handlers.QuantifiedNode o) {
-            System.Collections.Generic.ICollection<global::Nodes.NodeGroup2> groupList = ((global::Sessions.MessageBase) o).GetParent().Ranks().E();
+            System.Collections.Generic.ICollection<global::Nodes.NodeGroup2> groupList = ((global::Sessions.MessageBase) o).GetParent().Ranks().GetActiveMembers();
             foreach (global::Nodes.NodeGroup2 group in groupList) {
                 // The cheaper reference-set test runs first, so Contains2 is called only for
                 // relevant groups.
@@ -810,7 +810,7 @@ namespace Handlers {
                         int num = this.EntryIds != null ? this.EntryIds.Length : 0;
                         global::Algorithms.ItemBuffer<global::Handlers.LinkedNode> instance = new global::Algorithms.ItemBuffer<global::Handlers.LinkedNode>(num);
                         for (int index = 0; index < num; ++index) {
-                            global::Handlers.LinkedNode x = ((global::Core.ModelEntity)this).GetOwner().Section5().A(this.EntryIds[index]);
+                            global::Handlers.LinkedNode x = ((global::Core.ModelEntity)this).GetOwner().Section5().Find(this.EntryIds[index]);
                             if (x != null)
                                 instance.Add(x);
                         }
@@ -860,14 +860,14 @@ namespace Handlers {
             // The parent is resolved lazily and cached. A lookup that returns null is not cached,
             // so it is tried again on the next call.
             if (0u < this.ParentId && this.parent == null) {
-                this.parent = ((global::Core.ModelEntity)this).GetOwner().Section2().A(this.ParentId);
+                this.parent = ((global::Core.ModelEntity)this).GetOwner().Section2().Find(this.ParentId);
             }
             return this.parent;
         }
         public ValueRange Next() {
             // The next range is resolved and cached the same way as Parent.
             if (0u < this.NextId && this.next == null) {
-                this.next = ((global::Core.ModelEntity)this).GetOwner().Section2().A(this.NextId);
+                this.next = ((global::Core.ModelEntity)this).GetOwner().Section2().Find(this.NextId);
             }
             return this.next;
         }
@@ -879,8 +879,8 @@ namespace Handlers {
         internal override void AttachTo(global::Core.ReportOptions o) {
             if (o != null) {
                 ((global::Core.ModelEntity)this).SetOwner(o);
-                this.GetSchedule().A(this);
-                o.Section1().A(this);
+                this.GetSchedule().SetHandle(this);
+                o.Section1().SetHandle(this);
             }
         }
         public override global::System.Type GetModelType() {

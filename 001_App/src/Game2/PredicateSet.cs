@@ -384,7 +384,7 @@ namespace Game2
 				public IEnumerable<uint> Codes;
 				public bool Matches(object ev)
 				{
-					return Enumerables.a<RestrictedNode>(Source.Section23().C(), delegate(RestrictedNode node)
+					return Enumerables.a<RestrictedNode>(Source.Section23().GetItem(), delegate(RestrictedNode node)
 					{
 						// A node must both have an Id listed in Codes and be blocked by Scope.
 						// Codes is passed again for every node, so it is walked once per node.

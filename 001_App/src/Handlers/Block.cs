@@ -395,8 +395,8 @@ namespace Handlers {
         internal override void AttachTo(ReportOptions o) {
             if ((o != null)) {
                 this.SetOwner(o);
-                this.HasModelType().A(this);
-                o.Section1().A((RequirementNode)this);
+                this.HasModelType().SetHandle(this);
+                o.Section1().SetHandle((RequirementNode)this);
             }
         }
         
@@ -558,7 +558,7 @@ namespace Handlers {
                                     : 0);
                         List<MappedEntry> p = new List<MappedEntry>(o);
                         for (int q = 0; (q < o); q = checked((q + 1))) {
-                            MappedEntry r = this.GetOwner().Section6().A(this.ChildIndexes[q]);
+                            MappedEntry r = this.GetOwner().Section6().Find(this.ChildIndexes[q]);
                             if ((null != r)) {
                                 p.Add(r);
                             }
@@ -579,7 +579,7 @@ namespace Handlers {
                                     : 0);
                         List<MappedEntry> p = new List<MappedEntry>(o);
                         for (int q = 0; (q < o); q = checked((q + 1))) {
-                            MappedEntry r = this.GetOwner().Section6().A(this.ParentIndexes[q]);
+                            MappedEntry r = this.GetOwner().Section6().Find(this.ParentIndexes[q]);
                             if ((null != r)) {
                                 p.Add(r);
                             }
@@ -600,7 +600,7 @@ namespace Handlers {
                                     : 0);
                         List<MappedEntry> p = new List<MappedEntry>(o);
                         for (int q = 0; (q < o); q = checked((q + 1))) {
-                            MappedEntry r = this.GetOwner().Section6().A(this.TargetIndexes[q]);
+                            MappedEntry r = this.GetOwner().Section6().Find(this.TargetIndexes[q]);
                             if ((null != r)) {
                                 p.Add(r);
                             }
@@ -621,7 +621,7 @@ namespace Handlers {
                                     : 0);
                         List<MappedEntry> p = new List<MappedEntry>(o);
                         for (int q = 0; (q < o); q = checked((q + 1))) {
-                            MappedEntry r = this.GetOwner().Section6().A(this.SourceIndexes[q]);
+                            MappedEntry r = this.GetOwner().Section6().Find(this.SourceIndexes[q]);
                             if ((null != r)) {
                                 p.Add(r);
                             }
@@ -642,7 +642,7 @@ namespace Handlers {
                                     : 0);
                         List<MappedEntry> p = new List<MappedEntry>(o);
                         for (int q = 0; (q < o); q = checked((q + 1))) {
-                            MappedEntry r = this.GetOwner().Section6().A(this.GroupIndexes[q]);
+                            MappedEntry r = this.GetOwner().Section6().Find(this.GroupIndexes[q]);
                             if ((null != r)) {
                                 p.Add(r);
                             }
@@ -663,7 +663,7 @@ namespace Handlers {
                                     : 0);
                         List<MappedEntry> p = new List<MappedEntry>(o);
                         for (int q = 0; (q < o); q = checked((q + 1))) {
-                            MappedEntry r = this.GetOwner().Section6().A(this.RefIndexes[q]);
+                            MappedEntry r = this.GetOwner().Section6().Find(this.RefIndexes[q]);
                             if ((null != r)) {
                                 p.Add(r);
                             }

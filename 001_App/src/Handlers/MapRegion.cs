@@ -120,7 +120,7 @@ namespace Handlers
 						global::System.Collections.Generic.List<Handlers.MappedEntry> list = new global::System.Collections.Generic.List<Handlers.MappedEntry>( count );
 						for ( int i = 0; i < count; i++ )
 						{
-							Handlers.MappedEntry entry = base.GetOwner().Section6().A( this.LinkIds[i] );
+							Handlers.MappedEntry entry = base.GetOwner().Section6().Find( this.LinkIds[i] );
 							if ( (global::Core.ModelEntity)null != (global::Core.ModelEntity)entry )
 							{
 								list.Add( entry );
@@ -165,8 +165,8 @@ namespace Handlers
 				// The owner must be set first, because Source reads it and returns null without
 				// one.
 				base.SetOwner( o );
-				this.Source().A( this );
-				o.Section1().A( this );
+				this.Source().SetHandle( this );
+				o.Section1().SetHandle( this );
 			}
 		}
 

@@ -37,8 +37,8 @@ namespace Handlers {
 		internal override void AttachTo(ReportOptions options) {
 			if (options != null) {
 				base.SetOwner(options);
-				this.HasModelType().A(this);
-				options.Section1().A((RequirementNode)this);
+				this.HasModelType().SetHandle(this);
+				options.Section1().SetHandle((RequirementNode)this);
 			}
 		}
 
@@ -53,7 +53,7 @@ namespace Handlers {
 						int count = (null != this.MemberIds) ? this.MemberIds.Length : 0;
 						ItemBuffer<Anchor> found = new ItemBuffer<Anchor>(count);
 						for (int i = 0; i < count; i++) {
-							Anchor value = ((ModelEntity)this).GetOwner().Section15().A(this.MemberIds[i]);
+							Anchor value = ((ModelEntity)this).GetOwner().Section15().Find(this.MemberIds[i]);
 							if (null != value) {
 								found.Add(value);
 							}

@@ -58,7 +58,7 @@ namespace Handlers
 				while ( enumerator.MoveNext() )
 				{
 					Handlers.Structure current = enumerator.Current;
-					global::Nodes.TimedRecord record = o.Segments().A( current );
+					global::Nodes.TimedRecord record = o.Segments().GetByKey( current );
 					if ( (global::Sessions.MessageBase)null == (global::Sessions.MessageBase)record || 0L == record.GetOffset() )
 					{
 						return false;
@@ -115,7 +115,7 @@ namespace Handlers
 							// Resolved from the owner's Section1, which AttachTo adds every
 							// structure to. Ids with no node there are dropped, so the result can
 							// be shorter than ChildIds.
-							global::Sessions.RequirementNode node = base.GetOwner().Section1().A( this.ChildIds[i] );
+							global::Sessions.RequirementNode node = base.GetOwner().Section1().Find( this.ChildIds[i] );
 							if ( (global::Core.ModelEntity)null != (global::Core.ModelEntity)node )
 							{
 								buffer.Add( node );
@@ -145,7 +145,7 @@ namespace Handlers
 						{
 							// Sockets, pins and attachments all resolve from Section6; missing ids
 							// are dropped and order follows the ids.
-							Handlers.MappedEntry entry = base.GetOwner().Section6().A( this.SocketIds[i] );
+							Handlers.MappedEntry entry = base.GetOwner().Section6().Find( this.SocketIds[i] );
 							if ( (global::Core.ModelEntity)null != (global::Core.ModelEntity)entry )
 							{
 								list.Add( entry );
@@ -171,7 +171,7 @@ namespace Handlers
 						global::System.Collections.Generic.List<Handlers.MappedEntry> list = new global::System.Collections.Generic.List<Handlers.MappedEntry>( count );
 						for ( int i = 0; i < count; i++ )
 						{
-							Handlers.MappedEntry entry = base.GetOwner().Section6().A( this.PinIds[i] );
+							Handlers.MappedEntry entry = base.GetOwner().Section6().Find( this.PinIds[i] );
 							if ( (global::Core.ModelEntity)null != (global::Core.ModelEntity)entry )
 							{
 								list.Add( entry );
@@ -198,7 +198,7 @@ namespace Handlers
 						for ( int i = 0; i < count; i++ )
 						{
 							// Materials resolve from Section19.
-							global::Nodes.GroupRecord group = base.GetOwner().Section19().A( this.MaterialIds[i] );
+							global::Nodes.GroupRecord group = base.GetOwner().Section19().Find( this.MaterialIds[i] );
 							if ( (global::Core.ModelEntity)null != (global::Core.ModelEntity)group )
 							{
 								list.Add( group );
@@ -227,7 +227,7 @@ namespace Handlers
 							// Neighbours resolve from Section18, the table AttachTo registers
 							// structures in, so a neighbour is found only once it has been
 							// attached.
-							Handlers.Structure neighbor = base.GetOwner().Section18().A( this.NeighborIds[i] );
+							Handlers.Structure neighbor = base.GetOwner().Section18().Find( this.NeighborIds[i] );
 							if ( (global::Core.ModelEntity)null != (global::Core.ModelEntity)neighbor )
 							{
 								list.Add( neighbor );
@@ -254,7 +254,7 @@ namespace Handlers
 						for ( int i = 0; i < count; i++ )
 						{
 							// Tags resolve from Section5; HasTag searches this list.
-							Handlers.LinkedNode tag = base.GetOwner().Section5().A( this.TagIds[i] );
+							Handlers.LinkedNode tag = base.GetOwner().Section5().Find( this.TagIds[i] );
 							if ( (global::Core.ModelEntity)null != (global::Core.ModelEntity)tag )
 							{
 								list.Add( tag );
@@ -280,7 +280,7 @@ namespace Handlers
 						global::System.Collections.Generic.List<Handlers.MappedEntry> list = new global::System.Collections.Generic.List<Handlers.MappedEntry>( count );
 						for ( int i = 0; i < count; i++ )
 						{
-							Handlers.MappedEntry entry = base.GetOwner().Section6().A( this.AttachmentIds[i] );
+							Handlers.MappedEntry entry = base.GetOwner().Section6().Find( this.AttachmentIds[i] );
 							if ( (global::Core.ModelEntity)null != (global::Core.ModelEntity)entry )
 							{
 								list.Add( entry );
@@ -560,8 +560,8 @@ namespace Handlers
 				// The owner must be set first, because HasModelType reads it and returns null
 				// without one.
 				base.SetOwner( o );
-				this.HasModelType().A( this );
-				o.Section1().A( this );
+				this.HasModelType().SetHandle( this );
+				o.Section1().SetHandle( this );
 			}
 		}
 

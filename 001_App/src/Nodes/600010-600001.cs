@@ -60,7 +60,7 @@ namespace Nodes {
           this.SetEntity(p);
         }
         ((Handlers.EntityStoreBase<StatisticsRecord>)this.GetNode()).Register(this);
-        o.Indexes().a(this as Handlers.QuantifiedNode);
+        o.Indexes().Register(this as Handlers.QuantifiedNode);
       }
     }
     /// <summary>
@@ -178,7 +178,7 @@ namespace Handlers {
       Matches));
       if ((Sessions.MessageBase)null != (Sessions.MessageBase)q) {
         global::Log.Severe(Text2.Messages2.aaY(), Text2.Messages2.aBZ(), matcher.Target, q);
-        o.Relations().a(((Sessions.MessageBase)q).Index);
+        o.Relations().Remove(((Sessions.MessageBase)q).Index);
         return true;
       }
       return false;
@@ -213,8 +213,8 @@ namespace Handlers {
       if (o != null) {
         ((Core.ModelEntity)this).SetOwner(o);
         // The owner must be set first, because HasModelType returns null without one.
-        this.HasModelType().A(this);
-        o.Section1().A(this as Sessions.RequirementNode);
+        this.HasModelType().SetHandle(this);
+        o.Section1().SetHandle(this as Sessions.RequirementNode);
       }
     }
     [global::ProtoBuf.ProtoMemberAttribute(1), global::System.ComponentModel.DefaultValueAttribute(1L), Behaviors.JsonMemberAttribute(PropertyName="P1")]
@@ -231,7 +231,7 @@ namespace Handlers {
       // Index 0 means no parent. A found parent is cached; a null lookup is repeated on the next
       // call. An owner is required when the index is positive.
       if ((uint)0 < this.ParentIndex && (Core.ModelEntity)null == (Core.ModelEntity)this.parent) {
-        this.parent = ((Core.ModelEntity)this).GetOwner().Section1().A(ParentIndex);
+        this.parent = ((Core.ModelEntity)this).GetOwner().Section1().Find(ParentIndex);
       }
       return this.parent;
     }
@@ -280,7 +280,7 @@ namespace Handlers {
                 // Each stored id is resolved through the owner's table. Dictionary.Add throws if a
                 // lookup yields null or if two ids resolve to the same entry. The exception leaves
                 // the cache null, so the next call tries again.
-                p.Add((this as Core.ModelEntity).GetOwner().Section6().A(q.Key), q.Value);
+                p.Add((this as Core.ModelEntity).GetOwner().Section6().Find(q.Key), q.Value);
               }
             }
             // The field is assigned only once the map is filled. Nothing here rebuilds it, so
@@ -306,7 +306,7 @@ namespace Handlers {
     public Models.Limit GetExtra() {
       // Index 0 means none. A found limit is cached; a null result is looked up again next time.
       if ((uint)0 < this.ExtraIndex && (Core.ModelEntity)null == (Core.ModelEntity)this.extra) {
-        this.extra = ((Core.ModelEntity)this).GetOwner().Section25().A(ExtraIndex);
+        this.extra = ((Core.ModelEntity)this).GetOwner().Section25().Find(ExtraIndex);
       }
       return this.extra;
     }
@@ -380,9 +380,9 @@ namespace Nodes {
         ((Core.ModelEntity)this).SetOwner(o);
         // Registered in three owner tables. The owner must be set first, since HasModelType
         // returns null without one.
-        this.HasModelType().A(this);
-        o.Section8().A(this as Handlers.Query);
-        o.Section1().A(this as Sessions.RequirementNode);
+        this.HasModelType().SetHandle(this);
+        o.Section8().SetHandle(this as Handlers.Query);
+        o.Section1().SetHandle(this as Sessions.RequirementNode);
       }
     }
     [global::ProtoBuf.ProtoMemberAttribute(111), Behaviors.JsonMemberAttribute(PropertyName="P111")]
@@ -451,7 +451,7 @@ namespace Nodes {
             for (q = 0; q < o; q++) {
               // Same rules as the component list: unresolved ids are skipped, order and duplicates
               // are kept.
-              r = (this as Core.ModelEntity).GetOwner().Section6().A(this.LinkIds[q]);
+              r = (this as Core.ModelEntity).GetOwner().Section6().Find(this.LinkIds[q]);
               if ((Core.ModelEntity)null != (Core.ModelEntity)r) {
                 p.Add(r);
               }
@@ -478,7 +478,7 @@ namespace Nodes {
     public Handlers.LinkedNode GetSecondaryNodes() {
       // GroupId 0 means no node. A found node is cached; a null result is looked up again.
       if ((uint)0 < this.GroupId && (Core.ModelEntity)null == (Core.ModelEntity)this.secondaryNode) {
-        this.secondaryNode = ((Core.ModelEntity)this).GetOwner().Section5().A(GroupId);
+        this.secondaryNode = ((Core.ModelEntity)this).GetOwner().Section5().Find(GroupId);
       }
       return this.secondaryNode;
     }
@@ -495,7 +495,7 @@ namespace Nodes {
     public Models.Slot Children() {
       // ParentId 0 means no slot. A found slot is cached; a null result is looked up again.
       if ((uint)0 < this.ParentId && (Core.ModelEntity)null == (Core.ModelEntity)this.slot) {
-        this.slot = ((Core.ModelEntity)this).GetOwner().Section11().A(ParentId);
+        this.slot = ((Core.ModelEntity)this).GetOwner().Section11().Find(ParentId);
       }
       return this.slot;
     }

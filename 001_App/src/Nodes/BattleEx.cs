@@ -923,7 +923,7 @@ namespace Sessions
 				{
 					for (int i = 0; i < o.GetKind().Length; i++)
 					{
-						var records = context.Shelves().A(o.GetKind()[i]);
+						var records = context.Shelves().SetHandle(o.GetKind()[i]);
 
 						using (var enumerator = records.GetEnumerator())
 						{

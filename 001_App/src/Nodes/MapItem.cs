@@ -110,8 +110,8 @@ namespace Nodes
                 if (0u < Depth && context != null) {
                     base.SetEntity(owner);
                 }
-                GetGrid().Add(this);
-                context.Indexes().Add(this);
+                GetGrid().Register(this);
+                context.Indexes().Register(this);
             }
         }
 

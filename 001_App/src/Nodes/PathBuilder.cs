@@ -68,9 +68,9 @@ namespace Nodes {
 		internal override void AttachTo(ReportOptions options) {
 			if (options != null) {
 				base.SetOwner(options);
-				this.HasModelType().A(this);
-				options.Section4().A((ReferenceSet)this);
-				options.Section1().A((RequirementNode)this);
+				this.HasModelType().SetHandle(this);
+				options.Section4().SetHandle((ReferenceSet)this);
+				options.Section1().SetHandle((RequirementNode)this);
 			}
 		}
 	}

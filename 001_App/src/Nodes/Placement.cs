@@ -135,8 +135,8 @@ namespace Nodes
 				}
 				// Must follow SetParent, because GetContainer reads the parent and returns null
 				// without it.
-				this.GetContainer().a( this );
-				o.Indexes().a( (global::Handlers.QuantifiedNode)this );
+				this.GetContainer().Register( this );
+				o.Indexes().Register( (global::Handlers.QuantifiedNode)this );
 			}
 		}
 

@@ -105,8 +105,8 @@ namespace Nodes {
 					base.SetEntity(knownDuplicate);
 				}
 
-				this.GetFootprint().a(this);
-				context.Indexes().a((QuantifiedNode)this);
+				this.GetFootprint().Register(this);
+				context.Indexes().Register((QuantifiedNode)this);
 			}
 		}
 

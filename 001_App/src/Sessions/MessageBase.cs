@@ -62,7 +62,7 @@ namespace Sessions
 		/// Initialize with specified agent.
 		/// </summary>
 		/// <param name="context">Context.</param>
-		protected void SetParent (ObjectContext context)
+		protected internal void SetParent (ObjectContext context)
 		{
 			parent = context;
 		}

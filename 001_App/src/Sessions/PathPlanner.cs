@@ -353,7 +353,7 @@ namespace Sessions
             // type becomes one instance per unit, so a quantity of 3 gives 3 items.
             if(null != range)
             {
-                StatisticsRecord record = this.session.GetClip().Pages().A(range, quantity);
+                StatisticsRecord record = this.session.GetClip().Pages().Allocate(range, quantity);
 
                 instances.Add(record);
             }
@@ -383,7 +383,7 @@ namespace Sessions
         internal Boolean IsNodeResolvable(UInt32 target, Int64 quantity = 1)
         {
             // A target missing from the index makes Consume throw ArgumentNullException.
-            QuantifiedNode product = this.session.GetClip().Indexes().b(target);
+            QuantifiedNode product = this.session.GetClip().Indexes().Lookup(target);
 
             // Order matters: consumption first, then references, then stats. Consume either
             // returns true or throws. A false from ReleaseReferences skips ReleaseStats.
@@ -396,7 +396,7 @@ namespace Sessions
 
             Boolean status = true;
 
-            IEnumerable<StatsRecord> targets = this.session.GetClip().Shelves().A(product);
+            IEnumerable<StatsRecord> targets = this.session.GetClip().Shelves().SetHandle(product);
 
             foreach(var target in targets)
             {
@@ -441,7 +441,7 @@ namespace Sessions
                 // Only the page update is serialized; Handle runs without the lock.
                 lock(this.sync)
                 {
-                    this.session.GetClip().Pages().a(m.GetKind(), q);
+                    this.session.GetClip().Pages().Shrink(m.GetKind(), q);
                 }
             }
             else
@@ -480,7 +480,7 @@ namespace Sessions
                     // on; other exceptions propagate.
                     try
                     {
-                        QuantifiedNode target = this.session.GetClip().Indexes().b(reference.GetBonus());
+                        QuantifiedNode target = this.session.GetClip().Indexes().Lookup(reference.GetBonus());
 
                         if(null != target)
                         {
@@ -528,7 +528,7 @@ namespace Sessions
 
                 if(null != item)
                 {
-                    this.session.GetClip().Pages().a(item, age);
+                    this.session.GetClip().Pages().Shrink(item, age);
                 }
             }
 
@@ -612,7 +612,7 @@ namespace Sessions
             if(null == product) throw new ArgumentNullException(Text2.Messages2.sT());
 
             // Records are only removed; nothing is respawned, unlike in ValidateSources.
-            IEnumerable<StatsRecord> operations = this.session.GetClip().Shelves().a(product);
+            IEnumerable<StatsRecord> operations = this.session.GetClip().Shelves().Register(product);
 
             foreach(StatsRecord operation in operations)
             {
@@ -630,9 +630,9 @@ namespace Sessions
 
             Boolean status = true;
 
-            // Same remove-then-respawn steps as ReleaseStats, but over the set from Shelves().a
-            // instead of Shelves().A.
-            IEnumerable<StatsRecord> targets = this.session.GetClip().Shelves().a(product);
+            // Same remove-then-respawn steps as ReleaseStats, but over the set from Shelves().Register
+            // instead of Shelves().SetHandle.
+            IEnumerable<StatsRecord> targets = this.session.GetClip().Shelves().Register(product);
 
             foreach(var target in targets)
             {
@@ -672,7 +672,7 @@ namespace Sessions
             Dictionary<Int64, UInt32> slots = new Dictionary<Int64, UInt32>();
 
             // Existing TimedRecord2 entries are read once, before any map is processed.
-            ICollection<TimedRecord2> maps = this.session.GetClip().Tokens().E();
+            ICollection<TimedRecord2> maps = this.session.GetClip().Tokens().GetActiveMembers();
 
             // One wall-clock UTC tick value stamps every record written by this call; it does not
             // come from the injected clock.
@@ -711,7 +711,7 @@ namespace Sessions
                                 // group exists.
                                 if(0 < layer.version)
                                 {
-                                    NodeGroup2 operation = this.session.GetClip().Ranks().C(layer.version);
+                                    NodeGroup2 operation = this.session.GetClip().Ranks().GetByHandle(layer.version);
 
                                     if(null != operation)
                                     {
@@ -817,7 +817,7 @@ namespace Sessions
         internal void FlushPending()
         {
             ObjectContext people = this.session.GetClip();
-            var location = people.Labels().e();
+            var location = people.Labels().GetAllMembers();
 
             foreach(MapItem positioned in location)
             {
@@ -860,7 +860,7 @@ namespace Sessions
                 foreach(ReferenceSet reference in product.GetNode().GetAuxNodes())
                 {
                     // Every group returned for the reference id receives the product.
-                    var attachments = gaia.Ranks().A(reference.Id, false);
+                    var attachments = gaia.Ranks().GetGroupMembers(reference.Id, false);
 
                     foreach(NodeGroup2 attachment in attachments)
                     {

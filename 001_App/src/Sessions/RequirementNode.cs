@@ -60,7 +60,7 @@ namespace Sessions {
         }
 
         /// <summary>
-        /// Built once under syncLock on first call. Ids that do not resolve in Section10 are
+        /// Built once under syncLock on first call. Ids that do not resolve in Section8 are
         /// dropped, so the count can be below the number of ids. Setting LinkedIds later does not
         /// rebuild the list.
         /// </summary>
@@ -73,7 +73,7 @@ namespace Sessions {
 
                         var list = new List<Query>(count);
                         for (int index = 0; index < count; index++) {
-                            Query query = base.GetOwner().Section10().Find(LinkedIds[index]);
+                            Query query = base.GetOwner().Section8().Find(LinkedIds[index]);
                             if (null != query) {
                                 list.Add(query);
                             }
@@ -113,7 +113,7 @@ namespace Sessions {
         }
 
         /// <summary>
-        /// Follows the same build-once rule, using Section8. Unresolved ids are dropped, and later
+        /// Follows the same build-once rule, using Section6. Unresolved ids are dropped, and later
         /// changes to SecondaryIds are not picked up.
         /// </summary>
         public ICollection<MappedEntry> GetSecondaryNodes() {
@@ -125,7 +125,7 @@ namespace Sessions {
 
                         var list = new List<MappedEntry>(count);
                         for (int index = 0; index < count; index++) {
-                            MappedEntry entry = base.GetOwner().Section8().Find(SecondaryIds[index]);
+                            MappedEntry entry = base.GetOwner().Section6().Find(SecondaryIds[index]);
                             if (null != entry) {
                                 list.Add(entry);
                             }

@@ -257,7 +257,7 @@ namespace App.Actions
             // RequirementNode, or the cast throws.
             if (!string.IsNullOrEmpty(((RequirementNode)range).DisplayName))
             {
-                long state = value ?? base.Context().Pages().A(range);
+                long state = value ?? base.Context().Pages().SetHandle(range);
                 // The key is the vd() prefix plus DisplayName, so states sharing a DisplayName
                 // overwrite each other and the last write wins.
                 string key = Messages2.vd() + ((RequirementNode)range).DisplayName;

@@ -114,7 +114,7 @@ namespace App.Actions
             int maxX = int.MinValue;
             int minZ = int.MaxValue;
             int maxZ = int.MinValue;
-            ICollection<TertiaryItem> items = context.Rows().E();
+            ICollection<TertiaryItem> items = context.Rows().GetActiveMembers();
             foreach (TertiaryItem item in items)
             {
                 minX = System.Math.Min(minX, item.h());

@@ -517,7 +517,7 @@ namespace App.Scenery
       this.loader.RegisterLoadingStep( typeof ( Commands.TryLockCommand ), true );
       // The payload is a snapshot of the counters taken at send time; later counter changes are
       // not in it.
-      this.loader.Hub.GetNotifications().Notify( new Messages.LoadRequest(){payload = this.loader.Hub.GetServices().Resolve<ItemTracker>().GetClip().Counters().Snapshot()} );
+      this.loader.Hub.GetNotifications().Notify( new Messages.LoadRequest(){payload = this.loader.Hub.GetServices().Resolve<ItemTracker>().GetClip().Counters().GetItem()} );
       this.loader.RegisterLoadingStep( typeof ( Messages.LoadRequest ), true );
       this.loader.Hub.GetNotifications().Notify( new Commands.ClearCommand() );
       this.loader.RegisterLoadingStep( typeof ( Commands.ClearCommand ), true );
@@ -601,7 +601,7 @@ namespace App.Scenery
     /// </summary>
     bool IsContextValid( global::Core.ObjectContext context )
     {
-      if ( context.Ranks().FindAll( 110, false ).Count > 1 )
+      if ( context.Ranks().GetGroupMembers( 110, false ).Count > 1 )
       {
         if ( !this.duplicateReported )
         {

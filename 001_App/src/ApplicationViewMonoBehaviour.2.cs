@@ -82,14 +82,14 @@ public partial class ApplicationViewMonoBehaviour
             {
                 // UpdateItem needs at least one threshold, so achievements without thresholds get
                 // no row.
-                if (0 >= current.GetContainer().GetThresholds().Count)
+                if (0 >= current.GetContainer().Materials().Count)
                 {
                     continue;
                 }
                 bool flag = false;
                 // A single failing threshold marks the achievement unfinished. It is finished only
                 // when every threshold passes.
-                foreach (Nodes.GroupRecord threshold in current.GetContainer().GetThresholds())
+                foreach (Nodes.GroupRecord threshold in current.GetContainer().Materials())
                 {
                     if (!threshold.Evaluate(context, current.GetLength()))
                     {

@@ -29,7 +29,7 @@ public partial class ApplicationViewMonoBehaviour
 			}
 			long progress = 0L;
 			long total = 0L;
-			ICollection<Nodes.GroupRecord> thresholds = achievement.GetContainer().GetThresholds();
+			ICollection<Nodes.GroupRecord> thresholds = achievement.GetContainer().Materials();
 			Nodes.GroupRecord achievementThreshold = null;
 			Nodes.GroupRecord previousThreshold = null;
 			int index = 0;

@@ -125,7 +125,7 @@ public partial class ApplicationViewMonoBehaviour {
                     foreach(var o2 in from i in this.offer.Nodes where null != i select i) {
                         // Requires a facade that is a TrackerBase. Only rewards passing the scope
                         // filter for its context are counted.
-                        foreach(var r in ScopeExtensions.FilterByScope(o2.GetBonus().GetRewards(), ((TrackerBase)this.GetFacade()).Context())) {
+                        foreach(var r in ScopeExtensions.FilterByScope(o2.GetBonus().Inputs(), ((TrackerBase)this.GetFacade()).Context())) {
                             // Seeds zero on first sight so the += below has an entry.
                             if(!o1.ContainsKey(r.GetParent())) {
                                 o1.Add(r.GetParent(), 0);

@@ -81,12 +81,12 @@ public partial class ApplicationViewMonoBehaviour {
             // Sorted by display name; OrderBy is stable, so quests with equal names keep their
             // input order.
             foreach (TimedRecord item in questItems.OrderBy(questTagSelector)) {
-                Boolean? firstFlag = item.GetContainer().BxK;
+                Boolean? firstFlag = item.GetContainer().IsHidden;
 
-                // A quest is skipped when BxK is true and Bxk is false or null. A null or false
-                // BxK never skips.
+                // A quest is skipped when IsHidden is true and IsLocked is false or null. A null or false
+                // IsHidden never skips.
                 if (firstFlag.GetValueOrDefault() && firstFlag.HasValue) {
-                    Boolean? secondFlag = item.GetContainer().Bxk;
+                    Boolean? secondFlag = item.GetContainer().IsLocked;
 
                     if (!secondFlag.GetValueOrDefault() || !secondFlag.HasValue) {
                         continue;

@@ -33,7 +33,7 @@ public partial class ApplicationViewMonoBehaviour {
 
 			// Pending tasks and texts are set, and the child list is emptied, before
 			// base.AssignFacade runs. The children are then re-added after it.
-			PendingTasks.AddRange((IEnumerable<LinkedNode>)quest.GetContainer().i());
+			PendingTasks.AddRange((IEnumerable<LinkedNode>)quest.GetContainer().Tags3());
 			ApplyQuestText();
 			GetChildDialogues().Clear();
 
@@ -93,9 +93,9 @@ public partial class ApplicationViewMonoBehaviour {
 		private void ApplyQuestText() {
 			GetPropertyBag().SetValue(TitleKey, PlaceholderExtensions.ToPlaceholder(quest.GetContainer().Description, null));
 
-			// The title always uses Description. UseOutro switches only the body text, to BxM.
+			// The title always uses Description. UseOutro switches only the body text, to Title.
 			if (UseOutro) {
-                GetPropertyBag().SetValue(DescriptionKey, PlaceholderExtensions.ToPlaceholder(WithDescriptionTag(quest.GetContainer().BxM), null));
+                GetPropertyBag().SetValue(DescriptionKey, PlaceholderExtensions.ToPlaceholder(WithDescriptionTag(quest.GetContainer().Title), null));
 			}
 			else {
                 GetPropertyBag().SetValue(DescriptionKey, PlaceholderExtensions.ToPlaceholder(WithDescriptionTag(quest.GetContainer().Description), null));

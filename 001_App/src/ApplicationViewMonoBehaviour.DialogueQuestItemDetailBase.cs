@@ -85,7 +85,7 @@ public partial class ApplicationViewMonoBehaviour {
 				var questTaskInstances = new List<GameObject>();
 				Int32 lineCounter = 0;
 
-				foreach (GroupRecord questLine in quest.GetContainer().f()) {
+				foreach (GroupRecord questLine in quest.GetContainer().Materials()) {
 					var progressInfo = null != rewardsByTask && rewardsByTask.ContainsKey(questLine) ? rewardsByTask[questLine] : null;
 
 					GameObject go = CreateTaskRow(questLine, progressInfo);

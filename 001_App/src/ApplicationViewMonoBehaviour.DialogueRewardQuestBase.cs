@@ -140,7 +140,7 @@ public partial class ApplicationViewMonoBehaviour
 		{
 			// Every scoped entry gets a row here; no restriction predicate is applied.
 			IEnumerable<MappedEntry> currencies = 
-				ScopeExtensions.FilterByScope(quest.GetContainer().D(), GetFacade().Context());
+				ScopeExtensions.FilterByScope(quest.GetContainer().Sockets(), GetFacade().Context());
 			UnityUIHelper.HidePrefabs(new GameObject[] { ItemPrefab });
 			foreach(MappedEntry currency in currencies)
 			{

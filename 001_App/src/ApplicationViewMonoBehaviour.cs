@@ -485,7 +485,7 @@ public partial class ApplicationViewMonoBehaviour
 
 			if (null != categoryLogicState)
 			{
-				var logicBonusOffers = categoryLogicState.GetBonus().d();
+				var logicBonusOffers = categoryLogicState.GetBonus().GetSecondaryNodes();
 				// Takes the first offer owned by ShopGroupId whose cost for quantity 1 is
 				// positive.
 				var logicBonusOffer = Algorithms.Enumerables.C(logicBonusOffers, (l => (ShopGroupId == l.GetOwner().Id) && (0 < l.ComputeCost((UInt16)1, 1.0f))));
@@ -654,12 +654,12 @@ public partial class ApplicationViewMonoBehaviour
 									return;
 								}
 
-								if (null == ui.GetContentItems().GetBonus().B())
+								if (null == ui.GetContentItems().GetBonus().GetOwner())
 								{
 									return;
 								}
 
-								if (TutorialConditionBase.itemIds.Contains(ui.GetContentItems().GetBonus().B().Id))
+								if (TutorialConditionBase.itemIds.Contains(ui.GetContentItems().GetBonus().GetOwner().Id))
 								{
 									this.ResetRefreshTimer();
 									return;
@@ -676,7 +676,7 @@ public partial class ApplicationViewMonoBehaviour
 								return;
 							}
 
-							if (itemIds.Contains(ui.GetContentItems().GetBonus().B().Id))
+							if (itemIds.Contains(ui.GetContentItems().GetBonus().GetOwner().Id))
 							{
 								this.ResetRefreshTimer();
 								return;
@@ -712,7 +712,7 @@ public partial class ApplicationViewMonoBehaviour
 								return;
 							}
 
-							if (itemIds.Contains(ui.GetContentItems().GetBonus().B().Id))
+							if (itemIds.Contains(ui.GetContentItems().GetBonus().GetOwner().Id))
 							{
 								this.ResetRefreshTimer();
 								return;

@@ -75,7 +75,7 @@ public abstract partial class ApplicationViewMonoBehaviour : BaseMonoBehaviour
                 GetPropertyBag().SetValue(Text2.Messages2.LY(), source.Language);
             }
             GetPropertyBag().SetValue(Text2.Messages2.Gx(), offerItemLocalizationTag);
-            GetPropertyBag().SetValue(Text2.Messages2.acL(), offer.GetBonus().BYG);
+            GetPropertyBag().SetValue(Text2.Messages2.acL(), offer.GetBonus().Revision);
             
             CustomData.MergeFrom(new Core.PropertyBag[] { base.CollectViewData(offer.GetBonus().GetOwner()) });
             CustomData.MergeFrom(new Core.PropertyBag[] { base.CollectViewData((Sessions.RequirementNode)offer.GetBonus()) });

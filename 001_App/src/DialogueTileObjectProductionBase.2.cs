@@ -74,7 +74,7 @@ public partial class ApplicationViewMonoBehaviour
                 }
 
                 // 生産に必要なアイテムのスプライト指定
-                FillDetails(current.GetBonus().B() as Block, itemVariableTag);
+                FillDetails(current.GetBonus().GetOwner() as Block, itemVariableTag);
             }
         }
 
@@ -104,7 +104,7 @@ public partial class ApplicationViewMonoBehaviour
             {
                 // Materials are filtered by the current context scope. i is 1-based so label keys
                 // line up with the slot tags.
-                List<MappedEntry> items = new List<MappedEntry>(ScopeExtensions.FilterByScope(business.GetParent().B(), ((TrackerBase)GetFacade()).Context()));
+                List<MappedEntry> items = new List<MappedEntry>(ScopeExtensions.FilterByScope(business.GetParent().GetOwner(), ((TrackerBase)GetFacade()).Context()));
                 
                 for(int i=1; i<=items.Count; i++)
                 {
@@ -370,11 +370,11 @@ public partial class ApplicationViewMonoBehaviour
             if (((ServiceLocator<TrackerBase>)shopContext).A().Has<PixtelSmsPaymentController>())
             {
                 // With SMS payment active, offers outside EffectTable.mY always stay. Offers under
-                // mY stay only if their BYI is listed in PixtelSmsIncludesByPaymentIdentifier.
+                // mY stay only if their Label is listed in PixtelSmsIncludesByPaymentIdentifier.
                 var permisson = new Dictionary<Unit, string>();
                 foreach(var current in advertiseTypeData)
                 {
-                    if(current.Key.GetParent() != EffectTable.mY || Enumerables.A<string>(PixtelSmsIncludesByPaymentIdentifier, current.Key.GetBonus().BYI))
+                    if(current.Key.GetParent() != EffectTable.mY || Enumerables.A<string>(PixtelSmsIncludesByPaymentIdentifier, current.Key.GetBonus().Label))
                     {
                         permisson.Add(current.Key, current.Value);
                     }

@@ -202,7 +202,7 @@ public partial class LifeViewMonoBehaviour
 				// SetModel does not change it. Set the model before asking for the size.
 				if(null != this.GetModel())
 				{
-					this.cachedSize = new ClientConfig((float)this.GetModel().GetFootprint().SizeX, (float)this.GetModel().GetFootprint().SizeY, (float)this.GetModel().GetFootprint().SizeZ);
+					this.cachedSize = new ClientConfig((float)this.GetModel().GetFootprint().LeftExtent, (float)this.GetModel().GetFootprint().Gap, (float)this.GetModel().GetFootprint().RightExtent);
 				}
 				else
 				{

@@ -195,7 +195,7 @@ public partial class LifeViewMonoBehaviour
                 ss
                     = (int)GetContentItems()
                              .GetFootprint()
-                             .BYd;
+                             .Scale;
 
                 // Store UI parameters
                 ((LifeViewMonoBehaviour.DialogueBase)this)
@@ -741,11 +741,11 @@ public partial class LifeViewMonoBehaviour
 
             // If we had our achievement definition
             if (null != achievement
-                && 0 < achievement.GetContainer().f().Count)
+                && 0 < achievement.GetContainer().Materials().Count)
             {
                 // Create list
                 ICollection<GroupRecord> l
-                    = achievement.GetContainer().f();
+                    = achievement.GetContainer().Materials();
 
                 // Backup base steps
                 GroupRecord

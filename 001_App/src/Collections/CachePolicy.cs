@@ -48,9 +48,9 @@ namespace Collections {
             public RangeCheckPolicy(CachePolicy owner, float fEnergyMul, double rate) : base(IsConfigured, null) { }
             private static bool IsConfigured(PolicyContext context)
             {
-                // Both bounds are inclusive. A kind with ByL 900 and ByM 0 passes; ByL 899 or any
-                // negative ByM fails.
-                return ((900f <= context.GetChannelState().GetKind().ByL) && (0f <= context.GetChannelState().GetKind().ByM));
+                // Both bounds are inclusive. A kind with Opacity2 900 and Offset 0 passes; Opacity2 899 or any
+                // negative Offset fails.
+                return ((900f <= context.GetChannelState().GetKind().Opacity2) && (0f <= context.GetChannelState().GetKind().Offset));
             }
         }
 
@@ -140,9 +140,9 @@ namespace Collections {
                             break;
                     }
                     context.GetChannelState().SetDuration(ticks);
-                    // The bonus is HasConnection() plus ByL seconds. With ByL 30 it lands
+                    // The bonus is HasConnection() plus Opacity2 seconds. With Opacity2 30 it lands
                     // 300,000,000 ticks later, since a tick is 100 ns.
-                    context.GetChannelState().SetBonus(new DateTime(context.GetChannelState().HasConnection()).AddSeconds(context.GetChannelState().GetParent().ByL).Ticks);
+                    context.GetChannelState().SetBonus(new DateTime(context.GetChannelState().HasConnection()).AddSeconds(context.GetChannelState().GetParent().Opacity2).Ticks);
                     // Health is cleared last because Tertiary mode reads it above as the new
                     // duration.
                     context.GetChannelState().SetHealth(0L);
@@ -200,9 +200,9 @@ namespace Collections {
             /// </summary>
             private static void Advance(PolicyContext context)
             {
-                float seconds = context.GetChannelState().GetParent().ByL * (context.GetPayload() as ProgressEvent).Multiplier;
+                float seconds = context.GetChannelState().GetParent().Opacity2 * (context.GetPayload() as ProgressEvent).Multiplier;
                 long ticks = new DateTime(context.GetChannelState().Describe()).AddSeconds(seconds * -1f).Ticks;
-                // The deadline moves earlier but never before now. With ByL 60 and Multiplier 0.5
+                // The deadline moves earlier but never before now. With Opacity2 60 and Multiplier 0.5
                 // it moves 30 s earlier; if that falls in the past, now is used.
                 context.GetChannelState().SetBonus(Math.Max(ticks, context.GetTicks()));
                 TimedNode node = context.GetChannelState();
@@ -233,7 +233,7 @@ namespace Collections {
                 /// </summary>
                 public bool IsWithinRange(PolicyContext context)
                 {
-                    float interval = context.GetChannelState().GetParent().ByL;
+                    float interval = context.GetChannelState().GetParent().Opacity2;
                     DateTime end = new DateTime(context.GetChannelState().Describe());
                     DateTime start = end.AddSeconds(interval * -1f);
                     long threshold = start.AddSeconds(interval * this.Factor).Ticks;
@@ -260,7 +260,7 @@ namespace Collections {
                 {
                     // An empty list skips the counters and the reward, but the end time and group
                     // counter below still advance.
-                    if (0 < context.GetChannelState().GetParent().B().Count) {
+                    if (0 < context.GetChannelState().GetParent().GetOwner().Count) {
                         float fraction = context.GetChannelState().FractionAt(context.GetTicks());
                         // A fraction under 1 counts as a partial refresh, and 1 or more as a full
                         // one. The same fraction is passed on as the reward Ratio.
@@ -272,7 +272,7 @@ namespace Collections {
                             TimedNode full = context.GetChannelState();
                             full.SetRotation(full.GetFlags() + 1u);
                         }
-                        this.Owner.GetContext().A(new AddItemsCommand { Entries = context.GetChannelState().GetParent().B(), Ratio = fraction, Item = context.GetChannelState() });
+                        this.Owner.GetContext().A(new AddItemsCommand { Entries = context.GetChannelState().GetParent().GetOwner(), Ratio = fraction, Item = context.GetChannelState() });
                     }
                     context.GetChannelState().SetEndTime(context.GetTicks());
                     TimedNode current = context.GetChannelState();
@@ -335,8 +335,8 @@ namespace Collections {
             public ClockStampPolicy() : base(StampClock) { }
             private static void StampClock(PolicyContext context)
             {
-                // The cooldown ends ByM seconds after now; with ByM 45 that is 45 s from now.
-                DateTime stamp = new DateTime(context.GetTicks()).AddSeconds(context.GetChannelState().GetKind().ByM);
+                // The cooldown ends Offset seconds after now; with Offset 45 that is 45 s from now.
+                DateTime stamp = new DateTime(context.GetTicks()).AddSeconds(context.GetChannelState().GetKind().Offset);
                 context.GetChannelState().SetCooldown(stamp.Ticks);
                 context.GetChannelState().SetProgress(0L);
             }
@@ -351,9 +351,9 @@ namespace Collections {
 
             private static void AdvanceCounter(PolicyContext context)
             {
-                // This mirrors ClockAdvancePolicy but uses ByM and the parent end time. It needs a
+                // This mirrors ClockAdvancePolicy but uses Offset and the parent end time. It needs a
                 // ProgressEvent payload, since the as-cast gives null otherwise.
-                float seconds = context.GetChannelState().GetKind().ByM * (context.GetPayload() as ProgressEvent).Multiplier;
+                float seconds = context.GetChannelState().GetKind().Offset * (context.GetPayload() as ProgressEvent).Multiplier;
                 long ticks = new DateTime(context.GetChannelState().GetParentEndTime()).AddSeconds(seconds * -1f).Ticks;
                 // The cooldown never moves before now, and Stage becomes Index plus one.
                 context.GetChannelState().SetCooldown(Math.Max(ticks, context.GetTicks()));
@@ -404,9 +404,9 @@ namespace Collections {
                 {
                     // The reward is skipped for an empty list, but the delay stamp below still
                     // runs.
-                    if (0 < context.GetChannelState().GetKind().c().Count)
+                    if (0 < context.GetChannelState().GetKind().Targets().Count)
                     {
-                        this.Owner.GetContext().A(new AddItemsCommand { Entries = context.GetChannelState().GetKind().c(), Ratio = 1f, Item = context.GetChannelState() });
+                        this.Owner.GetContext().A(new AddItemsCommand { Entries = context.GetChannelState().GetKind().Targets(), Ratio = 1f, Item = context.GetChannelState() });
                     }
                     context.GetChannelState().SetDelay(context.GetTicks());
                 }

@@ -35,7 +35,7 @@ namespace Collections
 		}
 		private static global::Nodes.GroupRecord[] GetChildren(global::Sessions.RuleContext2 context)
 		{
-			return global::Algorithms.Enumerables.I<global::Nodes.GroupRecord>(context.State.GetContainer().f());
+			return global::Algorithms.Enumerables.I<global::Nodes.GroupRecord>(context.State.GetContainer().Materials());
 		}
 	}
 }

@@ -99,7 +99,7 @@ namespace Features {
                 if (null == record) {
                     record = ((value as PayloadEventArgs).GetPayload() as LevelLink).GetMeta();
                 }
-                return (null != record) && (!string.IsNullOrEmpty(record.GetContainer().BxM));
+                return (null != record) && (!string.IsNullOrEmpty(record.GetContainer().Title));
             }
         }
 
@@ -139,7 +139,7 @@ namespace Features {
                 /// </summary>
                 public bool Matches(object value) {
                     ElementStyled styled = (value as ComponentMessage).component as ElementStyled;
-                    return styled.Element.GetContainer().A(Text);
+                    return styled.Element.GetContainer().HasTag(Text);
                 }
             }
         }

@@ -50,8 +50,8 @@ namespace Features
             else if (((((global::App.Threading.IMessage)message).GetKey() == global::App.Actions.EventKey<global::Hud.StartRequest>.BCc) && pendingCheck))
             {
                 pendingCheck = false;
-                // Keeps nodes of kind ip or iO whose ByL is above 840.
-                var nodes = global::Algorithms.Enumerables.H<global::AnimationData.TimedNode>((IEnumerable<global::AnimationData.TimedNode>)((global::Configuration.TrackerBase)GetName()).Context().Layers(), node => ((((global::Nodes.MapItem)node).GetNode() == global::Core.ErrorCode.ip || ((global::Nodes.MapItem)node).GetNode() == global::Core.ErrorCode.iO) && node.GetParent().ByL > 840.0f));
+                // Keeps nodes of kind ip or iO whose Opacity2 is above 840.
+                var nodes = global::Algorithms.Enumerables.H<global::AnimationData.TimedNode>((IEnumerable<global::AnimationData.TimedNode>)((global::Configuration.TrackerBase)GetName()).Context().Layers(), node => ((((global::Nodes.MapItem)node).GetNode() == global::Core.ErrorCode.ip || ((global::Nodes.MapItem)node).GetNode() == global::Core.ErrorCode.iO) && node.GetParent().Opacity2 > 840.0f));
 
                 long latest = 0L;
                 long now = DateTime.UtcNow.Ticks;

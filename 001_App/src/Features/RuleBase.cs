@@ -201,7 +201,7 @@ namespace Features
                         Unit unit = enumerator.Current;
                         ((Dispatcher)((global::App.Actions.Context<PurchaseSession>)owner.GetOwner()).B()).A(
                             new SceneRequest(
-                                new InfoWidget(owner.GetOwner(), ((ViewMediator<PurchaseSession>)owner.GetOwner()).GetName(), firstName, secondName, unit.GetBonus().B()),
+                                new InfoWidget(owner.GetOwner(), ((ViewMediator<PurchaseSession>)owner.GetOwner()).GetName(), firstName, secondName, unit.GetBonus().GetOwner()),
                                 owner.GetOwner(),
                                 new object[] { unit }));
                     }
@@ -235,7 +235,7 @@ namespace Features
                     IEnumerator<Unit> enumerator = ((IEnumerable<Unit>)((message as ComponentMessage).component as ItemBatchMessage).items).GetEnumerator();
                     if (enumerator.MoveNext())
                     {
-                        owner.GetOwner().UpdateItems(new MapRegion[] { enumerator.Current.GetBonus().B() as MapRegion }, isEnabled);
+                        owner.GetOwner().UpdateItems(new MapRegion[] { enumerator.Current.GetBonus().GetOwner() as MapRegion }, isEnabled);
                     }
                 })
             {
@@ -252,7 +252,7 @@ namespace Features
                 : base(message =>
                 {
                     EventPayload payload = (message as ComponentMessage).component as EventPayload;
-                    owner.GetOwner().UpdateItems(new MapRegion[] { (payload.Parameters[0] as Unit).GetBonus().B() as MapRegion }, isEnabled);
+                    owner.GetOwner().UpdateItems(new MapRegion[] { (payload.Parameters[0] as Unit).GetBonus().GetOwner() as MapRegion }, isEnabled);
                 })
             {
             }

@@ -180,7 +180,7 @@ namespace Features
 		/// </summary>
 		IEnumerable<GroupRecord> GetPendingTemplates(TimedRecord o)
 		{
-			return o.GetContainer().GetTemplates().Filter(ins => !o.GetLabelSet().Contains(ins.Id));
+			return o.GetContainer().Materials().Filter(ins => !o.GetLabelSet().Contains(ins.Id));
 		}
 
 		bool IsUnplanned(GroupRecord o)

@@ -96,8 +96,8 @@ namespace Game2
 
                 public bool Evaluate(object o)
                 {
-                    // True only when BxM is neither null nor the empty string.
-                    return false == string.IsNullOrEmpty(this.Owner.GetBlackboard().GetContainer().BxM);
+                    // True only when Title is neither null nor the empty string.
+                    return false == string.IsNullOrEmpty(this.Owner.GetBlackboard().GetContainer().Title);
                 }
             }
         }

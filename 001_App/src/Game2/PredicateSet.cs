@@ -510,7 +510,7 @@ namespace Game2
 				ItemBatchMessage message = (ev as ComponentMessage).component as ItemBatchMessage;
 				return Enumerables.a<Unit>(message.items, delegate(Unit unit)
 				{
-					return Enumerables.a<CostedNode>(unit.GetBonus().d(), delegate(CostedNode node)
+					return Enumerables.a<CostedNode>(unit.GetBonus().GetSecondaryNodes(), delegate(CostedNode node)
 					{
 						// Categories are compared against ShortcutKey.jM with `!=`, so only nodes
 						// outside that category satisfy the inner delegate.
@@ -712,7 +712,7 @@ namespace Game2
 			{
 				Unit unit = (ev as PayloadEventArgs).GetPayload() as Unit;
 				// `is` makes a null result from B() reject rather than throw.
-				return unit.GetBonus().B() is Block;
+				return unit.GetBonus().GetOwner() is Block;
 			}
 		}
 
@@ -742,7 +742,7 @@ namespace Game2
 				public bool Matches(object ev)
 				{
 					Unit unit = (ev as PayloadEventArgs).GetPayload() as Unit;
-					return Enumerables.a<RequirementNode>(unit.GetBonus().c(), delegate(RequirementNode node)
+					return Enumerables.a<RequirementNode>(unit.GetBonus().Children(), delegate(RequirementNode node)
 					{
 						return ((ModelEntity)node).Id == ExpectedCode;
 					});

@@ -430,7 +430,7 @@ namespace Handlers
 		[global::ProtoBuf.ProtoMemberAttribute(131)]
 		[global::Behaviors.JsonMemberAttribute( PropertyName="P131")]
 		[global::System.ComponentModel.DefaultValueAttribute(false)]
-		public global::System.Nullable<bool> IsVisible
+		public global::System.Nullable<bool> IsHidden
 		{
 			[global::System.Runtime.CompilerServices.SpecialName]
 			get

@@ -143,7 +143,7 @@ namespace Sessions
 		{
 			// Checked before any query is sent; the message gives the owner's bonus id and the
 			// parent id.
-			if (!owner.GetBonus().c().Contains((RequirementNode)parent))
+			if (!owner.GetBonus().Children().Contains((RequirementNode)parent))
 				throw new InvalidOperationException(string.Format(Messages2.TD(), ((ModelEntity)owner.GetBonus()).Id, parent.Id));
 			host.A().A(new ItemQueryRequest
 			{

@@ -256,10 +256,10 @@ namespace Sessions
 
             if(0 == effect.GetSecondaryNodes().Count) return;
 
-            // BYJ acts as a percent chance to continue. NextDouble()*100 lies in [0, 100), so BYJ
+            // Threshold acts as a percent chance to continue. NextDouble()*100 lies in [0, 100), so Threshold
             // 25 continues about a quarter of the time, and 100 or more always continues. With no
             // extra, the chain always continues.
-            if(null != effect.GetExtra() && 100d * this.random.NextDouble() > effect.GetExtra().BYJ) return;
+            if(null != effect.GetExtra() && 100d * this.random.NextDouble() > effect.GetExtra().Threshold) return;
 
             // Follow-ups are filtered before picking, so a failed requirement ends the chain only
             // when every candidate fails.

@@ -111,7 +111,7 @@ namespace Sessions
 					}
 					else
 					{
-						result = (context.State.GetContainer().A(this.owner.Source) && context.State.GetContainer().A(this.owner.Source, new global::Core.ShortcutKey[0]));
+						result = (context.State.GetContainer().AreNeighborsReady(this.owner.Source) && context.State.GetContainer().MeetsRequirements(this.owner.Source, new global::Core.ShortcutKey[0]));
 					}
 					return result;
 				}
@@ -134,7 +134,7 @@ namespace Sessions
 			public FlagSetCheck(RuleBase owner, global::App.Threading.RuleNode<RuleContext2> whenTrue, global::App.Threading.RuleNode<RuleContext2> whenFalse) : base(Test, whenTrue, whenFalse) { }
 			private static bool Test(RuleContext2 context)
 			{
-				System.Nullable<bool> flag = context.State.GetContainer().Bxk;
+				System.Nullable<bool> flag = context.State.GetContainer().IsLocked;
 				// A null flag counts as false.
 				return flag.GetValueOrDefault() && flag != null;
 			}
@@ -287,19 +287,19 @@ namespace Sessions
 			private static void Apply(RuleContext2 context)
 			{
 				global::Nodes.TimedRecord record = context.State;
-				// These are DateTime ticks of 100 ns each; e.g. Bxg = 30 puts the next run
+				// These are DateTime ticks of 100 ns each; e.g. Weight = 30 puts the next run
 				// 300,000,000 ticks after now. Ticks outside DateTime's range make the constructor
 				// or AddSeconds throw.
-				System.DateTime dateTime = new global::System.DateTime(context.GetTicks()).AddSeconds((double)record.GetContainer().Bxg);
+				System.DateTime dateTime = new global::System.DateTime(context.GetTicks()).AddSeconds((double)record.GetContainer().Weight);
 				record.SetLength(dateTime.Ticks);
 				// Rescheduling also clears the bonus and the IsActive flag for the new cycle.
 				record.SetBonus(0L);
 				record.SetIsActive(default(System.Nullable<bool>));
-				if (0f < record.GetContainer().BxJ)
+				if (0f < record.GetContainer().Scale)
 				{
-					// Value is measured from the new run time, not from now; e.g. Bxg = 30 and BxJ
+					// Value is measured from the new run time, not from now; e.g. Weight = 30 and Scale
 					// = 10 give now plus 40 seconds.
-					record.SetValue(dateTime.AddSeconds((double)record.GetContainer().BxJ).Ticks);
+					record.SetValue(dateTime.AddSeconds((double)record.GetContainer().Scale).Ticks);
 				}
 				else
 				{
@@ -317,7 +317,7 @@ namespace Sessions
 			{
 				// Passes for versions 0 through BxH; e.g. BxH = 3 admits versions 0 to 3. A BxH of
 				// zero always fails.
-				return 0u < context.State.GetContainer().BxH && context.State.GetVersion() < context.State.GetContainer().BxH + 1u;
+				return 0u < context.State.GetContainer().Flags && context.State.GetVersion() < context.State.GetContainer().Flags + 1u;
 			}
 		}
 		
@@ -336,9 +336,9 @@ namespace Sessions
 					{
 						// includeAll counts every entry in D and E. Otherwise only entries within
 						// the scope of the record's parent count.
-						return 0 < record.GetContainer().D().Count || 0 < record.GetContainer().E().Count;
+						return 0 < record.GetContainer().Sockets().Count || 0 < record.GetContainer().Pins().Count;
 					}
-					return global::Algorithms.Enumerables.A<global::Handlers.MappedEntry>(global::Core.ScopeExtensions.FilterByScope(record.GetContainer().D(), ((MessageBase)context.State).GetParent())) || global::Algorithms.Enumerables.A<global::Handlers.MappedEntry>(global::Core.ScopeExtensions.FilterByScope(record.GetContainer().E(), ((MessageBase)context.State).GetParent()));
+					return global::Algorithms.Enumerables.A<global::Handlers.MappedEntry>(global::Core.ScopeExtensions.FilterByScope(record.GetContainer().Sockets(), ((MessageBase)context.State).GetParent())) || global::Algorithms.Enumerables.A<global::Handlers.MappedEntry>(global::Core.ScopeExtensions.FilterByScope(record.GetContainer().Pins(), ((MessageBase)context.State).GetParent()));
 				}
 			}
 		}
@@ -360,11 +360,11 @@ namespace Sessions
 				{
 					global::Nodes.TimedRecord record = context.State;
 					// An empty list sends no command.
-					if (0 < record.GetContainer().k().Count)
+					if (0 < record.GetContainer().Attachments().Count)
 					{
 						this.owner.Filter.A(new global::Commands.AddItemsCommand
 						{
-							Entries = record.GetContainer().k(),
+							Entries = record.GetContainer().Attachments(),
 							Ratio = 1f,
 							Item = record
 						});
@@ -387,11 +387,11 @@ namespace Sessions
 				public void Execute(RuleContext2 context)
 				{
 					global::Nodes.TimedRecord record = context.State;
-					if (0 < record.GetContainer().D().Count)
+					if (0 < record.GetContainer().Sockets().Count)
 					{
 						this.owner.Filter.A(new global::Commands.AddItemsCommand
 						{
-							Entries = record.GetContainer().D(),
+							Entries = record.GetContainer().Sockets(),
 							Ratio = 1f,
 							Item = record
 						});
@@ -411,11 +411,11 @@ namespace Sessions
 				public void Execute(RuleContext2 context)
 				{
 					global::Nodes.TimedRecord record = context.State;
-					if (0 < record.GetContainer().E().Count)
+					if (0 < record.GetContainer().Pins().Count)
 					{
 						this.owner.Filter.A(new global::Commands.AddItemsCommand
 						{
-							Entries = record.GetContainer().E(),
+							Entries = record.GetContainer().Pins(),
 							Ratio = 1f,
 							Item = record
 						});

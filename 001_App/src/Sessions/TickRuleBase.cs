@@ -90,9 +90,9 @@ namespace Sessions {
     protected sealed partial class RecalculateExpiryStep : ActionRule<PolicyContext> {
       public RecalculateExpiryStep() : base(Recalculate) { }
       private static void Recalculate(PolicyContext context) {
-        // Expiry is now plus BYA seconds. With BYA = 30 that is 300,000,000 ticks (100 ns each)
+        // Expiry is now plus Opacity seconds. With Opacity = 30 that is 300,000,000 ticks (100 ns each)
         // ahead. AddSeconds throws if the result leaves the DateTime range.
-        DateTime expiry = new DateTime(context.GetTicks()).AddSeconds((double)context.GetStats().GetFootprint().BYA);
+        DateTime expiry = new DateTime(context.GetTicks()).AddSeconds((double)context.GetStats().GetFootprint().Opacity);
         context.GetStats().SetBonus(expiry.Ticks);
         if (0 < context.GetStats().GetPathNodes().Count) {
           BoundCollection<MapItem> nodes = context.GetStats().GetPathNodes();
@@ -126,8 +126,8 @@ namespace Sessions {
       private static void Reduce(PolicyContext context) {
         // The as cast yields null for any other payload, so this must only run once
         // IsProgressEvent holds.
-        float seconds = context.GetStats().GetFootprint().BYA * (context.GetPayload() as ProgressEvent).Multiplier;
-        // Moves the time earlier by seconds but never before the current tick. With BYA = 60 and
+        float seconds = context.GetStats().GetFootprint().Opacity * (context.GetPayload() as ProgressEvent).Multiplier;
+        // Moves the time earlier by seconds but never before the current tick. With Opacity = 60 and
         // Multiplier = 0.5 it moves 30 s earlier, and a time only 10 s ahead is clamped to now.
         long ticks = new DateTime(context.GetStats().GetBeginTime()).AddSeconds((double)(seconds * -1f)).Ticks;
         context.GetStats().SetBonus(Math.Max(ticks, context.GetTicks()));
@@ -175,8 +175,8 @@ namespace Sessions {
 
         public void CollectDrops(PolicyContext context) {
           // The command is sent only for a non-empty list, but Delay is stamped either way.
-          if (0 < context.GetStats().GetFootprint().D().Count) {
-            owner.GetContext().A(new AddItemsCommand { Entries = context.GetStats().GetFootprint().D(), Ratio = 1f, Item = context.GetStats() });
+          if (0 < context.GetStats().GetFootprint().ResolveChildren().Count) {
+            owner.GetContext().A(new AddItemsCommand { Entries = context.GetStats().GetFootprint().ResolveChildren(), Ratio = 1f, Item = context.GetStats() });
           }
           // A nonzero tick here makes IsDelayEmpty false, so drops are granted once until Delay is
           // cleared to zero.
@@ -196,12 +196,12 @@ namespace Sessions {
         public bool flagValue;
 
         public void CollectStatuses(PolicyContext context) {
-          // The f() list is sent first. The j() list follows with Overwrite set.
-          if (0 < context.GetStats().GetFootprint().f().Count) {
-            owner.GetContext().A(new AddItemsCommand { Entries = context.GetStats().GetFootprint().f(), Ratio = 1f, Item = context.GetStats(), Validate = flagValue });
+          // The ResolveTargets() list is sent first. The ResolveRefs() list follows with Overwrite set.
+          if (0 < context.GetStats().GetFootprint().ResolveTargets().Count) {
+            owner.GetContext().A(new AddItemsCommand { Entries = context.GetStats().GetFootprint().ResolveTargets(), Ratio = 1f, Item = context.GetStats(), Validate = flagValue });
           }
-          if (0 < context.GetStats().GetFootprint().j().Count) {
-            owner.GetContext().A(new AddItemsCommand { Entries = context.GetStats().GetFootprint().j(), Ratio = 1f, Item = context.GetStats(), Validate = flagValue, Overwrite = true });
+          if (0 < context.GetStats().GetFootprint().ResolveRefs().Count) {
+            owner.GetContext().A(new AddItemsCommand { Entries = context.GetStats().GetFootprint().ResolveRefs(), Ratio = 1f, Item = context.GetStats(), Validate = flagValue, Overwrite = true });
           }
           // Stamping Duration with a nonzero tick makes IsDurationEmpty false, so statuses are
           // added once.
@@ -263,8 +263,8 @@ namespace Sessions {
     protected sealed partial class ExpiryAdvanceStep : ActionRule<PolicyContext> {
       public ExpiryAdvanceStep(TickRuleBase owner) : base(Advance) { }
       private static void Advance(PolicyContext context) {
-        // The end time becomes now plus BYd seconds. With BYd = 5 that is 50,000,000 ticks ahead.
-        DateTime endTime = new DateTime(context.GetTicks()).AddSeconds((double)context.GetStats().GetFootprint().BYd);
+        // The end time becomes now plus Scale seconds. With Scale = 5 that is 50,000,000 ticks ahead.
+        DateTime endTime = new DateTime(context.GetTicks()).AddSeconds((double)context.GetStats().GetFootprint().Scale);
         context.GetStats().SetEndTime(endTime.Ticks);
       }
     }
@@ -278,7 +278,7 @@ namespace Sessions {
       private static void Reduce(PolicyContext context) {
         // The as cast yields null for any other payload, so this must only run once
         // IsProgressEvent holds.
-        float seconds = context.GetStats().GetFootprint().BYd * (context.GetPayload() as ProgressEvent).Multiplier;
+        float seconds = context.GetStats().GetFootprint().Scale * (context.GetPayload() as ProgressEvent).Multiplier;
         long ticks = new DateTime(context.GetStats().GetEndTime()).AddSeconds((double)(seconds * -1f)).Ticks;
         // It is clamped to the current tick, so a large multiplier cannot put the end time in the
         // past.
@@ -314,10 +314,10 @@ namespace Sessions {
         public TickRuleBase owner;
 
         public void CollectGroup(PolicyContext context) {
-          if (0 < context.GetStats().GetFootprint().g().Count) {
-            owner.GetContext().A(new AddItemsCommand { Entries = context.GetStats().GetFootprint().g(), Ratio = 1f, Item = context.GetStats() });
+          if (0 < context.GetStats().GetFootprint().ResolveSources().Count) {
+            owner.GetContext().A(new AddItemsCommand { Entries = context.GetStats().GetFootprint().ResolveSources(), Ratio = 1f, Item = context.GetStats() });
           }
-          // Progress is stamped even when g() is empty, so the group grant is not retried.
+          // Progress is stamped even when ResolveSources() is empty, so the group grant is not retried.
           context.GetStats().SetProgress(context.GetTicks());
         }
       }
@@ -333,10 +333,10 @@ namespace Sessions {
         public TickRuleBase owner;
 
         public void CollectExtra(PolicyContext context) {
-          if (0 < context.GetStats().GetFootprint().h().Count) {
-            owner.GetContext().A(new AddItemsCommand { Entries = context.GetStats().GetFootprint().h(), Ratio = 1f, Item = context.GetStats() });
+          if (0 < context.GetStats().GetFootprint().ResolveGroups().Count) {
+            owner.GetContext().A(new AddItemsCommand { Entries = context.GetStats().GetFootprint().ResolveGroups(), Ratio = 1f, Item = context.GetStats() });
           }
-          // Cooldown is stamped even when h() is empty, so the extra grant is not retried.
+          // Cooldown is stamped even when ResolveGroups() is empty, so the extra grant is not retried.
           context.GetStats().SetCooldown(context.GetTicks());
         }
       }

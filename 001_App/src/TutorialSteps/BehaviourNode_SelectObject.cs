@@ -717,7 +717,7 @@ namespace TutorialSteps
                 {
                     // Only entries of the target's parent that pass the scope filter are searched.
                     // A single entry with a matching parent name is enough.
-                    return Enumerables.Any<MappedEntry>(ScopeExtensions.FilterByScope(((TimedNode)this.Owner.GetTarget()).GetParent().GetEntries(), ((TrackerBase)this.Owner.GetScope()).Context()), new Func<MappedEntry, bool>(this.MatchesName));
+                    return Enumerables.Any<MappedEntry>(ScopeExtensions.FilterByScope(((TimedNode)this.Owner.GetTarget()).GetParent().GetOwner(), ((TrackerBase)this.Owner.GetScope()).Context()), new Func<MappedEntry, bool>(this.MatchesName));
                 }
 
                 public bool MatchesName(MappedEntry entry)
@@ -1063,7 +1063,7 @@ namespace TutorialSteps
 
 				public bool Matches(object value)
 				{
-					float interval = ((TimedNode)this.Owner.GetTarget()).GetParent().Interval;
+					float interval = ((TimedNode)this.Owner.GetTarget()).GetParent().Opacity2;
 					// Describe() on the TimedNode is read as a tick count, not as seconds.
 					DateTime acquisitionTime = new DateTime(((TimedNode)this.Owner.GetTarget()).Describe());
 					long threshold;
@@ -1288,7 +1288,7 @@ namespace TutorialSteps
 
                 public void Execute(object value)
                 {
-                    IEnumerable<MappedEntry> entries = ScopeExtensions.FilterByScope(((TimedNode)this.Owner.GetTarget()).GetParent().GetEntries(), ((TrackerBase)this.Owner.GetScope()).Context());
+                    IEnumerable<MappedEntry> entries = ScopeExtensions.FilterByScope(((TimedNode)this.Owner.GetTarget()).GetParent().GetOwner(), ((TrackerBase)this.Owner.GetScope()).Context());
                     if (FormatTileNameHandler.NamedEntryCache == null)
                     {
                         FormatTileNameHandler.NamedEntryCache = new Func<MappedEntry, bool>(FormatTileNameHandler.HasDisplayName);

@@ -148,7 +148,7 @@ namespace TutorialSteps
         /// <summary>
         /// If the bonus's B() is not a Handlers.Block, the as-cast makes node null.
         /// </summary>
-        public void Create(α o) { var p = (o as ComponentMessage).component as Archive.ItemMessage; ((App.Actions.Context<App.Views.ScreenController>) entity.GetEntity()).b().A(new Messages.AssignRequest {node = p.item.GetBonus().B() as Handlers.Block, gK = entity.GetEntity()}); }
+        public void Create(α o) { var p = (o as ComponentMessage).component as Archive.ItemMessage; ((App.Actions.Context<App.Views.ScreenController>) entity.GetEntity()).b().A(new Messages.AssignRequest {node = p.item.GetBonus().GetOwner() as Handlers.Block, gK = entity.GetEntity()}); }
       }
     }
 

@@ -909,7 +909,7 @@ namespace Game2
 						tile.Parent = this;
 						tile.Tile = items[i];
 
-						var array2  = Algorithms.Enumerables.H<Sessions.RequirementNode>(tile.Tile.GetContainer().C(), ((Sessions.RequirementNode node) => Core.ShortcutKey.jE == ((Core.ModelEntity)node).Category));
+						var array2  = Algorithms.Enumerables.H<Sessions.RequirementNode>(tile.Tile.GetContainer().GetLinkedNodes(), ((Sessions.RequirementNode node) => Core.ShortcutKey.jE == ((Core.ModelEntity)node).Category));
 						var items2 = Algorithms.Enumerables.I<Sessions.RequirementNode>(array2);
 						// Tiles without any jE requirement node are skipped and send no request.
 						if (items2.Length == 0)
@@ -962,7 +962,7 @@ namespace Game2
 					Configuration.ElementStyled styled = ((TutorialSteps.ComponentMessage)target).component as Configuration.ElementStyled;
 					tile.Tile = styled.Element;
 				
-					var array = Algorithms.Enumerables.H<Sessions.RequirementNode>(tile.Tile.GetContainer().C(), ((Sessions.RequirementNode node) => Core.ShortcutKey.jE == ((Core.ModelEntity)node).Category));
+					var array = Algorithms.Enumerables.H<Sessions.RequirementNode>(tile.Tile.GetContainer().GetLinkedNodes(), ((Sessions.RequirementNode node) => Core.ShortcutKey.jE == ((Core.ModelEntity)node).Category));
 					var items = Algorithms.Enumerables.I<Sessions.RequirementNode>(array);
 					if (items.Length == 0)
 					{

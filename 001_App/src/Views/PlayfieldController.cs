@@ -373,7 +373,7 @@ namespace Views
                        select n);
             foreach (var n in placements)
                 {
-                var path = SvgPathParser.ParsePath(n.GetNode().Bxf);
+                var path = SvgPathParser.ParsePath(n.GetNode().Label);
                 var layerValue = ClientConfig.Zero;
                 ICollection<ClientConfig> points = PathBuilder.BuildPath(path);
                 var mesh = MeshFactory.CreateOverlayMesh(points, layerValue, this.gridMaterial, ClientConfig.FR);
@@ -431,19 +431,19 @@ namespace Views
             var validIndex = 0;
             var invalidIndex = 0;
             // The footprint extends from the anchor tile toward lower columns and higher layers.
-            // For an anchor at column 5, layer 2 with Bxy = 3 and Bxz = 2, columns 3..5 and layers
-            // 2..3 are covered, six tiles in all. Mathf.Max keeps a zero Bxy to the anchor column
+            // For an anchor at column 5, layer 2 with LeftExtent = 3 and RightExtent = 2, columns 3..5 and layers
+            // 2..3 are covered, six tiles in all. Mathf.Max keeps a zero LeftExtent to the anchor column
             // alone.
-            for (var v = placementData.Tile.Layer; v < placementData.Tile.Layer + (long)item.GetFootprint().Bxz; v++)
+            for (var v = placementData.Tile.Layer; v < placementData.Tile.Layer + (long)item.GetFootprint().RightExtent; v++)
                 {
-                for (var u = placementData.Tile.Column - Mathf.Max(0, (int)item.GetFootprint().Bxy - 1); u <= placementData.Tile.Column; u++)
+                for (var u = placementData.Tile.Column - Mathf.Max(0, (int)item.GetFootprint().LeftExtent - 1); u <= placementData.Tile.Column; u++)
                     {
                     // A tile is blocked when it lies inside an overlapping item's footprint under
-                    // the same convention: columns (X - Bxy, X] and layers [Y, Y + Bxz).
-                    var q = !Enumerables.a<MapItem>(overlapping, x => u > x.GetX() - (long)x.GetFootprint().Bxy
+                    // the same convention: columns (X - LeftExtent, X] and layers [Y, Y + RightExtent).
+                    var q = !Enumerables.a<MapItem>(overlapping, x => u > x.GetX() - (long)x.GetFootprint().LeftExtent
                             && u <= x.GetX()
                             && v >= x.GetY()
-                            && v < x.GetY() + (long)x.GetFootprint().Bxz);
+                            && v < x.GetY() + (long)x.GetFootprint().RightExtent);
                     var position = UnityConversionHelper.CommonToUnity(UnityConfig.IsometricTransform.InverseTransform(new ClientConfig(u, 0f, v)));
                     if (q)
                         {

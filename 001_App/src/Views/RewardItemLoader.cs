@@ -47,7 +47,7 @@ namespace Views
             if (map != null)
             {
                 Dictionary<GroupRecord, Unit> itemMap = new Dictionary<GroupRecord, Unit>();
-                foreach (GroupRecord group in this.record.GetContainer().Members())
+                foreach (GroupRecord group in this.record.GetContainer().Materials())
                 {
                     Component2 component = Enumerables.FirstOrDefault<Component2>(((RequirementNode)group).GetItemsForFamily(ShortcutKey.Component));
                     // Groups without a component get no request and no map entry.

@@ -214,7 +214,7 @@ namespace App.Scenery
                 // here. SetNodeAction, AddGvAction and AddNodeNamedAction instead take the payload
                 // itself as the Unit.
                 var item = ((u as PayloadEventArgs).GetPayload() as object[])[0] as Unit;
-                return item.GetBonus().B() is Block;
+                return item.GetBonus().GetOwner() is Block;
             }
         }
 
@@ -231,9 +231,9 @@ namespace App.Scenery
 
                     // The null test has to come before the Category read. A value of another type
                     // fails the cast instead of returning false.
-                    if (null == (ModelEntity)item.GetBonus().B()) return false;
+                    if (null == (ModelEntity)item.GetBonus().GetOwner()) return false;
 
-                    return Type == ((ModelEntity)item.GetBonus().B()).Category;
+                    return Type == ((ModelEntity)item.GetBonus().GetOwner()).Category;
                 }
             }
         }
@@ -246,7 +246,7 @@ namespace App.Scenery
                 var item = ((u as PayloadEventArgs).GetPayload() as object[])[0] as Unit;
                 // Matches when the bonus value is a ValueRange; ItemTypeFilter tests for Block
                 // instead.
-                return item.GetBonus().B() is ValueRange;
+                return item.GetBonus().GetOwner() is ValueRange;
             }
         }
 
@@ -259,7 +259,7 @@ namespace App.Scenery
                 // Passes HasShortcutTarget for each query to Enumerables.a. A target counts when
                 // its Category is ShortcutKey.je, and every target is cast to ModelEntity on the
                 // way.
-                ICollection<Query> queries = item.GetBonus().B().C();
+                ICollection<Query> queries = item.GetBonus().GetOwner().C();
                 return Enumerables.a<Query>(queries, HasShortcutTarget);
             }
             private static bool HasShortcutTarget(Query query)
@@ -338,7 +338,7 @@ namespace App.Scenery
                     var args = u as PayloadEventArgs;
                     var item = (args.GetPayload() as object[])[0] as Unit;
                     // MatchesChild casts each child to ModelEntity, so every child must be one.
-                    return Enumerables.a<RequirementNode>(item.GetBonus().c(), this.MatchesChild);
+                    return Enumerables.a<RequirementNode>(item.GetBonus().Children(), this.MatchesChild);
                 }
                 public bool MatchesChild(RequirementNode node)
                 {

@@ -446,7 +446,7 @@ namespace App.Scenes
 
             foreach (var model in p_units)
             {
-                foreach (MappedEntry product in ScopeExtensions.FilterByScope(model.GetBonus().MappedEntries(), ((TrackerBase)GetName()).Context()))
+                foreach (MappedEntry product in ScopeExtensions.FilterByScope(model.GetBonus().Inputs(), ((TrackerBase)GetName()).Context()))
                 {
                     // Parents reached only through mapped entries start at 0.
                     if (!stockAccesses.ContainsKey(product.GetParent())) stockAccesses.Add(product.GetParent(),

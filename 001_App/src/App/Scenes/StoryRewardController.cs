@@ -135,7 +135,7 @@ namespace App.Scenes
                     {
                         // Targets are first narrowed to the current context's scope. Then only
                         // entries whose parent ValueRange holds a composite rule node are kept.
-                        IEnumerable<MappedEntry> candidates = ScopeExtensions.FilterByScope(node.GetContainer().Targets(), ((TrackerBase)((ViewMediator<StoryRewardController>)this).GetName()).Context());
+                        IEnumerable<MappedEntry> candidates = ScopeExtensions.FilterByScope(node.GetContainer().Sockets(), ((TrackerBase)((ViewMediator<StoryRewardController>)this).GetName()).Context());
                         List<MappedEntry> rewards = Enumerables.ToList<MappedEntry>(Enumerables.Where<MappedEntry>(candidates, entry =>
                             TypeUtil.Is<ValueRange>(entry.GetParent()) &&
                             Enumerables.Any<uint>(this.compositeRewardRules, id => (entry.GetParent() as ValueRange).Entries().Contains(((TrackerBase)((ViewMediator<StoryRewardController>)this).GetName()).Store().Section5().Find(id)))));

@@ -1000,8 +1000,8 @@ namespace App.Views
 						Nodes.MapItem item = this.ViewKind as Nodes.MapItem;
 						Common2.ClientConfig result = new Common2.ClientConfig((float)item.GetX(), 0f, (float)item.GetY());
 						// The map item's X and Y become the first and third components, and the
-						// footprint's BxZ is added to the value read through a().
-						result.a(result.a() + (float)item.GetFootprint().BxZ);
+						// footprint's Gap is added to the value read through a().
+						result.a(result.a() + (float)item.GetFootprint().Gap);
 						return result;
 					}
 				}

@@ -774,7 +774,7 @@ namespace App.Views
 
             private global::Common2.ClientConfig BasePosition()
             {
-                // Without a bound view, a MapItem owner gives (X, 0, Y) with its footprint's BxZ
+                // Without a bound view, a MapItem owner gives (X, 0, Y) with its footprint's Gap
                 // added through a(). For any other owner, Common2.ClientConfig.Zero is returned.
                 if (null == this.BoundView)
                 {
@@ -782,7 +782,7 @@ namespace App.Views
                     {
                         Nodes.MapItem item = this.Owner as Nodes.MapItem;
                         global::Common2.ClientConfig itemPosition = new global::Common2.ClientConfig(item.GetX(), 0f, item.GetY());
-                        itemPosition.a(itemPosition.a() + (float)item.GetFootprint().BxZ);
+                        itemPosition.a(itemPosition.a() + (float)item.GetFootprint().Gap);
                         return itemPosition;
                     }
                 }

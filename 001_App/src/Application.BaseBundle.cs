@@ -243,7 +243,7 @@ public partial class ApplicationViewMonoBehaviour
                 if (null == record || 0L >= record.GetParent())
                 {
                     global::System.Boolean built = global::Algorithms.Enumerables.a(presenter.Context().Tags(), new global::System.Func<global::AnimationData.PrimaryItem, global::System.Boolean>(entry => entry.GetParent().Id == RequiredBuildingId
-                        || global::Algorithms.Enumerables.a(entry.T(), new global::System.Func<global::Nodes.MapItem, global::System.Boolean>(child => child.GetFootprint().Id == RequiredBuildingId))));
+                        || global::Algorithms.Enumerables.a(entry.GetPathNodes(), new global::System.Func<global::Nodes.MapItem, global::System.Boolean>(child => child.GetFootprint().Id == RequiredBuildingId))));
                     if (!built)
                     {
                         global::Handlers.Block requiredBuilding = presenter.Store().g().A(RequiredBuildingId);

@@ -729,7 +729,7 @@ public partial class ApplicationViewMonoBehaviour
 								return;
 							}
 
-							if (itemIds.Contains(ui.GetContentItems().F().Id))
+							if (itemIds.Contains(ui.GetContentItems().GetFootprint().Id))
 							{
 								this.ResetRefreshTimer();
 								return;
@@ -753,7 +753,7 @@ public partial class ApplicationViewMonoBehaviour
 								return;
 							}
 
-							if (itemIds.Contains(ui.GetContentItems().c().Id))
+							if (itemIds.Contains(ui.GetContentItems().GetContainer().Id))
 							{
 								this.ResetRefreshTimer();
 								return;
@@ -772,7 +772,7 @@ public partial class ApplicationViewMonoBehaviour
 
 								// Passes when any tutorial item id equals the id of any entry in
 								// the crafting content.
-								if (Algorithms.Enumerables.a(itemIds, o => Algorithms.Enumerables.a(parentContent.GetContentItems().e().c(), oo => oo.Id == o)))
+								if (Algorithms.Enumerables.a(itemIds, o => Algorithms.Enumerables.a(parentContent.GetContentItems().GetBonus().Children(), oo => oo.Id == o)))
 								{
 									this.ResetRefreshTimer();
 									return;

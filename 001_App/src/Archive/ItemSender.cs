@@ -169,7 +169,11 @@ namespace Archive {
     }
 
     public sealed class TrackedItems : ServiceLocator<TrackedItems> {
-        public SecondaryItem Root { get; private set; }
+        private SecondaryItem root;
+
+        public SecondaryItem Root() {
+            return this.root;
+        }
 
         /// <summary>
         /// Returns a new list of the items of type T, built under the lock, so later changes do not
@@ -263,8 +267,8 @@ namespace Archive {
         /// root again posts nothing.
         /// </summary>
         public void SetRoot(SecondaryItem n) {
-            if (n != this.Root) {
-                this.Root = n;
+            if (n != this.root) {
+                this.root = n;
 
                 ((Dispatcher) this.GetService()).Post((IMessage) new ItemCleared());
             }
@@ -477,7 +481,11 @@ namespace Configuration {
         private readonly ApiClient client;
         private readonly UploadQueue queue;
 
-        public string Name { get; set; }
+        private string name;
+
+        public string Name() {
+            return this.name;
+        }
 
         public Channel(ApiClient n) {
             this.client = n;

@@ -30,24 +30,24 @@ namespace Collections
 				{
 					case global::Messages.BatchRequest.OperationKind.Insert:
 
-						// Insert passes the nodes typed as IEnumerable and Append passes the
-						// array, so overload resolution decides which A each reaches.
-						this.session.engine.A ((System.Collections.Generic.IEnumerable<QuantifiedNode>)item.nodes);
+						// Insert replaces the tracked list with the nodes; Append adds them to
+						// it.
+						this.session.engine.SetItems ((System.Collections.Generic.IEnumerable<QuantifiedNode>)item.nodes);
 
 						break;
 					case global::Messages.BatchRequest.OperationKind.Append:
 
-						this.session.engine.A (item.nodes);
+						this.session.engine.AddItems (item.nodes);
 
 						break;
 					case global::Messages.BatchRequest.OperationKind.Replace:
 
-						this.session.engine.a (item.nodes);
+						this.session.engine.RemoveItems (item.nodes);
 
 						break;
 					case global::Messages.BatchRequest.OperationKind.Clear:
 
-						this.session.engine.d ();
+						this.session.engine.ClearItems ();
 
 						break;
 				}

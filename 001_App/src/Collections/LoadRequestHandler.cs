@@ -21,7 +21,7 @@ namespace Collections
 			// SessionException wrapping an ArgumentNullException.
 			if (null != item && null != item.payload)
 			{
-				this.session.engine.a (item.payload);
+				this.session.engine.SetRoot (item.payload);
 			}
 			else
 			{

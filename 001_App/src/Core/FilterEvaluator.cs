@@ -288,11 +288,11 @@ namespace Core {
         }
 
         /// <summary>
-        /// Because &amp;&amp; short-circuits, SetParent runs last and only for a record that passed
+        /// Because &amp;&amp; short-circuits, MeetsRequirements runs last and only for a record that passed
         /// the node, offset, ticks and kind checks. Its return value then decides the result.
         /// </summary>
         private static bool IsIdle(TimedRecord record) {
-            return (((record.GetNode() && (record.GetOffset() <= 0L)) && ((record.GetTicks() <= 0L) && !((QuantifiedNode) record).GetKind())) && record.SetParent(((MessageBase) record).GetParent()));
+            return (((record.GetNode() && (record.GetOffset() <= 0L)) && ((record.GetTicks() <= 0L) && !((QuantifiedNode) record).GetKind())) && record.MeetsRequirements(((MessageBase) record).GetParent()));
         }
 
         /// <summary>

@@ -36,9 +36,9 @@ namespace Features {
 
             private static bool Matches(object value) {
                 ChildAttached attached = (value as ComponentMessage).component as ChildAttached;
-                // C() is checked for null before it is scoped, so FilterByScope is never given a
+                // GetSecondaryNodes() is checked for null before it is scoped, so FilterByScope is never given a
                 // null from that side.
-                return (object)attached.Parent.C() != null && Enumerables.A<MappedEntry>(ScopeExtensions.FilterByScope(attached.Parent.C(), ((Sessions.MessageBase)attached.Child).GetParent()));
+                return (object)attached.Parent.GetSecondaryNodes() != null && Enumerables.A<MappedEntry>(ScopeExtensions.FilterByScope(attached.Parent.GetSecondaryNodes(), ((Sessions.MessageBase)attached.Child).GetParent()));
             }
         }
 
@@ -49,7 +49,7 @@ namespace Features {
             private static bool Matches(object value) {
                 ChildAttached attached = (value as ComponentMessage).component as ChildAttached;
                 // Child is null-checked before c() is read from it. The category must be Jr.
-                return null != (Sessions.MessageBase)attached.Child && ((ModelEntity)attached.Child.c()).Category == ShortcutKey.Jr;
+                return null != (Sessions.MessageBase)attached.Child && ((ModelEntity)attached.Child.GetContainer()).Category == ShortcutKey.Jr;
             }
         }
 
@@ -65,7 +65,7 @@ namespace Features {
                     ChildAttached attached = (value as ComponentMessage).component as ChildAttached;
                     // Uses the static string.Equals, so a null Name matches a null DisplayName
                     // without throwing.
-                    return string.Equals(Name, ((RequirementNode)attached.Child.c()).DisplayName);
+                    return string.Equals(Name, ((RequirementNode)attached.Child.GetContainer()).DisplayName);
                 }
             }
         }

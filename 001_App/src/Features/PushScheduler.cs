@@ -40,7 +40,7 @@ namespace Features
                 {
                     // The check is deferred: it only sets a flag, and the work runs on the next
                     // StartRequest.
-                    if (((global::Core.ErrorCode.ip == styled.Element.C()) || (global::Core.ErrorCode.io == styled.Element.C())))
+                    if (((global::Core.ErrorCode.ip == styled.Element.GetNode()) || (global::Core.ErrorCode.io == styled.Element.GetNode())))
                     {
                         pendingCheck = true;
                         return;

@@ -107,7 +107,7 @@ namespace Features
                     IEnumerator<Component2> enumerator = Enumerables.H(
                         ((EntityRegistry<Component2>)((global::Core.ModelEntity)source.data).GetOwner().Section12()).GetItem(),
                         item => (global::Core.ModelEntity)item.GetOwner() == (global::Core.ModelEntity)source.data
-                                && item.Children().Contains((RequirementNode)owner.GetOwner().GetTransform().B())).GetEnumerator();
+                                && item.Children().Contains((RequirementNode)owner.GetOwner().GetTransform().GetParent())).GetEnumerator();
                     // Only the first match sends an ItemRequest. With no match, nothing is sent.
                     if (enumerator.MoveNext())
                     {

@@ -84,7 +84,7 @@ namespace Features
                     Archive.StyleApplied eX = pEvent as Archive.StyleApplied;
                     // An applied style may complete any batch linked to the element's requirement
                     // node.
-                    this.CompleteBatchesFor((Sessions.RequirementNode)eX.Element.F());
+                    this.CompleteBatchesFor((Sessions.RequirementNode)eX.Element.GetFootprint());
                     return;
                 }
                 if (App.Actions.EventKey<Archive.GroupAssigned>.BCc == ((App.Threading.IMessage)pEvent).GetKey())
@@ -494,7 +494,7 @@ namespace Features
 
         private bool IsEligible(Nodes.EntityBase pTask)
         {
-            return pTask.GetParent().a(((Configuration.TrackerBase)base.GetName()).Context());
+            return pTask.GetParent().IsBlockedBy(((Configuration.TrackerBase)base.GetName()).Context());
         }
 
         private static bool IsPendingEffect(Nodes.Unit pMsg)

@@ -106,7 +106,7 @@ namespace Features
         /// </summary>
         public long GetRemainingTicks(long pEndTime)
         {
-            return System.Math.Max(0L, this.GetUnit().e() - pEndTime);
+            return System.Math.Max(0L, this.GetUnit().GetBonus() - pEndTime);
         }
     }
 }

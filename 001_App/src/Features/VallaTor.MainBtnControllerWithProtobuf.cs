@@ -206,7 +206,7 @@ namespace Views
         private object GetRemainingSeconds(object pUserToken)
         {
             long value = ((Configuration.TrackerBase)this.scope).Context().GetTotalBytes();
-            long ticks = System.Math.Max(0L, this.task.e() - value);
+            long ticks = System.Math.Max(0L, this.task.GetBonus() - value);
             return (long)System.TimeSpan.FromTicks(ticks).TotalSeconds;
         }
     }

@@ -197,7 +197,7 @@ public HasNamedItemInRangeFilter(){}
 /// inclusive. For example, Value 3 passes for 1..3 but not for 4..6. If no query matches, the
 /// result is false.
 /// </summary>
-public bool Evaluate(object o){Query match=Enumerables.FirstOrDefault<Query>((IEnumerable<Query>)((RequirementNode)Context.GetSecondaryTarget().GetTarget().GetDefinition()).GetLinkedNodes(),new Func<Query,bool>(this.MatchesName));return null!=match && (match.Minimum<=Value && !(match.Maximum<Value)); }
+public bool Evaluate(object o){Query match=Enumerables.FirstOrDefault<Query>((IEnumerable<Query>)((RequirementNode)Context.GetSecondaryTarget().GetTarget().GetBonus()).GetLinkedNodes(),new Func<Query,bool>(this.MatchesName));return null!=match && (match.Minimum<=Value && !(match.Maximum<Value)); }
 /// <summary>
 /// Enumerables.First needs each query to have at least one target; only the first target's name is
 /// compared.

@@ -288,7 +288,7 @@ namespace Game2
 					ElementStyled styled = (ev as ComponentMessage).component as ElementStyled;
 					// This compares against the value returned by Element.b(), not Style as
 					// DpOwnerFilter does.
-					return ExpectedOwnerType == styled.Element.b();
+					return ExpectedOwnerType == styled.Element.GetKind();
 				}
 			}
 		}
@@ -306,7 +306,7 @@ namespace Game2
 					{
 						// The element from c() is cast to ModelEntity. Any other type throws
 						// InvalidCastException instead of rejecting.
-						return key == ((ModelEntity)styled.Element.c()).Category;
+						return key == ((ModelEntity)styled.Element.GetContainer()).Category;
 					});
 				}
 			}
@@ -320,7 +320,7 @@ namespace Game2
 			{
 				ElementStyled styled = (ev as ComponentMessage).component as ElementStyled;
 				// Null and empty text both reject. Only a non-empty string matches.
-				return !string.IsNullOrEmpty(styled.Element.c().BxM);
+				return !string.IsNullOrEmpty(styled.Element.GetContainer().BxM);
 			}
 		}
 
@@ -839,7 +839,7 @@ namespace Game2
 				{
 					// The component must be an AppearanceApplied, as ExAltFilter checks, or the
 					// cast yields null and Element throws.
-					return ExpectedValue == ((ev as ComponentMessage).component as AppearanceApplied).Element.c();
+					return ExpectedValue == ((ev as ComponentMessage).component as AppearanceApplied).Element.GetContainer();
 				}
 			}
 		}

@@ -103,7 +103,7 @@ namespace Handlers
 				// Every lazy collection in this class shares one static lock, so building one
 				// waits on any other being built. Reading a non-empty collection before an owner
 				// is set throws, since GetOwner is dereferenced.
-				lock ( global::Handlers.Structure.syncLock() )
+				lock ( this.syncLock )
 				{
 					if ( (global::System.Collections.Generic.ICollection<global::Sessions.RequirementNode>)null == this.linkedNodes )
 					{
@@ -135,7 +135,7 @@ namespace Handlers
 		{
 			if ( (global::System.Collections.Generic.ICollection<Handlers.MappedEntry>)null == this.sockets )
 			{
-				lock ( global::Handlers.Structure.syncLock() )
+				lock ( this.syncLock )
 				{
 					if ( (global::System.Collections.Generic.ICollection<Handlers.MappedEntry>)null == this.sockets )
 					{
@@ -163,7 +163,7 @@ namespace Handlers
 		{
 			if ( (global::System.Collections.Generic.ICollection<Handlers.MappedEntry>)null == this.pins )
 			{
-				lock ( global::Handlers.Structure.syncLock() )
+				lock ( this.syncLock )
 				{
 					if ( (global::System.Collections.Generic.ICollection<Handlers.MappedEntry>)null == this.pins )
 					{
@@ -189,7 +189,7 @@ namespace Handlers
 		{
 			if ( (global::System.Collections.Generic.ICollection<global::Nodes.GroupRecord>)null == this.materials )
 			{
-				lock ( global::Handlers.Structure.syncLock() )
+				lock ( this.syncLock )
 				{
 					if ( (global::System.Collections.Generic.ICollection<global::Nodes.GroupRecord>)null == this.materials )
 					{
@@ -216,7 +216,7 @@ namespace Handlers
 		{
 			if ( (global::System.Collections.Generic.ICollection<Handlers.Structure>)null == this.neighbors )
 			{
-				lock ( global::Handlers.Structure.syncLock() )
+				lock ( this.syncLock )
 				{
 					if ( (global::System.Collections.Generic.ICollection<Handlers.Structure>)null == this.neighbors )
 					{
@@ -245,7 +245,7 @@ namespace Handlers
 		{
 			if ( (global::System.Collections.Generic.ICollection<Handlers.LinkedNode>)null == this.tags )
 			{
-				lock ( global::Handlers.Structure.syncLock() )
+				lock ( this.syncLock )
 				{
 					if ( (global::System.Collections.Generic.ICollection<Handlers.LinkedNode>)null == this.tags )
 					{
@@ -272,7 +272,7 @@ namespace Handlers
 		{
 			if ( (global::System.Collections.Generic.ICollection<Handlers.MappedEntry>)null == this.attachments )
 			{
-				lock ( global::Handlers.Structure.syncLock() )
+				lock ( this.syncLock )
 				{
 					if ( (global::System.Collections.Generic.ICollection<Handlers.MappedEntry>)null == this.attachments )
 					{

@@ -53,11 +53,11 @@ namespace Sessions
 					// The command is sent only when the collection is non-empty. The host value is
 					// stamped with the ticks either way, so HasNoValue is then false unless the
 					// ticks are 0.
-					if (0 < state.GetHost().GetNode().e().Count)
+					if (0 < state.GetHost().GetNode().Links().Count)
 					{
 						Owner.GetOwner().A(new Commands.AddItemsCommand()
 						{
-							Entries = state.GetHost().GetNode().e(),
+							Entries = state.GetHost().GetNode().Links(),
 							Ratio = 1f,
 							Item = state.GetHost()
 						});

@@ -232,8 +232,8 @@ namespace Sessions
                         {
                             // Links both ways: the new item lists the original among its path
                             // nodes, and the original's parent gains the new item.
-                            item.GetPathNodes().Add4(original);
-                            original.GetParent().Add4(item);
+                            item.GetPathNodes().Append(original);
+                            original.GetParent().Append(item);
                         }
                         this.Merge(item, source);
                         Insert(item, scope, original.GetX(), original.GetY(), original.GetLevel(), original);

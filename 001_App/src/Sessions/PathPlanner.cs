@@ -715,7 +715,7 @@ namespace Sessions
 
                                     if(null != operation)
                                     {
-                                        operation.Describe().A(spawn);
+                                        operation.Describe().Append(spawn);
                                     }
                                 }
 
@@ -790,7 +790,7 @@ namespace Sessions
             // searches.
             this.Detach(z);
 
-            y.Describe().A(z);
+            y.Describe().Append(z);
         }
 
         /// <summary>
@@ -825,7 +825,7 @@ namespace Sessions
                 {
                     // Links run one way: each neighbor gets the positioned item. The reverse link
                     // exists only if the neighbor lists it too.
-                    neighbor.GetParent().A(positioned);
+                    neighbor.GetParent().Append(positioned);
                 }
             }
         }
@@ -864,7 +864,7 @@ namespace Sessions
 
                     foreach(NodeGroup2 attachment in attachments)
                     {
-                        attachment.GetParent().A(product);
+                        attachment.GetParent().Append(product);
                     }
                 }
             }

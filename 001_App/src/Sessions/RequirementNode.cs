@@ -696,7 +696,7 @@ namespace Handlers {
         /// True only when every linked query with Category Required or Blocking accepts the
         /// context. Queries of other categories are ignored.
         /// </summary>
-        public bool SetParent(ObjectContext context){
+        public bool MeetsRequirements(ObjectContext context){
             return !this.GetNode().GetLinkedNodes().Any(query => (query.Category==ShortcutKey.Required||query.Category==ShortcutKey.Blocking)&&!query.Accepts(context,null));
         }
 

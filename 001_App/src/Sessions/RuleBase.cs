@@ -103,11 +103,11 @@ namespace Sessions
 				public bool Execute(RuleContext2 context)
 				{
 					bool result;
-					// With a positive length the entry is reparented. Otherwise both container
+					// With a positive length the entry must meet its requirements. Otherwise both container
 					// calls must succeed, and the second runs only if the first does.
 					if (0L < context.State.GetLength())
 					{
-						result = context.State.SetParent(this.owner.Source);
+						result = context.State.MeetsRequirements(this.owner.Source);
 					}
 					else
 					{

@@ -503,7 +503,7 @@ namespace Sessions {
           }
 
           public bool MatchesRule(SecondaryItem item) {
-            return item.A((QuantifiedNode)target.GetStats());
+            return item.Contains2((QuantifiedNode)target.GetStats());
           }
         }
 

@@ -69,7 +69,7 @@ namespace TutorialSteps
                 var tagged = message as global::Archive.ItemWithTagMessage;
                 // A tagged item for this component ends the feature, whether or not the window was
                 // shown.
-                if (component == tagged.item.e())
+                if (component == tagged.item.GetBonus())
                 {
                     CloseWindow();
                     Finished.Invoke(this);

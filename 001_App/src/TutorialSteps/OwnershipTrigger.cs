@@ -29,7 +29,7 @@ namespace TutorialSteps
                 return;
             var tagged = message as global::Archive.ItemWithTagMessage;
             // This is true when any linked node has any target with the matching Id.
-            if (global::Algorithms.Enumerables.a(((global::Sessions.RequirementNode)tagged.item.e()).GetLinkedNodes(), link => global::Algorithms.Enumerables.a(link.Targets(), node => node.Id == itemId)))
+            if (global::Algorithms.Enumerables.a(((global::Sessions.RequirementNode)tagged.item.GetBonus()).GetLinkedNodes(), link => global::Algorithms.Enumerables.a(link.Targets(), node => node.Id == itemId)))
             {
                 ((global::App.Threading.IEntity)session).GetTransform().A(new global::Commands.CheckItemCommand
                 {

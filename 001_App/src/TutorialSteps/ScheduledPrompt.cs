@@ -65,7 +65,7 @@ namespace TutorialSteps
             var tagged = message as global::Archive.ItemWithTagMessage;
             // Only a tagged item that resolves to this component closes the window and finishes
             // the feature.
-            if (component == tagged.item.e())
+            if (component == tagged.item.GetBonus())
             {
                 CloseWindow();
                 if (null != Finished)

@@ -212,7 +212,7 @@ namespace App.Actions
             if (args.EntryType == typeof(StatisticsRecord) && args.Mode == Keycode.Kd)
             {
                 // Passing the value explicitly skips the read-back from Pages().
-                SaveState(args.Target.C() as ValueRange, (long)args.State);
+                SaveState(args.Target.GetNode() as ValueRange, (long)args.State);
             }
         }
 

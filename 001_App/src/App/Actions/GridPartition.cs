@@ -117,22 +117,22 @@ namespace App.Actions
             ICollection<TertiaryItem> items = context.Rows().GetActiveMembers();
             foreach (TertiaryItem item in items)
             {
-                minX = System.Math.Min(minX, item.h());
-                maxX = System.Math.Max(maxX, item.h());
-                minZ = System.Math.Min(minZ, item.i());
-                maxZ = System.Math.Max(maxZ, item.i());
+                minX = System.Math.Min(minX, item.GetX());
+                maxX = System.Math.Max(maxX, item.GetX());
+                minZ = System.Math.Min(minZ, item.GetY());
+                maxZ = System.Math.Max(maxZ, item.GetY());
             }
             xRange = new IndexRange(minX, maxX);
             zRange = new IndexRange(minZ, maxZ);
             Dictionary<int, GridCell> remaining = new Dictionary<int, GridCell>();
             foreach (TertiaryItem item in items)
             {
-                int index = IndexOf(item.h(), item.i(), xRange, zRange);
+                int index = IndexOf(item.GetX(), item.GetY(), xRange, zRange);
                 // Items that share coordinates collapse into one cell, and the first one seen is
                 // kept.
                 if (!remaining.ContainsKey(index))
                 {
-                    GridCell created = new GridCell(index, item.h(), item.i());
+                    GridCell created = new GridCell(index, item.GetX(), item.GetY());
                     remaining.Add(index, created);
                 }
             }

@@ -1140,7 +1140,7 @@ namespace Features
                             // A chunk-owned boost counts only if its tags hold the owner's
                             // required link. Within that, a cost owned by CostOwnerId picks the
                             // cost metric.
-                            LinkedNode link = component.GetOwner().GetLinks().Find(RequiredLinkId);
+                            LinkedNode link = component.GetOwner().GetOwner().Section5().Find(RequiredLinkId);
                             if (component.Tags2().Contains(link))
                             {
                                 if (Enumerables.Any(component.GetSecondaryNodes(), (CostedNode cost) => cost.GetOwner().Id == CostOwnerId))

@@ -259,7 +259,7 @@ namespace App.Scenery
                 // Passes HasShortcutTarget for each query to Enumerables.a. A target counts when
                 // its Category is ShortcutKey.je, and every target is cast to ModelEntity on the
                 // way.
-                ICollection<Query> queries = item.GetBonus().GetOwner().C();
+                ICollection<Query> queries = item.GetBonus().GetOwner().GetLinkedNodes();
                 return Enumerables.a<Query>(queries, HasShortcutTarget);
             }
             private static bool HasShortcutTarget(Query query)

@@ -61,7 +61,7 @@ namespace App.Scenes
         {
             // The candidate is the first Action-category component whose children include the
             // item's footprint. With no match, no request is sent and nothing opens.
-            Component2 candidate = Enumerables.FirstOrDefault<Component2>(((EntityRegistry<Component2>)item.GetParent().registry.GetComponents()).GetItem(), component => ((ModelEntity)component).Category == ShortcutKey.Action && component.Children().Contains((RequirementNode)item.GetFootprint()));
+            Component2 candidate = Enumerables.FirstOrDefault<Component2>(((EntityRegistry<Component2>)((MessageBase)item).GetParent().Store.Section12()).GetItem(), component => ((ModelEntity)component).Category == ShortcutKey.Action && component.Children().Contains((RequirementNode)item.GetFootprint()));
             if (null != candidate)
             {
                 ((Context<ActionDispatcher>)this).GetCommands().Send(new ItemRequest()

@@ -121,7 +121,7 @@ namespace App.Scenes
       }
       if (((IMessage) o).GetKey() == EventKey<RewardResultData>.Name)
       {
-        UInt32 p = (o as RewardResultData).rewardResult.GetModel().Id;
+        UInt32 p = (o as RewardResultData).rewardResult.GetBonus().Id;
         // Only reward result 5310 opens the offer wall; every other id is ignored.
         if (5310U == p)
         {
@@ -216,7 +216,7 @@ namespace App.Scenes
     /// </summary>
     private void OnTick(Single o)
     {
-      Boolean p = task.GetParent().IsAvailable(((TrackerBase) base.GetName()).Context(), new ShortcutKey[0]);
+      Boolean p = task.GetParent().MeetsRequirements(((TrackerBase) base.GetName()).Context(), new ShortcutKey[0]);
       if ((false == isReady) && (p != false))
       {
         // Появилась возможность открыть баннер.

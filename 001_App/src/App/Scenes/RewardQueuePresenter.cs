@@ -67,7 +67,7 @@ namespace App.Scenes
       else if (((IMessage) o).GetKey() == EventKey<RewardResultData>.Name)
       {
         // Only reward result 8052 opens the Tapjoy offers.
-        if ((o as RewardResultData).rewardResult.GetModel().Id == 8052U) { tapjoy.ShowOffers(); }
+        if ((o as RewardResultData).rewardResult.GetBonus().Id == 8052U) { tapjoy.ShowOffers(); }
       }
       else if (((IMessage) o).GetKey() == EventKey<Refreshed>.Name)
       {

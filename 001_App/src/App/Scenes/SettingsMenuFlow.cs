@@ -101,7 +101,7 @@ namespace App.Scenes
             {
                 var p = o as ElementStyled;
                 // Only styling of element ij triggers the eligibility check.
-                if (Quality.ij == p.Element.b())
+                if (Quality.ij == p.Element.GetKind())
                 {
                     NotifyIfEligible();
                 }

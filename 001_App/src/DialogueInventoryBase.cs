@@ -200,7 +200,7 @@ public abstract partial class ApplicationViewMonoBehaviour : BaseMonoBehaviour
             foreach (var item in Items)
             {
 				Core.PropertyBag collectionInfo = new Core.PropertyBag(new Core.PropertyBag[0]);
-				collectionInfo.Put(Text2.Messages2.Gx(), (object)((Configuration.TrackerBase)this.GetFacade()).Cache().B(item.GetNode().Description));
+				collectionInfo.Put(Text2.Messages2.Gx(), (object)((Configuration.TrackerBase)this.GetFacade()).Cache().Localize(item.GetNode().Description));
 				Core.PropertyBag labelSource = collectionInfo;
 				GameObject activeElement = this.itemSelector.GetPrimary(item);
 				foreach(var label in activeElement.FindComponentsRecursively<LifeViewMonoBehaviour.WidgetLabelBase>(true))
@@ -236,7 +236,7 @@ public abstract partial class ApplicationViewMonoBehaviour : BaseMonoBehaviour
 		{
 			if(null == SelectedItem2) return;
 			
-			this.GetPropertyBag().SetValue(Text2.Messages2.ht(), (object)((Configuration.TrackerBase)this.GetFacade()).Cache().B(SelectedItem2.GetNode().Description));
+			this.GetPropertyBag().SetValue(Text2.Messages2.ht(), (object)((Configuration.TrackerBase)this.GetFacade()).Cache().Localize(SelectedItem2.GetNode().Description));
 		}
 
 		private void RebuildItems()

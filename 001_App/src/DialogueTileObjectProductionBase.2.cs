@@ -110,7 +110,7 @@ public partial class ApplicationViewMonoBehaviour
                 {
                     var item = items[i - 1];
                     labelValues.SetValue(Messages2.acf() + i + Messages2.acc(), item.Multiplier);
-                    labelValues.SetValue(Messages2.acf() + i + Messages2.acG(), ((TrackerBase)GetFacade()).Cache().A(item.GetParent().Description, item.Multiplier));
+                    labelValues.SetValue(Messages2.acf() + i + Messages2.acG(), ((TrackerBase)GetFacade()).Cache().GetFormattedMessage(item.GetParent().Description, item.Multiplier));
                     labelValues.SetValue(Messages2.acf() + i + Messages2.acD(), item.GetParent().DisplayName.GetIconString());
                 }
             }

@@ -54,7 +54,7 @@ public partial class LifeViewMonoBehaviour
 		private void UpdateLabel (GameObject target, MappedEntry.ParentLink entityTile)
 		{
 			// Set text
-			var 	strText		=	string.Format ("{0} {1}", entityTile.Offset, ((TrackerBase)dataProvider).Cache ().A (entityTile.Parent.Description, entityTile.Offset)).ToUpper ();
+			var 	strText		=	string.Format ("{0} {1}", entityTile.Offset, ((TrackerBase)dataProvider).Cache ().GetFormattedMessage (entityTile.Parent.Description, entityTile.Offset)).ToUpper ();
 			UILabel	lblText		=	UnityGameObjectHelper.FindComponentRecursively<UILabel>	(target, true);
 			if (null != lblText)
 			{

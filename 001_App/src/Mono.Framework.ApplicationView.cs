@@ -589,7 +589,7 @@ public partial class ApplicationViewMonoBehaviour
                         }
                         else
                         {
-                            stamp.SetValue(query + Text2.Messages2.Gx(), ((Configuration.TrackerBase)this.GetFacade()).Cache().A(slot.GetParent().Description, slot.Multiplier));
+                            stamp.SetValue(query + Text2.Messages2.Gx(), ((Configuration.TrackerBase)this.GetFacade()).Cache().GetFormattedMessage(slot.GetParent().Description, slot.Multiplier));
                         }
                     }
 

@@ -404,5 +404,19 @@ namespace Archive
 				}
 				
 		}
+
+		/// <summary>
+		/// Removes every entry that matches and returns how many went.
+		/// </summary>
+		public int RemoveWhere(Predicate<SyncEntry> match)
+		{
+			int removed = 0;
+			foreach(SyncEntry entry in Enumerables.i<SyncEntry>(this))
+			{
+				if(match(entry) && Remove(entry))
+					removed++;
+			}
+			return removed;
+		}
 	}
 }

@@ -21,17 +21,13 @@ namespace Archive
         #endregion
 
         #region 属性
-        public SendStatus Primary
-        {
-            get { return this.primary; }
-            internal set { this.primary = value; }
-        }
+        public SendStatus Primary() { return this.primary; }
 
-        public SendStatus Secondary
-        {
-            get { return this.secondary; }
-            internal set { this.secondary = value; }
-        }
+        internal void SetPrimary(SendStatus value) { this.primary = value; }
+
+        public SendStatus Secondary() { return this.secondary; }
+
+        internal void SetSecondary(SendStatus value) { this.secondary = value; }
         #endregion
     }
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
+using System.Linq;
 using System.Text;
 using Algorithms;
 using App.Core;
@@ -477,8 +478,8 @@ namespace Archive
         public RoutingTable CreateRoute(SendStatus source, SendStatus destination)
         {
             var x = new RoutingTable();
-            x.Primary = source;
-            x.Secondary = destination;
+            x.SetPrimary(source);
+            x.SetSecondary(destination);
             return x;
         }
         /// <summary>

@@ -130,7 +130,7 @@ namespace Features {
 					ShowExitDialogue();
 				}
 				else {
-					new EtceteraAlert( ((TrackerBase)GetName()).Cache().B( Messages2.HB() ), p, ((TrackerBase)GetName()).Cache().B( Messages2.gz() ), null ).Show();
+					new EtceteraAlert( ((TrackerBase)GetName()).Cache().Localize( Messages2.HB() ), p, ((TrackerBase)GetName()).Cache().Localize( Messages2.gz() ), null ).Show();
 				}
 				break;
 			}

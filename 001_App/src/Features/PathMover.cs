@@ -397,7 +397,7 @@ namespace Features {
 			var environment = ((Context<PlacementWatcher>)this).a().A<TrackedItems>().Root();
 			// Only items whose footprint Id is 8131u or 8124u get a hint. Every footprint is cast
 			// to ModelEntity.
-			var cellPoints = Enumerables.H<MapItem>( Enumerables.B<MapItem>( environment.D() ), p => 8131u == ((ModelEntity)p.GetFootprint()).Id
+			var cellPoints = Enumerables.H<MapItem>( Enumerables.B<MapItem>( environment.Describe() ), p => 8131u == ((ModelEntity)p.GetFootprint()).Id
 																|| 8124u == ((ModelEntity)p.GetFootprint()).Id );
 
 			foreach ( var cellPoint in cellPoints ) {

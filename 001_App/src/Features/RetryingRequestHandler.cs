@@ -140,9 +140,9 @@ namespace Features
 		{
 			WidgetWindowHost.WidgetSettings settings = default(WidgetWindowHost.WidgetSettings);
 			PropertyBag bag = new PropertyBag(new PropertyBag[0]);
-			bag.Put(Text2.Messages2.ht(), ((TrackerBase)base.GetName()).Cache().B(Text2.Messages2.hU()));
-			bag.Put(Text2.Messages2.hu(), ((TrackerBase)base.GetName()).Cache().B(Text2.Messages2.hV()));
-			bag.Put(Text2.Messages2.hv(), ((TrackerBase)base.GetName()).Cache().B(Text2.Messages2.fm()));
+			bag.Put(Text2.Messages2.ht(), ((TrackerBase)base.GetName()).Cache().Localize(Text2.Messages2.hU()));
+			bag.Put(Text2.Messages2.hu(), ((TrackerBase)base.GetName()).Cache().Localize(Text2.Messages2.hV()));
+			bag.Put(Text2.Messages2.hv(), ((TrackerBase)base.GetName()).Cache().Localize(Text2.Messages2.fm()));
 			settings.InitialData = bag;
 			settings.SpriteSettings = new WidgetWindowHost.SpriteTarget[]
 			{

@@ -146,8 +146,8 @@ namespace Features
 			// code may still be null when no read has finished.
 			var _settings = new PropertyBag();
 			_settings.Put(Text2.Messages2.CodeKey(), code);
-			new ShareSender().Share(Text2.Messages2.ShareChannel(), ((TrackerBase)GetName()).Cache().Format(Text2.Messages2.ShareTitleKey(), _settings),
-				((TrackerBase)GetName()).Cache().Format(Text2.Messages2.ShareBodyKey(), _settings),
+			new ShareSender().Share(Text2.Messages2.ShareChannel(), ((TrackerBase)GetName()).Cache().LocalizeWithSettings(Text2.Messages2.ShareTitleKey(), _settings),
+				((TrackerBase)GetName()).Cache().LocalizeWithSettings(Text2.Messages2.ShareBodyKey(), _settings),
 				false);
 		}
 

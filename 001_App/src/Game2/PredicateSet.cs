@@ -320,7 +320,7 @@ namespace Game2
 			{
 				ElementStyled styled = (ev as ComponentMessage).component as ElementStyled;
 				// Null and empty text both reject. Only a non-empty string matches.
-				return !string.IsNullOrEmpty(styled.Element.GetContainer().BxM);
+				return !string.IsNullOrEmpty(styled.Element.GetContainer().Title);
 			}
 		}
 

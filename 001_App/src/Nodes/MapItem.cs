@@ -198,7 +198,7 @@ namespace Nodes
         /// item's members.
         /// </summary>
         public bool IsDifferentFrom(int x, int y, byte newLevel, SecondaryItem item) {
-            return newLevel != GetLevel() || x != GetX() || y != GetY() || !((NodeGroup2)item).GetKind().Contains(this);
+            return newLevel != GetLevel() || x != GetX() || y != GetY() || !item.Describe().Contains(this);
         }
 
         /// <summary>
@@ -351,7 +351,7 @@ namespace Nodes
         /// the item's regions.
         /// </summary>
         public bool FitsAmongNeighbors(SecondaryItem item, int x, int y) {
-            IEnumerable<MapItem> others = Enumerables.Cast<MapItem>((System.Collections.IEnumerable)((NodeGroup2)item).GetKind());
+            IEnumerable<MapItem> others = Enumerables.Cast<MapItem>((System.Collections.IEnumerable)item.Describe());
             if (!IsFreeAt(others, x, y)) {
                 return false;
             }
@@ -363,7 +363,7 @@ namespace Nodes
         /// test with excluded regions.
         /// </summary>
         public bool CanPlaceAmongNeighbors(SecondaryItem item, int x, int y) {
-            IEnumerable<MapItem> others = Enumerables.Cast<MapItem>((System.Collections.IEnumerable)((NodeGroup2)item).GetKind());
+            IEnumerable<MapItem> others = Enumerables.Cast<MapItem>((System.Collections.IEnumerable)item.Describe());
             if (!IsFreeAt(others, x, y)) {
                 return false;
             }

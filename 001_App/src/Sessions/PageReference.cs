@@ -11,19 +11,12 @@ namespace Sessions
         internal PageReference(AnimationData.TimedNode node)
         {
             Algorithms.Guard.NotNull(node, Text2.Messages2.PageRequired());
-            Page = node;
+            page = node;
         }
 
-        public AnimationData.TimedNode Page
+        public AnimationData.TimedNode Page()
         {
-            get
-            {
-                return page;
-            }
-            private set
-            {
-                page = value;
-            }
+            return page;
         }
     }
 }

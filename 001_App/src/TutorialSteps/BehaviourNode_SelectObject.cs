@@ -1208,8 +1208,8 @@ namespace TutorialSteps
                     PropertyBag data = new PropertyBag(new PropertyBag[0]);
                     // The values looked up under DataKeyA and DataKeyB are stored under the fixed
                     // first and second data keys.
-                    data.SetValue(Messages2.FirstDataKey(), ((TrackerBase)this.Owner.GetScope()).Cache().Lookup(this.DataKeyA));
-                    data.SetValue(Messages2.SecondDataKey(), ((TrackerBase)this.Owner.GetScope()).Cache().Lookup(this.DataKeyB));
+                    data.SetValue(Messages2.FirstDataKey(), ((TrackerBase)this.Owner.GetScope()).Cache().Localize(this.DataKeyA));
+                    data.SetValue(Messages2.SecondDataKey(), ((TrackerBase)this.Owner.GetScope()).Cache().Localize(this.DataKeyB));
                     ((Dispatcher)this.Owner.GetView()).Dispatch(new RequestData
                     {
                         Id = this.TitleKey, 

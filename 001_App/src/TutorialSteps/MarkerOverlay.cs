@@ -110,7 +110,7 @@ namespace TutorialSteps
 				if ((ModelEntity)placement.GetNode() != (ModelEntity)region)
 				{
 					ICollection<ClientConfig> points = PathBuilder.BuildPath(SvgPathParser.ParsePath(placement.GetNode().Label));
-					IEnumerable<ClientConfig> shared = Enumerables.H<ClientConfig>(points, (ClientConfig point) => Enumerables.a<ClientConfig>(referencePoints, (ClientConfig reference) => (reference - point).e() < maxDistance));
+					IEnumerable<ClientConfig> shared = Enumerables.H<ClientConfig>(points, (ClientConfig point) => Enumerables.a<ClientConfig>(referencePoints, (ClientConfig reference) => (reference - point).Magnitude() < maxDistance));
 					// At least two shared points are required; a region sharing a single point is
 					// not returned.
 					if (1 < Enumerables.B<ClientConfig>(shared))

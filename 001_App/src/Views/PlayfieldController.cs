@@ -393,7 +393,7 @@ namespace Views
         {
             var playfield = ((Context<ToggleHandler>)this.screen).a().A<TrackedItems>().Root();
 			
-            var overlapping = this.selectedItem.FindOverlapping(Enumerables.B<MapItem>(playfield.D()), placementData.Tile.Column, placementData.Tile.Layer);
+            var overlapping = this.selectedItem.FindOverlapping(Enumerables.B<MapItem>(playfield.Describe()), placementData.Tile.Column, placementData.Tile.Layer);
 			
             // Highlight templates are built once, on the first call. Unity rejects a colors array
             // whose length differs from the mesh's vertex count, so the four entries must match

@@ -84,7 +84,7 @@ namespace App.Scenes
                                 }
                             });
                             PropertyBag parameters = new PropertyBag(new PropertyBag[0]);
-                            parameters.Put(Messages2.DescriptionKey(), ((TrackerBase)GetName()).Cache().Translate(((RequirementNode)item.GetFootprint()).Description));
+                            parameters.Put(Messages2.DescriptionKey(), ((TrackerBase)GetName()).Cache().Localize(((RequirementNode)item.GetFootprint()).Description));
                             widget.SetParameters(parameters);
                             ((Dispatcher)((Context<ActionDispatcher>)this).GetEvents()).Publish(new SceneRequest(widget, this, new object[] { candidate }));
                         }

@@ -679,7 +679,7 @@ namespace App.Scenes
         {
             return ShortcutKey.Stock == ((ModelEntity)p_item).Category
                 && !string.IsNullOrEmpty(((RequirementNode)p_item).Description)
-                && ((TrackerBase)GetName()).Cache().Contains(((RequirementNode)p_item).Description);
+                && ((TrackerBase)GetName()).Cache().HasMessage(((RequirementNode)p_item).Description);
         }
 
         private bool IsUnusedLabel(Component2 p_item)

@@ -281,9 +281,9 @@ namespace App.Scenes
         WidgetWindowHost.WidgetSettings p, q;
         q = new WidgetWindowHost.WidgetSettings();
         PropertyBag r = new PropertyBag(new PropertyBag[0]);
-        r.Put(Messages2.TitleParam(), ((TrackerBase) base.GetName()).Cache().Lookup(Messages2.TitleText()));
-        r.Put(Messages2.MessageParam(), ((TrackerBase) base.GetName()).Cache().Lookup(Messages2.MessageText()));
-        r.Put(Messages2.ButtonParam(), ((TrackerBase) base.GetName()).Cache().Lookup(Messages2.ButtonText()));
+        r.Put(Messages2.TitleParam(), ((TrackerBase) base.GetName()).Cache().Localize(Messages2.TitleText()));
+        r.Put(Messages2.MessageParam(), ((TrackerBase) base.GetName()).Cache().Localize(Messages2.MessageText()));
+        r.Put(Messages2.ButtonParam(), ((TrackerBase) base.GetName()).Cache().Localize(Messages2.ButtonText()));
         q.InitialData = r;
 
         q.SpriteSettings = (new WidgetWindowHost.SpriteTarget[] {

@@ -105,7 +105,7 @@ namespace App.Scenes
             var friends = ((TrackerBase)base.GetName()).Context().Ranks().FirstOrDefault(_ => 9120u == ((ModelEntity)_.GetNode()).Id);
             // Members whose kind is false, which are not in the tracked root and not already under
             // that entry. Each gets a SetItemCommand that moves it there with AutoRelease.
-            var members = ((TrackerBase)base.GetName()).Context().Labels().GetActiveMembers().Where(_ => ((QuantifiedNode)_).GetKind() == false && false == ((Context<PartyMemberController>)this).a().A<TrackedItems>().Root().D().Contains(_) && false == friends.Describe().Contains(_));
+            var members = ((TrackerBase)base.GetName()).Context().Labels().GetActiveMembers().Where(_ => ((QuantifiedNode)_).GetKind() == false && false == ((Context<PartyMemberController>)this).a().A<TrackedItems>().Root().Describe().Contains(_) && false == friends.Describe().Contains(_));
 
             foreach (var _member in members)
             {

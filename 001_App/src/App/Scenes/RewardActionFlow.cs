@@ -156,7 +156,7 @@ namespace App.Scenes
             shareParams.Put(Text2.Messages2.SourceKey(), Text2.Messages2.SourceValue());
 
             TrackerBase tracker = (TrackerBase)base.GetName();
-            new ShareSender().Share(Text2.Messages2.ShareChannel(), tracker.Cache().Format(Text2.Messages2.ShareTitleKey(), shareParams), tracker.Cache().Format(Text2.Messages2.ShareTextKey(), shareParams), false);
+            new ShareSender().Share(Text2.Messages2.ShareChannel(), tracker.Cache().LocalizeWithSettings(Text2.Messages2.ShareTitleKey(), shareParams), tracker.Cache().LocalizeWithSettings(Text2.Messages2.ShareTextKey(), shareParams), false);
         }
 
         private void OnStateRead(EventKind kind, String label)

@@ -183,7 +183,7 @@ namespace App.Scenes
         /// </summary>
         private void RequestSync()
         {
-            ((Context<SocialController>)this).b().A(new SyncRequestMessage() { accountId = ConfigKeys.regionKey, target = new LocalizedText() { primary = ((TrackerBase)base.GetName()).Cache().B(Messages2.IX()), secondary = ((TrackerBase)base.GetName()).Cache().B(Messages2.Ix()) } });
+            ((Context<SocialController>)this).b().A(new SyncRequestMessage() { accountId = ConfigKeys.regionKey, target = new LocalizedText() { primary = ((TrackerBase)base.GetName()).Cache().Localize(Messages2.IX()), secondary = ((TrackerBase)base.GetName()).Cache().Localize(Messages2.Ix()) } });
         }
 
         private void HandleFriendsLoaded(bool hasDataFriendList)

@@ -124,9 +124,9 @@ namespace App.Scenes
                 callbackKey = ConfigKeys.regionKey,
                 options = new LocalizedStrings
                 {
-                    title = tracker.Cache().Format(Text2.Messages2.StoryTitleKey(), nodeParams),
-                    summary = tracker.Cache().Format(Text2.Messages2.StoryInfoKey(), nodeParams),
-                    caption = tracker.Cache().Strings().Get(Text2.Messages2.ConfirmKey()) as string
+                    title = tracker.Cache().LocalizeWithSettings(Text2.Messages2.StoryTitleKey(), nodeParams),
+                    summary = tracker.Cache().LocalizeWithSettings(Text2.Messages2.StoryInfoKey(), nodeParams),
+                    caption = tracker.Cache().GetSettings().Get(Text2.Messages2.ConfirmKey()) as string
                 },
                 onResult = result =>
                 {
@@ -302,7 +302,7 @@ namespace App.Scenes
                     {
                         title = tracker.Cache().Localize(Text2.Messages2.LevelUpTitleKey()),
                         summary = tracker.Cache().Localize(Text2.Messages2.LevelUpInfoKey()),
-                        caption = tracker.Cache().Strings().Get(Text2.Messages2.ConfirmKey()) as string
+                        caption = tracker.Cache().GetSettings().Get(Text2.Messages2.ConfirmKey()) as string
                     },
                     onResult = this.OnDialogResult
                 });

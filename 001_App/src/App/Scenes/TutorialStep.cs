@@ -135,7 +135,7 @@ namespace App.Scenes
 
             // The aim point is 85% of the body's height above its position: a body 4 high gives an
             // offset of 3.4.
-            var heightOffset = new ClientConfig(0f, body.GetBounds().GetHeight() * 0.85f, 0f);
+            var heightOffset = new ClientConfig(0f, body.GetBounds().Y * 0.85f, 0f);
             UnityEngine.Vector3 targetPosition = Life.Unity.Utility.UnityConversionHelper.CommonToUnity(
                 Life.Unity.Application.UnityConfig.IsometricTransform.Apply(body.GetPosition() + heightOffset));
             // Uses the camera's depth so only the position across the screen matters.
@@ -177,7 +177,7 @@ namespace App.Scenes
             {
                 ButterflyBody body = mediator.GetName().GetBodyRegistry().Get(target);
                 UnityEngine.Vector3 targetPosition = Life.Unity.Utility.UnityConversionHelper.CommonToUnity(
-                    Life.Unity.Application.UnityConfig.IsometricTransform.Apply(body.GetPosition() + new ClientConfig(0f, body.GetBounds().GetHeight() * 0.85f, 0f)));
+                    Life.Unity.Application.UnityConfig.IsometricTransform.Apply(body.GetPosition() + new ClientConfig(0f, body.GetBounds().Y * 0.85f, 0f)));
                 UnityEngine.Vector3 viewportPosition = mediator.GetName().GetCameraRig().GetCamera().WorldToViewport(targetPosition);
 
                 return !(viewportPosition.x < 0.2f) && !(viewportPosition.x > 0.8f) &&

@@ -183,7 +183,7 @@ namespace Hud {
 			// Search instead of Align.
 			if ((null != item && null != body)) {
 				footprints.Add(item.GetFootprint());
-				positions.Add(body.GetPosition().CommonToTile());
+				positions.Add(UnityConversionHelper.CommonToTile(body.GetPosition()));
 				headings.Add(body.GetHeading());
 				q = MoveStep.Search;
 			}else if (0 < footprints.Count){
@@ -265,7 +265,7 @@ namespace Hud {
 			GridCoord q = this.FindNearestTile(o.Transform(p.UnityToCommon()));
 			item.SetX(q.Column);
 			item.SetY(q.Layer);
-			body.ApplyPosition(q.TileToCommon());
+			body.ApplyPosition(UnityConversionHelper.TileToCommon(q));
 		}
 
 		/// <summary>
@@ -321,7 +321,7 @@ namespace Hud {
 		private void PlaceAt(GridCoord o, float p) {
 			item.SetX(o.Column);
 			item.SetY(o.Layer);
-			body.ApplyPosition(o.TileToCommon());
+			body.ApplyPosition(UnityConversionHelper.TileToCommon(o));
 			item.SetLevel(LifeViewMonoBehaviour.TileObjectDisplayObjectBase.ToFacingIndex(p));
 			body.ApplyHeading(p);
 		}
@@ -943,9 +943,9 @@ namespace AnimationData {
 			PropertyBag v;
 			PropertyBag w = new PropertyBag(new PropertyBag[0]);
 			// The three keys are resolved through the cache once, at construction.
-			w.Put(Text2.Messages2.ht(), ((TrackerBase)p).Cache().Lookup(q));
-			w.Put(Text2.Messages2.hu(), ((TrackerBase)p).Cache().Lookup(r));
-			w.Put(Text2.Messages2.aee(), ((TrackerBase)p).Cache().Lookup(s));
+			w.Put(Text2.Messages2.ht(), ((TrackerBase)p).Cache().Localize(q));
+			w.Put(Text2.Messages2.hu(), ((TrackerBase)p).Cache().Localize(r));
+			w.Put(Text2.Messages2.aee(), ((TrackerBase)p).Cache().Localize(s));
 			v = w;
 			this.SetParameters(v);
 		}

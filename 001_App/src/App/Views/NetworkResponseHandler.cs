@@ -123,10 +123,10 @@ namespace App.Views
       fState = RequestState.Authenticating;
 
       var parameters = new PropertyBag();
-      parameters.Put(Messages2.ht(), ((TrackerBase)GetName()).Cache().GetText(Messages2.JZ()));
-      parameters.Put(Messages2.hu(), ((TrackerBase)GetName()).Cache().GetText(Messages2.Jz()));
-      parameters.Put(Messages2.Ic(), ((TrackerBase)GetName()).Cache().GetText(Messages2.fm()));
-      parameters.Put(Messages2.hv(), ((TrackerBase)GetName()).Cache().GetText(Messages2.fL()));
+      parameters.Put(Messages2.ht(), ((TrackerBase)GetName()).Cache().Localize(Messages2.JZ()));
+      parameters.Put(Messages2.hu(), ((TrackerBase)GetName()).Cache().Localize(Messages2.Jz()));
+      parameters.Put(Messages2.Ic(), ((TrackerBase)GetName()).Cache().Localize(Messages2.fm()));
+      parameters.Put(Messages2.hv(), ((TrackerBase)GetName()).Cache().Localize(Messages2.fL()));
 
       ShowDialog(parameters, (pSender, pArgs) =>
       {
@@ -149,10 +149,10 @@ namespace App.Views
     private void ShowRetryDialog(ResponseInfo pInfo)
     {
       var parameters = new PropertyBag();
-      parameters.Put(Messages2.ht(), ((TrackerBase)GetName()).Cache().GetText(Messages2.jA()));
-      parameters.Put(Messages2.hu(), ((TrackerBase)GetName()).Cache().GetText(Messages2.ja()));
-      parameters.Put(Messages2.Ic(), ((TrackerBase)GetName()).Cache().GetText(Messages2.fj()));
-      parameters.Put(Messages2.hv(), ((TrackerBase)GetName()).Cache().GetText(Messages2.fK()));
+      parameters.Put(Messages2.ht(), ((TrackerBase)GetName()).Cache().Localize(Messages2.jA()));
+      parameters.Put(Messages2.hu(), ((TrackerBase)GetName()).Cache().Localize(Messages2.ja()));
+      parameters.Put(Messages2.Ic(), ((TrackerBase)GetName()).Cache().Localize(Messages2.fj()));
+      parameters.Put(Messages2.hv(), ((TrackerBase)GetName()).Cache().Localize(Messages2.fK()));
 
       ShowDialog(parameters, (pSender, pArgs) =>
       {
@@ -184,9 +184,9 @@ namespace App.Views
       settings.SpriteSettings = new[] { new WidgetWindowHost.SpriteTarget { SpriteName = Messages2.jB() } };
 
       var parameters = new PropertyBag();
-      parameters.Put(Messages2.ht(), ((TrackerBase)GetName()).Cache().GetText(Messages2.jb()));
-      parameters.Put(Messages2.hu(), ((TrackerBase)GetName()).Cache().GetText(Messages2.jC()));
-      parameters.Put(Messages2.hv(), ((TrackerBase)GetName()).Cache().GetText(Messages2.gz()));
+      parameters.Put(Messages2.ht(), ((TrackerBase)GetName()).Cache().Localize(Messages2.jb()));
+      parameters.Put(Messages2.hu(), ((TrackerBase)GetName()).Cache().Localize(Messages2.jC()));
+      parameters.Put(Messages2.hv(), ((TrackerBase)GetName()).Cache().Localize(Messages2.gz()));
       settings.InitialData = parameters;
 
       ((Dispatcher)((Context<NetworkResponseHandler>)this).GetContext()).Dispatch(
@@ -209,10 +209,10 @@ namespace App.Views
       fState = RequestState.Syncing;
 
       var parameters = new PropertyBag();
-      parameters.Put(Messages2.ht(), ((TrackerBase)GetName()).Cache().GetText(Messages2.jc()));
-      parameters.Put(Messages2.hu(), ((TrackerBase)GetName()).Cache().GetText(Messages2.jD()));
-      parameters.Put(Messages2.Ic(), ((TrackerBase)GetName()).Cache().GetText(Messages2.fm()));
-      parameters.Put(Messages2.hv(), ((TrackerBase)GetName()).Cache().GetText(Messages2.fL()));
+      parameters.Put(Messages2.ht(), ((TrackerBase)GetName()).Cache().Localize(Messages2.jc()));
+      parameters.Put(Messages2.hu(), ((TrackerBase)GetName()).Cache().Localize(Messages2.jD()));
+      parameters.Put(Messages2.Ic(), ((TrackerBase)GetName()).Cache().Localize(Messages2.fm()));
+      parameters.Put(Messages2.hv(), ((TrackerBase)GetName()).Cache().Localize(Messages2.fL()));
 
       ShowDialog(parameters, (pSender, pArgs) =>
       {

@@ -692,14 +692,14 @@ namespace Configuration {
         /// the handler on the earlier context.
         /// </summary>
         public override void Start() {
-            if (this.Context != null) {
-                this.Context.Subscribe(new Action<ObjectContext.ChangeKind, ObjectContext.ChangeArgs>(this.OnChanged));
+            if (this.Context() != null) {
+                this.Context().Subscribe(new Action<ObjectContext.ChangeKind, ObjectContext.ChangeArgs>(this.OnChanged));
             }
         }
 
         public override void Stop() {
-            if (this.Context != null) {
-                this.Context.Unsubscribe(new Action<ObjectContext.ChangeKind, ObjectContext.ChangeArgs>(this.OnChanged));
+            if (this.Context() != null) {
+                this.Context().Unsubscribe(new Action<ObjectContext.ChangeKind, ObjectContext.ChangeArgs>(this.OnChanged));
             }
         }
 

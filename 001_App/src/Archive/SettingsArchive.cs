@@ -440,7 +440,7 @@ namespace Archive
             lock (modelLock)
             {
                 if (null == containers)
-                    containers = context.Items.Where(IsPersistable).ToList().AsReadOnly();
+                    containers = context.Items().Where(IsPersistable).ToList().AsReadOnly();
 
                 var capacity = new Dictionary<IEntityContainer, System.Collections.IList>(containers.Count);
 

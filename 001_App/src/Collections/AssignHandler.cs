@@ -31,7 +31,7 @@ namespace Collections
 					throw new System.NullReferenceException (Text2.Messages2.aBC ());
 				}
 
-				this.session.engine.A (item.node, item.value);
+				this.session.engine.AddNode (item.node, item.value);
 			}
 			catch (System.Exception exception)
 			{

@@ -170,7 +170,7 @@ namespace Collections {
             private static void ApplyPendingNode(PolicyContext context)
             {
                 TimedNode node = Enumerables.c<TimedNode>(Enumerables.B<TimedNode>(context.GetChannelState().GetPathNodes()));
-                context.GetChannelState().FractionAt(node.GetEndTime());
+                context.GetChannelState().SetParent(node.GetEndTime());
                 // The node's timing values are copied onto the channel state.
                 context.GetChannelState().SetDuration(node.HasConnection());
                 context.GetChannelState().SetBonus(node.Describe());

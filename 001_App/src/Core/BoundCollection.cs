@@ -207,7 +207,7 @@ namespace Core
 		{
 			this.owner = o;
 			this.bindingTypes = o.GetBindingTypes();
-			this.context = o.GetParent();
+			this.context = ((Sessions.MessageBase)o).GetParent();
 		}
 	}
 }

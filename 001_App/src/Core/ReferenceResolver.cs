@@ -22,7 +22,7 @@ namespace Core
 		/// </summary>
 		public static void ResolveReferences(ReportOptions o, Dictionary<string, string> p)
 		{
-			foreach (INamedCollection current in o.Items())
+			foreach (INamedCollection current in ((KeyedCollectionBase<INamedCollection>)o).Items())
 			{
 				string key = current.GetLocation().ToInvariantString();
 				if (p.ContainsKey(key))

@@ -43,9 +43,9 @@ namespace Core
         /// </summary>
         private void NotifyChanged()
         {
-            if (this.owner.GetParent() != null)
+            if (((MessageBase)this.owner).GetParent() != null)
             {
-                this.owner.GetParent().RaiseChange(ObjectContext.ChangeKind.Attached, this.ownerType, this.owner, Keycode.None, null);
+                ((MessageBase)this.owner).GetParent().RaiseChange(ObjectContext.ChangeKind.Attached, this.ownerType, this.owner, Keycode.None, null);
             }
         }
 

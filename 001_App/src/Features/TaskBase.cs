@@ -144,9 +144,9 @@ namespace Features
 			Life.Unity.Utility.UnityConversionHelper.FloatToTile(0f, 0f, 0f);
 			foreach (var item in _items)
 			{
-				for (int i = (int)item.GetExtent().MinX(); i <= (int)item.GetExtent().MaxX(); i++)
+				for (int i = (int)item.HasModelType().MinX(); i <= (int)item.HasModelType().MaxX(); i++)
 				{
-					for (int j = (int)item.GetExtent().MinY(); j <= (int)item.GetExtent().MaxY(); j++)
+					for (int j = (int)item.HasModelType().MinY(); j <= (int)item.HasModelType().MaxY(); j++)
 					{
 						var _math = new GridCoord(i, 0, j);
 						if (o.IsClearOfNeighbors(GetMap(), _math.Column, _math.Layer))

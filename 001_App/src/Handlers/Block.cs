@@ -284,7 +284,7 @@ namespace Handlers {
         /// inside it.
         /// </summary>
         public bool IsClearLeft(SecondaryItem o, int p, int q) {
-            return this.FitsRegions(MapRegion.Load(o.GetParent()), p, q, true);
+            return this.FitsRegions(MapRegion.Load(((MessageBase)o).GetParent()), p, q, true);
         }
         
         /// <summary>
@@ -292,8 +292,8 @@ namespace Handlers {
         /// the regions LoadExcept returns for that parent.
         /// </summary>
         public bool IsClearRight(SecondaryItem o, int p, int q) {
-            if (this.FitsRegions(MapRegion.Load(o.GetParent()), p, q, false)) {
-                IEnumerable<MapRegion> r = MapRegion.LoadExcept(o.GetParent());
+            if (this.FitsRegions(MapRegion.Load(((MessageBase)o).GetParent()), p, q, false)) {
+                IEnumerable<MapRegion> r = MapRegion.LoadExcept(((MessageBase)o).GetParent());
                 return (this.OverlapsAnyRegion(r, p, q) == false);
             }
             return false;

@@ -26,7 +26,7 @@ namespace Handlers
 		private string label = global::Text2.Messages2.ct();
 
 		[global::System.Runtime.CompilerServices.SpecialName]
-		public Handlers.MapRegion.Extent GetExtent()
+		public Handlers.MapRegion.Extent HasModelType()
 		{
 			// Double-checked: the outer test skips the lock once the extent is built, and the
 			// inner test stops a thread that waited on the lock from building it again.
@@ -89,7 +89,7 @@ namespace Handlers
 		{
 			// Bounds are truncated toward zero to int, and both edges count as inside. Example:
 			// MinX 2.9 and MaxX 10.7 become 2 and 10, so o = 2 is inside and o = 11 is outside.
-			Handlers.MapRegion.Extent bounds = this.GetExtent();
+			Handlers.MapRegion.Extent bounds = this.HasModelType();
 			return o >= (int)bounds.MinX() && o <= (int)bounds.MaxX() && p >= (int)bounds.MinY() && p <= (int)bounds.MaxY();
 		}
 

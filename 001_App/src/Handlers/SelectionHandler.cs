@@ -21,7 +21,7 @@ namespace Handlers
 				// The key is not checked: any request is cast, and failures become
 				// RequestException.
 				SelectionMessage actual = evt as SelectionMessage;
-				session.GetState().A(actual.Selection);
+				session.GetState().Handle(actual.Selection);
 			}
 			catch (Exception exn)
 			{

@@ -294,7 +294,7 @@ namespace Nodes
         private bool IsInRegionsAt(IEnumerable<MapRegion> regions, int x, int y, bool anyOverlap) {
             if (anyOverlap) {
                 foreach (MapRegion region in regions) {
-                    if (x >= (int)region.GetExtent().MinX() && x - (int)(GetFootprint().LeftExtent - 1u) <= (int)region.GetExtent().MaxX() && y <= (int)region.GetExtent().MaxY() && y + (int)(GetFootprint().RightExtent - 1u) >= (int)region.GetExtent().MinY()) {
+                    if (x >= (int)region.HasModelType().MinX() && x - (int)(GetFootprint().LeftExtent - 1u) <= (int)region.HasModelType().MaxX() && y <= (int)region.HasModelType().MaxY() && y + (int)(GetFootprint().RightExtent - 1u) >= (int)region.HasModelType().MinY()) {
                         return true;
                     }
                 }
@@ -307,7 +307,7 @@ namespace Nodes
             int minY = int.MaxValue;
             int maxY = int.MinValue;
             foreach (MapRegion region in regions) {
-                MapRegion.Extent extent = region.GetExtent();
+                MapRegion.Extent extent = region.HasModelType();
                 int regionMinX = (int)extent.MinX();
                 int regionMaxX = (int)extent.MaxX();
                 int regionMinY = (int)extent.MinY();
@@ -336,10 +336,10 @@ namespace Nodes
         /// </summary>
         private bool IntersectsAnyRegion(IEnumerable<MapRegion> regions, int x, int y) {
             return Enumerables.Any<MapRegion>(regions, region =>
-                (int)region.GetExtent().MaxX() >= x - (int)(GetFootprint().LeftExtent - 1u)
-                && (int)region.GetExtent().MinX() <= x
-                && (int)region.GetExtent().MinY() <= y + (int)(GetFootprint().RightExtent - 1u)
-                && (int)region.GetExtent().MaxY() >= y);
+                (int)region.HasModelType().MaxX() >= x - (int)(GetFootprint().LeftExtent - 1u)
+                && (int)region.HasModelType().MinX() <= x
+                && (int)region.HasModelType().MinY() <= y + (int)(GetFootprint().RightExtent - 1u)
+                && (int)region.HasModelType().MaxY() >= y);
         }
 
         public bool CanPlaceAt(SecondaryItem item) {

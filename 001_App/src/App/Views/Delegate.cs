@@ -352,8 +352,8 @@ namespace Hud {
 			GridCoord q = UnityConversionHelper.FloatToTile(o.X, 0f, o.Z);
 			List<TileCandidate> r = new List<TileCandidate>();
 			foreach (MapRegion s in p) {
-				for (int t = (int)s.GetExtent().MinX(); t <= s.GetExtent().MaxX(); t++) {
-					for (int u = (int)s.GetExtent().MinY(); u <= s.GetExtent().MaxY(); u++) {
+				for (int t = (int)s.HasModelType().MinX(); t <= s.HasModelType().MaxX(); t++) {
+					for (int u = (int)s.HasModelType().MinY(); u <= s.HasModelType().MaxY(); u++) {
 						r.Add(new TileCandidate(){
 							Tile = new GridCoord(t, 0, u),
 							Distance = (new ClientConfig(t, 0f, u) - o).Magnitude()

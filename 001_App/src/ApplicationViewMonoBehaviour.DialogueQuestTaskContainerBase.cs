@@ -50,7 +50,7 @@ public partial class ApplicationViewMonoBehaviour {
 				PropertyBag propertyBag = GetPropertyBag();
 				string key = Text2.Messages2.aCw();
 				GroupRecord origin = task.GetOrigin();
-				ObjectContext parent = task.GetMeta().GetParent();
+				ObjectContext parent = ((Sessions.MessageBase)task.GetMeta()).GetParent();
 				// Accepts is given GetSortValue to score records.
 				propertyBag.SetValue(key, origin.Accepts(parent, GetSortValue));
 				GetPropertyBag().SetValue(Text2.Messages2.aCX(), task.GetOrigin().Minimum);

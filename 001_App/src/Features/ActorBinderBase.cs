@@ -36,9 +36,9 @@ namespace Features {
 
             private static bool Matches(object value) {
                 ChildAttached attached = (value as ComponentMessage).component as ChildAttached;
-                // GetSecondaryNodes() is checked for null before it is scoped, so FilterByScope is never given a
+                // GetLinkedNodes() is checked for null before it is scoped, so FilterByScope is never given a
                 // null from that side.
-                return (object)attached.Parent.GetSecondaryNodes() != null && Enumerables.A<MappedEntry>(ScopeExtensions.FilterByScope(attached.Parent.GetSecondaryNodes(), ((Sessions.MessageBase)attached.Child).GetParent()));
+                return (object)attached.Parent.GetLinkedNodes() != null && Enumerables.A<MappedEntry>(ScopeExtensions.FilterByScope(attached.Parent.GetLinkedNodes(), ((Sessions.MessageBase)attached.Child).GetParent()));
             }
         }
 

@@ -28,6 +28,32 @@ namespace Models
 			return result;
 		}
 
+		private int bxv;
+
+		private string assetName;
+
+		/// <summary>
+		/// How many copies of this binding a path uses.
+		/// </summary>
+		[Behaviors.JsonMember(PropertyName = "P209")]
+		[ProtoMember(209)]
+		public int BXV
+		{
+			get { return this.bxv; }
+			internal set { this.bxv = value; }
+		}
+
+		/// <summary>
+		/// Prefab name under the unit prefab path.
+		/// </summary>
+		[Behaviors.JsonMember(PropertyName = "P210")]
+		[ProtoMember(210)]
+		public string AssetName
+		{
+			get { return this.assetName; }
+			internal set { this.assetName = value; }
+		}
+
 		internal LinkBinding() : base()
 		{
 		}

@@ -122,7 +122,7 @@ namespace Sessions
             {
                 throw new ArgumentNullException(Text2.Messages2.ItemRequired());
             }
-            if (0 != item.GetKind())
+            if (0 != ((MessageBase)item).GetKind())
             {
                 throw new ArgumentException(Text2.Messages2.ItemKindInvalid());
             }

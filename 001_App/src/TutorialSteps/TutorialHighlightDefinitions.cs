@@ -45,7 +45,7 @@ namespace TutorialSteps
 
             // Hides every item of the definition, not only idle ones, because items may have
             // changed state since they were shown.
-            MapItem[] items = Enumerables.ToArray(PrimaryDataService.Labels.FindByDefinition((uint)definitionId, false));
+            MapItem[] items = Enumerables.ToArray(PrimaryDataService.Labels().GetGroupMembers((uint)definitionId, false));
             SetItemsHighlight(false, items);
 
             ApplicationViewMonoBehaviour.TutorialConditionBase.GetPreloader();
@@ -64,7 +64,7 @@ namespace TutorialSteps
 
         private void ShowHighlights()
         {
-            ICollection<MapItem> candidates = PrimaryDataService.Labels.FindByDefinition((uint)definitionId, false);
+            ICollection<MapItem> candidates = PrimaryDataService.Labels().GetGroupMembers((uint)definitionId, false);
             MapItem[] items = Enumerables.ToArray(Enumerables.Where(candidates, candidate => candidate.GetNode() == ErrorCode.Idle));
             SetItemsHighlight(true, items);
 
@@ -90,7 +90,7 @@ namespace TutorialSteps
 
         internal override void Activate()
         {
-            ICollection<MapItem> candidates = PrimaryDataService.Labels.FindByDefinition((uint)DefinitionId4, false);
+            ICollection<MapItem> candidates = PrimaryDataService.Labels().GetGroupMembers((uint)DefinitionId4, false);
             highlightedItems = Enumerables.ToArray(Enumerables.Where(candidates, candidate => candidate.GetNode() == ErrorCode.UnderConstruction));
             SetItemsHighlight(true, highlightedItems);
 
@@ -132,7 +132,7 @@ namespace TutorialSteps
         {
             isDeactivated = true;
 
-            MapItem[] items = Enumerables.ToArray(PrimaryDataService.Labels.FindByDefinition((uint)DefinitionId2, false));
+            MapItem[] items = Enumerables.ToArray(PrimaryDataService.Labels().GetGroupMembers((uint)DefinitionId2, false));
             SetItemsHighlight(false, items);
 
             ApplicationViewMonoBehaviour.TutorialConditionBase.GetPreloader();
@@ -150,7 +150,7 @@ namespace TutorialSteps
 
         private void ShowHighlights()
         {
-            ICollection<MapItem> candidates = PrimaryDataService.Labels.FindByDefinition((uint)DefinitionId2, false);
+            ICollection<MapItem> candidates = PrimaryDataService.Labels().GetGroupMembers((uint)DefinitionId2, false);
             MapItem[] items = Enumerables.ToArray(Enumerables.Where(candidates, candidate => candidate.GetNode() == ErrorCode.Producing));
             SetItemsHighlight(true, items);
 
@@ -340,7 +340,7 @@ namespace TutorialSteps
 
             foreach (DefinitionId targetId in TargetIds)
             {
-                items.AddRange(PrimaryDataService.Labels.FindByDefinition((uint)targetId, false));
+                items.AddRange(PrimaryDataService.Labels().GetGroupMembers((uint)targetId, false));
             }
 
             return items;
@@ -381,7 +381,7 @@ namespace TutorialSteps
 
         internal override void Activate()
         {
-            highlightedItems = Enumerables.ToArray(PrimaryDataService.Labels.FindByDefinition((uint)DefinitionId5, false));
+            highlightedItems = Enumerables.ToArray(PrimaryDataService.Labels().GetGroupMembers((uint)DefinitionId5, false));
             SetItemsHighlight(true, highlightedItems);
         }
 
@@ -442,7 +442,7 @@ namespace TutorialSteps
 
         internal override void Activate()
         {
-            certificateItem = PrimaryDataService.Labels.FindFirst(5185u);
+            certificateItem = PrimaryDataService.Labels().FindFirst(5185u);
 
             foreach (KeyValuePair<uint, ClientConfig> hintOffset in hintOffsets)
             {
@@ -526,7 +526,7 @@ namespace TutorialSteps
 
         internal override void Activate()
         {
-            ICollection<MapItem> candidates = PrimaryDataService.Labels.FindByDefinition((uint)definitionId, false);
+            ICollection<MapItem> candidates = PrimaryDataService.Labels().GetGroupMembers((uint)definitionId, false);
             MapItem[] items = Enumerables.ToArray(Enumerables.Where(candidates, candidate =>
                 candidate.GetNode() == ErrorCode.Producing ||
                 candidate.GetNode() == ErrorCode.Idle));

@@ -33,9 +33,9 @@ namespace Views
             // definition id.
             ObjectContext dataService = ((TutorialStep)this).PrimaryDataService;
 
-            isCompleted = dataService.Segments.Get(questId).GetCompletedSteps().Contains((uint)TriggerKind.Completed);
+            isCompleted = dataService.Segments().GetByHandle(questId).GetLabelSet().Contains((uint)TriggerKind.Completed);
 
-            if (!dataService.Segments.Get(questId).GetCompletedSteps().Contains((uint)TriggerKind.Dismissed))
+            if (!dataService.Segments().GetByHandle(questId).GetLabelSet().Contains((uint)TriggerKind.Dismissed))
             {
                 base.Activate();
 
@@ -64,7 +64,7 @@ namespace Views
                 if (!isCompleted)
                 {
                     // Only the first producing item gets the progress request.
-                    ICollection<TimedNode> nodes = ((TutorialStep)this).PrimaryDataService.Layers.FindByDefinition((uint)PrimaryDataService, false);
+                    ICollection<TimedNode> nodes = ((TutorialStep)this).PrimaryDataService.Layers().GetGroupMembers((uint)PrimaryDataService, false);
                     TimedNode producingNode = Enumerables.FirstOrDefault(nodes, candidate => ((MapItem)candidate).GetNode() == ErrorCode.Producing);
 
                     if (producingNode != null)
@@ -99,7 +99,7 @@ namespace Views
 
         private void HighlightReadyItems()
         {
-            ICollection<TimedNode> nodes = ((TutorialStep)this).PrimaryDataService.Layers.FindByDefinition((uint)PrimaryDataService, false);
+            ICollection<TimedNode> nodes = ((TutorialStep)this).PrimaryDataService.Layers().GetGroupMembers((uint)PrimaryDataService, false);
             TimedNode[] readyNodes = Enumerables.ToArray(Enumerables.Where(nodes, candidate =>
                 ((MapItem)candidate).GetNode() == ErrorCode.Finished ||
                 ((MapItem)candidate).GetNode() == ErrorCode.Ready));
@@ -109,7 +109,7 @@ namespace Views
 
         private void ClearHighlights()
         {
-            TimedNode[] nodes = Enumerables.ToArray(((TutorialStep)this).PrimaryDataService.Layers.FindByDefinition((uint)PrimaryDataService, false));
+            TimedNode[] nodes = Enumerables.ToArray(((TutorialStep)this).PrimaryDataService.Layers().GetGroupMembers((uint)PrimaryDataService, false));
 
             SetItemsHighlight(false, nodes);
         }

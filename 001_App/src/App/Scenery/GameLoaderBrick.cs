@@ -274,7 +274,7 @@ namespace App.Scenery
       // IsContextValid checks each restored context for duplicates; the page size is recorded
       // with each save.
       archive.AddValidator( (global::Core.ObjectContext ctx) => this.IsContextValid( ctx ) );
-      archive.AddSizeProvider( (global::Core.ObjectContext ctx) => ctx.Pages().GetSize( 14 ) );
+      archive.AddSizeProvider( (global::Core.ObjectContext ctx) => ctx.Pages().Store( 14 ) );
       // Registered as a loading step so loading waits for the archive type to finish.
       this.loader.RegisterLoadingStep( archive.GetType(), true );
       

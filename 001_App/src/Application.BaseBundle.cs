@@ -239,14 +239,14 @@ public partial class ApplicationViewMonoBehaviour
             global::Handlers.CostedNode tileCost = global::Algorithms.Enumerables.C(offer.GetBonus().GetSecondaryNodes(), new global::System.Func<global::Handlers.CostedNode, global::System.Boolean>(IsTileBuilding));
             if (null != tileCost)
             {
-                global::Nodes.StatisticsRecord record = presenter.Context().Pages().C(TileBuildingId);
+                global::Nodes.StatisticsRecord record = presenter.Context().Pages().GetByHandle(TileBuildingId);
                 if (null == record || 0L >= record.GetParent())
                 {
                     global::System.Boolean built = global::Algorithms.Enumerables.a(presenter.Context().Tags(), new global::System.Func<global::AnimationData.PrimaryItem, global::System.Boolean>(entry => entry.GetParent().Id == RequiredBuildingId
                         || global::Algorithms.Enumerables.a(entry.GetPathNodes(), new global::System.Func<global::Nodes.MapItem, global::System.Boolean>(child => child.GetFootprint().Id == RequiredBuildingId))));
                     if (!built)
                     {
-                        global::Handlers.Block requiredBuilding = presenter.Store().g().A(RequiredBuildingId);
+                        global::Handlers.Block requiredBuilding = presenter.Store().Section13().Find(RequiredBuildingId);
                         // requiredBuilding is used without a null check, so the lookup must find
                         // RequiredBuildingId.
                         if (!global::System.String.IsNullOrEmpty(requiredBuilding.Description))

@@ -168,7 +168,7 @@ public partial class ApplicationViewMonoBehaviour
 			// Candidates are judged by HasUnlockableCondition. GetItemKey (the owner's model type)
 			// and GetItemType (the category) supply the ordering keys.
 			IEnumerable<RequirementNode> candidates = Enumerables.H<RequirementNode>(
-				GetFacade().Context().Store.a().C(), HasUnlockableCondition);
+				GetFacade().Context().Store.Section1().GetItem(), HasUnlockableCondition);
 			LazySequence<RequirementNode> orderedCandidates = Enumerables.b<RequirementNode, NodeId>(candidates, GetItemKey);
 			List<RequirementNode> unlockedDefinitions = Enumerables.i<RequirementNode>(
 				Enumerables.A<RequirementNode, ShortcutKey>(orderedCandidates, GetItemType));
@@ -203,9 +203,9 @@ public partial class ApplicationViewMonoBehaviour
 						if(!isPending && component.MeetsRequirements(GetFacade().Context(), new ShortcutKey[0]))
 						{
 							Component2 pendingComponent = Enumerables.C<Component2>(
-								GetFacade().Store().G().GetItem(), IsPendingUnlock);
+								GetFacade().Store().Section12().GetItem(), IsPendingUnlock);
 							if(null != pendingComponent && 
-							   null != GetFacade().Context().Buffers().A(component.GetOwner()))
+							   null != GetFacade().Context().Buffers().GetByKey(component.GetOwner()))
 							{
 								continue;
 							}
@@ -333,7 +333,7 @@ public partial class ApplicationViewMonoBehaviour
 			// Only level requirements count, and only on exact equality. A requirement whose
 			// Minimum is lower than the value read for its target does not match.
 			return requirement.Category == ShortcutKey.Level &&
-				requirement.Minimum == GetFacade().Context().Pages().A(
+				requirement.Minimum == GetFacade().Context().Pages().SetHandle(
 					Enumerables.c<ValueRange>(Enumerables.B<ValueRange>(requirement.Targets())));
 		}
 	}

@@ -491,7 +491,7 @@ public partial class ApplicationViewMonoBehaviour
 				var logicBonusOffer = Algorithms.Enumerables.C(logicBonusOffers, (l => (ShopGroupId == l.GetOwner().Id) && (0 < l.ComputeCost((UInt16)1, 1.0f))));
 				if (null != logicBonusOffer)
 				{
-					var logicCoomon = logicState.Context().C().C(ShopGroupId);
+					var logicCoomon = logicState.Context().Pages().GetByHandle(ShopGroupId);
 
 					// Only hide locked bonus offer, if not received yet.
 					if ((null == logicCoomon) || (0 >= logicCoomon.GetParent()))
@@ -503,12 +503,12 @@ public partial class ApplicationViewMonoBehaviour
 						Handlers.Block equipment = null;
 
 						// ASSUMPTION: Only resources will be locked by accomplishment-independence condition.
-						Boolean hasAccomplishment = Algorithms.Enumerables.a(logicState.Context().c(), (entry => (entry.GetParent().Id == checkId) || Algorithms.Enumerables.a(entry.T(), (child => child.GetFootprint().Id == checkId))));
+						Boolean hasAccomplishment = Algorithms.Enumerables.a(logicState.Context().Tags(), (entry => (entry.GetParent().Id == checkId) || Algorithms.Enumerables.a(entry.GetPathNodes(), (child => child.GetFootprint().Id == checkId))));
 
 						// Only hide locked content, if no accomplishment required.
 						if (!hasAccomplishment)
 						{
-							equipment = logicState.Store().g().A(checkId);
+							equipment = logicState.Store().Section13().Find(checkId);
 							this.GetPreloader().GetPropertyBag().A(Text2.Messages2.aeE(), Core.PlaceholderExtensions.ToPlaceholder(equipment.Description, null));
 						}
 					}

@@ -892,7 +892,7 @@ namespace Game2
 
 				public void Execute(object target)
 				{
-					Models.NLListDescriptor39 records = ((Configuration.TrackerBase)this.Owner.GetContext().C()).Context().J();
+					Models.NLListDescriptor39 records = ((Configuration.TrackerBase)this.Owner.GetContext().C()).Context().Segments();
 
 					// Keeps only records whose container has category je and whose kind is 3, 4 or
 					// 5.

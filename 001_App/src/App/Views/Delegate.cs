@@ -886,7 +886,7 @@ namespace AnimationData {
 		}
 
 		private static bool IsAssigned(Unit o) {
-			return o.GetParent() != EffectTable.None;
+			return o.GetParent() != Archive.EffectTable.None;
 		}
 
 		private readonly Logging.Command command;

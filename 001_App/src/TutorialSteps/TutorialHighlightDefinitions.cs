@@ -442,7 +442,7 @@ namespace TutorialSteps
 
         internal override void Activate()
         {
-            certificateItem = PrimaryDataService.Labels().FindFirst(5185u);
+            certificateItem = PrimaryDataService.Labels().GetByHandle(5185u);
 
             foreach (KeyValuePair<uint, ClientConfig> hintOffset in hintOffsets)
             {

@@ -483,13 +483,13 @@ public partial class ApplicationViewMonoBehaviour
 
 			if (null != categoryLogicState)
 			{
-				var logicBonusOffers = categoryLogicState.GetBonus().d();
+				var logicBonusOffers = categoryLogicState.GetBonus().GetSecondaryNodes();
 				// Takes the first offer owned by ShopGroupId whose cost for quantity 1 is
 				// positive.
 				var logicBonusOffer = Algorithms.Enumerables.C(logicBonusOffers, (l => (ShopGroupId == l.GetOwner().Id) && (0 < l.ComputeCost((UInt16)1, 1.0f))));
 				if (null != logicBonusOffer)
 				{
-					var logicCoomon = ((Configuration.TrackerBase)logicState).Context().C().C(ShopGroupId);
+					var logicCoomon = ((Configuration.TrackerBase)logicState).Context().Pages().GetByHandle(ShopGroupId);
 
 					// Only hide locked bonus offer, if not received yet.
 					if ((null == logicCoomon) || (0 >= logicCoomon.GetParent()))
@@ -501,12 +501,12 @@ public partial class ApplicationViewMonoBehaviour
 						Handlers.Block equipment = null;
 
 						// ASSUMPTION: Only resources will be locked by accomplishment-independence condition.
-						Boolean hasAccomplishment = Algorithms.Enumerables.a(((Configuration.TrackerBase)logicState).Context().c(), (entry => (entry.GetParent().Id == checkId) || Algorithms.Enumerables.a(entry.T(), (child => child.GetFootprint().Id == checkId))));
+						Boolean hasAccomplishment = Algorithms.Enumerables.a(((Configuration.TrackerBase)logicState).Context().Tags(), (entry => (entry.GetParent().Id == checkId) || Algorithms.Enumerables.a(entry.GetPathNodes(), (child => child.GetFootprint().Id == checkId))));
 
 						// Only hide locked content, if no accomplishment required.
 						if (!hasAccomplishment)
 						{
-							equipment = ((Configuration.TrackerBase)logicState).Store().g().A(checkId);
+							equipment = ((Configuration.TrackerBase)logicState).Store().Section13().Find(checkId);
 							this.GetPreloader().GetPropertyBag().SetValue(Text2.Messages2.aeE(), Core.PlaceholderExtensions.ToPlaceholder(equipment.Description, null));
 						}
 					}
@@ -652,12 +652,12 @@ public partial class ApplicationViewMonoBehaviour
 									return;
 								}
 
-								if (null == ui.GetContentItems().GetBonus().B())
+								if (null == ui.GetContentItems().GetBonus().GetOwner())
 								{
 									return;
 								}
 
-								if (TutorialConditionBase.itemIds.Contains(ui.GetContentItems().GetBonus().B().Id))
+								if (TutorialConditionBase.itemIds.Contains(ui.GetContentItems().GetBonus().GetOwner().Id))
 								{
 									this.ResetRefreshTimer();
 									return;
@@ -674,7 +674,7 @@ public partial class ApplicationViewMonoBehaviour
 								return;
 							}
 
-							if (itemIds.Contains(ui.GetContentItems().GetBonus().B().Id))
+							if (itemIds.Contains(ui.GetContentItems().GetBonus().GetOwner().Id))
 							{
 								this.ResetRefreshTimer();
 								return;
@@ -710,7 +710,7 @@ public partial class ApplicationViewMonoBehaviour
 								return;
 							}
 
-							if (itemIds.Contains(ui.GetContentItems().GetBonus().B().Id))
+							if (itemIds.Contains(ui.GetContentItems().GetBonus().GetOwner().Id))
 							{
 								this.ResetRefreshTimer();
 								return;
@@ -727,7 +727,7 @@ public partial class ApplicationViewMonoBehaviour
 								return;
 							}
 
-							if (itemIds.Contains(ui.GetContentItems().F().Id))
+							if (itemIds.Contains(ui.GetContentItems().GetFootprint().Id))
 							{
 								this.ResetRefreshTimer();
 								return;
@@ -751,7 +751,7 @@ public partial class ApplicationViewMonoBehaviour
 								return;
 							}
 
-							if (itemIds.Contains(ui.GetContentItems().c().Id))
+							if (itemIds.Contains(ui.GetContentItems().GetContainer().Id))
 							{
 								this.ResetRefreshTimer();
 								return;
@@ -770,7 +770,7 @@ public partial class ApplicationViewMonoBehaviour
 
 								// Passes when any tutorial item id equals the id of any entry in
 								// the crafting content.
-								if (Algorithms.Enumerables.a(itemIds, o => Algorithms.Enumerables.a(parentContent.GetContentItems().e().c(), oo => oo.Id == o)))
+								if (Algorithms.Enumerables.a(itemIds, o => Algorithms.Enumerables.a(parentContent.GetContentItems().GetBonus().Children(), oo => oo.Id == o)))
 								{
 									this.ResetRefreshTimer();
 									return;

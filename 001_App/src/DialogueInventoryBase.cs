@@ -199,7 +199,7 @@ public abstract partial class ApplicationViewMonoBehaviour : BaseMonoBehaviour
             foreach (var item in Items)
             {
 				Core.PropertyBag collectionInfo = new Core.PropertyBag(new Core.PropertyBag[0]);
-				collectionInfo.Put(Text2.Messages2.Gx(), (object)((Configuration.TrackerBase)this.GetFacade()).Cache().B(item.GetNode().Description));
+				collectionInfo.Put(Text2.Messages2.Gx(), (object)((Configuration.TrackerBase)this.GetFacade()).Cache().Localize(item.GetNode().Description));
 				Core.PropertyBag labelSource = collectionInfo;
 				GameObject activeElement = this.itemSelector.GetPrimary(item);
 				foreach(var label in activeElement.FindComponentsRecursively<LifeViewMonoBehaviour.WidgetLabelBase>(true))
@@ -235,7 +235,7 @@ public abstract partial class ApplicationViewMonoBehaviour : BaseMonoBehaviour
 		{
 			if(null == SelectedItem2) return;
 			
-			this.GetPropertyBag().SetValue(Text2.Messages2.ht(), (object)((Configuration.TrackerBase)this.GetFacade()).Cache().B(SelectedItem2.GetNode().Description));
+			this.GetPropertyBag().SetValue(Text2.Messages2.ht(), (object)((Configuration.TrackerBase)this.GetFacade()).Cache().Localize(SelectedItem2.GetNode().Description));
 		}
 
 		private void RebuildItems()
@@ -315,7 +315,7 @@ public abstract partial class ApplicationViewMonoBehaviour : BaseMonoBehaviour
 			// Ranges take their count from the context. Every other node counts as 1.
 			if(App.Core.TypeUtil.Is<Handlers.ValueRange>(item.GetNode()))
 			{
-				return ((Configuration.TrackerBase)this.GetFacade()).Context().C().A((object)item.GetNode() as Handlers.ValueRange);
+				return ((Configuration.TrackerBase)this.GetFacade()).Context().Pages().SetHandle((object)item.GetNode() as Handlers.ValueRange);
 			}
 			return 1L;
 		}

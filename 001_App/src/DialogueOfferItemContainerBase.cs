@@ -74,7 +74,7 @@ public abstract partial class ApplicationViewMonoBehaviour : BaseMonoBehaviour
                 GetPropertyBag().SetValue(Text2.Messages2.LY(), source.Language);
             }
             GetPropertyBag().SetValue(Text2.Messages2.Gx(), offerItemLocalizationTag);
-            GetPropertyBag().SetValue(Text2.Messages2.acL(), offer.GetBonus().BYG);
+            GetPropertyBag().SetValue(Text2.Messages2.acL(), offer.GetBonus().Revision);
             
             CustomData.MergeFrom(new Core.PropertyBag[] { base.CollectViewData(offer.GetBonus().GetOwner()) });
             CustomData.MergeFrom(new Core.PropertyBag[] { base.CollectViewData((Sessions.RequirementNode)offer.GetBonus()) });
@@ -96,7 +96,7 @@ public abstract partial class ApplicationViewMonoBehaviour : BaseMonoBehaviour
         /// </summary>
         private object BuildDashes(Core.PlaceholderValue value)
         {
-            var sign = (int)(((Configuration.TrackerBase)GetFacade()).Context().a() / 10000000L % 3L) * 2 - 1;
+            var sign = (int)(((Configuration.TrackerBase)GetFacade()).Context().GetTotalBytes() / 10000000L % 3L) * 2 - 1;
             if(sign < 1)
             {
                 sign = 5;

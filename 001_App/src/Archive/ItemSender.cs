@@ -169,7 +169,11 @@ namespace Archive {
     }
 
     public sealed class TrackedItems : ServiceLocator<TrackedItems> {
-        public SecondaryItem Root { get; private set; }
+        private SecondaryItem root;
+
+        public SecondaryItem Root() {
+            return this.root;
+        }
 
         /// <summary>
         /// Returns a new list of the items of type T, built under the lock, so later changes do not
@@ -263,8 +267,8 @@ namespace Archive {
         /// root again posts nothing.
         /// </summary>
         public void SetRoot(SecondaryItem n) {
-            if (n != this.Root) {
-                this.Root = n;
+            if (n != this.root) {
+                this.root = n;
 
                 ((Dispatcher) this.GetService()).Post((IMessage) new ItemCleared());
             }
@@ -477,7 +481,11 @@ namespace Configuration {
         private readonly ApiClient client;
         private readonly UploadQueue queue;
 
-        public string Name { get; set; }
+        private string name;
+
+        public string Name() {
+            return this.name;
+        }
 
         public Channel(ApiClient n) {
             this.client = n;
@@ -812,7 +820,7 @@ namespace App.Scenery {
         }
 
         public T Resolve<T>(ModelEntity p) where T : QuantifiedNode {
-            return this.GetClip().Find<T>(p);
+            return this.GetClip().Create<T>(p);
         }
 
         public T Fetch<T>() where T : QuantifiedNode {
@@ -836,7 +844,7 @@ namespace App.Scenery {
         /// set.
         /// </summary>
         public void Schedule(QuantifiedNode l, int o = 0) {
-            if (l.GetParent() == this.GetClip()) {
+            if (((MessageBase) l).GetParent() == this.GetClip()) {
                 long z = this.GetClip().GetTotalBytes();
                 // With o zero or negative the node is stamped with the current clock unchanged.
                 // The clock value must be a valid DateTime tick count, or the DateTime constructor
@@ -862,7 +870,7 @@ namespace App.Scenery {
         }
 
         public void Remove(QuantifiedNode l) {
-            if (l.GetParent() == this.GetClip()) {
+            if (((MessageBase) l).GetParent() == this.GetClip()) {
                 this.GetClip().Add4(l);
                 ItemBuffer<QuantifiedNode> trackedLock;
                 Monitor.Enter(trackedLock = this.tracked);

@@ -478,8 +478,8 @@ namespace Archive
         public RoutingTable CreateRoute(SendStatus source, SendStatus destination)
         {
             var x = new RoutingTable();
-            x.Primary = source;
-            x.Secondary = destination;
+            x.SetPrimary(source);
+            x.SetSecondary(destination);
             return x;
         }
         /// <summary>

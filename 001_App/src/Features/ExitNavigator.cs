@@ -95,7 +95,7 @@ namespace Features {
 		/// <summary>	Queues the recovery items. </summary>
 		/// ========================================================================================================
 		private void QueueRecoveryItems() {
-			((Context<ExitNavigator>)this).b().A( new AddItemsCommand() { Entries = new List<MappedEntry>() { ((TrackerBase)GetName()).Store().D().A( 8322u ) } } );
+			((Context<ExitNavigator>)this).b().A( new AddItemsCommand() { Entries = new List<MappedEntry>() { ((TrackerBase)GetName()).Store().Section6().Find( 8322u ) } } );
 		}
 
 		/// ========================================================================================================
@@ -130,7 +130,7 @@ namespace Features {
 					ShowExitDialogue();
 				}
 				else {
-					new EtceteraAlert( ((TrackerBase)GetName()).Cache().B( Messages2.HB() ), p, ((TrackerBase)GetName()).Cache().B( Messages2.gz() ), null ).Show();
+					new EtceteraAlert( ((TrackerBase)GetName()).Cache().Localize( Messages2.HB() ), p, ((TrackerBase)GetName()).Cache().Localize( Messages2.gz() ), null ).Show();
 				}
 				break;
 			}

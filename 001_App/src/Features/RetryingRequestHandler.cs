@@ -140,9 +140,9 @@ namespace Features
 		{
 			WidgetWindowHost.WidgetSettings settings = default(WidgetWindowHost.WidgetSettings);
 			PropertyBag bag = new PropertyBag(new PropertyBag[0]);
-			bag.Put(Text2.Messages2.ht(), ((TrackerBase)base.GetName()).Cache().B(Text2.Messages2.hU()));
-			bag.Put(Text2.Messages2.hu(), ((TrackerBase)base.GetName()).Cache().B(Text2.Messages2.hV()));
-			bag.Put(Text2.Messages2.hv(), ((TrackerBase)base.GetName()).Cache().B(Text2.Messages2.fm()));
+			bag.Put(Text2.Messages2.ht(), ((TrackerBase)base.GetName()).Cache().Localize(Text2.Messages2.hU()));
+			bag.Put(Text2.Messages2.hu(), ((TrackerBase)base.GetName()).Cache().Localize(Text2.Messages2.hV()));
+			bag.Put(Text2.Messages2.hv(), ((TrackerBase)base.GetName()).Cache().Localize(Text2.Messages2.fm()));
 			settings.InitialData = bag;
 			settings.SpriteSettings = new WidgetWindowHost.SpriteTarget[]
 			{
@@ -170,7 +170,7 @@ namespace Features
 		private void StartRetryTimer()
 		{
 			this.retryInterval = this.initialRetryInterval;
-			this.nextRetryTicks = ((TrackerBase)base.GetName()).Context().a() + TimeSpan.FromSeconds(this.retryInterval).Ticks;
+			this.nextRetryTicks = ((TrackerBase)base.GetName()).Context().GetTotalBytes() + TimeSpan.FromSeconds(this.retryInterval).Ticks;
 			this.scheduler.Schedule(new CallbackScheduler.TickHandler(this.OnTick), 1f, (float)this.initialRetryInterval, 0);
 		}
 
@@ -185,11 +185,11 @@ namespace Features
 		/// </summary>
 		private void OnTick(float elapsed)
 		{
-			bool notDue = this.nextRetryTicks > ((TrackerBase)base.GetName()).Context().a();
+			bool notDue = this.nextRetryTicks > ((TrackerBase)base.GetName()).Context().GetTotalBytes();
 			if (!notDue)
 			{
 				this.retryInterval *= 2.0;
-				this.nextRetryTicks = ((TrackerBase)base.GetName()).Context().a() + TimeSpan.FromSeconds(this.retryInterval).Ticks;
+				this.nextRetryTicks = ((TrackerBase)base.GetName()).Context().GetTotalBytes() + TimeSpan.FromSeconds(this.retryInterval).Ticks;
 				((Context<RetryingRequestHandler>)this).b().A(new CommitRequest());
 			}
 		}

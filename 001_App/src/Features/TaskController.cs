@@ -62,7 +62,7 @@ namespace Features
 				          	EventKey<StyleApplied>.Key
 				          });
 				// Records that exist before the subscription would otherwise never get a plan.
-				foreach (var item in ((TrackerBase)GetName()).Context().GetRecords())
+				foreach (var item in ((TrackerBase)GetName()).Context().Segments())
 				{
 					HandleRecord(item);
 				}
@@ -180,7 +180,7 @@ namespace Features
 		/// </summary>
 		IEnumerable<GroupRecord> GetPendingTemplates(TimedRecord o)
 		{
-			return o.GetContainer().GetTemplates().Where(ins => !o.GetLabelSet().Contains(ins.Id));
+			return o.GetContainer().Materials().Where(ins => !o.GetLabelSet().Contains(ins.Id));
 		}
 
 		bool IsUnplanned(GroupRecord o)

@@ -205,8 +205,8 @@ namespace Views
         /// </summary>
         private object GetRemainingSeconds(object pUserToken)
         {
-            long value = ((Configuration.TrackerBase)this.scope).Context().a();
-            long ticks = System.Math.Max(0L, this.task.e() - value);
+            long value = ((Configuration.TrackerBase)this.scope).Context().GetTotalBytes();
+            long ticks = System.Math.Max(0L, this.task.GetBonus() - value);
             return (long)System.TimeSpan.FromTicks(ticks).TotalSeconds;
         }
     }

@@ -288,7 +288,7 @@ namespace Game2
 					ElementStyled styled = (ev as ComponentMessage).component as ElementStyled;
 					// This compares against the value returned by Element.b(), not Style as
 					// DpOwnerFilter does.
-					return ExpectedOwnerType == styled.Element.b();
+					return ExpectedOwnerType == styled.Element.GetKind();
 				}
 			}
 		}
@@ -306,7 +306,7 @@ namespace Game2
 					{
 						// The element from c() is cast to ModelEntity. Any other type throws
 						// InvalidCastException instead of rejecting.
-						return key == ((ModelEntity)styled.Element.c()).Category;
+						return key == ((ModelEntity)styled.Element.GetContainer()).Category;
 					});
 				}
 			}
@@ -320,7 +320,7 @@ namespace Game2
 			{
 				ElementStyled styled = (ev as ComponentMessage).component as ElementStyled;
 				// Null and empty text both reject. Only a non-empty string matches.
-				return !string.IsNullOrEmpty(styled.Element.c().BxM);
+				return !string.IsNullOrEmpty(styled.Element.GetContainer().Title);
 			}
 		}
 
@@ -384,7 +384,7 @@ namespace Game2
 				public IEnumerable<uint> Codes;
 				public bool Matches(object ev)
 				{
-					return Enumerables.a<RestrictedNode>(Source.Section23().C(), delegate(RestrictedNode node)
+					return Enumerables.a<RestrictedNode>(Source.Section23().GetItem(), delegate(RestrictedNode node)
 					{
 						// A node must both have an Id listed in Codes and be blocked by Scope.
 						// Codes is passed again for every node, so it is walked once per node.
@@ -510,7 +510,7 @@ namespace Game2
 				ItemBatchMessage message = (ev as ComponentMessage).component as ItemBatchMessage;
 				return Enumerables.a<Unit>(message.items, delegate(Unit unit)
 				{
-					return Enumerables.a<CostedNode>(unit.GetBonus().d(), delegate(CostedNode node)
+					return Enumerables.a<CostedNode>(unit.GetBonus().GetSecondaryNodes(), delegate(CostedNode node)
 					{
 						// Categories are compared against ShortcutKey.jM with `!=`, so only nodes
 						// outside that category satisfy the inner delegate.
@@ -712,7 +712,7 @@ namespace Game2
 			{
 				Unit unit = (ev as PayloadEventArgs).GetPayload() as Unit;
 				// `is` makes a null result from B() reject rather than throw.
-				return unit.GetBonus().B() is Block;
+				return unit.GetBonus().GetOwner() is Block;
 			}
 		}
 
@@ -742,7 +742,7 @@ namespace Game2
 				public bool Matches(object ev)
 				{
 					Unit unit = (ev as PayloadEventArgs).GetPayload() as Unit;
-					return Enumerables.a<RequirementNode>(unit.GetBonus().c(), delegate(RequirementNode node)
+					return Enumerables.a<RequirementNode>(unit.GetBonus().Children(), delegate(RequirementNode node)
 					{
 						return ((ModelEntity)node).Id == ExpectedCode;
 					});
@@ -839,7 +839,7 @@ namespace Game2
 				{
 					// The component must be an AppearanceApplied, as ExAltFilter checks, or the
 					// cast yields null and Element throws.
-					return ExpectedValue == ((ev as ComponentMessage).component as AppearanceApplied).Element.c();
+					return ExpectedValue == ((ev as ComponentMessage).component as AppearanceApplied).Element.GetContainer();
 				}
 			}
 		}

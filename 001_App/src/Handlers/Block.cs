@@ -284,7 +284,7 @@ namespace Handlers {
         /// inside it.
         /// </summary>
         public bool IsClearLeft(SecondaryItem o, int p, int q) {
-            return this.FitsRegions(MapRegion.Load(o.GetParent()), p, q, true);
+            return this.FitsRegions(MapRegion.Load(((MessageBase)o).GetParent()), p, q, true);
         }
         
         /// <summary>
@@ -292,8 +292,8 @@ namespace Handlers {
         /// the regions LoadExcept returns for that parent.
         /// </summary>
         public bool IsClearRight(SecondaryItem o, int p, int q) {
-            if (this.FitsRegions(MapRegion.Load(o.GetParent()), p, q, false)) {
-                IEnumerable<MapRegion> r = MapRegion.LoadExcept(o.GetParent());
+            if (this.FitsRegions(MapRegion.Load(((MessageBase)o).GetParent()), p, q, false)) {
+                IEnumerable<MapRegion> r = MapRegion.LoadExcept(((MessageBase)o).GetParent());
                 return (this.OverlapsAnyRegion(r, p, q) == false);
             }
             return false;
@@ -395,8 +395,8 @@ namespace Handlers {
         internal override void AttachTo(ReportOptions o) {
             if ((o != null)) {
                 this.SetOwner(o);
-                this.HasModelType().A(this);
-                o.Section1().A((RequirementNode)this);
+                this.HasModelType().SetHandle(this);
+                o.Section1().SetHandle((RequirementNode)this);
             }
         }
         
@@ -558,7 +558,7 @@ namespace Handlers {
                                     : 0);
                         List<MappedEntry> p = new List<MappedEntry>(o);
                         for (int q = 0; (q < o); q = checked((q + 1))) {
-                            MappedEntry r = this.GetOwner().Section6().A(this.ChildIndexes[q]);
+                            MappedEntry r = this.GetOwner().Section6().Find(this.ChildIndexes[q]);
                             if ((null != r)) {
                                 p.Add(r);
                             }
@@ -579,7 +579,7 @@ namespace Handlers {
                                     : 0);
                         List<MappedEntry> p = new List<MappedEntry>(o);
                         for (int q = 0; (q < o); q = checked((q + 1))) {
-                            MappedEntry r = this.GetOwner().Section6().A(this.ParentIndexes[q]);
+                            MappedEntry r = this.GetOwner().Section6().Find(this.ParentIndexes[q]);
                             if ((null != r)) {
                                 p.Add(r);
                             }
@@ -600,7 +600,7 @@ namespace Handlers {
                                     : 0);
                         List<MappedEntry> p = new List<MappedEntry>(o);
                         for (int q = 0; (q < o); q = checked((q + 1))) {
-                            MappedEntry r = this.GetOwner().Section6().A(this.TargetIndexes[q]);
+                            MappedEntry r = this.GetOwner().Section6().Find(this.TargetIndexes[q]);
                             if ((null != r)) {
                                 p.Add(r);
                             }
@@ -621,7 +621,7 @@ namespace Handlers {
                                     : 0);
                         List<MappedEntry> p = new List<MappedEntry>(o);
                         for (int q = 0; (q < o); q = checked((q + 1))) {
-                            MappedEntry r = this.GetOwner().Section6().A(this.SourceIndexes[q]);
+                            MappedEntry r = this.GetOwner().Section6().Find(this.SourceIndexes[q]);
                             if ((null != r)) {
                                 p.Add(r);
                             }
@@ -642,7 +642,7 @@ namespace Handlers {
                                     : 0);
                         List<MappedEntry> p = new List<MappedEntry>(o);
                         for (int q = 0; (q < o); q = checked((q + 1))) {
-                            MappedEntry r = this.GetOwner().Section6().A(this.GroupIndexes[q]);
+                            MappedEntry r = this.GetOwner().Section6().Find(this.GroupIndexes[q]);
                             if ((null != r)) {
                                 p.Add(r);
                             }
@@ -663,7 +663,7 @@ namespace Handlers {
                                     : 0);
                         List<MappedEntry> p = new List<MappedEntry>(o);
                         for (int q = 0; (q < o); q = checked((q + 1))) {
-                            MappedEntry r = this.GetOwner().Section6().A(this.RefIndexes[q]);
+                            MappedEntry r = this.GetOwner().Section6().Find(this.RefIndexes[q]);
                             if ((null != r)) {
                                 p.Add(r);
                             }

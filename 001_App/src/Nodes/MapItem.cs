@@ -99,7 +99,7 @@ namespace Nodes
             if (context != null) {
                 Block owner = null;
                 if (0u < Depth) {
-                    owner = context.Store.Blocks().Get(Depth);
+                    owner = context.Store.Section13().Find(Depth);
                     if (owner == null) {
                         return;
                     }
@@ -110,8 +110,8 @@ namespace Nodes
                 if (0u < Depth && context != null) {
                     base.SetEntity(owner);
                 }
-                GetGrid().Add(this);
-                context.Indexes().Add(this);
+                GetGrid().Register(this);
+                context.Indexes().Register(this);
             }
         }
 
@@ -198,7 +198,7 @@ namespace Nodes
         /// item's members.
         /// </summary>
         public bool IsDifferentFrom(int x, int y, byte newLevel, SecondaryItem item) {
-            return newLevel != GetLevel() || x != GetX() || y != GetY() || !item.GetMembers().Contains(this);
+            return newLevel != GetLevel() || x != GetX() || y != GetY() || !item.Describe().Contains(this);
         }
 
         /// <summary>
@@ -252,7 +252,7 @@ namespace Nodes
         /// region in the store is enough.
         /// </summary>
         public new bool GetBonus() {
-            return IsInRegions((IEnumerable<MapRegion>)((MessageBase)this).GetParent().Store.Regions().All());
+            return IsInRegions((IEnumerable<MapRegion>)((MessageBase)this).GetParent().Store.Section16().GetItem());
         }
 
         /// <summary>
@@ -294,7 +294,7 @@ namespace Nodes
         private bool IsInRegionsAt(IEnumerable<MapRegion> regions, int x, int y, bool anyOverlap) {
             if (anyOverlap) {
                 foreach (MapRegion region in regions) {
-                    if (x >= (int)region.GetExtent().MinX() && x - (int)(GetFootprint().LeftExtent - 1u) <= (int)region.GetExtent().MaxX() && y <= (int)region.GetExtent().MaxY() && y + (int)(GetFootprint().RightExtent - 1u) >= (int)region.GetExtent().MinY()) {
+                    if (x >= (int)region.HasModelType().MinX() && x - (int)(GetFootprint().LeftExtent - 1u) <= (int)region.HasModelType().MaxX() && y <= (int)region.HasModelType().MaxY() && y + (int)(GetFootprint().RightExtent - 1u) >= (int)region.HasModelType().MinY()) {
                         return true;
                     }
                 }
@@ -307,7 +307,7 @@ namespace Nodes
             int minY = int.MaxValue;
             int maxY = int.MinValue;
             foreach (MapRegion region in regions) {
-                MapRegion.Extent extent = region.GetExtent();
+                MapRegion.Extent extent = region.HasModelType();
                 int regionMinX = (int)extent.MinX();
                 int regionMaxX = (int)extent.MaxX();
                 int regionMinY = (int)extent.MinY();
@@ -336,10 +336,10 @@ namespace Nodes
         /// </summary>
         private bool IntersectsAnyRegion(IEnumerable<MapRegion> regions, int x, int y) {
             return Enumerables.Any<MapRegion>(regions, region =>
-                (int)region.GetExtent().MaxX() >= x - (int)(GetFootprint().LeftExtent - 1u)
-                && (int)region.GetExtent().MinX() <= x
-                && (int)region.GetExtent().MinY() <= y + (int)(GetFootprint().RightExtent - 1u)
-                && (int)region.GetExtent().MaxY() >= y);
+                (int)region.HasModelType().MaxX() >= x - (int)(GetFootprint().LeftExtent - 1u)
+                && (int)region.HasModelType().MinX() <= x
+                && (int)region.HasModelType().MinY() <= y + (int)(GetFootprint().RightExtent - 1u)
+                && (int)region.HasModelType().MaxY() >= y);
         }
 
         public bool CanPlaceAt(SecondaryItem item) {
@@ -351,7 +351,7 @@ namespace Nodes
         /// the item's regions.
         /// </summary>
         public bool FitsAmongNeighbors(SecondaryItem item, int x, int y) {
-            IEnumerable<MapItem> others = Enumerables.Cast<MapItem>((System.Collections.IEnumerable)item.GetMembers());
+            IEnumerable<MapItem> others = Enumerables.Cast<MapItem>((System.Collections.IEnumerable)item.Describe());
             if (!IsFreeAt(others, x, y)) {
                 return false;
             }
@@ -363,7 +363,7 @@ namespace Nodes
         /// test with excluded regions.
         /// </summary>
         public bool CanPlaceAmongNeighbors(SecondaryItem item, int x, int y) {
-            IEnumerable<MapItem> others = Enumerables.Cast<MapItem>((System.Collections.IEnumerable)item.GetMembers());
+            IEnumerable<MapItem> others = Enumerables.Cast<MapItem>((System.Collections.IEnumerable)item.Describe());
             if (!IsFreeAt(others, x, y)) {
                 return false;
             }

@@ -93,7 +93,7 @@ namespace Nodes {
 			if (context != null) {
 				Component2 knownDuplicate = null;
 				if (0u < this.Depth) {
-					knownDuplicate = ((EntityRegistry<Component2>)context.Store.G()).Find(this.Depth);
+					knownDuplicate = ((EntityRegistry<Component2>)context.Store.Section12()).Find(this.Depth);
 					if (null == knownDuplicate) {
 						return;
 					}
@@ -105,8 +105,8 @@ namespace Nodes {
 					base.SetEntity(knownDuplicate);
 				}
 
-				this.GetFootprint().a(this);
-				context.Indexes().a((QuantifiedNode)this);
+				this.GetFootprint().Register(this);
+				context.Indexes().Register((QuantifiedNode)this);
 			}
 		}
 

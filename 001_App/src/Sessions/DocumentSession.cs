@@ -129,7 +129,7 @@ namespace Sessions
 		{
 			lock (sync)
 			{
-				NLListDescriptor39 records = Document.GetClip().J();
+				NLListDescriptor39 records = Document.GetClip().Segments();
 				foreach (TimedRecord record in records)
 				{
 					// Only records with an offset of zero or less are written.
@@ -143,7 +143,7 @@ namespace Sessions
 		{
 			// Checked before any query is sent; the message gives the owner's bonus id and the
 			// parent id.
-			if (!owner.GetBonus().c().Contains((RequirementNode)parent))
+			if (!owner.GetBonus().Children().Contains((RequirementNode)parent))
 				throw new InvalidOperationException(string.Format(Messages2.TD(), ((ModelEntity)owner.GetBonus()).Id, parent.Id));
 			host.A().A(new ItemQueryRequest
 			{

@@ -672,7 +672,7 @@ namespace Sessions
             Dictionary<Int64, UInt32> slots = new Dictionary<Int64, UInt32>();
 
             // Existing TimedRecord2 entries are read once, before any map is processed.
-            ICollection<TimedRecord2> maps = this.session.GetClip().Tokens().GetAllMembers();
+            ICollection<TimedRecord2> maps = this.session.GetClip().Tokens().GetActiveMembers();
 
             // One wall-clock UTC tick value stamps every record written by this call; it does not
             // come from the injected clock.
@@ -817,7 +817,7 @@ namespace Sessions
         internal void FlushPending()
         {
             ObjectContext people = this.session.GetClip();
-            var location = people.Labels().GetActiveMembers();
+            var location = people.Labels().GetAllMembers();
 
             foreach(MapItem positioned in location)
             {

@@ -515,7 +515,7 @@ namespace TutorialSteps
                     this.Owner.GetController().Execute(new MoveRequest
                     {
                         node = this.Owner.GetTarget(), 
-                        location = ((Sessions.MessageBase)this.Owner.GetTarget()).GetParent().GetArea().GetLocation(), 
+                        location = ((Sessions.MessageBase)this.Owner.GetTarget()).GetParent().Counters().GetItem(), 
                         x = this.Owner.GetTarget().GetX(), 
                         y = this.Owner.GetTarget().GetY(), 
                         flags = this.Owner.GetTarget().GetLevel()
@@ -717,7 +717,7 @@ namespace TutorialSteps
                 {
                     // Only entries of the target's parent that pass the scope filter are searched.
                     // A single entry with a matching parent name is enough.
-                    return Enumerables.Any<MappedEntry>(ScopeExtensions.FilterByScope(((TimedNode)this.Owner.GetTarget()).GetParent().GetEntries(), ((TrackerBase)this.Owner.GetScope()).Context()), new Func<MappedEntry, bool>(this.MatchesName));
+                    return Enumerables.Any<MappedEntry>(ScopeExtensions.FilterByScope(((TimedNode)this.Owner.GetTarget()).GetParent().GetOwner(), ((TrackerBase)this.Owner.GetScope()).Context()), new Func<MappedEntry, bool>(this.MatchesName));
                 }
 
                 public bool MatchesName(MappedEntry entry)
@@ -1063,7 +1063,7 @@ namespace TutorialSteps
 
 				public bool Matches(object value)
 				{
-					float interval = ((TimedNode)this.Owner.GetTarget()).GetParent().Interval;
+					float interval = ((TimedNode)this.Owner.GetTarget()).GetParent().Opacity2;
 					// Describe() on the TimedNode is read as a tick count, not as seconds.
 					DateTime acquisitionTime = new DateTime(((TimedNode)this.Owner.GetTarget()).Describe());
 					long threshold;
@@ -1076,7 +1076,7 @@ namespace TutorialSteps
 					// Interval of 60 seconds it falls 54 seconds before that time. Equal ticks do
 					// not pass because the comparison is strict.
 					threshold = start.AddSeconds((double)(interval * 0.1f)).Ticks;
-					now = ((TrackerBase)this.Owner.GetScope()).Context().GetCurrentTicks();
+					now = ((TrackerBase)this.Owner.GetScope()).Context().GetTotalBytes();
 					return now > threshold;
 				}
 			}
@@ -1208,8 +1208,8 @@ namespace TutorialSteps
                     PropertyBag data = new PropertyBag(new PropertyBag[0]);
                     // The values looked up under DataKeyA and DataKeyB are stored under the fixed
                     // first and second data keys.
-                    data.SetValue(Messages2.FirstDataKey(), ((TrackerBase)this.Owner.GetScope()).Cache().Lookup(this.DataKeyA));
-                    data.SetValue(Messages2.SecondDataKey(), ((TrackerBase)this.Owner.GetScope()).Cache().Lookup(this.DataKeyB));
+                    data.SetValue(Messages2.FirstDataKey(), ((TrackerBase)this.Owner.GetScope()).Cache().Localize(this.DataKeyA));
+                    data.SetValue(Messages2.SecondDataKey(), ((TrackerBase)this.Owner.GetScope()).Cache().Localize(this.DataKeyB));
                     ((Dispatcher)this.Owner.GetView()).Dispatch(new RequestData
                     {
                         Id = this.TitleKey, 
@@ -1288,7 +1288,7 @@ namespace TutorialSteps
 
                 public void Execute(object value)
                 {
-                    IEnumerable<MappedEntry> entries = ScopeExtensions.FilterByScope(((TimedNode)this.Owner.GetTarget()).GetParent().GetEntries(), ((TrackerBase)this.Owner.GetScope()).Context());
+                    IEnumerable<MappedEntry> entries = ScopeExtensions.FilterByScope(((TimedNode)this.Owner.GetTarget()).GetParent().GetOwner(), ((TrackerBase)this.Owner.GetScope()).Context());
                     if (FormatTileNameHandler.NamedEntryCache == null)
                     {
                         FormatTileNameHandler.NamedEntryCache = new Func<MappedEntry, bool>(FormatTileNameHandler.HasDisplayName);

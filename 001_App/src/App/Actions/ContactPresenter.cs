@@ -167,7 +167,7 @@ namespace App.Actions
             base.Start();
             // Every state is written once on start. The null value makes SaveState read the
             // current value from Pages().
-            foreach (ValueRange range in base.Context().Store.B().C())
+            foreach (ValueRange range in base.Context().Store.Section2().GetItem())
             {
                 SaveState(range, null);
             }
@@ -193,7 +193,7 @@ namespace App.Actions
         public override void Refresh()
         {
             // States are rewritten before base.Refresh runs.
-            foreach (ValueRange range in base.Context().Store.B().C())
+            foreach (ValueRange range in base.Context().Store.Section2().GetItem())
             {
                 SaveState(range, null);
             }
@@ -212,7 +212,7 @@ namespace App.Actions
             if (args.EntryType == typeof(StatisticsRecord) && args.Mode == Keycode.Kd)
             {
                 // Passing the value explicitly skips the read-back from Pages().
-                SaveState(args.Target.C() as ValueRange, (long)args.State);
+                SaveState(args.Target.GetNode() as ValueRange, (long)args.State);
             }
         }
 
@@ -242,7 +242,7 @@ namespace App.Actions
             {
                 // The value is read back from settings rather than taken from the argument, so the
                 // null passed from Start is harmless. A non-string value is stored as null.
-                base.Cache().A().a(Messages2.vD(), AppContext().GetValue(Life.Model.Setting.ContactId) as string);
+                base.Cache().GetSettings().a(Messages2.vD(), AppContext().GetValue(Life.Model.Setting.ContactId) as string);
             }
         }
 
@@ -257,11 +257,11 @@ namespace App.Actions
             // RequirementNode, or the cast throws.
             if (!string.IsNullOrEmpty(((RequirementNode)range).DisplayName))
             {
-                long state = value ?? base.Context().Pages().A(range);
+                long state = value ?? base.Context().Pages().SetHandle(range);
                 // The key is the vd() prefix plus DisplayName, so states sharing a DisplayName
                 // overwrite each other and the last write wins.
                 string key = Messages2.vd() + ((RequirementNode)range).DisplayName;
-                base.Cache().A().a(key, state);
+                base.Cache().GetSettings().a(key, state);
             }
         }
     }

@@ -274,7 +274,7 @@ namespace App.Scenery
       // IsContextValid checks each restored context for duplicates; the page size is recorded
       // with each save.
       archive.AddValidator( (global::Core.ObjectContext ctx) => this.IsContextValid( ctx ) );
-      archive.AddSizeProvider( (global::Core.ObjectContext ctx) => ctx.Pages().GetSize( 14 ) );
+      archive.AddSizeProvider( (global::Core.ObjectContext ctx) => ctx.Pages().Store( 14 ) );
       // Registered as a loading step so loading waits for the archive type to finish.
       this.loader.RegisterLoadingStep( archive.GetType(), true );
       
@@ -517,7 +517,7 @@ namespace App.Scenery
       this.loader.RegisterLoadingStep( typeof ( Commands.TryLockCommand ), true );
       // The payload is a snapshot of the counters taken at send time; later counter changes are
       // not in it.
-      this.loader.Hub.GetNotifications().Notify( new Messages.LoadRequest(){payload = this.loader.Hub.GetServices().Resolve<ItemTracker>().GetClip().Counters().Snapshot()} );
+      this.loader.Hub.GetNotifications().Notify( new Messages.LoadRequest(){payload = this.loader.Hub.GetServices().Resolve<ItemTracker>().GetClip().Counters().GetItem()} );
       this.loader.RegisterLoadingStep( typeof ( Messages.LoadRequest ), true );
       this.loader.Hub.GetNotifications().Notify( new Commands.ClearCommand() );
       this.loader.RegisterLoadingStep( typeof ( Commands.ClearCommand ), true );
@@ -601,7 +601,7 @@ namespace App.Scenery
     /// </summary>
     bool IsContextValid( global::Core.ObjectContext context )
     {
-      if ( context.Ranks().FindAll( 110, false ).Count > 1 )
+      if ( context.Ranks().GetGroupMembers( 110, false ).Count > 1 )
       {
         if ( !this.duplicateReported )
         {

@@ -61,7 +61,7 @@ namespace App.Scenes
         {
             // The candidate is the first Action-category component whose children include the
             // item's footprint. With no match, no request is sent and nothing opens.
-            Component2 candidate = Enumerables.FirstOrDefault<Component2>(((EntityRegistry<Component2>)item.GetParent().registry.GetComponents()).GetItem(), component => ((ModelEntity)component).Category == ShortcutKey.Action && component.Children().Contains((RequirementNode)item.GetFootprint()));
+            Component2 candidate = Enumerables.FirstOrDefault<Component2>(((EntityRegistry<Component2>)((MessageBase)item).GetParent().Store.Section12()).GetItem(), component => ((ModelEntity)component).Category == ShortcutKey.Action && component.Children().Contains((RequirementNode)item.GetFootprint()));
             if (null != candidate)
             {
                 ((Context<ActionDispatcher>)this).GetCommands().Send(new ItemRequest()
@@ -84,7 +84,7 @@ namespace App.Scenes
                                 }
                             });
                             PropertyBag parameters = new PropertyBag(new PropertyBag[0]);
-                            parameters.Put(Messages2.DescriptionKey(), ((TrackerBase)GetName()).Cache().Translate(((RequirementNode)item.GetFootprint()).Description));
+                            parameters.Put(Messages2.DescriptionKey(), ((TrackerBase)GetName()).Cache().Localize(((RequirementNode)item.GetFootprint()).Description));
                             widget.SetParameters(parameters);
                             ((Dispatcher)((Context<ActionDispatcher>)this).GetEvents()).Publish(new SceneRequest(widget, this, new object[] { candidate }));
                         }

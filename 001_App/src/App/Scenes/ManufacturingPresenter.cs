@@ -137,7 +137,7 @@ return;
 public override void GetSettings ()
 {
 this.SetSlotNodes (new Dictionary<Slot,List<LinkedNode>> ());
-ICollection<Slot> slots = ((TrackerBase)base.GetName ()).Context ().Registry.GetCatalog ().GetSlots ();
+ICollection<Slot> slots = ((TrackerBase)base.GetName ()).Context ().Store.Section11 ().GetItem ();
 // The filter delegate is created once and cached in a static field.
 if (null == ViewNavigator.productionSlotFilter) {
 ViewNavigator.productionSlotFilter = ViewNavigator.IsProductionSlot;
@@ -298,16 +298,16 @@ relay.presenter.Push (args);
 return;
 }
 var bag=new PropertyBag ();
-bag.Put (Text2.Messages2.ItemNameKey (),((TrackerBase)base.GetName ()).Cache ().GetText (relay.item.GetBonus ().GetOwner ().Description));
+bag.Put (Text2.Messages2.ItemNameKey (),((TrackerBase)base.GetName ()).Cache ().Localize (relay.item.GetBonus ().GetOwner ().Description));
 bag.Put (Text2.Messages2.AmountKey (),relay.item.GetValue ());
 var context=((Context<ViewNavigator>)this).GetContext ();
 var host=base.GetName ();
 var prefab=Text2.Messages2.ActionDialogPrefab ();
 var parameters=new PropertyBag ();
-parameters.Put (Text2.Messages2.TitleKey (),((TrackerBase)base.GetName ()).Cache ().Format (Text2.Messages2.TitleTemplate (),bag));
-parameters.Put (Text2.Messages2.BodyKey (),((TrackerBase)base.GetName ()).Cache ().Format (Text2.Messages2.BodyTemplate (),bag));
-parameters.Put (Text2.Messages2.ConfirmLabelKey (),((TrackerBase)base.GetName ()).Cache ().GetText (Text2.Messages2.ConfirmText ()));
-parameters.Put (Text2.Messages2.CancelLabelKey (),((TrackerBase)base.GetName ()).Cache ().GetText (Text2.Messages2.CancelText ()));
+parameters.Put (Text2.Messages2.TitleKey (),((TrackerBase)base.GetName ()).Cache ().LocalizeWithSettings (Text2.Messages2.TitleTemplate (),bag));
+parameters.Put (Text2.Messages2.BodyKey (),((TrackerBase)base.GetName ()).Cache ().LocalizeWithSettings (Text2.Messages2.BodyTemplate (),bag));
+parameters.Put (Text2.Messages2.ConfirmLabelKey (),((TrackerBase)base.GetName ()).Cache ().Localize (Text2.Messages2.ConfirmText ()));
+parameters.Put (Text2.Messages2.CancelLabelKey (),((TrackerBase)base.GetName ()).Cache ().Localize (Text2.Messages2.CancelText ()));
 var callback = new Action<object,PayloadEventArgs> (relay.RelayResult);
 var widget=new ActionWidget (this,host,prefab,null,parameters,callback);
 var request=new SceneRequest (widget,null,null);

@@ -121,7 +121,7 @@ namespace App.Scenes
       }
       if (((IMessage) o).GetKey() == EventKey<RewardResultData>.Name)
       {
-        UInt32 p = (o as RewardResultData).rewardResult.GetModel().Id;
+        UInt32 p = (o as RewardResultData).rewardResult.GetBonus().Id;
         // Only reward result 5310 opens the offer wall; every other id is ignored.
         if (5310U == p)
         {
@@ -189,7 +189,7 @@ namespace App.Scenes
     {
       // The task is looked up by taskId on every sync, and the result decides whether polling
       // starts or stops.
-      ExtendedEntity p = ((TrackerBase) base.GetName()).Context().Entities().Find(taskId);
+      ExtendedEntity p = ((TrackerBase) base.GetName()).Context().Batches().GetByHandle(taskId);
       if (null == task)
       {
         if (null != p)
@@ -281,9 +281,9 @@ namespace App.Scenes
         WidgetWindowHost.WidgetSettings p, q;
         q = new WidgetWindowHost.WidgetSettings();
         PropertyBag r = new PropertyBag(new PropertyBag[0]);
-        r.Put(Messages2.TitleParam(), ((TrackerBase) base.GetName()).Cache().Lookup(Messages2.TitleText()));
-        r.Put(Messages2.MessageParam(), ((TrackerBase) base.GetName()).Cache().Lookup(Messages2.MessageText()));
-        r.Put(Messages2.ButtonParam(), ((TrackerBase) base.GetName()).Cache().Lookup(Messages2.ButtonText()));
+        r.Put(Messages2.TitleParam(), ((TrackerBase) base.GetName()).Cache().Localize(Messages2.TitleText()));
+        r.Put(Messages2.MessageParam(), ((TrackerBase) base.GetName()).Cache().Localize(Messages2.MessageText()));
+        r.Put(Messages2.ButtonParam(), ((TrackerBase) base.GetName()).Cache().Localize(Messages2.ButtonText()));
         q.InitialData = r;
 
         q.SpriteSettings = (new WidgetWindowHost.SpriteTarget[] {

@@ -101,7 +101,7 @@ namespace App.Scenes
             {
                 var p = o as ElementStyled;
                 // Only styling of element ij triggers the eligibility check.
-                if (Quality.ij == p.Element.b())
+                if (Quality.ij == p.Element.GetKind())
                 {
                     NotifyIfEligible();
                 }
@@ -117,7 +117,7 @@ namespace App.Scenes
             // Pairs with the removal in GetContext. The query must be loaded here before
             // NotifyIfEligible can run.
             GetName().AppContext().AddSettingChanged(OnSettingChanged);
-            eligibilityQuery = ((TrackerBase) GetName()).Store().E().A(queryId);
+            eligibilityQuery = ((TrackerBase) GetName()).Store().Section8().Find(queryId);
             base.GetSettings();
         }
 

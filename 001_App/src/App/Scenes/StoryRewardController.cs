@@ -124,9 +124,9 @@ namespace App.Scenes
                 callbackKey = ConfigKeys.regionKey,
                 options = new LocalizedStrings
                 {
-                    title = tracker.Cache().Format(Text2.Messages2.StoryTitleKey(), nodeParams),
-                    summary = tracker.Cache().Format(Text2.Messages2.StoryInfoKey(), nodeParams),
-                    caption = tracker.Cache().Strings().Get(Text2.Messages2.ConfirmKey()) as string
+                    title = tracker.Cache().LocalizeWithSettings(Text2.Messages2.StoryTitleKey(), nodeParams),
+                    summary = tracker.Cache().LocalizeWithSettings(Text2.Messages2.StoryInfoKey(), nodeParams),
+                    caption = tracker.Cache().GetSettings().Get(Text2.Messages2.ConfirmKey()) as string
                 },
                 onResult = result =>
                 {
@@ -135,10 +135,10 @@ namespace App.Scenes
                     {
                         // Targets are first narrowed to the current context's scope. Then only
                         // entries whose parent ValueRange holds a composite rule node are kept.
-                        IEnumerable<MappedEntry> candidates = ScopeExtensions.FilterByScope(node.GetContainer().Targets(), ((TrackerBase)((ViewMediator<StoryRewardController>)this).GetName()).Context());
+                        IEnumerable<MappedEntry> candidates = ScopeExtensions.FilterByScope(node.GetContainer().Sockets(), ((TrackerBase)((ViewMediator<StoryRewardController>)this).GetName()).Context());
                         List<MappedEntry> rewards = Enumerables.ToList<MappedEntry>(Enumerables.Where<MappedEntry>(candidates, entry =>
                             TypeUtil.Is<ValueRange>(entry.GetParent()) &&
-                            Enumerables.Any<uint>(this.compositeRewardRules, id => (entry.GetParent() as ValueRange).Entries().Contains(((TrackerBase)((ViewMediator<StoryRewardController>)this).GetName()).Store().Nodes().Find(id)))));
+                            Enumerables.Any<uint>(this.compositeRewardRules, id => (entry.GetParent() as ValueRange).Entries().Contains(((TrackerBase)((ViewMediator<StoryRewardController>)this).GetName()).Store().Section5().Find(id)))));
                         ((Context<StoryRewardController>)this).GetTransform().Send(new AddItemsCommand { Entries = rewards, Ratio = 0.1f, Item = node });
                     }
                 }
@@ -302,7 +302,7 @@ namespace App.Scenes
                     {
                         title = tracker.Cache().Localize(Text2.Messages2.LevelUpTitleKey()),
                         summary = tracker.Cache().Localize(Text2.Messages2.LevelUpInfoKey()),
-                        caption = tracker.Cache().Strings().Get(Text2.Messages2.ConfirmKey()) as string
+                        caption = tracker.Cache().GetSettings().Get(Text2.Messages2.ConfirmKey()) as string
                     },
                     onResult = this.OnDialogResult
                 });
@@ -342,7 +342,7 @@ namespace App.Scenes
                 PendingLevelUp popParallaxBoxData = this.popDatas.Peek();
                 List<MappedEntry> rewards = Enumerables.ToList<MappedEntry>(Enumerables.Where<MappedEntry>(popParallaxBoxData.rewardSet.GetLinkedNodes(), entry =>
                     TypeUtil.Is<ValueRange>(entry.GetParent()) &&
-                    Enumerables.Any<uint>(this.compositeRewardRules, id => (entry.GetParent() as ValueRange).Entries().Contains(((TrackerBase)((ViewMediator<LevelUpRewardController>)this).GetName()).Store().Nodes().Find(id)))));
+                    Enumerables.Any<uint>(this.compositeRewardRules, id => (entry.GetParent() as ValueRange).Entries().Contains(((TrackerBase)((ViewMediator<LevelUpRewardController>)this).GetName()).Store().Section5().Find(id)))));
                 ((Context<LevelUpRewardController>)this).GetTransform().Send(new AddItemsCommand { Entries = rewards, Ratio = 0.1f, Item = popParallaxBoxData.entry });
             }
             this.PopDequeue();

@@ -352,8 +352,8 @@ namespace Hud {
 			GridCoord q = UnityConversionHelper.FloatToTile(o.X, 0f, o.Z);
 			List<TileCandidate> r = new List<TileCandidate>();
 			foreach (MapRegion s in p) {
-				for (int t = (int)s.HasModelType().GetMinX(); t <= s.HasModelType().GetMaxX(); t++) {
-					for (int u = (int)s.HasModelType().GetMinY(); u <= s.HasModelType().GetMaxY(); u++) {
+				for (int t = (int)s.HasModelType().MinX(); t <= s.HasModelType().MaxX(); t++) {
+					for (int u = (int)s.HasModelType().MinY(); u <= s.HasModelType().MaxY(); u++) {
 						r.Add(new TileCandidate(){
 							Tile = new GridCoord(t, 0, u),
 							Distance = (new ClientConfig(t, 0f, u) - o).Magnitude()
@@ -823,11 +823,11 @@ namespace AnimationData {
 			ValueRange p = ((((object)requirement) as ValueRange));
 			// A requirement that is a ValueRange containing the entry found under this fixed id
 			// takes the first branch below.
-			bool q = null != p && p.Entries().Contains(((TrackerBase)scope).Store().LinkRegistry().Find(9117u));
-			foreach (SceneNode r in Enumerables.Where<SceneNode>(((TrackerBase)scope).Store().NodeRegistry().GetItem(), this.IsOwnedTarget))
+			bool q = null != p && p.Entries().Contains(((TrackerBase)scope).Store().Section5().Find(9117u));
+			foreach (SceneNode r in Enumerables.Where<SceneNode>(((TrackerBase)scope).Store().Section22().GetItem(), this.IsOwnedTarget))
 			{
 				// Only the first component owned by each matching node is taken.
-				Component2 s = Enumerables.FirstOrDefault<Component2>(((EntityRegistry<Component2>)((TrackerBase)scope).Store().ComponentRegistry()).GetItem(), c => (ModelEntity)c.GetOwner() == (ModelEntity)r);
+				Component2 s = Enumerables.FirstOrDefault<Component2>(((EntityRegistry<Component2>)((TrackerBase)scope).Store().Section12()).GetItem(), c => (ModelEntity)c.GetOwner() == (ModelEntity)r);
 				if (null != s)
 				{
 					o.Add(s);
@@ -943,9 +943,9 @@ namespace AnimationData {
 			PropertyBag v;
 			PropertyBag w = new PropertyBag(new PropertyBag[0]);
 			// The three keys are resolved through the cache once, at construction.
-			w.Put(Text2.Messages2.ht(), ((TrackerBase)p).Cache().Lookup(q));
-			w.Put(Text2.Messages2.hu(), ((TrackerBase)p).Cache().Lookup(r));
-			w.Put(Text2.Messages2.aee(), ((TrackerBase)p).Cache().Lookup(s));
+			w.Put(Text2.Messages2.ht(), ((TrackerBase)p).Cache().Localize(q));
+			w.Put(Text2.Messages2.hu(), ((TrackerBase)p).Cache().Localize(r));
+			w.Put(Text2.Messages2.aee(), ((TrackerBase)p).Cache().Localize(s));
 			v = w;
 			this.SetParameters(v);
 		}

@@ -22,7 +22,7 @@ public partial class ApplicationViewMonoBehaviour {
 
 			// The first entry is dropped before paging; an empty list makes RemoveAt throw
 			// ArgumentOutOfRangeException.
-			pendingLines = ((Configuration.TrackerBase)GetFacade()).Cache().A(WithDescriptionTag(quest.GetContainer().Description), 100);
+			pendingLines = ((Configuration.TrackerBase)GetFacade()).Cache().GetFallbackChain(WithDescriptionTag(quest.GetContainer().Description), 100);
 			pendingLines.RemoveAt(0);
 			
 			ProcessChildren();

@@ -54,7 +54,7 @@ public partial class ApplicationViewMonoBehaviour
 			{
 				// Only the first two characters are compared, so "abcd" is checked as "ab". A
 				// value shorter than two characters throws in Substring.
-				this.LabelRestart.text = ((((Configuration.TrackerBase)GetFacade()).Cache().B() == value.Substring(0, 2))) ? string.Empty : restartMessage;
+				this.LabelRestart.text = ((((Configuration.TrackerBase)GetFacade()).Cache().GetTwoLetterLanguage() == value.Substring(0, 2))) ? string.Empty : restartMessage;
 			}
 		}
 	}

@@ -43,7 +43,7 @@ public partial class LifeViewMonoBehaviour
             {
                 PropertyBag data = new PropertyBag(new PropertyBag[]
                 {
-                    this.GetPreloader().GetPropertyBag(), ((Configuration.TrackerBase)this.GetPreloader().GetFacade()).Cache().GetPropertyBag()
+                    this.GetPreloader().GetPropertyBag(), ((Configuration.TrackerBase)this.GetPreloader().GetFacade()).Cache().GetSettings()
                 });
 
                 object compare;

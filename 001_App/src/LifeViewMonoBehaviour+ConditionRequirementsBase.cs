@@ -36,7 +36,7 @@ public partial class LifeViewMonoBehaviour
                     foreach(int id in this.DefinitionIds)
                     {
                         // The cast to uint wraps negative ids, so -1 becomes 4294967295.
-                        RequirementNode requirement = ((Configuration.TrackerBase)this.GetPreloader().GetFacade()).Store().Requirement().Find((uint)id);
+                        RequirementNode requirement = ((Configuration.TrackerBase)this.GetPreloader().GetFacade()).Store().Section1().Find((uint)id);
 
                         if(false == requirement.MeetsRequirements(((Configuration.TrackerBase)this.GetPreloader().GetFacade()).Context(), new ShortcutKey[0]))
                         {
@@ -51,7 +51,7 @@ public partial class LifeViewMonoBehaviour
                     // fails as soon as one of them is met.
                     foreach(int id in this.DefinitionIds)
                     {
-                        Query requirement = ((Configuration.TrackerBase)this.GetPreloader().GetFacade()).Store().RequirementsNot().Find((uint)id);
+                        Query requirement = ((Configuration.TrackerBase)this.GetPreloader().GetFacade()).Store().Section8().Find((uint)id);
 
                         if(true == requirement.MeetsRequirements(((Configuration.TrackerBase)this.GetPreloader().GetFacade()).Context(), new ShortcutKey[0]))
                         {

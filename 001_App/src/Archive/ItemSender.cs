@@ -487,6 +487,10 @@ namespace Configuration {
             return this.name;
         }
 
+        public void A(string o) {
+            this.name = o;
+        }
+
         public Channel(ApiClient n) {
             this.client = n;
             this.queue = new UploadQueue(this, this.client);

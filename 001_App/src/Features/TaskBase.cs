@@ -270,7 +270,7 @@ namespace Features
 				{
 					case ErrorCode.Distant:
 						// Only the first scout is used; with none, nothing is sent.
-						var _range = ((EntityRegistry<Component2>)((TrackerBase)GetWorld()).Store().Section12()).FindByCategory(ShortcutKey.Scout).FirstItem();
+						var _range = ((EntityRegistry<Component2>)((TrackerBase)GetWorld()).Store().Section12()).FindByCategory(ShortcutKey.Scout).FirstOrDefault();
 						if (null != _range)
 						{
 							GetCommandQueue().Send(new ItemRequest

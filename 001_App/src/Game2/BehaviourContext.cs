@@ -141,7 +141,7 @@ public InRangeFilter(){}
 /// does not. The int bounds widen to long, so large counters compare without overflow. If no range
 /// has this Name, the result is false.
 /// </summary>
-public bool Evaluate(object o){ValueRange range=Enumerables.FirstOrDefault<ValueRange>((IEnumerable<ValueRange>)((TrackerBase)((global::Nodes.ViewMediator<ViewController>)Context.GetTarget()).GetName()).Store().GetProfile().GetRanges(),new Func<ValueRange,bool>(this.MatchesName));if(null!=range){long N=((TrackerBase)((global::Nodes.ViewMediator<ViewController>)Context.GetTarget()).GetName()).Context().GetCounters().GetValue(range);return MinValue<=N && !(MaxValue<N); }return false; }
+public bool Evaluate(object o){ValueRange range=Enumerables.FirstOrDefault<ValueRange>((IEnumerable<ValueRange>)((TrackerBase)((global::Nodes.ViewMediator<ViewController>)Context.GetTarget()).GetName()).Store().Section2().GetItem(),new Func<ValueRange,bool>(this.MatchesName));if(null!=range){long N=((TrackerBase)((global::Nodes.ViewMediator<ViewController>)Context.GetTarget()).GetName()).Context().Pages().SetHandle(range);return MinValue<=N && !(MaxValue<N); }return false; }
 /// <summary>
 /// Uses the first range whose DisplayName equals Name under string.Compare, which is case-sensitive
 /// and culture-aware. Later ranges with the same name are ignored.
@@ -215,7 +215,7 @@ public BroadcastEventWorker(){}
 /// <summary>
 /// Items of the ShortcutKey.JP category go out in one request, with the current move as its State.
 /// </summary>
-public void Execute(object o){var items=((EntityRegistry<Component2>)((TrackerBase)((global::Nodes.ViewMediator<ViewController>)Context.GetTarget()).GetName()).Store().GetRegistry()).FindByCategory(ShortcutKey.JP);((global::App.Actions.Context<ViewController>)Context.GetTarget()).GetRequestQueue().Enqueue((IRequest)new BatchItemRequest{Items=items, State=Context.GetSecondaryTarget()}); }}
+public void Execute(object o){var items=((EntityRegistry<Component2>)((TrackerBase)((global::Nodes.ViewMediator<ViewController>)Context.GetTarget()).GetName()).Store().Section12()).FindByCategory(ShortcutKey.JP);((global::App.Actions.Context<ViewController>)Context.GetTarget()).GetRequestQueue().Enqueue((IRequest)new BatchItemRequest{Items=items, State=Context.GetSecondaryTarget()}); }}
 }
 public sealed class PickRandomItemAction:ObjectActionRule{
 public PickRandomItemAction(BehaviourContext context, float amount) : base(new PickRandomItemWorker { Context = context, Amount = amount }.Execute) { }

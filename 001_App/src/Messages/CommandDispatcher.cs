@@ -246,7 +246,7 @@ namespace Messages
 		private void Deliver(Object o)
 		{
 			RoutingTable context = o as RoutingTable;
-			OperationResult request = notifier.Current().CopyBetween(context.Primary, context.Secondary, new string[0]);
+			OperationResult request = notifier.Current().CopyBetween(context.Primary(), context.Secondary(), new string[0]);
 			// An Error result throws on the pool thread, so Mz and NotifyCompleted are not sent
 			// for it.
 			if (request.GetSeverity() == OperationResult.SeverityLevel.Error)

@@ -266,7 +266,7 @@ namespace Sessions {
 			{
 				// ContactId changes are forwarded to the channel even when the stored value is
 				// null.
-				this.GetState().Name = this._repository.GetValue(key) as string;
+				this.GetState().A(this._repository.GetValue(key) as string);
 			}
 		}
 
@@ -394,7 +394,7 @@ namespace Sessions {
 
 				if (this._repository != null)
 				{
-					this.GetState().Name = this._repository.GetValue(Life.Model.Setting.ContactId) as string;	// important to set this before AccountId since the event is dispraceted locally
+					this.GetState().A(this._repository.GetValue(Life.Model.Setting.ContactId) as string);	// important to set this before AccountId since the event is dispraceted locally
 
 					this._repository.SetValue(Life.Model.Setting.AccountId, accountId);
 					this._repository.PersistAll();

@@ -85,7 +85,7 @@ namespace Sessions
 				// written, only a null one is skipped.
 				var channelName = string.Empty;
 				if (this.host.Services ().Has<Channel> ()) {
-					channelName = this.host.Services ().Get<Channel> ().Name;
+					channelName = this.host.Services ().Get<Channel> ().Name ();
 				}
 
 				/// Populate and track purchases

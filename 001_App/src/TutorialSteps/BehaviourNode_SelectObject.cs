@@ -1577,7 +1577,7 @@ namespace TutorialSteps
                     ItemBatchMessage map = ((value as ComponentMessage).component as ItemBatchMessage);
                     ((Dispatcher)this.Owner.GetView()).Dispatch(new SceneRequest(new ItemListWidget(Owner.GetTarget(), Owner.GetScope(),
                                                         TitleKey, MessageKey, 
-                                                        Enumerables.ToList<Unit>(map.items), null), 
+                                                        Enumerables.FirstOrDefault<Unit>(map.items), null), 
                                                   Owner.GetTarget(), new object[]
                     {
                         Enumerables.ToList<Unit>(map.items)

@@ -37,7 +37,7 @@ namespace TutorialSteps
             // when it activates. Example: 1 required with 1 already placed leaves 0, and 2 placed
             // leaves -1. Either way Activate highlights nothing and HandleEvent ignores every
             // event.
-            this._numFeaturesRequired -= this.PrimaryDataService.G().A((uint)this._featureAssetId, false).Count;
+            this._numFeaturesRequired -= this.PrimaryDataService.Labels().GetGroupMembers((uint)this._featureAssetId, false).Count;
         }
 
         internal override void Activate()
@@ -113,8 +113,8 @@ namespace TutorialSteps
         private void HighlightPurchasable()
         {
             // 購入できるものは購入ボタンを常時表示＆ハイライトにする。
-            MapItem[] asset = this.PrimaryDataService.G()
-                .A((uint)this._nextUpgradeAssetId, false)
+            MapItem[] asset = this.PrimaryDataService.Labels()
+                .GetGroupMembers((uint)this._nextUpgradeAssetId, false)
                 .Where(x => IsPurchasable(x)).ToArray();
 
             this.SetItemsHighlight(true, asset);
@@ -123,8 +123,8 @@ namespace TutorialSteps
         private void ClearHighlights()
         {
             // 購入ボタンのハイライトを解除する。
-            MapItem[] asset = this.PrimaryDataService.G()
-                .A((uint)this._nextUpgradeAssetId, false)
+            MapItem[] asset = this.PrimaryDataService.Labels()
+                .GetGroupMembers((uint)this._nextUpgradeAssetId, false)
                 .ToArray();
 
             this.SetItemsHighlight(false, asset);

@@ -64,7 +64,7 @@ namespace TutorialSteps
 
                 this._postPurchasableFeatureAsset = this._acceptableTutorials[index];
                 this._prePurchasableFeatureAsset = this._acceptableTutorials[--index];
-            } while (null == this.PrimaryDataService.G().C((uint)this._prePurchasableFeatureAsset));
+            } while (null == this.PrimaryDataService.Labels().GetByHandle((uint)this._prePurchasableFeatureAsset));
 
             this.HighlightPurchasable();
 
@@ -126,8 +126,8 @@ namespace TutorialSteps
         private void HighlightPurchasable()
         {
             // 購入できるものは購入ボタンを常時表示＆ハイライトにする。
-            MapItem[] asset = this.PrimaryDataService.G()
-                .A((uint)this._prePurchasableFeatureAsset, false)
+            MapItem[] asset = this.PrimaryDataService.Labels()
+                .GetGroupMembers((uint)this._prePurchasableFeatureAsset, false)
                 .Where(x => IsPurchasable(x)).ToArray();
 
             this.SetItemsHighlight(true, asset);
@@ -136,8 +136,8 @@ namespace TutorialSteps
         private void ClearHighlights()
         {
             // 購入ボタンのハイライトを解除する。
-            MapItem[] asset = this.PrimaryDataService.G()
-                .A((uint)this._prePurchasableFeatureAsset, false)
+            MapItem[] asset = this.PrimaryDataService.Labels()
+                .GetGroupMembers((uint)this._prePurchasableFeatureAsset, false)
                 .ToArray();
 
             this.SetItemsHighlight(false, asset);

@@ -26,7 +26,7 @@ namespace TutorialSteps
 
         internal override void Activate()
         {
-            NEListDescriptor5 assets = this.PrimaryDataService.c();
+            NEListDescriptor5 assets = this.PrimaryDataService.Tags();
             this._purchasableFeatureAsset = Enumerables.C<PrimaryItem>((IEnumerable<PrimaryItem>)assets, IsPurchasableFeature);
 
             // 購入可能な施設なら購入ボタンを常時アクティブにして、ハイライトする

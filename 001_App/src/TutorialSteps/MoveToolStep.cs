@@ -93,7 +93,7 @@ namespace TutorialSteps
                 return;
             }
 
-            IEnumerable<TimedNode> nodes = ((TrackerBase)((ViewMediator<TutorialManager>)Context).GetName()).Context().Layers().GetAll();
+            IEnumerable<TimedNode> nodes = ((TrackerBase)((ViewMediator<TutorialManager>)Context).GetName()).Context().Layers().GetAllMembers();
 
             foreach (TimedNode node in Enumerables.Where(nodes, candidate => !highlightedItems.Contains(candidate) && IsMovable(candidate)))
             {

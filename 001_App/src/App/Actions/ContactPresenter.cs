@@ -242,7 +242,7 @@ namespace App.Actions
             {
                 // The value is read back from settings rather than taken from the argument, so the
                 // null passed from Start is harmless. A non-string value is stored as null.
-                base.Cache().GetSettings().a(Messages2.vD(), AppContext().GetValue(Life.Model.Setting.ContactId) as string);
+                base.Cache().GetSettings().SetValue(Messages2.vD(), AppContext().GetValue(Life.Model.Setting.ContactId) as string);
             }
         }
 
@@ -261,7 +261,7 @@ namespace App.Actions
                 // The key is the vd() prefix plus DisplayName, so states sharing a DisplayName
                 // overwrite each other and the last write wins.
                 string key = Messages2.vd() + ((RequirementNode)range).DisplayName;
-                base.Cache().GetSettings().a(key, state);
+                base.Cache().GetSettings().SetValue(key, state);
             }
         }
     }

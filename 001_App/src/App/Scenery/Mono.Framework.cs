@@ -835,9 +835,9 @@ namespace Features
                 Payload = new AdvertisingEvent
                 {
                     Level = this.GetLevel(),
-                    Score = ((TrackerBase)this.GetName()).Context().GetCounters().GetValue(12u),
-                    HitCount = ((TrackerBase)this.GetName()).Context().GetCounters().GetValue(13u),
-                    MatchTime = ((TrackerBase)this.GetName()).Context().GetCounters().GetValue(17u),
+                    Score = ((TrackerBase)this.GetName()).Context().Pages().Store(12u),
+                    HitCount = ((TrackerBase)this.GetName()).Context().Pages().Store(13u),
+                    MatchTime = ((TrackerBase)this.GetName()).Context().Pages().Store(17u),
                     AdId = ((TrackerBase)this.GetName()).AppContext().GetAdvertiserId(),
                     ClientTime = DateTime.UtcNow.Ticks
                 }
@@ -968,9 +968,9 @@ namespace Features
                     {
                         EventKind = this.BuildEventName(parameters, categories),
                         Level = level,
-                        Score = ((TrackerBase)this.GetName()).Context().GetCounters().GetValue(12u),
-                        HitCount = ((TrackerBase)this.GetName()).Context().GetCounters().GetValue(13u),
-                        MatchTime = ((TrackerBase)this.GetName()).Context().GetCounters().GetValue(17u)
+                        Score = ((TrackerBase)this.GetName()).Context().Pages().Store(12u),
+                        HitCount = ((TrackerBase)this.GetName()).Context().Pages().Store(13u),
+                        MatchTime = ((TrackerBase)this.GetName()).Context().Pages().Store(17u)
                     };
                     ((Context<AnalyticsMediator>)this).GetTransform().Send(new SelectionMessage
                     {
@@ -990,7 +990,7 @@ namespace Features
         {
             // The level is the counter whose id comes from the ItemTracker volume.
             uint id = ((Context<AnalyticsMediator>)this).GetSettings().Get<ItemTracker>().GetVolume();
-            return ((TrackerBase)this.GetName()).Context().GetCounters().GetValue(id);
+            return ((TrackerBase)this.GetName()).Context().Pages().Store(id);
         }
         private string BuildEventName(Dictionary<string, string> parameters, string[] categories)
         {

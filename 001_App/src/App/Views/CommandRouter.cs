@@ -24,7 +24,7 @@ namespace App.Views
                 {
                     ((App.Actions.Context<CommandRouter>)this).b().A(new global::Core.StatusMessage
                     {
-                        timestamp = ((Configuration.TrackerBase)this.GetName()).Context().C().B(this.trackerVolume),
+                        timestamp = ((Configuration.TrackerBase)this.GetName()).Context().Pages().Store(this.trackerVolume),
                         status = change.Cause
                     });
                 }

@@ -11,7 +11,7 @@ namespace Tests
     {
         static ConsoleTests()
         {
-            Player.Scene.Build();
+            Player.Scene.BuildConsole();
             Engine.RunFrame();
         }
 

@@ -147,6 +147,7 @@ namespace UnityEngine
         public Component AddComponent(Type componentType)
         {
             Component c = (Component)Activator.CreateInstance(componentType, true);
+            Serialize(c, 0);
             Attach(c);
             if (c is Behaviour && activeInHierarchy) Engine.Awaken((Behaviour)c);
             return c;
@@ -155,6 +156,27 @@ namespace UnityEngine
         public T AddComponent<T>() where T : Component
         {
             return (T)AddComponent(typeof(T));
+        }
+
+        /// <summary>As the engine's serializer does for a new component: a null public field of an
+        /// array, list, string or serializable class gets an empty value.</summary>
+        private static void Serialize(object target, int depth)
+        {
+            if (depth > 7) return;
+            foreach (FieldInfo f in target.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+            {
+                if (f.IsInitOnly || f.GetValue(target) != null) continue;
+                Type t = f.FieldType;
+                if (t == typeof(string)) f.SetValue(target, "");
+                else if (t.IsArray) f.SetValue(target, Array.CreateInstance(t.GetElementType(), 0));
+                else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(target, Activator.CreateInstance(t));
+                else if (t.IsClass && !typeof(Object).IsAssignableFrom(t) && t.IsSerializable && !typeof(Delegate).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null)
+                {
+                    object value = Activator.CreateInstance(t);
+                    f.SetValue(target, value);
+                    Serialize(value, depth + 1);
+                }
+            }
         }
 
         private void Attach(Component c)

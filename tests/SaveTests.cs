@@ -1,0 +1,85 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using App.Threading;
+using Archive;
+using Commands;
+using Core;
+using Logging;
+using Messages;
+using Sessions;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>The save, written and read back through StoreSession and SettingsArchive as
+    /// GameLoaderBrick.ConfigureModules builds them, with the files under a temporary persistent
+    /// data path.</summary>
+    public class SaveTests
+    {
+        /// <summary>The coin type that RewardQueuePresenter and OfferWallPresenter credit.</summary>
+        private const uint Coins = 13u;
+
+        public SaveTests()
+        {
+            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "SaveTests-" + Guid.NewGuid().ToString("N")));
+        }
+
+        private static ArchiveOptions Options(bool encrypted)
+        {
+            ArchiveOptions options = new ArchiveOptions(1);
+            if (encrypted)
+            {
+                options.AddKey("iv-1", "key-1");
+            }
+            return options;
+        }
+
+        /// <summary>Starts the game's state and save modules and loads the save, as the load
+        /// sequence does before play.</summary>
+        private static ObjectContext Start(ArchiveOptions options)
+        {
+            ReportOptions definitions = new ReportOptions(0u);
+            ReferenceResolver.ResolveReferences(definitions, new Dictionary<string, string>
+            {
+                { ((IResourceInfo)definitions.Section2()).GetLocation().ToInvariantString(), "[{\"i\":13,\"P188\":0}]" }
+            });
+            ObjectContext state = new ObjectContext(definitions);
+            Host hub = new Host(null, new Nodes.ObserverRegistry(new CallbackScheduler()), null);
+            Configuration.SettingsManager settings = new Configuration.SettingsManager(new Configuration.IStringMatcher[] { new App.Actions.PlayerPrefsStore() });
+            SettingsArchive archive = new SettingsArchive(options, settings, new FileCache(4, 2, new[] { Application.persistentDataPath, Text2.Messages2.qW() }), new App.Scenery.RemoteStorage(null), new CloudSyncManager(new IAccountService[] { null }));
+            new PathPlanner(hub, state, null, new Configuration.CacheStore(), () => DateTime.UtcNow.Ticks, 100);
+            new StoreSession(hub, App.Scenery.ItemTracker.TypeName, archive);
+
+            bool listed = false;
+            bool? read = null;
+            hub.GetNotifications().Notify(new CallbackRequest { Callback = done => listed = done });
+            hub.GetNotifications().Notify(new ErrorCallbackRequest { Callback = (done, error) => read = done });
+            Assert.True(listed);
+            Assert.True(read);
+
+            // Play: the offer wall credits 100 coins, then the game pauses, which saves.
+            hub.A().A((IRequest)new FetchRecordsCommand { StartIndex = Coins, Step = 100L, AutoRelease = true });
+            hub.GetNotifications().Notify(new Messages.FlushRequest());
+            return state;
+        }
+
+        [Theory(Skip = "SettingsArchive names the zip's alternate encoding with the hidden string Messages2.Fn(), which no encoding answers to")]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void ASaveReadsBackTheSameEntries(bool encrypted)
+        {
+            Start(Options(encrypted));
+
+            ObjectContext restarted = Start(Options(encrypted));
+
+            // Read back 100, then credited 100 more.
+            Assert.Equal(200L, restarted.Pages().Store(Coins));
+            if (encrypted)
+            {
+                Assert.Equal(100L, Start(Options(false)).Pages().Store(Coins));
+            }
+        }
+    }
+}

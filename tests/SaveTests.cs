@@ -65,7 +65,7 @@ namespace Tests
             return state;
         }
 
-        [Theory(Skip = "SettingsArchive names the zip's alternate encoding with the hidden string Messages2.Fn(), which no encoding answers to")]
+        [Theory]
         [InlineData(false)]
         [InlineData(true)]
         public void ASaveReadsBackTheSameEntries(bool encrypted)

@@ -1069,6 +1069,8 @@ public partial class LifeViewMonoBehaviour
             }
 
             initialized = true;
+            // Subclasses do their own setup in Init, which runs once the base is set up.
+            this.Init();
         }
 
         protected virtual void OnDestroy()

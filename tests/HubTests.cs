@@ -86,7 +86,7 @@ namespace Tests
 
             hub.B().A(new Features.TickSignal());
             Features.StartSignal start = new Features.StartSignal();
-            hub.GetDispatcher().Dispatch(start);
+            hub.B().Dispatch(start);
 
             Assert.Same(start, Assert.Single(listener.Received));
             Assert.Same(listener, Assert.Single(hub.B().FindAll("loader")));

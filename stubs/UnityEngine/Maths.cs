@@ -382,7 +382,8 @@ namespace UnityEngine
 
         public static float value { get { return (float)generator.NextDouble(); } }
 
-        public static float Range(float min, float max) { return min + (float)generator.NextDouble() * (max - min); }
+        /// <summary>Worked out in double, so the whole float range (max - min overflows a float) gives finite values.</summary>
+        public static float Range(float min, float max) { return (float)(min + generator.NextDouble() * ((double)max - min)); }
 
         /// <summary>The integer form excludes max, as the engine's does.</summary>
         public static int Range(int min, int max) { return max <= min ? min : generator.Next(min, max); }

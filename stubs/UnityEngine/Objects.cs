@@ -116,6 +116,43 @@ namespace UnityEngine
             return asset;
         }
 
+        /// <summary>The prefab an asset bundle's text describes, one object a line: its path below
+        /// the root ("" for the root itself), a colon and the full names of the components it
+        /// carries, separated by commas. As with the engine's prefabs, no Awake runs until it is
+        /// instantiated.</summary>
+        internal static GameObject Asset(string name, string text)
+        {
+            GameObject root = Asset(name);
+            foreach (string raw in text.Split('\n'))
+            {
+                string line = raw.Trim();
+                if (line.Length == 0 || line.StartsWith("#")) continue;
+                int colon = line.IndexOf(':');
+                GameObject go = root;
+                foreach (string part in line.Substring(0, colon).Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
+                {
+                    Transform child = go.transform.children.Find(t => t.name == part);
+                    if (child == null)
+                    {
+                        child = Asset(part).transform;
+                        child.parent = go.transform;
+                    }
+                    go = child.gameObject;
+                }
+                foreach (string typeName in line.Substring(colon + 1).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+                {
+                    Type type = null;
+                    foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+                        if ((type = assembly.GetType(typeName.Trim())) != null) break;
+                    if (type == null) throw new UnityException("The asset " + name + " names an unknown component " + typeName.Trim() + ".");
+                    Component c = (Component)Activator.CreateInstance(type, true);
+                    Serialize(c, 0);
+                    go.Attach(c);
+                }
+            }
+            return root;
+        }
+
         public Transform transform { get { return transformValue; } }
         public GameObject gameObject { get { return this; } }
         public int layer { get; set; }

@@ -361,8 +361,11 @@ namespace UnityEngine
         {
             get
             {
+                // A bundle whose text is "UnityEngine.Material" holds a material; any other text
+                // describes the prefab it holds (GameObject.Asset).
+                string name = Path.GetFileNameWithoutExtension(new Uri(url).AbsolutePath);
                 if (bundle == null && isDone && errorText == null)
-                    bundle = new AssetBundle { name = Path.GetFileNameWithoutExtension(new Uri(url).AbsolutePath), mainAsset = GameObject.Asset(Path.GetFileNameWithoutExtension(new Uri(url).AbsolutePath)) };
+                    bundle = new AssetBundle { name = name, mainAsset = text.Trim() == typeof(Material).FullName ? new Material(null) { name = name } : GameObject.Asset(name, text) };
                 return bundle;
             }
         }

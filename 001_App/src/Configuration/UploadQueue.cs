@@ -71,11 +71,12 @@ namespace Configuration
         /// <summary>
         /// 送信キューを閉じる
         /// </summary>
-        /// <remarks>送信スレッドを中断する。</remarks>
+        /// <remarks>送信スレッドを中断する。The runtime has no Thread.Abort, so the worker is
+        /// interrupted: it ends at its next wait, through the catch below.</remarks>
         public void Stop()
         {
             if (this.worker != null && this.worker.IsAlive)
-                this.worker.Abort();
+                this.worker.Interrupt();
         }
 
         private void Run()
@@ -107,7 +108,7 @@ namespace Configuration
                     this.signal.WaitOne();
                 }
             }
-            catch (ThreadAbortException)
+            catch (ThreadInterruptedException)
             {
                 // 送信スレッドを打ちきろうとしている。
             }

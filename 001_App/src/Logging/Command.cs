@@ -6,9 +6,10 @@ namespace Logging
     /// <summary>
     /// The command registry: handlers are registered under request keys, and a request sent is
     /// handed to every handler registered for its key, in the order registered. Requests with
-    /// no handler are dropped.
+    /// no handler are dropped. As a Dispatcher (Host.GetDispatcher, which the sync rules send their
+    /// requests through) it hands each message, a request, to its handlers the same way.
     /// </summary>
-    public class Command
+    public class Command : Dispatcher
     {
         private readonly object sync = new object();
         private readonly Dictionary<string, List<CommandHandler>> handlers = new Dictionary<string, List<CommandHandler>>();
@@ -109,6 +110,31 @@ namespace Logging
         public void Publish(IRequest request)
         {
             this.Notify(request);
+        }
+
+        void Dispatcher.A(IMessage message)
+        {
+            this.Notify((IRequest)message);
+        }
+
+        void Dispatcher.Post(IMessage message)
+        {
+            this.Notify((IRequest)message);
+        }
+
+        void Dispatcher.Dispatch(IMessage message)
+        {
+            this.Notify((IRequest)message);
+        }
+
+        void Dispatcher.Publish(IMessage message)
+        {
+            this.Notify((IRequest)message);
+        }
+
+        void Dispatcher.Send(IMessage message)
+        {
+            this.Notify((IRequest)message);
         }
     }
 }

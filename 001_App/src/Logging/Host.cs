@@ -7,7 +7,7 @@ namespace Logging
     /// The hub: the command registry (requests to handlers), the observer registry
     /// (notifications to mediators and observers) and the service registry. A registry passed as
     /// null is created empty. The getters return the same three registries under the names the
-    /// callers use.
+    /// callers use; GetDispatcher is the command registry's Dispatcher side.
     /// </summary>
     public class Host
     {
@@ -69,9 +69,9 @@ namespace Logging
             return this.observers;
         }
 
-        public IEntityContext GetDispatcher()
+        public Dispatcher GetDispatcher()
         {
-            return this.observers;
+            return this.commands;
         }
 
         public IEntityContext GetRegistry()

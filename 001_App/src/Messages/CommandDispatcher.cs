@@ -60,11 +60,12 @@ namespace Messages
 					return;
 				stopping = true;
 			}
-			// Flushes a batch that has already reached the threshold before the worker is aborted.
+			// Flushes a batch that has already reached the threshold before the worker is
+			// interrupted (the runtime has no Thread.Abort).
 			if (IsFull())
 				SendAsync(SendStatus.MX);
 			if (worker != null)
-				worker.Abort();
+				worker.Interrupt();
 		}
 
 		internal void Wake()
@@ -74,7 +75,7 @@ namespace Messages
 
 		private void Run()
 		{
-			// The abort from Stop ends the loop quietly; any other error ends the worker and is
+			// The interrupt from Stop ends the loop quietly; any other error ends the worker and is
 			// logged as fatal.
 			try {
 				while (true) {
@@ -89,7 +90,7 @@ namespace Messages
 					SendAsync(SendStatus.MX);
 				}
 			}
-			catch (ThreadAbortException) {}
+			catch (ThreadInterruptedException) {}
 			catch (Exception exn)
 			{
 				Log.Fatal(Messages2.ew(), exn);

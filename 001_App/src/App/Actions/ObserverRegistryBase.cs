@@ -45,6 +45,16 @@ namespace App.Actions
             }
         }
 
+        /// <summary>
+        /// Registers a mediator in the group (Subscribe), as the loader's RegisterMediator does;
+        /// a call with an entity and at most one name binds here rather than to the observer form
+        /// above, whose names are notification keys.
+        /// </summary>
+        public IEntity Register(IEntity mediator, string group = "")
+        {
+            return this.Subscribe(mediator, group);
+        }
+
         public virtual void Unregister(string notification, IEntity observer)
         {
             lock (this.sync) {

@@ -16,18 +16,13 @@ namespace Tests
     public class RuleTests
     {
         /// <summary>Takes the sync requests the rules send back through the hub.</summary>
-        private sealed class SyncListener : Context<SyncListener>
+        private sealed class SyncListener : CommandHandler
         {
             public readonly List<ExtendedRequest> Received = new List<ExtendedRequest>();
 
-            public override void Activate()
+            public override void A(IRequest request)
             {
-                this.GetContext().Attach(this, EventKey<ExtendedRequest>.Key);
-            }
-
-            public override void HandleMessage(IMessage message)
-            {
-                this.Received.Add((ExtendedRequest)message);
+                this.Received.Add((ExtendedRequest)request);
             }
         }
 
@@ -43,7 +38,7 @@ namespace Tests
             Configuration.Notifier journal = new Configuration.Notifier();
             this.hub.Services().Register(journal);
             journal.AddHandler((notice, reply, pending, current) => this.notices.Add(notice));
-            this.hub.B().AddAs(this.listener, "sync");
+            this.hub.A().RegisterHandler(EventKey<ExtendedRequest>.Key, this.listener);
         }
 
         [Fact]

@@ -16,12 +16,13 @@ namespace Tests
         private const int ServerPort = 18080;
         private static readonly UnityLoader loader;
 
-        /// <summary>The engine is shared by every test of the process: the persistent data goes to
-        /// a fresh folder before the engine first reads it, and the scene gets its main camera only
-        /// when no other test has built it.</summary>
+        /// <summary>The engine is shared by every test of the process: the start sees a fresh
+        /// install (a fresh persistent data folder, no settings left by other tests), and the scene
+        /// gets its main camera only when no other test has built it.</summary>
         static StartTests()
         {
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", FreshFolder());
+            PlayerPrefs.DeleteAll();
             if (Camera.main == null)
             {
                 GameObject camera = new GameObject("Main Camera");

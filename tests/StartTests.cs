@@ -13,57 +13,19 @@ namespace Tests
     /// stand-in on the config's port; and without a server, the code's retry/quit alert.</summary>
     public class StartTests
     {
-        private const int ServerPort = 18080;
-        private static readonly UnityLoader loader;
-
-        /// <summary>The engine is shared by every test of the process: the start sees a fresh
-        /// install (a fresh persistent data folder, no settings left by other tests), and the scene
-        /// gets its main camera only when no other test has built it.</summary>
-        static StartTests()
-        {
-            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", FreshFolder());
-            PlayerPrefs.DeleteAll();
-            if (Camera.main == null)
-            {
-                GameObject camera = new GameObject("Main Camera");
-                camera.tag = "MainCamera";
-                camera.AddComponent<Camera>();
-            }
-            Player.Scene.BuildGame();
-            GameHost host = GameObject.Find("Game").GetComponent<GameHost>();
-            loader = (UnityLoader)typeof(GameHost).GetField("game", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(host);
-        }
-
         [Fact]
         public void TheStartReachesTheLoadedGame()
         {
-            GameServer.Server server = new GameServer.Server();
-            server.Start(ServerPort);
-            try
-            {
-                Stopwatch clock = Stopwatch.StartNew();
-                while (!loader.IsActive() && clock.Elapsed < TimeSpan.FromSeconds(60))
-                {
-                    Engine.RunFrame();
-                    Thread.Sleep(10);
-                }
-
-                Assert.True(loader.IsActive());
-                Assert.Single(server.GetAccountIds());
-                for (int frame = 0; frame < 10; frame++)
-                    Engine.RunFrame();
-                Assert.True(loader.IsActive());
-                Assert.False(Engine.QuitRequested);
-            }
-            finally
-            {
-                server.Stop();
-            }
+            Assert.True(RunningGame.Loader.IsActive());
+            Assert.Single(TestServer.Server.GetAccountIds());
+            RunningGame.Frames(10);
+            Assert.True(RunningGame.Loader.IsActive());
+            Assert.False(Engine.QuitRequested);
         }
 
         /// <summary>The engine's state is static, and the first start keeps the account in its
         /// settings, so this start runs in the player as a child process, with nothing listening
-        /// on the config's port. It waits behind the alert until Quit is pressed.</summary>
+        /// on the config's port (the tests' own server pauses meanwhile). It waits behind the alert until Quit is pressed.</summary>
         [Fact]
         public void WithoutAServerTheAlertsQuitEndsTheProgram()
         {
@@ -74,7 +36,9 @@ namespace Tests
                 RedirectStandardError = true,
                 UseShellExecute = false
             };
-            start.Environment["UNITY_PERSISTENT_DATA_PATH"] = FreshFolder();
+            start.Environment["UNITY_PERSISTENT_DATA_PATH"] = TempFolder.Fresh();
+            bool serverWasRunning = TestServer.Running;
+            TestServer.Stop();
             using (Process player = Process.Start(start))
             {
                 player.OutputDataReceived += (sender, e) => { };
@@ -108,15 +72,9 @@ namespace Tests
                 finally
                 {
                     if (!player.HasExited) player.Kill();
+                    if (serverWasRunning) TestServer.Start();
                 }
             }
-        }
-
-        private static string FreshFolder()
-        {
-            string path = Path.Combine(Path.GetTempPath(), "start-tests-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(path);
-            return path;
         }
     }
 }

@@ -1,0 +1,93 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using Life.Unity.Application;
+using UnityEngine;
+
+namespace Tests
+{
+    /// <summary>The game as the player starts it, once per test process (the engine is static):
+    /// a fresh install, the game-server stand-in on the config's port, the first scene, then frames
+    /// until the game has loaded. Tests of the player's jobs run on it one after another.</summary>
+    public static class RunningGame
+    {
+        public static readonly UnityLoader Loader;
+
+        static RunningGame()
+        {
+            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", TempFolder.Fresh());
+            PlayerPrefs.DeleteAll();
+            if (Camera.main == null)
+            {
+                GameObject camera = new GameObject("Main Camera");
+                camera.tag = "MainCamera";
+                camera.AddComponent<Camera>();
+            }
+            TestServer.Start();
+            Player.Scene.BuildGame();
+            GameHost host = GameObject.Find("Game").GetComponent<GameHost>();
+            Loader = (UnityLoader)typeof(GameHost).GetField("game", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(host);
+            RunUntil(() => Loader.IsActive(), 60);
+        }
+
+        public static Logging.Host Hub
+        {
+            get { return Loader.Hub; }
+        }
+
+        /// <summary>Runs frames until the condition holds or the time is up; says which.</summary>
+        public static bool RunUntil(Func<bool> condition, double seconds = 30)
+        {
+            Stopwatch clock = Stopwatch.StartNew();
+            while (!condition())
+            {
+                if (clock.Elapsed > TimeSpan.FromSeconds(seconds)) return false;
+                Engine.RunFrame();
+                Thread.Sleep(10);
+            }
+            return true;
+        }
+
+        public static void Frames(int count)
+        {
+            for (int frame = 0; frame < count; frame++)
+                Engine.RunFrame();
+        }
+    }
+
+    /// <summary>The game-server stand-in on the config's port, in this process.</summary>
+    public static class TestServer
+    {
+        public const int Port = 18080;
+        public static readonly GameServer.Server Server = new GameServer.Server();
+
+        public static bool Running { get; private set; }
+
+        public static void Start()
+        {
+            if (Running) return;
+            Server.Start(Port);
+            Running = true;
+        }
+
+        public static void Stop()
+        {
+            if (!Running) return;
+            Server.Stop();
+            Running = false;
+        }
+    }
+
+    /// <summary>A new, empty folder under the system's temporary folder.</summary>
+    public static class TempFolder
+    {
+        public static string Fresh()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(path);
+            return path;
+        }
+    }
+}

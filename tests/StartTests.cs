@@ -17,7 +17,8 @@ namespace Tests
         public void TheStartReachesTheLoadedGame()
         {
             Assert.True(RunningGame.Loader.IsActive());
-            Assert.Single(TestServer.Server.GetAccountIds());
+            // The first account the server issued is the game's; other tests add players.
+            Assert.Equal(TestServer.Server.GetAccountIds()[0], RunningGame.Hub.a().A<App.Actions.ContactPresenter>().AppContext().GetValue(Life.Model.Setting.AccountId));
             RunningGame.Frames(10);
             Assert.True(RunningGame.Loader.IsActive());
             Assert.False(Engine.QuitRequested);

@@ -67,9 +67,9 @@ public partial class ApplicationViewMonoBehaviour
         {
             // A migration state takes precedence over a code request result in the same set. Any
             // state other than Pending, Completed or Failed returns to the prompt.
-            if (dataSet.Contains(Text2.Messages2.gt()))
+            if (dataSet.Contains(Text2.Messages2.StateKey()))
             {
-                Archive.MigrationState state = (Archive.MigrationState)dataSet[Text2.Messages2.gt()];
+                Archive.MigrationState state = (Archive.MigrationState)dataSet[Text2.Messages2.StateKey()];
                 if (state != Archive.MigrationState.Pending)
                 {
                     if (state != Archive.MigrationState.Completed)
@@ -93,11 +93,11 @@ public partial class ApplicationViewMonoBehaviour
                     ShowPending();
                 }
             }
-            else if (dataSet.Contains(Text2.Messages2.gU()))
+            else if (dataSet.Contains(Text2.Messages2.ReadStatusKey()))
             {
-                Configuration.EventKind httpCode = (Configuration.EventKind)dataSet[Text2.Messages2.gU()];
+                Configuration.EventKind httpCode = (Configuration.EventKind)dataSet[Text2.Messages2.ReadStatusKey()];
                 // "as string" gives null when the value is not a string.
-                string text = dataSet[Text2.Messages2.gS()] as string;
+                string text = dataSet[Text2.Messages2.CodeKey()] as string;
                 // Codes below 400 count as success. The returned text goes into the property bag,
                 // and children are re-initialized so labels show it before the panel appears.
                 // Internal server error shows the system failure panel; any other code from 400 up

@@ -5,7 +5,8 @@
 // "cont" is the JSON of {"i","t","aid","uid","sid","h","data":[packets]} and "cs" the CRC-32 of
 // "cont" (App.Core.Checksum). A request whose checksum does not match is refused with 400, as is
 // an upload whose file does not match its "md5". Every request but activation and event logs needs
-// an account this server issued ("aid"), or it is refused with 403.
+// an account this server issued ("aid"), or it is refused with 403. The device-code login alone
+// is plain text without the envelope.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -31,6 +32,7 @@ namespace GameServer
         const string PlayersPath = "tf";        // PagingEvent {"off","lim"}: reply [NetworkInfo]
         const string ReceiptPath = "tg";        // SignatureEvent {"pd","sig"}: reply {"gF": receipt confirmed}
         const string BackupPrefix = "te";       // ResourceEvent, te + category: upload or download a backup
+        const string DeviceLoginPath = "aDt";   // the device code and id, plain text: reply {"aDu": identity token}
         static readonly string[] LogPaths = { "ta", "tB", "tb", "tC", "tc", "tD", "td", "tI", "ti" };
 
         const string PackageHeader = "Fu";
@@ -48,11 +50,18 @@ namespace GameServer
         readonly Dictionary<string, List<string>> events = new Dictionary<string, List<string>>();
         readonly Random random = new Random();
         long redemptions;
+        long deviceLogins;
         HttpListener listener;
         Thread worker;
 
         /// <summary>Where a line per request is written; null writes nothing.</summary>
         public TextWriter Log { get; set; }
+
+        /// <summary>
+        /// When set, the game has moved to a new app: a report is answered with protocol version -1
+        /// ("b"), the version the game's migration window waits for.
+        /// </summary>
+        public bool AppMoved { get; set; }
 
         public void Start(int port)
         {
@@ -167,6 +176,10 @@ namespace GameServer
                 body = buffer.ToArray();
             }
 
+            if (path == DeviceLoginPath)
+                lock (sync)
+                    return DeviceLogin();
+
             // An upload carries its package in the header and the file in the body.
             string packed = request.Headers[PackageHeader];
             string envelopeText = packed != null ? Encoding.UTF8.GetString(Convert.FromBase64String(packed)) : Encoding.UTF8.GetString(body);
@@ -221,6 +234,18 @@ namespace GameServer
             Account account = new Account { Id = Guid.NewGuid().ToString("N"), ContactId = Guid.NewGuid().ToString("N") };
             accounts.Add(account.Id, account);
             return Reply.Json(new Dictionary<string, object> { { "TF", account.Id } });
+        }
+
+        /// <summary>
+        /// A device-code login. Its body should carry the code the player typed and the device id,
+        /// but the game writes it with a format that is a hidden string, so every login reads the
+        /// same and the server cannot tell codes apart: each login gets a new social identity.
+        /// The game then connects it as its channel network, so a second login of an account
+        /// already linked to an earlier identity is refused with 409 (Connect).
+        /// </summary>
+        Reply DeviceLogin()
+        {
+            return Reply.Json(new Dictionary<string, object> { { "aDu", "device-" + (++deviceLogins).ToString(CultureInfo.InvariantCulture) } });
         }
 
         Reply KeepEvents(string path, List<object> data)
@@ -302,7 +327,10 @@ namespace GameServer
             account.Language = Text(packet, "lng");
             account.AdId = Text(packet, "adid");
             // ConnectionState.Active is 1.
-            return Reply.Json(new Dictionary<string, object> { { "s", 1 }, { "cid", account.ContactId } });
+            Dictionary<string, object> reply = new Dictionary<string, object> { { "s", 1 }, { "cid", account.ContactId } };
+            if (AppMoved)
+                reply["b"] = -1;
+            return Reply.Json(reply);
         }
 
         /// <summary>

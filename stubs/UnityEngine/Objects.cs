@@ -118,11 +118,14 @@ namespace UnityEngine
 
         /// <summary>The prefab an asset bundle's text describes, one object a line: its path below
         /// the root ("" for the root itself), a colon and the full names of the components it
-        /// carries, separated by commas. As with the engine's prefabs, no Awake runs until it is
-        /// instantiated.</summary>
+        /// carries, separated by commas. An entry "Component.Field=path" instead sets an object
+        /// field of that component of the object to the prefab's object at path (or to its
+        /// component of the field's type), as the engine's serialized references do. As with the
+        /// engine's prefabs, no Awake runs until it is instantiated.</summary>
         internal static GameObject Asset(string name, string text)
         {
             GameObject root = Asset(name);
+            List<KeyValuePair<GameObject, string>> references = new List<KeyValuePair<GameObject, string>>();
             foreach (string raw in text.Split('\n'))
             {
                 string line = raw.Trim();
@@ -141,6 +144,11 @@ namespace UnityEngine
                 }
                 foreach (string typeName in line.Substring(colon + 1).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
                 {
+                    if (typeName.Contains("="))
+                    {
+                        references.Add(new KeyValuePair<GameObject, string>(go, typeName.Trim()));
+                        continue;
+                    }
                     Type type = null;
                     foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
                         if ((type = assembly.GetType(typeName.Trim())) != null) break;
@@ -149,6 +157,23 @@ namespace UnityEngine
                     Serialize(c, 0);
                     go.Attach(c);
                 }
+            }
+            foreach (KeyValuePair<GameObject, string> reference in references)
+            {
+                int equals = reference.Value.IndexOf('=');
+                int dot = reference.Value.LastIndexOf('.', equals);
+                string componentName = reference.Value.Substring(0, dot).Trim();
+                Component owner = reference.Key.components.Find(c => c.GetType().FullName == componentName);
+                FieldInfo field = owner == null ? null : owner.GetType().GetField(reference.Value.Substring(dot + 1, equals - dot - 1).Trim(), BindingFlags.Instance | BindingFlags.Public);
+                if (field == null) throw new UnityException("The asset " + name + " sets an unknown field " + reference.Value + ".");
+                GameObject target = root;
+                foreach (string part in reference.Value.Substring(equals + 1).Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
+                {
+                    Transform child = target.transform.children.Find(t => t.name == part.Trim());
+                    if (child == null) throw new UnityException("The asset " + name + " refers to a missing object " + reference.Value + ".");
+                    target = child.gameObject;
+                }
+                field.SetValue(owner, field.FieldType.IsAssignableFrom(typeof(GameObject)) ? (object)target : target.GetComponent(field.FieldType));
             }
             return root;
         }

@@ -15,7 +15,9 @@ namespace Configuration
     /// <summary>
     /// Members named after HTTP statuses carry those codes (200, 400, 401, 404 to 407, 409, 500),
     /// so such a status can be cast in directly; 402 and 403 have no member. Unknown at 1000 lies
-    /// past every status, and the other members stay out of the HTTP range.
+    /// past every status. nt, a server request that succeeded, is None (0, what the callers test
+    /// for); nu, a social connect answered with another account, is Success; nw, a social connect
+    /// refused with 409, is Conflict. The other members stay out of the HTTP range.
     /// </summary>
     [Serializable]
     public enum EventKind
@@ -36,12 +38,12 @@ namespace Configuration
         InternalServerError = 500,
         Error = 1001,
         Failed = 1002,
-        nt = 4,
+        nt = None,
         nU = 5,
-        nu = 6,
+        nu = Success,
         nV = 7,
         nv = 8,
-        nw = 9,
+        nw = Conflict,
         nX = 10,
         nx = 11,
         nY = 12

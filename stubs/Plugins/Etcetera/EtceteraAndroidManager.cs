@@ -2,7 +2,8 @@
 // event accessors carry the obfuscated names the code calls: A/a the alert's button, B/b the text
 // prompt (its text, or its cancel), K/k the review prompt opening the market. There is no device
 // dialog here: an alert waiting for its button is written to standard output, and the button is
-// pressed with AbstractManager.Press (the player's <Button label>).
+// pressed with AbstractManager.Press (the player's <Button label>); a text prompt is answered by
+// sending its manager the device's message (promptFinishedWithText or promptCancelled).
 using System;
 using Prime31;
 
@@ -52,6 +53,18 @@ public class EtceteraAndroidManager : AbstractManager
     public void k(Action handler)
     {
         askForReviewWillOpenMarketEvent -= handler;
+    }
+
+    /// <summary>The device's message for a text prompt confirmed with its text.</summary>
+    public void promptFinishedWithText(string text)
+    {
+        if (promptFinishedWithTextEvent != null) promptFinishedWithTextEvent(text);
+    }
+
+    /// <summary>The device's message for a cancelled text prompt.</summary>
+    public void promptCancelled(string empty)
+    {
+        if (promptCancelledEvent != null) promptCancelledEvent();
     }
 
     /// <summary>The device's message for a pressed alert button, with the button's label.</summary>

@@ -18,7 +18,23 @@ namespace Prime31
         protected string _baseUrl;
         protected bool forceJsonResponse;
         protected GameObject surrogateGameObject;
-        protected MonoBehaviour surrogateMonobehaviour;
+        private MonoBehaviour surrogate;
+
+        /// <summary>The behaviour the requests run on as coroutines: the one attached, or else, as
+        /// the library does, a surrogate object made on first use.</summary>
+        protected MonoBehaviour surrogateMonobehaviour
+        {
+            get
+            {
+                if (surrogate == null)
+                {
+                    surrogateGameObject = new GameObject("P31CoroutineSurrogate");
+                    surrogate = surrogateGameObject.AddComponent<Surrogate>();
+                }
+                return surrogate;
+            }
+            set { surrogate = value; }
+        }
 
         /// <summary>Sends the request and waits for the answer. GET puts the parameters in the
         /// query string; the other verbs post them as a form, multipart when a value is a
@@ -100,6 +116,10 @@ namespace Prime31
             if (json && (start.StartsWith("{") || start.StartsWith("[")))
                 return Json.decode(text) ?? text;
             return text;
+        }
+
+        private sealed class Surrogate : MonoBehaviour
+        {
         }
     }
 }

@@ -211,17 +211,19 @@ namespace App.Actions {
 
 			private void OnProfileLoaded (string error, object data) {
 
-				Section section = serializer.ReadSection (data.ToString (), null);
-
 				bool succeeded = string.IsNullOrEmpty (error);
 				Severity severity = succeeded ? Severity.of : Severity.og;
 				LoginResult profile = new LoginResult ();
 				profile.SetTag (ConfigKeys.regionKey);
-				profile.SetName (section [Messages2.ak ()].ToString ());
-				profile.SetTitle (section [Messages2.acK ()].ToString ());
-				profile.SetCaption (section [Messages2.ack ()].ToString ());
-				// Role is os only on an exact match with the fixed string, otherwise ot.
-				profile.SetRole ((section [Messages2.Lz ()].ToString () == Messages2.aDT ()) ? Direction2.os : Direction2.ot);
+				// A failed request brings no profile to read: the callback gets an empty one.
+				if (succeeded) {
+					Section section = serializer.ReadSection (data.ToString (), null);
+					profile.SetName (section [Messages2.ak ()].ToString ());
+					profile.SetTitle (section [Messages2.acK ()].ToString ());
+					profile.SetCaption (section [Messages2.ack ()].ToString ());
+					// Role is os only on an exact match with the fixed string, otherwise ot.
+					profile.SetRole ((section [Messages2.Lz ()].ToString () == Messages2.aDT ()) ? Direction2.os : Direction2.ot);
+				}
 				result = profile;
 
 

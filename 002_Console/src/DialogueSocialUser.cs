@@ -1,0 +1,6 @@
+/// <summary>
+/// One friend's card in the friends list; the list's card template carries it.
+/// </summary>
+public sealed class DialogueSocialUser : ApplicationViewMonoBehaviour.DialogueSocialUserBase
+{
+}

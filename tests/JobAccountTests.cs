@@ -151,7 +151,7 @@ namespace Tests
                 Assert.Equal(entries.Entries.Select(entry => entry.NetworkId).Distinct().Count(), list.GetComponentsInChildren<DialogueSocialUser>(true).Length);
 
                 list.RaiseTrigger(new PayloadEventArgs(ButtonAction.TU, Text2.Messages2.Iw()));
-                IApplicationContextSetting(true);
+                SetFacebookConnected(true);
                 try
                 {
                     list.RaiseTrigger(new PayloadEventArgs(ButtonAction.TU, Text2.Messages2.IW()));
@@ -160,7 +160,7 @@ namespace Tests
                 }
                 finally
                 {
-                    IApplicationContextSetting(false);
+                    SetFacebookConnected(false);
                 }
                 Assert.Equal(EventKind.nv, listener.Last<DescriptorMessage>().Status);
                 RunningGame.Frames(2);
@@ -170,7 +170,7 @@ namespace Tests
             }
         }
 
-        private static void IApplicationContextSetting(bool facebookConnected)
+        private static void SetFacebookConnected(bool facebookConnected)
         {
             RunningGame.Hub.a().A<ContactPresenter>().AppContext().SetValue(Life.Model.Setting.SocialFacebookConnected, facebookConnected);
         }

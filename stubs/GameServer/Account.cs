@@ -38,7 +38,7 @@ namespace GameServer
             public string ContentType;
         }
 
-        /// <summary>One TimingInfo of the game: "ex" expiry (unix seconds), "tid", "tc", "nc".</summary>
+        /// <summary>One TimingInfo of the game: "ex" expiry (unix seconds), "tid", "tc" (what it grants), "nc".</summary>
         public sealed class Timing
         {
             public long Expiry;

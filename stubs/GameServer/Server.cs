@@ -39,6 +39,9 @@ namespace GameServer
 
         /// <summary>How long an entry granted for a redeemed code lasts; the server's own choice.</summary>
         const long TimingSeconds = 7 * 24 * 3600;
+        /// <summary>What such an entry grants ("tc"): layers as the game's config table writes them
+        /// (type fB, quantity fb, group BS), here 10 of type 13, the coins; the server's own choice.</summary>
+        const string Grant = "[{\"fB\":13,\"fb\":10,\"BS\":0}]";
         const string CodeLetters = "ABCDEFGHJKLMNPQRSTUVWXYZ23456789";
         const int CodeLength = 8;
 
@@ -47,7 +50,9 @@ namespace GameServer
         readonly Dictionary<string, Account> codes = new Dictionary<string, Account>();
         readonly Dictionary<string, List<string>> events = new Dictionary<string, List<string>>();
         readonly Random random = new Random();
-        long redemptions;
+        /// <summary>The last "tid" issued: the server's time tick, as the game's packet describes it
+        /// (the game loads each tid's grant once, and its config tables load under small ids).</summary>
+        long lastTick;
         HttpListener listener;
         Thread worker;
 
@@ -282,8 +287,8 @@ namespace GameServer
                 Account.Timing timing = new Account.Timing
                 {
                     Expiry = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + TimingSeconds,
-                    TraceId = ++redemptions,
-                    Category = owner.Code,
+                    TraceId = lastTick = Math.Max(lastTick + 1, DateTime.UtcNow.Ticks),
+                    Category = Grant,
                     NodeCode = Guid.NewGuid().ToString("N")
                 };
                 owner.Timings.Add(timing);

@@ -1,0 +1,88 @@
+using System;
+using System.IO;
+using System.Linq;
+using App.Scenery;
+using App.Threading;
+using Archive;
+using Configuration;
+using Core;
+using Messages;
+using Sessions;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>The player's jobs that lean on the platform and the game server (jobs.md 24-30),
+    /// run in the started game.</summary>
+    public class JobServiceTests
+    {
+        private const uint Coins = 13u;
+
+        private static ItemTracker Tracker
+        {
+            get { return (ItemTracker)RunningGame.Hub.GetServices().A(ItemTracker.TypeName); }
+        }
+
+        /// <summary>24: the game goes to the background (the engine's focus loss, which GameHost
+        /// hands on), which saves; the next start reads that save back through the same archive
+        /// and session requests as the load sequence.</summary>
+        [Fact]
+        public void ASaveWrittenOnPauseIsReadByTheNextStart()
+        {
+            Assert.True(RunningGame.Loader.IsActive());
+            string folder = Path.Combine(Application.persistentDataPath, Text2.Messages2.qW());
+            DateTime paused = DateTime.UtcNow.AddSeconds(-1);
+            long coins = Tracker.GetClip().Pages().Store(Coins);
+
+            RunningGame.Loader.OnApplicationFocus(false);
+            RunningGame.Loader.OnApplicationFocus(true);
+
+            Assert.Contains(Directory.GetFiles(folder), file => File.GetLastWriteTimeUtc(file) >= paused);
+
+            // The next start, as GameLoaderBrick.ConfigureModules builds its save modules (on the
+            // static data the game loaded).
+            ObjectContext state = new ObjectContext(Tracker.GetClip().Store);
+            Logging.Host hub = new Logging.Host(null, new Nodes.ObserverRegistry(new CallbackScheduler()), null);
+            SettingsArchive archive = new SettingsArchive(new ArchiveOptions(RunningGame.Loader.AppVersion.Value), new SettingsManager(new IStringMatcher[] { new App.Actions.PlayerPrefsStore() }), new FileCache(4, 2, new[] { Application.persistentDataPath, Text2.Messages2.qW() }), new RemoteStorage(null), new CloudSyncManager(new IAccountService[] { null }));
+            new PathPlanner(hub, state, null, new CacheStore(), () => DateTime.UtcNow.Ticks, 100);
+            new StoreSession(hub, ItemTracker.TypeName, archive);
+            bool listed = false;
+            bool? read = null;
+            hub.GetNotifications().Notify(new CallbackRequest { Callback = done => listed = done });
+            hub.GetNotifications().Notify(new ErrorCallbackRequest { Callback = (done, error) => read = done });
+
+            Assert.True(listed);
+            Assert.True(read);
+            Assert.Equal(coins, state.Pages().Store(Coins));
+        }
+
+        /// <summary>30: another player redeems this player's share code, so the server holds a
+        /// grant due for this player; the game's polling (every 300 s of its update ticker, from
+        /// the ScaleMessage the load sends) brings it to TryLockCommand, and its coins arrive.</summary>
+        [Fact]
+        public void AGrantTheServerHoldsArrivesWithThePolling()
+        {
+            Assert.True(RunningGame.Loader.IsActive());
+            string code = null;
+            RunningGame.Hub.A().A((IRequest)new ReadStateMessage { Callback = (status, value) => code = value });
+            Assert.False(string.IsNullOrEmpty(code));
+
+            Logging.Host friendHub = new Logging.Host(null, null, null);
+            AccountSession friend = new AccountSession(friendHub, ItemTracker.TypeName, null, null, new Uri("http://127.0.0.1:" + TestServer.Port + "/"), "local", new ClientSettings { Host = "1.0", Port = 1 }, "en", "friend");
+            bool? activated = null;
+            friendHub.A().A((IRequest)new FlagMessage { Callback = result => activated = result });
+            Assert.True(activated);
+            long coins = Tracker.GetClip().Pages().Store(Coins);
+            friendHub.A().A((IRequest)new NameMessage { Text = code });
+
+            // The friend's redemption is on its way: 300 s of the ticker pass until the grant is in.
+            Assert.True(RunningGame.RunUntil(() =>
+            {
+                RunningGame.Loader.UpdateTicker.Write(300f);
+                return Tracker.GetClip().Pages().Store(Coins) > coins;
+            }, 10));
+            friend.Dispose();
+        }
+    }
+}

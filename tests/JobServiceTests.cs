@@ -17,6 +17,7 @@ namespace Tests
     /// run in the started game.</summary>
     public class JobServiceTests
     {
+        /// <summary>The currency type 13, which the server's grants and the offer walls credit.</summary>
         private const uint Coins = 13u;
 
         private static ItemTracker Tracker
@@ -31,7 +32,7 @@ namespace Tests
         public void ASaveWrittenOnPauseIsReadByTheNextStart()
         {
             Assert.True(RunningGame.Loader.IsActive());
-            string folder = Path.Combine(Application.persistentDataPath, Text2.Messages2.qW());
+            string folder = Path.Combine(RunningGame.DataPath, Text2.Messages2.qW());
             DateTime paused = DateTime.UtcNow.AddSeconds(-1);
             long coins = Tracker.GetClip().Pages().Store(Coins);
 
@@ -44,7 +45,7 @@ namespace Tests
             // static data the game loaded).
             ObjectContext state = new ObjectContext(Tracker.GetClip().Store);
             Logging.Host hub = new Logging.Host(null, new Nodes.ObserverRegistry(new CallbackScheduler()), null);
-            SettingsArchive archive = new SettingsArchive(new ArchiveOptions(RunningGame.Loader.AppVersion.Value), new SettingsManager(new IStringMatcher[] { new App.Actions.PlayerPrefsStore() }), new FileCache(4, 2, new[] { Application.persistentDataPath, Text2.Messages2.qW() }), new RemoteStorage(null), new CloudSyncManager(new IAccountService[] { null }));
+            SettingsArchive archive = new SettingsArchive(new ArchiveOptions(RunningGame.Loader.AppVersion.Value), new SettingsManager(new IStringMatcher[] { new App.Actions.PlayerPrefsStore() }), new FileCache(4, 2, new[] { RunningGame.DataPath, Text2.Messages2.qW() }), new RemoteStorage(null), new CloudSyncManager(new IAccountService[] { null }));
             new PathPlanner(hub, state, null, new CacheStore(), () => DateTime.UtcNow.Ticks, 100);
             new StoreSession(hub, ItemTracker.TypeName, archive);
             bool listed = false;
@@ -55,6 +56,62 @@ namespace Tests
             Assert.True(listed);
             Assert.True(read);
             Assert.Equal(coins, state.Pages().Store(Coins));
+        }
+
+        /// <summary>25: the shop's tap on a store product (a TextEntry; ButtonAction.Info, as the
+        /// shop's views send it to their slot's rules) goes ApplyAction → ReleaseRequest. The
+        /// config names no store, so no StateSynchronizer takes the request: the purchase ends
+        /// there, and nothing is bought or granted.</summary>
+        [Fact]
+        public void AStoreProductTappedInTheShopEndsWithoutAStore()
+        {
+            Assert.True(RunningGame.Loader.IsActive());
+            string release = App.Actions.EventKey<Commands.ReleaseRequest>.BCc;
+            Assert.False(RunningGame.Hub.A().HasSubscribers(release));
+            Models.Slot shop = Tracker.GetClip().Store.Section11().FindByCategory(ShortcutKey.Production).First();
+            TextEntry product = new TextEntry { Text = "gems_100", Title = "100 gems", Weight = 0.99f };
+            ReleaseProbe probe = new ReleaseProbe();
+            RunningGame.Hub.A().RegisterHandler(release, probe);
+            try
+            {
+                RunningGame.Hub.GetObservers().Publish(new App.Scenes.RewardUpdateMessage { Reward = shop, Kind = Game2.ButtonAction.Info, Key = string.Empty, Arguments = new object[] { product } });
+                // The game's mediators take their messages on the next update.
+                Assert.True(RunningGame.RunUntil(() => probe.Record != null, 5));
+            }
+            finally
+            {
+                RunningGame.Hub.A().Unregister(release);
+            }
+
+            Assert.Same(product, probe.Record);
+        }
+
+        /// <summary>Stands where a store's session would take the shop's purchase request.</summary>
+        private sealed class ReleaseProbe : CommandHandler
+        {
+            public TextEntry Record;
+
+            public override void A(IRequest request)
+            {
+                Record = ((Commands.ReleaseRequest)request).Record;
+            }
+        }
+
+        /// <summary>29: a poll's answer, the SelectionMessage(PollEvent) that PollFeedbackHandler and
+        /// RatingPollFeature send, goes from the game's hub through the account session's event
+        /// queue to the server, which keeps it under the PollEvent's path. (The polls themselves
+        /// are off in the config.)</summary>
+        [Fact]
+        public void APollAnswerReachesTheServer()
+        {
+            Assert.True(RunningGame.Loader.IsActive());
+            string path = new PollEvent().GetName();
+            int kept = TestServer.Server.GetEvents(path).Count;
+
+            RunningGame.Hub.A().A((IRequest)new SelectionMessage { Selection = new PollEvent { PollId = "poll", Selection = 2, Message = "answer" } });
+
+            Assert.True(RunningGame.RunUntil(() => TestServer.Server.GetEvents(path).Count > kept, 10));
+            Assert.Contains("answer", TestServer.Server.GetEvents(path).Last());
         }
 
         /// <summary>30: another player redeems this player's share code, so the server holds a

@@ -15,9 +15,13 @@ namespace Tests
     {
         public static readonly UnityLoader Loader;
 
+        /// <summary>The game's persistent data folder (other tests may point the engine at their own
+        /// folders later; the game keeps this one).</summary>
+        public static readonly string DataPath = TempFolder.Fresh();
+
         static RunningGame()
         {
-            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", TempFolder.Fresh());
+            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", DataPath);
             PlayerPrefs.DeleteAll();
             if (Camera.main == null)
             {

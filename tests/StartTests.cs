@@ -17,7 +17,7 @@ namespace Tests
         public void TheStartReachesTheLoadedGame()
         {
             Assert.True(RunningGame.Loader.IsActive());
-            Assert.Single(TestServer.Server.GetAccountIds());
+            Assert.Contains((string)RunningGame.Loader.SettingsLookup.GetValue(Life.Model.Setting.AccountId), TestServer.Server.GetAccountIds());
             RunningGame.Frames(10);
             Assert.True(RunningGame.Loader.IsActive());
             Assert.False(Engine.QuitRequested);

@@ -40,7 +40,8 @@ namespace GameServer
         /// <summary>How long an entry granted for a redeemed code lasts; the server's own choice.</summary>
         const long TimingSeconds = 7 * 24 * 3600;
         /// <summary>What such an entry grants ("tc"): layers as the game's config table writes them
-        /// (type fB, quantity fb, group BS), here 10 of type 13, the coins; the server's own choice.</summary>
+        /// (type fB, quantity fb, group BS), here 10 of type 13, the currency the offer walls credit;
+        /// the server's own choice.</summary>
         const string Grant = "[{\"fB\":13,\"fb\":10,\"BS\":0}]";
         const string CodeLetters = "ABCDEFGHJKLMNPQRSTUVWXYZ23456789";
         const int CodeLength = 8;

@@ -17,8 +17,9 @@ namespace Tests
     /// run in the started game.</summary>
     public class JobServiceTests
     {
-        /// <summary>The currency type 13, which the server's grants and the offer walls credit.</summary>
-        private const uint Coins = 13u;
+        /// <summary>The currency of type 13 ("gems" in the static data), which the server's grants
+        /// and the offer walls credit.</summary>
+        private const uint Currency = 13u;
 
         private static ItemTracker Tracker
         {
@@ -34,7 +35,7 @@ namespace Tests
             Assert.True(RunningGame.Loader.IsActive());
             string folder = Path.Combine(RunningGame.DataPath, Text2.Messages2.qW());
             DateTime paused = DateTime.UtcNow.AddSeconds(-1);
-            long coins = Tracker.GetClip().Pages().Store(Coins);
+            long before = Tracker.GetClip().Pages().Store(Currency);
 
             RunningGame.Loader.OnApplicationFocus(false);
             RunningGame.Loader.OnApplicationFocus(true);
@@ -55,7 +56,7 @@ namespace Tests
 
             Assert.True(listed);
             Assert.True(read);
-            Assert.Equal(coins, state.Pages().Store(Coins));
+            Assert.Equal(before, state.Pages().Store(Currency));
         }
 
         /// <summary>25: the shop's tap on a store product (a TextEntry; ButtonAction.Info, as the
@@ -116,7 +117,7 @@ namespace Tests
 
         /// <summary>30: another player redeems this player's share code, so the server holds a
         /// grant due for this player; the game's polling (every 300 s of its update ticker, from
-        /// the ScaleMessage the load sends) brings it to TryLockCommand, and its coins arrive.</summary>
+        /// the ScaleMessage the load sends) brings it to TryLockCommand, and the currency it grants arrives.</summary>
         [Fact]
         public void AGrantTheServerHoldsArrivesWithThePolling()
         {
@@ -130,16 +131,22 @@ namespace Tests
             bool? activated = null;
             friendHub.A().A((IRequest)new FlagMessage { Callback = result => activated = result });
             Assert.True(activated);
-            long coins = Tracker.GetClip().Pages().Store(Coins);
-            friendHub.A().A((IRequest)new NameMessage { Text = code });
-
-            // The friend's redemption is on its way: 300 s of the ticker pass until the grant is in.
-            Assert.True(RunningGame.RunUntil(() =>
+            long before = Tracker.GetClip().Pages().Store(Currency);
+            try
             {
-                RunningGame.Loader.UpdateTicker.Write(300f);
-                return Tracker.GetClip().Pages().Store(Coins) > coins;
-            }, 10));
-            friend.Dispose();
+                friendHub.A().A((IRequest)new NameMessage { Text = code });
+
+                // The friend's redemption is on its way: 300 s of the ticker pass until the grant is in.
+                Assert.True(RunningGame.RunUntil(() =>
+                {
+                    RunningGame.Loader.UpdateTicker.Write(300f);
+                    return Tracker.GetClip().Pages().Store(Currency) > before;
+                }, 10));
+            }
+            finally
+            {
+                friend.Dispose();
+            }
         }
     }
 }

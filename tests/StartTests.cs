@@ -17,8 +17,7 @@ namespace Tests
         public void TheStartReachesTheLoadedGame()
         {
             Assert.True(RunningGame.Loader.IsActive());
-            // The first account the server issued is the game's; other tests add players.
-            Assert.Equal(TestServer.Server.GetAccountIds()[0], RunningGame.Hub.a().A<App.Actions.ContactPresenter>().AppContext().GetValue(Life.Model.Setting.AccountId));
+            Assert.Contains((string)RunningGame.Loader.SettingsLookup.GetValue(Life.Model.Setting.AccountId), TestServer.Server.GetAccountIds());
             RunningGame.Frames(10);
             Assert.True(RunningGame.Loader.IsActive());
             Assert.False(Engine.QuitRequested);

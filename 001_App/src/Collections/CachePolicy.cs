@@ -18,7 +18,7 @@ namespace Collections {
         /// The threshold check guards only the inner group. The final ErrorCode.il direction is a
         /// sibling of that check, not a child of it.
         /// </summary>
-        protected sealed class DefaultStalePolicy : CompositeAll<PolicyContext> {
+        private sealed class DefaultStalePolicy : CompositeAll<PolicyContext> {
             // Methods
             public DefaultStalePolicy(CachePolicy owner, ErrorCode action, bool processAnyway = true) : base(new RuleNode<PolicyContext>[] { new TickRuleBase.ThresholdReachedCheck(owner, new CompositeAny<PolicyContext>(new RuleNode<PolicyContext>[] { new TickRuleBase.ClearStatusStep(owner), 
                 new TickRuleBase.StatusAddStep(owner, processAnyway), new ResetFPolicy(owner), new TickRuleBase.DirectionStep(owner, action) })), new TickRuleBase.DirectionStep(owner, ErrorCode.il) })

@@ -7,9 +7,8 @@ namespace Collections {
     internal sealed class ReleaseAfterCheckPolicy : TickRuleBase {
         // Methods
         public override RuleNode<PolicyContext> BuildPipeline() {
-            // The complex and simple pipelines come before DefaultPipelineFactory, which gets
-            // false.
-            return new CompositeAll<PolicyContext>(new RuleNode<PolicyContext>[] { new TickRuleBase.ComplexPipeline(this), new TickRuleBase.SimplePipeline(this), new TickRuleBase.DefaultPipelineFactory(this, ErrorCode.iP, false), new TickRuleBase.DirectionStep(this, ErrorCode.iP) });
+            // The complex and simple pipelines come before bgw, which gets false.
+            return new CompositeAll<PolicyContext>(new RuleNode<PolicyContext>[] { new TickRuleBase.ComplexPipeline(this), new TickRuleBase.SimplePipeline(this), new TickRuleBase.bgw(this, ErrorCode.iP, false), new TickRuleBase.DirectionStep(this, ErrorCode.iP) });
         }
     }
 }

@@ -7,8 +7,8 @@ namespace Collections {
     internal sealed class ReleaseOnlyPolicy : TickRuleBase {
         // Methods
         public override RuleNode<PolicyContext> BuildPipeline() {
-            // This differs from ReleasePolicy only in the DefaultPipelineFactory flag, true here.
-            return new CompositeAll<PolicyContext>(new RuleNode<PolicyContext>[] { new TickRuleBase.DefaultPipelineFactory(this, ErrorCode.iP, true), new TickRuleBase.DirectionStep(this, ErrorCode.iP) });
+            // This differs from ReleasePolicy only in the bgw flag, true here.
+            return new CompositeAll<PolicyContext>(new RuleNode<PolicyContext>[] { new TickRuleBase.bgw(this, ErrorCode.iP, true), new TickRuleBase.DirectionStep(this, ErrorCode.iP) });
         }
     }
 }

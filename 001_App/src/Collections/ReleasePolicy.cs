@@ -7,8 +7,8 @@ namespace Collections {
     internal sealed class ReleasePolicy : TickRuleBase {
         // Methods
         public override RuleNode<PolicyContext> BuildPipeline() {
-            // The DefaultPipelineFactory node gets false here, unlike ReleaseOnlyPolicy.
-            return new CompositeAll<PolicyContext>(new RuleNode<PolicyContext>[] { new TickRuleBase.DefaultPipelineFactory(this, ErrorCode.iP, false), new TickRuleBase.DirectionStep(this, ErrorCode.iP) });
+            // The bgw node gets false here, unlike ReleaseOnlyPolicy.
+            return new CompositeAll<PolicyContext>(new RuleNode<PolicyContext>[] { new TickRuleBase.bgw(this, ErrorCode.iP, false), new TickRuleBase.DirectionStep(this, ErrorCode.iP) });
         }
     }
 }

@@ -7,9 +7,8 @@ namespace Collections {
     internal sealed class ReleaseSequencePolicy : TickRuleBase {
         // Methods
         public override RuleNode<PolicyContext> BuildPipeline() {
-            // This is the same order as ReleaseAfterCheckPolicy, but DefaultPipelineFactory gets
-            // true.
-            return new CompositeAll<PolicyContext>(new RuleNode<PolicyContext>[] { new TickRuleBase.ComplexPipeline(this), new TickRuleBase.SimplePipeline(this), new TickRuleBase.DefaultPipelineFactory(this, ErrorCode.iP, true), new TickRuleBase.DirectionStep(this, ErrorCode.iP) });
+            // This is the same order as ReleaseAfterCheckPolicy, but bgw gets true.
+            return new CompositeAll<PolicyContext>(new RuleNode<PolicyContext>[] { new TickRuleBase.ComplexPipeline(this), new TickRuleBase.SimplePipeline(this), new TickRuleBase.bgw(this, ErrorCode.iP, true), new TickRuleBase.DirectionStep(this, ErrorCode.iP) });
         }
     }
 }

@@ -1,0 +1,164 @@
+using System.Collections.Generic;
+using AnimationData;
+using Archive;
+using Commands;
+using Game2;
+using Handlers;
+using Messages;
+using Models;
+using Nodes;
+using Sessions;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>The economy jobs on the running game: harvesting, producing and speeding up,
+    /// upgrading and linking, market offers, trade menus and achievements. Objects are bought
+    /// with the offers the shop sends (ItemRequest, then PlaceManyRequest as tasks place them)
+    /// and driven with the requests their panels and the HUD send.</summary>
+    public class JobEconomyTests
+    {
+        private const uint Coins = 6357;
+        private const uint Gems = 13;
+
+        private static Logging.Host Hub
+        {
+            get { return RunningGame.Hub; }
+        }
+
+        private static Configuration.TrackerBase Tracker
+        {
+            get { return (Configuration.TrackerBase)Hub.Services().A<App.Actions.ContactPresenter>(); }
+        }
+
+        private static SecondaryItem Map
+        {
+            get { return Hub.Services().A<TrackedItems>().Root(); }
+        }
+
+        /// <summary>The amount of a currency or good the player holds.</summary>
+        private static long Amount(uint id)
+        {
+            foreach (object node in Tracker.Context().Indexes())
+            {
+                StatisticsRecord record = node as StatisticsRecord;
+                if (record != null && record.Depth == id) return record.Describe();
+            }
+            return 0;
+        }
+
+        /// <summary>The unit of an offer, as ItemProcessor makes it for the shop.</summary>
+        private static Unit Offer(uint id)
+        {
+            Component2 offer = ((EntityRegistry<Component2>)Tracker.Store().Section12()).Find(id);
+            Unit unit = null;
+            Hub.Bus().A(new ItemRequest { Item = offer, Callback = made => unit = made });
+            Assert.NotNull(unit);
+            return unit;
+        }
+
+        private static List<QuantifiedNode> OnMap()
+        {
+            return new List<QuantifiedNode>(((NodeGroup2)Map).GetKind());
+        }
+
+        /// <summary>Buys an offer and places what it gives on the first free tile from (10, 10).</summary>
+        private static MapItem Buy(uint offer)
+        {
+            List<QuantifiedNode> before = OnMap();
+            for (int x = 10; x < 19; x++)
+            {
+                for (int y = 10; y < 19; y++)
+                {
+                    try
+                    {
+                        Hub.Bus().A(new PlaceManyRequest { source = Offer(offer), location = Map, count = x, step = y });
+                    }
+                    catch (Messages.SessionException)
+                    {
+                        continue;
+                    }
+                    foreach (QuantifiedNode node in OnMap())
+                        if (!before.Contains(node)) return (MapItem)node;
+                }
+            }
+            throw new Xunit.Sdk.XunitException("no free tile");
+        }
+
+        /// <summary>What a tap on an object (OpenBuildingPanelAction) sends.</summary>
+        private static void Tap(MapItem item)
+        {
+            Hub.Bus().A(new BasicRequest { Source = item, Context = new StartEvent() });
+        }
+
+        /// <summary>What the panel's action dialog sends for an offer (PanelHost.ShowActionDialog):
+        /// the offer is processed with the object as state, then the object gets the task.</summary>
+        private static void RunOffer(Unit offer, MapItem item, Core.Context task)
+        {
+            Hub.Bus().A(new ItemQueryRequest
+            {
+                Item = offer,
+                State = item,
+                Callback = (done, results) => Hub.Bus().A(new BasicRequest { Source = item, Context = task })
+            });
+        }
+
+        [Fact]
+        public void TappingAGrownFlowerHarvestsItsCoins()
+        {
+            MapItem flower = Buy(22002);
+            Assert.True(RunningGame.RunUntil(() => flower.GetNode() == Core.ErrorCode.io, 10));
+            long coins = Amount(Coins);
+
+            Tap(flower);
+
+            Assert.Equal(coins + 20, Amount(Coins));
+            Assert.Equal(Core.ErrorCode.ip, flower.GetNode());
+        }
+
+        [Fact]
+        public void TheHudsCollectAllHarvestsEveryGrownObject()
+        {
+            MapItem first = Buy(22002);
+            MapItem second = Buy(22002);
+            Assert.True(RunningGame.RunUntil(() => first.GetNode() == Core.ErrorCode.io && second.GetNode() == Core.ErrorCode.io, 10));
+            long coins = Amount(Coins);
+
+            // The HUD's collect-all button: its dialogue raises the click with the button's label.
+            LifeViewMonoBehaviour.DialogueBase hud = (LifeViewMonoBehaviour.DialogueBase)Object.FindObjectsOfType(typeof(DialogueHudPlayer))[0];
+            hud.RaiseTrigger(new PayloadEventArgs(ButtonAction.TradeClick, Text2.Messages2.IU()));
+
+            Assert.Equal(Core.ErrorCode.ip, first.GetNode());
+            Assert.Equal(Core.ErrorCode.ip, second.GetNode());
+            Assert.True(Amount(Coins) >= coins + 40);
+        }
+
+        [Fact]
+        public void ProducingOnAFieldChargesItsCostAndGivesItsGoods()
+        {
+            MapItem field = Buy(20601);
+            long coins = Amount(Coins);
+            long wheat = Amount(20001);
+
+            RunOffer(Offer(20603), field, new StartEvent());
+
+            Assert.Equal(wheat + 3, Amount(20001));
+            Assert.Equal(coins - 5, Amount(Coins));
+        }
+
+        [Fact]
+        public void ASpeedUpFinishesAGrowingFlower()
+        {
+            MapItem flower = Buy(22004);
+            Assert.True(RunningGame.RunUntil(() => flower.GetNode() == Core.ErrorCode.ip, 10));
+            long gems = Amount(Gems);
+            Unit speedUp = Offer(22011);
+
+            RunOffer(speedUp, flower, new ProgressEvent { Multiplier = ((ScaleSetting)speedUp.GetBonus().GetOwner()).Scale });
+
+            Assert.Equal(gems - 1, Amount(Gems));
+            Assert.True(RunningGame.RunUntil(() => flower.GetNode() == Core.ErrorCode.io, 5));
+        }
+    }
+}

@@ -19,6 +19,12 @@ namespace Tests
     /// and driven with the requests their panels and the HUD send.</summary>
     public class JobEconomyTests
     {
+        private sealed class Achievements : ApplicationViewMonoBehaviour.DialogueAchievementsBase { }
+
+        private sealed class FinishedRow : ApplicationViewMonoBehaviour.DialogueAchievementItemBase { }
+
+        private sealed class UnfinishedRow : ApplicationViewMonoBehaviour.DialogueAchievementItemBase { }
+
         private const uint Coins = 6357;
         private const uint Gems = 13;
 
@@ -83,7 +89,14 @@ namespace Tests
                         if (!before.Contains(node)) return (MapItem)node;
                 }
             }
-            throw new Xunit.Sdk.XunitException("no free tile");
+            throw new Xunit.Sdk.XunitException("no free tile; coins " + Amount(Coins) + ", offer " + Offer(offer).GetParent());
+        }
+
+        /// <summary>The HUD's dialogue; its facade is the one the game's windows give their views.</summary>
+        private static LifeViewMonoBehaviour.DialogueBase Hud()
+        {
+            Assert.True(RunningGame.RunUntil(() => Object.FindObjectsOfType(typeof(DialogueHudPlayer)).Length > 0, 10));
+            return (LifeViewMonoBehaviour.DialogueBase)Object.FindObjectsOfType(typeof(DialogueHudPlayer))[0];
         }
 
         /// <summary>What a tap on an object (OpenBuildingPanelAction) sends.</summary>
@@ -126,8 +139,7 @@ namespace Tests
             long coins = Amount(Coins);
 
             // The HUD's collect-all button: its dialogue raises the click with the button's label.
-            LifeViewMonoBehaviour.DialogueBase hud = (LifeViewMonoBehaviour.DialogueBase)Object.FindObjectsOfType(typeof(DialogueHudPlayer))[0];
-            hud.RaiseTrigger(new PayloadEventArgs(ButtonAction.TradeClick, Text2.Messages2.IU()));
+            Hud().RaiseTrigger(new PayloadEventArgs(ButtonAction.TradeClick, Text2.Messages2.IU()));
 
             Assert.Equal(Core.ErrorCode.ip, first.GetNode());
             Assert.Equal(Core.ErrorCode.ip, second.GetNode());
@@ -137,7 +149,7 @@ namespace Tests
         [Fact]
         public void ProducingOnAFieldChargesItsCostAndGivesItsGoods()
         {
-            MapItem field = Buy(20601);
+            MapItem field = Buy(22005);
             long coins = Amount(Coins);
             long wheat = Amount(20001);
 
@@ -159,6 +171,50 @@ namespace Tests
 
             Assert.Equal(gems - 1, Amount(Gems));
             Assert.True(RunningGame.RunUntil(() => flower.GetNode() == Core.ErrorCode.io, 5));
+        }
+    
+        [Fact]
+        public void UpgradingAFieldPutsTheNextLevelInItsPlace()
+        {
+            MapItem field = Buy(22005);
+            Unit upgrade = Offer(22022);
+            Assert.Equal(Core.ShortcutKey.Placement, upgrade.GetBonus().Category);
+
+            // What the panel's upgrade (PanelHost.ShowPopup) sends.
+            Hub.Bus().A(new PlaceRequest { source = upgrade, location = Map, target = field });
+
+            Assert.DoesNotContain(field, OnMap());
+            MapItem upgraded = (MapItem)OnMap().Find(node => node is MapItem && ((MapItem)node).GetX() == field.GetX() && ((MapItem)node).GetY() == field.GetY());
+            Assert.Equal(22021u, ((Core.ModelEntity)upgraded.GetFootprint()).Id);
+        }
+    
+        [Fact]
+        public void TheAchievementsWindowListsFinishedAndUnfinishedAchievements()
+        {
+            // The window as its prefab carries it: the dialogue and, under one list, the row
+            // prefabs for finished and unfinished achievements.
+            GameObject window = new GameObject("achievements");
+            Achievements dialog = window.AddComponent<Achievements>();
+            GameObject list = new GameObject("list");
+            list.transform.parent = window.transform;
+            GameObject finished = new GameObject("finished");
+            finished.transform.parent = list.transform;
+            GameObject unfinished = new GameObject("unfinished");
+            unfinished.transform.parent = list.transform;
+            dialog.AchievementFinishedPrefab = finished.AddComponent<FinishedRow>();
+            dialog.AchievementUnfinishedPrefab = unfinished.AddComponent<UnfinishedRow>();
+
+            dialog.AssignFacade(Hud().GetFacade());
+            RunningGame.Frames(2);
+
+            // 22031 (coins at least 1) is reached, 22033 (a million gems) is not.
+            List<Component> rows = new List<Component>();
+            for (int i = 0; i < list.transform.childCount; i++)
+                if (list.transform.GetChild(i).gameObject.activeSelf) rows.Add(list.transform.GetChild(i).GetComponent<ApplicationViewMonoBehaviour.DialogueAchievementItemBase>());
+            Assert.Equal(2, rows.Count);
+            Assert.IsType<FinishedRow>(rows[0]);
+            Assert.IsType<UnfinishedRow>(rows[1]);
+            Object.Destroy(window);
         }
     }
 }

@@ -46,12 +46,7 @@ namespace Tests
         /// <summary>The amount of a currency or good the player holds.</summary>
         private static long Amount(uint id)
         {
-            foreach (object node in Tracker.Context().Indexes())
-            {
-                StatisticsRecord record = node as StatisticsRecord;
-                if (record != null && record.Depth == id) return record.Describe();
-            }
-            return 0;
+            return Tracker.Context().Pages().Store(id);
         }
 
         /// <summary>The unit of an offer, as ItemProcessor makes it for the shop.</summary>

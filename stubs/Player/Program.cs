@@ -1,8 +1,9 @@
 // Stands in for the Unity player: builds the first scene, then runs frames, sending the engine's
 // messages. Standard input is the keyboard: each line is typed into the focused text field and
 // ended with Return; <Tab>, <Up>, <Down>, <Esc> and <Return> in a line press those keys,
-// <Button label> presses the button of that label on the native dialog that is up, and a line
-// that ends with one of them is not ended with Return. The text lines that the GUI draws are
+// <Button label> presses the button of that label on the native dialog that is up, <Tap name>
+// taps the shown object of that name (NGUI's camera sends it OnClick), and a line that ends with
+// one of them is not ended with Return. The text lines that the GUI draws are
 // written to standard output as they change. It ends at the end of input or when the code calls
 // Application.Quit.
 using System;
@@ -51,16 +52,25 @@ namespace Player
         private static void Press(string line)
         {
             bool endsWithKey = false;
-            foreach (string part in Regex.Split(line, "(<Tab>|<Up>|<Down>|<Esc>|<Return>|<Button [^>]*>)"))
+            foreach (string part in Regex.Split(line, "(<Tab>|<Up>|<Down>|<Esc>|<Return>|<Button [^>]*>|<Tap [^>]*>)"))
             {
                 if (part.Length == 0) continue;
                 KeyCode key;
-                endsWithKey = keys.TryGetValue(part, out key) || part.StartsWith("<Button ");
+                endsWithKey = keys.TryGetValue(part, out key) || part.StartsWith("<Button ") || part.StartsWith("<Tap ");
                 if (part.StartsWith("<Button ")) Prime31.AbstractManager.Press(part.Substring(8, part.Length - 9));
+                else if (part.StartsWith("<Tap ")) Tap(part.Substring(5, part.Length - 6));
                 else if (endsWithKey) Engine.Press(key);
                 else Engine.Type(part);
             }
             if (!endsWithKey) Engine.Press(KeyCode.Return);
+        }
+
+        /// <summary>A tap on a shown object: NGUI's camera sends the object under the finger
+        /// OnClick. A name that nothing shown has is a tap beside everything.</summary>
+        private static void Tap(string name)
+        {
+            GameObject target = GameObject.Find(name);
+            if (target != null) target.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
         }
 
         /// <summary>Writes the lines from the first one that differs from what was shown.</summary>

@@ -118,11 +118,16 @@ namespace UnityEngine
 
         /// <summary>The prefab an asset bundle's text describes, one object a line: its path below
         /// the root ("" for the root itself), a colon and the full names of the components it
-        /// carries, separated by commas. As with the engine's prefabs, no Awake runs until it is
-        /// instantiated.</summary>
+        /// carries, separated by commas. A component's name may be followed by the values of its
+        /// public fields in parentheses, "Name(Field=value; Other=value)", as the engine
+        /// serializes them with the prefab: a reference to an object of the prefab is its path
+        /// (a component: the one of the field's type on that object), the items of an array are
+        /// separated by "|", and anything else is parsed as the field's type. As with the
+        /// engine's prefabs, no Awake runs until it is instantiated.</summary>
         internal static GameObject Asset(string name, string text)
         {
             GameObject root = Asset(name);
+            List<KeyValuePair<Component, string>> values = new List<KeyValuePair<Component, string>>();
             foreach (string raw in text.Split('\n'))
             {
                 string line = raw.Trim();
@@ -139,18 +144,74 @@ namespace UnityEngine
                     }
                     go = child.gameObject;
                 }
-                foreach (string typeName in line.Substring(colon + 1).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+                foreach (string spec in SplitOutside(line.Substring(colon + 1), ','))
                 {
+                    int open = spec.IndexOf('(');
+                    string typeName = (open < 0 ? spec : spec.Substring(0, open)).Trim();
+                    if (typeName.Length == 0) continue;
                     Type type = null;
                     foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
-                        if ((type = assembly.GetType(typeName.Trim())) != null) break;
-                    if (type == null) throw new UnityException("The asset " + name + " names an unknown component " + typeName.Trim() + ".");
+                        if ((type = assembly.GetType(typeName)) != null) break;
+                    if (type == null) throw new UnityException("The asset " + name + " names an unknown component " + typeName + ".");
                     Component c = (Component)Activator.CreateInstance(type, true);
                     Serialize(c, 0);
                     go.Attach(c);
+                    if (open >= 0) values.Add(new KeyValuePair<Component, string>(c, spec.Substring(open + 1, spec.LastIndexOf(')') - open - 1)));
+                }
+            }
+            // References may name objects of later lines, so the values are set once all exist.
+            foreach (KeyValuePair<Component, string> value in values)
+            {
+                foreach (string assignment in SplitOutside(value.Value, ';'))
+                {
+                    int equals = assignment.IndexOf('=');
+                    if (equals < 0) continue;
+                    string fieldName = assignment.Substring(0, equals).Trim();
+                    FieldInfo field = value.Key.GetType().GetField(fieldName, BindingFlags.Instance | BindingFlags.Public);
+                    if (field == null) throw new UnityException("The asset " + name + " sets an unknown field " + fieldName + " of " + value.Key.GetType().Name + ".");
+                    field.SetValue(value.Key, Parse(root, field.FieldType, assignment.Substring(equals + 1).Trim()));
                 }
             }
             return root;
+        }
+
+        private static List<string> SplitOutside(string text, char separator)
+        {
+            List<string> parts = new List<string>();
+            int depth = 0, start = 0;
+            for (int i = 0; i < text.Length; i++)
+            {
+                if (text[i] == '(') depth++;
+                else if (text[i] == ')') depth--;
+                else if (text[i] == separator && depth == 0)
+                {
+                    parts.Add(text.Substring(start, i - start));
+                    start = i + 1;
+                }
+            }
+            parts.Add(text.Substring(start));
+            return parts;
+        }
+
+        private static object Parse(GameObject root, Type type, string text)
+        {
+            if (type.IsArray)
+            {
+                string[] items = text.Length == 0 ? new string[0] : text.Split('|');
+                Array array = Array.CreateInstance(type.GetElementType(), items.Length);
+                for (int i = 0; i < items.Length; i++) array.SetValue(Parse(root, type.GetElementType(), items[i].Trim()), i);
+                return array;
+            }
+            if (typeof(Object).IsAssignableFrom(type))
+            {
+                GameObject go = root;
+                foreach (string part in text.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
+                    go = go.transform.children.Find(t => t.name == part).gameObject;
+                return type == typeof(GameObject) ? (object)go : go.GetComponent(type);
+            }
+            if (type == typeof(string)) return text;
+            if (type.IsEnum) return Enum.Parse(type, text);
+            return Convert.ChangeType(text, type, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         public Transform transform { get { return transformValue; } }

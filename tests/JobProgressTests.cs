@@ -1,7 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using App.Actions;
+using App.Threading;
+using Life.Model;
+using UnityEngine;
 using Xunit;
 
 namespace Tests
@@ -10,6 +15,66 @@ namespace Tests
     /// tutorial and notifications, each from the started game as the player does it.</summary>
     public class JobProgressTests
     {
+        /// <summary>Settings (job 20): Options on the HUD shows the settings. Switching the music
+        /// and the sound effects off mutes their audio categories, the cloud switch is stored,
+        /// and choosing German stores the language and says that it takes a restart. Save closes
+        /// the settings and, the music being off, stops it. Then everything is switched back.</summary>
+        [Fact]
+        public void SettingsSwitchAudioCloudAndLanguageAndSaveThem()
+        {
+            Configuration.SettingsManager settings = RunningGame.Hub.GetServices().Resolve<ContactPresenter>().AppContext();
+            bool cloud = (bool)settings.GetValue(Setting.GoogleCloudToggle);
+            Assert.True((bool)settings.GetValue(Setting.AudioMusicToggle));
+
+            Tap("Options");
+            Tap("MusicSwitch");
+            Tap("EffectsSwitch");
+            Tap("CloudSwitch");
+            Tap("German");
+            Assert.False((bool)settings.GetValue(Setting.AudioMusicToggle));
+            Assert.Equal(0f, AudioController.GetCategory("music").Volume);
+            Assert.False((bool)settings.GetValue(Setting.AudioEffectsToggle));
+            Assert.Equal(0f, AudioController.GetCategory("effects").Volume);
+            Assert.Equal(!cloud, (bool)settings.GetValue(Setting.GoogleCloudToggle));
+            Assert.Equal("de", settings.GetValue(Setting.Locale));
+            Assert.Equal("restart", GameObject.Find("LanguageRestart").GetComponent<UILabel>().text);
+            Tap("SaveSettings");
+            Assert.Null(GameObject.Find("MusicSwitch"));
+            Assert.Null(AudioController.GetCurrentMusic());
+
+            Tap("Options");
+            Tap("MusicSwitch");
+            Tap("EffectsSwitch");
+            Tap("CloudSwitch");
+            Tap("English");
+            Tap("SaveSettings");
+            Assert.Equal(1f, AudioController.GetCategory("music").Volume);
+            Assert.NotNull(AudioController.GetCurrentMusic());
+        }
+
+        /// <summary>Web pages (job 21): Help on the HUD opens the help link outside the game
+        /// (on a desktop the opener has nothing to open it with). The game waits for the player
+        /// to come back: only when it has lost and regained the focus is the link done, which
+        /// the game announces with a ValueRequest for the HUD's controller.</summary>
+        [Fact]
+        public void HelpOpensTheLinkAndEndsItWhenThePlayerComesBack()
+        {
+            int opened = Seen.Count<Hud.CallbackRequest>();
+            int done = Seen.Count<Hud.ValueRequest>();
+
+            Tap("Help");
+            RunningGame.Frames(5);
+            Assert.Equal(opened + 1, Seen.Count<Hud.CallbackRequest>());
+            Assert.Equal(done, Seen.Count<Hud.ValueRequest>());
+
+            RunningGame.Loader.OnApplicationFocus(false);
+            RunningGame.Frames(2);
+            RunningGame.Loader.OnApplicationFocus(true);
+            RunningGame.Frames(5);
+            Assert.Equal(done + 1, Seen.Count<Hud.ValueRequest>());
+            Assert.IsType<App.Scenes.HintController>(Seen.Last<Hud.ValueRequest>().Payload);
+        }
+
         /// <summary>Quitting ends the game, so it runs in the player as a child process, against a
         /// server of its own on the config's port (the shared one pauses meanwhile). Back on the
         /// map asks whether to quit; Confirm saves the game and ends the program. Back before the
@@ -68,6 +133,48 @@ namespace Tests
                     server.Stop();
                     if (serverWasRunning) TestServer.Start();
                 }
+            }
+        }
+
+        /// <summary>A tap on the shown object of that name, as NGUI's camera sends it.</summary>
+        private static void Tap(string name)
+        {
+            GameObject target = null;
+            Assert.True(RunningGame.RunUntil(() => (target = GameObject.Find(name)) != null, 10), name + " is not shown");
+            target.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+            // A button's event reaches its dialogue at the end of the frame.
+            RunningGame.Frames(2);
+        }
+
+        /// <summary>The game's notifications these tests look for, as a mediator receives them (on
+        /// the frame after they are sent). One instance: the registry keeps one per name.</summary>
+        private sealed class Seen : Nodes.ViewMediator<Seen>
+        {
+            private static readonly Seen instance = new Seen();
+            private readonly List<IMessage> messages = new List<IMessage>();
+
+            static Seen()
+            {
+                RunningGame.Hub.GetObservers().Attach(instance, new[]
+                {
+                    EventKey<Hud.CallbackRequest>.BCc,
+                    EventKey<Hud.ValueRequest>.BCc
+                });
+            }
+
+            public override void HandleMessage(IMessage message)
+            {
+                messages.Add(message);
+            }
+
+            public static int Count<T>()
+            {
+                return instance.messages.OfType<T>().Count();
+            }
+
+            public static T Last<T>()
+            {
+                return instance.messages.OfType<T>().Last();
             }
         }
     }

@@ -1,5 +1,5 @@
-// Stand-in for NGUI's UIToggle: keeps its checked state; a change runs its onChange list with
-// UIToggle.current set; draws nothing.
+// Stand-in for NGUI's UIToggle: keeps its checked state, which a tap switches (one of a group
+// is on); a change runs its onChange list with UIToggle.current set; draws nothing.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -10,6 +10,9 @@ public class UIToggle : MonoBehaviour
 
     public List<EventDelegate> onChange = new List<EventDelegate>();
 
+    /// <summary>Toggles of one group other than 0 are radio buttons: one of them is on.</summary>
+    public int group;
+
     private bool state;
 
     public bool value
@@ -19,6 +22,9 @@ public class UIToggle : MonoBehaviour
         {
             if (state == value) return;
             state = value;
+            if (value && group != 0)
+                foreach (UIToggle other in Object.FindObjectsOfType(typeof(UIToggle)))
+                    if (other != this && other.group == group) other.value = false;
             UIToggle before = current;
             current = this;
             try
@@ -30,5 +36,11 @@ public class UIToggle : MonoBehaviour
                 current = before;
             }
         }
+    }
+
+    /// <summary>A tap switches it; a radio button that is on stays on.</summary>
+    private void OnClick()
+    {
+        if (enabled && (group == 0 || !state)) value = !state;
     }
 }

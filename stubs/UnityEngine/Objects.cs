@@ -121,9 +121,11 @@ namespace UnityEngine
         /// carries, separated by commas. A component's name may be followed by the values of its
         /// public fields in parentheses, "Name(Field=value; Other=value)", as the engine
         /// serializes them with the prefab: a reference to an object of the prefab is its path
-        /// (a component: the one of the field's type on that object), the items of an array are
-        /// separated by "|", and anything else is parsed as the field's type. As with the
-        /// engine's prefabs, no Awake runs until it is instantiated.</summary>
+        /// (a component: the one of the field's type on that object), the items of an array or
+        /// list are separated by "|", a serializable class gives its fields in parentheses, a UI
+        /// event's delegate is "path#Method" (that object's behaviour with the method), and
+        /// anything else is parsed as the field's type. As with the engine's prefabs, no Awake
+        /// runs until it is instantiated.</summary>
         internal static GameObject Asset(string name, string text)
         {
             GameObject root = Asset(name);
@@ -149,9 +151,7 @@ namespace UnityEngine
                     int open = spec.IndexOf('(');
                     string typeName = (open < 0 ? spec : spec.Substring(0, open)).Trim();
                     if (typeName.Length == 0) continue;
-                    Type type = null;
-                    foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
-                        if ((type = assembly.GetType(typeName)) != null) break;
+                    Type type = ComponentType(typeName);
                     if (type == null) throw new UnityException("The asset " + name + " names an unknown component " + typeName + ".");
                     Component c = (Component)Activator.CreateInstance(type, true);
                     Serialize(c, 0);
@@ -175,6 +175,31 @@ namespace UnityEngine
             return root;
         }
 
+        /// <summary>A component's class by its full name, in the player's assemblies (those
+        /// loaded and those they use).</summary>
+        private static Type ComponentType(string typeName)
+        {
+            List<Assembly> assemblies = new List<Assembly>(AppDomain.CurrentDomain.GetAssemblies());
+            for (int i = 0; i < assemblies.Count; i++)
+            {
+                Type type = assemblies[i].GetType(typeName);
+                if (type != null) return type;
+                foreach (AssemblyName used in assemblies[i].GetReferencedAssemblies())
+                {
+                    if (assemblies.Exists(a => a.GetName().Name == used.Name)) continue;
+                    try
+                    {
+                        assemblies.Add(Assembly.Load(used));
+                    }
+                    catch (System.IO.IOException)
+                    {
+                        // A reference that is not beside the player is none of its components'.
+                    }
+                }
+            }
+            return null;
+        }
+
         private static List<string> SplitOutside(string text, char separator)
         {
             List<string> parts = new List<string>();
@@ -195,23 +220,69 @@ namespace UnityEngine
 
         private static object Parse(GameObject root, Type type, string text)
         {
-            if (type.IsArray)
+            if (type.IsArray || (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)))
             {
-                string[] items = text.Length == 0 ? new string[0] : text.Split('|');
-                Array array = Array.CreateInstance(type.GetElementType(), items.Length);
-                for (int i = 0; i < items.Length; i++) array.SetValue(Parse(root, type.GetElementType(), items[i].Trim()), i);
-                return array;
+                Type itemType = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
+                List<string> items = text.Length == 0 ? new List<string>() : SplitOutside(text, '|');
+                IList list = type.IsArray ? Array.CreateInstance(itemType, items.Count) : (IList)Activator.CreateInstance(type);
+                for (int i = 0; i < items.Count; i++)
+                {
+                    object item = Parse(root, itemType, items[i].Trim());
+                    if (type.IsArray) list[i] = item;
+                    else list.Add(item);
+                }
+                return list;
             }
             if (typeof(Object).IsAssignableFrom(type))
             {
-                GameObject go = root;
-                foreach (string part in text.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
-                    go = go.transform.children.Find(t => t.name == part).gameObject;
+                GameObject go = At(root, text);
                 return type == typeof(GameObject) ? (object)go : go.GetComponent(type);
             }
             if (type == typeof(string)) return text;
             if (type.IsEnum) return Enum.Parse(type, text);
-            return Convert.ChangeType(text, type, System.Globalization.CultureInfo.InvariantCulture);
+            if (type.IsPrimitive || type == typeof(decimal)) return Convert.ChangeType(text, type, System.Globalization.CultureInfo.InvariantCulture);
+            // A call of a behaviour's method, "path#Method", for a class made from the behaviour
+            // and the method's name (a UI event's delegate).
+            int hash = text.IndexOf('#');
+            ConstructorInfo call = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { typeof(MonoBehaviour), typeof(string) }, null);
+            if (hash >= 0 && call != null)
+            {
+                string method = text.Substring(hash + 1).Trim();
+                foreach (Component c in At(root, text.Substring(0, hash)).components)
+                    if (c is MonoBehaviour && FindMethod(c.GetType(), method)) return call.Invoke(new object[] { c, method });
+                throw new UnityException("No behaviour of " + text.Substring(0, hash) + " has a method " + method + ".");
+            }
+            // Any other serializable class: its fields in parentheses, "(Field=value; Other=value)".
+            object value = Activator.CreateInstance(type, true);
+            string fields = text.Trim();
+            if (fields.StartsWith("(")) fields = fields.Substring(1, fields.LastIndexOf(')') - 1);
+            foreach (string assignment in SplitOutside(fields, ';'))
+            {
+                int equals = assignment.IndexOf('=');
+                if (equals < 0) continue;
+                FieldInfo field = type.GetField(assignment.Substring(0, equals).Trim(), BindingFlags.Instance | BindingFlags.Public);
+                field.SetValue(value, Parse(root, field.FieldType, assignment.Substring(equals + 1).Trim()));
+            }
+            return value;
+        }
+
+        private static GameObject At(GameObject root, string path)
+        {
+            GameObject go = root;
+            foreach (string part in path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                Transform child = go.transform.children.Find(t => t.name == part);
+                if (child == null) throw new UnityException("The asset " + root.name + " has no object " + path + ".");
+                go = child.gameObject;
+            }
+            return go;
+        }
+
+        private static bool FindMethod(Type type, string name)
+        {
+            for (Type t = type; t != null; t = t.BaseType)
+                if (t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) != null) return true;
+            return false;
         }
 
         public Transform transform { get { return transformValue; } }
@@ -416,11 +487,39 @@ namespace UnityEngine
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    Object value = f.GetValue(c) as Object;
-                    Object mapped;
-                    if (!ReferenceEquals(value, null) && map.TryGetValue(value, out mapped)) f.SetValue(c, mapped);
+                    object value = f.GetValue(c);
+                    // The serialized fields' lists, arrays and plain classes are copied, as the
+                    // engine copies values, not references.
+                    if (f.IsPublic && !f.IsInitOnly && !f.IsNotSerialized) f.SetValue(c, CopyValue(value, map, 0));
+                    else if (value is Object) f.SetValue(c, CopyValue(value, map, 0));
                 }
             }
+        }
+
+        private static object CopyValue(object value, Dictionary<Object, Object> map, int depth)
+        {
+            Object mapped;
+            if (value is Object) return map.TryGetValue((Object)value, out mapped) ? mapped : value;
+            if (value == null || value is string || value is Delegate || value.GetType().IsValueType || depth > 7) return value;
+            if (value is Array)
+            {
+                Array copy = (Array)((Array)value).Clone();
+                for (int i = 0; i < copy.Length; i++) copy.SetValue(CopyValue(copy.GetValue(i), map, depth + 1), i);
+                return copy;
+            }
+            Type type = value.GetType();
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+            {
+                IList copy = (IList)Activator.CreateInstance(type);
+                foreach (object item in (IList)value) copy.Add(CopyValue(item, map, depth + 1));
+                return copy;
+            }
+            if (!type.IsSerializable) return value;
+            object plain = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
+            for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    f.SetValue(plain, CopyValue(f.GetValue(value), map, depth + 1));
+            return plain;
         }
 
         private void RunAwake()

@@ -15,6 +15,35 @@ namespace Tests
     /// tutorial and notifications, each from the started game as the player does it.</summary>
     public class JobProgressTests
     {
+        /// <summary>Quests (job 14): the quest book on the HUD opens the book, which lists the
+        /// quests that the record rules have marked new, running or done (the first commit's
+        /// rules never mark the quest book's records, so it has no rows); its close button closes
+        /// it.</summary>
+        [Fact]
+        public void QuestBookOpensFromTheHudAndCloses()
+        {
+            Tap("QuestBook");
+            Tap("QuestBookClose");
+            Assert.Null(GameObject.Find("QuestBookClose"));
+        }
+
+        /// <summary>Level-ups (job 15): the start's first pass over the levels record reaches its
+        /// levels, grants their rewards and brings up the level-up window. Share asks Facebook to
+        /// post it for a bonus: Facebook is never logged in, its login fails, so nothing is posted
+        /// or granted and the entry leaves the queue; the window closes.</summary>
+        [Fact]
+        public void LevelUpShareFailsAsFacebookIsNotLoggedInAndClosesTheWindow()
+        {
+            Assert.True(RunningGame.RunUntil(() => GameObject.Find("LevelUpShare") != null, 10));
+            Prime31.FacebookManager facebook = GameObject.Find("FacebookManager").GetComponent<Prime31.FacebookManager>();
+            int failed = 0;
+            facebook.loginFailedEvent += error => failed++;
+
+            Tap("LevelUpShare");
+            Assert.True(RunningGame.RunUntil(() => failed == 1, 5));
+            Assert.Null(GameObject.Find("LevelUpShare"));
+        }
+
         /// <summary>Settings (job 20): Options on the HUD shows the settings. Switching the music
         /// and the sound effects off mutes their audio categories, the cloud switch is stored,
         /// and choosing German stores the language and says that it takes a restart. Save closes

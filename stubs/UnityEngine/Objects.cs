@@ -118,14 +118,18 @@ namespace UnityEngine
 
         /// <summary>The prefab an asset bundle's text describes, one object a line: its path below
         /// the root ("" for the root itself), a colon and the full names of the components it
-        /// carries, separated by commas. An entry "Component.Field=path" instead sets an object
-        /// field of that component of the object to the prefab's object at path (or to its
-        /// component of the field's type), as the engine's serialized references do. As with the
-        /// engine's prefabs, no Awake runs until it is instantiated.</summary>
+        /// carries, separated by commas. A component's name may be followed by the values of its
+        /// public fields in parentheses, "Name(Field=value; Other=value)", as the engine
+        /// serializes them with the prefab: a reference to an object of the prefab is its path
+        /// (a component: the one of the field's type on that object), the items of an array or
+        /// list are separated by "|", a serializable class gives its fields in parentheses, a UI
+        /// event's delegate is "path#Method" (that object's behaviour with the method), and
+        /// anything else is parsed as the field's type. As with the engine's prefabs, no Awake
+        /// runs until it is instantiated.</summary>
         internal static GameObject Asset(string name, string text)
         {
             GameObject root = Asset(name);
-            List<KeyValuePair<GameObject, string>> references = new List<KeyValuePair<GameObject, string>>();
+            List<KeyValuePair<Component, string>> values = new List<KeyValuePair<Component, string>>();
             foreach (string raw in text.Split('\n'))
             {
                 string line = raw.Trim();
@@ -142,40 +146,143 @@ namespace UnityEngine
                     }
                     go = child.gameObject;
                 }
-                foreach (string typeName in line.Substring(colon + 1).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+                foreach (string spec in SplitOutside(line.Substring(colon + 1), ','))
                 {
-                    if (typeName.Contains("="))
-                    {
-                        references.Add(new KeyValuePair<GameObject, string>(go, typeName.Trim()));
-                        continue;
-                    }
-                    Type type = null;
-                    foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
-                        if ((type = assembly.GetType(typeName.Trim())) != null) break;
-                    if (type == null) throw new UnityException("The asset " + name + " names an unknown component " + typeName.Trim() + ".");
+                    int open = spec.IndexOf('(');
+                    string typeName = (open < 0 ? spec : spec.Substring(0, open)).Trim();
+                    if (typeName.Length == 0) continue;
+                    Type type = ComponentType(typeName);
+                    if (type == null) throw new UnityException("The asset " + name + " names an unknown component " + typeName + ".");
                     Component c = (Component)Activator.CreateInstance(type, true);
                     Serialize(c, 0);
                     go.Attach(c);
+                    if (open >= 0) values.Add(new KeyValuePair<Component, string>(c, spec.Substring(open + 1, spec.LastIndexOf(')') - open - 1)));
                 }
             }
-            foreach (KeyValuePair<GameObject, string> reference in references)
+            // References may name objects of later lines, so the values are set once all exist.
+            foreach (KeyValuePair<Component, string> value in values)
             {
-                int equals = reference.Value.IndexOf('=');
-                int dot = reference.Value.LastIndexOf('.', equals);
-                string componentName = reference.Value.Substring(0, dot).Trim();
-                Component owner = reference.Key.components.Find(c => c.GetType().FullName == componentName);
-                FieldInfo field = owner == null ? null : owner.GetType().GetField(reference.Value.Substring(dot + 1, equals - dot - 1).Trim(), BindingFlags.Instance | BindingFlags.Public);
-                if (field == null) throw new UnityException("The asset " + name + " sets an unknown field " + reference.Value + ".");
-                GameObject target = root;
-                foreach (string part in reference.Value.Substring(equals + 1).Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
+                foreach (string assignment in SplitOutside(value.Value, ';'))
                 {
-                    Transform child = target.transform.children.Find(t => t.name == part.Trim());
-                    if (child == null) throw new UnityException("The asset " + name + " refers to a missing object " + reference.Value + ".");
-                    target = child.gameObject;
+                    int equals = assignment.IndexOf('=');
+                    if (equals < 0) continue;
+                    string fieldName = assignment.Substring(0, equals).Trim();
+                    FieldInfo field = value.Key.GetType().GetField(fieldName, BindingFlags.Instance | BindingFlags.Public);
+                    if (field == null) throw new UnityException("The asset " + name + " sets an unknown field " + fieldName + " of " + value.Key.GetType().Name + ".");
+                    field.SetValue(value.Key, Parse(root, field.FieldType, assignment.Substring(equals + 1).Trim()));
                 }
-                field.SetValue(owner, field.FieldType.IsAssignableFrom(typeof(GameObject)) ? (object)target : target.GetComponent(field.FieldType));
             }
             return root;
+        }
+
+        /// <summary>A component's class by its full name, in the player's assemblies (those
+        /// loaded and those they use).</summary>
+        private static Type ComponentType(string typeName)
+        {
+            List<Assembly> assemblies = new List<Assembly>(AppDomain.CurrentDomain.GetAssemblies());
+            for (int i = 0; i < assemblies.Count; i++)
+            {
+                Type type = assemblies[i].GetType(typeName);
+                if (type != null) return type;
+                foreach (AssemblyName used in assemblies[i].GetReferencedAssemblies())
+                {
+                    if (assemblies.Exists(a => a.GetName().Name == used.Name)) continue;
+                    try
+                    {
+                        assemblies.Add(Assembly.Load(used));
+                    }
+                    catch (System.IO.IOException)
+                    {
+                        // A reference that is not beside the player is none of its components'.
+                    }
+                }
+            }
+            return null;
+        }
+
+        private static List<string> SplitOutside(string text, char separator)
+        {
+            List<string> parts = new List<string>();
+            int depth = 0, start = 0;
+            for (int i = 0; i < text.Length; i++)
+            {
+                if (text[i] == '(') depth++;
+                else if (text[i] == ')') depth--;
+                else if (text[i] == separator && depth == 0)
+                {
+                    parts.Add(text.Substring(start, i - start));
+                    start = i + 1;
+                }
+            }
+            parts.Add(text.Substring(start));
+            return parts;
+        }
+
+        private static object Parse(GameObject root, Type type, string text)
+        {
+            if (type.IsArray || (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)))
+            {
+                Type itemType = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
+                List<string> items = text.Length == 0 ? new List<string>() : SplitOutside(text, '|');
+                IList list = type.IsArray ? Array.CreateInstance(itemType, items.Count) : (IList)Activator.CreateInstance(type);
+                for (int i = 0; i < items.Count; i++)
+                {
+                    object item = Parse(root, itemType, items[i].Trim());
+                    if (type.IsArray) list[i] = item;
+                    else list.Add(item);
+                }
+                return list;
+            }
+            if (typeof(Object).IsAssignableFrom(type))
+            {
+                GameObject go = At(root, text);
+                return type == typeof(GameObject) ? (object)go : go.GetComponent(type);
+            }
+            if (type == typeof(string)) return text;
+            if (type.IsEnum) return Enum.Parse(type, text);
+            if (type.IsPrimitive || type == typeof(decimal)) return Convert.ChangeType(text, type, System.Globalization.CultureInfo.InvariantCulture);
+            // A call of a behaviour's method, "path#Method", for a class made from the behaviour
+            // and the method's name (a UI event's delegate).
+            int hash = text.IndexOf('#');
+            ConstructorInfo call = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { typeof(MonoBehaviour), typeof(string) }, null);
+            if (hash >= 0 && call != null)
+            {
+                string method = text.Substring(hash + 1).Trim();
+                foreach (Component c in At(root, text.Substring(0, hash)).components)
+                    if (c is MonoBehaviour && FindMethod(c.GetType(), method)) return call.Invoke(new object[] { c, method });
+                throw new UnityException("No behaviour of " + text.Substring(0, hash) + " has a method " + method + ".");
+            }
+            // Any other serializable class: its fields in parentheses, "(Field=value; Other=value)".
+            object value = Activator.CreateInstance(type, true);
+            string fields = text.Trim();
+            if (fields.StartsWith("(")) fields = fields.Substring(1, fields.LastIndexOf(')') - 1);
+            foreach (string assignment in SplitOutside(fields, ';'))
+            {
+                int equals = assignment.IndexOf('=');
+                if (equals < 0) continue;
+                FieldInfo field = type.GetField(assignment.Substring(0, equals).Trim(), BindingFlags.Instance | BindingFlags.Public);
+                field.SetValue(value, Parse(root, field.FieldType, assignment.Substring(equals + 1).Trim()));
+            }
+            return value;
+        }
+
+        private static GameObject At(GameObject root, string path)
+        {
+            GameObject go = root;
+            foreach (string part in path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                Transform child = go.transform.children.Find(t => t.name == part);
+                if (child == null) throw new UnityException("The asset " + root.name + " has no object " + path + ".");
+                go = child.gameObject;
+            }
+            return go;
+        }
+
+        private static bool FindMethod(Type type, string name)
+        {
+            for (Type t = type; t != null; t = t.BaseType)
+                if (t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) != null) return true;
+            return false;
         }
 
         public Transform transform { get { return transformValue; } }
@@ -380,11 +487,39 @@ namespace UnityEngine
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    Object value = f.GetValue(c) as Object;
-                    Object mapped;
-                    if (!ReferenceEquals(value, null) && map.TryGetValue(value, out mapped)) f.SetValue(c, mapped);
+                    object value = f.GetValue(c);
+                    // The serialized fields' lists, arrays and plain classes are copied, as the
+                    // engine copies values, not references.
+                    if (f.IsPublic && !f.IsInitOnly && !f.IsNotSerialized) f.SetValue(c, CopyValue(value, map, 0));
+                    else if (value is Object) f.SetValue(c, CopyValue(value, map, 0));
                 }
             }
+        }
+
+        private static object CopyValue(object value, Dictionary<Object, Object> map, int depth)
+        {
+            Object mapped;
+            if (value is Object) return map.TryGetValue((Object)value, out mapped) ? mapped : value;
+            if (value == null || value is string || value is Delegate || value.GetType().IsValueType || depth > 7) return value;
+            if (value is Array)
+            {
+                Array copy = (Array)((Array)value).Clone();
+                for (int i = 0; i < copy.Length; i++) copy.SetValue(CopyValue(copy.GetValue(i), map, depth + 1), i);
+                return copy;
+            }
+            Type type = value.GetType();
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+            {
+                IList copy = (IList)Activator.CreateInstance(type);
+                foreach (object item in (IList)value) copy.Add(CopyValue(item, map, depth + 1));
+                return copy;
+            }
+            if (!type.IsSerializable) return value;
+            object plain = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
+            for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    f.SetValue(plain, CopyValue(f.GetValue(value), map, depth + 1));
+            return plain;
         }
 
         private void RunAwake()

@@ -696,9 +696,10 @@ namespace Game2
 				public EffectTable ExpectedMember;
 				public bool Matches(object ev)
 				{
-					// The payload must be a Unit. Any other payload becomes null under `as` and
-					// throws on GetParent. The same holds for the other Nj filters below.
-					Unit unit = (ev as PayloadEventArgs).GetPayload() as Unit;
+					// The navigator wraps the payload, so slot 0 must be a Unit. Anything else becomes
+					// null under `as` and throws on GetParent. The same holds for the other Nj filters
+					// below.
+					Unit unit = ((ev as PayloadEventArgs).GetPayload() as object[])[0] as Unit;
 					return ExpectedMember == unit.GetParent();
 				}
 			}
@@ -710,7 +711,7 @@ namespace Game2
 			private static Func<object, bool> predicate;
 			private static bool Matches(object ev)
 			{
-				Unit unit = (ev as PayloadEventArgs).GetPayload() as Unit;
+				Unit unit = ((ev as PayloadEventArgs).GetPayload() as object[])[0] as Unit;
 				// `is` makes a null result from B() reject rather than throw.
 				return unit.GetBonus().GetOwner() is Block;
 			}
@@ -724,7 +725,7 @@ namespace Game2
 				public uint[] Ids;
 				public bool Matches(object ev)
 				{
-					Unit unit = (ev as PayloadEventArgs).GetPayload() as Unit;
+					Unit unit = ((ev as PayloadEventArgs).GetPayload() as object[])[0] as Unit;
 					return Enumerables.a<uint>(Ids, delegate(uint id)
 					{
 						return id == ((ModelEntity)unit.GetBonus()).Id;
@@ -741,7 +742,7 @@ namespace Game2
 				public uint ExpectedCode;
 				public bool Matches(object ev)
 				{
-					Unit unit = (ev as PayloadEventArgs).GetPayload() as Unit;
+					Unit unit = ((ev as PayloadEventArgs).GetPayload() as object[])[0] as Unit;
 					return Enumerables.a<RequirementNode>(unit.GetBonus().Children(), delegate(RequirementNode node)
 					{
 						return ((ModelEntity)node).Id == ExpectedCode;
@@ -758,7 +759,7 @@ namespace Game2
 				public string[] Names;
 				public bool Matches(object ev)
 				{
-					Unit unit = (ev as PayloadEventArgs).GetPayload() as Unit;
+					Unit unit = ((ev as PayloadEventArgs).GetPayload() as object[])[0] as Unit;
 					bool result = Enumerables.a<CostedNode.CostSummary>(unit.bindings, delegate(CostedNode.CostSummary summary)
 					{
 						return summary.IsOverspent() && Enumerables.a<string>(Names, delegate(string name)

@@ -11,10 +11,15 @@ namespace Game2
 		Menu,
 		Move,
 		Place,
-		Select,
 		Style,
-		Tap,
-		TK,
-		TL
+		/// <summary>
+		/// The behaviour rules read the events WorldPresenter raises under other names: a change of
+		/// style (its ErrorCode payload) as Select or TL, and a tap on the object (Move, raised by
+		/// the map's pick with a ClientConfig payload) as Tap or TK.
+		/// </summary>
+		Select = Style,
+		TL = Style,
+		Tap = Move,
+		TK = Move
 	}
 }

@@ -630,9 +630,9 @@ namespace App.Scenery
 
                 public void Apply(object u)
                 {
-                    // The payload itself is the Unit here, not an object[]. State is the navigator
-                    // context instead of the source.
-                    var item = (u as PayloadEventArgs).GetPayload() as Unit;
+                    // Slot 0 is the Unit, as in the Nj filters. State is the navigator context
+                    // instead of the source.
+                    var item = ((u as PayloadEventArgs).GetPayload() as object[])[0] as Unit;
                     ((App.Actions.Context<ViewNavigator>)Owner.GetContext()).b().A(new ItemQueryRequest() { Item = item, State = Owner.GetContext() });
                 }
             }
@@ -769,9 +769,9 @@ namespace App.Scenery
 
                 public void Apply(object u)
                 {
-                    // Reads the payload itself as the Unit, whereas AddNamedAction takes the item
+                    // Reads the Unit from payload slot 0, whereas AddNamedAction takes the item
                     // from an ItemMessage.
-                    var item = (u as PayloadEventArgs).GetPayload() as Unit;
+                    var item = ((u as PayloadEventArgs).GetPayload() as object[])[0] as Unit;
                     ((Dispatcher)Owner.GetRoot()).A(
                         new SceneRequest(
                                 new ItemListWidget(
@@ -853,8 +853,8 @@ namespace App.Scenery
 
                 public void Apply(object u)
                 {
-                    // The payload itself is the Unit, as in SetNodeAction.
-                    var item = (u as PayloadEventArgs).GetPayload() as Unit;
+                    // Slot 0 is the Unit, as in SetNodeAction.
+                    var item = ((u as PayloadEventArgs).GetPayload() as object[])[0] as Unit;
                     ((Dispatcher)Owner.GetRoot()).A(new NodeHolder() { node = item });
                 }
             }

@@ -1,0 +1,131 @@
+using System.Linq;
+using AnimationData;
+using App.Scenes;
+using Archive;
+using Common2;
+using Core;
+using Game2;
+using Models;
+using Nodes;
+using Sessions;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>The player's jobs on the map, in the running game: the build shop, an object's
+    /// panel, demolishing and unlocking land. The HUD's buttons are pressed as the player presses
+    /// them; where a view the repository lacks would raise an event, the test sends what that
+    /// view's handler sends. Objects are put on the map as tasks place them (PlaceManyRequest).</summary>
+    public class JobMapTests
+    {
+        private const uint Coins = 6357u;
+        private const uint ShopSlot = 20501u;
+        private const uint ShopBuildings = 20101u;
+        private const uint BuyWheat = 21015u;
+        private const uint BuyBench = 21011u;
+        private const uint Bench = 21001u;
+        private const uint BuyWorkshop = 21013u;
+        private const uint BuyLandNorth = 21012u;
+        private const uint LandNorth = 21002u;
+
+        private static Logging.Host Hub
+        {
+            get { return RunningGame.Hub; }
+        }
+
+        private static ObjectContext State
+        {
+            get { return ((Configuration.TrackerBase)Hub.Services().Resolve<App.Actions.ContactPresenter>()).Context(); }
+        }
+
+        private static SecondaryItem Map
+        {
+            get { return Hub.Services().A<TrackedItems>().Root(); }
+        }
+
+        /// <summary>The shop's offer, as the shop's offer rows hold it.</summary>
+        private static Unit Offer(uint offer)
+        {
+            Unit unit = null;
+            Hub.A().A(new Commands.ItemRequest { Item = State.Store.Section12().Find(offer), Callback = created => unit = created });
+            return unit;
+        }
+
+        /// <summary>Puts what the offer gives on the first free tile from (10, 10).</summary>
+        private static MapItem Place(uint offer)
+        {
+            MapItem[] before = Map.Describe().OfType<MapItem>().ToArray();
+            for (int x = 10; x < 19; x++)
+                for (int y = 10; y < 19; y++)
+                {
+                    try { Hub.A().A(new Messages.PlaceManyRequest { source = Offer(offer), location = Map, count = x, step = y }); }
+                    catch (Messages.SessionException) { continue; }
+                    RunningGame.Frames(5);
+                    return Assert.Single(Map.Describe().OfType<MapItem>().Except(before));
+                }
+            throw new Xunit.Sdk.XunitException("no free tile");
+        }
+
+        /// <summary>Build shop (job 2): the HUD's shop button opens the shop at its buildings
+        /// category; an offer row's buy button (the view raises it to the navigator, which runs
+        /// the shop slot's rules) charges the offer's coins.</summary>
+        [Fact]
+        public void TheHudShopButtonOpensTheBuildShopWhereBuyingChargesCoins()
+        {
+            GameObject shop = null;
+            Assert.True(RunningGame.RunUntil(() => (shop = GameObject.Find("shop")) != null, 10));
+            shop.SendMessage("OnClick");
+            RunningGame.Frames(5);
+            Slot slot = State.Store.Section11().Find(ShopSlot);
+            Assert.Contains(State.Store.Section5().Find(ShopBuildings), Hub.B().Get<ViewNavigator>().GetName()[slot]);
+
+            Unit offer = Offer(BuyWheat);
+            long coins = State.Pages().Store(Coins);
+            Hub.B().A(new RewardUpdateMessage { Kind = ButtonAction.tb, Reward = slot, Arguments = new object[] { offer } });
+            RunningGame.Frames(5);
+            Assert.Equal(coins - 15, State.Pages().Store(Coins));
+        }
+
+        /// <summary>An object's panel (job 6): a tap on a workshop (the map's input hands the hit
+        /// object to the world presenter) opens its panel.</summary>
+        [Fact]
+        public void TappingAWorkshopOpensItsPanel()
+        {
+            MapItem workshop = Place(BuyWorkshop);
+            Hub.B().Get<WorldPresenter>().MoveObject(workshop, ClientConfig.Zero);
+            RunningGame.Frames(5);
+            Assert.Same(workshop, Hub.B().Get<PanelHost>().GetTag());
+        }
+
+        /// <summary>Demolition (job 10): an object whose demolition has ended (the Captured state)
+        /// is deleted by its rules and leaves the map.</summary>
+        [Fact]
+        public void ADemolishedObjectLeavesTheMap()
+        {
+            MapItem bench = Place(BuyBench);
+            Hub.A().A(new Messages.ReplaceRequest { Target = bench, Options = ErrorCode.Captured });
+            RunningGame.Frames(5);
+            Assert.DoesNotContain(bench, Map.Describe());
+        }
+
+        /// <summary>Land (job 11): the tap on a region's marker asks for the region's offer, and
+        /// the offer dialogue's buy button pays for it and adds the region.</summary>
+        [Fact]
+        public void UnlockingARegionPaysForItAndAddsItToTheMap()
+        {
+            Features.PurchaseSession regions = Hub.B().Get<Features.PurchaseSession>();
+            Assert.DoesNotContain(State.Queues(), placement => placement.GetNode().Id == LandNorth);
+
+            Unit offer = null;
+            Hub.A().A(new Commands.ItemRequest { Item = State.Store.Section12().Find(BuyLandNorth), State = regions, Callback = created => offer = created });
+            RunningGame.Frames(5);
+            long coins = State.Pages().Store(Coins);
+            Hub.B().A(new Hud.EventPayload { Category = ButtonAction.TradeClick, Parameters = new object[] { offer }, Value = regions });
+            RunningGame.Frames(5);
+
+            Assert.Contains(State.Queues(), placement => placement.GetNode().Id == LandNorth);
+            Assert.Equal(coins - 40, State.Pages().Store(Coins));
+        }
+    }
+}

@@ -305,7 +305,8 @@ namespace Core
         JT=132,
         JV=133,
         Jv=134,
-        JW=135,
+        // The shop slots that ShowEntry looks for are the Production slots ViewNavigator relays.
+        JW=Production,
         Jy=136,
         jA=137,
         jB=138,

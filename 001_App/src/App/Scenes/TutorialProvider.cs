@@ -702,10 +702,10 @@ namespace App.Scenes
 
         internal void ShowEntry(string _buildingAssets, string _attr = null)
         {
-            // Only Production slots are searched, the ones ViewNavigator keeps a relay for. Names
-            // are compared with string.Equals, which is ordinal and case-sensitive.
+            // Only slots of category JW are searched. Names are compared with string.Equals, which
+            // is ordinal and case-sensitive.
             var asset = Enumerables.C<Slot>((IEnumerable<Slot>)((TrackerBase)base.GetName()).Store().Section11().GetItem(),
-                x => ((ModelEntity)x).Category == ShortcutKey.Production && x.DisplayName.Equals(_buildingAssets));
+                x => ((ModelEntity)x).Category == ShortcutKey.JW && x.DisplayName.Equals(_buildingAssets));
 
             if (null == _attr)
             {

@@ -1,4 +1,10 @@
+using System.Collections.Generic;
 using Commands;
+using Game2;
+using Handlers;
+using Messages;
+using Models;
+using Nodes;
 using UnityEngine;
 using Xunit;
 
@@ -46,6 +52,54 @@ namespace Tests
 
             Assert.True(Amount(Wheat) < wheat);
             Assert.True(Amount(Coins) + Amount(Gems) > pay);
+        }
+
+        /// <summary>Trade menus (job 13): a tap on a decoration sends its part to the action
+        /// dispatcher (DefaultNodeSet.SendGameEventAction), which finds the object's action
+        /// (24002, tending a flower bed for 5 coins) and, the player affording it, opens the trade
+        /// menu. Its confirm sends the action to the object, which takes it: the coins are paid
+        /// and the wheat given; the menu closes.</summary>
+        [Fact]
+        public void AnObjectsTradeMenuTakesItsActionOnTheObject()
+        {
+            MapItem bed = Place(24001);
+            long coins = Amount(Coins);
+            long wheat = Amount(Wheat);
+
+            ((Logging.Dispatcher)Hub.GetObservers()).A(new App.Views.UnitPartHolder { unit = bed, part = ButtonAction.Use });
+            Tap("TradeConfirm");
+
+            Assert.Equal(coins - 5, Amount(Coins));
+            Assert.Equal(wheat + 2, Amount(Wheat));
+            Assert.True(RunningGame.RunUntil(() => GameObject.Find("TradeConfirm") == null, 5));
+        }
+
+        /// <summary>Takes a shop offer and places what it gives on the first free tile,
+        /// as the shop's placement does (PlaceManyRequest).</summary>
+        private static MapItem Place(uint offer)
+        {
+            AnimationData.SecondaryItem map = Hub.Services().A<Archive.TrackedItems>().Root();
+            List<QuantifiedNode> before = new List<QuantifiedNode>(((NodeGroup2)map).GetKind());
+            Component2 component = ((EntityRegistry<Component2>)Tracker.Store().Section12()).Find(offer);
+            for (int x = 1; x < 20; x++)
+            {
+                for (int y = 1; y < 20; y++)
+                {
+                    Unit unit = null;
+                    Hub.Bus().A(new ItemRequest { Item = component, Callback = made => unit = made });
+                    try
+                    {
+                        Hub.Bus().A(new PlaceManyRequest { source = unit, location = map, count = x, step = y });
+                    }
+                    catch (Messages.SessionException)
+                    {
+                        continue;
+                    }
+                    foreach (QuantifiedNode node in ((NodeGroup2)map).GetKind())
+                        if (!before.Contains(node)) return (MapItem)node;
+                }
+            }
+            throw new Xunit.Sdk.XunitException("no free tile for " + offer);
         }
 
         private static void OpenMarket()

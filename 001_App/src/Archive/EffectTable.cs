@@ -8,9 +8,7 @@ namespace Archive
 	{
 		None,
 		Own,
-		Owned,
 		NA,
-		Trader,
 		Expired,
 		Delivered,
 		Offer,
@@ -26,6 +24,13 @@ namespace Archive
 		mY,
 		my,
 		mZ,
-		mz
+		mz,
+		/// <summary>
+		/// The market's and the action menu's name for my, the state ItemProcessor gives a unit
+		/// the player can take now: an affordable offer is sold or traded, any other shows its
+		/// shortfall.
+		/// </summary>
+		Owned = my,
+		Trader = my
 	}
 }

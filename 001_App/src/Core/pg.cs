@@ -240,7 +240,8 @@ namespace Core
         Completed=67,
         Component=68,
         Connection=69,
-        Consumable=70,
+        /// <summary>The trade menu's name for Action: EntityWidget takes an Action unit.</summary>
+        Consumable=Action,
         Crop=71,
         Currency=72,
         Decoration=73,
@@ -295,7 +296,8 @@ namespace Core
         Worker=122,
         Workshop=123,
         JN=124,
-        Jn=125,
+        /// <summary>ValidatedActorEvent's name for Action: the trade menu's unit.</summary>
+        Jn=Action,
         JO=126,
         Jo=127,
         JP=128,

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using AnimationData;
 using Commands;
 using Game2;
 using Handlers;
@@ -56,22 +57,51 @@ namespace Tests
 
         /// <summary>Trade menus (job 13): a tap on a decoration sends its part to the action
         /// dispatcher (DefaultNodeSet.SendGameEventAction), which finds the object's action
-        /// (24002, tending a flower bed for 5 coins) and, the player affording it, opens the trade
-        /// menu. Its confirm sends the action to the object, which takes it: the coins are paid
+        /// (24002, tending a flower bed for a gem) and, the player affording it, opens the trade
+        /// menu. Its confirm sends the action to the object, which takes it: the gem is paid
         /// and the wheat given; the menu closes.</summary>
         [Fact]
         public void AnObjectsTradeMenuTakesItsActionOnTheObject()
         {
             MapItem bed = Place(24001);
-            long coins = Amount(Coins);
+            long gems = Amount(Gems);
             long wheat = Amount(Wheat);
 
             ((Logging.Dispatcher)Hub.GetObservers()).A(new App.Views.UnitPartHolder { unit = bed, part = ButtonAction.Use });
             Tap("TradeConfirm");
 
-            Assert.Equal(coins - 5, Amount(Coins));
+            Assert.Equal(gems - 1, Amount(Gems));
             Assert.Equal(wheat + 2, Amount(Wheat));
             Assert.True(RunningGame.RunUntil(() => GameObject.Find("TradeConfirm") == null, 5));
+        }
+
+        /// <summary>Linking (job 9, second half): the panel's link (PanelHost.ShowSpecialPopup)
+        /// sends a ConnectRequest for a Connection unit (24003, linking a flower for a gem): the
+        /// unit, the panel's object and the node of that object's tree that holds the unit
+        /// (FindOwner; a lone flower holds it itself). The cache stores it: the unit is paid for and
+        /// the object is linked to that node.</summary>
+        [Fact]
+        public void LinkingAFlowerPaysForTheLinkAndLinksItToItsHolder()
+        {
+            TimedNode flower = (TimedNode)Place(22002);
+            Unit link = Offer(24003);
+            Assert.Equal(Core.ShortcutKey.Connection, link.GetBonus().Category);
+            TimedNode holder = flower.FindOwner(link.GetBonus());
+            long gems = Amount(Gems);
+
+            Hub.Bus().A(new ConnectRequest { source = link, primaryTarget = holder, secondaryTarget = flower });
+
+            Assert.Equal(gems - 1, Amount(Gems));
+            Assert.Same(holder, flower.GetEndTime());
+        }
+
+        /// <summary>The unit of an offer, as ItemProcessor makes it.</summary>
+        private static Unit Offer(uint id)
+        {
+            Component2 offer = ((EntityRegistry<Component2>)Tracker.Store().Section12()).Find(id);
+            Unit unit = null;
+            Hub.Bus().A(new ItemRequest { Item = offer, Callback = made => unit = made });
+            return unit;
         }
 
         /// <summary>Takes a shop offer and places what it gives on the first free tile,
@@ -80,16 +110,13 @@ namespace Tests
         {
             AnimationData.SecondaryItem map = Hub.Services().A<Archive.TrackedItems>().Root();
             List<QuantifiedNode> before = new List<QuantifiedNode>(((NodeGroup2)map).GetKind());
-            Component2 component = ((EntityRegistry<Component2>)Tracker.Store().Section12()).Find(offer);
             for (int x = 1; x < 20; x++)
             {
                 for (int y = 1; y < 20; y++)
                 {
-                    Unit unit = null;
-                    Hub.Bus().A(new ItemRequest { Item = component, Callback = made => unit = made });
                     try
                     {
-                        Hub.Bus().A(new PlaceManyRequest { source = unit, location = map, count = x, step = y });
+                        Hub.Bus().A(new PlaceManyRequest { source = Offer(offer), location = map, count = x, step = y });
                     }
                     catch (Messages.SessionException)
                     {

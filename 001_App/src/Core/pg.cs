@@ -239,7 +239,8 @@ namespace Core
         Button=66,
         Completed=67,
         Component=68,
-        Connection=69,
+        /// <summary>PanelHost's name for Storable: the unit its ConnectRequest has CacheSession store.</summary>
+        Connection=Storable,
         /// <summary>The trade menu's name for Action: EntityWidget takes an Action unit.</summary>
         Consumable=Action,
         Crop=71,

@@ -1,0 +1,148 @@
+using System.Collections.Generic;
+using AnimationData;
+using Commands;
+using Game2;
+using Handlers;
+using Messages;
+using Models;
+using Nodes;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>The trading jobs on the running game: the market's offers, an object's trade
+    /// menu and linking one object to another, each driven as the player does it.</summary>
+    public class JobTradeTests
+    {
+        private const uint Coins = 6357;
+        private const uint Gems = 13;
+        private const uint Wheat = 20001;
+
+        private static Logging.Host Hub
+        {
+            get { return RunningGame.Hub; }
+        }
+
+        private static Configuration.TrackerBase Tracker
+        {
+            get { return (Configuration.TrackerBase)Hub.Services().A<App.Actions.ContactPresenter>(); }
+        }
+
+        private static long Amount(uint id)
+        {
+            return Tracker.Context().Pages().Store(id);
+        }
+
+        /// <summary>Market offers (job 12): a tap on the market sends a PlaceholderController
+        /// through the view (InteractionNodeSet.TargetSelectAction), which opens the offers. An
+        /// offer row's buttons are armed when its goods are refreshed into the open dialogue, as
+        /// when the player taps the market again. Buy on an offer hands over its goods (wheat)
+        /// and is paid for them.</summary>
+        [Fact]
+        public void BuyingAMarketOfferHandsOverItsGoodsForPay()
+        {
+            Hub.Bus().A(new FetchRecordsCommand { StartIndex = Wheat, Step = 1000, AutoRelease = true });
+            OpenMarket();
+            Tap("MarketClose");
+            OpenMarket();
+            long wheat = Amount(Wheat);
+            long pay = Amount(Coins) + Amount(Gems);
+
+            Tap("Buy");
+
+            Assert.True(Amount(Wheat) < wheat);
+            Assert.True(Amount(Coins) + Amount(Gems) > pay);
+        }
+
+        /// <summary>Trade menus (job 13): a tap on a decoration sends its part to the action
+        /// dispatcher (DefaultNodeSet.SendGameEventAction), which finds the object's action
+        /// (24002, tending a flower bed for a gem) and, the player affording it, opens the trade
+        /// menu. Its confirm sends the action to the object, which takes it: the gem is paid
+        /// and the wheat given; the menu closes.</summary>
+        [Fact]
+        public void AnObjectsTradeMenuTakesItsActionOnTheObject()
+        {
+            MapItem bed = Place(24001);
+            long gems = Amount(Gems);
+            long wheat = Amount(Wheat);
+
+            ((Logging.Dispatcher)Hub.GetObservers()).A(new App.Views.UnitPartHolder { unit = bed, part = ButtonAction.Use });
+            Tap("TradeConfirm");
+
+            Assert.Equal(gems - 1, Amount(Gems));
+            Assert.Equal(wheat + 2, Amount(Wheat));
+            Assert.True(RunningGame.RunUntil(() => GameObject.Find("TradeConfirm") == null, 5));
+        }
+
+        /// <summary>Linking (job 9, second half): the panel's link (PanelHost.ShowSpecialPopup)
+        /// sends a ConnectRequest for a Connection unit (24003, linking a flower for a gem): the
+        /// unit, the panel's object and the node of that object's tree that holds the unit
+        /// (FindOwner; a lone flower holds it itself). The cache stores it: the unit is paid for and
+        /// the object is linked to that node.</summary>
+        [Fact]
+        public void LinkingAFlowerPaysForTheLinkAndLinksItToItsHolder()
+        {
+            TimedNode flower = (TimedNode)Place(22002);
+            Unit link = Offer(24003);
+            Assert.Equal(Core.ShortcutKey.Connection, link.GetBonus().Category);
+            TimedNode holder = flower.FindOwner(link.GetBonus());
+            long gems = Amount(Gems);
+
+            Hub.Bus().A(new ConnectRequest { source = link, primaryTarget = holder, secondaryTarget = flower });
+
+            Assert.Equal(gems - 1, Amount(Gems));
+            Assert.Same(holder, flower.GetEndTime());
+        }
+
+        /// <summary>The unit of an offer, as ItemProcessor makes it.</summary>
+        private static Unit Offer(uint id)
+        {
+            Component2 offer = ((EntityRegistry<Component2>)Tracker.Store().Section12()).Find(id);
+            Unit unit = null;
+            Hub.Bus().A(new ItemRequest { Item = offer, Callback = made => unit = made });
+            return unit;
+        }
+
+        /// <summary>Takes a shop offer and places what it gives on the first free tile,
+        /// as the shop's placement does (PlaceManyRequest).</summary>
+        private static MapItem Place(uint offer)
+        {
+            AnimationData.SecondaryItem map = Hub.Services().A<Archive.TrackedItems>().Root();
+            List<QuantifiedNode> before = new List<QuantifiedNode>(((NodeGroup2)map).GetKind());
+            for (int x = 1; x < 20; x++)
+            {
+                for (int y = 1; y < 20; y++)
+                {
+                    try
+                    {
+                        Hub.Bus().A(new PlaceManyRequest { source = Offer(offer), location = map, count = x, step = y });
+                    }
+                    catch (Messages.SessionException)
+                    {
+                        continue;
+                    }
+                    foreach (QuantifiedNode node in ((NodeGroup2)map).GetKind())
+                        if (!before.Contains(node)) return (MapItem)node;
+                }
+            }
+            throw new Xunit.Sdk.XunitException("no free tile for " + offer);
+        }
+
+        private static void OpenMarket()
+        {
+            ((Logging.Dispatcher)Hub.GetObservers()).A(new App.Scenes.PlaceholderController());
+            RunningGame.Frames(2);
+        }
+
+        /// <summary>A tap on the shown object of that name, as NGUI's camera sends it.</summary>
+        private static void Tap(string name)
+        {
+            GameObject target = null;
+            Assert.True(RunningGame.RunUntil(() => (target = GameObject.Find(name)) != null, 10), name + " is not shown");
+            target.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+            // A button's event reaches its dialogue at the end of the frame.
+            RunningGame.Frames(2);
+        }
+    }
+}

@@ -3,29 +3,45 @@ using System.Linq;
 using App.Actions;
 using App.Threading;
 using Core;
+using Nodes;
 using UnityEngine;
 using Xunit;
 
 namespace Tests
 {
-    /// <summary>The player's jobs of guidance: the tutorial's hints and the feature popups, each
-    /// from the started game as the player meets them.</summary>
+    /// <summary>The player's jobs of guidance: the tutorial's steps and hints and the feature
+    /// popups, each from the started game as the player meets them.</summary>
     public class JobGuidanceTests
     {
         private const uint RewardClaimOffer = 5408;
+        private const uint Market = 5185;
 
-        /// <summary>Feature popups (job 32): the FeatureHub's reward-claim popup (DialogTrigger) is
-        /// up from the start, as its link's requirements hold and nothing is claimed yet. Its
-        /// claim closes it and takes the player to the reward in the shop: the shop's rules list
-        /// the reward's offer.</summary>
+        /// <summary>Tutorial and hints (job 32). The FeatureHub's reward-claim popup
+        /// (DialogTrigger) is up from the start; its claim closes it and takes the player to the
+        /// reward in the shop, whose rules list the reward's offer. Taking it (the shop's buy, an
+        /// ItemQueryRequest) grants a certificate, so the certificate quest (5179, which requires
+        /// one) starts: the TutorialManager makes that quest's step current, and the step
+        /// (CertificateStep) shows its four hints at the market.</summary>
         [Fact]
-        public void TheRewardClaimPopupClosesOnItsClaimAndTheShopListsTheReward()
+        public void TheRewardClaimLeadsToTheShopAndItsRewardStartsATutorialStepWithHints()
         {
-            int listed = ShopListings.Of(RewardClaimOffer);
-
+            int hints = GuidanceListener.HintsAt(Market);
+            Assert.True(RunningGame.RunUntil(() => Shown("RewardClaim") > 0, 10));
+            int popups = Shown("RewardClaim");
             Tap("RewardClaim");
-            Assert.Null(GameObject.Find("RewardClaim"));
-            Assert.True(RunningGame.RunUntil(() => ShopListings.Of(RewardClaimOffer) == listed + 1, 5));
+            Assert.Equal(popups - 1, Shown("RewardClaim"));
+            Unit reward = null;
+            Assert.True(RunningGame.RunUntil(() => (reward = GuidanceListener.Listed(RewardClaimOffer)) != null, 5));
+
+            RunningGame.Hub.Bus().A(new Commands.ItemQueryRequest { Item = reward });
+            Assert.True(RunningGame.RunUntil(() => GuidanceListener.HintsAt(Market) == hints + 4, 5));
+        }
+
+        /// <summary>How many objects of that name are shown. (Each refresh of the game's context
+        /// has the reward claim open another popup without closing the one before.)</summary>
+        private static int Shown(string name)
+        {
+            return Object.FindObjectsOfType(typeof(Transform)).Count(shown => shown.name == name);
         }
 
         /// <summary>A tap on the shown object of that name, as NGUI's camera sends it.</summary>
@@ -38,28 +54,41 @@ namespace Tests
             RunningGame.Frames(2);
         }
 
-        /// <summary>The shop's listings (the offers the shop's rules have made units of), as a
-        /// mediator receives them. One instance: the registry keeps one per name (so the name
-        /// differs from the other test classes' listeners).</summary>
-        private sealed class ShopListings : Nodes.ViewMediator<ShopListings>
+        /// <summary>The shop's listings and the hints shown on the map, as a mediator receives
+        /// them. One instance: the registry keeps one per name (so the name differs from the other
+        /// test classes' listeners).</summary>
+        private sealed class GuidanceListener : ViewMediator<GuidanceListener>
         {
-            private static readonly ShopListings instance = new ShopListings();
-            private readonly List<Archive.ItemBatchMessage> listings = new List<Archive.ItemBatchMessage>();
+            private static readonly GuidanceListener instance = new GuidanceListener();
+            private readonly List<IMessage> messages = new List<IMessage>();
 
-            static ShopListings()
+            static GuidanceListener()
             {
-                RunningGame.Hub.GetObservers().Attach(instance, new[] { EventKey<Archive.ItemBatchMessage>.BCc });
+                RunningGame.Hub.GetObservers().Attach(instance, new[]
+                {
+                    EventKey<Archive.ItemBatchMessage>.BCc,
+                    EventKey<App.Views.PlaceDataMessage>.BCc
+                });
             }
 
             public override void HandleMessage(IMessage message)
             {
-                listings.Add((Archive.ItemBatchMessage)message);
+                messages.Add(message);
             }
 
-            /// <summary>How many listings held the offer of that id.</summary>
-            public static int Of(uint offer)
+            /// <summary>The last unit listed for the offer of that id, if any.</summary>
+            public static Unit Listed(uint offer)
             {
-                return instance.listings.Count(batch => batch.items.Any(unit => ((ModelEntity)unit.GetBonus()).Id == offer));
+                return instance.messages.OfType<Archive.ItemBatchMessage>().SelectMany(batch => batch.items)
+                    .LastOrDefault(unit => ((ModelEntity)unit.GetBonus()).Id == offer);
+            }
+
+            /// <summary>How many hints were shown on the map's (first) object of that definition.</summary>
+            public static int HintsAt(uint definition)
+            {
+                Configuration.TrackerBase tracker = (Configuration.TrackerBase)RunningGame.Hub.Services().A<ContactPresenter>();
+                MapItem item = tracker.Context().Labels().GetByHandle(definition);
+                return instance.messages.OfType<App.Views.PlaceDataMessage>().Count(hint => hint.Location == item);
             }
         }
     }

@@ -8,8 +8,9 @@ namespace App.Scenery
     /// <summary>
     /// PanelHost rules: a RequestData opens a view, a StyleApplied updates or closes the item's
     /// views, item batches and tagged items the host asked for go to the top view, a view's item
-    /// request is sent on with the host as context, and a chained actor event shows the action
-    /// dialog. The first matching branch handles a message.
+    /// request is sent on with the host as context, a view's trade click updates its unit and a
+    /// speed-up click sends its offer on, and a chained actor event shows the action dialog. The
+    /// first matching branch handles a message.
     /// </summary>
     public sealed class DefaultRules : RuleBase2
     {
@@ -23,6 +24,10 @@ namespace App.Scenery
                 new PredicateSet.KtFilter(new ObjectAllOf(new RuleNode<object>[] {
                     new PredicateSet.KtCountFilter(new RuleBase2.EmptySelectionAction(this)),
                     new RuleBase2.RequestItemsAction(this)
+                })),
+                new PredicateSet.GsFilter(new ObjectAllOf(new RuleNode<object>[] {
+                    new PredicateSet.GsCodeFilter(ButtonAction.TradeClick, new RuleBase2.ReloadItemAction(this)),
+                    new PredicateSet.GsCodeFilter(ButtonAction.OnClickSpeedUp, new RuleBase2.SpeedUpAction(this))
                 })),
                 new PredicateSet.KvFilter(new RuleBase2.ActionDialogAction(this))
             });

@@ -5,6 +5,7 @@ namespace App.Scenes
     using global::Archive;
     using global::Behaviors;
     using global::Commands;
+    using global::Game2;
     using global::Hud;
     using global::Models;
     using global::Nodes;
@@ -131,6 +132,29 @@ namespace App.Scenes
                     Items = new List<Component2>((message as SpawnBatchEvent).GetTargets()),
                     State = owner.GetTarget()
                 }))
+            {
+            }
+        }
+
+        /// <summary>
+        /// A view's trade click: its payload is the button's unit, which is updated and then
+        /// offered to start.
+        /// </summary>
+        internal sealed class ReloadItemAction : ObjectActionRule
+        {
+            public ReloadItemAction(RuleBase2 owner)
+                : base(message => owner.GetTarget().ReloadItem((message as PayloadEventArgs).GetPayload() as Unit))
+            {
+            }
+        }
+
+        /// <summary>
+        /// A view's speed-up click: its payload is the button's speed-up offer.
+        /// </summary>
+        internal sealed class SpeedUpAction : ObjectActionRule
+        {
+            public SpeedUpAction(RuleBase2 owner)
+                : base(message => owner.GetTarget().SendItemMessage((message as PayloadEventArgs).GetPayload() as Unit))
             {
             }
         }

@@ -67,6 +67,28 @@ namespace Tests
             throw new Xunit.Sdk.XunitException("no free tile");
         }
 
+        private static MapItem[] OnTheMap(uint block)
+        {
+            return Map.Describe().OfType<MapItem>().Where(item => item.GetFootprint().Id == block).ToArray();
+        }
+
+        /// <summary>Presses the shown button of that name, as NGUI's camera sends a click.</summary>
+        private static void Press(string button)
+        {
+            GameObject target = null;
+            Assert.True(RunningGame.RunUntil(() => (target = GameObject.Find(button)) != null, 10));
+            target.SendMessage("OnClick");
+            RunningGame.Frames(5);
+        }
+
+        /// <summary>An offer row's buy button in the build shop (as in the shop's test): the
+        /// bought object is held in placement mode under the placement HUD.</summary>
+        private static void Buy(uint offer)
+        {
+            Hub.B().A(new RewardUpdateMessage { Kind = ButtonAction.tb, Reward = State.Store.Section11().Find(ShopSlot), Arguments = new object[] { Offer(offer) } });
+            Assert.True(RunningGame.RunUntil(() => GameObject.Find("confirm") != null, 10));
+        }
+
         /// <summary>Build shop (job 2): the HUD's shop button opens the shop at its buildings
         /// category; an offer row's buy button (the view raises it to the navigator, which runs
         /// the shop slot's rules) charges the offer's coins.</summary>
@@ -126,6 +148,27 @@ namespace Tests
 
             Assert.Contains(State.Queues(), placement => placement.GetNode().Id == LandNorth);
             Assert.Equal(coins - 40, State.Pages().Store(Coins));
+        }
+
+        /// <summary>Placing a new object (job 3): an object bought in the build shop is held in
+        /// placement mode; the placement HUD's cancel drops it unpaid, its rotate turns it and its
+        /// confirm places it as turned and pays for it.</summary>
+        [Fact]
+        public void ANewObjectIsPlacedOnlyWhenConfirmedAndAsItWasTurned()
+        {
+            MapItem[] benches = OnTheMap(Bench);
+            Buy(BuyBench);
+            long coins = State.Pages().Store(Coins);
+            Press("cancel");
+            Assert.Equal(benches, OnTheMap(Bench));
+            Assert.Equal(coins, State.Pages().Store(Coins));
+
+            Buy(BuyBench);
+            Press("rotate");
+            Press("confirm");
+            MapItem bench = Assert.Single(OnTheMap(Bench).Except(benches));
+            Assert.Equal(1, bench.GetLevel());
+            Assert.Equal(coins - 15, State.Pages().Store(Coins));
         }
     }
 }

@@ -361,11 +361,13 @@ namespace UnityEngine
         {
             get
             {
-                // A bundle whose text is "UnityEngine.Material" holds a material; any other text
-                // describes the prefab it holds (GameObject.Asset).
+                // A bundle whose text is "UnityEngine.Material" holds a material, one whose first
+                // line is "UnityEngine.TextAsset" holds the text of its other lines; any other
+                // text describes the prefab it holds (GameObject.Asset).
                 string name = Path.GetFileNameWithoutExtension(new Uri(url).AbsolutePath);
+                string textAsset = typeof(TextAsset).FullName + "\n";
                 if (bundle == null && isDone && errorText == null)
-                    bundle = new AssetBundle { name = name, mainAsset = text.Trim() == typeof(Material).FullName ? new Material(null) { name = name } : GameObject.Asset(name, text) };
+                    bundle = new AssetBundle { name = name, mainAsset = text.Trim() == typeof(Material).FullName ? new Material(null) { name = name } : text.StartsWith(textAsset) ? new TextAsset { name = name, data = Encoding.UTF8.GetBytes(text.Substring(textAsset.Length)) } : GameObject.Asset(name, text) };
                 return bundle;
             }
         }

@@ -365,6 +365,8 @@ namespace App.Scenery
       widgets.CreateWidgetInGroup( Text2.Messages2.UG() , null , null );
       widgets.CreateWidgetInGroup( Text2.Messages2.Ug() , null , null );
       widgets.CreateWidgetInGroup( Text2.Messages2.Lt() , null , null );
+      // ToggleHandler disables this group while an object is placed.
+      widgets.CreateWidgetInGroup( Text2.Messages2.LockedControlKey() , null , null );
       hudTiles.Add( widgets.CreateAndName( Text2.Messages2.Ug() , null ) );
       // mainCurve spans 0 to 3600 in steps of 10 and is shared by several mediators below. The
       // fixed ranges 3605, 3661 to 3662 and 3662 to 3663 all lie above it.

@@ -170,5 +170,29 @@ namespace Tests
             Assert.Equal(1, bench.GetLevel());
             Assert.Equal(coins - 15, State.Pages().Store(Coins));
         }
+
+        /// <summary>Moving a placed object (job 4): an object in move mode (the session's
+        /// InsertRequest, as the timer rules send it) takes what the placement HUD's confirm sends
+        /// after a drag (ToggleHandler.SendProgress: the tile and the facing) and moves there
+        /// through its rules' MoveRequest; then it leaves move mode.</summary>
+        [Fact]
+        public void AnObjectInMoveModeMovesWhereThePlayerConfirms()
+        {
+            MapItem[] benches = OnTheMap(Bench);
+            Buy(BuyBench);
+            Press("confirm");
+            MapItem bench = Assert.Single(OnTheMap(Bench).Except(benches));
+            Hub.A().A(new Messages.InsertRequest { Target = bench, Options = Mode.Placement });
+            RunningGame.Frames(5);
+            int x = Enumerable.Range(10, 9).First(column => bench.FitsAmongNeighbors(Map, column, 19));
+
+            Hub.B().A(new App.Views.OwnerDisplayHolder { owner = bench, displayInfo = new TutorialSteps.ActionEvent { source = Map, amount = x, maxAmount = 19, kind = 1 } });
+            RunningGame.Frames(5);
+            Hub.A().A(new Messages.InsertRequest { Target = bench, Options = Mode.Primary });
+            Assert.Equal(x, bench.GetX());
+            Assert.Equal(19, bench.GetY());
+            Assert.Equal(1, bench.GetLevel());
+            Assert.Contains(bench, OnTheMap(Bench));
+        }
     }
 }

@@ -28,6 +28,7 @@ namespace Tests
         private const uint BuyWorkshop = 21013u;
         private const uint BuyLandNorth = 21012u;
         private const uint LandNorth = 21002u;
+        private const uint Storage = 9120u;
 
         private static Logging.Host Hub
         {
@@ -193,6 +194,30 @@ namespace Tests
             Assert.Equal(19, bench.GetY());
             Assert.Equal(1, bench.GetLevel());
             Assert.Contains(bench, OnTheMap(Bench));
+        }
+
+        /// <summary>The inventory (job 5): a bench in storage (moved there by the SetItemCommand
+        /// the inventory sends for unplaced items) shows as a tile in the inventory that the HUD's
+        /// Inventory button opens; picking the tile holds the bench in placement mode, and the
+        /// placement HUD's confirm puts it on the map and out of storage.</summary>
+        [Fact]
+        public void AnItemPickedInTheInventoryIsPlacedOnTheMap()
+        {
+            NodeGroup2 storage = State.Ranks().First(group => group.GetNode().Id == Storage);
+            MapItem bench = Place(BuyBench);
+            Hub.A().A(new Commands.SetItemCommand { Item = bench, Value = storage, AutoRelease = true });
+            RunningGame.Frames(5);
+            Assert.DoesNotContain(bench, Map.Describe());
+
+            Press("Inventory");
+            GameObject items = null;
+            Assert.True(RunningGame.RunUntil(() => (items = GameObject.Find("InventoryItems")) != null, 10));
+            items.GetComponentsInChildren<ButtonCustomEvent>().Single(tile => tile.ObjectParameter == bench).gameObject.SendMessage("OnClick");
+            RunningGame.Frames(5);
+            Press("confirm");
+
+            Assert.Contains(bench, OnTheMap(Bench));
+            Assert.DoesNotContain(bench, storage.Describe());
         }
     }
 }

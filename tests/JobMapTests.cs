@@ -13,8 +13,8 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>The player's jobs on the map, in the running game: the build shop, an object's
-    /// panel, demolishing and unlocking land. The HUD's buttons are pressed as the player presses
+    /// <summary>The player's jobs on the map, in the running game: the build shop, placing,
+    /// moving and placing from the inventory, an object's panel, demolishing and unlocking land. The HUD's buttons are pressed as the player presses
     /// them; where a view the repository lacks would raise an event, the test sends what that
     /// view's handler sends. Objects are put on the map as tasks place them (PlaceManyRequest).</summary>
     public class JobMapTests

@@ -10,6 +10,7 @@ using Nodes;
 using Sessions;
 using UnityEngine;
 using Xunit;
+using static Tests.RunningGame;
 
 namespace Tests
 {
@@ -28,63 +29,9 @@ namespace Tests
         private const uint Coins = 6357;
         private const uint Gems = 13;
 
-        private static Logging.Host Hub
-        {
-            get { return RunningGame.Hub; }
-        }
-
-        private static Configuration.TrackerBase Tracker
-        {
-            get { return (Configuration.TrackerBase)Hub.Services().A<App.Actions.ContactPresenter>(); }
-        }
-
-        private static SecondaryItem Map
-        {
-            get { return Hub.Services().A<TrackedItems>().Root(); }
-        }
-
-        /// <summary>The amount of a currency or good the player holds.</summary>
-        private static long Amount(uint id)
-        {
-            return Tracker.Context().Pages().Store(id);
-        }
-
-        /// <summary>The unit of an offer, as ItemProcessor makes it for the shop.</summary>
-        private static Unit Offer(uint id)
-        {
-            Component2 offer = ((EntityRegistry<Component2>)Tracker.Store().Section12()).Find(id);
-            Unit unit = null;
-            Hub.Bus().A(new ItemRequest { Item = offer, Callback = made => unit = made });
-            Assert.NotNull(unit);
-            return unit;
-        }
-
         private static List<QuantifiedNode> OnMap()
         {
             return new List<QuantifiedNode>(((NodeGroup2)Map).GetKind());
-        }
-
-        /// <summary>Buys an offer and places what it gives on the first free tile from (10, 10).</summary>
-        private static MapItem Buy(uint offer)
-        {
-            List<QuantifiedNode> before = OnMap();
-            for (int x = 10; x < 19; x++)
-            {
-                for (int y = 10; y < 19; y++)
-                {
-                    try
-                    {
-                        Hub.Bus().A(new PlaceManyRequest { source = Offer(offer), location = Map, count = x, step = y });
-                    }
-                    catch (Messages.SessionException)
-                    {
-                        continue;
-                    }
-                    foreach (QuantifiedNode node in OnMap())
-                        if (!before.Contains(node)) return (MapItem)node;
-                }
-            }
-            throw new Xunit.Sdk.XunitException("no free tile; coins " + Amount(Coins) + ", offer " + Offer(offer).GetParent());
         }
 
         /// <summary>The HUD's dialogue; its facade is the one the game's windows give their views.</summary>
@@ -115,7 +62,7 @@ namespace Tests
         [Fact]
         public void TappingAGrownFlowerHarvestsItsCoins()
         {
-            MapItem flower = Buy(22002);
+            MapItem flower = Place(22002);
             Assert.True(RunningGame.RunUntil(() => flower.GetNode() == Core.ErrorCode.io, 10));
             long coins = Amount(Coins);
 
@@ -128,8 +75,8 @@ namespace Tests
         [Fact]
         public void TheHudsCollectAllHarvestsEveryGrownObject()
         {
-            MapItem first = Buy(22002);
-            MapItem second = Buy(22002);
+            MapItem first = Place(22002);
+            MapItem second = Place(22002);
             Assert.True(RunningGame.RunUntil(() => first.GetNode() == Core.ErrorCode.io && second.GetNode() == Core.ErrorCode.io, 10));
             long coins = Amount(Coins);
 
@@ -144,7 +91,7 @@ namespace Tests
         [Fact]
         public void ProducingOnAFieldChargesItsCostAndGivesItsGoods()
         {
-            MapItem field = Buy(22005);
+            MapItem field = Place(22005);
             long coins = Amount(Coins);
             long wheat = Amount(20001);
 
@@ -157,7 +104,7 @@ namespace Tests
         [Fact]
         public void ASpeedUpFinishesAGrowingFlower()
         {
-            MapItem flower = Buy(22004);
+            MapItem flower = Place(22004);
             Assert.True(RunningGame.RunUntil(() => flower.GetNode() == Core.ErrorCode.ip, 10));
             long gems = Amount(Gems);
             Unit speedUp = Offer(22011);
@@ -171,7 +118,7 @@ namespace Tests
         [Fact]
         public void UpgradingAFieldPutsTheNextLevelInItsPlace()
         {
-            MapItem field = Buy(22005);
+            MapItem field = Place(22005);
             Unit upgrade = Offer(22022);
             Assert.Equal(Core.ShortcutKey.Placement, upgrade.GetBonus().Category);
 

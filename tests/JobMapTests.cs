@@ -10,6 +10,7 @@ using Nodes;
 using Sessions;
 using UnityEngine;
 using Xunit;
+using static Tests.RunningGame;
 
 namespace Tests
 {
@@ -30,42 +31,9 @@ namespace Tests
         private const uint LandNorth = 21002u;
         private const uint Storage = 9120u;
 
-        private static Logging.Host Hub
-        {
-            get { return RunningGame.Hub; }
-        }
-
         private static ObjectContext State
         {
             get { return ((Configuration.TrackerBase)Hub.Services().Resolve<App.Actions.ContactPresenter>()).Context(); }
-        }
-
-        private static SecondaryItem Map
-        {
-            get { return Hub.Services().A<TrackedItems>().Root(); }
-        }
-
-        /// <summary>The shop's offer, as the shop's offer rows hold it.</summary>
-        private static Unit Offer(uint offer)
-        {
-            Unit unit = null;
-            Hub.A().A(new Commands.ItemRequest { Item = State.Store.Section12().Find(offer), Callback = created => unit = created });
-            return unit;
-        }
-
-        /// <summary>Puts what the offer gives on the first free tile from (10, 10).</summary>
-        private static MapItem Place(uint offer)
-        {
-            MapItem[] before = Map.Describe().OfType<MapItem>().ToArray();
-            for (int x = 10; x < 19; x++)
-                for (int y = 10; y < 19; y++)
-                {
-                    try { Hub.A().A(new Messages.PlaceManyRequest { source = Offer(offer), location = Map, count = x, step = y }); }
-                    catch (Messages.SessionException) { continue; }
-                    RunningGame.Frames(5);
-                    return Assert.Single(Map.Describe().OfType<MapItem>().Except(before));
-                }
-            throw new Xunit.Sdk.XunitException("no free tile");
         }
 
         private static MapItem[] OnTheMap(uint block)
@@ -116,6 +84,7 @@ namespace Tests
         public void TappingAWorkshopOpensItsPanel()
         {
             MapItem workshop = Place(BuyWorkshop);
+            RunningGame.Frames(5);
             Hub.B().Get<WorldPresenter>().MoveObject(workshop, ClientConfig.Zero);
             RunningGame.Frames(5);
             Assert.Same(workshop, Hub.B().Get<PanelHost>().GetTag());
@@ -127,6 +96,7 @@ namespace Tests
         public void ADemolishedObjectLeavesTheMap()
         {
             MapItem bench = Place(BuyBench);
+            RunningGame.Frames(5);
             Hub.A().A(new Messages.ReplaceRequest { Target = bench, Options = ErrorCode.Captured });
             RunningGame.Frames(5);
             Assert.DoesNotContain(bench, Map.Describe());
@@ -205,6 +175,7 @@ namespace Tests
         {
             NodeGroup2 storage = State.Ranks().First(group => group.GetNode().Id == Storage);
             MapItem bench = Place(BuyBench);
+            RunningGame.Frames(5);
             Hub.A().A(new Commands.SetItemCommand { Item = bench, Value = storage, AutoRelease = true });
             RunningGame.Frames(5);
             Assert.DoesNotContain(bench, Map.Describe());

@@ -8,6 +8,7 @@ using Models;
 using Nodes;
 using UnityEngine;
 using Xunit;
+using static Tests.RunningGame;
 
 namespace Tests
 {
@@ -18,21 +19,6 @@ namespace Tests
         private const uint Coins = 6357;
         private const uint Gems = 13;
         private const uint Wheat = 20001;
-
-        private static Logging.Host Hub
-        {
-            get { return RunningGame.Hub; }
-        }
-
-        private static Configuration.TrackerBase Tracker
-        {
-            get { return (Configuration.TrackerBase)Hub.Services().A<App.Actions.ContactPresenter>(); }
-        }
-
-        private static long Amount(uint id)
-        {
-            return Tracker.Context().Pages().Store(id);
-        }
 
         /// <summary>Market offers (job 12): a tap on the market sends a PlaceholderController
         /// through the view (InteractionNodeSet.TargetSelectAction), which opens the offers. An
@@ -93,40 +79,6 @@ namespace Tests
 
             Assert.Equal(gems - 1, Amount(Gems));
             Assert.Same(holder, flower.GetEndTime());
-        }
-
-        /// <summary>The unit of an offer, as ItemProcessor makes it.</summary>
-        private static Unit Offer(uint id)
-        {
-            Component2 offer = ((EntityRegistry<Component2>)Tracker.Store().Section12()).Find(id);
-            Unit unit = null;
-            Hub.Bus().A(new ItemRequest { Item = offer, Callback = made => unit = made });
-            return unit;
-        }
-
-        /// <summary>Takes a shop offer and places what it gives on the first free tile,
-        /// as the shop's placement does (PlaceManyRequest).</summary>
-        private static MapItem Place(uint offer)
-        {
-            AnimationData.SecondaryItem map = Hub.Services().A<Archive.TrackedItems>().Root();
-            List<QuantifiedNode> before = new List<QuantifiedNode>(((NodeGroup2)map).GetKind());
-            for (int x = 1; x < 20; x++)
-            {
-                for (int y = 1; y < 20; y++)
-                {
-                    try
-                    {
-                        Hub.Bus().A(new PlaceManyRequest { source = Offer(offer), location = map, count = x, step = y });
-                    }
-                    catch (Messages.SessionException)
-                    {
-                        continue;
-                    }
-                    foreach (QuantifiedNode node in ((NodeGroup2)map).GetKind())
-                        if (!before.Contains(node)) return (MapItem)node;
-                }
-            }
-            throw new Xunit.Sdk.XunitException("no free tile for " + offer);
         }
 
         private static void OpenMarket()

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
@@ -39,6 +40,57 @@ namespace Tests
         public static Logging.Host Hub
         {
             get { return Loader.Hub; }
+        }
+
+        /// <summary>The game's context facade: the player's state and the static data.</summary>
+        public static Configuration.TrackerBase Tracker
+        {
+            get { return (Configuration.TrackerBase)Hub.Services().A<App.Actions.ContactPresenter>(); }
+        }
+
+        /// <summary>The map the player builds on.</summary>
+        public static AnimationData.SecondaryItem Map
+        {
+            get { return Hub.Services().A<Archive.TrackedItems>().Root(); }
+        }
+
+        /// <summary>The amount of a currency or good the player holds.</summary>
+        public static long Amount(uint id)
+        {
+            return Tracker.Context().Pages().Store(id);
+        }
+
+        /// <summary>The unit of an offer, as ItemProcessor makes it for the shop's rows.</summary>
+        public static Nodes.Unit Offer(uint id)
+        {
+            Models.Component2 offer = ((Handlers.EntityRegistry<Models.Component2>)Tracker.Store().Section12()).Find(id);
+            Nodes.Unit unit = null;
+            Hub.Bus().A(new Commands.ItemRequest { Item = offer, Callback = made => unit = made });
+            return unit;
+        }
+
+        /// <summary>Takes an offer and places what it gives on the first free tile from (10, 10), as
+        /// the shop's placement does (PlaceManyRequest).</summary>
+        public static Nodes.MapItem Place(uint offer)
+        {
+            List<Handlers.QuantifiedNode> before = new List<Handlers.QuantifiedNode>(((Nodes.NodeGroup2)Map).GetKind());
+            for (int x = 10; x < 19; x++)
+            {
+                for (int y = 10; y < 19; y++)
+                {
+                    try
+                    {
+                        Hub.Bus().A(new Messages.PlaceManyRequest { source = Offer(offer), location = Map, count = x, step = y });
+                    }
+                    catch (Messages.SessionException)
+                    {
+                        continue;
+                    }
+                    foreach (Handlers.QuantifiedNode node in ((Nodes.NodeGroup2)Map).GetKind())
+                        if (!before.Contains(node)) return (Nodes.MapItem)node;
+                }
+            }
+            throw new Xunit.Sdk.XunitException("no free tile for " + offer);
         }
 
         /// <summary>Runs frames until the condition holds or the time is up; says which.</summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using App.Actions;
@@ -112,56 +111,29 @@ namespace Tests
         [Fact]
         public void BackThenConfirmSavesAndEndsTheProgram()
         {
-            ProcessStartInfo start = new ProcessStartInfo("dotnet", "\"" + typeof(Player.Scene).Assembly.Location + "\"")
-            {
-                RedirectStandardInput = true,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true,
-                UseShellExecute = false
-            };
             string data = TempFolder.Fresh();
-            start.Environment["UNITY_PERSISTENT_DATA_PATH"] = data;
             bool serverWasRunning = TestServer.Running;
             TestServer.Stop();
             GameServer.Server server = new GameServer.Server();
             server.Start(TestServer.Port);
-            using (Process player = Process.Start(start))
+            DateTime tapped = DateTime.MaxValue;
+            try
             {
-                player.OutputDataReceived += (sender, e) => { };
-                player.ErrorDataReceived += (sender, e) => { };
-                player.BeginOutputReadLine();
-                player.BeginErrorReadLine();
-                DateTime tapped = DateTime.MaxValue;
-                try
+                Assert.True(ChildPlayer.RunUntilItEnds(data, player =>
                 {
-                    Stopwatch clock = Stopwatch.StartNew();
-                    while (!player.HasExited && clock.Elapsed < TimeSpan.FromSeconds(60))
-                    {
-                        try
-                        {
-                            player.StandardInput.WriteLine("<Esc>");
-                            player.WaitForExit(1000);
-                            tapped = DateTime.UtcNow;
-                            player.StandardInput.WriteLine("<Tap Confirm>");
-                        }
-                        catch (IOException)
-                        {
-                            // The program ended between the check and the write.
-                        }
-                        player.WaitForExit(1000);
-                    }
-
-                    Assert.True(player.HasExited);
-                    Assert.Equal(0, player.ExitCode);
-                    string save = Directory.GetFiles(Path.Combine(data, Text2.Messages2.qW())).Single();
-                    Assert.True(File.GetLastWriteTimeUtc(save) >= tapped.AddSeconds(-1));
-                }
-                finally
-                {
-                    if (!player.HasExited) player.Kill();
-                    server.Stop();
-                    if (serverWasRunning) TestServer.Start();
-                }
+                    player.StandardInput.WriteLine("<Esc>");
+                    player.WaitForExit(1000);
+                    tapped = DateTime.UtcNow;
+                    player.StandardInput.WriteLine("<Tap Confirm>");
+                    player.WaitForExit(500);
+                }));
+                string save = Directory.GetFiles(Path.Combine(data, Text2.Messages2.qW())).Single();
+                Assert.True(File.GetLastWriteTimeUtc(save) >= tapped.AddSeconds(-1));
+            }
+            finally
+            {
+                server.Stop();
+                if (serverWasRunning) TestServer.Start();
             }
         }
 

@@ -4,7 +4,6 @@ using System.Linq;
 using App.Scenery;
 using App.Threading;
 using Archive;
-using Configuration;
 using Core;
 using Messages;
 using Sessions;
@@ -45,17 +44,8 @@ namespace Tests
             // The next start, as GameLoaderBrick.ConfigureModules builds its save modules (on the
             // static data the game loaded).
             ObjectContext state = new ObjectContext(Tracker.GetClip().Store);
-            Logging.Host hub = new Logging.Host(null, new Nodes.ObserverRegistry(new CallbackScheduler()), null);
-            SettingsArchive archive = new SettingsArchive(new ArchiveOptions(RunningGame.Loader.AppVersion.Value), new SettingsManager(new IStringMatcher[] { new App.Actions.PlayerPrefsStore() }), new FileCache(4, 2, new[] { RunningGame.DataPath, Text2.Messages2.qW() }), new RemoteStorage(null), new CloudSyncManager(new IAccountService[] { null }));
-            new PathPlanner(hub, state, null, new CacheStore(), () => DateTime.UtcNow.Ticks, 100);
-            new StoreSession(hub, ItemTracker.TypeName, archive);
-            bool listed = false;
-            bool? read = null;
-            hub.GetNotifications().Notify(new CallbackRequest { Callback = done => listed = done });
-            hub.GetNotifications().Notify(new ErrorCallbackRequest { Callback = (done, error) => read = done });
+            SaveModules.Load(state, new ArchiveOptions(RunningGame.Loader.AppVersion.Value), RunningGame.DataPath);
 
-            Assert.True(listed);
-            Assert.True(read);
             Assert.Equal(before, state.Pages().Store(Currency));
         }
 

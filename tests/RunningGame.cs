@@ -136,6 +136,76 @@ namespace Tests
         }
     }
 
+    /// <summary>The player as a child process on its own persistent data folder, for the jobs that
+    /// end the program.</summary>
+    public static class ChildPlayer
+    {
+        /// <summary>Starts the player and gives it one round of input after another (a round may
+        /// wait on it) until it ends, for a minute at most; says whether it ended and with 0.</summary>
+        public static bool RunUntilItEnds(string dataPath, Action<Process> round)
+        {
+            ProcessStartInfo start = new ProcessStartInfo("dotnet", "\"" + typeof(Player.Scene).Assembly.Location + "\"")
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                UseShellExecute = false
+            };
+            start.Environment["UNITY_PERSISTENT_DATA_PATH"] = dataPath;
+            using (Process player = Process.Start(start))
+            {
+                player.OutputDataReceived += (sender, e) => { };
+                player.ErrorDataReceived += (sender, e) => { };
+                player.BeginOutputReadLine();
+                player.BeginErrorReadLine();
+                try
+                {
+                    Stopwatch clock = Stopwatch.StartNew();
+                    while (!player.HasExited && clock.Elapsed < TimeSpan.FromSeconds(60))
+                    {
+                        try
+                        {
+                            round(player);
+                        }
+                        catch (IOException)
+                        {
+                            // The program ended between the check and the write.
+                        }
+                        player.WaitForExit(500);
+                    }
+                    return player.HasExited && player.ExitCode == 0;
+                }
+                finally
+                {
+                    if (!player.HasExited) player.Kill();
+                }
+            }
+        }
+    }
+
+    /// <summary>The save modules as GameLoaderBrick.ConfigureModules builds them at a start.</summary>
+    public static class SaveModules
+    {
+        /// <summary>Builds them on the state given and reads the save under the data folder into
+        /// it, as the load sequence does before play; their hub.</summary>
+        public static Logging.Host Load(Core.ObjectContext state, Archive.ArchiveOptions options, string dataPath)
+        {
+            Logging.Host hub = new Logging.Host(null, new Nodes.ObserverRegistry(new Sessions.CallbackScheduler()), null);
+            Configuration.SettingsManager settings = new Configuration.SettingsManager(new Configuration.IStringMatcher[] { new App.Actions.PlayerPrefsStore() });
+            Archive.SettingsArchive archive = new Archive.SettingsArchive(options, settings, new Sessions.FileCache(4, 2, new[] { dataPath, Text2.Messages2.qW() }), new App.Scenery.RemoteStorage(null), new Sessions.CloudSyncManager(new Core.IAccountService[] { null }));
+            new Sessions.PathPlanner(hub, state, null, new Configuration.CacheStore(), () => DateTime.UtcNow.Ticks, 100);
+            new Sessions.StoreSession(hub, App.Scenery.ItemTracker.TypeName, archive);
+
+            bool listed = false;
+            bool? read = null;
+            hub.GetNotifications().Notify(new Messages.CallbackRequest { Callback = done => listed = done });
+            hub.GetNotifications().Notify(new Messages.ErrorCallbackRequest { Callback = (done, error) => read = done });
+            Xunit.Assert.True(listed);
+            Xunit.Assert.True(read);
+            return hub;
+        }
+    }
+
     /// <summary>A new, empty folder under the system's temporary folder.</summary>
     public static class TempFolder
     {

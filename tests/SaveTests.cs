@@ -7,7 +7,6 @@ using Commands;
 using Core;
 using Logging;
 using Messages;
-using Sessions;
 using UnityEngine;
 using Xunit;
 
@@ -46,18 +45,7 @@ namespace Tests
                 { ((IResourceInfo)definitions.Section2()).GetLocation().ToInvariantString(), "[{\"i\":13,\"P188\":0}]" }
             });
             ObjectContext state = new ObjectContext(definitions);
-            Host hub = new Host(null, new Nodes.ObserverRegistry(new CallbackScheduler()), null);
-            Configuration.SettingsManager settings = new Configuration.SettingsManager(new Configuration.IStringMatcher[] { new App.Actions.PlayerPrefsStore() });
-            SettingsArchive archive = new SettingsArchive(options, settings, new FileCache(4, 2, new[] { Application.persistentDataPath, Text2.Messages2.qW() }), new App.Scenery.RemoteStorage(null), new CloudSyncManager(new IAccountService[] { null }));
-            new PathPlanner(hub, state, null, new Configuration.CacheStore(), () => DateTime.UtcNow.Ticks, 100);
-            new StoreSession(hub, App.Scenery.ItemTracker.TypeName, archive);
-
-            bool listed = false;
-            bool? read = null;
-            hub.GetNotifications().Notify(new CallbackRequest { Callback = done => listed = done });
-            hub.GetNotifications().Notify(new ErrorCallbackRequest { Callback = (done, error) => read = done });
-            Assert.True(listed);
-            Assert.True(read);
+            Host hub = SaveModules.Load(state, options, Application.persistentDataPath);
 
             // Play: the offer wall credits 100 coins, then the game pauses, which saves.
             hub.A().A((IRequest)new FetchRecordsCommand { StartIndex = Coins, Step = 100L, AutoRelease = true });

@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.Threading;
@@ -29,51 +28,27 @@ namespace Tests
         [Fact]
         public void WithoutAServerTheAlertsQuitEndsTheProgram()
         {
-            ProcessStartInfo start = new ProcessStartInfo("dotnet", "\"" + typeof(Player.Scene).Assembly.Location + "\"")
-            {
-                RedirectStandardInput = true,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true,
-                UseShellExecute = false
-            };
-            start.Environment["UNITY_PERSISTENT_DATA_PATH"] = TempFolder.Fresh();
             bool serverWasRunning = TestServer.Running;
             TestServer.Stop();
-            using (Process player = Process.Start(start))
+            try
             {
-                player.OutputDataReceived += (sender, e) => { };
-                player.ErrorDataReceived += (sender, e) => { };
-                player.BeginOutputReadLine();
-                player.BeginErrorReadLine();
-                try
+                // Uz is the alert's Quit label (the catalog's text for its key). A press before
+                // the alert is up finds no listener, so it is pressed until the program ends.
+                bool waited = false;
+                Assert.True(ChildPlayer.RunUntilItEnds(TempFolder.Fresh(), player =>
                 {
-                    Assert.False(player.WaitForExit(3000));
-
-                    // Uz is the alert's Quit label (the catalog's text for its key). A press before
-                    // the alert is up finds no listener, so it is pressed until the program ends.
-                    Stopwatch clock = Stopwatch.StartNew();
-                    while (!player.HasExited && clock.Elapsed < TimeSpan.FromSeconds(60))
+                    if (!waited)
                     {
-                        try
-                        {
-                            player.StandardInput.WriteLine("<Button Uz>");
-                            player.StandardInput.Flush();
-                        }
-                        catch (IOException)
-                        {
-                            // The program ended between the check and the write.
-                        }
-                        player.WaitForExit(500);
+                        waited = true;
+                        Assert.False(player.WaitForExit(3000));
                     }
-
-                    Assert.True(player.HasExited);
-                    Assert.Equal(0, player.ExitCode);
-                }
-                finally
-                {
-                    if (!player.HasExited) player.Kill();
-                    if (serverWasRunning) TestServer.Start();
-                }
+                    player.StandardInput.WriteLine("<Button Uz>");
+                    player.StandardInput.Flush();
+                }));
+            }
+            finally
+            {
+                if (serverWasRunning) TestServer.Start();
             }
         }
     }

@@ -6,8 +6,6 @@ using System.Threading;
 using App.Actions;
 using App.Threading;
 using Configuration;
-using Game2;
-using Hud;
 using Logging;
 using Messages;
 using Sessions;
@@ -119,17 +117,22 @@ namespace Tests
             }
         }
 
-        private static void Send(IMessage message)
-        {
-            ((Dispatcher)RunningGame.Hub.B()).A(message);
-        }
-
         private static T Find<T>() where T : UnityEngine.Object
         {
             return UnityEngine.Object.FindObjectsOfType(typeof(T)).Cast<T>().LastOrDefault();
         }
 
-        /// <summary>Job 17. The HUD's friends event opens the list, which asks the server for the
+        /// <summary>A tap on the shown object of that name, as NGUI's camera sends it.</summary>
+        private static void Tap(string name)
+        {
+            GameObject target = null;
+            Assert.True(RunningGame.RunUntil(() => (target = GameObject.Find(name)) != null, 10), name + " is not shown");
+            target.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+            // A button's event reaches its dialogue at the end of the frame.
+            RunningGame.Frames(2);
+        }
+
+        /// <summary>Job 17. Friends on the HUD opens the list, which asks the server for the
         /// players; another player who connected Facebook gets a card. Invite and connect need
         /// Facebook, whose login fails: connect (offered once Facebook is connected, so the setting
         /// is set for it) ends in the failed-connect reply, which clears the list.</summary>
@@ -142,7 +145,7 @@ namespace Tests
                 string token = "facebook-" + Guid.NewGuid().ToString("N");
                 friend.Connect(ConfigKeys.regionKey, token);
 
-                Send(new EventPayload { Category = ButtonAction.TU, Name = Text2.Messages2.Iv() });
+                Tap("Friends");
                 Assert.True(RunningGame.RunUntil(() => listener.Last<EntriesMessage>() != null && Find<DialogueFriendsList>() != null && Find<DialogueFriendsList>().GetComponentsInChildren<DialogueSocialUser>(true).Length > 0, 20));
                 EntriesMessage entries = listener.Last<EntriesMessage>();
                 Assert.Equal(EventKind.nt, entries.Status);
@@ -150,11 +153,11 @@ namespace Tests
                 DialogueFriendsList list = Find<DialogueFriendsList>();
                 Assert.Equal(entries.Entries.Select(entry => entry.NetworkId).Distinct().Count(), list.GetComponentsInChildren<DialogueSocialUser>(true).Length);
 
-                list.RaiseTrigger(new PayloadEventArgs(ButtonAction.TU, Text2.Messages2.Iw()));
+                Tap("FriendsInvite");
                 SetFacebookConnected(true);
                 try
                 {
-                    list.RaiseTrigger(new PayloadEventArgs(ButtonAction.TU, Text2.Messages2.IW()));
+                    Tap("FriendsConnect");
                     Assert.True(list.LoadingIndicator.activeSelf);
                     Assert.True(RunningGame.RunUntil(() => listener.Last<DescriptorMessage>() != null, 20));
                 }
@@ -166,7 +169,8 @@ namespace Tests
                 RunningGame.Frames(2);
                 Assert.False(list.LoadingIndicator.activeSelf);
                 Assert.Empty(list.GetComponentsInChildren<DialogueSocialUser>(true));
-                list.RaiseTrigger(new PayloadEventArgs(ButtonAction.TV));
+                Tap("FriendsClose");
+                Assert.True(RunningGame.RunUntil(() => Find<DialogueFriendsList>() == null, 5));
             }
         }
 
@@ -175,18 +179,20 @@ namespace Tests
             RunningGame.Hub.a().A<ContactPresenter>().AppContext().SetValue(Life.Model.Setting.SocialFacebookConnected, facebookConnected);
         }
 
-        /// <summary>Job 18. The device-login event prompts for a code, which the server answers
-        /// with a new identity each time: the first is linked to the player's account, the second
-        /// is refused as a link conflict, whose dialog the player answers.</summary>
+        /// <summary>Job 18. Device login in the settings' backup options prompts for a code, which
+        /// the server answers with a new identity each time: the first is linked to the player's
+        /// account, the second is refused as a link conflict, whose dialog the player answers.</summary>
         [Fact]
         public void ADeviceCodeLinksTheAccountAndASecondCodeEndsInTheConflictDialog()
         {
             using (Listener listener = new Listener(EventKey<DescriptorMessage>.Key))
             {
+                Tap("Options");
+                Tap("OpenBackup");
                 Func<DescriptorMessage> login = () =>
                 {
                     int before = listener.Received.Count;
-                    Send(new EventPayload { Category = ButtonAction.TU, Name = Text2.Messages2.LinkEventName() });
+                    Tap("DeviceLogin");
                     // The prompt is answered as the device does once it is up.
                     Assert.True(RunningGame.RunUntil(() =>
                     {
@@ -204,18 +210,16 @@ namespace Tests
 
                 DescriptorMessage refused = login();
                 Assert.Equal(EventKind.Conflict, refused.Status);
-                Assert.True(RunningGame.RunUntil(() => ConflictDialog() != null, 10));
-                ConflictDialog().RaiseTrigger(new PayloadEventArgs(ButtonAction.Cancel));
+                Tap("AccountCancel");
+                Assert.Null(GameObject.Find("AccountCancel"));
+                Tap("BackupBack");
+                Tap("CloseSettings");
             }
         }
 
-        private static DialogueSimple ConflictDialog()
-        {
-            return UnityEngine.Object.FindObjectsOfType(typeof(DialogueSimple)).Cast<DialogueSimple>().LastOrDefault(dialog => dialog.name.Contains(Text2.Messages2.IS() + Text2.Messages2.IB()));
-        }
-
-        /// <summary>Job 19. Another player's share code, typed into the settings' code input, is
-        /// redeemed at the server and accepted: the settings go back to their overview.</summary>
+        /// <summary>Job 19. Another player's share code, typed into the settings' code input and
+        /// submitted, is redeemed at the server and accepted: the settings go back to their
+        /// overview.</summary>
         [Fact]
         public void AnotherPlayersCodeRedeemedInTheSettingsIsAccepted()
         {
@@ -223,24 +227,25 @@ namespace Tests
             using (Listener listener = new Listener(EventKey<TextMessage>.Key))
             {
                 string code = friend.ShareCode();
-                // The HUD's options button sends this token.
-                Send(new TokenRequest { Token = Text2.Messages2.IS() + "options" });
-                Assert.True(RunningGame.RunUntil(() => Find<DialogueSetting>() != null, 20));
+                Tap("Options");
+                Tap("OpenCodeInput");
                 DialogueSetting settings = Find<DialogueSetting>();
-                settings.RaiseTrigger(new PayloadEventArgs(ButtonAction.TU, Text2.Messages2.iP()));
                 Assert.True(settings.WindowCodeInput.activeSelf);
 
-                settings.RaiseTrigger(new PayloadEventArgs(ButtonAction.TW, null, code.ToLowerInvariant()));
+                GameObject.Find("CodeField").GetComponent<UIInput>().value = code.ToLowerInvariant();
+                Tap("CodeSubmit");
                 Assert.True(settings.WindowCodeInputWaiting.activeSelf);
                 Assert.True(RunningGame.RunUntil(() => listener.Last<TextMessage>() != null, 20));
                 Assert.Equal(EventKind.nt, listener.Last<TextMessage>().Status);
                 Assert.Equal(code, listener.Last<TextMessage>().Text);
                 Assert.True(settings.WindowOverview.activeSelf);
+                Tap("CloseSettings");
             }
         }
 
-        /// <summary>Job 22. The backup window's upload sends the game to the server, then reads the
-        /// player's share code and shows it; share hands it to the device and close ends it.</summary>
+        /// <summary>Job 22. Backup in the settings' backup options opens the backup window: its
+        /// upload sends the game to the server, then reads the player's share code and shows it;
+        /// share hands it to the device and close ends it.</summary>
         [Fact]
         public void ABackupUploadsTheGameAndShowsTheShareCode()
         {
@@ -248,19 +253,20 @@ namespace Tests
             TestServer.Server.Log = TextWriter.Synchronized(requests);
             try
             {
-                Send(new EventPayload { Category = ButtonAction.TU, Name = Text2.Messages2.ReadEventName() });
-                Assert.True(RunningGame.RunUntil(() => Find<DialogueBackupUpload>() != null, 20));
+                Tap("Options");
+                Tap("OpenBackup");
+                Tap("OpenBackupUpload");
+                Tap("BackupUpload");
                 DialogueBackupUpload backup = Find<DialogueBackupUpload>();
-                Assert.True(RunningGame.RunUntil(() => backup.DialoguePrompt.activeSelf, 5));
-
-                backup.RaiseTrigger(new PayloadEventArgs(ButtonAction.TU, Text2.Messages2.AbortLabel()));
                 Assert.True(RunningGame.RunUntil(() => backup.DialogueCodeRequestCompleted.activeSelf, 20));
                 Assert.Matches("^[A-Z0-9]{8}$", (string)backup.GetPropertyBag().GetValue(Text2.Messages2.gS()));
                 Assert.Matches("POST /te\\w+ 200", requests.ToString());
 
-                backup.RaiseTrigger(new PayloadEventArgs(ButtonAction.TU, Text2.Messages2.ShareLabel()));
-                backup.RaiseTrigger(new PayloadEventArgs(ButtonAction.Close));
+                Tap("BackupShare");
+                Tap("BackupClose");
                 Assert.True(RunningGame.RunUntil(() => Find<DialogueBackupUpload>() == null, 5));
+                Tap("BackupBack");
+                Tap("CloseSettings");
             }
             finally
             {
@@ -279,7 +285,8 @@ namespace Tests
                 TestServer.Server.AppMoved = true;
                 try
                 {
-                    // The game reports itself whenever its state has been refreshed.
+                    // The game reports itself when its state is refreshed, as once its views
+                    // have loaded (LevelEndedHandler).
                     RunningGame.Hub.a().A<ContactPresenter>().Refresh();
                     Assert.True(RunningGame.RunUntil(() => Find<DialogueMigration>() != null, 20));
                 }
@@ -290,14 +297,14 @@ namespace Tests
                 DialogueMigration migration = Find<DialogueMigration>();
                 Assert.True(RunningGame.RunUntil(() => migration.DialoguePromptRegister.activeSelf, 5));
 
-                migration.RaiseTrigger(new PayloadEventArgs(ButtonAction.TU, Text2.Messages2.ReadStateAction()));
+                Tap("MigrationRead");
                 Assert.True(RunningGame.RunUntil(() => migration.DialoguePromptUpload.activeSelf, 10));
                 Assert.Matches("^[A-Z0-9]{8}$", (string)migration.GetPropertyBag().GetValue(Constant.Intercommunication.EMAIL));
 
-                migration.RaiseTrigger(new PayloadEventArgs(ButtonAction.TU, Text2.Messages2.AbortAction()));
+                Tap("MigrationUpload");
                 Assert.True(RunningGame.RunUntil(() => migration.DialogueFinishedHonkyTonk.activeSelf, 20));
 
-                migration.RaiseTrigger(new PayloadEventArgs(ButtonAction.TU, Text2.Messages2.LinkAction()));
+                Tap("MigrationLink");
                 Assert.True(RunningGame.RunUntil(() => listener.Last<DescriptorMessage>() != null, 20));
                 Assert.Equal(EventKind.nv, listener.Last<DescriptorMessage>().Status);
             }

@@ -1,6 +1,7 @@
 // Stands in for the game's server: the console program. It listens on 127.0.0.1 at the port given
 // on its command line (by default the port of the game's config, 18080) until it is stopped with
-// Ctrl+C, writing one line per request.
+// Ctrl+C, writing one line per request. With --app-moved it tells the game that the app has moved
+// to a new one (Server.AppMoved).
 using System;
 using System.Globalization;
 using System.Threading;
@@ -14,9 +15,11 @@ namespace GameServer
         public static int Main(string[] args)
         {
             int port = DefaultPort;
+            bool appMoved = Array.IndexOf(args, "--app-moved") >= 0;
+            args = Array.FindAll(args, arg => arg != "--app-moved");
             if (args.Length > 0 && !int.TryParse(args[0], NumberStyles.None, CultureInfo.InvariantCulture, out port))
             {
-                Console.Error.WriteLine("usage: GameServer [port]");
+                Console.Error.WriteLine("usage: GameServer [port] [--app-moved]");
                 return 2;
             }
 
@@ -26,6 +29,7 @@ namespace GameServer
 
             Server server = new Server();
             server.Log = Console.Out;
+            server.AppMoved = appMoved;
             server.Start(port);
             Console.WriteLine("Listening on http://127.0.0.1:" + port.ToString(CultureInfo.InvariantCulture) + "/");
             stopped.WaitOne();

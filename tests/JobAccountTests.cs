@@ -219,7 +219,7 @@ namespace Tests
 
         /// <summary>Job 19. Another player's share code, typed into the settings' code input and
         /// submitted, is redeemed at the server and accepted: the settings go back to their
-        /// overview.</summary>
+        /// overview and the accepted dialog comes up.</summary>
         [Fact]
         public void AnotherPlayersCodeRedeemedInTheSettingsIsAccepted()
         {
@@ -239,6 +239,7 @@ namespace Tests
                 Assert.Equal(EventKind.nt, listener.Last<TextMessage>().Status);
                 Assert.Equal(code, listener.Last<TextMessage>().Text);
                 Assert.True(settings.WindowOverview.activeSelf);
+                Tap("CodeAccepted");
                 Tap("CloseSettings");
             }
         }

@@ -78,28 +78,45 @@ namespace Tests
             Assert.Equal(coins - 15, State.Pages().Store(Coins));
         }
 
-        /// <summary>An object's panel (job 6): a tap on a workshop (the map's input hands the hit
-        /// object to the world presenter) opens its panel.</summary>
+        /// <summary>An object's panel (job 6): a finger put down on a workshop's view and lifted
+        /// (the map's input picks the view under it and hands its object to the world presenter)
+        /// opens its panel.</summary>
         [Fact]
         public void TappingAWorkshopOpensItsPanel()
         {
             MapItem workshop = Place(BuyWorkshop);
-            RunningGame.Frames(5);
-            Hub.B().Get<WorldPresenter>().MoveObject(workshop, ClientConfig.Zero);
+            Touch(View(workshop).transform.position);
+            Engine.Lift();
             RunningGame.Frames(5);
             Assert.Same(workshop, Hub.B().Get<PanelHost>().GetTag());
         }
 
+        /// <summary>The view of an object on the map, once it has loaded.</summary>
+        private static Component View(MapItem item)
+        {
+            TileObjectDisplayObject view = null;
+            Assert.True(RunningGame.RunUntil(() => (view = Object.FindObjectsOfType(typeof(TileObjectDisplayObject)).Cast<TileObjectDisplayObject>().FirstOrDefault(shown => shown.GetModel() == item)) != null, 10));
+            return view;
+        }
+
+        /// <summary>Puts the finger down where the main camera shows the point.</summary>
+        private static void Touch(Vector3 point)
+        {
+            Engine.Finger(Camera.main.WorldToScreenPoint(point));
+            RunningGame.Frames(2);
+        }
+
         /// <summary>Demolition (job 10): an object whose demolition has ended (the Captured state)
-        /// is deleted by its rules and leaves the map.</summary>
+        /// is deleted by its rules and leaves the map, and its view with it.</summary>
         [Fact]
         public void ADemolishedObjectLeavesTheMap()
         {
             MapItem bench = Place(BuyBench);
-            RunningGame.Frames(5);
+            View(bench);
             Hub.A().A(new Messages.ReplaceRequest { Target = bench, Options = ErrorCode.Captured });
             RunningGame.Frames(5);
             Assert.DoesNotContain(bench, Map.Describe());
+            Assert.DoesNotContain(Object.FindObjectsOfType(typeof(TileObjectDisplayObject)), view => ((TileObjectDisplayObject)view).GetModel() == bench);
         }
 
         /// <summary>Land (job 11): the tap on a region's marker asks for the region's offer, and
@@ -166,16 +183,17 @@ namespace Tests
             Assert.Contains(bench, OnTheMap(Bench));
         }
 
-        /// <summary>The inventory (job 5): a bench in storage (moved there by the SetItemCommand
-        /// the inventory sends for unplaced items) shows as a tile in the inventory that the HUD's
-        /// Inventory button opens; picking the tile holds the bench in placement mode, and the
-        /// placement HUD's confirm puts it on the map and out of storage.</summary>
+        /// <summary>The inventory (job 5): a bench the player has but never placed, in storage
+        /// (moved there by the SetItemCommand the inventory sends for unplaced items), shows as a
+        /// tile in the inventory that the HUD's Inventory button opens; picking the tile holds the
+        /// bench in placement mode, and the placement HUD's confirm puts it on the map and out of
+        /// storage.</summary>
         [Fact]
         public void AnItemPickedInTheInventoryIsPlacedOnTheMap()
         {
             NodeGroup2 storage = State.Ranks().First(group => group.GetNode().Id == Storage);
-            MapItem bench = Place(BuyBench);
-            RunningGame.Frames(5);
+            MapItem bench = null;
+            Hub.A().A(new Commands.ItemQueryRequest { Item = Offer(BuyBench), Callback = (taken, items) => bench = (MapItem)items[0] });
             Hub.A().A(new Commands.SetItemCommand { Item = bench, Value = storage, AutoRelease = true });
             RunningGame.Frames(5);
             Assert.DoesNotContain(bench, Map.Describe());

@@ -20,6 +20,9 @@ namespace Tests
     /// logged in, so its connect and invite end in the code's own login-failed path.</summary>
     public class JobAccountTests
     {
+        /// <summary>The currency a redeemed share code grants 10 of (the server's choice).</summary>
+        private const uint Gems = 13;
+
         /// <summary>Records the game's view messages of the given keys, as any mediator gets them.</summary>
         private sealed class Listener : Nodes.ViewMediator<Listener>, IDisposable
         {
@@ -122,11 +125,13 @@ namespace Tests
             return UnityEngine.Object.FindObjectsOfType(typeof(T)).Cast<T>().LastOrDefault();
         }
 
-        /// <summary>A tap on the shown object of that name, as NGUI's camera sends it.</summary>
+        /// <summary>A tap on the shown object of that name: NGUI's camera selects it and sends it
+        /// OnClick.</summary>
         private static void Tap(string name)
         {
             GameObject target = null;
             Assert.True(RunningGame.RunUntil(() => (target = GameObject.Find(name)) != null, 10), name + " is not shown");
+            UICamera.selectedObject = target;
             target.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
             // A button's event reaches its dialogue at the end of the frame.
             RunningGame.Frames(2);
@@ -193,13 +198,8 @@ namespace Tests
                 {
                     int before = listener.Received.Count;
                     Tap("DeviceLogin");
-                    // The prompt is answered as the device does once it is up.
-                    Assert.True(RunningGame.RunUntil(() =>
-                    {
-                        foreach (EtceteraAndroidManager manager in UnityEngine.Object.FindObjectsOfType(typeof(EtceteraAndroidManager)))
-                            manager.promptFinishedWithText("ab12cd34");
-                        return listener.Received.Count > before;
-                    }, 20));
+                    Assert.True(RunningGame.RunUntil(() => Prime31.AbstractManager.Prompt("ab12cd34"), 10));
+                    Assert.True(RunningGame.RunUntil(() => listener.Received.Count > before, 20));
                     return listener.Last<DescriptorMessage>();
                 };
 
@@ -218,8 +218,8 @@ namespace Tests
         }
 
         /// <summary>Job 19. Another player's share code, typed into the settings' code input and
-        /// submitted, is redeemed at the server and accepted: the settings go back to their
-        /// overview and the accepted dialog comes up.</summary>
+        /// submitted, is redeemed at the server and accepted: its grant (10 gems)
+        /// arrives, the settings go back to their overview and the accepted dialog comes up.</summary>
         [Fact]
         public void AnotherPlayersCodeRedeemedInTheSettingsIsAccepted()
         {
@@ -227,17 +227,20 @@ namespace Tests
             using (Listener listener = new Listener(EventKey<TextMessage>.Key))
             {
                 string code = friend.ShareCode();
+                long gems = RunningGame.Amount(Gems);
                 Tap("Options");
                 Tap("OpenCodeInput");
                 DialogueSetting settings = Find<DialogueSetting>();
                 Assert.True(settings.WindowCodeInput.activeSelf);
 
-                GameObject.Find("CodeField").GetComponent<UIInput>().value = code.ToLowerInvariant();
+                Tap("CodeField");
+                UIInput.selection.Insert(code.ToLowerInvariant());
                 Tap("CodeSubmit");
                 Assert.True(settings.WindowCodeInputWaiting.activeSelf);
                 Assert.True(RunningGame.RunUntil(() => listener.Last<TextMessage>() != null, 20));
                 Assert.Equal(EventKind.nt, listener.Last<TextMessage>().Status);
                 Assert.Equal(code, listener.Last<TextMessage>().Text);
+                Assert.Equal(gems + 10, RunningGame.Amount(Gems));
                 Assert.True(settings.WindowOverview.activeSelf);
                 Tap("CodeAccepted");
                 Tap("CloseSettings");

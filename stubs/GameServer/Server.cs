@@ -38,6 +38,9 @@ namespace GameServer
         const string PackageHeader = "Fu";
         const string ContentTypeHeader = "ContentTypeHeader";
         const string ConnectAction = "TN";
+        /// <summary>The device-code login's network (ConfigKeys.channelKey): no social network, so
+        /// no friend (the game can't fetch a profile through it).</summary>
+        const string DeviceNetwork = "fA";
 
         /// <summary>How long an entry granted for a redeemed code lasts; the server's own choice.</summary>
         const long TimingSeconds = 7 * 24 * 3600;
@@ -377,15 +380,15 @@ namespace GameServer
         }
 
         /// <summary>
-        /// The other players with a social link, one entry per link, highest level first, from
-        /// offset; limit 0 means all.
+        /// The other players with a social network link, one entry per link, highest level first,
+        /// from offset; limit 0 means all.
         /// </summary>
         Reply Players(Account account, long offset, long limit)
         {
             IEnumerable<Dictionary<string, object>> players = accounts.Values
                 .Where(a => a != account)
                 .OrderByDescending(a => a.Level)
-                .SelectMany(a => a.Links.Select(link => new Dictionary<string, object>
+                .SelectMany(a => a.Links.Where(link => link.Key != DeviceNetwork).Select(link => new Dictionary<string, object>
                 {
                     { "nw", link.Key }, { "nid", link.Value }, { "cid", a.ContactId }, { "lv", a.Level }
                 }))

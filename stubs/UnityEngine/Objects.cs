@@ -483,10 +483,19 @@ namespace UnityEngine
 
         private static void Remap(Component c, Dictionary<Object, Object> map)
         {
+            Component fresh = null;
             for (Type t = c.GetType(); t != typeof(Component); t = t.BaseType)
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
+                    // A script's fields that the engine doesn't serialize (its non-public ones)
+                    // start as in a new instance, as the engine copies only serialized fields.
+                    if (!f.IsPublic && t.Assembly != typeof(Component).Assembly)
+                    {
+                        if (fresh == null) fresh = (Component)Activator.CreateInstance(c.GetType(), true);
+                        f.SetValue(c, f.GetValue(fresh));
+                        continue;
+                    }
                     object value = f.GetValue(c);
                     // The serialized fields' lists, arrays and plain classes are copied, as the
                     // engine copies values, not references.

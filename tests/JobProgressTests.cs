@@ -14,9 +14,13 @@ namespace Tests
     /// tutorial and notifications, each from the started game as the player does it.</summary>
     public class JobProgressTests
     {
+        private const uint Coins = 6357;
+        private const uint QuestField = 5205;
+        private const uint QuestGems = 6654;
+        private const uint GiftField = 22005;
+
         /// <summary>Quests (job 14): the quest book on the HUD opens the book, which lists the
-        /// quests that the record rules have marked new, running or done (the first commit's
-        /// rules never mark the quest book's records, so it has no rows); its close button closes
+        /// quests that the record rules have marked new, running or done; its close button closes
         /// it.</summary>
         [Fact]
         public void QuestBookOpensFromTheHudAndCloses()
@@ -24,6 +28,28 @@ namespace Tests
             Tap("QuestBook");
             Tap("QuestBookClose");
             Assert.Null(GameObject.Find("QuestBookClose"));
+        }
+
+        /// <summary>Quest claims (job 14): a quest's rules (BranchingRule) make it ready once its
+        /// task is met (5205 wants a field) and leave one open while it is not (6654 wants a
+        /// million gems). The ready row's claim in the quest book (TradeClick, which the book's
+        /// rules send to the quest as a StartEvent) pays the quest's reward (20 coins) and closes
+        /// it.</summary>
+        [Fact]
+        public void AQuestIsReadyWhenItsTaskIsMetAndItsClaimFromTheBookPaysItsReward()
+        {
+            Nodes.TimedRecord ready = Quest(QuestField);
+            RunningGame.Place(GiftField);
+            Assert.True(RunningGame.RunUntil(() => ready.GetKind() == Core.Quality.ii, 5));
+            Assert.Equal(Core.Quality.iI, Quest(QuestGems).GetKind());
+
+            long coins = RunningGame.Amount(Coins);
+            Tap("QuestBook");
+            Tap("acn");
+            Assert.True(RunningGame.RunUntil(() => ready.GetKind() == Core.Quality.ij, 5));
+            Assert.Equal(coins + 20, RunningGame.Amount(Coins));
+            Assert.Equal(Core.Quality.iI, Quest(QuestGems).GetKind());
+            Tap("QuestBookClose");
         }
 
         /// <summary>Level-ups (job 15): the start's first pass over the levels record reaches its
@@ -137,11 +163,20 @@ namespace Tests
             }
         }
 
-        /// <summary>A tap on the shown object of that name, as NGUI's camera sends it.</summary>
+        /// <summary>The player's record of the quest of that id.</summary>
+        private static Nodes.TimedRecord Quest(uint id)
+        {
+            return RunningGame.Tracker.Context().Segments().Single(record => record.GetContainer().Id == id);
+        }
+
+        /// <summary>A tap on the shown object of that name, as NGUI's camera sends it, a few frames
+        /// after it shows: a window shown again has its buttons armed three frames after their
+        /// last click.</summary>
         private static void Tap(string name)
         {
             GameObject target = null;
             Assert.True(RunningGame.RunUntil(() => (target = GameObject.Find(name)) != null, 10), name + " is not shown");
+            RunningGame.Frames(3);
             target.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
             // A button's event reaches its dialogue at the end of the frame.
             RunningGame.Frames(2);

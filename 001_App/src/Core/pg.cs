@@ -274,7 +274,8 @@ namespace Core
         Primary=99,
         Production=100,
         Prop=101,
-        Quest=102,
+        /// <summary>The quest book's name for JS: RewardListLoader lists the quests that the branching rule runs.</summary>
+        Quest=JS,
         Required=103,
         Resource=104,
         Road=105,

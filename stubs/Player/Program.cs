@@ -2,7 +2,8 @@
 // messages. Standard input is the keyboard and a finger: each line is typed into the focused text
 // field and ended with Return; <Tab>, <Up>, <Down>, <Esc> and <Return> in a line press those keys,
 // <Button label> presses the button of that label on the native dialog that is up, <Tap name>
-// taps the shown object of that name (NGUI's camera selects it and sends it OnClick), <Finger x y>
+// taps the shown object of that name (name#N: the Nth of them; NGUI's camera selects it and sends
+// it OnClick), <Finger x y>
 // puts a finger down at that screen point (<Finger name>: where the main camera shows the object
 // of that name, name#N the Nth of them), <Move x y> or <Move name> moves it, <Lift> lifts it, and
 // <Home> and <Resume> leave the game and come back to it; a line that ends with one of them is not
@@ -80,11 +81,12 @@ namespace Player
             else Engine.Press(KeyCode.Return);
         }
 
-        /// <summary>A tap on a shown object: NGUI's camera selects the object under the finger and
-        /// sends it OnClick. A name that nothing shown has is a tap beside everything.</summary>
+        /// <summary>A tap on a shown object (name#N: the Nth of that name): NGUI's camera selects
+        /// the object under the finger and sends it OnClick. A name that nothing shown has is a tap
+        /// beside everything.</summary>
         private static void Tap(string name)
         {
-            GameObject target = GameObject.Find(name);
+            GameObject target = Shown(name);
             UICamera.selectedObject = target;
             if (target != null) target.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
         }
@@ -96,12 +98,19 @@ namespace Player
             Match point = Regex.Match(where, @"^\s*(-?[\d.]+)\s+(-?[\d.]+)\s*$");
             if (point.Success)
                 return new Vector2(float.Parse(point.Groups[1].Value, CultureInfo.InvariantCulture), float.Parse(point.Groups[2].Value, CultureInfo.InvariantCulture));
-            Match named = Regex.Match(where, @"^(.*?)(?:#(\d+))?$");
+            GameObject shown = Shown(where);
+            return shown != null ? (Vector2)Camera.main.WorldToScreenPoint(shown.transform.position) : new Vector2(-1f, -1f);
+        }
+
+        /// <summary>The shown object of that name, or with name#N the Nth of them in the scene's
+        /// order (as ent_list lists them); null when there is none.</summary>
+        private static GameObject Shown(string name)
+        {
+            Match named = Regex.Match(name, @"^(.*?)(?:#(\d+))?$");
             int skip = named.Groups[2].Success ? int.Parse(named.Groups[2].Value) - 1 : 0;
             foreach (UnityEngine.Object shown in UnityEngine.Object.FindObjectsOfType(typeof(Transform)))
-                if (shown.name == named.Groups[1].Value && skip-- == 0)
-                    return Camera.main.WorldToScreenPoint(((Transform)shown).position);
-            return new Vector2(-1f, -1f);
+                if (shown.name == named.Groups[1].Value && skip-- == 0) return ((Transform)shown).gameObject;
+            return null;
         }
 
         /// <summary>Writes the lines from the first one that differs from what was shown.</summary>

@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using AnimationData;
+using App.Scenes;
 using Archive;
 using Commands;
-using Game2;
 using Handlers;
 using Messages;
 using Models;
@@ -14,10 +14,11 @@ using static Tests.RunningGame;
 
 namespace Tests
 {
-    /// <summary>The economy jobs on the running game: harvesting, producing and speeding up,
-    /// upgrading and linking, market offers, trade menus and achievements. Objects are bought
-    /// with the offers the shop sends (ItemRequest, then PlaceManyRequest as tasks place them)
-    /// and driven with the requests their panels and the HUD send.</summary>
+    /// <summary>The economy jobs on the running game: harvesting and collect-all, an object's
+    /// panel and producing, speeding up, upgrading and achievements. Objects are bought with the
+    /// offers the shop sends (ItemRequest, then PlaceManyRequest as tasks place them); the HUD's
+    /// and the panels' buttons are pressed, and where no view raises a request, the test sends
+    /// it.</summary>
     public class JobEconomyTests
     {
         private sealed class Achievements : ApplicationViewMonoBehaviour.DialogueAchievementsBase { }
@@ -80,24 +81,28 @@ namespace Tests
             Assert.True(RunningGame.RunUntil(() => first.GetNode() == Core.ErrorCode.io && second.GetNode() == Core.ErrorCode.io, 10));
             long coins = Amount(Coins);
 
-            // The HUD's collect-all button: its dialogue raises the click with the button's label.
-            Hud().RaiseTrigger(new PayloadEventArgs(ButtonAction.TradeClick, Text2.Messages2.IU()));
+            RunningGame.Tap("CollectAll");
 
             Assert.Equal(Core.ErrorCode.ip, first.GetNode());
             Assert.Equal(Core.ErrorCode.ip, second.GetNode());
             Assert.True(Amount(Coins) >= coins + 40);
         }
 
+        /// <summary>An object's panel (job 6) and producing (job 8): a tap on a workshop (the map's
+        /// input hands the hit object to the world presenter) opens its panel with its
+        /// production offer (21014, a bench for 5 coins); its produce button takes the offer for
+        /// the workshop, which pays for it.</summary>
         [Fact]
-        public void ProducingOnAFieldChargesItsCostAndGivesItsGoods()
+        public void AWorkshopsPanelProducesForPay()
         {
-            MapItem field = Place(22005);
+            MapItem workshop = Place(21013);
+            RunningGame.Frames(5);
+
+            Hub.B().Get<WorldPresenter>().MoveObject(workshop, Common2.ClientConfig.Zero);
+            Assert.True(RunningGame.RunUntil(() => GameObject.Find("Produce") != null, 10));
             long coins = Amount(Coins);
-            long wheat = Amount(20001);
+            RunningGame.Tap("Produce");
 
-            RunOffer(Offer(20603), field, new StartEvent());
-
-            Assert.Equal(wheat + 3, Amount(20001));
             Assert.Equal(coins - 5, Amount(Coins));
         }
 

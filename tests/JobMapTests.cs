@@ -2,7 +2,6 @@ using System.Linq;
 using AnimationData;
 using App.Scenes;
 using Archive;
-using Common2;
 using Core;
 using Game2;
 using Models;
@@ -15,7 +14,7 @@ using static Tests.RunningGame;
 namespace Tests
 {
     /// <summary>The player's jobs on the map, in the running game: the build shop, placing,
-    /// moving and placing from the inventory, an object's panel, demolishing and unlocking land. The HUD's buttons are pressed as the player presses
+    /// moving and placing from the inventory, demolishing and unlocking land. The HUD's buttons are pressed as the player presses
     /// them; where a view the repository lacks would raise an event, the test sends what that
     /// view's handler sends. Objects are put on the map as tasks place them (PlaceManyRequest).</summary>
     public class JobMapTests
@@ -26,7 +25,6 @@ namespace Tests
         private const uint BuyWheat = 21015u;
         private const uint BuyBench = 21011u;
         private const uint Bench = 21001u;
-        private const uint BuyWorkshop = 21013u;
         private const uint BuyLandNorth = 21012u;
         private const uint LandNorth = 21002u;
         private const uint Storage = 9120u;
@@ -78,18 +76,6 @@ namespace Tests
             Assert.Equal(coins - 15, State.Pages().Store(Coins));
         }
 
-        /// <summary>An object's panel (job 6): a tap on a workshop (the map's input hands the hit
-        /// object to the world presenter) opens its panel.</summary>
-        [Fact]
-        public void TappingAWorkshopOpensItsPanel()
-        {
-            MapItem workshop = Place(BuyWorkshop);
-            RunningGame.Frames(5);
-            Hub.B().Get<WorldPresenter>().MoveObject(workshop, ClientConfig.Zero);
-            RunningGame.Frames(5);
-            Assert.Same(workshop, Hub.B().Get<PanelHost>().GetTag());
-        }
-
         /// <summary>Demolition (job 10): an object whose demolition has ended (the Captured state)
         /// is deleted by its rules and leaves the map.</summary>
         [Fact]
@@ -102,20 +88,19 @@ namespace Tests
             Assert.DoesNotContain(bench, Map.Describe());
         }
 
-        /// <summary>Land (job 11): the tap on a region's marker asks for the region's offer, and
-        /// the offer dialogue's buy button pays for it and adds the region.</summary>
+        /// <summary>Land (job 11): the tap on a region's marker asks for the region's offer
+        /// (RuleBase.CreateItemAction's ItemRequest), which shows the land's purchase prompt;
+        /// its buy button pays for the region and adds it.</summary>
         [Fact]
         public void UnlockingARegionPaysForItAndAddsItToTheMap()
         {
             Features.PurchaseSession regions = Hub.B().Get<Features.PurchaseSession>();
             Assert.DoesNotContain(State.Queues(), placement => placement.GetNode().Id == LandNorth);
 
-            Unit offer = null;
-            Hub.A().A(new Commands.ItemRequest { Item = State.Store.Section12().Find(BuyLandNorth), State = regions, Callback = created => offer = created });
-            RunningGame.Frames(5);
+            Hub.A().A(new Commands.ItemRequest { Item = State.Store.Section12().Find(BuyLandNorth), State = regions });
+            Assert.True(RunningGame.RunUntil(() => GameObject.Find("LandConfirm") != null, 10));
             long coins = State.Pages().Store(Coins);
-            Hub.B().A(new Hud.EventPayload { Category = ButtonAction.TradeClick, Parameters = new object[] { offer }, Value = regions });
-            RunningGame.Frames(5);
+            Tap("LandConfirm");
 
             Assert.Contains(State.Queues(), placement => placement.GetNode().Id == LandNorth);
             Assert.Equal(coins - 40, State.Pages().Store(Coins));

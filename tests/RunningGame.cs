@@ -106,6 +106,18 @@ namespace Tests
             return true;
         }
 
+        /// <summary>A tap on the shown object of that name, as NGUI's camera sends it, once its
+        /// window has loaded (a button is armed then); a button's event reaches its dialogue at
+        /// the end of the frame.</summary>
+        public static void Tap(string name)
+        {
+            GameObject target = null;
+            Xunit.Assert.True(RunUntil(() => (target = GameObject.Find(name)) != null, 10), name + " is not shown");
+            Frames(2);
+            target.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+            Frames(2);
+        }
+
         public static void Frames(int count)
         {
             for (int frame = 0; frame < count; frame++)

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using AnimationData;
 using Commands;
-using Game2;
 using Handlers;
 using Messages;
 using Models;
@@ -41,11 +40,12 @@ namespace Tests
             Assert.True(Amount(Coins) + Amount(Gems) > pay);
         }
 
-        /// <summary>Trade menus (job 13): a tap on a decoration sends its part to the action
-        /// dispatcher (DefaultNodeSet.SendGameEventAction), which finds the object's action
-        /// (24002, tending a flower bed for a gem) and, the player affording it, opens the trade
-        /// menu. Its confirm sends the action to the object, which takes it: the gem is paid
-        /// and the wheat given; the menu closes.</summary>
+        /// <summary>Trade menus (job 13): a tap on a decoration (the map's input hands the hit
+        /// object to the world presenter) sends its part to the action dispatcher
+        /// (DefaultNodeSet.SendGameEventAction), which finds the object's action (24002, tending
+        /// a flower bed for a gem) and, the player affording it, opens the trade menu. Its
+        /// confirm sends the action to the object, which takes it: the gem is paid and the wheat
+        /// given; the menu closes.</summary>
         [Fact]
         public void AnObjectsTradeMenuTakesItsActionOnTheObject()
         {
@@ -53,7 +53,8 @@ namespace Tests
             long gems = Amount(Gems);
             long wheat = Amount(Wheat);
 
-            ((Logging.Dispatcher)Hub.GetObservers()).A(new App.Views.UnitPartHolder { unit = bed, part = ButtonAction.Use });
+            RunningGame.Frames(5);
+            Hub.B().Get<App.Scenes.WorldPresenter>().MoveObject(bed, Common2.ClientConfig.Zero);
             Tap("TradeConfirm");
 
             Assert.Equal(gems - 1, Amount(Gems));
@@ -84,16 +85,6 @@ namespace Tests
         private static void OpenMarket()
         {
             ((Logging.Dispatcher)Hub.GetObservers()).A(new App.Scenes.PlaceholderController());
-            RunningGame.Frames(2);
-        }
-
-        /// <summary>A tap on the shown object of that name, as NGUI's camera sends it.</summary>
-        private static void Tap(string name)
-        {
-            GameObject target = null;
-            Assert.True(RunningGame.RunUntil(() => (target = GameObject.Find(name)) != null, 10), name + " is not shown");
-            target.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
-            // A button's event reaches its dialogue at the end of the frame.
             RunningGame.Frames(2);
         }
     }

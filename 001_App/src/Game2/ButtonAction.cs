@@ -28,7 +28,6 @@ namespace Game2
 		Show,
 		TakeMeThere,
 		TradeClick,
-		Use,
 		Validate,
 		Tt,
 		TU,
@@ -44,6 +43,11 @@ namespace Game2
 		tA,
 		ta,
 		tB,
-		tb
+		tb,
+		/// <summary>
+		/// The action dispatcher's name for Tz, the part a tap on a decoration sends (DefaultNodeSet's
+		/// SendGameEventAction): it requests the object's actions and opens its trade menu.
+		/// </summary>
+		Use = Tz
 	}
 }

@@ -233,6 +233,9 @@ namespace UnityEngine
                 }
                 return list;
             }
+            // A material is an asset of its own, not an object of the prefab; its art is not
+            // here, so it is a blank one of that name, with a blank texture.
+            if (type == typeof(Material)) return new Material(null) { name = text, mainTexture = new Texture2D(0, 0) { name = text } };
             if (typeof(Object).IsAssignableFrom(type))
             {
                 GameObject go = At(root, text);

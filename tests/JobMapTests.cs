@@ -77,15 +77,16 @@ namespace Tests
         }
 
         /// <summary>Demolition (job 10): an object whose demolition has ended (the Captured state)
-        /// is deleted by its rules and leaves the map.</summary>
+        /// is deleted by its rules and leaves the map, and its view with it.</summary>
         [Fact]
         public void ADemolishedObjectLeavesTheMap()
         {
             MapItem bench = Place(BuyBench);
-            RunningGame.Frames(5);
+            View(bench);
             Hub.A().A(new Messages.ReplaceRequest { Target = bench, Options = ErrorCode.Captured });
             RunningGame.Frames(5);
             Assert.DoesNotContain(bench, Map.Describe());
+            Assert.DoesNotContain(Object.FindObjectsOfType(typeof(TileObjectDisplayObject)), view => ((TileObjectDisplayObject)view).GetModel() == bench);
         }
 
         /// <summary>Land (job 11): the tap on a region's marker asks for the region's offer
@@ -151,16 +152,17 @@ namespace Tests
             Assert.Contains(bench, OnTheMap(Bench));
         }
 
-        /// <summary>The inventory (job 5): a bench in storage (moved there by the SetItemCommand
-        /// the inventory sends for unplaced items) shows as a tile in the inventory that the HUD's
-        /// Inventory button opens; picking the tile holds the bench in placement mode, and the
-        /// placement HUD's confirm puts it on the map and out of storage.</summary>
+        /// <summary>The inventory (job 5): a bench the player has but never placed, in storage
+        /// (moved there by the SetItemCommand the inventory sends for unplaced items), shows as a
+        /// tile in the inventory that the HUD's Inventory button opens; picking the tile holds the
+        /// bench in placement mode, and the placement HUD's confirm puts it on the map and out of
+        /// storage.</summary>
         [Fact]
         public void AnItemPickedInTheInventoryIsPlacedOnTheMap()
         {
             NodeGroup2 storage = State.Ranks().First(group => group.GetNode().Id == Storage);
-            MapItem bench = Place(BuyBench);
-            RunningGame.Frames(5);
+            MapItem bench = null;
+            Hub.A().A(new Commands.ItemQueryRequest { Item = Offer(BuyBench), Callback = (taken, items) => bench = (MapItem)items[0] });
             Hub.A().A(new Commands.SetItemCommand { Item = bench, Value = storage, AutoRelease = true });
             RunningGame.Frames(5);
             Assert.DoesNotContain(bench, Map.Describe());

@@ -95,9 +95,9 @@ namespace Tests
             Assert.Equal(opened + 1, Seen.Count<Hud.CallbackRequest>());
             Assert.Equal(done, Seen.Count<Hud.ValueRequest>());
 
-            RunningGame.Loader.OnApplicationFocus(false);
+            Engine.Focus(false);
             RunningGame.Frames(2);
-            RunningGame.Loader.OnApplicationFocus(true);
+            Engine.Focus(true);
             RunningGame.Frames(5);
             Assert.Equal(done + 1, Seen.Count<Hud.ValueRequest>());
             Assert.IsType<App.Scenes.HintController>(Seen.Last<Hud.ValueRequest>().Payload);

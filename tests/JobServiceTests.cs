@@ -25,8 +25,8 @@ namespace Tests
             get { return (ItemTracker)RunningGame.Hub.GetServices().A(ItemTracker.TypeName); }
         }
 
-        /// <summary>24: the game goes to the background (the engine's focus loss, which GameHost
-        /// hands on), which saves; the next start reads that save back through the same archive
+        /// <summary>24: the game goes to the background and comes back (the engine's focus loss,
+        /// which GameHost hands on, as the device's home button makes it), which saves; the next start reads that save back through the same archive
         /// and session requests as the load sequence.</summary>
         [Fact]
         public void ASaveWrittenOnPauseIsReadByTheNextStart()
@@ -36,8 +36,9 @@ namespace Tests
             DateTime paused = DateTime.UtcNow.AddSeconds(-1);
             long before = Tracker.GetClip().Pages().Store(Currency);
 
-            RunningGame.Loader.OnApplicationFocus(false);
-            RunningGame.Loader.OnApplicationFocus(true);
+            Engine.Focus(false);
+            Engine.Focus(true);
+            RunningGame.Frames(2);
 
             Assert.Contains(Directory.GetFiles(folder), file => File.GetLastWriteTimeUtc(file) >= paused);
 

@@ -20,16 +20,12 @@ namespace Tests
         private const uint Wheat = 20001;
 
         /// <summary>Market offers (job 12): a tap on the market sends a PlaceholderController
-        /// through the view (InteractionNodeSet.TargetSelectAction), which opens the offers. An
-        /// offer row's buttons are armed when its goods are refreshed into the open dialogue, as
-        /// when the player taps the market again. Buy on an offer hands over its goods (wheat)
-        /// and is paid for them.</summary>
+        /// through the view (InteractionNodeSet.TargetSelectAction), which opens the offers. Buy
+        /// on an offer hands over its goods (wheat) and is paid for them.</summary>
         [Fact]
         public void BuyingAMarketOfferHandsOverItsGoodsForPay()
         {
             Hub.Bus().A(new FetchRecordsCommand { StartIndex = Wheat, Step = 1000, AutoRelease = true });
-            OpenMarket();
-            Tap("MarketClose");
             OpenMarket();
             long wheat = Amount(Wheat);
             long pay = Amount(Coins) + Amount(Gems);

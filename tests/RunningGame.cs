@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using Life.Unity.Application;
@@ -115,6 +116,21 @@ namespace Tests
             Xunit.Assert.True(RunUntil(() => (target = GameObject.Find(name)) != null, 10), name + " is not shown");
             Frames(2);
             target.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+            Frames(2);
+        }
+
+        /// <summary>The view of an object on the map, once it has loaded.</summary>
+        public static Component View(Nodes.MapItem item)
+        {
+            TileObjectDisplayObject view = null;
+            Xunit.Assert.True(RunUntil(() => (view = UnityEngine.Object.FindObjectsOfType(typeof(TileObjectDisplayObject)).Cast<TileObjectDisplayObject>().FirstOrDefault(shown => shown.GetModel() == item)) != null, 10));
+            return view;
+        }
+
+        /// <summary>Puts the finger down where the main camera shows the point.</summary>
+        public static void Touch(Vector3 point)
+        {
+            Engine.Finger(Camera.main.WorldToScreenPoint(point));
             Frames(2);
         }
 

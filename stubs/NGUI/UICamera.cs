@@ -1,6 +1,6 @@
 // Stand-in for NGUI's UICamera: the cameras that pick UI objects. A raycast finds the nearest
 // collider under a screen point; the mouse over and pressed on objects sends them NGUI's OnHover,
-// OnPress and OnClick messages.
+// OnPress and OnClick messages, and the pressed object is selected (OnSelect).
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -9,6 +9,22 @@ public class UICamera : MonoBehaviour
     private static readonly List<UICamera> list = new List<UICamera>();
     private static GameObject hovered;
     private static GameObject pressed;
+    private static GameObject selected;
+
+    /// <summary>The object that has the selection: setting it sends the one before OnSelect(false)
+    /// and the new one OnSelect(true).</summary>
+    public static GameObject selectedObject
+    {
+        get { return selected; }
+        set
+        {
+            if (selected == value) return;
+            GameObject before = selected;
+            selected = value;
+            Notify(before, "OnSelect", false);
+            Notify(value, "OnSelect", true);
+        }
+    }
 
     private void OnEnable()
     {
@@ -35,6 +51,7 @@ public class UICamera : MonoBehaviour
         if (Input.GetMouseButtonDown(0))
         {
             pressed = over;
+            selectedObject = over;
             Notify(pressed, "OnPress", true);
         }
         if (Input.GetMouseButtonUp(0))

@@ -1,6 +1,8 @@
 // Stand-in for NGUI's UIInput: keeps its text (passed character by character through onValidate)
-// and shows it on its label; a change runs its onChange list with UIInput.current set. Takes no
-// typing.
+// and shows it on its label; a change runs its onChange list with UIInput.current set. Selected
+// (NGUI's camera selects the object tapped), it takes what the keyboard types, and Return submits
+// it: its onSubmit list runs with UIInput.current set. It is left when something else is
+// selected or it is disabled.
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
@@ -13,10 +15,15 @@ public class UIInput : MonoBehaviour
     /// <summary>The input whose change is being handled, only while its onChange list runs.</summary>
     public static UIInput current;
 
+    /// <summary>The input that takes the keyboard's typing, if one is selected.</summary>
+    public static UIInput selection;
+
     public UILabel label;
     public OnValidate onValidate;
     public List<EventDelegate> onChange = new List<EventDelegate>();
+    public List<EventDelegate> onSubmit = new List<EventDelegate>();
 
+    [SerializeField]
     private string text = "";
 
     public string value
@@ -28,17 +35,45 @@ public class UIInput : MonoBehaviour
             if (text == validated) return;
             text = validated;
             if (label != null) label.text = text;
-            UIInput before = current;
-            current = this;
-            try
-            {
-                EventDelegate.Execute(onChange);
-            }
-            finally
-            {
-                current = before;
-            }
+            Run(onChange);
         }
+    }
+
+    /// <summary>Types text at the end, as the keyboard does.</summary>
+    public void Insert(string typed)
+    {
+        value = text + typed;
+    }
+
+    /// <summary>Return on the keyboard: runs the onSubmit list.</summary>
+    public void Submit()
+    {
+        Run(onSubmit);
+    }
+
+    private void Run(List<EventDelegate> list)
+    {
+        UIInput before = current;
+        current = this;
+        try
+        {
+            EventDelegate.Execute(list);
+        }
+        finally
+        {
+            current = before;
+        }
+    }
+
+    private void OnSelect(bool isSelected)
+    {
+        if (isSelected) selection = this;
+        else if (selection == this) selection = null;
+    }
+
+    private void OnDisable()
+    {
+        if (selection == this) selection = null;
     }
 
     private string Validate(string val)

@@ -3,6 +3,7 @@ using UnityEngine;
 
 public class UIProgressBar : MonoBehaviour
 {
+    [SerializeField]
     private float current = 1f;
 
     public float value

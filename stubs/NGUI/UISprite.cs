@@ -7,6 +7,7 @@ public class UISprite : UIWidget
     public UIAtlas atlas;
     public string spriteName;
 
+    [SerializeField]
     private float fill = 1f;
 
     /// <summary>The filled part of the sprite, 0 to 1.</summary>

@@ -13,6 +13,7 @@ public class UIToggle : MonoBehaviour
     /// <summary>Toggles of one group other than 0 are radio buttons: one of them is on.</summary>
     public int group;
 
+    [SerializeField]
     private bool state;
 
     public bool value

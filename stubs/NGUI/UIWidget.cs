@@ -9,8 +9,10 @@ public class UIWidget : MonoBehaviour
     public int height = 100;
     public int depth;
 
+    [field: SerializeField]
     public virtual Material material { get; set; }
 
+    [field: SerializeField]
     public virtual Texture mainTexture { get; set; }
 
     /// <summary>The panel that holds the widget: the nearest UIPanel on it or above it.</summary>

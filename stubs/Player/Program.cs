@@ -1,14 +1,19 @@
 // Stands in for the Unity player: builds the first scene, then runs frames, sending the engine's
-// messages. Standard input is the keyboard: each line is typed into the focused text field and
-// ended with Return; <Tab>, <Up>, <Down>, <Esc> and <Return> in a line press those keys,
+// messages. Standard input is the keyboard and a finger: each line is typed into the focused text
+// field and ended with Return; <Tab>, <Up>, <Down>, <Esc> and <Return> in a line press those keys,
 // <Button label> presses the button of that label on the native dialog that is up, <Tap name>
-// taps the shown object of that name (NGUI's camera sends it OnClick), and a line that ends with
-// one of them is not ended with Return. The text lines that the GUI draws are
-// written to standard output as they change. It ends at the end of input or when the code calls
-// Application.Quit.
+// taps the shown object of that name (NGUI's camera selects it and sends it OnClick), <Finger x y>
+// puts a finger down at that screen point (<Finger name>: where the main camera shows the object
+// of that name, name#N the Nth of them), <Move x y> or <Move name> moves it, <Lift> lifts it, and
+// <Home> and <Resume> leave the game and come back to it; a line that ends with one of them is not
+// ended with Return. While a native text prompt is up, a line is its text and <Esc> cancels it;
+// while an NGUI input is selected, a line is typed into it and its Return submits it. The text
+// lines that the GUI draws are written to standard output as they change. It ends at the end of
+// input or when the code calls Application.Quit.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using System.Threading;
 using UnityEngine;
@@ -52,25 +57,51 @@ namespace Player
         private static void Press(string line)
         {
             bool endsWithKey = false;
-            foreach (string part in Regex.Split(line, "(<Tab>|<Up>|<Down>|<Esc>|<Return>|<Button [^>]*>|<Tap [^>]*>)"))
+            foreach (string part in Regex.Split(line, "(<Tab>|<Up>|<Down>|<Esc>|<Return>|<Lift>|<Home>|<Resume>|<(?:Button|Tap|Finger|Move) [^>]*>)"))
             {
                 if (part.Length == 0) continue;
                 KeyCode key;
-                endsWithKey = keys.TryGetValue(part, out key) || part.StartsWith("<Button ") || part.StartsWith("<Tap ");
-                if (part.StartsWith("<Button ")) Prime31.AbstractManager.Press(part.Substring(8, part.Length - 9));
-                else if (part.StartsWith("<Tap ")) Tap(part.Substring(5, part.Length - 6));
-                else if (endsWithKey) Engine.Press(key);
+                endsWithKey = part.StartsWith("<") && part.EndsWith(">") && (keys.TryGetValue(part, out key) || Regex.IsMatch(part, "^<(Lift|Home|Resume|(Button|Tap|Finger|Move) .*)>$"));
+                string argument = part.IndexOf(' ') > 0 ? part.Substring(part.IndexOf(' ') + 1, part.Length - part.IndexOf(' ') - 2) : "";
+                if (part.StartsWith("<Button ")) Prime31.AbstractManager.Press(argument);
+                else if (part.StartsWith("<Tap ")) Tap(argument);
+                else if (part.StartsWith("<Finger ") || part.StartsWith("<Move ")) Engine.Finger(ScreenPoint(argument));
+                else if (part == "<Lift>") Engine.Lift();
+                else if (part == "<Home>" || part == "<Resume>") Engine.Focus(part == "<Resume>");
+                else if (part == "<Esc>" && Prime31.AbstractManager.Prompt(null)) continue;
+                else if (endsWithKey && part == "<Return>" && UIInput.selection != null) UIInput.selection.Submit();
+                else if (endsWithKey) Engine.Press(keys[part]);
+                else if (Prime31.AbstractManager.Prompt(part)) return;
+                else if (UIInput.selection != null) UIInput.selection.Insert(part);
                 else Engine.Type(part);
             }
-            if (!endsWithKey) Engine.Press(KeyCode.Return);
+            if (endsWithKey) return;
+            if (UIInput.selection != null) UIInput.selection.Submit();
+            else Engine.Press(KeyCode.Return);
         }
 
-        /// <summary>A tap on a shown object: NGUI's camera sends the object under the finger
-        /// OnClick. A name that nothing shown has is a tap beside everything.</summary>
+        /// <summary>A tap on a shown object: NGUI's camera selects the object under the finger and
+        /// sends it OnClick. A name that nothing shown has is a tap beside everything.</summary>
         private static void Tap(string name)
         {
             GameObject target = GameObject.Find(name);
+            UICamera.selectedObject = target;
             if (target != null) target.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+        }
+
+        /// <summary>A screen point, "x y", or where the main camera shows the object named (name#N:
+        /// the Nth shown object of that name); beside the screen when nothing shown has the name.</summary>
+        private static Vector2 ScreenPoint(string where)
+        {
+            Match point = Regex.Match(where, @"^\s*(-?[\d.]+)\s+(-?[\d.]+)\s*$");
+            if (point.Success)
+                return new Vector2(float.Parse(point.Groups[1].Value, CultureInfo.InvariantCulture), float.Parse(point.Groups[2].Value, CultureInfo.InvariantCulture));
+            Match named = Regex.Match(where, @"^(.*?)(?:#(\d+))?$");
+            int skip = named.Groups[2].Success ? int.Parse(named.Groups[2].Value) - 1 : 0;
+            foreach (UnityEngine.Object shown in UnityEngine.Object.FindObjectsOfType(typeof(Transform)))
+                if (shown.name == named.Groups[1].Value && skip-- == 0)
+                    return Camera.main.WorldToScreenPoint(((Transform)shown).position);
+            return new Vector2(-1f, -1f);
         }
 
         /// <summary>Writes the lines from the first one that differs from what was shown.</summary>

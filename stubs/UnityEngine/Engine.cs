@@ -18,6 +18,14 @@ namespace UnityEngine
         internal static readonly List<Event> frameEvents = new List<Event>();
         internal static readonly List<KeyCode> keysUp = new List<KeyCode>();
         internal static readonly List<string> drawing = new List<string>();
+        /// <summary>The finger's moves the player queued: a position, or null for the lift. The
+        /// engine takes one a frame, as a finger's moves arrive.</summary>
+        private static readonly Queue<Vector2?> fingerMoves = new Queue<Vector2?>();
+        private static readonly Queue<bool> focusChanges = new Queue<bool>();
+        /// <summary>The touch (and the mouse it moves) that Input reports on this frame.</summary>
+        internal static Touch? touch;
+        /// <summary>Where the finger was last: the mouse stays there once it is lifted.</summary>
+        internal static Vector2 pointer;
         private static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
         private static readonly Stopwatch clock = Stopwatch.StartNew();
         private static double lastFrame;
@@ -42,6 +50,42 @@ namespace UnityEngine
             keyEvents.Add(new Event { type = EventType.KeyUp, keyCode = key });
         }
 
+        /// <summary>Puts a finger down at a screen point, or moves the one that is down there.</summary>
+        public static void Finger(Vector2 screenPoint)
+        {
+            fingerMoves.Enqueue(screenPoint);
+        }
+
+        /// <summary>Lifts the finger.</summary>
+        public static void Lift()
+        {
+            fingerMoves.Enqueue(null);
+        }
+
+        /// <summary>Leaves the game as the device's home button does (false), or comes back to it
+        /// (true).</summary>
+        public static void Focus(bool focus)
+        {
+            focusChanges.Enqueue(focus);
+        }
+
+        /// <summary>The touch of this frame: Began where the finger went down, Moved or Stationary
+        /// while it stays, Ended on the frame it is lifted; none once it is up.</summary>
+        private static void NextTouch()
+        {
+            bool down = touch.HasValue && touch.Value.phase != TouchPhase.Ended;
+            if (fingerMoves.Count == 0)
+            {
+                touch = down ? new Touch { position = touch.Value.position, deltaTime = Time.deltaTime, phase = TouchPhase.Stationary } : (Touch?)null;
+                return;
+            }
+            Vector2? move = fingerMoves.Dequeue();
+            if (!down && move.HasValue) touch = new Touch { position = move.Value, deltaTime = Time.deltaTime, phase = TouchPhase.Began };
+            else if (down && move.HasValue) touch = new Touch { position = move.Value, deltaPosition = move.Value - touch.Value.position, deltaTime = Time.deltaTime, phase = TouchPhase.Moved };
+            else if (down) touch = new Touch { position = touch.Value.position, deltaTime = Time.deltaTime, phase = TouchPhase.Ended };
+            if (touch.HasValue) pointer = touch.Value.position;
+        }
+
         /// <summary>Runs one frame: Start, Update, coroutines, LateUpdate, the GUI passes, then
         /// the destruction of what was destroyed during the frame.</summary>
         public static void RunFrame()
@@ -56,6 +100,7 @@ namespace UnityEngine
             keysUp.Clear();
             foreach (Event e in frameEvents)
                 if (e.type == EventType.KeyUp) keysUp.Add(e.keyCode);
+            NextTouch();
 
             foreach (Behaviour b in Live())
             {
@@ -67,6 +112,20 @@ namespace UnityEngine
             {
                 focusSent = true;
                 Broadcast("OnApplicationFocus", true);
+            }
+            // Leaving: the focus goes, then the application pauses; coming back, the reverse.
+            if (focusChanges.Count > 0)
+            {
+                if (focusChanges.Dequeue())
+                {
+                    Broadcast("OnApplicationPause", false);
+                    Broadcast("OnApplicationFocus", true);
+                }
+                else
+                {
+                    Broadcast("OnApplicationFocus", false);
+                    Broadcast("OnApplicationPause", true);
+                }
             }
             Message("Update");
             ResumeCoroutines(false);

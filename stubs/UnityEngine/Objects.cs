@@ -84,6 +84,12 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>Marks a private field that the engine serializes, as it does the public ones.</summary>
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class SerializeField : Attribute
+    {
+    }
+
     public enum SendMessageOptions
     {
         RequireReceiver,
@@ -450,14 +456,15 @@ namespace UnityEngine
             return null;
         }
 
-        /// <summary>Copies this object and its children; references inside the copied hierarchy
-        /// are pointed at the copies, as the engine's Instantiate does.</summary>
+        /// <summary>Copies this object and its children as the engine's Instantiate does: each
+        /// component is made anew (its field initializers run) and takes the fields the engine
+        /// serializes; references inside the copied hierarchy are pointed at the copies.</summary>
         internal GameObject Clone()
         {
             Dictionary<Object, Object> map = new Dictionary<Object, Object>();
             GameObject copy = CloneTree(null, map);
-            foreach (Object o in map.Values)
-                if (o is Behaviour) Remap((Component)o, map);
+            foreach (KeyValuePair<Object, Object> pair in map)
+                if (pair.Key is Component && !(pair.Key is Transform)) CopySerialized((Component)pair.Key, (Component)pair.Value, map);
             copy.RunAwake();
             return copy;
         }
@@ -475,7 +482,7 @@ namespace UnityEngine
             foreach (Component c in components)
             {
                 if (c is Transform) continue;
-                Component cc = c.ShallowCopy();
+                Component cc = (Component)Activator.CreateInstance(c.GetType(), true);
                 copy.Attach(cc);
                 map[c] = cc;
             }
@@ -484,26 +491,36 @@ namespace UnityEngine
             return copy;
         }
 
-        private static void Remap(Component c, Dictionary<Object, Object> map)
+        /// <summary>The fields the engine serializes: all of its own components' state, and of a
+        /// script's, the public fields not marked NonSerialized and the private ones marked
+        /// SerializeField, of a type it serializes.</summary>
+        private static void CopySerialized(Component from, Component to, Dictionary<Object, Object> map)
         {
-            for (Type t = c.GetType(); t != typeof(Component); t = t.BaseType)
+            for (Type t = from.GetType(); t != typeof(Component); t = t.BaseType)
             {
+                bool engine = t.Assembly == typeof(Object).Assembly;
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    object value = f.GetValue(c);
-                    // The serialized fields' lists, arrays and plain classes are copied, as the
-                    // engine copies values, not references.
-                    if (f.IsPublic && !f.IsInitOnly && !f.IsNotSerialized) f.SetValue(c, CopyValue(value, map, 0));
-                    else if (value is Object) f.SetValue(c, CopyValue(value, map, 0));
+                    if (!engine && !Serialized(f)) continue;
+                    f.SetValue(to, CopyValue(f.GetValue(from), map, 0));
                 }
             }
+        }
+
+        private static bool Serialized(FieldInfo f)
+        {
+            if (f.IsInitOnly || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false))) return false;
+            Type t = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
+            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) t = t.GetGenericArguments()[0];
+            return t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || t.Assembly == typeof(Object).Assembly
+                || (t.IsSerializable && !t.IsGenericType && !typeof(Delegate).IsAssignableFrom(t));
         }
 
         private static object CopyValue(object value, Dictionary<Object, Object> map, int depth)
         {
             Object mapped;
             if (value is Object) return map.TryGetValue((Object)value, out mapped) ? mapped : value;
-            if (value == null || value is string || value is Delegate || value.GetType().IsValueType || depth > 7) return value;
+            if (value == null || value is string || value is Delegate || value.GetType().IsPrimitive || value.GetType().IsEnum || depth > 7) return value;
             if (value is Array)
             {
                 Array copy = (Array)((Array)value).Clone();
@@ -545,14 +562,6 @@ namespace UnityEngine
         {
             get { return owner != null ? owner.name : base.name; }
             set { if (owner != null) owner.name = value; else base.name = value; }
-        }
-
-        internal Component ShallowCopy()
-        {
-            Component copy = (Component)MemberwiseClone();
-            copy.destroyed = false;
-            copy.state = 0;
-            return copy;
         }
 
         public GameObject gameObject { get { return owner; } }

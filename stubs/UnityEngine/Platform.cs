@@ -157,21 +157,27 @@ namespace UnityEngine
         public TouchPhase phase { get; set; }
     }
 
-    /// <summary>The keyboard is the player's input; there is no mouse or touch screen.</summary>
+    /// <summary>The keyboard and one finger are the player's input. The finger is the touch screen's
+    /// one touch, and moves the mouse as the engine reports a touch to mouse code: the mouse is
+    /// where the finger is, its button 0 held while the finger is down.</summary>
     public static class Input
     {
-        public static Touch[] touches { get { return new Touch[0]; } }
-        public static int touchCount { get { return 0; } }
-        public static Vector3 mousePosition { get { return Vector3.zero; } }
+        public static Touch[] touches { get { return Engine.touch.HasValue ? new[] { Engine.touch.Value } : new Touch[0]; } }
+        public static int touchCount { get { return Engine.touch.HasValue ? 1 : 0; } }
+
+        public static Vector3 mousePosition
+        {
+            get { return Engine.pointer; }
+        }
 
         public static Touch GetTouch(int index)
         {
             return touches[index];
         }
 
-        public static bool GetMouseButton(int button) { return false; }
-        public static bool GetMouseButtonDown(int button) { return false; }
-        public static bool GetMouseButtonUp(int button) { return false; }
+        public static bool GetMouseButton(int button) { return button == 0 && Engine.touch.HasValue && Engine.touch.Value.phase != TouchPhase.Ended; }
+        public static bool GetMouseButtonDown(int button) { return button == 0 && Engine.touch.HasValue && Engine.touch.Value.phase == TouchPhase.Began; }
+        public static bool GetMouseButtonUp(int button) { return button == 0 && Engine.touch.HasValue && Engine.touch.Value.phase == TouchPhase.Ended; }
         public static float GetAxis(string axisName) { return 0f; }
 
         public static bool GetKeyUp(KeyCode key)

@@ -87,7 +87,11 @@ namespace Core
         Cancelled=10,
         Adjacent=11,
         BATTLEABLE=12,
-        Basic=13,
+        /// <summary>
+        /// The state of a map item that its rules have not styled yet (the field's default, None):
+        /// the view rules read it as Basic, and show the item's own prefab when it leaves it.
+        /// </summary>
+        Basic=None,
         Blocked=14,
         COLLECTABLE=15,
         Captured=16,
@@ -96,7 +100,11 @@ namespace Core
         Distant=19,
         Finished=20,
         Idle=21,
-        Inactive=22,
+        /// <summary>
+        /// The end of a map item: the view rules delete it when it is styled so (Captured), and the
+        /// world presenter then drops its view and rules (Inactive).
+        /// </summary>
+        Inactive=Captured,
         Linked=23,
         Producing=24,
         REFILLABLE=25,

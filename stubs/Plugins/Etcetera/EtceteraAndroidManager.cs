@@ -2,8 +2,9 @@
 // event accessors carry the obfuscated names the code calls: A/a the alert's button, B/b the text
 // prompt (its text, or its cancel), K/k the review prompt opening the market. There is no device
 // dialog here: an alert waiting for its button is written to standard output, and the button is
-// pressed with AbstractManager.Press (the player's <Button label>); a text prompt is answered by
-// sending its manager the device's message (promptFinishedWithText or promptCancelled).
+// pressed with AbstractManager.Press (the player's <Button label>); a text prompt is written there
+// too, and answered with AbstractManager.Prompt (the player's next line, or <Esc>), which sends its
+// manager the device's message (promptFinishedWithText or promptCancelled).
 using System;
 using Prime31;
 
@@ -28,6 +29,12 @@ public class EtceteraAndroidManager : AbstractManager
     public void B(Action<string> handler)
     {
         promptFinishedWithTextEvent += handler;
+        Console.WriteLine("Prompt: waiting for a text (the next line answers it, <Esc> cancels it)");
+    }
+
+    protected override bool WaitsForText()
+    {
+        return promptFinishedWithTextEvent != null;
     }
 
     public void b(Action<string> handler)

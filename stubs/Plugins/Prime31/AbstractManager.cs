@@ -31,6 +31,29 @@ namespace Prime31
             return targets.Count;
         }
 
+        /// <summary>Answers the native text prompt that is up, as the device's user would: with a
+        /// text (the device's promptFinishedWithText) or, for null, its cancel (promptCancelled).
+        /// Returns false when no prompt is up.</summary>
+        public static bool Prompt(string text)
+        {
+            bool answered = false;
+            foreach (UnityEngine.Object found in UnityEngine.Object.FindObjectsOfType(typeof(AbstractManager)))
+            {
+                AbstractManager manager = (AbstractManager)found;
+                if (answered || !manager.WaitsForText()) continue;
+                answered = true;
+                if (text == null) manager.gameObject.SendMessage("promptCancelled", "", SendMessageOptions.DontRequireReceiver);
+                else manager.gameObject.SendMessage("promptFinishedWithText", text, SendMessageOptions.DontRequireReceiver);
+            }
+            return answered;
+        }
+
+        /// <summary>Whether a native text prompt of this manager is up.</summary>
+        protected virtual bool WaitsForText()
+        {
+            return false;
+        }
+
         /// <summary>Delivers an answer of the native side on a later frame, as the device's
         /// messages arrive; a manager destroyed before then gets nothing.</summary>
         public void Answer(Action message)

@@ -88,17 +88,17 @@ namespace Tests
             Assert.True(Amount(Coins) >= coins + 40);
         }
 
-        /// <summary>An object's panel (job 6) and producing (job 8): a tap on a workshop (the map's
-        /// input hands the hit object to the world presenter) opens its panel with its
+        /// <summary>An object's panel (job 6) and producing (job 8): a finger put down on a
+        /// workshop's view and lifted (the map's input picks the view under it and hands its
+        /// object to the world presenter) opens its panel with its
         /// production offer (21014, a bench for 5 coins); its produce button takes the offer for
         /// the workshop, which pays for it.</summary>
         [Fact]
         public void AWorkshopsPanelProducesForPay()
         {
             MapItem workshop = Place(21013);
-            RunningGame.Frames(5);
-
-            Hub.B().Get<WorldPresenter>().MoveObject(workshop, Common2.ClientConfig.Zero);
+            Touch(View(workshop).transform.position);
+            Engine.Lift();
             Assert.True(RunningGame.RunUntil(() => GameObject.Find("Produce") != null, 10));
             long coins = Amount(Coins);
             RunningGame.Tap("Produce");

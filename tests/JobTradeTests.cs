@@ -36,8 +36,9 @@ namespace Tests
             Assert.True(Amount(Coins) + Amount(Gems) > pay);
         }
 
-        /// <summary>Trade menus (job 13): a tap on a decoration (the map's input hands the hit
-        /// object to the world presenter) sends its part to the action dispatcher
+        /// <summary>Trade menus (job 13): a finger put down on a decoration's view and lifted (the
+        /// map's input hands the picked object to the world presenter) sends its part to the
+        /// action dispatcher
         /// (DefaultNodeSet.SendGameEventAction), which finds the object's action (24002, tending
         /// a flower bed for a gem) and, the player affording it, opens the trade menu. Its
         /// confirm sends the action to the object, which takes it: the gem is paid and the wheat
@@ -49,8 +50,8 @@ namespace Tests
             long gems = Amount(Gems);
             long wheat = Amount(Wheat);
 
-            RunningGame.Frames(5);
-            Hub.B().Get<App.Scenes.WorldPresenter>().MoveObject(bed, Common2.ClientConfig.Zero);
+            Touch(View(bed).transform.position);
+            Engine.Lift();
             Tap("TradeConfirm");
 
             Assert.Equal(gems - 1, Amount(Gems));

@@ -97,8 +97,7 @@ namespace Tests
         public void AWorkshopsPanelProducesForPay()
         {
             MapItem workshop = Place(21013);
-            Touch(View(workshop).transform.position);
-            Engine.Lift();
+            TapOn(workshop);
             Assert.True(RunningGame.RunUntil(() => GameObject.Find("Produce") != null, 10));
             long coins = Amount(Coins);
             RunningGame.Tap("Produce");

@@ -50,8 +50,7 @@ namespace Tests
             long gems = Amount(Gems);
             long wheat = Amount(Wheat);
 
-            Touch(View(bed).transform.position);
-            Engine.Lift();
+            TapOn(bed);
             Tap("TradeConfirm");
 
             Assert.Equal(gems - 1, Amount(Gems));

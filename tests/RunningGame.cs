@@ -108,13 +108,14 @@ namespace Tests
         }
 
         /// <summary>A tap on the shown object of that name, as NGUI's camera sends it, once its
-        /// window has loaded (a button is armed then); a button's event reaches its dialogue at
-        /// the end of the frame.</summary>
+        /// button is armed (its window has loaded; a window shown again arms its buttons three
+        /// frames after their last click); a button's event reaches its dialogue at the end of
+        /// the frame.</summary>
         public static void Tap(string name)
         {
             GameObject target = null;
             Xunit.Assert.True(RunUntil(() => (target = GameObject.Find(name)) != null, 10), name + " is not shown");
-            Frames(2);
+            Frames(3);
             target.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
             Frames(2);
         }
@@ -127,11 +128,14 @@ namespace Tests
             return view;
         }
 
-        /// <summary>Puts the finger down where the main camera shows the point.</summary>
-        public static void Touch(Vector3 point)
+        /// <summary>A tap on an object on the map: a finger put down where the main camera shows
+        /// its view and lifted. The engine takes the two a frame apart, well within the time
+        /// that a press may take to be a tap.</summary>
+        public static void TapOn(Nodes.MapItem item)
         {
-            Engine.Finger(Camera.main.WorldToScreenPoint(point));
-            Frames(2);
+            Engine.Finger(Camera.main.WorldToScreenPoint(View(item).transform.position));
+            Engine.Lift();
+            Frames(3);
         }
 
         public static void Frames(int count)

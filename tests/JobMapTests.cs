@@ -1,12 +1,6 @@
 using System.Linq;
-using AnimationData;
-using App.Scenes;
-using Archive;
 using Core;
-using Game2;
-using Models;
 using Nodes;
-using Sessions;
 using UnityEngine;
 using Xunit;
 using static Tests.RunningGame;
@@ -20,8 +14,6 @@ namespace Tests
     public class JobMapTests
     {
         private const uint Coins = 6357u;
-        private const uint ShopSlot = 20501u;
-        private const uint ShopBuildings = 20101u;
         private const uint BuyWheat = 21015u;
         private const uint BuyBench = 21011u;
         private const uint Bench = 21001u;
@@ -39,41 +31,28 @@ namespace Tests
             return Map.Describe().OfType<MapItem>().Where(item => item.GetFootprint().Id == block).ToArray();
         }
 
-        /// <summary>Presses the shown button of that name, as NGUI's camera sends a click.</summary>
-        private static void Press(string button)
-        {
-            GameObject target = null;
-            Assert.True(RunningGame.RunUntil(() => (target = GameObject.Find(button)) != null, 10));
-            target.SendMessage("OnClick");
-            RunningGame.Frames(5);
-        }
-
-        /// <summary>An offer row's buy button in the build shop (as in the shop's test): the
-        /// bought object is held in placement mode under the placement HUD.</summary>
+        /// <summary>The HUD's shop button, then the buy button of the shop's row for the offer
+        /// (its row takes the offer as the button's parameter).</summary>
         private static void Buy(uint offer)
         {
-            Hub.B().A(new RewardUpdateMessage { Kind = ButtonAction.tb, Reward = State.Store.Section11().Find(ShopSlot), Arguments = new object[] { Offer(offer) } });
-            Assert.True(RunningGame.RunUntil(() => GameObject.Find("confirm") != null, 10));
+            Tap("shop");
+            ButtonCustomEvent buy = null;
+            Assert.True(RunningGame.RunUntil(() => (buy = Object.FindObjectsOfType(typeof(ButtonCustomEvent)).Cast<ButtonCustomEvent>().FirstOrDefault(button => button.ObjectParameter is Unit && ((ModelEntity)((Unit)button.ObjectParameter).GetBonus()).Id == offer)) != null, 10));
+            RunningGame.Frames(3);
+            buy.gameObject.SendMessage("OnClick");
+            RunningGame.Frames(5);
         }
 
         /// <summary>Build shop (job 2): the HUD's shop button opens the shop at its buildings
-        /// category; an offer row's buy button (the view raises it to the navigator, which runs
-        /// the shop slot's rules) charges the offer's coins.</summary>
+        /// category, whose rows are its offers; a row's buy button charges the offer's coins and
+        /// closes the shop.</summary>
         [Fact]
         public void TheHudShopButtonOpensTheBuildShopWhereBuyingChargesCoins()
         {
-            GameObject shop = null;
-            Assert.True(RunningGame.RunUntil(() => (shop = GameObject.Find("shop")) != null, 10));
-            shop.SendMessage("OnClick");
-            RunningGame.Frames(5);
-            Slot slot = State.Store.Section11().Find(ShopSlot);
-            Assert.Contains(State.Store.Section5().Find(ShopBuildings), Hub.B().Get<ViewNavigator>().GetName()[slot]);
-
-            Unit offer = Offer(BuyWheat);
             long coins = State.Pages().Store(Coins);
-            Hub.B().A(new RewardUpdateMessage { Kind = ButtonAction.tb, Reward = slot, Arguments = new object[] { offer } });
-            RunningGame.Frames(5);
+            Buy(BuyWheat);
             Assert.Equal(coins - 15, State.Pages().Store(Coins));
+            Assert.Null(GameObject.Find("ShopClose"));
         }
 
         /// <summary>Demolition (job 10): an object whose demolition has ended (the Captured state)
@@ -108,22 +87,36 @@ namespace Tests
         }
 
         /// <summary>Placing a new object (job 3): an object bought in the build shop is held in
-        /// placement mode; the placement HUD's cancel drops it unpaid, its rotate turns it and its
-        /// confirm places it as turned and pays for it.</summary>
+        /// placement mode; the placement HUD's cancel drops it unpaid. Its rotate turns it, a drag
+        /// of its view moves it, and its confirm places it where it was dragged, as turned, and
+        /// pays for it.</summary>
         [Fact]
-        public void ANewObjectIsPlacedOnlyWhenConfirmedAndAsItWasTurned()
+        public void ANewObjectIsPlacedOnlyWhenConfirmedWhereItWasDraggedAndAsItWasTurned()
         {
             MapItem[] benches = OnTheMap(Bench);
             Buy(BuyBench);
             long coins = State.Pages().Store(Coins);
-            Press("cancel");
+            Tap("cancel");
             Assert.Equal(benches, OnTheMap(Bench));
             Assert.Equal(coins, State.Pages().Store(Coins));
 
             Buy(BuyBench);
-            Press("rotate");
-            Press("confirm");
+            Tap("rotate");
+            Component held = Object.FindObjectsOfType(typeof(TileObjectDisplayObject)).Cast<TileObjectDisplayObject>().Single(view => view.GetModel() != null && !Map.Describe().Contains(view.GetModel()));
+            Vector3 from = held.transform.position;
+            Vector3 finger = Camera.main.WorldToScreenPoint(from);
+            Engine.Finger(finger);
+            Engine.Finger(finger + new Vector3(60f, 0f, 0f));
+            Engine.Finger(finger + new Vector3(120f, 0f, 0f));
+            Engine.Lift();
+            RunningGame.Frames(6);
+            Vector3 to = held.transform.position;
+            Tap("confirm");
+
             MapItem bench = Assert.Single(OnTheMap(Bench).Except(benches));
+            Assert.NotEqual(from.x, to.x);
+            Assert.Equal(to.x, View(bench).transform.position.x);
+            Assert.Equal(to.y, View(bench).transform.position.y);
             Assert.Equal(1, bench.GetLevel());
             Assert.Equal(coins - 15, State.Pages().Store(Coins));
         }
@@ -137,7 +130,7 @@ namespace Tests
         {
             MapItem[] benches = OnTheMap(Bench);
             Buy(BuyBench);
-            Press("confirm");
+            Tap("confirm");
             MapItem bench = Assert.Single(OnTheMap(Bench).Except(benches));
             Hub.A().A(new Messages.InsertRequest { Target = bench, Options = Mode.Placement });
             RunningGame.Frames(5);
@@ -167,12 +160,12 @@ namespace Tests
             RunningGame.Frames(5);
             Assert.DoesNotContain(bench, Map.Describe());
 
-            Press("Inventory");
+            Tap("Inventory");
             GameObject items = null;
             Assert.True(RunningGame.RunUntil(() => (items = GameObject.Find("InventoryItems")) != null, 10));
             items.GetComponentsInChildren<ButtonCustomEvent>().Single(tile => tile.ObjectParameter == bench).gameObject.SendMessage("OnClick");
             RunningGame.Frames(5);
-            Press("confirm");
+            Tap("confirm");
 
             Assert.Contains(bench, OnTheMap(Bench));
             Assert.DoesNotContain(bench, storage.Describe());

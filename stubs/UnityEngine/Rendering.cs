@@ -289,7 +289,20 @@ namespace UnityEngine
 
     public class MeshCollider : Collider
     {
-        public Mesh sharedMesh { get; set; }
+        private Mesh mesh;
+
+        /// <summary>As the engine gives a collider added beside a mesh filter: the filter's mesh,
+        /// unless another is set.</summary>
+        public Mesh sharedMesh
+        {
+            get
+            {
+                MeshFilter filter = mesh == null ? GetComponent<MeshFilter>() : null;
+                if (filter != null) mesh = filter.sharedMesh;
+                return mesh;
+            }
+            set { mesh = value; }
+        }
 
         internal override Bounds WorldBounds()
         {

@@ -1,5 +1,7 @@
 using System.Linq;
 using Core;
+using Life.Unity.Application;
+using Life.Unity.Utility;
 using Nodes;
 using UnityEngine;
 using Xunit;
@@ -17,7 +19,6 @@ namespace Tests
         private const uint BuyWheat = 21015u;
         private const uint BuyBench = 21011u;
         private const uint Bench = 21001u;
-        private const uint BuyLandNorth = 21012u;
         private const uint LandNorth = 21002u;
         private const uint Storage = 9120u;
 
@@ -68,16 +69,18 @@ namespace Tests
             Assert.DoesNotContain(Object.FindObjectsOfType(typeof(TileObjectDisplayObject)), view => ((TileObjectDisplayObject)view).GetModel() == bench);
         }
 
-        /// <summary>Land (job 11): the tap on a region's marker asks for the region's offer
-        /// (RuleBase.CreateItemAction's ItemRequest), which shows the land's purchase prompt;
+        /// <summary>Land (job 11): a tap on the north land (a finger on its tile (0, 21), where
+        /// the main camera shows it, and lifted) selects its marker, which sits beside the
+        /// player's land, and asks for the region's offer; the land's purchase prompt shows, and
         /// its buy button pays for the region and adds it.</summary>
         [Fact]
         public void UnlockingARegionPaysForItAndAddsItToTheMap()
         {
-            Features.PurchaseSession regions = Hub.B().Get<Features.PurchaseSession>();
             Assert.DoesNotContain(State.Queues(), placement => placement.GetNode().Id == LandNorth);
 
-            Hub.A().A(new Commands.ItemRequest { Item = State.Store.Section12().Find(BuyLandNorth), State = regions });
+            Vector3 land = UnityConversionHelper.CommonToUnity(UnityConfig.IsometricTransform.InverseTransform(UnityConversionHelper.TileToCommon(new Game2.GridCoord(0, 0, 21))));
+            Engine.Finger(Camera.main.WorldToScreenPoint(land));
+            Engine.Lift();
             Assert.True(RunningGame.RunUntil(() => GameObject.Find("LandConfirm") != null, 10));
             long coins = State.Pages().Store(Coins);
             Tap("LandConfirm");

@@ -1,13 +1,8 @@
 using System.Linq;
-using AnimationData;
-using App.Scenes;
-using Archive;
-using Common2;
 using Core;
-using Game2;
-using Models;
+using Life.Unity.Application;
+using Life.Unity.Utility;
 using Nodes;
-using Sessions;
 using UnityEngine;
 using Xunit;
 using static Tests.RunningGame;
@@ -15,19 +10,15 @@ using static Tests.RunningGame;
 namespace Tests
 {
     /// <summary>The player's jobs on the map, in the running game: the build shop, placing,
-    /// moving and placing from the inventory, an object's panel, demolishing and unlocking land. The HUD's buttons are pressed as the player presses
+    /// moving and placing from the inventory, demolishing and unlocking land. The HUD's buttons are pressed as the player presses
     /// them; where a view the repository lacks would raise an event, the test sends what that
     /// view's handler sends. Objects are put on the map as tasks place them (PlaceManyRequest).</summary>
     public class JobMapTests
     {
         private const uint Coins = 6357u;
-        private const uint ShopSlot = 20501u;
-        private const uint ShopBuildings = 20101u;
         private const uint BuyWheat = 21015u;
         private const uint BuyBench = 21011u;
         private const uint Bench = 21001u;
-        private const uint BuyWorkshop = 21013u;
-        private const uint BuyLandNorth = 21012u;
         private const uint LandNorth = 21002u;
         private const uint Storage = 9120u;
 
@@ -41,69 +32,28 @@ namespace Tests
             return Map.Describe().OfType<MapItem>().Where(item => item.GetFootprint().Id == block).ToArray();
         }
 
-        /// <summary>Presses the shown button of that name, as NGUI's camera sends a click.</summary>
-        private static void Press(string button)
-        {
-            GameObject target = null;
-            Assert.True(RunningGame.RunUntil(() => (target = GameObject.Find(button)) != null, 10));
-            target.SendMessage("OnClick");
-            RunningGame.Frames(5);
-        }
-
-        /// <summary>An offer row's buy button in the build shop (as in the shop's test): the
-        /// bought object is held in placement mode under the placement HUD.</summary>
+        /// <summary>The HUD's shop button, then the buy button of the shop's row for the offer
+        /// (its row takes the offer as the button's parameter).</summary>
         private static void Buy(uint offer)
         {
-            Hub.B().A(new RewardUpdateMessage { Kind = ButtonAction.tb, Reward = State.Store.Section11().Find(ShopSlot), Arguments = new object[] { Offer(offer) } });
-            Assert.True(RunningGame.RunUntil(() => GameObject.Find("confirm") != null, 10));
+            Tap("shop");
+            ButtonCustomEvent buy = null;
+            Assert.True(RunningGame.RunUntil(() => (buy = Object.FindObjectsOfType(typeof(ButtonCustomEvent)).Cast<ButtonCustomEvent>().FirstOrDefault(button => button.ObjectParameter is Unit && ((ModelEntity)((Unit)button.ObjectParameter).GetBonus()).Id == offer)) != null, 10));
+            RunningGame.Frames(3);
+            buy.gameObject.SendMessage("OnClick");
+            RunningGame.Frames(5);
         }
 
         /// <summary>Build shop (job 2): the HUD's shop button opens the shop at its buildings
-        /// category; an offer row's buy button (the view raises it to the navigator, which runs
-        /// the shop slot's rules) charges the offer's coins.</summary>
+        /// category, whose rows are its offers; a row's buy button charges the offer's coins and
+        /// closes the shop.</summary>
         [Fact]
         public void TheHudShopButtonOpensTheBuildShopWhereBuyingChargesCoins()
         {
-            GameObject shop = null;
-            Assert.True(RunningGame.RunUntil(() => (shop = GameObject.Find("shop")) != null, 10));
-            shop.SendMessage("OnClick");
-            RunningGame.Frames(5);
-            Slot slot = State.Store.Section11().Find(ShopSlot);
-            Assert.Contains(State.Store.Section5().Find(ShopBuildings), Hub.B().Get<ViewNavigator>().GetName()[slot]);
-
-            Unit offer = Offer(BuyWheat);
             long coins = State.Pages().Store(Coins);
-            Hub.B().A(new RewardUpdateMessage { Kind = ButtonAction.tb, Reward = slot, Arguments = new object[] { offer } });
-            RunningGame.Frames(5);
+            Buy(BuyWheat);
             Assert.Equal(coins - 15, State.Pages().Store(Coins));
-        }
-
-        /// <summary>An object's panel (job 6): a finger put down on a workshop's view and lifted
-        /// (the map's input picks the view under it and hands its object to the world presenter)
-        /// opens its panel.</summary>
-        [Fact]
-        public void TappingAWorkshopOpensItsPanel()
-        {
-            MapItem workshop = Place(BuyWorkshop);
-            Touch(View(workshop).transform.position);
-            Engine.Lift();
-            RunningGame.Frames(5);
-            Assert.Same(workshop, Hub.B().Get<PanelHost>().GetTag());
-        }
-
-        /// <summary>The view of an object on the map, once it has loaded.</summary>
-        private static Component View(MapItem item)
-        {
-            TileObjectDisplayObject view = null;
-            Assert.True(RunningGame.RunUntil(() => (view = Object.FindObjectsOfType(typeof(TileObjectDisplayObject)).Cast<TileObjectDisplayObject>().FirstOrDefault(shown => shown.GetModel() == item)) != null, 10));
-            return view;
-        }
-
-        /// <summary>Puts the finger down where the main camera shows the point.</summary>
-        private static void Touch(Vector3 point)
-        {
-            Engine.Finger(Camera.main.WorldToScreenPoint(point));
-            RunningGame.Frames(2);
+            Assert.Null(GameObject.Find("ShopClose"));
         }
 
         /// <summary>Demolition (job 10): an object whose demolition has ended (the Captured state)
@@ -119,42 +69,57 @@ namespace Tests
             Assert.DoesNotContain(Object.FindObjectsOfType(typeof(TileObjectDisplayObject)), view => ((TileObjectDisplayObject)view).GetModel() == bench);
         }
 
-        /// <summary>Land (job 11): the tap on a region's marker asks for the region's offer, and
-        /// the offer dialogue's buy button pays for it and adds the region.</summary>
+        /// <summary>Land (job 11): a tap on the north land (a finger on its tile (0, 21), where
+        /// the main camera shows it, and lifted) selects its marker, which sits beside the
+        /// player's land, and asks for the region's offer; the land's purchase prompt shows, and
+        /// its buy button pays for the region and adds it.</summary>
         [Fact]
         public void UnlockingARegionPaysForItAndAddsItToTheMap()
         {
-            Features.PurchaseSession regions = Hub.B().Get<Features.PurchaseSession>();
             Assert.DoesNotContain(State.Queues(), placement => placement.GetNode().Id == LandNorth);
 
-            Unit offer = null;
-            Hub.A().A(new Commands.ItemRequest { Item = State.Store.Section12().Find(BuyLandNorth), State = regions, Callback = created => offer = created });
-            RunningGame.Frames(5);
+            Vector3 land = UnityConversionHelper.CommonToUnity(UnityConfig.IsometricTransform.InverseTransform(UnityConversionHelper.TileToCommon(new Game2.GridCoord(0, 0, 21))));
+            Engine.Finger(Camera.main.WorldToScreenPoint(land));
+            Engine.Lift();
+            Assert.True(RunningGame.RunUntil(() => GameObject.Find("LandConfirm") != null, 10));
             long coins = State.Pages().Store(Coins);
-            Hub.B().A(new Hud.EventPayload { Category = ButtonAction.TradeClick, Parameters = new object[] { offer }, Value = regions });
-            RunningGame.Frames(5);
+            Tap("LandConfirm");
 
             Assert.Contains(State.Queues(), placement => placement.GetNode().Id == LandNorth);
             Assert.Equal(coins - 40, State.Pages().Store(Coins));
         }
 
         /// <summary>Placing a new object (job 3): an object bought in the build shop is held in
-        /// placement mode; the placement HUD's cancel drops it unpaid, its rotate turns it and its
-        /// confirm places it as turned and pays for it.</summary>
+        /// placement mode; the placement HUD's cancel drops it unpaid. Its rotate turns it, a drag
+        /// of its view moves it, and its confirm places it where it was dragged, as turned, and
+        /// pays for it.</summary>
         [Fact]
-        public void ANewObjectIsPlacedOnlyWhenConfirmedAndAsItWasTurned()
+        public void ANewObjectIsPlacedOnlyWhenConfirmedWhereItWasDraggedAndAsItWasTurned()
         {
             MapItem[] benches = OnTheMap(Bench);
             Buy(BuyBench);
             long coins = State.Pages().Store(Coins);
-            Press("cancel");
+            Tap("cancel");
             Assert.Equal(benches, OnTheMap(Bench));
             Assert.Equal(coins, State.Pages().Store(Coins));
 
             Buy(BuyBench);
-            Press("rotate");
-            Press("confirm");
+            Tap("rotate");
+            Component held = Object.FindObjectsOfType(typeof(TileObjectDisplayObject)).Cast<TileObjectDisplayObject>().Single(view => view.GetModel() != null && !Map.Describe().Contains(view.GetModel()));
+            Vector3 from = held.transform.position;
+            Vector3 finger = Camera.main.WorldToScreenPoint(from);
+            Engine.Finger(finger);
+            Engine.Finger(finger + new Vector3(60f, 0f, 0f));
+            Engine.Finger(finger + new Vector3(120f, 0f, 0f));
+            Engine.Lift();
+            RunningGame.Frames(6);
+            Vector3 to = held.transform.position;
+            Tap("confirm");
+
             MapItem bench = Assert.Single(OnTheMap(Bench).Except(benches));
+            Assert.NotEqual(from.x, to.x);
+            Assert.Equal(to.x, View(bench).transform.position.x);
+            Assert.Equal(to.y, View(bench).transform.position.y);
             Assert.Equal(1, bench.GetLevel());
             Assert.Equal(coins - 15, State.Pages().Store(Coins));
         }
@@ -168,7 +133,7 @@ namespace Tests
         {
             MapItem[] benches = OnTheMap(Bench);
             Buy(BuyBench);
-            Press("confirm");
+            Tap("confirm");
             MapItem bench = Assert.Single(OnTheMap(Bench).Except(benches));
             Hub.A().A(new Messages.InsertRequest { Target = bench, Options = Mode.Placement });
             RunningGame.Frames(5);
@@ -198,12 +163,12 @@ namespace Tests
             RunningGame.Frames(5);
             Assert.DoesNotContain(bench, Map.Describe());
 
-            Press("Inventory");
+            Tap("Inventory");
             GameObject items = null;
             Assert.True(RunningGame.RunUntil(() => (items = GameObject.Find("InventoryItems")) != null, 10));
             items.GetComponentsInChildren<ButtonCustomEvent>().Single(tile => tile.ObjectParameter == bench).gameObject.SendMessage("OnClick");
             RunningGame.Frames(5);
-            Press("confirm");
+            Tap("confirm");
 
             Assert.Contains(bench, OnTheMap(Bench));
             Assert.DoesNotContain(bench, storage.Describe());

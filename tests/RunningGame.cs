@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using Life.Unity.Application;
@@ -104,6 +105,37 @@ namespace Tests
                 Thread.Sleep(10);
             }
             return true;
+        }
+
+        /// <summary>A tap on the shown object of that name, as NGUI's camera sends it, once its
+        /// button is armed (its window has loaded; a window shown again arms its buttons three
+        /// frames after their last click); a button's event reaches its dialogue at the end of
+        /// the frame.</summary>
+        public static void Tap(string name)
+        {
+            GameObject target = null;
+            Xunit.Assert.True(RunUntil(() => (target = GameObject.Find(name)) != null, 10), name + " is not shown");
+            Frames(3);
+            target.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+            Frames(2);
+        }
+
+        /// <summary>The view of an object on the map, once it has loaded.</summary>
+        public static Component View(Nodes.MapItem item)
+        {
+            TileObjectDisplayObject view = null;
+            Xunit.Assert.True(RunUntil(() => (view = UnityEngine.Object.FindObjectsOfType(typeof(TileObjectDisplayObject)).Cast<TileObjectDisplayObject>().FirstOrDefault(shown => shown.GetModel() == item)) != null, 10));
+            return view;
+        }
+
+        /// <summary>A tap on an object on the map: a finger put down where the main camera shows
+        /// its view and lifted. The engine takes the two a frame apart, well within the time
+        /// that a press may take to be a tap.</summary>
+        public static void TapOn(Nodes.MapItem item)
+        {
+            Engine.Finger(Camera.main.WorldToScreenPoint(View(item).transform.position));
+            Engine.Lift();
+            Frames(3);
         }
 
         public static void Frames(int count)

@@ -92,7 +92,7 @@ namespace Tests
         /// workshop's view and lifted (the map's input picks the view under it and hands its
         /// object to the world presenter) opens its panel with its
         /// production offer (21014, a bench for 5 coins); its produce button takes the offer for
-        /// the workshop, which pays for it.</summary>
+        /// the workshop, which pays for it, and its close button closes it.</summary>
         [Fact]
         public void AWorkshopsPanelProducesForPay()
         {
@@ -103,6 +103,8 @@ namespace Tests
             RunningGame.Tap("Produce");
 
             Assert.Equal(coins - 5, Amount(Coins));
+            RunningGame.Tap("PanelClose");
+            Assert.Null(GameObject.Find("Produce"));
         }
 
         [Fact]

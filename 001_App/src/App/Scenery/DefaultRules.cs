@@ -8,8 +8,9 @@ namespace App.Scenery
     /// <summary>
     /// PanelHost rules: a RequestData opens a view, a StyleApplied updates or closes the item's
     /// views, item batches and tagged items the host asked for go to the top view, a view's item
-    /// request is sent on with the host as context, a view's trade click updates its unit and a
-    /// speed-up click sends its offer on, and a chained actor event shows the action dialog. The
+    /// request is sent on with the host as context, a view's trade click updates its unit, a
+    /// speed-up click sends its offer on and a close click (Tu, as the other dialogues close)
+    /// closes the top view (PanelHost.Deactivate), and a chained actor event shows the action dialog. The
     /// first matching branch handles a message.
     /// </summary>
     public sealed class DefaultRules : RuleBase2
@@ -27,7 +28,8 @@ namespace App.Scenery
                 })),
                 new PredicateSet.GsFilter(new ObjectAllOf(new RuleNode<object>[] {
                     new PredicateSet.GsCodeFilter(ButtonAction.TradeClick, new RuleBase2.ReloadItemAction(this)),
-                    new PredicateSet.GsCodeFilter(ButtonAction.OnClickSpeedUp, new RuleBase2.SpeedUpAction(this))
+                    new PredicateSet.GsCodeFilter(ButtonAction.OnClickSpeedUp, new RuleBase2.SpeedUpAction(this)),
+                    new PredicateSet.GsCodeFilter(ButtonAction.Tu, new RuleBase2.CloseViewAction(this))
                 })),
                 new PredicateSet.KvFilter(new RuleBase2.ActionDialogAction(this))
             });

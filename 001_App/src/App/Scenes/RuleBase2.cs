@@ -160,6 +160,17 @@ namespace App.Scenes
         }
 
         /// <summary>
+        /// A view's close click: closes the top view.
+        /// </summary>
+        internal sealed class CloseViewAction : ObjectActionRule
+        {
+            public CloseViewAction(RuleBase2 owner)
+                : base(message => owner.GetTarget().Deactivate())
+            {
+            }
+        }
+
+        /// <summary>
         /// Shows the action dialog for the event's unit; closing it sends the event's parent
         /// context (a StartEvent or ProgressEvent) for the host's node.
         /// </summary>

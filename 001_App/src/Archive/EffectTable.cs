@@ -13,9 +13,14 @@ namespace Archive
 		Delivered,
 		Offer,
 		Package,
-		WallDecoration,
-		FloorDecoration,
-		mV,
+		/// <summary>
+		/// A panel's names for my and mw, the two states of an offer that it lists with its
+		/// charges (DialogueTileObjectBase gives their offers the speed-up buttons, as the trade
+		/// dialogue gives my and mw offers its trade buttons).
+		/// </summary>
+		WallDecoration = my,
+		FloorDecoration = mw,
+		mV = 9,
 		mv,
 		mW,
 		mw,

@@ -9,8 +9,8 @@
 // <Home> and <Resume> leave the game and come back to it; a line that ends with one of them is not
 // ended with Return. While a native text prompt is up, a line is its text and <Esc> cancels it;
 // while an NGUI input is selected, a line is typed into it and its Return submits it. The text
-// lines that the GUI draws are written to standard output as they change. It ends at the end of
-// input or when the code calls Application.Quit.
+// lines that the GUI draws, and the shown NGUI labels' texts, are written to standard output as
+// they change. It ends at the end of input or when the code calls Application.Quit.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -41,6 +41,7 @@ namespace Player
 
             Scene.Build();
             IList<string> shown = new string[0];
+            IList<string> labels = new string[0];
             while (!Engine.QuitRequested)
             {
                 string line;
@@ -48,6 +49,7 @@ namespace Player
                 else if (lines.IsCompleted) break;
                 Engine.RunFrame();
                 shown = Show(shown, Engine.Screen);
+                labels = Show(labels, Labels());
                 int fps = Application.targetFrameRate > 0 ? Math.Min(Application.targetFrameRate, 60) : 60;
                 Thread.Sleep(1000 / fps);
             }
@@ -111,6 +113,15 @@ namespace Player
             foreach (UnityEngine.Object shown in UnityEngine.Object.FindObjectsOfType(typeof(Transform)))
                 if (shown.name == named.Groups[1].Value && skip-- == 0) return ((Transform)shown).gameObject;
             return null;
+        }
+
+        /// <summary>The text of the NGUI labels that are shown, a line each: "name: text".</summary>
+        private static IList<string> Labels()
+        {
+            List<string> lines = new List<string>();
+            foreach (UnityEngine.Object shown in UnityEngine.Object.FindObjectsOfType(typeof(UILabel)))
+                if (((UILabel)shown).enabled && ((UILabel)shown).text.Length > 0) lines.Add(shown.name + ": " + ((UILabel)shown).text);
+            return lines;
         }
 
         /// <summary>Writes the lines from the first one that differs from what was shown.</summary>

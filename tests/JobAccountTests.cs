@@ -125,18 +125,6 @@ namespace Tests
             return UnityEngine.Object.FindObjectsOfType(typeof(T)).Cast<T>().LastOrDefault();
         }
 
-        /// <summary>A tap on the shown object of that name: NGUI's camera selects it and sends it
-        /// OnClick.</summary>
-        private static void Tap(string name)
-        {
-            GameObject target = null;
-            Assert.True(RunningGame.RunUntil(() => (target = GameObject.Find(name)) != null, 10), name + " is not shown");
-            UICamera.selectedObject = target;
-            target.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
-            // A button's event reaches its dialogue at the end of the frame.
-            RunningGame.Frames(2);
-        }
-
         /// <summary>Job 17. Friends on the HUD opens the list, which asks the server for the
         /// players; another player who connected Facebook gets a card. Invite and connect need
         /// Facebook, whose login fails: connect (offered once Facebook is connected, so the setting
@@ -150,7 +138,7 @@ namespace Tests
                 string token = "facebook-" + Guid.NewGuid().ToString("N");
                 friend.Connect(ConfigKeys.regionKey, token);
 
-                Tap("Friends");
+                RunningGame.Tap("Friends");
                 Assert.True(RunningGame.RunUntil(() => listener.Last<EntriesMessage>() != null && Find<DialogueFriendsList>() != null && Find<DialogueFriendsList>().GetComponentsInChildren<DialogueSocialUser>(true).Length > 0, 20));
                 EntriesMessage entries = listener.Last<EntriesMessage>();
                 Assert.Equal(EventKind.nt, entries.Status);
@@ -158,11 +146,11 @@ namespace Tests
                 DialogueFriendsList list = Find<DialogueFriendsList>();
                 Assert.Equal(entries.Entries.Select(entry => entry.NetworkId).Distinct().Count(), list.GetComponentsInChildren<DialogueSocialUser>(true).Length);
 
-                Tap("FriendsInvite");
+                RunningGame.Tap("FriendsInvite");
                 SetFacebookConnected(true);
                 try
                 {
-                    Tap("FriendsConnect");
+                    RunningGame.Tap("FriendsConnect");
                     Assert.True(list.LoadingIndicator.activeSelf);
                     Assert.True(RunningGame.RunUntil(() => listener.Last<DescriptorMessage>() != null, 20));
                 }
@@ -174,7 +162,7 @@ namespace Tests
                 RunningGame.Frames(2);
                 Assert.False(list.LoadingIndicator.activeSelf);
                 Assert.Empty(list.GetComponentsInChildren<DialogueSocialUser>(true));
-                Tap("FriendsClose");
+                RunningGame.Tap("FriendsClose");
                 Assert.True(RunningGame.RunUntil(() => Find<DialogueFriendsList>() == null, 5));
             }
         }
@@ -192,12 +180,12 @@ namespace Tests
         {
             using (Listener listener = new Listener(EventKey<DescriptorMessage>.Key))
             {
-                Tap("Options");
-                Tap("OpenBackup");
+                RunningGame.Tap("Options");
+                RunningGame.Tap("OpenBackup");
                 Func<DescriptorMessage> login = () =>
                 {
                     int before = listener.Received.Count;
-                    Tap("DeviceLogin");
+                    RunningGame.Tap("DeviceLogin");
                     Assert.True(RunningGame.RunUntil(() => Prime31.AbstractManager.Prompt("ab12cd34"), 10));
                     Assert.True(RunningGame.RunUntil(() => listener.Received.Count > before, 20));
                     return listener.Last<DescriptorMessage>();
@@ -210,10 +198,10 @@ namespace Tests
 
                 DescriptorMessage refused = login();
                 Assert.Equal(EventKind.Conflict, refused.Status);
-                Tap("AccountCancel");
+                RunningGame.Tap("AccountCancel");
                 Assert.Null(GameObject.Find("AccountCancel"));
-                Tap("BackupBack");
-                Tap("CloseSettings");
+                RunningGame.Tap("BackupBack");
+                RunningGame.Tap("CloseSettings");
             }
         }
 
@@ -228,22 +216,22 @@ namespace Tests
             {
                 string code = friend.ShareCode();
                 long gems = RunningGame.Amount(Gems);
-                Tap("Options");
-                Tap("OpenCodeInput");
+                RunningGame.Tap("Options");
+                RunningGame.Tap("OpenCodeInput");
                 DialogueSetting settings = Find<DialogueSetting>();
                 Assert.True(settings.WindowCodeInput.activeSelf);
 
-                Tap("CodeField");
+                RunningGame.Tap("CodeField");
                 UIInput.selection.Insert(code.ToLowerInvariant());
-                Tap("CodeSubmit");
+                RunningGame.Tap("CodeSubmit");
                 Assert.True(settings.WindowCodeInputWaiting.activeSelf);
                 Assert.True(RunningGame.RunUntil(() => listener.Last<TextMessage>() != null, 20));
                 Assert.Equal(EventKind.nt, listener.Last<TextMessage>().Status);
                 Assert.Equal(code, listener.Last<TextMessage>().Text);
                 Assert.Equal(gems + 10, RunningGame.Amount(Gems));
                 Assert.True(settings.WindowOverview.activeSelf);
-                Tap("CodeAccepted");
-                Tap("CloseSettings");
+                RunningGame.Tap("CodeAccepted");
+                RunningGame.Tap("CloseSettings");
             }
         }
 
@@ -257,20 +245,20 @@ namespace Tests
             TestServer.Server.Log = TextWriter.Synchronized(requests);
             try
             {
-                Tap("Options");
-                Tap("OpenBackup");
-                Tap("OpenBackupUpload");
-                Tap("BackupUpload");
+                RunningGame.Tap("Options");
+                RunningGame.Tap("OpenBackup");
+                RunningGame.Tap("OpenBackupUpload");
+                RunningGame.Tap("BackupUpload");
                 DialogueBackupUpload backup = Find<DialogueBackupUpload>();
                 Assert.True(RunningGame.RunUntil(() => backup.DialogueCodeRequestCompleted.activeSelf, 20));
                 Assert.Matches("^[A-Z0-9]{8}$", (string)backup.GetPropertyBag().GetValue(Text2.Messages2.gS()));
                 Assert.Matches("POST /te\\w+ 200", requests.ToString());
 
-                Tap("BackupShare");
-                Tap("BackupClose");
+                RunningGame.Tap("BackupShare");
+                RunningGame.Tap("BackupClose");
                 Assert.True(RunningGame.RunUntil(() => Find<DialogueBackupUpload>() == null, 5));
-                Tap("BackupBack");
-                Tap("CloseSettings");
+                RunningGame.Tap("BackupBack");
+                RunningGame.Tap("CloseSettings");
             }
             finally
             {
@@ -301,14 +289,14 @@ namespace Tests
                 DialogueMigration migration = Find<DialogueMigration>();
                 Assert.True(RunningGame.RunUntil(() => migration.DialoguePromptRegister.activeSelf, 5));
 
-                Tap("MigrationRead");
+                RunningGame.Tap("MigrationRead");
                 Assert.True(RunningGame.RunUntil(() => migration.DialoguePromptUpload.activeSelf, 10));
                 Assert.Matches("^[A-Z0-9]{8}$", (string)migration.GetPropertyBag().GetValue(Constant.Intercommunication.EMAIL));
 
-                Tap("MigrationUpload");
+                RunningGame.Tap("MigrationUpload");
                 Assert.True(RunningGame.RunUntil(() => migration.DialogueFinishedHonkyTonk.activeSelf, 20));
 
-                Tap("MigrationLink");
+                RunningGame.Tap("MigrationLink");
                 Assert.True(RunningGame.RunUntil(() => listener.Last<DescriptorMessage>() != null, 20));
                 Assert.Equal(EventKind.nv, listener.Last<DescriptorMessage>().Status);
             }

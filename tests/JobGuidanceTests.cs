@@ -28,7 +28,7 @@ namespace Tests
             int hints = GuidanceListener.HintsAt(Market);
             Assert.True(RunningGame.RunUntil(() => Shown("RewardClaim") > 0, 10));
             int popups = Shown("RewardClaim");
-            Tap("RewardClaim");
+            RunningGame.Tap("RewardClaim");
             Assert.Equal(popups - 1, Shown("RewardClaim"));
             Unit reward = null;
             Assert.True(RunningGame.RunUntil(() => (reward = GuidanceListener.Listed(RewardClaimOffer)) != null, 5));
@@ -42,16 +42,6 @@ namespace Tests
         private static int Shown(string name)
         {
             return Object.FindObjectsOfType(typeof(Transform)).Count(shown => shown.name == name);
-        }
-
-        /// <summary>A tap on the shown object of that name, as NGUI's camera sends it.</summary>
-        private static void Tap(string name)
-        {
-            GameObject target = null;
-            Assert.True(RunningGame.RunUntil(() => (target = GameObject.Find(name)) != null, 10), name + " is not shown");
-            target.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
-            // A button's event reaches its dialogue at the end of the frame.
-            RunningGame.Frames(2);
         }
 
         /// <summary>The shop's listings and the hints shown on the map, as a mediator receives

@@ -25,8 +25,8 @@ namespace Tests
         [Fact]
         public void QuestBookOpensFromTheHudAndCloses()
         {
-            Tap("QuestBook");
-            Tap("QuestBookClose");
+            RunningGame.Tap("QuestBook");
+            RunningGame.Tap("QuestBookClose");
             Assert.Null(GameObject.Find("QuestBookClose"));
         }
 
@@ -44,12 +44,12 @@ namespace Tests
             Assert.Equal(Core.Quality.iI, Quest(QuestGems).GetKind());
 
             long coins = RunningGame.Amount(Coins);
-            Tap("QuestBook");
-            Tap("acn");
+            RunningGame.Tap("QuestBook");
+            RunningGame.Tap("acn");
             Assert.True(RunningGame.RunUntil(() => ready.GetKind() == Core.Quality.ij, 5));
             Assert.Equal(coins + 20, RunningGame.Amount(Coins));
             Assert.Equal(Core.Quality.iI, Quest(QuestGems).GetKind());
-            Tap("QuestBookClose");
+            RunningGame.Tap("QuestBookClose");
         }
 
         /// <summary>Level-ups (job 15): the start's first pass over the levels record reaches its
@@ -64,7 +64,7 @@ namespace Tests
             int failed = 0;
             facebook.loginFailedEvent += error => failed++;
 
-            Tap("LevelUpShare");
+            RunningGame.Tap("LevelUpShare");
             Assert.True(RunningGame.RunUntil(() => failed == 1, 5));
             Assert.Null(GameObject.Find("LevelUpShare"));
         }
@@ -80,11 +80,11 @@ namespace Tests
             bool cloud = (bool)settings.GetValue(Setting.GoogleCloudToggle);
             Assert.True((bool)settings.GetValue(Setting.AudioMusicToggle));
 
-            Tap("Options");
-            Tap("MusicSwitch");
-            Tap("EffectsSwitch");
-            Tap("CloudSwitch");
-            Tap("German");
+            RunningGame.Tap("Options");
+            RunningGame.Tap("MusicSwitch");
+            RunningGame.Tap("EffectsSwitch");
+            RunningGame.Tap("CloudSwitch");
+            RunningGame.Tap("German");
             Assert.False((bool)settings.GetValue(Setting.AudioMusicToggle));
             Assert.Equal(0f, AudioController.GetCategory("music").Volume);
             Assert.False((bool)settings.GetValue(Setting.AudioEffectsToggle));
@@ -92,16 +92,16 @@ namespace Tests
             Assert.Equal(!cloud, (bool)settings.GetValue(Setting.GoogleCloudToggle));
             Assert.Equal("de", settings.GetValue(Setting.Locale));
             Assert.Equal("restart", GameObject.Find("LanguageRestart").GetComponent<UILabel>().text);
-            Tap("SaveSettings");
+            RunningGame.Tap("SaveSettings");
             Assert.Null(GameObject.Find("MusicSwitch"));
             Assert.Null(AudioController.GetCurrentMusic());
 
-            Tap("Options");
-            Tap("MusicSwitch");
-            Tap("EffectsSwitch");
-            Tap("CloudSwitch");
-            Tap("English");
-            Tap("SaveSettings");
+            RunningGame.Tap("Options");
+            RunningGame.Tap("MusicSwitch");
+            RunningGame.Tap("EffectsSwitch");
+            RunningGame.Tap("CloudSwitch");
+            RunningGame.Tap("English");
+            RunningGame.Tap("SaveSettings");
             Assert.Equal(1f, AudioController.GetCategory("music").Volume);
             Assert.NotNull(AudioController.GetCurrentMusic());
         }
@@ -116,7 +116,7 @@ namespace Tests
             int opened = Seen.Count<Hud.CallbackRequest>();
             int done = Seen.Count<Hud.ValueRequest>();
 
-            Tap("Help");
+            RunningGame.Tap("Help");
             RunningGame.Frames(5);
             Assert.Equal(opened + 1, Seen.Count<Hud.CallbackRequest>());
             Assert.Equal(done, Seen.Count<Hud.ValueRequest>());
@@ -167,19 +167,6 @@ namespace Tests
         private static Nodes.TimedRecord Quest(uint id)
         {
             return RunningGame.Tracker.Context().Segments().Single(record => record.GetContainer().Id == id);
-        }
-
-        /// <summary>A tap on the shown object of that name, as NGUI's camera sends it, a few frames
-        /// after it shows: a window shown again has its buttons armed three frames after their
-        /// last click.</summary>
-        private static void Tap(string name)
-        {
-            GameObject target = null;
-            Assert.True(RunningGame.RunUntil(() => (target = GameObject.Find(name)) != null, 10), name + " is not shown");
-            RunningGame.Frames(3);
-            target.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
-            // A button's event reaches its dialogue at the end of the frame.
-            RunningGame.Frames(2);
         }
 
         /// <summary>The game's notifications these tests look for, as a mediator receives them (on

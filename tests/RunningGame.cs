@@ -107,15 +107,16 @@ namespace Tests
             return true;
         }
 
-        /// <summary>A tap on the shown object of that name, as NGUI's camera sends it, once its
-        /// button is armed (its window has loaded; a window shown again arms its buttons three
-        /// frames after their last click); a button's event reaches its dialogue at the end of
-        /// the frame.</summary>
+        /// <summary>A tap on the shown object of that name, as NGUI's camera selects it and sends
+        /// it OnClick, once its button is armed (its window has loaded; a window shown again arms
+        /// its buttons three frames after their last click); a button's event reaches its
+        /// dialogue at the end of the frame.</summary>
         public static void Tap(string name)
         {
             GameObject target = null;
             Xunit.Assert.True(RunUntil(() => (target = GameObject.Find(name)) != null, 10), name + " is not shown");
             Frames(3);
+            UICamera.selectedObject = target;
             target.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
             Frames(2);
         }

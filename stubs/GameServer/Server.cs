@@ -156,7 +156,7 @@ namespace GameServer
             }
 
             if (Log != null)
-                Log.WriteLine(context.Request.HttpMethod + " /" + path + " " + reply.Status.ToString(CultureInfo.InvariantCulture));
+                Log.WriteLine(context.Request.HttpMethod + " /" + path + " " + reply.Status.ToString(CultureInfo.InvariantCulture) + reply.Note);
 
             HttpListenerResponse response = context.Response;
             try
@@ -291,7 +291,9 @@ namespace GameServer
                 account.Code = code;
                 codes.Add(code, account);
             }
-            return Reply.Json(new Dictionary<string, object> { { "gS", account.Code } });
+            Reply reply = Reply.Json(new Dictionary<string, object> { { "gS", account.Code } });
+            reply.Note = " share code " + account.Code;
+            return reply;
         }
 
         Reply CodeOwner(string code)
@@ -473,6 +475,8 @@ namespace GameServer
             public byte[] Body = new byte[0];
             public string ContentType;
             public string StoredType;
+            /// <summary>What the request's log line adds (a share code the player sees in the game).</summary>
+            public string Note = "";
 
             public Reply(int status)
             {

@@ -32,18 +32,6 @@ namespace Tests
             return Map.Describe().OfType<MapItem>().Where(item => item.GetFootprint().Id == block).ToArray();
         }
 
-        /// <summary>The HUD's shop button, then the buy button of the shop's row for the offer
-        /// (its row takes the offer as the button's parameter).</summary>
-        private static void Buy(uint offer)
-        {
-            Tap("shop");
-            ButtonCustomEvent buy = null;
-            Assert.True(RunningGame.RunUntil(() => (buy = Object.FindObjectsOfType(typeof(ButtonCustomEvent)).Cast<ButtonCustomEvent>().FirstOrDefault(button => button.ObjectParameter is Unit && ((ModelEntity)((Unit)button.ObjectParameter).GetBonus()).Id == offer)) != null, 10));
-            RunningGame.Frames(3);
-            buy.gameObject.SendMessage("OnClick");
-            RunningGame.Frames(5);
-        }
-
         /// <summary>Build shop (job 2): the HUD's shop button opens the shop at its buildings
         /// category, whose rows are its offers; a row's buy button charges the offer's coins and
         /// closes the shop.</summary>

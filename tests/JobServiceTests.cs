@@ -20,6 +20,10 @@ namespace Tests
         /// and the offer walls credit.</summary>
         private const uint Currency = 13u;
 
+        private const uint BuyExperience = 20609u;
+
+        private const uint Level = 100u;
+
         private static ItemTracker Tracker
         {
             get { return (ItemTracker)RunningGame.Hub.GetServices().A(ItemTracker.TypeName); }
@@ -89,21 +93,74 @@ namespace Tests
             }
         }
 
-        /// <summary>29: a poll's answer, the SelectionMessage(PollEvent) that PollFeedbackHandler and
-        /// RatingPollFeature send, goes from the game's hub through the account session's event
-        /// queue to the server, which keeps it under the PollEvent's path. (The polls themselves
-        /// are off in the config.)</summary>
+        /// <summary>29: the polls come up once the experience (14) reaches their thresholds (1025 for
+        /// the feedback poll, PollFeedbackHandler; 2400 for the rating poll, RatingPollFeature), as
+        /// the shop's experience row (20609) brings it. The feedback poll's choice, Next, a text
+        /// and Send, and the rating poll's best rating, each post their answer
+        /// (SelectionMessage(PollEvent)) to the server, which keeps it under the PollEvent's path,
+        /// and close their poll; the best rating marks the app rated.</summary>
         [Fact]
-        public void APollAnswerReachesTheServer()
+        public void ThePollsComeUpAtTheirThresholdsAndTheirAnswersReachTheServer()
         {
-            Assert.True(RunningGame.Loader.IsActive());
             string path = new PollEvent().GetName();
             int kept = TestServer.Server.GetEvents(path).Count;
+            RunningGame.Buy(BuyExperience);
 
-            RunningGame.Hub.A().A((IRequest)new SelectionMessage { Selection = new PollEvent { PollId = "poll", Selection = 2, Message = "answer" } });
-
+            RunningGame.Tap("PollAnswer2");
+            RunningGame.Tap("PollNext");
+            GameObject.Find("PollText").GetComponent<UIInput>().value = "more flowers";
+            RunningGame.Tap("PollSend");
             Assert.True(RunningGame.RunUntil(() => TestServer.Server.GetEvents(path).Count > kept, 10));
-            Assert.Contains("answer", TestServer.Server.GetEvents(path).Last());
+            Assert.Contains("\"sel\":1,\"msg\":\"more flowers\"", TestServer.Server.GetEvents(path).Last());
+            Assert.Null(GameObject.Find("PollSend"));
+
+            RunningGame.Tap("RatingGood");
+            Assert.True(RunningGame.RunUntil(() => TestServer.Server.GetEvents(path).Count > kept + 1, 10));
+            Assert.Contains("\"sel\":2", TestServer.Server.GetEvents(path).Last());
+            Assert.True((bool)RunningGame.Hub.GetServices().Resolve<App.Actions.ContactPresenter>().AppContext().GetValue(Life.Model.Setting.ApplicationRated));
+            Assert.Null(GameObject.Find("RatingGood"));
+        }
+
+        /// <summary>Server events (online.features.serverevents): a level reached, as a level-up
+        /// grants it (the levels' reward level_1, 20201), goes to the server as a gameplay event
+        /// (AnalyticsMediator.OnTicksSet) with the new level.</summary>
+        [Fact]
+        public void ALevelReachedIsPostedToTheServer()
+        {
+            string path = new GameplayEvent().GetName();
+            long level = RunningGame.Amount(Level) + 1;
+
+            RunningGame.Hub.Bus().A(new Commands.AddItemsCommand { Entries = new System.Collections.Generic.List<Handlers.MappedEntry> { RunningGame.Tracker.Store().Section6().Find(20201u) } });
+
+            Assert.True(RunningGame.RunUntil(() => TestServer.Server.GetEvents(path).Any(sent => System.Text.RegularExpressions.Regex.IsMatch(sent, "\"lv\":" + level + "\\b")), 10));
+        }
+
+        /// <summary>29, the forced update: a server that announces a client version above the
+        /// app's (190) brings up ReviewGate's update dialog when the game reports itself at its
+        /// start; Update opens the store's page and ends the program. The player runs as a child
+        /// process against a server of its own on the config's port (the shared one pauses
+        /// meanwhile); a tap before the dialog is up does nothing, so it is sent until the
+        /// program ends.</summary>
+        [Fact]
+        public void ANewerClientVersionOnTheServerAsksToUpdateAndUpdateEndsTheProgram()
+        {
+            bool serverWasRunning = TestServer.Running;
+            TestServer.Stop();
+            GameServer.Server server = new GameServer.Server { ClientVersion = 191 };
+            server.Start(TestServer.Port);
+            try
+            {
+                Assert.True(ChildPlayer.RunUntilItEnds(TempFolder.Fresh(), player =>
+                {
+                    player.StandardInput.WriteLine("<Tap UpdateNow>");
+                    player.WaitForExit(1000);
+                }));
+            }
+            finally
+            {
+                server.Stop();
+                if (serverWasRunning) TestServer.Start();
+            }
         }
 
         /// <summary>30: another player redeems this player's share code, so the server holds a

@@ -120,6 +120,18 @@ namespace Tests
             Frames(2);
         }
 
+        /// <summary>The HUD's shop button, then the buy button of the shop's row for the offer
+        /// (its row takes the offer as the button's parameter).</summary>
+        public static void Buy(uint offer)
+        {
+            Tap("shop");
+            ButtonCustomEvent buy = null;
+            Xunit.Assert.True(RunUntil(() => (buy = UnityEngine.Object.FindObjectsOfType(typeof(ButtonCustomEvent)).Cast<ButtonCustomEvent>().FirstOrDefault(button => button.ObjectParameter is Nodes.Unit && ((Core.ModelEntity)((Nodes.Unit)button.ObjectParameter).GetBonus()).Id == offer)) != null, 10));
+            Frames(3);
+            buy.gameObject.SendMessage("OnClick");
+            Frames(5);
+        }
+
         /// <summary>The view of an object on the map, once it has loaded.</summary>
         public static Component View(Nodes.MapItem item)
         {

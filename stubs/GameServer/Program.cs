@@ -3,6 +3,7 @@
 // Ctrl+C, writing one line per request.
 using System;
 using System.Globalization;
+using System.Linq;
 using System.Threading;
 
 namespace GameServer
@@ -13,6 +14,11 @@ namespace GameServer
 
         public static int Main(string[] args)
         {
+            // --client-version N: the client version its reports announce (Server.ClientVersion).
+            int option = Array.IndexOf(args, "--client-version");
+            int clientVersion = option >= 0 && option + 1 < args.Length ? int.Parse(args[option + 1], CultureInfo.InvariantCulture) : 0;
+            args = args.Where((arg, i) => option < 0 || (i != option && i != option + 1)).ToArray();
+
             int port = DefaultPort;
             if (args.Length > 0 && !int.TryParse(args[0], NumberStyles.None, CultureInfo.InvariantCulture, out port))
             {
@@ -25,6 +31,7 @@ namespace GameServer
             AppDomain.CurrentDomain.ProcessExit += (sender, e) => stopped.Set();
 
             Server server = new Server();
+            server.ClientVersion = clientVersion;
             server.Log = Console.Out;
             server.Start(port);
             Console.WriteLine("Listening on http://127.0.0.1:" + port.ToString(CultureInfo.InvariantCulture) + "/");

@@ -69,6 +69,12 @@ namespace GameServer
         /// </summary>
         public bool AppMoved { get; set; }
 
+        /// <summary>
+        /// The client version ("cvc") a report announces when above 0; a version above the game's
+        /// asks it to update (the game's ReviewGate).
+        /// </summary>
+        public int ClientVersion { get; set; }
+
         public void Start(int port)
         {
             listener = new HttpListener();
@@ -336,6 +342,8 @@ namespace GameServer
             Dictionary<string, object> reply = new Dictionary<string, object> { { "s", 1 }, { "cid", account.ContactId } };
             if (AppMoved)
                 reply["b"] = -1;
+            if (ClientVersion > 0)
+                reply["cvc"] = ClientVersion;
             return Reply.Json(reply);
         }
 

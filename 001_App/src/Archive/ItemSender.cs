@@ -941,12 +941,13 @@ namespace App.Scenery {
         }
 
         /// <summary>
-        /// Only Unlinked changes pass, and only for a target whose Depth equals the user id given
-        /// to the constructor, in Primary mode, whose entry type is exactly the target's runtime
-        /// type. State is unboxed as long, so any other boxed type throws InvalidCastException.
+        /// Only Attached changes (a value set) pass, and only for a target whose Depth equals the
+        /// user id given to the constructor, in Primary mode, whose entry type is exactly the
+        /// target's runtime type. State is unboxed as long, so any other boxed type throws
+        /// InvalidCastException.
         /// </summary>
         private void OnTicksChanged(ObjectContext.ChangeKind a, ObjectContext.ChangeArgs o) {
-            if ((a == ObjectContext.ChangeKind.Unlinked) && ((o.Target.Depth == this.GetVolume()) && ((o.Mode == Keycode.Primary) && (o.EntryType == o.Target.GetType())))) {
+            if ((a == ObjectContext.ChangeKind.Attached) && ((o.Target.Depth == this.GetVolume()) && ((o.Mode == Keycode.Primary) && (o.EntryType == o.Target.GetType())))) {
                 long n = (long) o.State;
                 this.SendTicks(n);
             }

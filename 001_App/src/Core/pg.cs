@@ -511,7 +511,8 @@ namespace Core
         Level=218,
         None=219,
         Penalty=220,
-        Primary=221,
+        /// <summary>The level reader's name for Kd (ItemTracker.OnTicksChanged): a record's value set, whose state is the new value.</summary>
+        Primary=Kd,
         Progress=222,
         Rotation=223,
         Slot=224,

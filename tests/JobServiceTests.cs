@@ -93,6 +93,31 @@ namespace Tests
             }
         }
 
+        /// <summary>27: the shop's offer-wall row (5310, the reward OfferWallPresenter names; its
+        /// Info button, AddFormAction) launches SponsorPay's offer wall, whose stand-in writes
+        /// "Offer wall" and credits nothing.</summary>
+        [Fact]
+        public void TheShopsOfferWallRowLaunchesTheOfferWallWhichCreditsNothing()
+        {
+            long gems = RunningGame.Amount(Currency);
+            StringWriter written = new StringWriter();
+            TextWriter output = Console.Out;
+            Console.SetOut(written);
+            try
+            {
+                RunningGame.Tap("shop");
+                RunningGame.Tap("OfferWallOpen");
+            }
+            finally
+            {
+                Console.SetOut(output);
+            }
+
+            Assert.Contains("Offer wall", written.ToString());
+            Assert.Equal(gems, RunningGame.Amount(Currency));
+            RunningGame.Tap("ShopClose");
+        }
+
         /// <summary>29: the polls come up once the experience (14) reaches their thresholds (1025 for
         /// the feedback poll, PollFeedbackHandler; 2400 for the rating poll, RatingPollFeature), as
         /// the shop's experience row (20609) brings it. The feedback poll's choice, Next, a text

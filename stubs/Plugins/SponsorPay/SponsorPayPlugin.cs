@@ -1,5 +1,6 @@
 // Stands in for the SponsorPay plugin (offer wall, coins, Brand Engage videos, interstitials).
-// There is no offer or ad here: the calls show nothing and no event ever fires, so nothing is
+// There is no offer or ad here: a launched offer wall is written as "Offer wall" on standard
+// output and shows no offer, the other calls show nothing, and no event ever fires, so nothing is
 // rewarded.
 namespace SponsorPay
 {
@@ -23,6 +24,7 @@ namespace SponsorPay
 
         public void LaunchOfferWall(string currencyName)
         {
+            System.Console.WriteLine("Offer wall");
         }
 
         public void RequestNewCoins(string currencyId)

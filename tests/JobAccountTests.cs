@@ -230,7 +230,7 @@ namespace Tests
                 Assert.Equal(code, listener.Last<TextMessage>().Text);
                 Assert.Equal(gems + 10, RunningGame.Amount(Gems));
                 Assert.True(settings.WindowOverview.activeSelf);
-                RunningGame.Tap("CodeAccepted");
+                RunningGame.Tap("MessageClose");
                 RunningGame.Tap("CloseSettings");
             }
         }

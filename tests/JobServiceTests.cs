@@ -54,43 +54,24 @@ namespace Tests
             Assert.Equal(before, state.Pages().Store(Currency));
         }
 
-        /// <summary>25: the shop's tap on a store product (a TextEntry; ButtonAction.Info, as the
-        /// shop's views send it to their slot's rules) goes ApplyAction → ReleaseRequest. The
-        /// config names no store, so no StateSynchronizer takes the request: the purchase ends
-        /// there, and nothing is bought or granted.</summary>
+        /// <summary>25: the HUD's gems button opens the shop's gems category, whose store product
+        /// (gems_100, an offer with a store label, which ItemProcessor leaves pending) the shop
+        /// asks the store to price (ReleaseAllRequest → NamePublisher.PublishGroup → the Google
+        /// store's LoadAll). The billing stand-in answers that billing is not supported, so the
+        /// shop closes and the game's failure path (ExitNavigator) shows its dialog (HA), which
+        /// closes; nothing is bought.</summary>
         [Fact]
-        public void AStoreProductTappedInTheShopEndsWithoutAStore()
+        public void TheShopsStoreProductEndsInTheStoresFailureDialogAndNothingIsBought()
         {
-            Assert.True(RunningGame.Loader.IsActive());
-            string release = App.Actions.EventKey<Commands.ReleaseRequest>.BCc;
-            Assert.False(RunningGame.Hub.A().HasSubscribers(release));
-            Models.Slot shop = Tracker.GetClip().Store.Section11().FindByCategory(ShortcutKey.Production).First();
-            TextEntry product = new TextEntry { Text = "gems_100", Title = "100 gems", Weight = 0.99f };
-            ReleaseProbe probe = new ReleaseProbe();
-            RunningGame.Hub.A().RegisterHandler(release, probe);
-            try
-            {
-                RunningGame.Hub.GetObservers().Publish(new App.Scenes.RewardUpdateMessage { Reward = shop, Kind = Game2.ButtonAction.Info, Key = string.Empty, Arguments = new object[] { product } });
-                // The game's mediators take their messages on the next update.
-                Assert.True(RunningGame.RunUntil(() => probe.Record != null, 5));
-            }
-            finally
-            {
-                RunningGame.Hub.A().Unregister(release);
-            }
+            long gems = RunningGame.Amount(Currency);
 
-            Assert.Same(product, probe.Record);
-        }
+            RunningGame.Tap("gems");
+            Assert.True(RunningGame.RunUntil(() => GameObject.Find("tyISHA(Clone)") != null, 10));
+            Assert.Null(GameObject.Find("StoreBuy"));
+            RunningGame.Tap("MessageClose");
 
-        /// <summary>Stands where a store's session would take the shop's purchase request.</summary>
-        private sealed class ReleaseProbe : CommandHandler
-        {
-            public TextEntry Record;
-
-            public override void A(IRequest request)
-            {
-                Record = ((Commands.ReleaseRequest)request).Record;
-            }
+            Assert.True(RunningGame.RunUntil(() => GameObject.Find("tyISHA(Clone)") == null, 5));
+            Assert.Equal(gems, RunningGame.Amount(Currency));
         }
 
         /// <summary>27: the shop's offer-wall row (5310, the reward OfferWallPresenter names; its

@@ -16,13 +16,12 @@ namespace GameServer
 
         public static int Main(string[] args)
         {
+            bool appMoved = Array.IndexOf(args, "--app-moved") >= 0;
             int option = Array.IndexOf(args, "--client-version");
             int clientVersion = option >= 0 && option + 1 < args.Length ? int.Parse(args[option + 1], CultureInfo.InvariantCulture) : 0;
-            args = args.Where((arg, i) => option < 0 || (i != option && i != option + 1)).ToArray();
+            args = args.Where((arg, i) => arg != "--app-moved" && (option < 0 || (i != option && i != option + 1))).ToArray();
 
             int port = DefaultPort;
-            bool appMoved = Array.IndexOf(args, "--app-moved") >= 0;
-            args = Array.FindAll(args, arg => arg != "--app-moved");
             if (args.Length > 0 && !int.TryParse(args[0], NumberStyles.None, CultureInfo.InvariantCulture, out port))
             {
                 Console.Error.WriteLine("usage: GameServer [port] [--app-moved] [--client-version N]");
@@ -34,9 +33,9 @@ namespace GameServer
             AppDomain.CurrentDomain.ProcessExit += (sender, e) => stopped.Set();
 
             Server server = new Server();
-            server.ClientVersion = clientVersion;
             server.Log = Console.Out;
             server.AppMoved = appMoved;
+            server.ClientVersion = clientVersion;
             server.Start(port);
             Console.WriteLine("Listening on http://127.0.0.1:" + port.ToString(CultureInfo.InvariantCulture) + "/");
             stopped.WaitOne();

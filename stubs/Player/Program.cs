@@ -29,6 +29,9 @@ namespace Player
             { "<Esc>", KeyCode.Escape }, { "<Return>", KeyCode.Return }
         };
 
+        /// <summary>The keys and the finger's and the device's lines that a line may hold.</summary>
+        private const string Token = "<Tab>|<Up>|<Down>|<Esc>|<Return>|<Lift>|<Home>|<Resume>|<(?:Button|Tap|Finger|Move) [^>]*>";
+
         public static void Main()
         {
             BlockingCollection<string> lines = new BlockingCollection<string>();
@@ -60,11 +63,10 @@ namespace Player
         private static void Press(string line)
         {
             bool endsWithKey = false;
-            foreach (string part in Regex.Split(line, "(<Tab>|<Up>|<Down>|<Esc>|<Return>|<Lift>|<Home>|<Resume>|<(?:Button|Tap|Finger|Move) [^>]*>)"))
+            foreach (string part in Regex.Split(line, "(" + Token + ")"))
             {
                 if (part.Length == 0) continue;
-                KeyCode key;
-                endsWithKey = part.StartsWith("<") && part.EndsWith(">") && (keys.TryGetValue(part, out key) || Regex.IsMatch(part, "^<(Lift|Home|Resume|(Button|Tap|Finger|Move) .*)>$"));
+                endsWithKey = Regex.IsMatch(part, "^(?:" + Token + ")$");
                 string argument = part.IndexOf(' ') > 0 ? part.Substring(part.IndexOf(' ') + 1, part.Length - part.IndexOf(' ') - 2) : "";
                 if (part.StartsWith("<Button ")) Prime31.AbstractManager.Press(argument);
                 else if (part.StartsWith("<Tap ")) Tap(argument);

@@ -36,16 +36,14 @@ namespace Prime31
         /// Returns false when no prompt is up.</summary>
         public static bool Prompt(string text)
         {
-            bool answered = false;
             foreach (UnityEngine.Object found in UnityEngine.Object.FindObjectsOfType(typeof(AbstractManager)))
             {
                 AbstractManager manager = (AbstractManager)found;
-                if (answered || !manager.WaitsForText()) continue;
-                answered = true;
-                if (text == null) manager.gameObject.SendMessage("promptCancelled", "", SendMessageOptions.DontRequireReceiver);
-                else manager.gameObject.SendMessage("promptFinishedWithText", text, SendMessageOptions.DontRequireReceiver);
+                if (!manager.WaitsForText()) continue;
+                manager.gameObject.SendMessage(text == null ? "promptCancelled" : "promptFinishedWithText", text ?? "", SendMessageOptions.DontRequireReceiver);
+                return true;
             }
-            return answered;
+            return false;
         }
 
         /// <summary>Whether a native text prompt of this manager is up.</summary>

@@ -21,9 +21,10 @@ namespace Tests
 
         /// <summary>Market offers (job 12): a tap on the market sends a PlaceholderController
         /// through the view (InteractionNodeSet.TargetSelectAction), which opens the offers. Buy
-        /// on an offer hands over its goods (wheat) and is paid for them.</summary>
+        /// on an offer hands over its goods (wheat) and is paid for them; the close hides the
+        /// window, and the market opens it again.</summary>
         [Fact]
-        public void BuyingAMarketOfferHandsOverItsGoodsForPay()
+        public void BuyingAMarketOfferHandsOverItsGoodsForPayAndTheCloseHidesIt()
         {
             Hub.Bus().A(new FetchRecordsCommand { StartIndex = Wheat, Step = 1000, AutoRelease = true });
             OpenMarket();
@@ -34,6 +35,11 @@ namespace Tests
 
             Assert.True(Amount(Wheat) < wheat);
             Assert.True(Amount(Coins) + Amount(Gems) > pay);
+
+            Tap("MarketClose");
+            Assert.True(RunningGame.RunUntil(() => GameObject.Find("tyMarketDialogueId(Clone)") == null, 5));
+            OpenMarket();
+            Assert.NotNull(GameObject.Find("tyMarketDialogueId(Clone)"));
         }
 
         /// <summary>Trade menus (job 13): a finger put down on a decoration's view and lifted (the

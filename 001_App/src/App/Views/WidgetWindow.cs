@@ -203,9 +203,12 @@ namespace App.Views
             this.SetAttached(attached);
         }
 
-        public void SetLoading(System.Boolean attached)
+        /// <summary>
+        /// As SetEnabled: a view handed back from the pool comes disabled (Reset).
+        /// </summary>
+        public void SetLoading(System.Boolean enabled)
         {
-            this.SetAttached(attached);
+            this.SetEnabled(enabled);
         }
 
         /// <summary>

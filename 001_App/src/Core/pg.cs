@@ -87,11 +87,7 @@ namespace Core
         Cancelled=10,
         Adjacent=11,
         BATTLEABLE=12,
-        /// <summary>
-        /// The state of a map item that its rules have not styled yet (the field's default, None):
-        /// the view rules read it as Basic, and show the item's own prefab when it leaves it.
-        /// </summary>
-        Basic=None,
+        Basic=il,
         Blocked=14,
         COLLECTABLE=15,
         Captured=16,
@@ -105,7 +101,7 @@ namespace Core
         /// world presenter then drops its view and rules (Inactive).
         /// </summary>
         Inactive=Captured,
-        Linked=23,
+        Linked=None,
         Producing=24,
         REFILLABLE=25,
         Reachable=26,

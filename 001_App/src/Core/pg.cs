@@ -108,7 +108,7 @@ namespace Core
         Ready=27,
         Removed=28,
         Reserved=29,
-        UnderConstruction=30,
+        UnderConstruction=il,
         Upgrading=31,
         Working=32,
         il=33,

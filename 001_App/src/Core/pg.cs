@@ -95,7 +95,7 @@ namespace Core
         Destroyed=18,
         Distant=19,
         Finished=20,
-        Idle=21,
+        Idle=iP,
         /// <summary>
         /// The end of a map item: the view rules delete it when it is styled so (Captured), and the
         /// world presenter then drops its view and rules (Inactive).

@@ -90,7 +90,7 @@ namespace Core
         Basic=il,
         Blocked=14,
         COLLECTABLE=15,
-        Captured=16,
+        Captured=@in,
         Completed=17,
         Destroyed=18,
         Distant=19,

@@ -102,10 +102,10 @@ namespace Core
         /// </summary>
         Inactive=Captured,
         Linked=None,
-        Producing=24,
+        Producing=ip,
         REFILLABLE=25,
         Reachable=26,
-        Ready=27,
+        Ready=io,
         Removed=28,
         Reserved=29,
         UnderConstruction=il,

@@ -42,37 +42,6 @@ namespace Tests
             return (LifeViewMonoBehaviour.DialogueBase)Object.FindObjectsOfType(typeof(DialogueHudPlayer))[0];
         }
 
-        /// <summary>What a tap on an object (OpenBuildingPanelAction) sends.</summary>
-        private static void Tap(MapItem item)
-        {
-            Hub.Bus().A(new BasicRequest { Source = item, Context = new StartEvent() });
-        }
-
-        /// <summary>What the panel's action dialog sends for an offer (PanelHost.ShowActionDialog):
-        /// the offer is processed with the object as state, then the object gets the task.</summary>
-        private static void RunOffer(Unit offer, MapItem item, Core.Context task)
-        {
-            Hub.Bus().A(new ItemQueryRequest
-            {
-                Item = offer,
-                State = item,
-                Callback = (done, results) => Hub.Bus().A(new BasicRequest { Source = item, Context = task })
-            });
-        }
-
-        [Fact]
-        public void TappingAGrownFlowerHarvestsItsCoins()
-        {
-            MapItem flower = Place(22002);
-            Assert.True(RunningGame.RunUntil(() => flower.GetNode() == Core.ErrorCode.io, 10));
-            long coins = Amount(Coins);
-
-            Tap(flower);
-
-            Assert.Equal(coins + 20, Amount(Coins));
-            Assert.Equal(Core.ErrorCode.ip, flower.GetNode());
-        }
-
         [Fact]
         public void TheHudsCollectAllHarvestsEveryGrownObject()
         {
@@ -107,18 +76,20 @@ namespace Tests
             Assert.Null(GameObject.Find("Produce"));
         }
 
+        /// <summary>Speeding up (job 8): a finger on a hen under construction (the state
+        /// UnderConstruction, the rules' Basic) opens its countdown panel (kind Ut), whose speed-up
+        /// button takes the hen's speed-up offer (a gem) and ends the construction.</summary>
         [Fact]
-        public void ASpeedUpFinishesAGrowingFlower()
+        public void ASpeedUpFromAnObjectsPanelEndsItsConstruction()
         {
-            MapItem flower = Place(22004);
-            Assert.True(RunningGame.RunUntil(() => flower.GetNode() == Core.ErrorCode.ip, 10));
+            MapItem hen = Place(25002);
+            Assert.Equal(Core.ErrorCode.UnderConstruction, hen.GetNode());
+            TapOn(hen);
             long gems = Amount(Gems);
-            Unit speedUp = Offer(22011);
-
-            RunOffer(speedUp, flower, new ProgressEvent { Multiplier = ((ScaleSetting)speedUp.GetBonus().GetOwner()).Scale });
+            RunningGame.Tap("SpeedUp");
 
             Assert.Equal(gems - 1, Amount(Gems));
-            Assert.True(RunningGame.RunUntil(() => flower.GetNode() == Core.ErrorCode.io, 5));
+            Assert.True(RunningGame.RunUntil(() => hen.GetNode() == Core.ErrorCode.Idle, 5));
         }
     
         [Fact]

@@ -87,32 +87,28 @@ namespace Core
         Cancelled=10,
         Adjacent=11,
         BATTLEABLE=12,
-        /// <summary>
-        /// The state of a map item that its rules have not styled yet (the field's default, None):
-        /// the view rules read it as Basic, and show the item's own prefab when it leaves it.
-        /// </summary>
-        Basic=None,
+        Basic=il,
         Blocked=14,
         COLLECTABLE=15,
-        Captured=16,
+        Captured=@in,
         Completed=17,
         Destroyed=18,
         Distant=19,
         Finished=20,
-        Idle=21,
+        Idle=iP,
         /// <summary>
         /// The end of a map item: the view rules delete it when it is styled so (Captured), and the
         /// world presenter then drops its view and rules (Inactive).
         /// </summary>
         Inactive=Captured,
-        Linked=23,
-        Producing=24,
+        Linked=None,
+        Producing=ip,
         REFILLABLE=25,
         Reachable=26,
-        Ready=27,
+        Ready=io,
         Removed=28,
         Reserved=29,
-        UnderConstruction=30,
+        UnderConstruction=il,
         Upgrading=31,
         Working=32,
         il=33,

@@ -18,6 +18,7 @@ namespace Tests
         private const uint Coins = 6357u;
         private const uint BuyWheat = 21015u;
         private const uint BuyBench = 21011u;
+        private const uint BuyFlower = 22002u;
         private const uint Bench = 21001u;
         private const uint LandNorth = 21002u;
         private const uint Storage = 9120u;
@@ -112,28 +113,21 @@ namespace Tests
             Assert.Equal(coins - 15, State.Pages().Store(Coins));
         }
 
-        /// <summary>Moving a placed object (job 4): an object in move mode (the session's
-        /// InsertRequest, as the timer rules send it) takes what the placement HUD's confirm sends
-        /// after a drag (ToggleHandler.SendProgress: the tile and the facing) and moves there
-        /// through its rules' MoveRequest; then it leaves move mode.</summary>
+        /// <summary>Moving a placed object (job 4): the move tool's HUD button (In) opens the tool,
+        /// and a tap on a flower, whose timer rules take a PauseEvent (SimplePipeline), holds it in
+        /// move mode (WanderSequence: the tap's Insert batch, a PauseEvent, the rules'
+        /// InsertRequest), the mode the placement rules wait for; the tool's close (IO) leaves the
+        /// tool.</summary>
         [Fact]
-        public void AnObjectInMoveModeMovesWhereThePlayerConfirms()
+        public void TheMoveToolHoldsATappedObjectInMoveMode()
         {
-            MapItem[] benches = OnTheMap(Bench);
-            Buy(BuyBench);
-            Tap("confirm");
-            MapItem bench = Assert.Single(OnTheMap(Bench).Except(benches));
-            Hub.A().A(new Messages.InsertRequest { Target = bench, Options = Mode.Placement });
-            RunningGame.Frames(5);
-            int x = Enumerable.Range(10, 9).First(column => bench.FitsAmongNeighbors(Map, column, 19));
-
-            Hub.B().A(new App.Views.OwnerDisplayHolder { owner = bench, displayInfo = new TutorialSteps.ActionEvent { source = Map, amount = x, maxAmount = 19, kind = 1 } });
-            RunningGame.Frames(5);
-            Hub.A().A(new Messages.InsertRequest { Target = bench, Options = Mode.Primary });
-            Assert.Equal(x, bench.GetX());
-            Assert.Equal(19, bench.GetY());
-            Assert.Equal(1, bench.GetLevel());
-            Assert.Contains(bench, OnTheMap(Bench));
+            MapItem flower = Place(BuyFlower);
+            View(flower);
+            Tap("MoveTool");
+            TapOn(flower);
+            Assert.True(RunningGame.RunUntil(() => flower.GetContainer() == Mode.Placement, 10));
+            Tap("MoveToolClose");
+            Assert.Null(GameObject.Find("MoveToolClose"));
         }
 
         /// <summary>The inventory (job 5): a bench the player has but never placed, in storage

@@ -158,9 +158,12 @@ namespace Core
     {
         Primary=0,
         Secondary=1,
-        Placement=2,
-        iq=3,
-        iR=4
+        /// <summary>The object rules' name for Secondary (MainSequenceBehaviour's CategoryFilter): an object held for moving.</summary>
+        Placement=Secondary,
+        /// <summary>The timer rules' name for Primary (ComplexPipeline on a ResumeEvent): an object's normal mode, the one it starts in.</summary>
+        iq=Primary,
+        /// <summary>The timer rules' name for Secondary (SimplePipeline on a PauseEvent; WanderSequence holds an object in it).</summary>
+        iR=Secondary
     }
     /// <summary>
     /// Values are spaced 200 apart. An int cast in between, say 300, has no name but still orders

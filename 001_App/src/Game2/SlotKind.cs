@@ -10,7 +10,6 @@ namespace Game2
 		Exit,
 		Menu,
 		Move,
-		Place,
 		Style,
 		/// <summary>
 		/// The behaviour rules read the events WorldPresenter raises under other names: a change of
@@ -20,6 +19,11 @@ namespace Game2
 		Select = Style,
 		TL = Style,
 		Tap = Move,
-		TK = Move
+		TK = Move,
+		/// <summary>
+		/// The placement rules (MainSequenceBehaviour) read a change of mode (the AppearanceApplied
+		/// that WorldPresenter raises as Appearance) as Place.
+		/// </summary>
+		Place = Appearance
 	}
 }

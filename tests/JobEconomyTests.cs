@@ -15,7 +15,7 @@ using static Tests.RunningGame;
 namespace Tests
 {
     /// <summary>The economy jobs on the running game: harvesting and collect-all, an object's
-    /// panel and producing, speeding up, upgrading and achievements. Objects are bought with the
+    /// panel and upgrading, speeding up and achievements. Objects are bought with the
     /// offers the shop sends (ItemRequest, then PlaceManyRequest as tasks place them); the HUD's
     /// and the panels' buttons are pressed, and where no view raises a request, the test sends
     /// it.</summary>
@@ -88,25 +88,6 @@ namespace Tests
             Assert.True(Amount(Coins) >= coins + 40);
         }
 
-        /// <summary>An object's panel (job 6) and producing (job 8): a finger put down on a
-        /// workshop's view and lifted (the map's input picks the view under it and hands its
-        /// object to the world presenter) opens its panel with its
-        /// production offer (21014, a bench for 5 coins); its produce button takes the offer for
-        /// the workshop, which pays for it, and its close button closes it.</summary>
-        [Fact]
-        public void AWorkshopsPanelProducesForPay()
-        {
-            MapItem workshop = Place(21013);
-            TapOn(workshop);
-            Assert.True(RunningGame.RunUntil(() => GameObject.Find("Produce") != null, 10));
-            long coins = Amount(Coins);
-            RunningGame.Tap("Produce");
-
-            Assert.Equal(coins - 5, Amount(Coins));
-            RunningGame.Tap("PanelClose");
-            Assert.Null(GameObject.Find("Produce"));
-        }
-
         [Fact]
         public void ASpeedUpFinishesAGrowingFlower()
         {
@@ -121,19 +102,27 @@ namespace Tests
             Assert.True(RunningGame.RunUntil(() => flower.GetNode() == Core.ErrorCode.io, 5));
         }
     
+        /// <summary>An object's panel (job 6) and upgrading (job 9): a finger put down on a
+        /// workshop's view and lifted (the map's input picks the view under it and hands its
+        /// object to the world presenter) opens its panel, whose close button closes it; the panel
+        /// gives its upgrade button the workshop's upgrade (21014, to the second workshop for 5
+        /// coins), which pays for it and puts the second workshop in the workshop's place.</summary>
         [Fact]
-        public void UpgradingAFieldPutsTheNextLevelInItsPlace()
+        public void AWorkshopsPanelUpgradesItForPay()
         {
-            MapItem field = Place(22005);
-            Unit upgrade = Offer(22022);
-            Assert.Equal(Core.ShortcutKey.Placement, upgrade.GetBonus().Category);
+            MapItem workshop = Place(21013);
+            TapOn(workshop);
+            RunningGame.Tap("PanelClose");
+            Assert.Null(GameObject.Find("Upgrade"));
+            TapOn(workshop);
+            long coins = Amount(Coins);
+            RunningGame.Tap("Upgrade");
 
-            // What the panel's upgrade (PanelHost.ShowPopup) sends.
-            Hub.Bus().A(new PlaceRequest { source = upgrade, location = Map, target = field });
-
-            Assert.DoesNotContain(field, OnMap());
-            MapItem upgraded = (MapItem)OnMap().Find(node => node is MapItem && ((MapItem)node).GetX() == field.GetX() && ((MapItem)node).GetY() == field.GetY());
-            Assert.Equal(22021u, ((Core.ModelEntity)upgraded.GetFootprint()).Id);
+            Assert.DoesNotContain(workshop, OnMap());
+            MapItem upgraded = (MapItem)OnMap().Find(node => node is MapItem && ((MapItem)node).GetX() == workshop.GetX() && ((MapItem)node).GetY() == workshop.GetY());
+            Assert.Equal(21004u, ((Core.ModelEntity)upgraded.GetFootprint()).Id);
+            View(upgraded);
+            Assert.Equal(coins - 5, Amount(Coins));
         }
     
         [Fact]

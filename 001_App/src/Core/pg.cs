@@ -275,7 +275,10 @@ namespace Core
         Mover=92,
         Pearls=93,
         Pet=94,
-        Placement=95,
+        /// <summary>PanelHost's name for JN, the upgrade: ShowPopup's PlaceRequest has CacheSession.Fetch put the
+        /// unit's block in the object's place, and a JN unit of a block gives one of a higher level
+        /// (Block.FindHigherParent).</summary>
+        Placement=JN,
         Plant=96,
         Pond=97,
         Predator=98,

@@ -10,8 +10,9 @@ namespace App.Scenery
     /// views, item batches and tagged items the host asked for go to the top view, a view's item
     /// request is sent on with the host as context, a view's trade click updates its unit, a
     /// speed-up click sends its offer on and a close click (Tu, as the other dialogues close)
-    /// closes the top view (PanelHost.Deactivate), and a chained actor event shows the action dialog. The
-    /// first matching branch handles a message.
+    /// closes the top view (PanelHost.Deactivate), and a chained actor event upgrades the object
+    /// (a Placement unit, PanelHost.ShowPopup), links it (a Connection unit, ShowSpecialPopup) or shows
+    /// the action dialog. The first matching branch handles a message.
     /// </summary>
     public sealed class DefaultRules : RuleBase2
     {
@@ -31,7 +32,11 @@ namespace App.Scenery
                     new PredicateSet.GsCodeFilter(ButtonAction.OnClickSpeedUp, new RuleBase2.SpeedUpAction(this)),
                     new PredicateSet.GsCodeFilter(ButtonAction.Tu, new RuleBase2.CloseViewAction(this))
                 })),
-                new PredicateSet.KvFilter(new RuleBase2.ActionDialogAction(this))
+                new PredicateSet.KvFilter(new ObjectAllOf(new RuleNode<object>[] {
+                    new RuleBase2.ActorCategoryFilter(global::Core.ShortcutKey.Placement, new RuleBase2.UpgradeAction(this)),
+                    new RuleBase2.ActorCategoryFilter(global::Core.ShortcutKey.Connection, new RuleBase2.LinkAction(this)),
+                    new RuleBase2.ActionDialogAction(this)
+                }))
             });
         }
     }

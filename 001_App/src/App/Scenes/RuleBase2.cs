@@ -171,6 +171,39 @@ namespace App.Scenes
         }
 
         /// <summary>
+        /// Passes a ChainedActorEvent whose unit's offer has the given category.
+        /// </summary>
+        internal sealed class ActorCategoryFilter : ObjectGuard
+        {
+            public ActorCategoryFilter(global::Core.ShortcutKey category, RuleNode<object> child)
+                : base(message => ((global::Core.ModelEntity)(message as ChainedActorEvent).GetActor().GetBonus()).Category == category, child)
+            {
+            }
+        }
+
+        /// <summary>
+        /// The event's unit (a Placement offer) replaces the host's object by its upgrade.
+        /// </summary>
+        internal sealed class UpgradeAction : ObjectActionRule
+        {
+            public UpgradeAction(RuleBase2 owner)
+                : base(message => owner.GetTarget().ShowPopup((message as ChainedActorEvent).GetActor()))
+            {
+            }
+        }
+
+        /// <summary>
+        /// The event's unit (a Connection offer) links the host's object.
+        /// </summary>
+        internal sealed class LinkAction : ObjectActionRule
+        {
+            public LinkAction(RuleBase2 owner)
+                : base(message => owner.GetTarget().ShowSpecialPopup((message as ChainedActorEvent).GetActor()))
+            {
+            }
+        }
+
+        /// <summary>
         /// Shows the action dialog for the event's unit; closing it sends the event's parent
         /// context (a StartEvent or ProgressEvent) for the host's node.
         /// </summary>

@@ -122,7 +122,6 @@ namespace Tests
         public void TheMoveToolHoldsATappedObjectInMoveMode()
         {
             MapItem flower = Place(BuyFlower);
-            View(flower);
             Tap("MoveTool");
             TapOn(flower);
             Assert.True(RunningGame.RunUntil(() => flower.GetContainer() == Mode.Placement, 10));

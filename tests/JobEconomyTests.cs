@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using AnimationData;
 using App.Scenes;
 using Archive;
@@ -17,25 +18,12 @@ namespace Tests
     /// it.</summary>
     public class JobEconomyTests
     {
-        private sealed class Achievements : ApplicationViewMonoBehaviour.DialogueAchievementsBase { }
-
-        private sealed class FinishedRow : ApplicationViewMonoBehaviour.DialogueAchievementItemBase { }
-
-        private sealed class UnfinishedRow : ApplicationViewMonoBehaviour.DialogueAchievementItemBase { }
-
         private const uint Coins = 6357;
         private const uint Gems = 13;
 
         private static List<QuantifiedNode> OnMap()
         {
             return new List<QuantifiedNode>(((NodeGroup2)Map).GetKind());
-        }
-
-        /// <summary>The HUD's dialogue; its facade is the one the game's windows give their views.</summary>
-        private static LifeViewMonoBehaviour.DialogueBase Hud()
-        {
-            Assert.True(RunningGame.RunUntil(() => Object.FindObjectsOfType(typeof(DialogueHudPlayer)).Length > 0, 10));
-            return (LifeViewMonoBehaviour.DialogueBase)Object.FindObjectsOfType(typeof(DialogueHudPlayer))[0];
         }
 
         [Fact]
@@ -92,33 +80,21 @@ namespace Tests
             Assert.Equal(coins - 5, Amount(Coins));
         }
     
+        /// <summary>Achievements (job 16): the HUD's button opens the achievements window (Ur), a
+        /// row for each achievement in the order of its score, from the finished row template
+        /// when its thresholds are reached (22031, coins at least 1) and from the unfinished one
+        /// when they are not (22033, a million gems); its close button closes it.</summary>
         [Fact]
-        public void TheAchievementsWindowListsFinishedAndUnfinishedAchievements()
+        public void TheHudsAchievementsButtonShowsFinishedAndUnfinishedAchievements()
         {
-            // The window as its prefab carries it: the dialogue and, under one list, the row
-            // prefabs for finished and unfinished achievements.
-            GameObject window = new GameObject("achievements");
-            Achievements dialog = window.AddComponent<Achievements>();
-            GameObject list = new GameObject("list");
-            list.transform.parent = window.transform;
-            GameObject finished = new GameObject("finished");
-            finished.transform.parent = list.transform;
-            GameObject unfinished = new GameObject("unfinished");
-            unfinished.transform.parent = list.transform;
-            dialog.AchievementFinishedPrefab = finished.AddComponent<FinishedRow>();
-            dialog.AchievementUnfinishedPrefab = unfinished.AddComponent<UnfinishedRow>();
+            RunningGame.Tap("Achievements");
+            DialogueAchievementItem[] rows = null;
+            Assert.True(RunningGame.RunUntil(() => (rows = Object.FindObjectsOfType(typeof(DialogueAchievementItem)).Cast<DialogueAchievementItem>().ToArray()).Length == 2, 10));
+            Assert.Null(rows[0].GetComponentInChildren<UIProgressBar>());
+            Assert.NotNull(rows[1].GetComponentInChildren<UIProgressBar>());
 
-            dialog.AssignFacade(Hud().GetFacade());
-            RunningGame.Frames(2);
-
-            // 22031 (coins at least 1) is reached, 22033 (a million gems) is not.
-            List<Component> rows = new List<Component>();
-            for (int i = 0; i < list.transform.childCount; i++)
-                if (list.transform.GetChild(i).gameObject.activeSelf) rows.Add(list.transform.GetChild(i).GetComponent<ApplicationViewMonoBehaviour.DialogueAchievementItemBase>());
-            Assert.Equal(2, rows.Count);
-            Assert.IsType<FinishedRow>(rows[0]);
-            Assert.IsType<UnfinishedRow>(rows[1]);
-            Object.Destroy(window);
+            RunningGame.Tap("AchievementsClose");
+            Assert.True(RunningGame.RunUntil(() => Object.FindObjectsOfType(typeof(DialogueAchievements)).Length == 0, 5));
         }
     }
 }

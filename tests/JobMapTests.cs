@@ -18,7 +18,7 @@ namespace Tests
         private const uint Coins = 6357u;
         private const uint BuyWheat = 21015u;
         private const uint BuyBench = 21011u;
-        private const uint BuyFlower = 22002u;
+        private const uint BuyBarn = 21017u;
         private const uint Bench = 21001u;
         private const uint LandNorth = 21002u;
         private const uint Storage = 9120u;
@@ -45,17 +45,22 @@ namespace Tests
             Assert.Null(GameObject.Find("ShopClose"));
         }
 
-        /// <summary>Demolition (job 10): an object whose demolition has ended (the Captured state)
-        /// is deleted by its rules and leaves the map, and its view with it.</summary>
+        /// <summary>Demolition (job 10): a barn held by the move tool shows the placement HUD's
+        /// Tz button (its rules, PatrolNodeSet, allow it), which opens its trade menu; the menu's
+        /// action starts the demolition countdown (an ErrorEvent: basicPolicy's ShortPipeline), at
+        /// whose end (Captured) its rules delete it, and it leaves the map with its view.</summary>
         [Fact]
-        public void ADemolishedObjectLeavesTheMap()
+        public void ABarnDemolishedFromTheMoveToolLeavesTheMap()
         {
-            MapItem bench = Place(BuyBench);
-            View(bench);
-            Hub.A().A(new Messages.ReplaceRequest { Target = bench, Options = ErrorCode.Captured });
-            RunningGame.Frames(5);
-            Assert.DoesNotContain(bench, Map.Describe());
-            Assert.DoesNotContain(Object.FindObjectsOfType(typeof(TileObjectDisplayObject)), view => ((TileObjectDisplayObject)view).GetModel() == bench);
+            MapItem barn = Place(BuyBarn);
+            Tap("MoveTool");
+            TapOn(barn);
+            Tap("demolish");
+            Tap("TradeConfirm");
+
+            Assert.True(RunningGame.RunUntil(() => !Map.Describe().Contains(barn), 10));
+            Assert.DoesNotContain(Object.FindObjectsOfType(typeof(TileObjectDisplayObject)), view => ((TileObjectDisplayObject)view).GetModel() == barn);
+            Tap("MoveToolClose");
         }
 
         /// <summary>Land (job 11): a tap on the north land (a finger on its tile (0, 21), where
@@ -113,18 +118,29 @@ namespace Tests
             Assert.Equal(coins - 15, State.Pages().Store(Coins));
         }
 
-        /// <summary>Moving a placed object (job 4): the move tool's HUD button (In) opens the tool,
-        /// and a tap on a flower, whose timer rules take a PauseEvent (SimplePipeline), holds it in
-        /// move mode (WanderSequence: the tap's Insert batch, a PauseEvent, the rules'
-        /// InsertRequest), the mode the placement rules wait for; the tool's close (IO) leaves the
-        /// tool.</summary>
+        /// <summary>Moving a placed object (job 4): the move tool's HUD button (In) opens the tool;
+        /// a tap on a barn (a Building, whose timer rule takes the PauseEvent) holds it in move
+        /// mode under the placement HUD, a drag of its view carries it, and the HUD's confirm
+        /// moves it to the tile it was dragged to; the tool's close (IO) leaves the tool.</summary>
         [Fact]
-        public void TheMoveToolHoldsATappedObjectInMoveMode()
+        public void TheMoveToolMovesAPlacedBarnWhereItIsDragged()
         {
-            MapItem flower = Place(BuyFlower);
+            MapItem barn = Place(BuyBarn);
+            int x = barn.GetX(), y = barn.GetY();
             Tap("MoveTool");
-            TapOn(flower);
-            Assert.True(RunningGame.RunUntil(() => flower.GetContainer() == Mode.Placement, 10));
+            TapOn(barn);
+            Assert.True(RunningGame.RunUntil(() => barn.GetContainer() == Mode.Placement, 10));
+            Vector3 finger = Camera.main.WorldToScreenPoint(View(barn).transform.position);
+            Engine.Finger(finger);
+            Engine.Finger(finger + new Vector3(60f, 0f, 0f));
+            Engine.Finger(finger + new Vector3(120f, 0f, 0f));
+            Engine.Lift();
+            RunningGame.Frames(6);
+            Tap("confirm");
+
+            Assert.True(barn.GetX() != x || barn.GetY() != y);
+            Assert.Contains(barn, Map.Describe());
+            Assert.Equal(Mode.Primary, barn.GetContainer());
             Tap("MoveToolClose");
             Assert.Null(GameObject.Find("MoveToolClose"));
         }

@@ -173,7 +173,8 @@ namespace Core
         Success = 600
     }
     /// <summary>
-    /// Backed by uint and contiguous from 0, so a value has a name exactly when it is 150 or less.
+    /// Backed by uint, from 0 to 150; a name that is another's twin leaves its own number without a
+    /// name, so Enum.IsDefined tells which ones have one.
     /// </summary>
     public enum ShortcutKey : uint
     {
@@ -298,7 +299,13 @@ namespace Core
         Standalone=112,
         Stock=113,
         Storable=114,
-        Structure=115,
+        /// <summary>The object rules' name for Building: WorldPresenter.RegisterBehaviour splits Structure
+        /// three ways on the footprint's display name as CacheSession.Dispatch splits Building, and
+        /// the rule set of each branch answers its timer rule (PatrolNodeSet's placement rules with Tz
+        /// and the delete on Captured beside basicPolicy's move pipelines and demolition countdown,
+        /// ShortNodeSet's without them beside releaseAfterCheckPolicy's move pipelines,
+        /// ResourceNodeSet's none beside releasePolicy's construction).</summary>
+        Structure=Building,
         TakeMeThere=116,
         Tertiary=117,
         Tree=118,

@@ -19,7 +19,6 @@ namespace Game2
 		Launch,
 		Navigate,
 		OnClickSpeedUp,
-		Primary,
 		Proceed,
 		RepurchaseOffer,
 		Rotate,
@@ -48,6 +47,12 @@ namespace Game2
 		/// The action dispatcher's name for Tz, the part a tap on a decoration sends (DefaultNodeSet's
 		/// SendGameEventAction): it requests the object's actions and opens its trade menu.
 		/// </summary>
-		Use = Tz
+		Use = Tz,
+		/// <summary>
+		/// The placement HUD's name for Tz, the part its Tz button sends (PlayfieldController,
+		/// ToggleHandler.GetTransform): the action dispatcher, which alone takes a part, opens the
+		/// held object's trade menu for it.
+		/// </summary>
+		Primary = Tz
 	}
 }

@@ -440,7 +440,7 @@ namespace Text2
         public static string PageRequired() { return "PageRequired"; }
         public static string ParametersArgumentName() { return "ParametersArgumentName"; }
         public static string PathProviderKey() { return "PathProviderKey"; }
-        public static string PatrolNodeName() { return "PatrolNodeName"; }
+        public static string PatrolNodeName() { return BasicRequirementName(); }
         public static string PatternEnd() { return "PatternEnd"; }
         public static string PatternStart() { return "PatternStart"; }
         public static string PauseNotice() { return "PauseNotice"; }
@@ -554,7 +554,7 @@ namespace Text2
         public static string ShopClosedMessage() { return "ShopClosedMessage"; }
         public static string ShopOpenMessage() { return "ShopOpenMessage"; }
         public static string ShopTitle() { return "ShopTitle"; }
-        public static string ShortNodeName() { return "ShortNodeName"; }
+        public static string ShortNodeName() { return CheckedRequirementName(); }
         public static string ShowEventName() { return "ShowEventName"; }
         public static string ShowMoveHintMessage() { return "ShowMoveHintMessage"; }
         public static string ShutdownNotice() { return "ShutdownNotice"; }

@@ -33,6 +33,18 @@ namespace Tests
             return Map.Describe().OfType<MapItem>().Where(item => item.GetFootprint().Id == block).ToArray();
         }
 
+        /// <summary>A finger put down where the main camera shows the point, moved 120 pixels to the
+        /// right in two steps and lifted: a drag of the view held there.</summary>
+        private static void DragRightFrom(Vector3 point)
+        {
+            Vector3 finger = Camera.main.WorldToScreenPoint(point);
+            Engine.Finger(finger);
+            Engine.Finger(finger + new Vector3(60f, 0f, 0f));
+            Engine.Finger(finger + new Vector3(120f, 0f, 0f));
+            Engine.Lift();
+            RunningGame.Frames(6);
+        }
+
         /// <summary>Build shop (job 2): the HUD's shop button opens the shop at its buildings
         /// category, whose rows are its offers; a row's buy button charges the offer's coins and
         /// closes the shop.</summary>
@@ -101,12 +113,7 @@ namespace Tests
             Tap("rotate");
             Component held = Object.FindObjectsOfType(typeof(TileObjectDisplayObject)).Cast<TileObjectDisplayObject>().Single(view => view.GetModel() != null && !Map.Describe().Contains(view.GetModel()));
             Vector3 from = held.transform.position;
-            Vector3 finger = Camera.main.WorldToScreenPoint(from);
-            Engine.Finger(finger);
-            Engine.Finger(finger + new Vector3(60f, 0f, 0f));
-            Engine.Finger(finger + new Vector3(120f, 0f, 0f));
-            Engine.Lift();
-            RunningGame.Frames(6);
+            DragRightFrom(from);
             Vector3 to = held.transform.position;
             Tap("confirm");
 
@@ -130,12 +137,7 @@ namespace Tests
             Tap("MoveTool");
             TapOn(barn);
             Assert.True(RunningGame.RunUntil(() => barn.GetContainer() == Mode.Placement, 10));
-            Vector3 finger = Camera.main.WorldToScreenPoint(View(barn).transform.position);
-            Engine.Finger(finger);
-            Engine.Finger(finger + new Vector3(60f, 0f, 0f));
-            Engine.Finger(finger + new Vector3(120f, 0f, 0f));
-            Engine.Lift();
-            RunningGame.Frames(6);
+            DragRightFrom(View(barn).transform.position);
             Tap("confirm");
 
             Assert.True(barn.GetX() != x || barn.GetY() != y);

@@ -4,8 +4,10 @@ namespace Collections
 {
 	/// <summary>
 	/// Works on the records held for an item through the path planner: records what was spent
-	/// (MergeItemsCommand), unloads them and gives back what they hold (ReleaseItemCommand), or
-	/// drops them (DiscardItemCommand). Failures reach the sender as PlanningException.
+	/// (MergeItemsCommand), drops them once its countdown ends (ReleaseItemCommand, sent by
+	/// TickRuleBase.ClearStatusStep as the item's construction completes), or unloads them and
+	/// gives back what they hold (DiscardItemCommand). Failures reach the sender as
+	/// PlanningException.
 	/// </summary>
 	sealed class ItemOperationsHandler : App.Threading.CommandHandler
 	{
@@ -30,13 +32,13 @@ namespace Collections
 				{
 					var request = o as Commands.ReleaseItemCommand;
 
-					planner.ValidateSources(request.Item);
+					planner.ClearEdges(request.Item);
 				}
 				else if (((App.Threading.IMessage)o).GetKey() == App.Actions.EventKey<Commands.DiscardItemCommand>.BCc)
 				{
 					var request = o as Commands.DiscardItemCommand;
 
-					planner.ClearEdges(request.Item);
+					planner.ValidateSources(request.Item);
 				}
 			}
 			catch (Exception e)

@@ -65,17 +65,42 @@ namespace Tests
         [Fact]
         public void AWorkshopsPanelUpgradesItForPay()
         {
-            MapItem workshop = Place(21013);
-            TapOn(workshop);
+            UpgradeFromItsPanel(Place(21013), 21004u);
+        }
+
+        /// <summary>An idle object's panel (job 6, the kind UV that the rules of a barn,
+        /// PatrolNodeSet, and of a hen, FeedNodeSet, open with a tap): it gives its upgrade button
+        /// the object's upgrade (21019, 25005: 5 coins each), which pays for it and puts the
+        /// object's second level in its place, also where that one is built at once; its close
+        /// button closes it.</summary>
+        [Fact]
+        public void AnIdleBarnsOrHensPanelUpgradesItForPay()
+        {
+            UpgradeFromItsPanel(Place(21017), 21006u);
+
+            MapItem hen = Place(25002);
+            TapOn(hen);
+            RunningGame.Tap("SpeedUp");
+            Assert.True(RunningGame.RunUntil(() => hen.GetNode() == Core.ErrorCode.Idle, 5));
+            UpgradeFromItsPanel(hen, 25006u);
+        }
+
+        /// <summary>Opens the object's panel and closes it, then opens it again, presses its
+        /// upgrade button and closes it; the object of the given id is then in its place, and 5
+        /// coins are paid.</summary>
+        private static void UpgradeFromItsPanel(MapItem item, uint upgradedId)
+        {
+            TapOn(item);
             RunningGame.Tap("PanelClose");
             Assert.Null(GameObject.Find("Upgrade"));
-            TapOn(workshop);
+            TapOn(item);
             long coins = Amount(Coins);
             RunningGame.Tap("Upgrade");
+            RunningGame.Tap("PanelClose");
 
-            Assert.DoesNotContain(workshop, OnMap());
-            MapItem upgraded = (MapItem)OnMap().Find(node => node is MapItem && ((MapItem)node).GetX() == workshop.GetX() && ((MapItem)node).GetY() == workshop.GetY());
-            Assert.Equal(21004u, ((Core.ModelEntity)upgraded.GetFootprint()).Id);
+            Assert.DoesNotContain(item, OnMap());
+            MapItem upgraded = (MapItem)OnMap().Find(node => node is MapItem && ((MapItem)node).GetX() == item.GetX() && ((MapItem)node).GetY() == item.GetY());
+            Assert.Equal(upgradedId, ((Core.ModelEntity)upgraded.GetFootprint()).Id);
             View(upgraded);
             Assert.Equal(coins - 5, Amount(Coins));
         }

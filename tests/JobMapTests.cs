@@ -145,6 +145,8 @@ namespace Tests
             Assert.Equal(Mode.Primary, barn.GetContainer());
             Tap("MoveToolClose");
             Assert.Null(GameObject.Find("MoveToolClose"));
+            // The moved barn, idle again, has its panel up; it is closed for the tests after this.
+            Tap("PanelClose");
         }
 
         /// <summary>The inventory (job 5): a bench the player has but never placed, in storage

@@ -1,8 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using AnimationData;
-using App.Scenes;
-using Archive;
 using Handlers;
 using Nodes;
 using UnityEngine;
@@ -11,11 +8,10 @@ using static Tests.RunningGame;
 
 namespace Tests
 {
-    /// <summary>The economy jobs on the running game: harvesting and collect-all, an object's
-    /// panel and upgrading, speeding up and achievements. Objects are bought with the
-    /// offers the shop sends (ItemRequest, then PlaceManyRequest as tasks place them); the HUD's
-    /// and the panels' buttons are pressed, and where no view raises a request, the test sends
-    /// it.</summary>
+    /// <summary>The economy jobs on the running game: collect-all, an object's panel and
+    /// upgrading, speeding up and achievements. Objects are bought with the offers the shop
+    /// sends (ItemRequest, then PlaceManyRequest as tasks place them); a finger taps them on the
+    /// map, and the HUD's and the panels' buttons are pressed.</summary>
     public class JobEconomyTests
     {
         private const uint Coins = 6357;

@@ -84,7 +84,7 @@ namespace Algorithms
             {
                 return formattableArg.ToString(format, formatProvider);
             }
-            return arg.ToString();
+            return arg != null ? arg.ToString() : String.Empty;
         }
     }
 }

@@ -28,7 +28,7 @@ namespace Algorithms
             }
             else
             {
-                result = arg.ToString();
+                result = arg != null ? arg.ToString() : string.Empty;
             }
             // Only line feeds are replaced; a carriage return from CRLF text stays.
             return result.Replace('\n', ' ');

@@ -151,7 +151,7 @@ namespace Algorithms
 				ICollection<TKey> l_Keys;
 				lock (syncRoot)
 				{
-					l_Keys = dictionary.Keys;
+					l_Keys = new List<TKey>(dictionary.Keys);
 				}
 				return l_Keys;
 			}
@@ -164,7 +164,7 @@ namespace Algorithms
 				ICollection<TValue> l_Values;
 				lock (syncRoot)
 				{
-					l_Values = dictionary.Values;
+					l_Values = new List<TValue>(dictionary.Values);
 				}
 				return l_Values;
 			}

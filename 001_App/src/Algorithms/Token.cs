@@ -90,7 +90,7 @@ namespace Algorithms
             /// </summary>
             IdentifierSix = 4,
             /// <summary>
-            /// Identifier of eight characters.
+            /// Identifier of nine characters.
             /// </summary>
             IdentifierEight = 5,
             /// <summary>

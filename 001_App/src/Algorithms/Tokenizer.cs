@@ -68,9 +68,9 @@ namespace Algorithms
                     m_tkn.SetValue(value);
                     t = Token.TokenKind.Number;
                 } 
-                else if (Char.IsLetter(text[textPos]))
+                else if (Char.IsLetter(text[textPos]) || text[textPos] == '_')
                 {
-                    // An identifier is a letter followed by letters or digits; the whole run is
+                    // An identifier is a letter or underscore followed by letters or digits; the whole run is
                     // consumed even when it matches no known name, leaving the kind None.
                     tokenPos = textPos++;
                     while (textPos < text.Length && Char.IsLetterOrDigit(text[textPos]))
@@ -88,7 +88,7 @@ namespace Algorithms
                     {
                         t = Token.TokenKind.IdentifierSix;
                     }
-                    else if (tokenLength == 8 && 
+                    else if (tokenLength == 9 && 
                         text.Substring(tokenPos, tokenLength) == "_TOLERATE")
                     {
                         t = Token.TokenKind.IdentifierEight;

@@ -31,7 +31,7 @@ namespace Algorithms
 			// All three parts wrap modulo 2^32, and their sum wraps as well.
 			_x = (314527869 * _x + 1234567);
 			_y ^= (_y << 5); _y ^= (_y >> 7); _y ^= (_y << 22);
-			ulong t = 4294584393 * _z1 + _z2;
+			ulong t = 4294584393UL * _z1 + _z2;
 			// The high half of t becomes the carry for the next step.
 			_z2 = (uint)(t >> 32);
 			_z1 = (uint)t;

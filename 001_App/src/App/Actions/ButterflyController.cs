@@ -64,6 +64,7 @@ namespace App.Actions
                 this.presenter.Context().Extract((QuantifiedNode) source.GetPosition().input);
                 source.GetPosition().focus.Remove4();
                 this.behaviours.Remove(effect);
+                this.queues.Remove(effect);
             }
             if (this.loads.ContainsKey(effect))
             {

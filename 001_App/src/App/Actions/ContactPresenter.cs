@@ -49,7 +49,7 @@ namespace App.Actions
         /// <summary>
         /// コントローラの Id プロパティです。
         /// </summary>
-        public static readonly string ContactServiceName = ServiceLocator<TrackerBase>.A(typeof(ItemTracker));
+        public static readonly string ContactServiceName = ServiceLocator<TrackerBase>.A(typeof(ContactPresenter));
 
         /// <summary>
         /// アセットローダーのゲッターです。

@@ -48,8 +48,8 @@ namespace App.Actions
         /// </summary>
         public void Reset()
         {
-            // playback is set by Reset, Move and Rotate and never cleared in this class. Once the
-            // clip is not playing, every Scale call invokes the handler.
+            // playback is set by Reset, Move and Rotate and cleared by Scale on completion. Once the
+            // clip is not playing, the next Scale call invokes the handler once.
             this.playback = true;
             this.animation.Play(Messages2.uO());
         }
@@ -84,6 +84,7 @@ namespace App.Actions
                 // started yet also counts.
                 if(false == this.animation.IsPlaying(Messages2.uO()))
                 {
+                    this.playback = false;
                     this.animationCompleted(this);
                 }
             }
@@ -131,7 +132,7 @@ namespace App.Actions
         /// </summary>
         public void Reset()
         {
-            // playback stays true from here on. Every Scale call where the clip is not playing
+            // playback stays true until completion. The first Scale call where the clip is not playing
             // invokes the handler.
             this.playback = true;
             this.animation.Play(Messages2.ul());
@@ -165,6 +166,7 @@ namespace App.Actions
             {
                 if(false == this.animation.IsPlaying(Messages2.ul()))
                 {
+                    this.playback = false;
                     this.animationCompleted(this);
                 }
             }

@@ -51,13 +51,17 @@ namespace App.Core {
 				int finalSliceSize = base64Transform.InputBlockSize;
 				
 				while ( s.Length - inputOffset > finalSliceSize ) {
-					base64Transform.TransformBlock( s, inputOffset, s.Length - inputOffset, outputBuffer, 0 );
+					base64Transform.TransformBlock( s, inputOffset, finalSliceSize, outputBuffer, 0 );
 					inputOffset += finalSliceSize;
 					
 					asBase64.Write( outputBuffer, 0, base64Transform.OutputBlockSize );
 				}
 				
 				outputBuffer = base64Transform.TransformFinalBlock( s, inputOffset, s.Length - inputOffset );
+				
+				asBase64.Write( outputBuffer, 0, outputBuffer.Length );
+			} else {
+				outputBuffer = base64Transform.TransformFinalBlock( s, 0, s.Length );
 				
 				asBase64.Write( outputBuffer, 0, outputBuffer.Length );
 			}

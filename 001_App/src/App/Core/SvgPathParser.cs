@@ -44,10 +44,10 @@ namespace App.Core {
 						for (int i = 2; i < segment.Arguments.Count; i+=2) {
 							result.Add( cmd );
 						
-							// Implicit line segments are flagged relative here whatever the case
-							// of the M.
+							// Implicit line segments are flagged relative when the M is
+							// lowercase.
 							cmd = new PathCommandData()
-                                { Kind = PathCommandKind.LineTo, IsRelative = true };
+                                { Kind = PathCommandKind.LineTo, IsRelative = char.IsLower( segment.Command ) };
                             						
 							cmd.X = segment.Arguments[i+0];
 							cmd.Y = segment.Arguments[i+1];

@@ -229,7 +229,9 @@ namespace App.Scenes
 			// Progress is saved before the window and bridge are torn down. Handlers are removed
 			// first so no callback reaches a half-disposed object.
 			updateHelper.Dispose();
-			SaveProgress(progress);
+			if (null != progress) {
+				SaveProgress(progress);
+			}
 			CloseWindow();
 			if (null != bridge) {
 				bridge.Pause();

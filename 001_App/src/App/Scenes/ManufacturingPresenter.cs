@@ -166,6 +166,10 @@ public override void GetContext ()
 this.GetName ().Clear ();
 this.SetSlotNodes ((Dictionary<Slot,List<LinkedNode>>)null);
 this.relays.Clear ();
+foreach (var slot in this.viewStacks.Keys) {
+this.ClearViewStack (slot);
+}
+this.viewStacks.Clear ();
 return;
 }
 

@@ -73,7 +73,9 @@ namespace App.Scenes {
             if (!this.IsEmpty) {
                 // The head stays queued while it is forwarded, keeping later pushes waiting.
                 forwarder.Forward (queue.Peek ());
-                queue.Dequeue ();
+                if (!this.IsEmpty) {
+                    queue.Dequeue ();
+                }
                 
                 if (changeHandler != null) {
                     changeHandler.Invoke (this);

@@ -50,7 +50,8 @@ namespace App.Scenes
                 EventKey<TextMessage>.BCc,
                 EventKey<DescriptorMessage>.BCc,
                 EventKey<ElementStyled>.BCc,
-                EventKey<EventPayload>.BCc
+                EventKey<EventPayload>.BCc,
+                EventKey<Refreshed>.BCc
             });
         }
 

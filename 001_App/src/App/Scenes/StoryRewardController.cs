@@ -274,15 +274,15 @@ namespace App.Scenes
         }
 
         internal new void GetName() {
-            // Does nothing when no window is open. After the last window is removed, the new last
+            // Does nothing when no window is open. After the first window is removed, the new first
             // one is shown.
             if(0 < popNode.Count) {
-                var node = Enumerables.Last<WidgetWindowHost>(popNode);
+                var node = popNode[0];
                 node.RemoveItemsChangedHandler(new EventHandler<PayloadEventArgs>(this.OnUITriggered));
                 node.Dispose();
                 popNode.Remove(node);
                 if (0 < popNode.Count) {
-                    Enumerables.Last<WidgetWindowHost>(popNode).View();
+                    popNode[0].View();
                 }
             }
         }

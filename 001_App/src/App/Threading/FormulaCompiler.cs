@@ -430,6 +430,7 @@ namespace App.Threading {
 			offset = 0;
 			if (count * width != v.Length) {
 				offset = v.Length % width - width;
+				count++;
 			}
 			chunk = v.Substring(0, width + offset);
 			status = 0;

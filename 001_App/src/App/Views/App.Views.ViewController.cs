@@ -737,7 +737,7 @@ namespace App.Views
 			context.owner = this;
 			context.gameObject.SetActive(true);
 			Game2.IDialogueTriggers triggers = context.gameObject.GetComponent(typeof(Game2.IDialogueTriggers)) as Game2.IDialogueTriggers;
-			if (triggers != null)
+			if (triggers != null && request.customData != null)
 			{
 				request.customData.Add(Text2.Messages2.jE(), this.presenter);
 				triggers.A(request.customData);

@@ -332,7 +332,7 @@ namespace Hud {
 		/// </summary>
 		private void Clear(bool o) {
 			if ((null != item)) {
-				if (o) {
+				if (o && null != body) {
 					body.Remove4();
 				}
 

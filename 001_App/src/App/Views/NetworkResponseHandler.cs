@@ -138,6 +138,7 @@ namespace App.Views
           return;
         }
 
+        fState = RequestState.Idle;
         SendConflict(pInfo);
       });
     }
@@ -157,6 +158,7 @@ namespace App.Views
       ShowDialog(parameters, (pSender, pArgs) =>
       {
         // TradeClick reconnects. Any other button sends a conflict message.
+        fState = RequestState.Idle;
         if (ButtonAction.TradeClick == pArgs.GetSource())
         {
           Connect(pInfo);

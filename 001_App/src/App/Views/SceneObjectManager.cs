@@ -165,6 +165,22 @@ namespace App.Views
                     }
                     this.entriesByOwner.Remove(owner);
                 }
+                // Deferred entries of this owner are only in placedEntries.
+                for (int index = this.placedEntries.Count - 1; index >= 0; index--)
+                {
+                    SceneObjectManager.PlacedEntry entry = this.placedEntries[index];
+                    if ((Sessions.MessageBase)entry.Owner == (Sessions.MessageBase)owner)
+                    {
+                        Game2.IDataBindable bindable = entry.View.C().GetComponent(typeof(Game2.IDataBindable)) as Game2.IDataBindable;
+                        if (bindable != null)
+                        {
+                            bindable.a();
+                        }
+                        this.placedEntries.RemoveAt(index);
+                        entry.Release();
+                        this.ReturnToPool(entry.View.C().gameObject);
+                    }
+                }
                 if (this.requestsByOwner.ContainsKey(owner))
                 {
                     foreach (SceneObjectManager.PlacementRequest request in this.requestsByOwner[owner])
@@ -367,10 +383,9 @@ namespace App.Views
             instance.SetActive(true);
             Game2.IDataBindable bindable = instance.GetComponent(typeof(Game2.IDataBindable)) as Game2.IDataBindable;
             Game2.IDialogueTriggers triggers = instance.GetComponent(typeof(Game2.IDialogueTriggers)) as Game2.IDialogueTriggers;
-            if (triggers != null)
+            if (triggers != null && request.dataSet != null)
             {
-                // request.dataSet must be non-null whenever the prefab has IDialogueTriggers. The
-                // presenter is added to it before the triggers receive it.
+                // The presenter is added to the data set before the triggers receive it.
                 request.dataSet.Add(Text2.Messages2.jE(), this.presenter);
                 triggers.A(request.dataSet);
             }
@@ -401,6 +416,11 @@ namespace App.Views
                     // never join.
                     timer.RestartTimerWithCallback(false, destroyed =>
                     {
+                        // An entry already removed by its owner has been pooled.
+                        if (!this.placedEntries.Contains(entry))
+                        {
+                            return;
+                        }
                         if (bindable != null)
                         {
                             bindable.a();

@@ -255,7 +255,7 @@ public partial class ApplicationViewMonoBehaviour
                         GameObject itemObject = ApplicationViewMonoBehaviour.DialogueShopCategoryBase.Pool.Acquire(current.Value);
                         if (null != dialogueDefinitionIconContainerBase)
                         {
-                            LifeViewMonoBehaviour.DialogueDefinitionIconContainerBase[] array = UnityGameObjectHelper.FindComponentsRecursively<LifeViewMonoBehaviour.DialogueDefinitionIconContainerBase>(gridItem.GetItemObject(), true);
+                            LifeViewMonoBehaviour.DialogueDefinitionIconContainerBase[] array = UnityGameObjectHelper.FindComponentsRecursively<LifeViewMonoBehaviour.DialogueDefinitionIconContainerBase>(itemObject, true);
                             for (int i = 0; i < array.Length; i++)
                             {
                                 LifeViewMonoBehaviour.DialogueDefinitionIconContainerBase dialogueDefinitionIconContainerBase2 = array[i];

@@ -197,8 +197,8 @@ public partial class ApplicationViewMonoBehaviour
 		public LifeViewMonoBehaviour.TileObjectDisplayObjectBase DisplayObjectShadow;
 
 		/// <summary>
-		/// Static and shared by every cloud, and never reset here, so spawn order alone sets each
-		/// cloud's scale, speed and start position.
+		/// Static and shared by every cloud, and lowered again when a started cloud is destroyed,
+		/// so spawn order alone sets each cloud's scale, speed and start position.
 		/// </summary>
 		private static int spawnCounter;
 		private float moveSpeed;
@@ -249,6 +249,14 @@ public partial class ApplicationViewMonoBehaviour
 			this.transform.position = position;
 
 			EnvironmentCloudBehaviourBase.spawnCounter = (EnvironmentCloudBehaviourBase.spawnCounter + 1);
+		}
+
+		private void OnDestroy()
+		{
+			if (null != this.cloudMesh)
+			{
+				EnvironmentCloudBehaviourBase.spawnCounter = (EnvironmentCloudBehaviourBase.spawnCounter - 1);
+			}
 		}
 
 
@@ -670,6 +678,11 @@ public partial class ApplicationViewMonoBehaviour
 						{
 							var ui = base.GetPreloader() as DialogueShopOfferBase;
 							if ((null == ui) || (null == ui.GetContentItems()))
+							{
+								return;
+							}
+
+							if (null == ui.GetContentItems().GetBonus().GetOwner())
 							{
 								return;
 							}

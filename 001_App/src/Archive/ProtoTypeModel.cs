@@ -171,6 +171,10 @@ namespace Archive
 					object obj = member.Reader(reader);
 					member.Setter(value, obj);
 				}
+				else
+				{
+					reader.SkipField();
+				}
 			}
 			// Attach runs only after every field is set, so it sees the complete message.
 			message.Attach(this.context);
@@ -315,7 +319,7 @@ namespace Archive
 			{
 				return WireType.Fixed32;
 			}
-			if (type == typeof(uint[]) || type == typeof(List<uint>) || type == typeof(string) || type == typeof(decimal) || type == typeof(byte[]) || type == typeof(DateTime) || type == typeof(TimeSpan) || type == typeof(Guid) || type == typeof(Uri))
+			if (type == typeof(uint[]) || type == typeof(List<uint>) || type == typeof(string) || type == typeof(decimal) || type == typeof(byte[]) || type == typeof(DateTime) || type == typeof(TimeSpan) || type == typeof(Guid) || type == typeof(Uri) || type == typeof(Type))
 			{
 				return WireType.String;
 			}

@@ -288,7 +288,7 @@ namespace Archive
         {
             lock (syncLock)
             {
-                var state = new ScanContext { PendingCount = new Counter(galleryStorage.GetCount()), Callback = onComplete, Collected = new List<SyncEntry>(), Scope = source };
+                var state = new ScanContext { PendingCount = new Counter(GetStorage(source).GetCount()), Callback = onComplete, Collected = new List<SyncEntry>(), Scope = source };
                 history.ListenTo(GetStorage(source), _ => OnEntriesScanned(_, state));
             }
         }

@@ -50,7 +50,7 @@ namespace Behaviors {
 					stringBuilder.Capacity = key.Length + 6 + valueString.Length * 6;
 					// The first line is written with the key, and every later line becomes its own
 					// continuation line.
-					var lines = valueString.Split('\n');
+					var lines = valueString.Replace(Text2.Messages2.QuoteText(), Text2.Messages2.EscapedQuoteText()).Split('\n');
 					stringBuilder.AppendFormat(Text2.Messages2.QuotedEntryFormat(), key, lines[0]);
 					for (var i = 1; i < lines.Length; i++) {
 						stringBuilder.AppendFormat(Text2.Messages2.ContinuationFormat(), lines[i]);

@@ -55,7 +55,7 @@ namespace Behaviors {
 					outputBuilder.Append(currentCharacter);
 					if (quoteType == null) {
 						quoteType = currentCharacter;
-					} else {
+					} else if (quoteType == currentCharacter) {
 						// The quote was appended first, so IsEscaped checks the characters before
 						// position Length - 1.
 						if (!IsEscaped(outputBuilder, outputBuilder.Length - 1)) {

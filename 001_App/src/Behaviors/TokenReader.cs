@@ -249,13 +249,13 @@ namespace Behaviors {
 				int exponentIndex = 0;
 				bool seenSpace = false;
 				char last = current;
-				for (int i = index + 1; i < chars.Length; i++) {
+				for (int i = index + 1; i <= chars.Length; i++) {
 					// isNumber is set only on reaching the line end. Any early break leaves it
 					// false.
 					isNumber = false;
-					char next = chars[i];
-					if ('\n' == next || i == chars.Length - 1) {
-						isNumber = char.IsDigit(last) || '.' == last;
+					char next = i < chars.Length ? chars[i] : '\n';
+					if ('\n' == next) {
+						isNumber = char.IsDigit(last) || ('.' == last && 0 < dotIndex && char.IsDigit(chars[dotIndex - 1]));
 						break;
 					}
 					if (!char.IsDigit(next)) {
@@ -320,8 +320,9 @@ namespace Behaviors {
 		}
 
 		/// <summary>
-		/// sequence holds the letters after chars[index]. It matches only when the word ends at a
-		/// blank or at the end of input, so "trueish" is not true. On a match, index moves by
+		/// sequence holds the letters after chars[index]. It matches only when nothing but spaces,
+		/// tabs or carriage returns follow the word before a newline or the end of input, so
+		/// "trueish" is not true. On a match, index moves by
 		/// sequence.Length onto the last letter, and one Consume passes the word.
 		/// </summary>
 		private static bool MatchWord(char[] chars, ref int index, params char[] sequence) {
@@ -334,7 +335,11 @@ namespace Behaviors {
 					return false;
 				}
 			}
-			if (chars.Length == current + 1 || char.IsWhiteSpace(chars[current + 1])) {
+			int after = current + 1;
+			while (after < chars.Length && (chars[after] == ' ' || chars[after] == '\t' || chars[after] == '\r')) {
+				after++;
+			}
+			if (chars.Length == after || chars[after] == '\n') {
 				index += sequence.Length;
 				return true;
 			}
@@ -479,6 +484,11 @@ namespace Behaviors {
 						continue;
 					case 'u':
 						break;
+					case '\n':
+						if ('\n' == terminator) {
+							position--;
+						}
+						continue;
 					default:
 						continue;
 					}

@@ -18,14 +18,14 @@ namespace Configuration
         private readonly IDictionary<string, List<CacheEntry>> entries = new SynchronizedAutoDictionary<string, List<CacheEntry>>();
 
         /// <summary>
-        /// Returns the stored list itself, not a copy. The lock covers only the lookup, so later
-        /// Store calls add to what the caller holds.
+        /// Returns a copy of the stored list, taken under the lock, so later Store calls do not
+        /// change what the caller holds.
         /// </summary>
         public ICollection<CacheEntry> GetEntries(string key)
         {
             lock (this.syncRoot)
             {
-                return this.entries[key];
+                return new List<CacheEntry>(this.entries[key]);
             }
         }
 

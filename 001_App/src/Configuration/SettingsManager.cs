@@ -341,6 +341,10 @@ namespace Configuration
 		{
 			if (value != null)
 			{
+				if (value is float)
+				{
+					return (float)value;
+				}
 				string text = value as string;
 				if (text != null)
 				{

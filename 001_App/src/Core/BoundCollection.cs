@@ -186,7 +186,9 @@ namespace Core
 			bool result;
 			lock (this.syncLock)
 			{
-				result = this.items.Contains(this.context.Indexes().Lookup(o) as T0);
+				result = this.context == null
+					? Enumerables.FirstOrDefault(this.items, item => item.Index == o) != null
+					: this.items.Contains(this.context.Indexes().Lookup(o) as T0);
 			}
 			return result;
 		}

@@ -152,8 +152,7 @@ namespace Core
 			}
 			// Each context takes the next count as its identity. Equals compares only this
 			// identity, never content.
-			Interlocked.Increment(ref ObjectContext.instanceCount);
-			this.instanceId = ObjectContext.instanceCount;
+			this.instanceId = Interlocked.Increment(ref ObjectContext.instanceCount);
 			this.Store = o;
 		}
 

@@ -86,6 +86,10 @@ public partial class ApplicationViewMonoBehaviour
 					this.levelTabs.Add(enumerator.Current, r);
 				}
 			}
+			for (; p < o.Length; p++)
+			{
+				((Component)o[p]).gameObject.SetActive(false);
+			}
 			// Runs after all tabs are active, so the grid lays out the full set.
 			this.ItemsGrid.Reposition();
 		}

@@ -53,7 +53,7 @@ public abstract partial class ApplicationViewMonoBehaviour : BaseMonoBehaviour
 		private App.Views.ObjectPairSwitcher<Nodes.NodeGroup2> itemSelector = null;
 		/// <summary>
 		/// Original parent of each prefab, used as the parent for its clones. ReleaseChildren
-		/// destroys every child under these parents.
+		/// destroys every child under these parents except the prefabs themselves.
 		/// </summary>
 		private Dictionary<GameObject, Transform> parentByPrefab = new Dictionary<GameObject, Transform>();
 		private IEnumerable<Life.Unity.Utility.UnityUIHelper.ResetScrollViewHelper> scrollViews = null;
@@ -120,7 +120,13 @@ public abstract partial class ApplicationViewMonoBehaviour : BaseMonoBehaviour
             }
 			foreach(var property in parentByPrefab.Values)
 			{
-				property.gameObject.DestroyAllChildren();
+				foreach(Transform child in property)
+				{
+					if(! parentByPrefab.ContainsKey(child.gameObject))
+					{
+						UnityEngine.Object.Destroy(child.gameObject);
+					}
+				}
 			}
 			this.itemObjects.Clear();
 

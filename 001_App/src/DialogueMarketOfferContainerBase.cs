@@ -100,7 +100,7 @@ public abstract partial class ApplicationViewMonoBehaviour : BaseMonoBehaviour
             }
             foreach (var x in this.FindComponentsRecursively<LifeViewMonoBehaviour.ButtonCustomEventBase>(true))
             {
-                x.ObjectParameter = this.offer;
+                x.ObjectParameter = data;
             }
             this.offer = data;
         }

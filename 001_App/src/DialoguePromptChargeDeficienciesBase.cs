@@ -54,9 +54,13 @@ public abstract class DialoguePromptChargeDeficienciesBase : DialoguePromptBase,
         {
             for (int i = 0; i < ItemsGrid.transform.childCount; i++)
             {
-                // Each grid child must hold an amount container. Rows are released here but not
-                // destroyed.
+                // Each grid child must hold an amount container. Rows are released and destroyed
+                // here; the item prefab is kept.
                 ItemsGrid.transform.GetChild(i).FindComponent<DialoguePromptAmountContainerBase>(true).ReleaseChildren();
+                if (ItemsGrid.transform.GetChild(i).gameObject != ItemPrefab)
+                {
+                    UnityEngine.Object.Destroy(ItemsGrid.transform.GetChild(i).gameObject);
+                }
             }
         }
         

@@ -60,8 +60,8 @@ public partial class LifeViewMonoBehaviour
             // Clean list generation prefabs
             if (null != ItemsGrid)
             {
-                // Each grid row releases its own children before the item source is cleared and
-                // the base cleans up.
+                // Each grid row releases its own children, and rows other than the item prefab are
+                // destroyed, before the item source is cleared and the base cleans up.
                 for (int i = 0; i < ItemsGrid.transform.childCount; ++i)
                 {
                     UnityComponentHelper
@@ -69,6 +69,10 @@ public partial class LifeViewMonoBehaviour
                             ItemsGrid.transform.GetChild(i),
                             true)
                         .ReleaseChildren();
+                    if (ItemsGrid.transform.GetChild(i).gameObject != ItemPrefab)
+                    {
+                        UnityEngine.Object.Destroy(ItemsGrid.transform.GetChild(i).gameObject);
+                    }
                 }
             }
 

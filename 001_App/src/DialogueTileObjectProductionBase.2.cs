@@ -413,7 +413,7 @@ public partial class ApplicationViewMonoBehaviour
 
         private void CreateHighlight()
         {
-            highlightContainer = NGUITools.AddChild(this.gameObject, Instantiate(ContainerPrefab) as GameObject);
+            highlightContainer = NGUITools.AddChild(this.gameObject, ContainerPrefab);
             IconObject.transform.parent = highlightContainer.transform;
             IconObject.transform.localPosition = Vector3.zero;
             highlightContainer.transform.parent = this.transform;

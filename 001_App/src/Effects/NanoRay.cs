@@ -142,6 +142,7 @@ namespace Nodes {
                         labels = value;
                     else
                         labels = new global::System.Collections.Generic.List<uint>();
+                    labelSet = null;
                 }
             }
         }
@@ -193,6 +194,7 @@ namespace Nodes {
                         tags = value;
                     else
                         tags = new global::System.Collections.Generic.List<uint>();
+                    tagSet = null;
                 }
             }
         }

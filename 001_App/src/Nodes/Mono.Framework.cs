@@ -969,6 +969,7 @@ namespace Nodes
                         this.tags = value;
                     else
                         this.tags = new global::System.Collections.Generic.List<string>();
+                    this.tagList = null;
                 }
             }
         }

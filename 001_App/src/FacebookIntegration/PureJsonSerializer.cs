@@ -64,7 +64,7 @@ namespace FacebookIntegration
             // BUFFER_SIZE is only the initial capacity; the builder grows past 2000 chars as
             // needed.
             StringBuilder builder = new StringBuilder(BUFFER_SIZE);
-            // Null comes back only when data itself has no supported type.
+            // Null comes back when data or any value nested in it has no supported type.
             bool success = WriteValue(data, builder);
             
             return (success ? builder.ToString() : null);
@@ -72,7 +72,7 @@ namespace FacebookIntegration
 
         public static bool HasError()
         {
-            return (ErrorIndex == -1 ? true : false);
+            return (ErrorIndex != -1 ? true : false);
         }
 
         public static int GetErrorIndex()
@@ -173,10 +173,10 @@ namespace FacebookIntegration
             // and consumes it itself.
             switch(PeekToken(jsonArray, index))
             {
-                case QUOTATION_MARK: return ParseString(jsonArray, ref index);
+                case QUOTATION_MARK: { object r = ParseString(jsonArray, ref index); if(r == null) success = false; return r; }
                 case NUMBER:         return ParseNumber(jsonArray, ref index);
-                case BEGIN_OBJECT:   return ParseObject(jsonArray, ref index);
-                case BEGIN_ARRAY:    return ParseArray(jsonArray, ref index);
+                case BEGIN_OBJECT:   { object r = ParseObject(jsonArray, ref index); if(r == null) success = false; return r; }
+                case BEGIN_ARRAY:    { object r = ParseArray(jsonArray, ref index); if(r == null) success = false; return r; }
                 case BOOLEAN:        ReadToken(jsonArray, ref index); return System.Boolean.Parse(Messages2.LD());
                 case FALSE:          ReadToken(jsonArray, ref index); return System.Boolean.Parse(Messages2.Ld());
                 case NULL:           ReadToken(jsonArray, ref index); return null;
@@ -482,13 +482,13 @@ namespace FacebookIntegration
             // are primitive types and must be tested before IsPrimitive, or they would be written
             // as 1/0 or as a char code. Decimal is not primitive and ends up as a quoted string.
             if      (value == null)          builder.Append(Messages2.De());
-            else if (value.GetType().IsArray) WriteArray(new ArrayList((ICollection)value), builder);
+            else if (value.GetType().IsArray) return WriteArray(new ArrayList((ICollection)value), builder);
             else if (value is string)        WriteString((string)value, builder);
             else if (value is Char)           WriteString(Convert.ToString((char)value), builder);
             else if (value is Decimal)        WriteString(Convert.ToString((decimal)value), builder);
-            else if (value is Hashtable)      WriteHashtable((Hashtable)value, builder);
+            else if (value is Hashtable)      return WriteHashtable((Hashtable)value, builder);
             else if (value is Dictionary<string, string>) { WriteDictionary((Dictionary<string, string>)value, builder); }
-            else if (value is ArrayList)      WriteArray((ArrayList)value, builder);
+            else if (value is ArrayList)      return WriteArray((ArrayList)value, builder);
             else if (value is bool && ((bool)value) == true)        builder.Append(Messages2.Df());
             else if (value is bool && ((bool)value) != true)        builder.Append(Messages2.DF());
             else if (value.GetType().IsPrimitive) WriteNumber(Convert.ToDouble(value), builder);

@@ -25,7 +25,7 @@ namespace Game2
 
 		/// <summary>
 		/// Font atlas names are cut at the first separator to get the cached atlas name, so
-		/// "Hud@2x" becomes "Hud". A name without the separator makes Substring throw.
+		/// "Hud@2x" becomes "Hud". A name without the separator is used whole.
 		/// </summary>
 		private readonly char atlasSeparator = '@';
 
@@ -315,7 +315,7 @@ namespace Game2
 						{
 							continue;
 						}
-						font.Value.atlas = this.atlases[this.KeyPrefix + font.Value.atlas.name.Substring(0, font.Value.atlas.name.IndexOf(this.atlasSeparator))];
+						font.Value.atlas = this.atlases[this.KeyPrefix + this.CutAtSeparator(font.Value.atlas.name)];
 					}
 				}
 			}
@@ -406,7 +406,13 @@ namespace Game2
 
 		private string GetAtlasBaseName(NamedItem<string, KeyValuePair<string, UIFont>> group)
 		{
-			return group.A().Substring(0, group.A().IndexOf(this.atlasSeparator));
+			return this.CutAtSeparator(group.A());
+		}
+
+		private string CutAtSeparator(string name)
+		{
+			int index = name.IndexOf(this.atlasSeparator);
+			return index < 0 ? name : name.Substring(0, index);
 		}
 
 		private bool IsFontAtlasMissing(string key)

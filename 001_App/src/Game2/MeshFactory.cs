@@ -82,7 +82,7 @@ namespace Game2
                 for (float column = min.A(); column <= max.A(); )
                 {
                     int baseIndex = vertices.Count;
-                    float columnFraction = FloatMath.A(FloatMath.G((origin.A() + column) / tileSize.A()));
+                    float columnFraction = FloatMath.A(FloatMath.G((column - origin.A()) / tileSize.A()));
                     float columnWidth = tileSize.A() * (1 - columnFraction);
                     float columnCover = Math.Min(1, (max.A() - column) / columnWidth);
                     // A break, not a skip: once either cover passes this test, the rest of the row

@@ -373,7 +373,6 @@ namespace Game2
                         // leaves 1 new request. If the pending additions cover the gap, the loop
                         // sends nothing.
                         difference -= this.Owner.GetSubject().ViewIndex;
-                        this.Owner.GetSubject().ViewIndex += difference;
 
                         // One seed serves the whole run. Balance adds Step to it before taking the
                         // modulo.

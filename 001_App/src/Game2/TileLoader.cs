@@ -411,7 +411,7 @@ namespace Game2
 		
 			List<string> listStatusConditionUri = new List<string>();
 			
-			foreach ( Block statusCondition in resource.Sources )
+			foreach ( Block statusCondition in reduceStatusConditions )
 			{
 				// Null blocks and blocks with empty names are left out of the request list.
 				if( statusCondition != null && !string.IsNullOrEmpty( statusCondition.DisplayName ) ) {

@@ -21,13 +21,14 @@ namespace Game2
                 if (watchers.ContainsKey(key))
                 {
                     // Watchers run in registration order. One that calls Watch for this key during
-                    // the loop changes the list being enumerated.
-                    foreach (Action<T0, T1> watcher in watchers[key])
+                    // the loop starts a new list for the key.
+                    List<Action<T0, T1>> current = watchers[key];
+                    // Removed before any runs, so each watcher fires at most once.
+                    watchers.Remove(key);
+                    foreach (Action<T0, T1> watcher in current)
                     {
                         watcher.Invoke(key, value);
                     }
-                    // Removed after all have run, so each watcher fires at most once.
-                    watchers.Remove(key);
                 }
             }
         }

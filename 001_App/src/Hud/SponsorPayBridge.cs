@@ -53,6 +53,21 @@ namespace Hud
 
         public void Dispose()
         {
+            if (UnityEngine.Application.platform == UnityEngine.RuntimePlatform.Android || UnityEngine.Application.platform == UnityEngine.RuntimePlatform.IPhonePlayer)
+            {
+                this._plugin.OnDeltaOfCoinsReceived -= new SponsorPay.DeltaOfCoinsResponseReceivedHandler(this.HandleDeltaOfCoins);
+                this._plugin.OnDeltaOfCoinsRequestFailed -= new SponsorPay.ErrorHandler(this.HandleDeltaOfCoinsRequestFailed);
+                this._plugin.OnNativeExceptionReceived -= new SponsorPay.NativeExceptionHandler(this.HandleNativeException);
+                this._plugin.OnOfferWallResultReceived -= new SponsorPay.OfferWallResultHandler(this.RaiseOfferWallResult);
+                this._plugin.OnInterstitialRequestResponseReceived -= new SponsorPay.InterstitialRequestResponseReceivedHandler(this.RaiseBrandEngageCompleted);
+                this._plugin.OnInterstitialRequestErrorReceived -= new SponsorPay.InterstitialRequestErrorReceivedHandler(this.RaiseBrandEngageError);
+                this._plugin.OnInterstitialStatusCloseReceived -= new SponsorPay.InterstitialStatusCloseHandler(this.RaiseInterstitialStatusError);
+                this._plugin.OnInterstitialStatusErrorReceived -= new SponsorPay.InterstitialStatusErrorHandler(this.RaiseNativeError);
+                this._plugin.OnBrandEngageRequestErrorReceived -= new SponsorPay.BrandEngageRequestErrorReceivedHandler(this.HandleBrandEngageRequestError);
+                this._plugin.OnBrandEngageRequestResponseReceived -= new SponsorPay.BrandEngageRequestResponseReceivedHandler(this.RaiseInterstitialClosed);
+                this._plugin.OnBrandEngageResultReceived -= new SponsorPay.BrandEngageResultHandler(this.RaiseInterstitialError);
+            }
+
             // Releases the shared component by type.
             App.Threading.SharedComponentPool.GetInstance().ReleaseByType<SponsorPayPluginMonoBehaviour>();
         }

@@ -174,11 +174,11 @@ namespace Life.Unity.Application
                     {
                         using (var activityObject = activityClass.GetStatic<AndroidJavaObject>(Messages2.jQ()))
                         {
-                            // A null activity is only logged. Execution still continues into the
-                            // calls below.
+                            // A null activity is logged, and the metrics keep their previous values.
                             if (activityObject == null)
                             {
                                 Log.Error(Messages2.Vp(), Messages2.VQ());
+                                return;
                             }
                             using (var metrix = new AndroidJavaObject(Messages2.VP()))
                             {

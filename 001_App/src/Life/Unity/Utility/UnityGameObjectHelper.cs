@@ -242,6 +242,11 @@ namespace Life.Unity.Utility
             Action<Transform> updater = null;
             updater = (t) =>
             {
+                if (!includeInactive && !t.gameObject.activeInHierarchy)
+                {
+                    return;
+                }
+
                 var component = t.GetComponent<T>();
                 if (null != component)
                 {

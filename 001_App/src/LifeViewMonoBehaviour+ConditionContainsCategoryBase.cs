@@ -67,9 +67,9 @@ public partial class LifeViewMonoBehaviour
                     return 0 < definitionIds.Count();
 
                 case ConditionContainsCategoryBase.ComparisonType.ContainsAll:
-                    // True only when the match count equals the dialogue's category count. Each
+                    // True only when the match count equals the DefinitionIds count. Each
                     // DefinitionIds entry counts on its own, so a repeated id counts twice.
-                    return categoryDefinitions.Count == definitionIds.Count();
+                    return this.DefinitionIds.Length == definitionIds.Count();
             }
 
             return false;

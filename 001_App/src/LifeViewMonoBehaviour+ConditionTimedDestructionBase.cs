@@ -17,6 +17,8 @@ public partial class LifeViewMonoBehaviour
 
         protected System.Action<ConditionTimedDestructionBase> destructionCallback;
 
+        private Coroutine timerRoutine;
+
         #endregion
 
         #region Methods
@@ -53,7 +55,10 @@ public partial class LifeViewMonoBehaviour
 
             this.destructionCallback = fakeDestroy;
 
-            base.StartCoroutine(
+            if(null != this.timerRoutine)
+                base.StopCoroutine(this.timerRoutine);
+
+            this.timerRoutine = base.StartCoroutine(
                 this.TimedDestructionRoutine(destruct, this.PresetTimer)
             );
         }

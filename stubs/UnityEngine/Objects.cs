@@ -642,6 +642,11 @@ namespace UnityEngine
             return c;
         }
 
+        public void StopCoroutine(Coroutine routine)
+        {
+            routine.done = true;
+        }
+
         public void StopAllCoroutines()
         {
             foreach (Coroutine c in Engine.coroutines)

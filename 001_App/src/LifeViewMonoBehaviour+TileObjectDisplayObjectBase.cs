@@ -315,6 +315,7 @@ public partial class LifeViewMonoBehaviour
 			if(null != this.GetContainer())
 			{
 				this.GetContainer().Unbind(this);
+				this.SetContainer(null);
 			}
 			
 			if(null != follower)

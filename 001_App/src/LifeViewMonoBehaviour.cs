@@ -659,6 +659,7 @@ public partial class LifeViewMonoBehaviour
             if (null != GetOwner())
             {
                 GetOwner().Unbind(this);
+                SetOwner(null);
             }
 
             if (null != value)

@@ -378,7 +378,7 @@ public partial class LifeViewMonoBehaviour
         public new Texture GetContentItems()
         {
             UIAdvancedTexture widget = this.FindComponent<UIAdvancedTexture>(true);
-            return widget.mainTexture;
+            return null == widget ? null : widget.mainTexture;
         }
 
         #region Overriden methods
@@ -443,8 +443,11 @@ public partial class LifeViewMonoBehaviour
                 loadHandle = null;
             }
             UIAdvancedTexture widget = this.FindComponent<UIAdvancedTexture>(true);
-            widget.material = null;
-            widget.mainTexture = null;
+            if (null != widget)
+            {
+                widget.material = null;
+                widget.mainTexture = null;
+            }
             base.ReleaseChildren();
         }
         #endregion
@@ -633,7 +636,8 @@ public partial class LifeViewMonoBehaviour
                             else
                                 GetChildDialogues().Add(itemBase);
                             itemViews.Add(itemBase);
-                            GetChildDialogues().Add(itemBase);
+                            if (!GetChildDialogues().Contains(itemBase))
+                                GetChildDialogues().Add(itemBase);
                         }
                         itemBase.gameObject.SetActive(true);
                         // A charge bound by two offers throws here, because the map allows one

@@ -606,7 +606,7 @@ public partial class LifeViewMonoBehaviour
             // Radians become whole degrees, rounded half up, then taken modulo 360. Each direction
             // covers a 45 degree sector centred on a multiple of 45, counting counter-clockwise
             // from EAST at 0. For example, 1.5708 rad gives 90, which is NORTH.
-            int facingAngle = (int)Math.Floor(UnityEngine.Mathf.Rad2Deg * angle + 0.5f) % 360;
+            int facingAngle = ((int)Math.Floor(UnityEngine.Mathf.Rad2Deg * angle + 0.5f) % 360 + 360) % 360;
 
             // Above 337 wraps back to EAST, so 338..359 and 0..22 share one sector.
             if (facingAngle > 337)

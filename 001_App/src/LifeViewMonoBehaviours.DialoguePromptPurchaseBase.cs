@@ -1120,9 +1120,7 @@ public partial class LifeViewMonoBehaviour
                 = NGUITools
                     .AddChild(
                         gameObject,
-                        GameObject
-                            .Instantiate(ContainerPrefab)
-                            as GameObject);
+                        ContainerPrefab);
 
             // Attach detached object to container
             IconObject
@@ -1333,6 +1331,9 @@ public partial class LifeViewMonoBehaviour
                         return;
                     }
                 }
+
+                // Above every offset: show the highest step
+                multiSprite.SetSpriteIndex(SpritesOffsets.Length);
             }
             else
             {

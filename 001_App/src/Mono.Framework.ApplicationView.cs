@@ -611,7 +611,10 @@ public partial class ApplicationViewMonoBehaviour
 
                     foreach (var wdg in amountContainers)
                     {
-                        wdg.SetAmount(item.Multiplier, item.GetParent());
+                        if (null != item)
+                        {
+                            wdg.SetAmount(item.Multiplier, item.GetParent());
+                        }
                     }
 
                     ((LifeViewMonoBehaviour.DialogueBase)this).GetChildDialogues().AddRange(amountContainers);

@@ -110,6 +110,7 @@ namespace Networking
 					HostContext.GetServices().OfflineQueue.Enqueue(failedString, appType);
 					if(sendDidFinish != null)
 						sendDidFinish(hits, true);
+					continue;
 				}else
 				{
 					if(!HostContext.GetSettings().StaggerFlag){
@@ -119,6 +120,7 @@ namespace Networking
 						}
 						if(sendDidFail != null)
 							sendDidFail(hits);
+						continue;
 					}
 				}
 				// The hash covers the body with the domain appended: body "[x]" and domain "d"
@@ -322,7 +324,7 @@ namespace Networking
 		public static string SerializeBatch(List<Hashtable> a_params)
 		{
 			// Wraps the objects in ARRAY_OBJECT and ARRAY_CL. Commas separate objects and pairs,
-			// with no trailing comma. Every value is quoted and written with ToString. Key order
+			// with no trailing comma. Every value is quoted, written with ToString and escaped. Key order
 			// follows Hashtable enumeration, so it is not fixed. An empty list gives only the two
 			// wrapper constants.
 			string ugaString = Constants.EMPTY_STRING;
@@ -339,7 +341,7 @@ namespace Networking
 				{
 					lastcount++;
 					object tmp = ugaString;
-					ugaString = tmp + Constants.QUOTE + key + Constants.QUOTE_COLON + default_hits[key] + Constants.QUOTE;				   
+					ugaString = tmp + Constants.QUOTE + key + Constants.QUOTE_COLON + EscapeJson(Convert.ToString(default_hits[key])) + Constants.QUOTE;				   
 					if(lastcount < default_hits.Keys.Count)
 						ugaString += ',';
 				}						
@@ -354,6 +356,29 @@ namespace Networking
 			ugaString += Constants.ARRAY_CL;
 			
 			return ugaString;
+		}
+
+		private static string EscapeJson(string s)
+		{
+			System.Text.StringBuilder sb = new System.Text.StringBuilder(s.Length);
+			foreach (char c in s)
+			{
+				switch (c)
+				{
+					case '"': sb.Append("\\\""); break;
+					case '\\': sb.Append("\\\\"); break;
+					case '\n': sb.Append("\\n"); break;
+					case '\r': sb.Append("\\r"); break;
+					case '\t': sb.Append("\\t"); break;
+					default:
+						if (c < ' ')
+							sb.Append("\\u").Append(((int)c).ToString("x4"));
+						else
+							sb.Append(c);
+						break;
+				}
+			}
+			return sb.ToString();
 		}
 		#endregion
 		

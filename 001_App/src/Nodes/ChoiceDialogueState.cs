@@ -68,6 +68,7 @@ namespace Nodes
 
             primaryItems.Clear();
             secondaryItems.Clear();
+            acceptedItems.Clear();
 
             pendingLoads = 0;
             if (0 < vipGachaMasters.Count) ++pendingLoads;

@@ -748,10 +748,10 @@ namespace Nodes
                 if (first.GetX() - first.GetFootprint().LeftExtent >= second.GetX()) {
                     return -1;
                 }
-                if (first.GetY() + first.GetFootprint().LeftExtent <= second.GetY()) {
+                if (first.GetY() + first.GetFootprint().RightExtent <= second.GetY()) {
                     return -1;
                 }
-                if (first.GetY() >= second.GetY() + second.GetFootprint().LeftExtent) {
+                if (first.GetY() >= second.GetY() + second.GetFootprint().RightExtent) {
                     return 1;
                 }
                 return 0;
@@ -768,10 +768,10 @@ namespace Nodes
                 if (x - item.GetFootprint().LeftExtent >= other.GetX()) {
                     return -1;
                 }
-                if (y + item.GetFootprint().LeftExtent <= other.GetY()) {
+                if (y + item.GetFootprint().RightExtent <= other.GetY()) {
                     return -1;
                 }
-                if (y >= other.GetY() + other.GetFootprint().LeftExtent) {
+                if (y >= other.GetY() + other.GetFootprint().RightExtent) {
                     return 1;
                 }
                 return 0;

@@ -869,7 +869,7 @@ namespace Nodes
         /// </summary>
         public global::Nodes.StatisticsRecord Describe()
         {
-            if(0u < this.SelectedId && ((global::Handlers.EntityStoreBase<global::Nodes.StatisticsRecord>)((global::Sessions.MessageBase)this).GetParent().Pages()).Store(this.SelectedId))
+            if(0u < this.SelectedId && ((global::Sessions.MessageBase)this).GetParent() != null && ((global::Handlers.EntityStoreBase<global::Nodes.StatisticsRecord>)((global::Sessions.MessageBase)this).GetParent().Pages()).Store(this.SelectedId))
                 return ((global::Sessions.MessageBase)this).GetParent().Pages().Lookup(this.SelectedId);
             return null;
         }

@@ -224,7 +224,7 @@ namespace Nodes
 				var notificationNames = new String[this.BbV.Keys.Count];
 				this.BbV.Keys.CopyTo(notificationNames, 0);
 				foreach (var notificationName in notificationNames)
-					this.Unregister(notificationName, proxy);
+					base.Unregister(notificationName, proxy);
 
 				base.RemoveObserver(proxy.GetName());
 				this._observers.Remove(name);

@@ -144,7 +144,7 @@ namespace Sessions
             // inserts into this session cannot interleave.
             lock (syncRoot)
             {
-                var fits = item.FitsAmongNeighbors(scope, x, y);
+                var fits = item.FitsAmongNeighbors(target, x, y);
                 if (fits)
                 {
                     int? previousX = null, previousY = null;

@@ -114,6 +114,10 @@ namespace Sessions
 					pendingRemovals.Add (handler);
 					++pendingRemoveCount;
 				}
+				lock (addLock) {
+					pendingAdds.RemoveAll (entry => entry.callback == handler);
+					pendingAddCount = pendingAdds.Count;
+				}
 			}
 		}
 
@@ -162,18 +166,7 @@ namespace Sessions
 
 		private void ApplyPending ()
 		{
-			// first process registration deltas
-			if (0L < Interlocked.Read (ref this.pendingAddCount)) {
-				lock (this.addLock) {
-					foreach (var delegateInfo in this.pendingAdds) {
-						this.active.Add (delegateInfo);
-					}
-					this.pendingAdds.Clear ();
-					this.pendingAddCount = 0L;
-				}
-			}
-
-			// then unregistration deltas
+			// first process unregistration deltas
 			if (0L < Interlocked.Read (ref this.pendingRemoveCount)) {
 				lock (this.removeLock) {
 					foreach (var handler in this.pendingRemovals) {
@@ -181,6 +174,17 @@ namespace Sessions
 					}
 					this.pendingRemovals.Clear ();
 					this.pendingRemoveCount = 0L;
+				}
+			}
+
+			// then registration deltas
+			if (0L < Interlocked.Read (ref this.pendingAddCount)) {
+				lock (this.addLock) {
+					foreach (var delegateInfo in this.pendingAdds) {
+						this.active.Add (delegateInfo);
+					}
+					this.pendingAdds.Clear ();
+					this.pendingAddCount = 0L;
 				}
 			}
 		}

@@ -72,7 +72,8 @@ namespace Sessions {
 				EventKey<CallbackMessage>.BCc,
 				EventKey<Core.ConnectMessage>.BCc,
 				EventKey<LinkRequestMessage>.BCc,
-				EventKey<ConflictMessage>.BCc
+				EventKey<ConflictMessage>.BCc,
+				EventKey<SyncRequestMessage>.BCc
 			});
 			this._scheduler.Unschedule(this.h_ServiceWorkerUpdate);
 			this._dispatcher.a().a<ItemLookup>();
@@ -134,10 +135,17 @@ namespace Sessions {
 					this._busy = true;
 
 					eventXact = this._pending.First.Value;
-					worker = this.GetCurrentClient().FindProvider(eventXact.GetKey());
+					try {
+						worker = this.GetCurrentClient().FindProvider(eventXact.GetKey());
+					}
+					catch (NotSupportedException) {
+						worker = null;
+					}
 
 					//  Fail if there was no response from the requested service
 					if (worker == null) {
+						this._pending.RemoveFirst();
+						this._busy = false;
 						return;
 					}
 

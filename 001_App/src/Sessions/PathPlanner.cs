@@ -118,6 +118,7 @@ namespace Sessions
             if(null != this.scheduler)
             {
                 this.scheduler.Unschedule(this.OnClockTick);
+                this.scheduler.Unschedule(this.OnFlushTick);
             }
           
             this.core.a().a<ItemTracker>();
@@ -726,7 +727,7 @@ namespace Sessions
 
                                 if(this.IsTypeValid(layerType))
                                 {
-                                    this.ExpandLinks(spawns, owner);
+                                    this.ExpandLinks(new[] { spawn }, owner);
                                 }
                             }
                         }

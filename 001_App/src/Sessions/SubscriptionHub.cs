@@ -102,6 +102,10 @@ namespace Sessions {
             // The new queue is empty, so this only calls the handler once with a null request.
             item.Command.DrainPending();
             lock (this.entries) {
+                // Another thread may have attached the same initiator meanwhile; keep its entry.
+                if (this.entries.ContainsKey(initiator)) {
+                    return;
+                }
                 this.entries.Add(initiator, item);
             }
             lock (this.sources) {

@@ -110,7 +110,11 @@ namespace Views
 
         private void RaiseAction(object sender, PayloadEventArgs e)
         {
-            this.actionHandlers(this, new DialogActionEventArgs(e.GetSource(), e.GetLabel()));
+            var handlers = this.actionHandlers;
+            if (handlers != null)
+            {
+                handlers(this, new DialogActionEventArgs(e.GetSource(), e.GetLabel()));
+            }
         }
 
         /// <summary>

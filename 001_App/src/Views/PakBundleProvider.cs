@@ -82,7 +82,7 @@ namespace Views
 			urlBuilder.Replace('\\', '/')
 				.Replace('/', '/')
 				.Append(PakBundleProvider.PackageExtension);
-			if (RuntimePlatform.IPhonePlayer == Application.platform) {
+			if (RuntimePlatform.Android == Application.platform) {
 				urlBuilder.Replace("assets/", "assets/[ANDROID]");
 			}
 			return urlBuilder;

@@ -126,8 +126,15 @@ namespace Views
 				
                 if (null != this.selectedItem)
                     {
-                    this.selectedItem = item;
-                    this.UpdateTileHighlights(this.selectedItem, this.dragState); // update TileObject
+                    if (this.selectedItem.GetFootprint() != item.GetFootprint())
+                        {
+                        this.EndPlacement();
+                        }
+                        else
+                        {
+                        this.selectedItem = item;
+                        this.UpdateTileHighlights(this.selectedItem, this.dragState); // update TileObject
+                        }
                     }
                 // selectedItem must be set before SelectTileObject, which reads its level and
                 // coordinates.

@@ -11,9 +11,10 @@ namespace Life.Develop.Console
         {
             Vector3 result = Vector3.zero;
 
-            // Each match is optional digits, a dot and exactly one digit. "(0.0,1.5,2.0)" gives
-            // 0.0, 1.5 and 2.0, and anything other than exactly three matches is rejected.
-            Regex reg = new Regex(@"[0-9]*[.][0-9]");
+            // Each match is an optional minus sign, optional digits, a dot and one or more digits.
+            // "(0.0,1.5,2.0)" gives 0.0, 1.5 and 2.0, and anything other than exactly three matches
+            // is rejected.
+            Regex reg = new Regex(@"-?[0-9]*[.][0-9]+");
             MatchCollection numberCollection = reg.Matches(value);
 
             if (numberCollection.Count != 3)

@@ -18,7 +18,7 @@ namespace Life.Develop.Console
 
                 foreach (string command in commands)
                 {
-                    ConsoleHandler.Instance.Execute(command);
+                    ConsoleHandler.Instance.Execute(command.TrimEnd('\r'));
                 }
             }
             else

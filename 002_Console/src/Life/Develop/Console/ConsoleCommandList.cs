@@ -71,7 +71,7 @@ namespace Life.Develop.Console
                 // Takes the prefix in the command's own casing and grows it one character at a
                 // time until some match no longer shares it.
                 string currentSubString = firstFoundCommand.Name.Substring(0, currentString.Length);
-                while (currentSubString.Length < firstFoundCommand.Name.Length)
+                while (currentSubString.Length <= firstFoundCommand.Name.Length)
                 {
                     foreach (ConsoleCommand cmd in commandsList)
                     {
@@ -81,6 +81,7 @@ namespace Life.Develop.Console
                         }
                     }
                     currentString = currentSubString;
+                    if (currentString.Length == firstFoundCommand.Name.Length) break;
                     currentSubString = firstFoundCommand.Name.Substring(0, currentString.Length + 1);
                 }
                 return commandsList[0].Name;

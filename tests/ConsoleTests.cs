@@ -56,6 +56,15 @@ namespace Tests
             Engine.RunFrame();
 
             Assert.Equal(2, Engine.Screen.Count(line => line == "] ent_create twin"));
+
+            // A space completes the typed start to the first suggestion, also to one whose
+            // command takes no parameters.
+            Engine.Type("my");
+            Engine.RunFrame();
+            Engine.Type(" ");
+            Engine.RunFrame();
+            Assert.Contains("> my_command_name ", Engine.Screen);
+            Enter("");
         }
 
         [Fact]

@@ -336,7 +336,8 @@ namespace Life.Develop.Console
 
         private void ChooseSelectedCommand()
         {
-            SetCommandString(GetCommandNameWithParams(autocompleteList[selectedCommand]));
+            CommandString = GetCommandNameWithParams(autocompleteList[selectedCommand]);
+            CommandStringChanged();
         }
 
 
@@ -413,7 +414,7 @@ namespace Life.Develop.Console
         {
             if (autocompleteList.Count > 0)
             {
-                SetCommandString(GetCommandNameWithParams(autocompleteList[0]));
+                CommandString = GetCommandNameWithParams(autocompleteList[0]);
             }
         }
 

@@ -521,7 +521,7 @@ namespace Archive
             foreach (Setting setting in settingsManager.GetPersistentSettings())
             {
                 object value;
-                if (!settingsManager.TryGetValue(setting, out value))
+                if (!settingsManager.IsDefault(setting, out value))
                 {
                     collection.Add(new MetadataTag((int)setting, value));
                 }

@@ -124,7 +124,7 @@ namespace Configuration
 		/// Returns whether the current value equals the default, not whether the setting exists. An
 		/// unknown setting gives true with value null.
 		/// </summary>
-		public bool TryGetValue(Setting setting, out object value)
+		public bool IsDefault(Setting setting, out object value)
 		{
 			ContextInfo definition = this.definitions.FirstOrDefault(d => d.Config == setting);
 			value = null;

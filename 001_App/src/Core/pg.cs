@@ -39,7 +39,7 @@ namespace Core
         void SetActive(bool active, Action<bool> callback);
         void Sync();
         bool IsConnected();
-        bool IsBusy();
+        bool IsSwitchedOn();
         /// <summary>
         /// merger takes two byte arrays and returns the array that ends up under key.
         /// </summary>

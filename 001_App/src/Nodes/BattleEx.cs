@@ -973,7 +973,7 @@ namespace Sessions
 				{
 					status = Archive.EffectTable.mW;
 				}
-				else if(this.FitsCapacity(component, scaled, o.Describe()))
+				else if(this.ExceedsCapacity(component, scaled, o.Describe()))
 				{
 					status = Archive.EffectTable.mx;
 				}
@@ -1007,7 +1007,7 @@ namespace Sessions
 			return !Algorithms.Enumerables.a<Handlers.CostedNode.CostSummary>(o.bindings, overspentFilter ?? (overspentFilter = IsOverspent));
 		}
 
-		private bool FitsCapacity(Models.Component2 o, int p, short q)
+		private bool ExceedsCapacity(Models.Component2 o, int p, short q)
 		{
 			// For example, p 4, Revision 3 and q 2 give 14. A total of 0 or less, or a missing
 			// owner, fails without asking the owner.

@@ -329,7 +329,7 @@ namespace Sessions
 					
 				if(
 					dataServices.
-						IsBusy()
+						IsSwitchedOn()
 						&&
 						dataServices
 						.

@@ -35,7 +35,7 @@ namespace App.Actions
         /// <summary>
         /// The setting must hold a boxed bool, or the unboxing cast throws InvalidCastException.
         /// </summary>
-        public bool IsBusy()
+        public bool IsSwitchedOn()
         {
             return (bool)settings.GetValue(Setting.AppleCloudToggle);
         }

@@ -40,7 +40,7 @@ namespace App.Actions
             return client.IsOpen();
         }
 
-        public bool IsBusy()
+        public bool IsSwitchedOn()
         {
             return (bool)settings.GetValue(Setting.GoogleCloudToggle);
         }
@@ -56,7 +56,7 @@ namespace App.Actions
         }
 
         /// <summary>
-        /// Sets the toggle before storing the identifier. After this call, IsBusy reports true.
+        /// Sets the toggle before storing the identifier. After this call, IsSwitchedOn reports true.
         /// </summary>
         public void SetToken(String playerPlatformIdentifier)
         {

@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace App.Actions
 {
-  public class CameraBounds : Game2.GP
+  public class CameraBounds : Game2.ICameraBounds
   {
     private Vector2 topLeft;
     private Vector2 bottomRight;

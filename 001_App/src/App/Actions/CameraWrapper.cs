@@ -6,23 +6,23 @@ namespace App.Actions
   /// Keeps the camera orthographic, with its size between minSize and maxSize. When bounds is set,
   /// the position is also clamped to it.
   /// </summary>
-  public class CameraWrapper : Game2.Gp
+  public class CameraWrapper : Game2.IGameCamera
   {
     private Camera camera;
-    private Game2.GP bounds;
+    private Game2.ICameraBounds bounds;
     private float maxSize;
     private float minSize;
 
     public Camera GetCamera() {return camera;}
     private void SetCamera(Camera o) {camera = o;}
-    public Game2.GP GetBounds() {return bounds;}
-    public void SetBounds(Game2.GP o) {bounds = o;}
+    public Game2.ICameraBounds GetBounds() {return bounds;}
+    public void SetBounds(Game2.ICameraBounds o) {bounds = o;}
     public float GetMaxSize() {return maxSize;}
     private void SetMaxSize(float o) {maxSize = o;}
     public float GetMinSize() {return minSize;}
     private void SetMinSize(float o) {minSize = o;}
 
-    public CameraWrapper(Camera camera, Game2.GP bounds, float minSize, float maxSize)
+    public CameraWrapper(Camera camera, Game2.ICameraBounds bounds, float minSize, float maxSize)
     {
       SetCamera(camera);
       SetBounds(bounds);

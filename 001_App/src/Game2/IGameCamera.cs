@@ -5,7 +5,7 @@ namespace Game2
     /// <summary>
     /// The game camera (CameraWrapper): zoom, picking rays and the layers it shows.
     /// </summary>
-    public interface Gp
+    public interface IGameCamera
     {
         float GetZoom();
         void SetZoom(float zoom);

@@ -5,7 +5,7 @@ namespace Game2
     /// <summary>
     /// Limits where a camera may be placed (CameraBounds).
     /// </summary>
-    public interface GP
+    public interface ICameraBounds
     {
         /// <summary>
         /// Returns the position moved inside the bounds for this camera.

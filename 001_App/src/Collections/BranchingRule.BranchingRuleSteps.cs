@@ -12,14 +12,14 @@ namespace Collections
 			global::Behaviors.PredicateNode<global::Sessions.RuleContext2>
 		{
 			public BranchingRuleSteps(BranchingRule owner) : base(new FlagHasValue(
-				new global::Behaviors.CompositeAll<global::Sessions.RuleContext2>(new global::App.Threading.RuleNode<global::Sessions.RuleContext2>[]
+				new global::Behaviors.CompositeSelector<global::Sessions.RuleContext2>(new global::App.Threading.RuleNode<global::Sessions.RuleContext2>[]
 				{
-					new global::Behaviors.CompositeAny<global::Sessions.RuleContext2>(new global::App.Threading.RuleNode<global::Sessions.RuleContext2>[]
+					new global::Behaviors.CompositeSequence<global::Sessions.RuleContext2>(new global::App.Threading.RuleNode<global::Sessions.RuleContext2>[]
 					{
 						new global::Behaviors.ForAllNode<global::Sessions.RuleContext2, global::Nodes.GroupRecord>(new ExecuteLoopCheck(owner, null), Bind, GetChildren),
-						new global::Behaviors.CompositeAll<global::Sessions.RuleContext2>(new global::App.Threading.RuleNode<global::Sessions.RuleContext2>[]
+						new global::Behaviors.CompositeSelector<global::Sessions.RuleContext2>(new global::App.Threading.RuleNode<global::Sessions.RuleContext2>[]
 						{
-							new RequiresJo(new global::Behaviors.CompositeAny<global::Sessions.RuleContext2>(new global::App.Threading.RuleNode<global::Sessions.RuleContext2>[]
+							new RequiresJo(new global::Behaviors.CompositeSequence<global::Sessions.RuleContext2>(new global::App.Threading.RuleNode<global::Sessions.RuleContext2>[]
 							{
 								new NotifyDirectNodes(owner),
 								new SetDeadline()

@@ -12,47 +12,47 @@ namespace Collections
 			// With a stop event the timestamp is taken before quality ik is set. With a start
 			// event the entry is rescheduled before FinishLoop runs. The ij quality and the unlink
 			// run after the offset branch.
-			return new global::Behaviors.CompositeAll<global::Sessions.RuleContext2>(new global::App.Threading.RuleNode<global::Sessions.RuleContext2>[]
+			return new global::Behaviors.CompositeSelector<global::Sessions.RuleContext2>(new global::App.Threading.RuleNode<global::Sessions.RuleContext2>[]
 			{
 				new PositiveCountCheck(this, new AddCompletionNotice(this)),
-				new NoStackValueZero(this, new global::Behaviors.CompositeAll<global::Sessions.RuleContext2>(new global::App.Threading.RuleNode<global::Sessions.RuleContext2>[]
+				new NoStackValueZero(this, new global::Behaviors.CompositeSelector<global::Sessions.RuleContext2>(new global::App.Threading.RuleNode<global::Sessions.RuleContext2>[]
 				{
-					new global::Behaviors.CompositeAny<global::Sessions.RuleContext2>(new global::App.Threading.RuleNode<global::Sessions.RuleContext2>[]
+					new global::Behaviors.CompositeSequence<global::Sessions.RuleContext2>(new global::App.Threading.RuleNode<global::Sessions.RuleContext2>[]
 					{
-						new ApplyOrMatchDt(this, new global::Behaviors.CompositeAll<global::Sessions.RuleContext2>(new global::App.Threading.RuleNode<global::Sessions.RuleContext2>[0])),
-						new global::Behaviors.CompositeAll<global::Sessions.RuleContext2>(new global::App.Threading.RuleNode<global::Sessions.RuleContext2>[]
+						new ApplyOrMatchDt(this, new global::Behaviors.CompositeSelector<global::Sessions.RuleContext2>(new global::App.Threading.RuleNode<global::Sessions.RuleContext2>[0])),
+						new global::Behaviors.CompositeSelector<global::Sessions.RuleContext2>(new global::App.Threading.RuleNode<global::Sessions.RuleContext2>[]
 						{
 							new ZeroCountCheck(this, new FlagSetCheck(this,
-								new global::Behaviors.CompositeAll<global::Sessions.RuleContext2>(new global::App.Threading.RuleNode<global::Sessions.RuleContext2>[]
+								new global::Behaviors.CompositeSelector<global::Sessions.RuleContext2>(new global::App.Threading.RuleNode<global::Sessions.RuleContext2>[]
 								{
-									new RequiresJp(new global::Behaviors.CompositeAny<global::Sessions.RuleContext2>(new global::App.Threading.RuleNode<global::Sessions.RuleContext2>[]
+									new RequiresJp(new global::Behaviors.CompositeSequence<global::Sessions.RuleContext2>(new global::App.Threading.RuleNode<global::Sessions.RuleContext2>[]
 									{
 										new SetTimestamp(this),
 										new KindAssignment(this, global::Core.Quality.ik)
 									})),
-									new RequiresJo(new global::Behaviors.CompositeAny<global::Sessions.RuleContext2>(new global::App.Threading.RuleNode<global::Sessions.RuleContext2>[]
+									new RequiresJo(new global::Behaviors.CompositeSequence<global::Sessions.RuleContext2>(new global::App.Threading.RuleNode<global::Sessions.RuleContext2>[]
 									{
 										new ScheduleNext(this),
 										new FinishLoop(this)
 									})),
 									new KindAssignment(this, global::Core.Quality.iH)
 								}),
-								new global::Behaviors.CompositeAny<global::Sessions.RuleContext2>(new global::App.Threading.RuleNode<global::Sessions.RuleContext2>[]
+								new global::Behaviors.CompositeSequence<global::Sessions.RuleContext2>(new global::App.Threading.RuleNode<global::Sessions.RuleContext2>[]
 								{
 									new ScheduleNext(this),
 									new FinishLoop(this)
 								}))),
 							new CounterBelowLimit(this, new KindAssignment(this, global::Core.Quality.ih)),
-							new NoOptionalValueCheck(this, new global::Behaviors.CompositeAll<global::Sessions.RuleContext2>(new global::App.Threading.RuleNode<global::Sessions.RuleContext2>[]
+							new NoOptionalValueCheck(this, new global::Behaviors.CompositeSelector<global::Sessions.RuleContext2>(new global::App.Threading.RuleNode<global::Sessions.RuleContext2>[]
 							{
-								new global::Behaviors.CompositeAny<global::Sessions.RuleContext2>(new global::App.Threading.RuleNode<global::Sessions.RuleContext2>[]
+								new global::Behaviors.CompositeSequence<global::Sessions.RuleContext2>(new global::App.Threading.RuleNode<global::Sessions.RuleContext2>[]
 								{
 									new global::Behaviors.AnyNode<global::Sessions.RuleContext2, global::Nodes.GroupRecord>(new DefaultTreeBuilder(this), Bind, GetChildren),
 									new SetFlag(this, true),
 									new BranchingRule.BranchingRuleSteps(this)
 								}),
 								new PastDeadlineCheck(this,
-									new global::Behaviors.CompositeAny<global::Sessions.RuleContext2>(new global::App.Threading.RuleNode<global::Sessions.RuleContext2>[]
+									new global::Behaviors.CompositeSequence<global::Sessions.RuleContext2>(new global::App.Threading.RuleNode<global::Sessions.RuleContext2>[]
 									{
 										new SetFlag(this, false),
 										new BranchingRule.BranchingRuleSteps(this)
@@ -64,7 +64,7 @@ namespace Collections
 					}),
 					new KindAssignment(this, global::Core.Quality.ig)
 				})),
-				new global::Behaviors.CompositeAny<global::Sessions.RuleContext2>(new global::App.Threading.RuleNode<global::Sessions.RuleContext2>[]
+				new global::Behaviors.CompositeSequence<global::Sessions.RuleContext2>(new global::App.Threading.RuleNode<global::Sessions.RuleContext2>[]
 				{
 					new KindAssignment(this, global::Core.Quality.ij),
 					new AddCompletionNotice(this)

@@ -12,7 +12,7 @@ namespace Collections {
         /// growth pipelines after it run.
         /// </summary>
         protected sealed class bhj : PredicateNode<PolicyContext> {
-            public bhj(CachePolicy owner, ErrorCode action) : base(new TickRuleBase.NoPendingCheck(new CompositeAny<PolicyContext>(new RuleNode<PolicyContext>[] {
+            public bhj(CachePolicy owner, ErrorCode action) : base(new TickRuleBase.NoPendingCheck(new CompositeSequence<PolicyContext>(new RuleNode<PolicyContext>[] {
                 new TickRuleBase.PositiveJCheck(new TickRuleBase.ReduceExpiryStep(), new TickRuleBase.RecalculateExpiryStep()),
                 new DefaultStalePolicy(owner, action)
             }))) {

@@ -18,9 +18,9 @@ namespace Collections {
         /// The threshold check guards only the inner group. The final ErrorCode.il direction is a
         /// sibling of that check, not a child of it.
         /// </summary>
-        private sealed class DefaultStalePolicy : CompositeAll<PolicyContext> {
+        private sealed class DefaultStalePolicy : CompositeSelector<PolicyContext> {
             // Methods
-            public DefaultStalePolicy(CachePolicy owner, ErrorCode action, bool processAnyway = true) : base(new RuleNode<PolicyContext>[] { new TickRuleBase.ThresholdReachedCheck(owner, new CompositeAny<PolicyContext>(new RuleNode<PolicyContext>[] { new TickRuleBase.ClearStatusStep(owner), 
+            public DefaultStalePolicy(CachePolicy owner, ErrorCode action, bool processAnyway = true) : base(new RuleNode<PolicyContext>[] { new TickRuleBase.ThresholdReachedCheck(owner, new CompositeSequence<PolicyContext>(new RuleNode<PolicyContext>[] { new TickRuleBase.ClearStatusStep(owner), 
                 new TickRuleBase.StatusAddStep(owner, processAnyway), new ResetFPolicy(owner), new TickRuleBase.DirectionStep(owner, action) })), new TickRuleBase.DirectionStep(owner, ErrorCode.il) })
             {
             }
@@ -32,9 +32,9 @@ namespace Collections {
         /// </summary>
         protected sealed class StaleCheckPolicy : PredicateNode<PolicyContext> {
             // Methods
-            public StaleCheckPolicy(CachePolicy owner) : base(new TickRuleBase.PositiveStaminaCheck(owner, new CompositeAll<PolicyContext>(new RuleNode<PolicyContext>[] { 
-                new TickRuleBase.HasJSCheck(new CompositeAny<PolicyContext>(new RuleNode<PolicyContext>[] { new TickRuleBase.StaminaResetStep(owner), new ModeUpdater(owner, ModeUpdater.UpdateMode.None) })), 
-                new CompositeAny<PolicyContext>(new RuleNode<PolicyContext>[] { new TickRuleBase.ReduceStaminaStep(owner), new CompositeAll<PolicyContext>(new RuleNode<PolicyContext>[] { new TickRuleBase.StaminaReachedCheck(owner, new CompositeAny<PolicyContext>(new RuleNode<PolicyContext>[] { new TickRuleBase.DirectionStep(owner, ErrorCode.@in), 
+            public StaleCheckPolicy(CachePolicy owner) : base(new TickRuleBase.PositiveStaminaCheck(owner, new CompositeSelector<PolicyContext>(new RuleNode<PolicyContext>[] { 
+                new TickRuleBase.HasJSCheck(new CompositeSequence<PolicyContext>(new RuleNode<PolicyContext>[] { new TickRuleBase.StaminaResetStep(owner), new ModeUpdater(owner, ModeUpdater.UpdateMode.None) })), 
+                new CompositeSequence<PolicyContext>(new RuleNode<PolicyContext>[] { new TickRuleBase.ReduceStaminaStep(owner), new CompositeSelector<PolicyContext>(new RuleNode<PolicyContext>[] { new TickRuleBase.StaminaReachedCheck(owner, new CompositeSequence<PolicyContext>(new RuleNode<PolicyContext>[] { new TickRuleBase.DirectionStep(owner, ErrorCode.@in), 
                     new TickRuleBase.ExtraItemStep(owner), new TickRuleBase.StaminaSyncStep(owner) })), new TickRuleBase.DirectionStep(owner, ErrorCode.iN) }) }) })))
             {
             }
@@ -60,9 +60,9 @@ namespace Collections {
         /// </summary>
         protected sealed class TimedRefreshPolicy : PredicateNode<PolicyContext> {
             // Methods
-            public TimedRefreshPolicy(CachePolicy owner, float fEnergyMul) : base(new ZeroTimeCheck(owner, new PositiveTimeCheck(owner, new CompositeAny<PolicyContext>(new RuleNode<PolicyContext>[] { new CompositeAll<PolicyContext>(new RuleNode<PolicyContext>[] { 
-                new ElapsedCheck(owner, null), new ClockAdvancePolicy(owner) }), new CompositeAll<PolicyContext>(new RuleNode<PolicyContext>[] { new CompositeAny<PolicyContext>(new RuleNode<PolicyContext>[] { new ElapsedRangeCheck(owner, fEnergyMul, null), 
-                new TickRuleBase.HasJoCheck(new CompositeAny<PolicyContext>(new RuleNode<PolicyContext>[] { new RecordRefreshPolicy(owner), new ModeSelector(owner, ModeUpdater.UpdateMode.Primary) })) }), new ElapsedCheck(owner, new TickRuleBase.DirectionStep(owner, ErrorCode.io)), 
+            public TimedRefreshPolicy(CachePolicy owner, float fEnergyMul) : base(new ZeroTimeCheck(owner, new PositiveTimeCheck(owner, new CompositeSequence<PolicyContext>(new RuleNode<PolicyContext>[] { new CompositeSelector<PolicyContext>(new RuleNode<PolicyContext>[] { 
+                new ElapsedCheck(owner, null), new ClockAdvancePolicy(owner) }), new CompositeSelector<PolicyContext>(new RuleNode<PolicyContext>[] { new CompositeSequence<PolicyContext>(new RuleNode<PolicyContext>[] { new ElapsedRangeCheck(owner, fEnergyMul, null), 
+                new TickRuleBase.HasJoCheck(new CompositeSequence<PolicyContext>(new RuleNode<PolicyContext>[] { new RecordRefreshPolicy(owner), new ModeSelector(owner, ModeUpdater.UpdateMode.Primary) })) }), new ElapsedCheck(owner, new TickRuleBase.DirectionStep(owner, ErrorCode.io)), 
                 new ElapsedRangeCheck(owner, fEnergyMul, new TickRuleBase.DirectionStep(owner, ErrorCode.iO)), new TickRuleBase.DirectionStep(owner, ErrorCode.ip) }) }), new ModeSelector(owner, ModeUpdater.UpdateMode.Tertiary))))
             {
             }
@@ -74,19 +74,19 @@ namespace Collections {
         /// </summary>
         protected sealed class ExtendedTimedRefreshPolicy : PredicateNode<PolicyContext> {
             // Methods
-            public ExtendedTimedRefreshPolicy(CachePolicy owner, float fEnergyMul) : base(new ZeroTimeCheck(owner, new PositiveTimeCheck(owner, new CompositeAny<PolicyContext>(new RuleNode<PolicyContext>[] { new CompositeAll<PolicyContext>(new RuleNode<PolicyContext>[] { 
-                new ElapsedCheck(owner, null), new ClockAdvancePolicy(owner) }), new CompositeAll<PolicyContext>(new RuleNode<PolicyContext>[] { new CompositeAny<PolicyContext>(new RuleNode<PolicyContext>[] { new ElapsedRangeCheck(owner, fEnergyMul, null), 
-                new TickRuleBase.HasJoCheck(new CompositeAny<PolicyContext>(new RuleNode<PolicyContext>[] { new RecordRefreshPolicy(owner), new TickRuleBase.DirectionStep(owner, ErrorCode.@in), new TickRuleBase.ItemGrantStep(owner) })) }), new ElapsedCheck(owner, 
+            public ExtendedTimedRefreshPolicy(CachePolicy owner, float fEnergyMul) : base(new ZeroTimeCheck(owner, new PositiveTimeCheck(owner, new CompositeSequence<PolicyContext>(new RuleNode<PolicyContext>[] { new CompositeSelector<PolicyContext>(new RuleNode<PolicyContext>[] { 
+                new ElapsedCheck(owner, null), new ClockAdvancePolicy(owner) }), new CompositeSelector<PolicyContext>(new RuleNode<PolicyContext>[] { new CompositeSequence<PolicyContext>(new RuleNode<PolicyContext>[] { new ElapsedRangeCheck(owner, fEnergyMul, null), 
+                new TickRuleBase.HasJoCheck(new CompositeSequence<PolicyContext>(new RuleNode<PolicyContext>[] { new RecordRefreshPolicy(owner), new TickRuleBase.DirectionStep(owner, ErrorCode.@in), new TickRuleBase.ItemGrantStep(owner) })) }), new ElapsedCheck(owner, 
                 new TickRuleBase.DirectionStep(owner, ErrorCode.io)), new ElapsedRangeCheck(owner, fEnergyMul, new TickRuleBase.DirectionStep(owner, ErrorCode.iO)), new TickRuleBase.DirectionStep(owner, ErrorCode.ip) }) }), new ModeSelector(owner, 
                 ModeUpdater.UpdateMode.Tertiary))))
             {
             }
         }
 
-        protected sealed class ModeSelector : CompositeAny<PolicyContext> {
+        protected sealed class ModeSelector : CompositeSequence<PolicyContext> {
             /// <summary>
             /// The ErrorCode.ip direction is the alternative next to the mode update inside
-            /// CompositeAny.
+            /// CompositeSequence.
             /// </summary>
             public ModeSelector(CachePolicy owner, ModeUpdater.UpdateMode increaseTimeType) : base(new RuleNode<PolicyContext>[] { new ModeUpdater(owner, increaseTimeType), new TickRuleBase.DirectionStep(owner, ErrorCode.ip) })
             {

@@ -9,12 +9,12 @@ namespace Collections
 	{
 		public override global::App.Threading.RuleNode<global::Sessions.RuleContext2> BuildTree()
 		{
-			return new global::Behaviors.CompositeAll<global::Sessions.RuleContext2>(new global::App.Threading.RuleNode<global::Sessions.RuleContext2>[]
+			return new global::Behaviors.CompositeSelector<global::Sessions.RuleContext2>(new global::App.Threading.RuleNode<global::Sessions.RuleContext2>[]
 			{
 				new ZeroCountCheck(this, new ScheduleNext(this)),
-				new global::Behaviors.CompositeAny<global::Sessions.RuleContext2>(new global::App.Threading.RuleNode<global::Sessions.RuleContext2>[]
+				new global::Behaviors.CompositeSequence<global::Sessions.RuleContext2>(new global::App.Threading.RuleNode<global::Sessions.RuleContext2>[]
 				{
-					new global::Behaviors.GatedPredicateNode<global::Sessions.RuleContext2>((global::App.Threading.RuleNode<global::Sessions.RuleContext2>)new global::Behaviors.CompositeAny<global::Sessions.RuleContext2>(new global::App.Threading.RuleNode<global::Sessions.RuleContext2>[]
+					new global::Behaviors.GatedPredicateNode<global::Sessions.RuleContext2>((global::App.Threading.RuleNode<global::Sessions.RuleContext2>)new global::Behaviors.CompositeSequence<global::Sessions.RuleContext2>(new global::App.Threading.RuleNode<global::Sessions.RuleContext2>[]
 					{
 						new global::Behaviors.ForAllNode<global::Sessions.RuleContext2, global::Nodes.GroupRecord>(new ShortTreeBuilder(this), Bind, GetChildren),
 						new AddCompletionNotice(this)

@@ -12,7 +12,7 @@ namespace Collections
 			RuleNode<RuleContext> completeRules = new JRFilter(new ApplyModeAction(SyncNotice.Completed));
 
 			// Skip clears the key before resetting state. Every other path here commits instead.
-			RuleNode<RuleContext> skipRules = new JrFilter(new CompositeAny<RuleContext>(new RuleNode<RuleContext>[]
+			RuleNode<RuleContext> skipRules = new JrFilter(new CompositeSequence<RuleContext>(new RuleNode<RuleContext>[]
 			{
 				new ToggleFlagAction(true),
 				new ResetStateAction(),
@@ -27,15 +27,15 @@ namespace Collections
 				context => context.GetState().IsCancelled,
 				new KeyedCase<RuleContext, bool?>[]
 				{
-					new KeyedCase<RuleContext, bool?>(true, new CompositeAll<RuleContext>(new RuleNode<RuleContext>[]
+					new KeyedCase<RuleContext, bool?>(true, new CompositeSelector<RuleContext>(new RuleNode<RuleContext>[]
 					{
-						new JSFilter(new CompositeAny<RuleContext>(new RuleNode<RuleContext>[]
+						new JSFilter(new CompositeSequence<RuleContext>(new RuleNode<RuleContext>[]
 						{
 							new ToggleFlagAction(false),
 							new SetPickNoneAction(SendStatus.Pending),
 							new ApplyModeAction(SyncNotice.Cleared)
 						})),
-						new JoFilter(new CompositeAny<RuleContext>(new RuleNode<RuleContext>[]
+						new JoFilter(new CompositeSequence<RuleContext>(new RuleNode<RuleContext>[]
 						{
 							new ToggleFlagAction(false),
 							new CreateDefaultAction()
@@ -43,7 +43,7 @@ namespace Collections
 						new JpFilter(new ResetStateAction()),
 						new ApplyModeAction(SyncNotice.Restored)
 					})),
-					new KeyedCase<RuleContext, bool?>(false, new CompositeAny<RuleContext>(new RuleNode<RuleContext>[]
+					new KeyedCase<RuleContext, bool?>(false, new CompositeSequence<RuleContext>(new RuleNode<RuleContext>[]
 					{
 						new ToggleFlagAction(false),
 						new CreateDefaultAction()
@@ -55,9 +55,9 @@ namespace Collections
 			// argument, in place of the commit and notify steps.
 			RuleNode<RuleContext> userRules = new FlaggedFilter(
 				cancelSwitch,
-				new CompositeAll<RuleContext>(new RuleNode<RuleContext>[]
+				new CompositeSelector<RuleContext>(new RuleNode<RuleContext>[]
 				{
-					new JoFilter(new CompositeAny<RuleContext>(new RuleNode<RuleContext>[]
+					new JoFilter(new CompositeSequence<RuleContext>(new RuleNode<RuleContext>[]
 					{
 						new ToggleFlagAction(false),
 						new SetPickNoneAction(SendStatus.Pending),
@@ -70,7 +70,7 @@ namespace Collections
 			// Complete, skip and user rules are composed in this order. The second argument is a
 			// separate branch that only reports on completion.
 			return new EnabledFilter(
-				new CompositeAll<RuleContext>(new RuleNode<RuleContext>[]
+				new CompositeSelector<RuleContext>(new RuleNode<RuleContext>[]
 				{
 					completeRules,
 					skipRules,

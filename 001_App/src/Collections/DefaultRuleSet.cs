@@ -11,7 +11,7 @@ namespace Collections
 		/// </summary>
 		public override RuleNode<CommandState> CreateQueue()
 		{
-			return new CompositeAny<CommandState>(new RuleNode<CommandState>[]
+			return new CompositeSequence<CommandState>(new RuleNode<CommandState>[]
 			{
 				new BehaviorBase.ZeroDurationProcessor(this)
 			});

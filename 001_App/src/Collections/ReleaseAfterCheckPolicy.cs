@@ -8,7 +8,7 @@ namespace Collections {
         // Methods
         public override RuleNode<PolicyContext> BuildPipeline() {
             // The complex and simple pipelines come before bgw, which gets false.
-            return new CompositeAll<PolicyContext>(new RuleNode<PolicyContext>[] { new TickRuleBase.ComplexPipeline(this), new TickRuleBase.SimplePipeline(this), new TickRuleBase.bgw(this, ErrorCode.iP, false), new TickRuleBase.DirectionStep(this, ErrorCode.iP) });
+            return new CompositeSelector<PolicyContext>(new RuleNode<PolicyContext>[] { new TickRuleBase.ComplexPipeline(this), new TickRuleBase.SimplePipeline(this), new TickRuleBase.bgw(this, ErrorCode.iP, false), new TickRuleBase.DirectionStep(this, ErrorCode.iP) });
         }
     }
 }

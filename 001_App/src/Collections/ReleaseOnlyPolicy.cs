@@ -8,7 +8,7 @@ namespace Collections {
         // Methods
         public override RuleNode<PolicyContext> BuildPipeline() {
             // This differs from ReleasePolicy only in the bgw flag, true here.
-            return new CompositeAll<PolicyContext>(new RuleNode<PolicyContext>[] { new TickRuleBase.bgw(this, ErrorCode.iP, true), new TickRuleBase.DirectionStep(this, ErrorCode.iP) });
+            return new CompositeSelector<PolicyContext>(new RuleNode<PolicyContext>[] { new TickRuleBase.bgw(this, ErrorCode.iP, true), new TickRuleBase.DirectionStep(this, ErrorCode.iP) });
         }
     }
 }

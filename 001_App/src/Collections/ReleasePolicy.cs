@@ -8,7 +8,7 @@ namespace Collections {
         // Methods
         public override RuleNode<PolicyContext> BuildPipeline() {
             // The bgw node gets false here, unlike ReleaseOnlyPolicy.
-            return new CompositeAll<PolicyContext>(new RuleNode<PolicyContext>[] { new TickRuleBase.bgw(this, ErrorCode.iP, false), new TickRuleBase.DirectionStep(this, ErrorCode.iP) });
+            return new CompositeSelector<PolicyContext>(new RuleNode<PolicyContext>[] { new TickRuleBase.bgw(this, ErrorCode.iP, false), new TickRuleBase.DirectionStep(this, ErrorCode.iP) });
         }
     }
 }

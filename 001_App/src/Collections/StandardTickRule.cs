@@ -10,7 +10,7 @@ namespace Collections {
   /// </summary>
   internal sealed class StandardTickRule : TickRuleBase {
     public override RuleNode<PolicyContext> BuildPipeline() {
-      return new CompositeAll<PolicyContext>(new RuleNode<PolicyContext>[] {
+      return new CompositeSelector<PolicyContext>(new RuleNode<PolicyContext>[] {
         new TickRuleBase.DefaultPipelineFactory(this, ErrorCode.iP, true),
         new TickRuleBase.FullPipeline(this),
         new TickRuleBase.ShortPipeline(this),
@@ -27,7 +27,7 @@ namespace Collections {
   /// </summary>
   internal sealed class BasicTickRule : TickRuleBase {
     public override RuleNode<PolicyContext> BuildPipeline() {
-      return new CompositeAll<PolicyContext>(new RuleNode<PolicyContext>[] {
+      return new CompositeSelector<PolicyContext>(new RuleNode<PolicyContext>[] {
         new TickRuleBase.DefaultPipelineFactory(this, ErrorCode.iP, true),
         new TickRuleBase.DirectionStep(this, ErrorCode.iP)
       });

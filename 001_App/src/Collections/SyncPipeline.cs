@@ -14,19 +14,19 @@ namespace Collections
 			RuleNode<RuleContext> saveRules = new ActiveFilter(
 				new BooleanGateFilter(
 					new BooleanGateNegFilter(
-						new CompositeAll<RuleContext>(new RuleNode<RuleContext>[]
+						new CompositeSelector<RuleContext>(new RuleNode<RuleContext>[]
 						{
-							new JSFilter(new CompositeAny<RuleContext>(new RuleNode<RuleContext>[]
+							new JSFilter(new CompositeSequence<RuleContext>(new RuleNode<RuleContext>[]
 							{
 								new SetPickAction(SendStatus.Pending),
 								new SaveAction()
 							})),
-							new JoFilter(new CompositeAny<RuleContext>(new RuleNode<RuleContext>[]
+							new JoFilter(new CompositeSequence<RuleContext>(new RuleNode<RuleContext>[]
 							{
 								new SetPickAction(SendStatus.Committed),
 								new SaveAction()
 							})),
-							new CompositeAny<RuleContext>(new RuleNode<RuleContext>[]
+							new CompositeSequence<RuleContext>(new RuleNode<RuleContext>[]
 							{
 								new PickTwoAction(),
 								new ApplyModeAction(SyncNotice.Loaded)
@@ -38,21 +38,21 @@ namespace Collections
 			// Each inner composite ends with NotifyAction, so every branch that runs dispatches
 			// the state again.
 			FlaggedFilter userRules = new FlaggedFilter(
-				new CompositeAny<RuleContext>(new RuleNode<RuleContext>[]
+				new CompositeSequence<RuleContext>(new RuleNode<RuleContext>[]
 				{
 					new ToggleFlagAction(false),
 					new SetFlagAction(true),
 					new NotifyAction()
 				}),
-				new CompositeAll<RuleContext>(new RuleNode<RuleContext>[]
+				new CompositeSelector<RuleContext>(new RuleNode<RuleContext>[]
 				{
-					new JoFilter(new CompositeAny<RuleContext>(new RuleNode<RuleContext>[]
+					new JoFilter(new CompositeSequence<RuleContext>(new RuleNode<RuleContext>[]
 					{
 						new ToggleFlagAction(false),
 						new SetPickNoneAction(SendStatus.Pending),
 						new NotifyAction()
 					})),
-					new JpFilter(new CompositeAny<RuleContext>(new RuleNode<RuleContext>[]
+					new JpFilter(new CompositeSequence<RuleContext>(new RuleNode<RuleContext>[]
 					{
 						new ResetStateAction(),
 						new ResetCountAction(),
@@ -64,16 +64,16 @@ namespace Collections
 
 			// The first group handles a failed result and raises Failed. The second handles
 			// success, driven by Limit. Retried is raised last.
-			RuleNode<RuleContext> retryRules = new CompositeAll<RuleContext>(new RuleNode<RuleContext>[]
+			RuleNode<RuleContext> retryRules = new CompositeSelector<RuleContext>(new RuleNode<RuleContext>[]
 			{
-				new CompositeAny<RuleContext>(new RuleNode<RuleContext>[]
+				new CompositeSequence<RuleContext>(new RuleNode<RuleContext>[]
 				{
-					new CompositeAll<RuleContext>(new RuleNode<RuleContext>[]
+					new CompositeSelector<RuleContext>(new RuleNode<RuleContext>[]
 					{
 						new NullableMatchFilter(false, null),
 						new JpFilter(null)
 					}),
-					new CompositeAny<RuleContext>(new RuleNode<RuleContext>[]
+					new CompositeSequence<RuleContext>(new RuleNode<RuleContext>[]
 					{
 						new SetNullableAction(false),
 						new ApplyModeAction(SyncNotice.Failed),
@@ -81,20 +81,20 @@ namespace Collections
 						new NotifyAction()
 					})
 				}),
-				new CompositeAny<RuleContext>(new RuleNode<RuleContext>[]
+				new CompositeSequence<RuleContext>(new RuleNode<RuleContext>[]
 				{
-					new CompositeAll<RuleContext>(new RuleNode<RuleContext>[]
+					new CompositeSelector<RuleContext>(new RuleNode<RuleContext>[]
 					{
 						new NullableMatchFilter(true, null),
 						new JoFilter(null)
 					}),
 					new PositiveCountFilter(
-						new CompositeAny<RuleContext>(new RuleNode<RuleContext>[]
+						new CompositeSequence<RuleContext>(new RuleNode<RuleContext>[]
 						{
 							new SetNullableAction(false),
 							new NotifyAction()
 						}),
-						new CompositeAny<RuleContext>(new RuleNode<RuleContext>[]
+						new CompositeSequence<RuleContext>(new RuleNode<RuleContext>[]
 						{
 							new SetNullableAction(true),
 							new IncrementCAction(),
@@ -110,14 +110,14 @@ namespace Collections
 				userRules,
 				new PositiveBCountFilter(
 					retryRules,
-					new CompositeAny<RuleContext>(new RuleNode<RuleContext>[]
+					new CompositeSequence<RuleContext>(new RuleNode<RuleContext>[]
 					{
 						new IncrementBAction(),
 						new ReportAction(true)
 					})));
 
 			// Save rules are listed before session rules.
-			return new CompositeAll<RuleContext>(new RuleNode<RuleContext>[]
+			return new CompositeSelector<RuleContext>(new RuleNode<RuleContext>[]
 			{
 				saveRules,
 				sessionRules

@@ -20,7 +20,7 @@ namespace Models {
         public override RuleNode<object> BuildRoot() {
             // Entries are listed in a fixed order: overlay, tile placement, cell scaling, delivery
             // and dual branch first, then the skill tree, then the popup and selection sequence.
-            return new ObjectAnyOf(new RuleNode<object>[] {
+            return new ObjectSequence(new RuleNode<object>[] {
 							new BehaviourNode.ConstructionOverlayBehaviour(this, Messages2.abc()),
 							new BehaviourNode.PlaceTileSequence(this),
 							new BehaviourNode.ScaleUpCellBehaviour(this),
@@ -28,22 +28,22 @@ namespace Models {
 							new BehaviourNode.DeliveryQueueBehaviour(this, Messages2.abD()),
 							new BehaviourNode.DualBranchBehaviour(this),
 							new ObjectFilter(new PredicateSet.KxOrKyFilter(new SkillSetBase.SkillTreeBuilder(this, null))),
-							new ObjectAllOf(new RuleNode<object>[] {
+							new ObjectSelector(new RuleNode<object>[] {
 									new BehaviourNode.EntityPopupBehaviour(this),
-									new BehaviourNode.BuildingTypeIsFilter(this, ErrorCode.iP, new ObjectAllOf(new RuleNode<object>[] {
+									new BehaviourNode.BuildingTypeIsFilter(this, ErrorCode.iP, new ObjectSelector(new RuleNode<object>[] {
 											new BehaviourNode.ActionTypeFilter(SlotKind.TK, new BehaviourNode.RequestProductionAction(this, ShortcutKey.JN)),
-											new PredicateSet.ErFilter(new BehaviourNode.RewardOwnerFilter(this, new ObjectAllOf(new RuleNode<object>[] {
+											new PredicateSet.ErFilter(new BehaviourNode.RewardOwnerFilter(this, new ObjectSelector(new RuleNode<object>[] {
 													new PredicateSet.ErNjLuFilter(new BehaviourNode.SendTileDataAction(this, Messages2.UX(), Messages2.abd(), string.Empty, Messages2.abE())),
 													new PredicateSet.ErMemberFilter(EffectTable.my, new BehaviourNode.CheckDeliveryAction(this)),
 													new BehaviourNode.ShowResultAction(this, Messages2.uU(), Messages2.uu())
 											})))
 									})),
-									new PredicateSet.KxItemFilter(new ObjectAllOf(new RuleNode<object>[] {
-											new BehaviourNode.BuildingTypeIsFilter(this, ErrorCode.il, new ObjectAnyOf(new RuleNode<object>[] {
+									new PredicateSet.KxItemFilter(new ObjectSelector(new RuleNode<object>[] {
+											new BehaviourNode.BuildingTypeIsFilter(this, ErrorCode.il, new ObjectSequence(new RuleNode<object>[] {
 													new BehaviourNode.SetLayerAction(this, Messages2.Im(), true),
 													new BehaviourNode.SetChildrenActiveAction(this, Messages2.UV(), false)
 											})),
-											new ObjectAnyOf(new RuleNode<object>[] {
+											new ObjectSequence(new RuleNode<object>[] {
 													new BehaviourNode.SetLayerAction(this, Messages2.Im(), false),
 													new BehaviourNode.SetChildrenActiveAction(this, Messages2.UV(), true)
 											})
@@ -61,16 +61,16 @@ namespace Models {
         /// 8736 uses -1.4, and other tiles fall back to -1.8. At least one item shows aEe at -1.8.
         /// For aEF, tile 8729 has its own rule at -1.8, next to a general entry at -0.9.
         /// </summary>
-        private class SkillTreeBuilder : ObjectAllOf {
+        private class SkillTreeBuilder : ObjectSelector {
             public SkillTreeBuilder(BehaviourNode node, object[] args) : base(new RuleNode<object>[] {
-						new BehaviourNode.BuildingTypeIsFilter(node, ErrorCode.iP, new ObjectAllOf(new RuleNode<object>[] {
-								new BehaviourNode.ItemValidityCheck(node, new ObjectAllOf(new RuleNode<object>[] {
+						new BehaviourNode.BuildingTypeIsFilter(node, ErrorCode.iP, new ObjectSelector(new RuleNode<object>[] {
+								new BehaviourNode.ItemValidityCheck(node, new ObjectSelector(new RuleNode<object>[] {
 										new BehaviourNode.TileIdFilter(node, 8714, new BehaviourNode.ShowEffectAction(node, Messages2.aEE(), new ClientConfig(0f, -1.15f, 0f))),
 										new BehaviourNode.TileIdFilter(node, 8736, new BehaviourNode.ShowEffectAction(node, Messages2.aEE(), new ClientConfig(0f, -1.4f, 0f))),
 										new BehaviourNode.ShowEffectAction(node, Messages2.aEE(), new ClientConfig(0f, -1.8f, 0f)),
 								})),
 								new BehaviourNode.ItemCountAtLeastFilter(node, 1, new BehaviourNode.ShowEffectAction(node, Messages2.aEe(), new ClientConfig(0f, -1.8f, 0f))),
-								new ObjectAllOf(new RuleNode<object>[] {
+								new ObjectSelector(new RuleNode<object>[] {
 										new BehaviourNode.TileIdFilter(node, 8729, new BehaviourNode.ShowEffectAction(node, Messages2.aEF(), new ClientConfig(0f, -1.8f, 0f))),
 										new BehaviourNode.ShowEffectAction(node, Messages2.aEF(), new ClientConfig(0f, -0.9f, 0f))
 								})

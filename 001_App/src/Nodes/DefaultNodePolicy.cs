@@ -9,7 +9,7 @@ namespace Nodes {
         // Methods
         public override RuleNode<PolicyContext> BuildPipeline() {
             // The first five nodes match BasicPolicy. Only the final node differs.
-            return new CompositeAll<PolicyContext>(new RuleNode<PolicyContext>[] { new TickRuleBase.bgw(this, ErrorCode.iP, true), new TickRuleBase.FullPipeline(this), new TickRuleBase.ShortPipeline(this), new TickRuleBase.ComplexPipeline(this), new TickRuleBase.SimplePipeline(this), new CachePolicy.b(this) });
+            return new CompositeSelector<PolicyContext>(new RuleNode<PolicyContext>[] { new TickRuleBase.bgw(this, ErrorCode.iP, true), new TickRuleBase.FullPipeline(this), new TickRuleBase.ShortPipeline(this), new TickRuleBase.ComplexPipeline(this), new TickRuleBase.SimplePipeline(this), new CachePolicy.b(this) });
         }
     }
 }

@@ -44,25 +44,25 @@ namespace Views {
 			// passes, or when the tile selector picks true for il buildings, and set back to false
 			// by the last entry of each group. Placement uses BuildingPlacementBehaviour instead
 			// of ConstructionOverlayBehaviour.
-			return new ObjectAnyOf(new RuleNode<object>[] {
-							new ObjectFilter(new ObjectAllOf(new RuleNode<object>[] {
-									new BehaviourNode.TypeCheckFilter(new BehaviourNode.ActionTypeFilter(SlotKind.TL, new ObjectAllOf(new RuleNode<object>[] {
+			return new ObjectSequence(new RuleNode<object>[] {
+							new ObjectFilter(new ObjectSelector(new RuleNode<object>[] {
+									new BehaviourNode.TypeCheckFilter(new BehaviourNode.ActionTypeFilter(SlotKind.TL, new ObjectSelector(new RuleNode<object>[] {
 											new BehaviourNode.ProductionStateFilter(this, new BehaviourNode.SetLayerAction(this, Messages2.Im(), true)),
-											new BehaviourNode.BuildingTypeIsFilter(this, ErrorCode.il, new ObjectAnyOf(new RuleNode<object>[] {
+											new BehaviourNode.BuildingTypeIsFilter(this, ErrorCode.il, new ObjectSequence(new RuleNode<object>[] {
 													new BehaviourNode.TileFilterSelector(this, new BehaviourNode.SetLayerAction(this, Messages2.Im(), true), new BehaviourNode.SetLayerAction(this, Messages2.Im(), false)),
-													new ObjectAllOf(new RuleNode<object>[] {
+													new ObjectSelector(new RuleNode<object>[] {
 															new BehaviourNode.ItemCountPositiveCheck(this, new PredicateSet.SetCodeHandler(Messages2.abF(), this)),
 															new PredicateSet.SetCodeHandler(Messages2.abf(), this)
 													})
 											})),
 											new BehaviourNode.SetLayerAction(this, Messages2.Im(), false)
 									}))),
-									new PredicateSet.KxItemFilter(new ObjectAllOf(new RuleNode<object>[] {
+									new PredicateSet.KxItemFilter(new ObjectSelector(new RuleNode<object>[] {
 											new BehaviourNode.ProductionStateFilter(this, new BehaviourNode.SetLayerAction(this, Messages2.Im(), true)),
 											new BehaviourNode.BuildingTypeIsFilter(this, ErrorCode.il, new BehaviourNode.TileFilterSelector(this, new BehaviourNode.SetLayerAction(this, Messages2.Im(), true), new BehaviourNode.SetLayerAction(this, Messages2.Im(), false))),
 											new BehaviourNode.SetLayerAction(this, Messages2.Im(), false)
 									})),
-									new BehaviourNode.ProducingStateFilter(this, new ObjectAllOf(new RuleNode<object>[] {
+									new BehaviourNode.ProducingStateFilter(this, new ObjectSelector(new RuleNode<object>[] {
 											new BehaviourNode.ActionTypeFilter(SlotKind.TK, new BehaviourNode.ShowPositionedMessageAction(this, Messages2.abG(), ClientConfig.Zero, DirectionOffsets.UpBack))
 									}))
 							})),
@@ -71,7 +71,7 @@ namespace Views {
 							new BehaviourNode.ScaleUpCellBehaviour(this),
 							new BehaviourNode.ScaleCellBehaviour(this),
 							new BehaviourNode.DeliveryQueueBehaviour(this, Messages2.abD()),
-							new ObjectAllOf(new RuleNode<object>[] {
+							new ObjectSelector(new RuleNode<object>[] {
 									new BehaviourNode.ResourceCheckBehaviour(this),
 									new BehaviourNode.EntityPopupBehaviour(this),
 									new BehaviourNode.SelectTileByNameSequence(this, Messages2.Ut(), Messages2.abe()),
@@ -94,12 +94,12 @@ namespace Views {
 		[System.Runtime.CompilerServices.SpecialName]
 		public override RuleNode<object> BuildRoot() {
 			ButtonAction[] scope = new[] { ButtonAction.TradeClick, ButtonAction.TY, ButtonAction.TZ, ButtonAction.Tz };
-			return new ObjectAnyOf(new RuleNode<object>[] {
+			return new ObjectSequence(new RuleNode<object>[] {
 							new BehaviourNode.ConstructionOverlayBehaviour(this, Messages2.abc()),
 							new BehaviourNode.PlaceTileSequence(this),
 							new BehaviourNode.ScaleUpCellBehaviour(this),
 							new BehaviourNode.ScaleCellBehaviour(this),
-							new ObjectAllOf(new RuleNode<object>[] {
+							new ObjectSelector(new RuleNode<object>[] {
 									new BehaviourNode.EntityPopupBehaviour(this),
 									new BehaviourNode.SelectTileByNameSequence(this, Messages2.Ut(), Messages2.abh()),
 									new BehaviourNode.ResourceRequirementCheck(this),

@@ -9,7 +9,7 @@ namespace Nodes {
         // Methods
         public override RuleNode<PolicyContext> BuildPipeline() {
             // This builds the same list as ScaledShortPolicy.
-            return new CompositeAll<PolicyContext>(new RuleNode<PolicyContext>[] { new bhj(this, ErrorCode.iP), new StaleCheckPolicy(this), new TickRuleBase.ShortPipeline(this), new TickRuleBase.ComplexPipeline(this), new TickRuleBase.SimplePipeline(this), new j(this), new RangeCheckPolicy(this, 1f, 0.0769) });
+            return new CompositeSelector<PolicyContext>(new RuleNode<PolicyContext>[] { new bhj(this, ErrorCode.iP), new StaleCheckPolicy(this), new TickRuleBase.ShortPipeline(this), new TickRuleBase.ComplexPipeline(this), new TickRuleBase.SimplePipeline(this), new j(this), new RangeCheckPolicy(this, 1f, 0.0769) });
         }
     }
 }

@@ -10,7 +10,7 @@ namespace Nodes
     /// RangeCheckPolicy. Its tree is not in the code base, so it has no children: it changes
     /// nothing and fails, leaving the tick to the following node.
     /// </summary>
-    internal sealed class j : CompositeAll<PolicyContext>
+    internal sealed class j : CompositeSelector<PolicyContext>
     {
         public j(CachePolicy owner) : base()
         {

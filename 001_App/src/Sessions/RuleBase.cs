@@ -461,17 +461,17 @@ namespace Sessions
 			/// handles a group that is both visited and processed by propagating it or applying its
 			/// pending move, and is limited to category JT.
 			/// </summary>
-			public DefaultTreeBuilder(RuleBase self) : base(new global::Behaviors.CompositeAny<RuleContext2>(new global::App.Threading.RuleNode<RuleContext2>[]
+			public DefaultTreeBuilder(RuleBase self) : base(new global::Behaviors.CompositeSequence<RuleContext2>(new global::App.Threading.RuleNode<RuleContext2>[]
 			{
-				new global::Behaviors.CompositeAll<RuleContext2>(new global::App.Threading.RuleNode<RuleContext2>[]
+				new global::Behaviors.CompositeSelector<RuleContext2>(new global::App.Threading.RuleNode<RuleContext2>[]
 				{
 					new RuleBase.ProcessedCheck(self, null),
 					new RuleBase.KindSelector(self, new RuleBase.MarkProcessed(self))
 				}),
-				new global::Behaviors.CompositeAll<RuleContext2>(new global::App.Threading.RuleNode<RuleContext2>[]
+				new global::Behaviors.CompositeSelector<RuleContext2>(new global::App.Threading.RuleNode<RuleContext2>[]
 				{
 					new RuleBase.VisitedCheck(self, null),
-					new RuleBase.ProcessedCheck(self, new global::Behaviors.CompositeAny<RuleContext2>(new global::App.Threading.RuleNode<RuleContext2>[]
+					new RuleBase.ProcessedCheck(self, new global::Behaviors.CompositeSequence<RuleContext2>(new global::App.Threading.RuleNode<RuleContext2>[]
 					{
 						new RuleBase.PropagateNode(self),
 						new RuleBase.PopPending(self)
@@ -484,7 +484,7 @@ namespace Sessions
 		}
 		
 		protected sealed class ShortTreeBuilder :
-			global::Behaviors.CompositeAll<RuleContext2>
+			global::Behaviors.CompositeSelector<RuleContext2>
 		{
 			/// <summary>
 			/// Same marking as the first branch of DefaultTreeBuilder, but propagation is attempted
@@ -493,7 +493,7 @@ namespace Sessions
 			public ShortTreeBuilder(RuleBase self) : base(new global::App.Threading.RuleNode<RuleContext2>[]
 			{
 				new RuleBase.ProcessedCheck(self, null),
-				new RuleBase.KindSelector(self, new global::Behaviors.CompositeAny<RuleContext2>(new global::App.Threading.RuleNode<RuleContext2>[]
+				new RuleBase.KindSelector(self, new global::Behaviors.CompositeSequence<RuleContext2>(new global::App.Threading.RuleNode<RuleContext2>[]
 				{
 					new RuleBase.MarkProcessed(self),
 					new RuleBase.PropagateNode(self)

@@ -11,7 +11,7 @@ namespace Sessions {
     /// answers true, so the pipelines after it wait too; afterwards it fails and they run.
     /// </summary>
     protected sealed class bgw : PredicateNode<PolicyContext> {
-      public bgw(TickRuleBase owner, ErrorCode direction, bool validate = true) : base(new NoPendingCheck(new CompositeAny<PolicyContext>(new RuleNode<PolicyContext>[] {
+      public bgw(TickRuleBase owner, ErrorCode direction, bool validate = true) : base(new NoPendingCheck(new CompositeSequence<PolicyContext>(new RuleNode<PolicyContext>[] {
         new PositiveJCheck(new ReduceExpiryStep(), new RecalculateExpiryStep()),
         new DefaultPipelineFactory(owner, direction, validate)
       }))) { }

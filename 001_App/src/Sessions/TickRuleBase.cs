@@ -50,13 +50,13 @@ namespace Sessions {
       cachedPipeline.Execute(state);
     }
 
-    protected sealed class DefaultPipelineFactory : CompositeAll<PolicyContext> {
+    protected sealed class DefaultPipelineFactory : CompositeSelector<PolicyContext> {
       /// <summary>
       /// The validate flag is handed only to StatusAddStep. The direction argument is used only
       /// inside the threshold branch, and ErrorCode.il comes after it.
       /// </summary>
       public DefaultPipelineFactory(TickRuleBase owner, ErrorCode direction, bool validate = true) : base(new RuleNode<PolicyContext>[] {
-        new ThresholdReachedCheck(owner, new CompositeAny<PolicyContext>(new RuleNode<PolicyContext>[] {
+        new ThresholdReachedCheck(owner, new CompositeSequence<PolicyContext>(new RuleNode<PolicyContext>[] {
           new ClearStatusStep(owner),
           new StatusAddStep(owner, validate),
           new DirectionStep(owner, direction)
@@ -215,12 +215,12 @@ namespace Sessions {
       /// Everything here is nested under PositiveStaminaCheck, so it is inert while the end time is
       /// zero.
       /// </summary>
-      public FullPipeline(TickRuleBase owner) : base(new PositiveStaminaCheck(owner, new CompositeAll<PolicyContext>(new RuleNode<PolicyContext>[] {
+      public FullPipeline(TickRuleBase owner) : base(new PositiveStaminaCheck(owner, new CompositeSelector<PolicyContext>(new RuleNode<PolicyContext>[] {
         new HasJSCheck(new StaminaResetStep(owner)),
-        new CompositeAny<PolicyContext>(new RuleNode<PolicyContext>[] {
+        new CompositeSequence<PolicyContext>(new RuleNode<PolicyContext>[] {
           new ReduceStaminaStep(owner),
-          new CompositeAll<PolicyContext>(new RuleNode<PolicyContext>[] {
-            new StaminaReachedCheck(owner, new CompositeAny<PolicyContext>(new RuleNode<PolicyContext>[] {
+          new CompositeSelector<PolicyContext>(new RuleNode<PolicyContext>[] {
+            new StaminaReachedCheck(owner, new CompositeSequence<PolicyContext>(new RuleNode<PolicyContext>[] {
               new DirectionStep(owner, ErrorCode.@in),
               new ExtraItemStep(owner),
               new StaminaSyncStep(owner)
@@ -232,7 +232,7 @@ namespace Sessions {
     }
 
     protected sealed class ShortPipeline : PredicateNode<PolicyContext> {
-      public ShortPipeline(TickRuleBase owner) : base(new HasJSCheck(new CompositeAny<PolicyContext>(new RuleNode<PolicyContext>[] {
+      public ShortPipeline(TickRuleBase owner) : base(new HasJSCheck(new CompositeSequence<PolicyContext>(new RuleNode<PolicyContext>[] {
         new ExpiryAdvanceStep(owner),
         new GroupItemStep(owner),
         new DirectionStep(owner, ErrorCode.iN)

@@ -46,7 +46,7 @@ namespace TutorialSteps
       /// First passes only events for this actor's unit. Then, for code ButtonAction.TY, it hands
       /// off to SkillHandler or RoutineHandler.
       /// </summary>
-      public ActorTreeHandler(ActorStateBase o) : base(new Game2.PredicateSet.HhFilter(new ActorStateBase.HandlerFilter(o, new Behaviors.ObjectAllOf(new App.Threading.RuleNode<α>[] {new Game2.PredicateSet.HhCodeFilter(Game2.ButtonAction.TY, new Behaviors.ObjectAnyOf(new App.Threading.RuleNode<α>[] {new SkillHandler(o), new EntityHandlerBase.RoutineHandler(o)}))})))) {}
+      public ActorTreeHandler(ActorStateBase o) : base(new Game2.PredicateSet.HhFilter(new ActorStateBase.HandlerFilter(o, new Behaviors.ObjectSelector(new App.Threading.RuleNode<α>[] {new Game2.PredicateSet.HhCodeFilter(Game2.ButtonAction.TY, new Behaviors.ObjectSequence(new App.Threading.RuleNode<α>[] {new SkillHandler(o), new EntityHandlerBase.RoutineHandler(o)}))})))) {}
     }
 
     public sealed class TargetCheckFilter : Behaviors.ObjectGuard

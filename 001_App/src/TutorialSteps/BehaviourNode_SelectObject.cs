@@ -99,23 +99,23 @@ namespace TutorialSteps
             /// Select, Basic buildings show display text, Captured ones do nothing, and
             /// Basic/Linked event payloads show the plain name.
             /// </summary>
-            public PlaceTileSequence(BehaviourNode owner) : base(new ObjectAllOf(new RuleNode<object>[]
+            public PlaceTileSequence(BehaviourNode owner) : base(new ObjectSelector(new RuleNode<object>[]
             {
-                new PredicateSet.KxItemFilter(new ObjectAllOf(new RuleNode<object>[]
+                new PredicateSet.KxItemFilter(new ObjectSelector(new RuleNode<object>[]
                 {
                     new BehaviourNode.BuildingTypeIsFilter(owner, ErrorCode.Reserved, new BehaviourNode.SetChildrenActiveAction(owner, Messages2.SelectionMarkerName(), true)),
                     new BehaviourNode.SetChildrenActiveAction(owner, Messages2.SelectionMarkerName(), false)
                 })),
-                new BehaviourNode.ActionTypeFilter(SlotKind.Select, new ObjectAnyOf(new RuleNode<object>[]
+                new BehaviourNode.ActionTypeFilter(SlotKind.Select, new ObjectSequence(new RuleNode<object>[]
                 {
-                    new ObjectAllOf(new RuleNode<object>[]
+                    new ObjectSelector(new RuleNode<object>[]
                     {
                         new BehaviourNode.BuildingTypeIsFilter(owner, ErrorCode.Basic, new BehaviourNode.NotifyTileDisplayAction(owner)),
                         new BehaviourNode.BuildingTypeIsFilter(owner, ErrorCode.Captured, new PredicateSet.NoOpHandler()),
                         new BehaviourNode.ActionDataTypeFilter(ErrorCode.Basic, new BehaviourNode.NotifyTileNameAction(owner)),
                         new BehaviourNode.ActionDataTypeFilter(ErrorCode.Linked, new BehaviourNode.NotifyTileNameAction(owner))
                     }),
-                    new ObjectAllOf(new RuleNode<object>[]
+                    new ObjectSelector(new RuleNode<object>[]
                     {
                         new BehaviourNode.ActiveStateFilter(owner, new BehaviourNode.SetChildrenActiveAction(owner, Messages2.SelectionMarkerName(), true)),
                         new BehaviourNode.SetChildrenActiveAction(owner, Messages2.SelectionMarkerName(), true)
@@ -133,16 +133,16 @@ namespace TutorialSteps
             /// a suffixed name for Ready, and uses the suffixed name for Basic/Linked event
             /// payloads.
             /// </summary>
-            public PlaceTileSequenceExtended(BehaviourNode owner) : base(new ObjectAllOf(new RuleNode<object>[]
+            public PlaceTileSequenceExtended(BehaviourNode owner) : base(new ObjectSelector(new RuleNode<object>[]
             {
-                new PredicateSet.KxItemFilter(new ObjectAllOf(new RuleNode<object>[]
+                new PredicateSet.KxItemFilter(new ObjectSelector(new RuleNode<object>[]
                 {
                     new BehaviourNode.BuildingTypeIsFilter(owner, ErrorCode.Reserved, new BehaviourNode.SetChildrenActiveAction(owner, Messages2.SelectionMarkerName(), true)),
                     new BehaviourNode.SetChildrenActiveAction(owner, Messages2.SelectionMarkerName(), false)
                 })),
-                new BehaviourNode.ActionTypeFilter(SlotKind.Select, new ObjectAnyOf(new RuleNode<object>[]
+                new BehaviourNode.ActionTypeFilter(SlotKind.Select, new ObjectSequence(new RuleNode<object>[]
                 {
-                    new ObjectAllOf(new RuleNode<object>[]
+                    new ObjectSelector(new RuleNode<object>[]
                     {
                         new BehaviourNode.BuildingTypeIsFilter(owner, ErrorCode.Producing, new BehaviourNode.NotifyTileNameAction(owner)),
                         new BehaviourNode.BuildingTypeIsFilter(owner, ErrorCode.Upgrading, new BehaviourNode.NotifyTileNameAction(owner)),
@@ -152,7 +152,7 @@ namespace TutorialSteps
                         new BehaviourNode.ActionDataTypeFilter(ErrorCode.Basic, new BehaviourNode.NotifyTileNameOffsetAction(owner)),
                         new BehaviourNode.ActionDataTypeFilter(ErrorCode.Linked, new BehaviourNode.NotifyTileNameOffsetAction(owner))
                     }),
-                    new ObjectAllOf(new RuleNode<object>[]
+                    new ObjectSelector(new RuleNode<object>[]
                     {
                         new BehaviourNode.ActiveStateFilter(owner, new BehaviourNode.SetChildrenActiveAction(owner, Messages2.SelectionMarkerName(), true)),
                         new BehaviourNode.SetChildrenActiveAction(owner, Messages2.SelectionMarkerName(), true)
@@ -273,7 +273,7 @@ namespace TutorialSteps
             /// Kx items of Basic type inside the 2..10 rectangle get the 90% press animation or the
             /// scale-up hint.
             /// </summary>
-            public ScaleUpCellBehaviour(BehaviourNode owner) : base(new PredicateSet.KxItemFilter(new BehaviourNode.BuildingTypeIsFilter(owner, ErrorCode.Basic, new BehaviourNode.TileRectFilter(owner, 2, 10, 2, 10, new ObjectAnyOf(new RuleNode<object>[]
+            public ScaleUpCellBehaviour(BehaviourNode owner) : base(new PredicateSet.KxItemFilter(new BehaviourNode.BuildingTypeIsFilter(owner, ErrorCode.Basic, new BehaviourNode.TileRectFilter(owner, 2, 10, 2, 10, new ObjectSequence(new RuleNode<object>[]
 			{
 				new BehaviourNode.ScaleDownTileAction(owner), 
 				new BehaviourNode.ShowPositionedMessageAction(owner, Messages2.ScaleUpHint(), new ClientConfig(0f, 1f, 0f), DirectionOffsets.DownBack)
@@ -284,7 +284,7 @@ namespace TutorialSteps
 
         public sealed class ScaleCellBehaviour : ObjectFilter
         {
-            public ScaleCellBehaviour(BehaviourNode owner) : base(new ObjectAllOf(new RuleNode<object>[]
+            public ScaleCellBehaviour(BehaviourNode owner) : base(new ObjectSelector(new RuleNode<object>[]
 			{
 				new BehaviourNode.ActionTypeFilter(SlotKind.Select, new BehaviourNode.ActionDataTypeFilter(ErrorCode.Basic, new BehaviourNode.TileRectFilter(owner, 2, 10, 2, 10, new BehaviourNode.ShowPositionedMessageAction(owner, Messages2.ScaleHint(), ClientConfig.Zero, DirectionOffsets.DownBack))))
 			}))
@@ -299,15 +299,15 @@ namespace TutorialSteps
             /// items. Ready/Producing turns it off, Basic turns it on, and the last entry turns it
             /// off again.
             /// </summary>
-            public DualBranchBehaviour(BehaviourNode owner) : base(new ObjectAllOf(new RuleNode<object>[]
+            public DualBranchBehaviour(BehaviourNode owner) : base(new ObjectSelector(new RuleNode<object>[]
 			{
-				new BehaviourNode.TypeCheckFilter(new BehaviourNode.ActionTypeFilter(SlotKind.Select, new ObjectAllOf(new RuleNode<object>[]
+				new BehaviourNode.TypeCheckFilter(new BehaviourNode.ActionTypeFilter(SlotKind.Select, new ObjectSelector(new RuleNode<object>[]
 				{
 					new BehaviourNode.ProductionStateFilter(owner, new BehaviourNode.SetChildrenActiveAction(owner, Messages2.HighlightChildName(), false)),
 					new BehaviourNode.BuildingTypeIsFilter(owner, ErrorCode.Basic, new BehaviourNode.SetChildrenActiveAction(owner, Messages2.HighlightChildName(), true)),
 					new BehaviourNode.SetChildrenActiveAction(owner, Messages2.HighlightChildName(), false)
 				}))), 
-				new PredicateSet.KxItemFilter(new ObjectAllOf(new RuleNode<object>[]
+				new PredicateSet.KxItemFilter(new ObjectSelector(new RuleNode<object>[]
 				{
 					new BehaviourNode.ProductionStateFilter(owner, new BehaviourNode.SetChildrenActiveAction(owner, Messages2.HighlightChildName(), false)),
 					new BehaviourNode.BuildingTypeIsFilter(owner, ErrorCode.Basic, new BehaviourNode.SetChildrenActiveAction(owner, Messages2.HighlightChildName(), true)),
@@ -324,7 +324,7 @@ namespace TutorialSteps
             /// Only a tap on a Reserved target reaches this. The closed-shop message is shown when
             /// the footprint name equals the closed shop name, and the open message otherwise.
             /// </summary>
-            public ResourceCheckBehaviour(BehaviourNode owner) : base(new BehaviourNode.BuildingTypeIsFilter(owner, ErrorCode.Reserved, new BehaviourNode.ActionTypeFilter(SlotKind.Tap, new ObjectAllOf(new RuleNode<object>[]
+            public ResourceCheckBehaviour(BehaviourNode owner) : base(new BehaviourNode.BuildingTypeIsFilter(owner, ErrorCode.Reserved, new BehaviourNode.ActionTypeFilter(SlotKind.Tap, new ObjectSelector(new RuleNode<object>[]
 			{
 				new BehaviourNode.TileNameEqualsFilter(owner, Messages2.ClosedShopName(), new BehaviourNode.NotifyNamedTileAction(owner, Messages2.ShopTitle(), Messages2.ShopClosedMessage())), 
 				new BehaviourNode.NotifyNamedTileAction(owner, Messages2.ShopTitle(), Messages2.ShopOpenMessage())
@@ -373,23 +373,23 @@ namespace TutorialSteps
             /// try a move before falling back to the building message. Jp events resend the stored
             /// position and then the message, and Ku events also open the panel.
             /// </summary>
-            public MainSequenceBehaviour(BehaviourNode owner, ButtonAction[] actions) : base(new BehaviourNode.CategoryFilter(owner, Mode.Placement, new ObjectAllOf(new RuleNode<object>[]
+            public MainSequenceBehaviour(BehaviourNode owner, ButtonAction[] actions) : base(new BehaviourNode.CategoryFilter(owner, Mode.Placement, new ObjectSelector(new RuleNode<object>[]
 			{
 				new BehaviourNode.ActionTypeFilter(SlotKind.Place, new BehaviourNode.CollectDeliverablesBehaviour(owner, actions)), 
-				new PredicateSet.KyFilter(new ObjectAnyOf(new RuleNode<object>[]
+				new PredicateSet.KyFilter(new ObjectSequence(new RuleNode<object>[]
 				{
-					new BehaviourNode.TileFilterAction(owner, new ObjectAnyOf(new RuleNode<object>[]
+					new BehaviourNode.TileFilterAction(owner, new ObjectSequence(new RuleNode<object>[]
 					{
 						new BehaviourNode.UpdateTileInfoAction(owner)
 					})), 
 					new BehaviourNode.ShowBuildingMessageAction(owner)
 				})), 
-				new PredicateSet.JpFilter(new ObjectAnyOf(new RuleNode<object>[]
+				new PredicateSet.JpFilter(new ObjectSequence(new RuleNode<object>[]
 				{
 					new BehaviourNode.UpdateTileInfoFromDataAction(owner), 
 					new BehaviourNode.ShowBuildingMessageAction(owner)
 				})), 
-				new PredicateSet.KuFilter(new ObjectAnyOf(new RuleNode<object>[]
+				new PredicateSet.KuFilter(new ObjectSequence(new RuleNode<object>[]
 				{
 					new BehaviourNode.UpdateTileInfoFromDataAction(owner), 
 					new BehaviourNode.OpenPanelAction(owner), 
@@ -1592,7 +1592,7 @@ namespace TutorialSteps
             /// Upgrading, Reserved and Idle icons sit at -1.4, while Basic, Working and Completed
             /// sit at -1.2. The notification action comes last in the list.
             /// </summary>
-            public BuildingPlacementBehaviour(BehaviourNode owner) : base(new PredicateSet.KxOrKyFilter(new ObjectAllOf(new RuleNode<object>[]
+            public BuildingPlacementBehaviour(BehaviourNode owner) : base(new PredicateSet.KxOrKyFilter(new ObjectSelector(new RuleNode<object>[]
             {
                 new BehaviourNode.BuildingTypeIsFilter(owner, ErrorCode.Upgrading, new BehaviourNode.ShowEffectAction(owner, Messages2.UpgradingIcon(), new ClientConfig(0f, -1.4f, 0f))),
                 new BehaviourNode.BuildingTypeIsFilter(owner, ErrorCode.Reserved, new BehaviourNode.ShowEffectAction(owner, Messages2.ReservedIcon(), new ClientConfig(0f, -1.4f, 0f))),
@@ -1612,14 +1612,14 @@ namespace TutorialSteps
             /// The iconPath argument replaces only the Basic icon. Every other state keeps its
             /// fixed icon.
             /// </summary>
-            public ConstructionOverlayBehaviour(BehaviourNode owner, string iconPath = "Sprites/icon_constructing01") : base(new ObjectAllOf(new RuleNode<object>[]
+            public ConstructionOverlayBehaviour(BehaviourNode owner, string iconPath = "Sprites/icon_constructing01") : base(new ObjectSelector(new RuleNode<object>[]
             {
                 new BehaviourNode.ActionTypeFilter(SlotKind.Select, new ConstructionOverlayLayout(owner, iconPath, null))
             }))
             {
             }
 
-            private class ConstructionOverlayLayout : ObjectAllOf
+            private class ConstructionOverlayLayout : ObjectSelector
             {
                 /// <summary>
                 /// Producing and Upgrading show a special icon only when a scoped entry's name
@@ -1631,11 +1631,11 @@ namespace TutorialSteps
                     new BehaviourNode.BuildingTypeIsFilter(owner, ErrorCode.Idle, new BehaviourNode.ShowEffectAction(owner, Messages2.IdleIcon(), new ClientConfig(0f, -1.4f, 0f))), 
                     new BehaviourNode.BuildingTypeIsFilter(owner, ErrorCode.Working, new BehaviourNode.ShowEffectAction(owner, Messages2.WorkingIcon(), new ClientConfig(0f, -1.2f, 0f))),
                     new BehaviourNode.BuildingTypeIsFilter(owner, ErrorCode.Completed, new BehaviourNode.ShowEffectAction(owner, Messages2.CompletedIcon(), new ClientConfig(0f, -1.2f, 0f))), 
-                    new BehaviourNode.BuildingTypeIsFilter(owner, ErrorCode.Producing, new ObjectAllOf(new RuleNode<object>[]
+                    new BehaviourNode.BuildingTypeIsFilter(owner, ErrorCode.Producing, new ObjectSelector(new RuleNode<object>[]
                     {
                         new BehaviourNode.TileNameFilter(owner, Messages2.SpecialNameA(), new BehaviourNode.ShowEffectAction(owner, Messages2.ProducingSpecialIcon(), new ClientConfig(0f, -1.4f, 0f)))
                     })), 
-                    new BehaviourNode.BuildingTypeIsFilter(owner, ErrorCode.Upgrading, new ObjectAllOf(new RuleNode<object>[]
+                    new BehaviourNode.BuildingTypeIsFilter(owner, ErrorCode.Upgrading, new ObjectSelector(new RuleNode<object>[]
                     {
                         new BehaviourNode.TileNameFilter(owner, Messages2.SpecialNameB(), new BehaviourNode.ShowEffectAction(owner, Messages2.UpgradingSpecialIconB(), new ClientConfig(0f, -1.4f, 0f))), 
                         new BehaviourNode.TileNameFilter(owner, Messages2.SpecialNameA(), new BehaviourNode.ShowEffectAction(owner, Messages2.UpgradingSpecialIconA(), new ClientConfig(0f, -1.4f, 0f))), 
@@ -1653,7 +1653,7 @@ namespace TutorialSteps
             /// Select and Kx events each get their own ProductionOverlayBuilder instance with the
             /// same content.
             /// </summary>
-            public ProductionBehaviour(BehaviourNode owner) : base(new ObjectAllOf(new RuleNode<object>[]
+            public ProductionBehaviour(BehaviourNode owner) : base(new ObjectSelector(new RuleNode<object>[]
             {
                 new BehaviourNode.ActionTypeFilter(SlotKind.Select, new ProductionOverlayBuilder(owner, null)), 
                 new PredicateSet.KxItemFilter(new ProductionOverlayBuilder(owner, null))
@@ -1662,7 +1662,7 @@ namespace TutorialSteps
             }
         }
 
-        private class ProductionOverlayBuilder : ObjectAllOf
+        private class ProductionOverlayBuilder : ObjectSelector
         {
             public ProductionOverlayBuilder(BehaviourNode owner, object[] extra) : base(new RuleNode<object>[]
             {
@@ -1680,12 +1680,12 @@ namespace TutorialSteps
             /// Only Ready or Producing targets pass. On a tap, Ready opens the info popup, while
             /// Producing sends the StartEvent request or sets the code.
             /// </summary>
-            public PopupInfoProductionBehaviour(string code, BehaviourNode owner, string popupName = "popup_info_production") : base(new BehaviourNode.ProductionStateFilter(owner, new ObjectAllOf(new RuleNode<object>[]
+            public PopupInfoProductionBehaviour(string code, BehaviourNode owner, string popupName = "popup_info_production") : base(new BehaviourNode.ProductionStateFilter(owner, new ObjectSelector(new RuleNode<object>[]
             {
-                new BehaviourNode.ActionTypeFilter(SlotKind.Tap, new ObjectAllOf(new RuleNode<object>[]
+                new BehaviourNode.ActionTypeFilter(SlotKind.Tap, new ObjectSelector(new RuleNode<object>[]
                 {
                     new BehaviourNode.BuildingTypeIsFilter(owner, ErrorCode.Ready, new BehaviourNode.NotifyNamedTileAction(owner, Messages2.InfoTitle(), popupName)), 
-                    new BehaviourNode.BuildingTypeIsFilter(owner, ErrorCode.Producing, new ObjectAnyOf(new RuleNode<object>[]
+                    new BehaviourNode.BuildingTypeIsFilter(owner, ErrorCode.Producing, new ObjectSequence(new RuleNode<object>[]
                     {
                         new BehaviourNode.ClosePopupAction(owner), 
                         new PredicateSet.SetCodeHandler(code, owner)
@@ -1698,9 +1698,9 @@ namespace TutorialSteps
 
         public sealed class PopupInfoBehaviour : ObjectGuard
         {
-            public PopupInfoBehaviour(string code, BehaviourNode owner, string popupName = "popup_info_production") : base(new BehaviourNode.ProductionStateFilter(owner, new ObjectAllOf(new RuleNode<object>[]
+            public PopupInfoBehaviour(string code, BehaviourNode owner, string popupName = "popup_info_production") : base(new BehaviourNode.ProductionStateFilter(owner, new ObjectSelector(new RuleNode<object>[]
             {
-                new BehaviourNode.ActionTypeFilter(SlotKind.Tap, new ObjectAllOf(new RuleNode<object>[]
+                new BehaviourNode.ActionTypeFilter(SlotKind.Tap, new ObjectSelector(new RuleNode<object>[]
                 {
                     new BehaviourNode.BuildingTypeIsFilter(owner, ErrorCode.Ready, new BehaviourNode.NotifyNamedTileAction(owner, Messages2.InfoTitle(), popupName)), 
                     new BehaviourNode.BuildingTypeIsFilter(owner, ErrorCode.Producing, new BehaviourNode.NotifyNamedTileAction(owner, Messages2.InfoTitle(), popupName))
@@ -1716,13 +1716,13 @@ namespace TutorialSteps
             /// Only Ready targets react to a tap here. The close-or-code branch is additionally
             /// gated by ElapsedTimeFilter.
             /// </summary>
-            public PopupInfoWithDataBehaviour(string code, BehaviourNode owner, string popupName = "popup_info_production") : base(new BehaviourNode.ProductionStateFilter(owner, new ObjectAllOf(new RuleNode<object>[]
+            public PopupInfoWithDataBehaviour(string code, BehaviourNode owner, string popupName = "popup_info_production") : base(new BehaviourNode.ProductionStateFilter(owner, new ObjectSelector(new RuleNode<object>[]
             {
-                new BehaviourNode.ActionTypeFilter(SlotKind.Tap, new ObjectAllOf(new RuleNode<object>[]
+                new BehaviourNode.ActionTypeFilter(SlotKind.Tap, new ObjectSelector(new RuleNode<object>[]
                 {
-                    new BehaviourNode.BuildingTypeIsFilter(owner, ErrorCode.Ready, new ObjectAllOf(new RuleNode<object>[]
+                    new BehaviourNode.BuildingTypeIsFilter(owner, ErrorCode.Ready, new ObjectSelector(new RuleNode<object>[]
                     {
-                        new BehaviourNode.ElapsedTimeFilter(owner, new ObjectAnyOf(new RuleNode<object>[]
+                        new BehaviourNode.ElapsedTimeFilter(owner, new ObjectSequence(new RuleNode<object>[]
                         {
                             new BehaviourNode.ClosePopupAction(owner), 
                             new PredicateSet.SetCodeHandler(code, owner)
@@ -1740,9 +1740,9 @@ namespace TutorialSteps
             /// <summary>
             /// ProducingStateFilter matches only the Upgrading state.
             /// </summary>
-            public PopupInfoSimpleBehaviour(string code, BehaviourNode owner) : base(new BehaviourNode.ProducingStateFilter(owner, new ObjectAllOf(new RuleNode<object>[]
+            public PopupInfoSimpleBehaviour(string code, BehaviourNode owner) : base(new BehaviourNode.ProducingStateFilter(owner, new ObjectSelector(new RuleNode<object>[]
             {
-                new BehaviourNode.ActionTypeFilter(SlotKind.Tap, new ObjectAnyOf(new RuleNode<object>[]
+                new BehaviourNode.ActionTypeFilter(SlotKind.Tap, new ObjectSequence(new RuleNode<object>[]
                 {
                     new BehaviourNode.ClosePopupAction(owner), 
                     new PredicateSet.SetCodeHandler(code, owner)
@@ -1882,9 +1882,9 @@ namespace TutorialSteps
             /// Menu taps on targets that are neither Upgrading nor Producing reach the no-op
             /// handler.
             /// </summary>
-            public DeliveryQueueBehaviour(BehaviourNode owner, string name) : base(new ObjectAllOf(new RuleNode<object>[]
+            public DeliveryQueueBehaviour(BehaviourNode owner, string name) : base(new ObjectSelector(new RuleNode<object>[]
             {
-                new BehaviourNode.ActionTypeFilter(SlotKind.Menu, new ObjectAllOf(new RuleNode<object>[] 
+                new BehaviourNode.ActionTypeFilter(SlotKind.Menu, new ObjectSelector(new RuleNode<object>[] 
                 {
                     new BehaviourNode.BuildingTypeExcludeFilter(owner, new ErrorCode[]
                     {
@@ -1905,15 +1905,15 @@ namespace TutorialSteps
             /// path nodes. All others lose it. Kx items follow the same rules without setting the
             /// code.
             /// </summary>
-            public MainRootBehaviour(BehaviourNode owner) : base(new ObjectAllOf(new RuleNode<object>[]
+            public MainRootBehaviour(BehaviourNode owner) : base(new ObjectSelector(new RuleNode<object>[]
             {
-                new BehaviourNode.TypeCheckFilter(new BehaviourNode.ActionTypeFilter(SlotKind.Select, new ObjectAllOf(new RuleNode<object>[]
+                new BehaviourNode.TypeCheckFilter(new BehaviourNode.ActionTypeFilter(SlotKind.Select, new ObjectSelector(new RuleNode<object>[]
                 {
                     new BehaviourNode.ProductionStateFilter(owner, new BehaviourNode.SetLayerAction(owner, Messages2.HighlightLayerName(), true)), 
-                    new BehaviourNode.BuildingTypeIsFilter(owner, ErrorCode.Basic, new ObjectAnyOf(new RuleNode<object>[]
+                    new BehaviourNode.BuildingTypeIsFilter(owner, ErrorCode.Basic, new ObjectSequence(new RuleNode<object>[]
                     {
                         new BehaviourNode.TileFilterSelector(owner, new BehaviourNode.SetLayerAction(owner, Messages2.HighlightLayerName(), true), new BehaviourNode.SetLayerAction(owner, Messages2.HighlightLayerName(), false)), 
-                        new ObjectAllOf(new RuleNode<object>[]
+                        new ObjectSelector(new RuleNode<object>[]
                         {
                             new BehaviourNode.ItemCountPositiveCheck(owner, new PredicateSet.SetCodeHandler(Messages2.CollectCode(), owner)), 
                             new PredicateSet.SetCodeHandler(Messages2.OpenCode(), owner)
@@ -1921,7 +1921,7 @@ namespace TutorialSteps
                     })), 
                     new BehaviourNode.SetLayerAction(owner, Messages2.HighlightLayerName(), false)
                 }))), 
-                new PredicateSet.KxItemFilter(new ObjectAllOf(new RuleNode<object>[]
+                new PredicateSet.KxItemFilter(new ObjectSelector(new RuleNode<object>[]
                 {
                     new BehaviourNode.ProductionStateFilter(owner, new BehaviourNode.SetLayerAction(owner, Messages2.HighlightLayerName(), true)), 
                     new BehaviourNode.BuildingTypeIsFilter(owner, ErrorCode.Basic, new BehaviourNode.TileFilterSelector(owner, new BehaviourNode.SetLayerAction(owner, Messages2.HighlightLayerName(), true), new BehaviourNode.SetLayerAction(owner, Messages2.HighlightLayerName(), false))), 

@@ -8,9 +8,9 @@ namespace Views
     {
         public override global::App.Threading.RuleNode<object> BuildRoot()
         {
-            return new global::Behaviors.ObjectAnyOf(
+            return new global::Behaviors.ObjectSequence(
                 new global::TutorialSteps.BehaviourNode.PlaceTileSequence(this),
-                new global::Behaviors.ObjectAllOf(
+                new global::Behaviors.ObjectSelector(
                     new global::TutorialSteps.BehaviourNode.EntityPopupBehaviour(this),
                     new global::Game2.PredicateSet.JrFilter(new global::TutorialSteps.BehaviourNode.SetChildrenActiveRecursiveAction(this, false)),
                     new global::TutorialSteps.BehaviourNode.ActionTypeFilter(

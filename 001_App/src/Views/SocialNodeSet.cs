@@ -17,23 +17,23 @@ namespace Views
 
             // ResetEventHandler takes true under StatusFilter and false under ModeFilter. In the
             // KxItemFilter group, AnimatorFilter wraps ConversationEndHandler under SlotFilter(1)
-            // and then ConversationStartHandler. A second ConversationEndHandler follows in the
-            // same all-of, and LayoutHandler is the alternative.
-            return new global::Behaviors.ObjectAllOf(
+            // and then ConversationStartHandler. A second ConversationEndHandler is that selector's
+            // fallback, and LayoutHandler follows in the sequence.
+            return new global::Behaviors.ObjectSelector(
                 new global::TutorialSteps.EntityHandlerBase.StatusFilter(
-                    new global::Behaviors.ObjectAnyOf(
+                    new global::Behaviors.ObjectSequence(
                         new global::TutorialSteps.EntityHandlerBase.ResetEventHandler(true, this),
                         new global::Game2.PredicateSet.ScriptGsHandler(this)
                     )
                 ),
                 new global::TutorialSteps.EntityHandlerBase.ConditionFilter(
-                    new global::Behaviors.ObjectAnyOf(
+                    new global::Behaviors.ObjectSequence(
                         new global::TutorialSteps.EntityHandlerBase.ResumeHandler(this),
                         new global::TutorialSteps.EntityHandlerBase.SpawnHandler(this)
                     )
                 ),
                 new global::TutorialSteps.EntityHandlerBase.ModeFilter(
-                    new global::Behaviors.ObjectAnyOf(
+                    new global::Behaviors.ObjectSequence(
                         new global::Game2.PredicateSet.ScriptHandler(this),
                         new global::TutorialSteps.EntityHandlerBase.ResumeHandler(this),
                         new global::TutorialSteps.EntityHandlerBase.ResetEventHandler(false, this)
@@ -41,7 +41,7 @@ namespace Views
                 ),
                 new global::TutorialSteps.EntityHandlerBase.RequestFilter(
                     new global::TutorialSteps.EntityHandlerBase.OwnerFilter(this,
-                        new global::Behaviors.ObjectAnyOf(
+                        new global::Behaviors.ObjectSequence(
                             new global::TutorialSteps.EntityHandlerBase.ResumeHandler(this),
                             new global::TutorialSteps.EntityHandlerBase.HitHandler(this),
                             new global::TutorialSteps.EntityHandlerBase.CreateHandler(this)
@@ -52,8 +52,8 @@ namespace Views
                     new global::TutorialSteps.EntityHandlerBase.StateHandler(this)
                 ),
                 new global::Game2.PredicateSet.KxItemFilter(
-                    new global::Behaviors.ObjectAnyOf(
-                        new global::Behaviors.ObjectAllOf(new global::TutorialSteps.EntityHandlerBase.AnimatorFilter(new global::Behaviors.ObjectAllOf(new global::TutorialSteps.EntityHandlerBase.SlotFilter(1, new SocialNodeSet.ConversationEndHandler(this)), new ConversationStartHandler(this))), new SocialNodeSet.ConversationEndHandler(this)),
+                    new global::Behaviors.ObjectSequence(
+                        new global::Behaviors.ObjectSelector(new global::TutorialSteps.EntityHandlerBase.AnimatorFilter(new global::Behaviors.ObjectSelector(new global::TutorialSteps.EntityHandlerBase.SlotFilter(1, new SocialNodeSet.ConversationEndHandler(this)), new ConversationStartHandler(this))), new SocialNodeSet.ConversationEndHandler(this)),
                         new global::TutorialSteps.EntityHandlerBase.LayoutHandler(this, actions)
                     )
                 ));
@@ -135,10 +135,10 @@ namespace Views
     {
         public override global::App.Threading.RuleNode<object> BuildHandler()
         {
-            return new global::Behaviors.ObjectAllOf(new global::Game2.PredicateSet.KyFilter(
-                    new global::Behaviors.ObjectAllOf(
+            return new global::Behaviors.ObjectSelector(new global::Game2.PredicateSet.KyFilter(
+                    new global::Behaviors.ObjectSelector(
                         new TargetCheckFilter(this, global::Archive.EffectTable.my,
-                            new global::Behaviors.ObjectAnyOf(
+                            new global::Behaviors.ObjectSequence(
                                 new PropsEventHandler(this),
                                 new global::TutorialSteps.ActorStateBase.SkillHandler(this),
                                 new global::TutorialSteps.ActorStateBase.MoveHandler(this)
@@ -146,7 +146,7 @@ namespace Views
                         ),
                         new TargetCheckFilter(this, global::Archive.EffectTable.mx, new ActorSpawner(this, Text2.Messages2.abs(), Text2.Messages2.abT())),
                         new TargetCheckFilter(this, global::Archive.EffectTable.mw,
-                            new global::Behaviors.ObjectAllOf(
+                            new global::Behaviors.ObjectSelector(
                                 new TagFilter(this, new[] { Text2.Messages2.ut() }, new ActorSpawner(this, Text2.Messages2.uU(), Text2.Messages2.uu())),
                                 new ActorSpawner(this, Text2.Messages2.ic(), Text2.Messages2.iD())
                             )
@@ -154,7 +154,7 @@ namespace Views
                     )
                 ),
                 new global::Game2.PredicateSet.JpFilter(
-                    new global::Behaviors.ObjectAnyOf(
+                    new global::Behaviors.ObjectSequence(
                         new global::TutorialSteps.ActorStateBase.SkillHandler(this),
                         new global::TutorialSteps.EntityHandlerBase.RoutineHandler(this))
                 ),
@@ -172,10 +172,10 @@ namespace Views
     {
         public override global::App.Threading.RuleNode<object> BuildHandler()
         {
-            return new global::Behaviors.ObjectAllOf(new global::Game2.PredicateSet.KyFilter(
-                    new global::Behaviors.ObjectAllOf(
+            return new global::Behaviors.ObjectSelector(new global::Game2.PredicateSet.KyFilter(
+                    new global::Behaviors.ObjectSelector(
                         new TargetCheckFilter(this, global::Archive.EffectTable.my,
-                            new global::Behaviors.ObjectAnyOf(
+                            new global::Behaviors.ObjectSequence(
                                 new PropsEventHandler(this),
                                 new global::TutorialSteps.ActorStateBase.SkillHandler(this),
                                 new global::TutorialSteps.EntityHandlerBase.RoutineHandler(this)
@@ -183,7 +183,7 @@ namespace Views
                         ),
                         new TargetCheckFilter(this, global::Archive.EffectTable.mx, new ActorSpawner(this, Text2.Messages2.abs(), Text2.Messages2.abT())),
                         new TargetCheckFilter(this, global::Archive.EffectTable.mw,
-                            new global::Behaviors.ObjectAllOf(
+                            new global::Behaviors.ObjectSelector(
                                 new TagFilter(this, new[] { Text2.Messages2.ut() }, new ActorSpawner(this, Text2.Messages2.uU(), Text2.Messages2.uu())),
                                 new ActorSpawner(this, Text2.Messages2.uU(), Text2.Messages2.iD())
                             )
@@ -191,7 +191,7 @@ namespace Views
                     )
                 ),
                 new global::Game2.PredicateSet.JpFilter(
-                    new global::Behaviors.ObjectAnyOf(
+                    new global::Behaviors.ObjectSequence(
                         new global::TutorialSteps.ActorStateBase.SkillHandler(this),
                         new global::TutorialSteps.EntityHandlerBase.RoutineHandler(this))
                 ),

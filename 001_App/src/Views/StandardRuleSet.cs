@@ -31,41 +31,41 @@ namespace Views
             {
                 new RuleDefinition.ScopeFilter(ButtonAction.Tw, new RuleDefinition.ClearUnlinkedAction(this, Text2.Messages2.abt())),
 
-                new PredicateSet.ErFilter(new RuleDefinition.IdMatchFilter(this, new ObjectAnyOf(new RuleNode<object>[] {
+                new PredicateSet.ErFilter(new RuleDefinition.IdMatchFilter(this, new ObjectSequence(new RuleNode<object>[] {
                     new RuleDefinition.HasItemsFilter(this, new RuleDefinition.SaveEntryAction(this, Text2.Messages2.abU()), new RuleDefinition.SaveEntryAction(this, Text2.Messages2.abu())),
                     new RuleDefinition.PendingItemsFilter(new RuleDefinition.RemoveMatchesAction(this))
                 }))),
 
-                new PredicateSet.EtFilter(new RuleDefinition.TagMatchFilter(this, new ObjectAllOf(new RuleNode<object>[] {
+                new PredicateSet.EtFilter(new RuleDefinition.TagMatchFilter(this, new ObjectSelector(new RuleNode<object>[] {
                     new PredicateSet.EtNbFilter(PurchaseStatus.lK, new RuleDefinition.UpdateTextAction(this)),
                     new RuleDefinition.ResetAction(this)
                 }))),
 
-                new PredicateSet.EuFilter(new ObjectAllOf(new RuleNode<object>[] {
+                new PredicateSet.EuFilter(new ObjectSelector(new RuleNode<object>[] {
                     new PredicateSet.EuNcFilter(PurchaseStatus.lK, new RuleDefinition.ResetLinksAction(this))
                 })),
 
-                new PredicateSet.ErRnFilter(new RuleDefinition.NameMatchFilter(this, new ObjectAllOf(new RuleNode<object>[] {
+                new PredicateSet.ErRnFilter(new RuleDefinition.NameMatchFilter(this, new ObjectSelector(new RuleNode<object>[] {
                     new PredicateSet.ErMemberMatchFilter(EffectTable.my, new RuleDefinition.UpdateLinkAction(this)),
                     new PredicateSet.ErMemberMatchFilter(EffectTable.mw, new RuleDefinition.UpdateLinkAction(this)),
                     new PredicateSet.ErMemberMatchFilter(EffectTable.mx, new RuleDefinition.AddNamedAction(this, Text2.Messages2.abs(), Text2.Messages2.abT()))
                 }))),
 
-                new RuleDefinition.ScopeFilter(ButtonAction.tb, new ObjectAllOf(new RuleNode<object>[] {
-                    new PredicateSet.NjMemberFilter(EffectTable.my, new ObjectAllOf(new RuleNode<object>[] {
-                        new PredicateSet.NjTypeFilter(new ObjectAnyOf(new RuleNode<object>[] {
+                new RuleDefinition.ScopeFilter(ButtonAction.tb, new ObjectSelector(new RuleNode<object>[] {
+                    new PredicateSet.NjMemberFilter(EffectTable.my, new ObjectSelector(new RuleNode<object>[] {
+                        new PredicateSet.NjTypeFilter(new ObjectSequence(new RuleNode<object>[] {
                             new RuleDefinition.ResetLinksAction(this),
                             new RuleDefinition.ClearAction(this),
                             new RuleDefinition.AddGvAction(this)
                         })),
-                        new ObjectAnyOf(new RuleNode<object>[] {
+                        new ObjectSequence(new RuleNode<object>[] {
                             new RuleDefinition.SetNodeAction(this),
-                            new ObjectAllOf(new RuleNode<object>[] {
-                                new PredicateSet.NjIdListFilter(itemIds, new ObjectAnyOf(new RuleNode<object>[] {
+                            new ObjectSelector(new RuleNode<object>[] {
+                                new PredicateSet.NjIdListFilter(itemIds, new ObjectSequence(new RuleNode<object>[] {
                                     new RuleDefinition.AddNodeAction(this),
                                     new RuleDefinition.ResetAction(this)
                                 })),
-                                new PredicateSet.NjCodeFilter(9181u, new ObjectAnyOf(new RuleNode<object>[] {
+                                new PredicateSet.NjCodeFilter(9181u, new ObjectSequence(new RuleNode<object>[] {
                                     new RuleDefinition.AddNodeAction(this),
                                     new RuleDefinition.ResetAction(this)
                                 })),
@@ -73,7 +73,7 @@ namespace Views
                             })
                         })
                     })),
-                    new PredicateSet.NjMemberFilter(EffectTable.mw, new ObjectAllOf(new RuleNode<object>[] {
+                    new PredicateSet.NjMemberFilter(EffectTable.mw, new ObjectSelector(new RuleNode<object>[] {
                         new PredicateSet.NjNameListFilter(
                             ((TrackerBase)((ViewMediator<ViewNavigator>)this.GetContext()).GetName()).Context(),
                             itemNames,
@@ -104,20 +104,20 @@ namespace Views
                     }))
                 })),
 
-                new RuleDefinition.ScopeFilter(ButtonAction.Tv, new ObjectAnyOf(new RuleNode<object>[] {
+                new RuleDefinition.ScopeFilter(ButtonAction.Tv, new ObjectSequence(new RuleNode<object>[] {
                     new RuleDefinition.SetTargetsAction(this),
-                    new ObjectAllOf(new RuleNode<object>[] {
+                    new ObjectSelector(new RuleNode<object>[] {
                         new RuleDefinition.LinkedFilter(this, new RuleDefinition.LinkAction(this)),
                         new RuleDefinition.ValidFilter(this, new RuleDefinition.ResolveAction(this)),
                         new RuleDefinition.LinkAction(this)
                     })
                 })),
 
-                new RuleDefinition.ScopeFilter(ButtonAction.Info, new ObjectAllOf(new RuleNode<object>[] {
+                new RuleDefinition.ScopeFilter(ButtonAction.Info, new ObjectSelector(new RuleNode<object>[] {
                     new RuleDefinition.AttributeTypeFilter(
-                        new ObjectAllOf(new RuleNode<object>[] { new RuleDefinition.ApplyAction(this) }),
-                        new ObjectAllOf(new RuleNode<object>[] {
-                            new RuleDefinition.ItemRefFilter(EffectTable.mW, new ObjectAllOf(new RuleNode<object>[] {
+                        new ObjectSelector(new RuleNode<object>[] { new RuleDefinition.ApplyAction(this) }),
+                        new ObjectSelector(new RuleNode<object>[] {
+                            new RuleDefinition.ItemRefFilter(EffectTable.mW, new ObjectSelector(new RuleNode<object>[] {
                                 new RuleDefinition.NestedItemsFilter(new RuleDefinition.SaveNodeAction(this, Text2.Messages2.abX())),
                                 new RuleDefinition.CounterFilter(5622u, new RuleDefinition.SaveNodeAction(this, Text2.Messages2.abx())),
                                 new RuleDefinition.CounterFilter(8155u, new RuleDefinition.SaveNodeAction(this, Text2.Messages2.abY()))
@@ -137,7 +137,7 @@ namespace Views
                 new RuleDefinition.ScopeFilter(ButtonAction.TV, new RuleDefinition.ResetAction(this)),
                 new RuleDefinition.ScopeFilter(ButtonAction.Tu, new RuleDefinition.ResetLinksAction(this))
             };
-            return new ObjectAllOf(activation);
+            return new ObjectSelector(activation);
         }
         /// <summary>
         /// Twenty-four names. The first NjNameListFilter takes this whole list, while each of the

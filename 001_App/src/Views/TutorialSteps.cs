@@ -16,13 +16,13 @@ namespace Views
         /// </summary>
         public override global::App.Threading.RuleNode<object> BuildNodes()
         {
-            global::Behaviors.ObjectAllOf steps = new global::Behaviors.ObjectAllOf(
-                new global::Game2.PredicateSet.HhFilter(new global::Game2.PredicateSet.HhNameFilter(Text2.Messages2.IO(), new global::Behaviors.ObjectAnyOf(new global::Game2.PredicateSet.ScriptHandler(this), new global::App.Scenery.ActorNodeBase.FlagSetNode(this, false)))),
+            global::Behaviors.ObjectSelector steps = new global::Behaviors.ObjectSelector(
+                new global::Game2.PredicateSet.HhFilter(new global::Game2.PredicateSet.HhNameFilter(Text2.Messages2.IO(), new global::Behaviors.ObjectSequence(new global::Game2.PredicateSet.ScriptHandler(this), new global::App.Scenery.ActorNodeBase.FlagSetNode(this, false)))),
                 new global::Game2.PredicateSet.EvFilter(new global::App.Scenery.ActorNodeBase.InverterNode(this, new global::App.Scenery.ActorNodeBase.InventoryCheckNode(this, new global::App.Scenery.ActorNodeBase.GatherItemNode(this)))),
                 new global::Game2.PredicateSet.ExAltFilter(new global::App.Scenery.ActorNodeBase.InverterNode(this, new global::Game2.PredicateSet.ExNmFilter(global::Core.Mode.iR, new global::App.Scenery.ActorNodeBase.ClearTargetNode(this)))),
                 new global::App.Scenery.ActorNodeBase.UnitRefGuard(new global::App.Scenery.ActorNodeBase.DropItemNode(this)));
             // The false branch only restores visibility and does nothing else.
-            return new global::App.Scenery.ActorNodeBase.ConditionalNode(this, steps, new global::Game2.PredicateSet.HhFilter(new global::Game2.PredicateSet.HhNameFilter(Text2.Messages2.In(), new global::Behaviors.ObjectAnyOf(new global::Game2.PredicateSet.ScriptGsHandler(this), new global::App.Scenery.ActorNodeBase.FlagSetNode(this, true)))));
+            return new global::App.Scenery.ActorNodeBase.ConditionalNode(this, steps, new global::Game2.PredicateSet.HhFilter(new global::Game2.PredicateSet.HhNameFilter(Text2.Messages2.In(), new global::Behaviors.ObjectSequence(new global::Game2.PredicateSet.ScriptGsHandler(this), new global::App.Scenery.ActorNodeBase.FlagSetNode(this, true)))));
         }
 
         public WanderSequence() {}
@@ -37,12 +37,12 @@ namespace Views
     {
         public override global::App.Threading.RuleNode<object> BuildRoot()
         {
-            return new global::Behaviors.ObjectAnyOf(new global::TutorialSteps.BehaviourNode.ConstructionOverlayBehaviour(this, Text2.Messages2.abc()),
+            return new global::Behaviors.ObjectSequence(new global::TutorialSteps.BehaviourNode.ConstructionOverlayBehaviour(this, Text2.Messages2.abc()),
                 new global::TutorialSteps.BehaviourNode.PlaceTileSequence(this),
                 new global::TutorialSteps.BehaviourNode.BuildingTypeIsFilter(this,
                     global::Core.ErrorCode.iP,
                     new global::TutorialSteps.BehaviourNode.ActionTypeFilter(global::Game2.SlotKind.TK,
-                        new global::Behaviors.ObjectAnyOf(new global::TutorialSteps.BehaviourNode.ShowPositionedMessageAction(this, Text2.Messages2.abJ(), new global::Common2.ClientConfig(0f, 4f, 0f), global::App.Views.DirectionOffsets.UpBack),
+                        new global::Behaviors.ObjectSequence(new global::TutorialSteps.BehaviourNode.ShowPositionedMessageAction(this, Text2.Messages2.abJ(), new global::Common2.ClientConfig(0f, 4f, 0f), global::App.Views.DirectionOffsets.UpBack),
                             new global::App.Scenery.FaceTargetAction(4125u, this)))));
         }
     }
@@ -57,10 +57,10 @@ namespace Views
     {
         public override global::App.Threading.RuleNode<object> BuildRoot()
         {
-            return new global::Behaviors.ObjectAnyOf(new global::App.Threading.RuleNode<object>[]
+            return new global::Behaviors.ObjectSequence(new global::App.Threading.RuleNode<object>[]
             {
                 new global::TutorialSteps.BehaviourNode.PlaceTileSequence(this),
-                new global::Behaviors.ObjectAllOf(new global::App.Threading.RuleNode<object>[]
+                new global::Behaviors.ObjectSelector(new global::App.Threading.RuleNode<object>[]
                 {
                     new InteractionNodeSet.KindCheckCondition(new InteractionNodeSet.OwnerSyncAction(this, 6u)),
                     new global::TutorialSteps.BehaviourNode.BuildingTypeIsFilter(this,
@@ -194,8 +194,8 @@ namespace Views
     {
         public override global::App.Threading.RuleNode<object> BuildRoot()
         {
-            return new global::Behaviors.ObjectAnyOf(new global::TutorialSteps.BehaviourNode.PlaceTileSequence(this),
-                new global::Behaviors.ObjectAllOf(new global::App.Threading.RuleNode<object>[]
+            return new global::Behaviors.ObjectSequence(new global::TutorialSteps.BehaviourNode.PlaceTileSequence(this),
+                new global::Behaviors.ObjectSelector(new global::App.Threading.RuleNode<object>[]
                 {
                     new global::TutorialSteps.BehaviourNode.EntityPopupBehaviour(this),
                     new global::TutorialSteps.BehaviourNode.ActionTypeFilter(global::Game2.SlotKind.TK,
@@ -222,13 +222,13 @@ namespace Views
                 global::Game2.ButtonAction.TZ
             };
 
-            // Listed alternatives first, then one all-of group holding the main sequence, popup,
-            // tile data and tile selection.
-            return new global::Behaviors.ObjectAnyOf(new global::TutorialSteps.BehaviourNode.ConstructionOverlayBehaviour(this, Text2.Messages2.abc()),
+            // The listed behaviours run in order while each succeeds, then one selector group tries
+            // the main sequence, popup, tile data and tile selection.
+            return new global::Behaviors.ObjectSequence(new global::TutorialSteps.BehaviourNode.ConstructionOverlayBehaviour(this, Text2.Messages2.abc()),
                 new global::TutorialSteps.BehaviourNode.PlaceTileSequence(this),
                 new global::TutorialSteps.BehaviourNode.ScaleUpCellBehaviour(this),
                 new global::TutorialSteps.BehaviourNode.ScaleCellBehaviour(this),
-                new global::Behaviors.ObjectAllOf(new global::App.Threading.RuleNode<object>[]
+                new global::Behaviors.ObjectSelector(new global::App.Threading.RuleNode<object>[]
                 {
                     new global::TutorialSteps.BehaviourNode.MainSequenceBehaviour(this, actions),
                     new global::TutorialSteps.BehaviourNode.EntityPopupBehaviour(this),
@@ -260,11 +260,11 @@ namespace Views
                 global::Game2.ButtonAction.TZ
             };
 
-            return new global::Behaviors.ObjectAnyOf(new global::TutorialSteps.BehaviourNode.ConstructionOverlayBehaviour(this, Text2.Messages2.abc()),
+            return new global::Behaviors.ObjectSequence(new global::TutorialSteps.BehaviourNode.ConstructionOverlayBehaviour(this, Text2.Messages2.abc()),
                 new global::TutorialSteps.BehaviourNode.PlaceTileSequence(this),
                 new global::TutorialSteps.BehaviourNode.ScaleUpCellBehaviour(this),
                 new global::TutorialSteps.BehaviourNode.ScaleCellBehaviour(this),
-                new global::Behaviors.ObjectAllOf(new global::App.Threading.RuleNode<object>[]
+                new global::Behaviors.ObjectSelector(new global::App.Threading.RuleNode<object>[]
                 {
                     new global::TutorialSteps.BehaviourNode.MainSequenceBehaviour(this, actions),
                     new global::TutorialSteps.BehaviourNode.EntityPopupBehaviour(this),
@@ -301,11 +301,11 @@ namespace Views
 
             // Starts with am ahead of the overlay, as the chase, combat, guard and extended steps
             // do.
-            return new global::Behaviors.ObjectAnyOf(
+            return new global::Behaviors.ObjectSequence(
                 new global::TutorialSteps.BehaviourNode.am(this),
                 new global::TutorialSteps.BehaviourNode.ConstructionOverlayBehaviour(this, Text2.Messages2.abc()),
                 new global::TutorialSteps.BehaviourNode.PlaceTileSequence(this),
-                new global::Behaviors.ObjectAllOf(
+                new global::Behaviors.ObjectSelector(
                     new global::TutorialSteps.BehaviourNode.EntityPopupBehaviour(this),
                     new global::TutorialSteps.BehaviourNode.SelectTileByNameSequence(this, Text2.Messages2.Ut(), Text2.Messages2.abo()),
                     new global::TutorialSteps.BehaviourNode.ResourceRequirementCheck(this),
@@ -343,11 +343,11 @@ namespace Views
                 global::Game2.ButtonAction.Tz
             };
 
-            return new global::Behaviors.ObjectAnyOf(
+            return new global::Behaviors.ObjectSequence(
                 new global::TutorialSteps.BehaviourNode.am(this),
                 new global::TutorialSteps.BehaviourNode.ConstructionOverlayBehaviour(this, Text2.Messages2.abc()),
                 new global::TutorialSteps.BehaviourNode.PlaceTileSequenceExtended(this),
-                new global::Behaviors.ObjectAllOf(
+                new global::Behaviors.ObjectSelector(
                     new global::TutorialSteps.BehaviourNode.EntityPopupBehaviour(this),
                     new global::TutorialSteps.BehaviourNode.SelectTileByNameSequence(this, Text2.Messages2.Ut(), Text2.Messages2.abo()),
                     new global::TutorialSteps.BehaviourNode.ResourceRequirementCheck(this),
@@ -377,11 +377,11 @@ namespace Views
     {
         public override global::App.Threading.RuleNode<object> BuildRoot()
         {
-            return new global::Behaviors.ObjectAnyOf(
+            return new global::Behaviors.ObjectSequence(
                 new global::TutorialSteps.BehaviourNode.ConstructionOverlayBehaviour(this, Text2.Messages2.abc()),
                 new global::TutorialSteps.BehaviourNode.PlaceTileSequence(this),
                 new global::TutorialSteps.BehaviourNode.DeliveryQueueBehaviour(this, Text2.Messages2.abD()),
-                new global::Behaviors.ObjectAllOf(
+                new global::Behaviors.ObjectSelector(
                     new global::TutorialSteps.BehaviourNode.EntityPopupBehaviour(this),
                     new global::TutorialSteps.BehaviourNode.ResourceRequirementCheck(this),
                     new global::TutorialSteps.BehaviourNode.GatedBehaviour(this),
@@ -424,13 +424,13 @@ namespace Views
                 global::Game2.ButtonAction.Tz
             };
 
-            return new global::Behaviors.ObjectAnyOf(
+            return new global::Behaviors.ObjectSequence(
                 new global::TutorialSteps.BehaviourNode.ConstructionOverlayBehaviour(this, Text2.Messages2.abc()),
                 new global::TutorialSteps.BehaviourNode.PlaceTileSequence(this),
                 new global::TutorialSteps.BehaviourNode.ScaleUpCellBehaviour(this),
                 new global::TutorialSteps.BehaviourNode.ScaleCellBehaviour(this),
                 new global::TutorialSteps.BehaviourNode.DeliveryQueueBehaviour(this, Text2.Messages2.abD()),
-                new global::Behaviors.ObjectAllOf(
+                new global::Behaviors.ObjectSelector(
                     new global::TutorialSteps.BehaviourNode.EntityPopupBehaviour(this),
                     new global::TutorialSteps.BehaviourNode.BuildingTypeIsFilter(
                         this,
@@ -469,13 +469,13 @@ namespace Views
                 global::Game2.ButtonAction.TZ
             };
 
-            return new global::Behaviors.ObjectAnyOf(
+            return new global::Behaviors.ObjectSequence(
                 new global::TutorialSteps.BehaviourNode.ConstructionOverlayBehaviour(this, Text2.Messages2.abc()),
                 new global::TutorialSteps.BehaviourNode.PlaceTileSequence(this),
                 new global::TutorialSteps.BehaviourNode.ScaleUpCellBehaviour(this),
                 new global::TutorialSteps.BehaviourNode.ScaleCellBehaviour(this),
                 new global::TutorialSteps.BehaviourNode.DeliveryQueueBehaviour(this, Text2.Messages2.abD()),
-                new global::Behaviors.ObjectAllOf(
+                new global::Behaviors.ObjectSelector(
                     new global::TutorialSteps.BehaviourNode.EntityPopupBehaviour(this),
                     new global::TutorialSteps.BehaviourNode.BuildingTypeIsFilter(
                         this,
@@ -505,16 +505,16 @@ namespace Views
     {
         public override global::App.Threading.RuleNode<object> BuildRoot()
         {
-            return new global::Behaviors.ObjectAnyOf(
+            return new global::Behaviors.ObjectSequence(
                 new global::TutorialSteps.BehaviourNode.ConstructionOverlayBehaviour(this, Text2.Messages2.abc()),
                 new global::TutorialSteps.BehaviourNode.PlaceTileSequence(this),
                 new global::TutorialSteps.BehaviourNode.DeliveryQueueBehaviour(this, Text2.Messages2.abD()),
-                new global::Behaviors.ObjectAllOf(
+                new global::Behaviors.ObjectSelector(
                     new global::TutorialSteps.BehaviourNode.EntityPopupBehaviour(this),
                     new global::TutorialSteps.BehaviourNode.BuildingTypeIsFilter(
                         this,
                         global::Core.ErrorCode.iP,
-                        new global::Behaviors.ObjectAllOf(
+                        new global::Behaviors.ObjectSelector(
                             new global::TutorialSteps.BehaviourNode.ActionTypeFilter(
                                 global::Game2.SlotKind.TK,
                                 new global::TutorialSteps.BehaviourNode.NotifyNamedTileAction(
@@ -561,13 +561,13 @@ namespace Views
                 global::Game2.ButtonAction.TZ
             };
 
-            return new global::Behaviors.ObjectAnyOf(
+            return new global::Behaviors.ObjectSequence(
                 new global::TutorialSteps.BehaviourNode.ProductionBehaviour(this),
                 new global::TutorialSteps.BehaviourNode.PlaceTileSequence(this),
                 new global::TutorialSteps.BehaviourNode.ScaleUpCellBehaviour(this),
                 new global::TutorialSteps.BehaviourNode.ScaleCellBehaviour(this),
                 new global::TutorialSteps.BehaviourNode.DeliveryQueueBehaviour(this, Text2.Messages2.abD()),
-                new global::Behaviors.ObjectAllOf(
+                new global::Behaviors.ObjectSelector(
                     new global::TutorialSteps.BehaviourNode.EntityPopupBehaviour(this),
                     new global::TutorialSteps.BehaviourNode.BuildingTypeIsFilter(
                         this,
@@ -607,14 +607,14 @@ namespace Views
                 global::Game2.ButtonAction.Tz
             };
 
-            return new global::Behaviors.ObjectAnyOf(
+            return new global::Behaviors.ObjectSequence(
                 new global::TutorialSteps.BehaviourNode.am(this),
                 new global::TutorialSteps.BehaviourNode.ConstructionOverlayBehaviour(this, Text2.Messages2.abM()),
                 new global::TutorialSteps.BehaviourNode.PlaceTileSequence(this),
                 new global::TutorialSteps.BehaviourNode.ScaleUpCellBehaviour(this),
                 new global::TutorialSteps.BehaviourNode.ScaleCellBehaviour(this),
                 new global::TutorialSteps.BehaviourNode.DeliveryQueueBehaviour(this, Text2.Messages2.abD()),
-                new global::Behaviors.ObjectAllOf(
+                new global::Behaviors.ObjectSelector(
                     new global::TutorialSteps.BehaviourNode.EntityPopupBehaviour(this),
                     new global::TutorialSteps.BehaviourNode.SelectTileByNameSequence(this, Text2.Messages2.Ut(), Text2.Messages2.abm()),
                     new global::TutorialSteps.BehaviourNode.ResourceRequirementCheck(this),
@@ -652,7 +652,7 @@ namespace Views
                 global::Game2.ButtonAction.Tz
             };
 
-            return new global::Behaviors.ObjectAnyOf(
+            return new global::Behaviors.ObjectSequence(
                 new global::TutorialSteps.BehaviourNode.MainRootBehaviour(this),
                 new global::TutorialSteps.BehaviourNode.am(this),
                 new global::TutorialSteps.BehaviourNode.ConstructionOverlayBehaviour(this, Text2.Messages2.abc()),
@@ -660,7 +660,7 @@ namespace Views
                 new global::TutorialSteps.BehaviourNode.ScaleUpCellBehaviour(this),
                 new global::TutorialSteps.BehaviourNode.ScaleCellBehaviour(this),
                 new global::TutorialSteps.BehaviourNode.DeliveryQueueBehaviour(this, Text2.Messages2.abD()),
-                new global::Behaviors.ObjectAllOf(
+                new global::Behaviors.ObjectSelector(
                     new global::TutorialSteps.BehaviourNode.EntityPopupBehaviour(this),
                     new global::TutorialSteps.BehaviourNode.SelectTileByNameSequence(this, Text2.Messages2.Ut(), Text2.Messages2.abh()),
                     new global::TutorialSteps.BehaviourNode.ResourceRequirementCheck(this),
@@ -698,14 +698,14 @@ namespace Views
                 global::Game2.ButtonAction.Tz
             };
 
-            return new global::Behaviors.ObjectAnyOf(
+            return new global::Behaviors.ObjectSequence(
                 new global::TutorialSteps.BehaviourNode.am(this),
                 new global::TutorialSteps.BehaviourNode.ConstructionOverlayBehaviour(this, Text2.Messages2.abc()),
                 new global::TutorialSteps.BehaviourNode.PlaceTileSequence(this),
                 new global::TutorialSteps.BehaviourNode.ScaleUpCellBehaviour(this),
                 new global::TutorialSteps.BehaviourNode.ScaleCellBehaviour(this),
                 new global::TutorialSteps.BehaviourNode.DeliveryQueueBehaviour(this, Text2.Messages2.abD()),
-                new global::Behaviors.ObjectAllOf(
+                new global::Behaviors.ObjectSelector(
                     new global::TutorialSteps.BehaviourNode.EntityPopupBehaviour(this),
                     new global::TutorialSteps.BehaviourNode.SelectTileByNameSequence(this, Text2.Messages2.Ut(), Text2.Messages2.abh()),
                     new global::TutorialSteps.BehaviourNode.ResourceRequirementCheck(this),
@@ -736,11 +736,11 @@ namespace Views
     {
         public override global::App.Threading.RuleNode<object> BuildRoot()
         {
-            return new global::Behaviors.ObjectAnyOf(
+            return new global::Behaviors.ObjectSequence(
                 new global::Behaviors.ObjectFilter(
                     new global::TutorialSteps.BehaviourNode.ActionTypeFilter(
                         global::Game2.SlotKind.TL,
-                        new global::Behaviors.ObjectAllOf(
+                        new global::Behaviors.ObjectSelector(
                             new global::TutorialSteps.BehaviourNode.BuildingTypeIsFilter(
                                 this,
                                 global::Core.ErrorCode.il,
@@ -773,7 +773,7 @@ namespace Views
                 new global::TutorialSteps.BehaviourNode.PlaceTileSequence(this),
                 new global::TutorialSteps.BehaviourNode.ScaleUpCellBehaviour(this),
                 new global::TutorialSteps.BehaviourNode.ScaleCellBehaviour(this),
-                new global::Behaviors.ObjectAllOf(
+                new global::Behaviors.ObjectSelector(
                     new global::TutorialSteps.BehaviourNode.EntityPopupBehaviour(this),
                     new global::TutorialSteps.BehaviourNode.BuildingTypeIsFilter(
                         this,

@@ -17,7 +17,7 @@ namespace App.Scenery
             // The unit-spawn branch passes only through DtListFilter with ShortcutKey.je, then
             // DpNotOwnerFilter and DpNameFilter. The last two both take Quality.iH, so changing
             // that quality means changing it in both places.
-            return new ObjectAllOf(new RuleNode<object>[]
+            return new ObjectSelector(new RuleNode<object>[]
                           {
                               new global::Game2.PredicateSet.EkWrappedFilter(
                                   new CommandRouterBase.SpawnHandler(this)),

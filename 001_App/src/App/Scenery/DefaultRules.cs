@@ -18,21 +18,21 @@ namespace App.Scenery
     {
         public override RuleNode<object> BuildRules()
         {
-            return new ObjectAllOf(new RuleNode<object>[] {
+            return new ObjectSelector(new RuleNode<object>[] {
                 new RuleBase2.ViewRequestFilter(new RuleBase2.OpenViewAction(this)),
                 new PredicateSet.ExFilter(new RuleBase2.StateChangeAction(this)),
                 new PredicateSet.ErFilter(new RuleBase2.BatchOwnerFilter(this, new RuleBase2.TopItemsAction(this))),
                 new PredicateSet.EsFilter(new RuleBase2.TaggedOwnerFilter(this, new RuleBase2.TopItemAction(this))),
-                new PredicateSet.KtFilter(new ObjectAllOf(new RuleNode<object>[] {
+                new PredicateSet.KtFilter(new ObjectSelector(new RuleNode<object>[] {
                     new PredicateSet.KtCountFilter(new RuleBase2.EmptySelectionAction(this)),
                     new RuleBase2.RequestItemsAction(this)
                 })),
-                new PredicateSet.GsFilter(new ObjectAllOf(new RuleNode<object>[] {
+                new PredicateSet.GsFilter(new ObjectSelector(new RuleNode<object>[] {
                     new PredicateSet.GsCodeFilter(ButtonAction.TradeClick, new RuleBase2.ReloadItemAction(this)),
                     new PredicateSet.GsCodeFilter(ButtonAction.OnClickSpeedUp, new RuleBase2.SpeedUpAction(this)),
                     new PredicateSet.GsCodeFilter(ButtonAction.Tu, new RuleBase2.CloseViewAction(this))
                 })),
-                new PredicateSet.KvFilter(new ObjectAllOf(new RuleNode<object>[] {
+                new PredicateSet.KvFilter(new ObjectSelector(new RuleNode<object>[] {
                     new RuleBase2.ActorCategoryFilter(global::Core.ShortcutKey.Placement, new RuleBase2.UpgradeAction(this)),
                     new RuleBase2.ActorCategoryFilter(global::Core.ShortcutKey.Connection, new RuleBase2.LinkAction(this)),
                     new RuleBase2.ActionDialogAction(this)

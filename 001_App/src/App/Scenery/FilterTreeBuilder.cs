@@ -18,7 +18,7 @@ namespace App.Scenery
             // Messages2.uq as their second name. The HhFilter branch toggles through the payload's
             // first parameter with false, the opposite of the batch toggles above. Its TradeClick
             // path assigns an item only when that unit's parent is EffectTable.my.
-            return new global::Behaviors.ObjectAllOf(
+            return new global::Behaviors.ObjectSelector(
                 new global::App.Threading.RuleNode<object>[]
                 {
                     new global::Game2.PredicateSet.KwFilter(
@@ -28,12 +28,12 @@ namespace App.Scenery
                     new global::Game2.PredicateSet.ErFilter(
                         new global::Features.RuleBase.OwnerFilter(
                             this,
-                            new global::Behaviors.ObjectAllOf(
+                            new global::Behaviors.ObjectSelector(
                                 new global::App.Threading.RuleNode<object>[]
                                 {
                                     new global::Game2.PredicateSet.ErMemberFilter(
                                         global::Archive.EffectTable.my,
-                                        new global::Behaviors.ObjectAnyOf(
+                                        new global::Behaviors.ObjectSequence(
                                             new global::App.Threading.RuleNode<object>[]
                                             {
                                                 new global::Features.RuleBase.ToggleAction(
@@ -46,7 +46,7 @@ namespace App.Scenery
                                             })),
                                     new global::Game2.PredicateSet.ErMemberFilter(
                                         global::Archive.EffectTable.mw,
-                                        new global::Behaviors.ObjectAnyOf(
+                                        new global::Behaviors.ObjectSequence(
                                             new global::App.Threading.RuleNode<object>[]
                                             {
                                                 new global::Features.RuleBase.ToggleAction(
@@ -59,7 +59,7 @@ namespace App.Scenery
                                             })),
                                     new global::Game2.PredicateSet.ErMemberFilter(
                                         global::Archive.EffectTable.mW,
-                                        new global::Behaviors.ObjectAnyOf(
+                                        new global::Behaviors.ObjectSequence(
                                             new global::App.Threading.RuleNode<object>[]
                                             {
                                                 new global::Features.RuleBase.ToggleAction(
@@ -74,7 +74,7 @@ namespace App.Scenery
                     new global::Game2.PredicateSet.HhFilter(
                         new global::Features.RuleBase.TypeFilter(
                             this,
-                            new global::Behaviors.ObjectAnyOf(
+                            new global::Behaviors.ObjectSequence(
                                 new global::App.Threading.RuleNode<object>[]
                                 {
                                     new global::Features.RuleBase.ToggleOwnerAction(
@@ -82,7 +82,7 @@ namespace App.Scenery
                                         false),
                                     new global::Game2.PredicateSet.HhCodeFilter(
                                         global::Game2.ButtonAction.TradeClick,
-                                        new global::Behaviors.ObjectAllOf(
+                                        new global::Behaviors.ObjectSelector(
                                             new global::App.Threading.RuleNode<object>[]
                                             {
                                                 new global::Features.RuleBase.HolderFilter(

@@ -28,15 +28,15 @@ namespace App.Scenery
             // Quality.ij is the only case that adds ConditionalSendAction, SendSignalAction and
             // ApplyValueAction next to the status message. The EjFilter branch sends
             // Messages2.iB(), the same key that ListTreeBuilder uses behind its own EjFilter.
-            return new ObjectAllOf(new RuleNode<object>[]
+            return new ObjectSelector(new RuleNode<object>[]
                           {
                               new global::Game2.PredicateSet.JrFilter(
-                                  new ObjectAnyOf(new RuleNode<object>[]
+                                  new ObjectSequence(new RuleNode<object>[]
                                          {
                                              new global::Game2.ActionNodeBase.SendNamedMessageAction(
                                                  this,
                                                  string.Empty),
-                                             new ObjectAllOf(new RuleNode<object>[]
+                                             new ObjectSelector(new RuleNode<object>[]
                                                     {
                                                         new global::Game2.ActionNodeBase.ValueMatchCondition(
                                                             this,
@@ -52,7 +52,7 @@ namespace App.Scenery
                               new global::Game2.PredicateSet.GpWrappedFilter(
                                   new global::Game2.ActionNodeBase.TypeMatchCondition(
                                       this,
-                                      new ObjectAllOf(new RuleNode<object>[]
+                                      new ObjectSelector(new RuleNode<object>[]
                                              {
                                                  new global::Game2.ActionNodeBase.ValueMatchCondition(
                                                      this,
@@ -61,7 +61,7 @@ namespace App.Scenery
                                                  new global::Game2.ActionNodeBase.ValueMatchCondition(
                                                      this,
                                                      Quality.ii,
-                                                     new ObjectAllOf(new RuleNode<object>[]
+                                                     new ObjectSelector(new RuleNode<object>[]
                                                             {
                                                                 new global::Game2.ActionNodeBase.NameNotEmptyCondition(
                                                                     this,
@@ -73,11 +73,11 @@ namespace App.Scenery
                               new global::Game2.PredicateSet.ECWrappedFilter(
                                   new global::Game2.ActionNodeBase.KindMatchCondition(
                                       this,
-                                      new ObjectAllOf(new RuleNode<object>[]
+                                      new ObjectSelector(new RuleNode<object>[]
                                              {
                                                  new global::Game2.PredicateSet.DpNameFilter(
                                                      Quality.ii,
-                                                     new ObjectAnyOf(new RuleNode<object>[]
+                                                     new ObjectSequence(new RuleNode<object>[]
                                                             {
                                                                 new global::Game2.ActionNodeBase.SendStatusMessageAction(
                                                                     this),
@@ -85,7 +85,7 @@ namespace App.Scenery
                                                             })),
                                                  new global::Game2.PredicateSet.DpNameFilter(
                                                      Quality.iI,
-                                                     new ObjectAnyOf(new RuleNode<object>[]
+                                                     new ObjectSequence(new RuleNode<object>[]
                                                             {
                                                                 new global::Game2.ActionNodeBase.SendStatusMessageAction(
                                                                     this),
@@ -93,7 +93,7 @@ namespace App.Scenery
                                                             })),
                                                  new global::Game2.PredicateSet.DpNameFilter(
                                                      Quality.ij,
-                                                     new ObjectAnyOf(new RuleNode<object>[]
+                                                     new ObjectSequence(new RuleNode<object>[]
                                                             {
                                                                 new global::Game2.ActionNodeBase.ConditionalSendAction(this, Messages2.uI()),
                                                                 new global::Game2.ActionNodeBase.SendStatusMessageAction(this),

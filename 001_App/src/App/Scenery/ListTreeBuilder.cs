@@ -15,7 +15,7 @@ namespace App.Scenery
         {
             // The EjFilter entry passes Messages2.iB() to ViewDataHandler, the same key that
             // FormTreeBuilder sends behind its own EjFilter.
-            return new global::Behaviors.ObjectAllOf(new RuleNode<object>[]
+            return new global::Behaviors.ObjectSelector(new RuleNode<object>[]
                             {
                                 new MessageHandler.QueueMessageFilter(new MessageHandler.QueueMessageHandler(this)),
                                 new MessageHandler.PendingMessageFilter(new MessageHandler.PendingMessageHandler(this)),

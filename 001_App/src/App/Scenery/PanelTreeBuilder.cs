@@ -23,7 +23,7 @@ namespace App.Scenery
         [global::System.Runtime.CompilerServices.SpecialName]
         public override RuleNode<object> Evaluate()
         {
-            return new ObjectAllOf(new RuleNode<object>[]
+            return new ObjectSelector(new RuleNode<object>[]
                           {
                               new global::Game2.PredicateSet.EiWrappedFilter(
                                   new global::Game2.BehaviourContext.CanActCondition(
@@ -36,16 +36,16 @@ namespace App.Scenery
                               new global::Game2.PredicateSet.ErFilter(
                                   new global::Game2.BehaviourContext.HasSameRefCondition(
                                       this,
-                                      new ObjectAnyOf(new RuleNode<object>[]
+                                      new ObjectSequence(new RuleNode<object>[]
                                              {
                                                  new global::Game2.BehaviourContext.PickRandomItemAction(this, 10f),
-                                                 new ObjectAllOf(new RuleNode<object>[]
+                                                 new ObjectSelector(new RuleNode<object>[]
                                                         {
                                                             new global::Game2.BehaviourContext.IsAvailableCondition(
                                                                 this,
-                                                                new ObjectAnyOf(new RuleNode<object>[]
+                                                                new ObjectSequence(new RuleNode<object>[]
                                                                        {
-                                                                           new ObjectAllOf(new RuleNode<object>[]
+                                                                           new ObjectSelector(new RuleNode<object>[]
                                                                                   {
                                                                                       new global::Game2.BehaviourContext.InRangeCondition(
                                                                                           this,
@@ -85,7 +85,7 @@ namespace App.Scenery
                                       this,
                                       new global::Game2.BehaviourContext.IsNotFrozenCondition(
                                           this,
-                                          new ObjectAnyOf(new RuleNode<object>[]
+                                          new ObjectSequence(new RuleNode<object>[]
                                                  {
                                                      new global::Game2.BehaviourContext.SetValueAction(this),
                                                      new global::Game2.BehaviourContext.SetNodeValueAction(
@@ -97,10 +97,10 @@ namespace App.Scenery
                               new global::Game2.PredicateSet.GpWrappedFilter(
                                   new global::Game2.BehaviourContext.HasMatchingJobCondition(
                                       this,
-                                      new ObjectAnyOf(new RuleNode<object>[]
+                                      new ObjectSequence(new RuleNode<object>[]
                                              {
                                                  new global::Game2.BehaviourContext.SetFlagTrueAction(this),
-                                                 new ObjectAllOf(new RuleNode<object>[]
+                                                 new ObjectSelector(new RuleNode<object>[]
                                                         {
                                                             new global::Game2.BehaviourContext.HasNamedItemInRangeCondition(
                                                                 this,
@@ -126,18 +126,18 @@ namespace App.Scenery
                               new global::Game2.PredicateSet.HhFilter(
                                   new global::Game2.BehaviourContext.HasSameOwnerCondition(
                                       this,
-                                      new ObjectAllOf(new RuleNode<object>[]
+                                      new ObjectSelector(new RuleNode<object>[]
                                              {
                                                  new global::Game2.PredicateSet.HhCodeFilter(
                                                      ButtonAction.TradeClick,
                                                      new global::Game2.BehaviourContext.NotifyEntityInfoAction(this)),
                                                  new global::Game2.PredicateSet.HhCodeFilter(
                                                      ButtonAction.Tu,
-                                                     new ObjectAllOf(new RuleNode<object>[]
+                                                     new ObjectSelector(new RuleNode<object>[]
                                                             {
                                                                 new global::Game2.BehaviourContext.HasStateCondition(
                                                                     this,
-                                                                    new ObjectAnyOf(
+                                                                    new ObjectSequence(
                                                                         new RuleNode<object>[]
                                                                         {
                                                                             new global::Game2.BehaviourContext.SetValueAction(
@@ -155,7 +155,7 @@ namespace App.Scenery
                               new global::Game2.PredicateSet.EsFilter(
                                   new global::Game2.BehaviourContext.HasMatchingClassCondition(
                                       this,
-                                      new ObjectAnyOf(new RuleNode<object>[]
+                                      new ObjectSequence(new RuleNode<object>[]
                                              {
                                                  new global::Game2.BehaviourContext.SetValueAction(this),
                                                  new global::Game2.BehaviourContext.SetNodeValueAction(this, string.Empty),
@@ -163,16 +163,16 @@ namespace App.Scenery
                                                  new global::Game2.BehaviourContext.DropItemAction(this)
                                              }))),
                               new global::Game2.PredicateSet.ErRnFilter(
-                                  new ObjectAllOf(new RuleNode<object>[]
+                                  new ObjectSelector(new RuleNode<object>[]
                                          {
                                              new global::Game2.BehaviourContext.HasSameTargetRefCondition(
                                                  this,
-                                                 new ObjectAllOf(new RuleNode<object>[]
+                                                 new ObjectSelector(new RuleNode<object>[]
                                                         {
                                                             new global::Game2.PredicateSet.ErMemberMatchFilter(
                                                                 EffectTable.my,
                                                                 new global::Game2.PredicateSet.NoOpHandler()),
-                                                            new ObjectAnyOf(new RuleNode<object>[]
+                                                            new ObjectSequence(new RuleNode<object>[]
                                                                    {
                                                                        new global::Game2.BehaviourContext.SetValueAction(this),
                                                                        new global::Game2.BehaviourContext.SetNodeValueAction(
@@ -184,7 +184,7 @@ namespace App.Scenery
                                                         })),
                                              new global::Game2.BehaviourContext.Behaviours(
                                                  this,
-                                                 new ObjectAllOf(new RuleNode<object>[]
+                                                 new ObjectSelector(new RuleNode<object>[]
                                                         {
                                                             new global::Game2.PredicateSet.ErMemberMatchFilter(
                                                                 EffectTable.my,

@@ -30,13 +30,13 @@ namespace App.Scenery
             // PickRandomEntryAction in the other. The EiWrappedFilter branch reaches
             // RebalancePopulationAction only through ContainsTypeCondition, which, unlike the
             // other conditions, takes no owner.
-            return new ObjectAllOf(new RuleNode<object>[]
+            return new ObjectSelector(new RuleNode<object>[]
                           {
                               new global::Game2.PredicateSet.JrFilter(
-                                  new ObjectAnyOf(new RuleNode<object>[]
+                                  new ObjectSequence(new RuleNode<object>[]
                                          {
                                              new global::Game2.TargetNodeBase.RebalancePopulationAction(this),
-                                             new ObjectAllOf(new RuleNode<object>[]
+                                             new ObjectSelector(new RuleNode<object>[]
                                                     {
                                                         new global::Game2.PredicateSet.DsListFilter(
                                                             ((TrackerBase)((ViewMediator<ViewController>)GetSubject()).GetName()).Context(),
@@ -57,10 +57,10 @@ namespace App.Scenery
                                                     })
                                          })),
                               new global::Game2.PredicateSet.KuItemFilter(
-                                  new ObjectAnyOf(new RuleNode<object>[]
+                                  new ObjectSequence(new RuleNode<object>[]
                                          {
                                              new global::Game2.TargetNodeBase.PickRandomEntryAction(this),
-                                             new ObjectAllOf(new RuleNode<object>[]
+                                             new ObjectSelector(new RuleNode<object>[]
                                                     {
                                                         new global::Game2.PredicateSet.DsListFilter(
                                                             ((TrackerBase)((ViewMediator<ViewController>)GetSubject()).GetName()).Context(),

@@ -14,7 +14,7 @@ namespace App.Scenery
         {
             // Each handler is wrapped by its own filter. The end-turn handler sits behind two
             // filters, so both must pass before it runs.
-            return new ObjectAllOf(new RuleNode<object>[]
+            return new ObjectSelector(new RuleNode<object>[]
                           {
                               new StartGameFilter(
                                   new ResetHandler(this)),

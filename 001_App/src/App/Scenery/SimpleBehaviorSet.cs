@@ -15,22 +15,22 @@ namespace App.Scenery {
         // Methods
         [System.Runtime.CompilerServices.SpecialName]
         public override RuleNode<object> Behaviors() {
-            return new ObjectAllOf(new RuleNode<object>[] {
+            return new ObjectSelector(new RuleNode<object>[] {
 					new PredicateSet.EcWrappedFilter(new ActorBinderBase.IsActiveKindFilter(
-							new ObjectAllOf(new RuleNode<object>[] {
+							new ObjectSelector(new RuleNode<object>[] {
 									new ActorBinderBase.NameEqualsBehavior(Messages2.ft(), new ActorBinderBase.SetUnitLabelAction(this, Messages2.us())),
 									new ActorBinderBase.HasValidPathFilter(new ActorBinderBase.SetUnitLabelAction(this, Messages2.uT()))
 							})
 					)),
-					new PredicateSet.GsFilter(new ObjectAllOf(new RuleNode<object>[] {
+					new PredicateSet.GsFilter(new ObjectSelector(new RuleNode<object>[] {
 							new PredicateSet.GsCodeFilter(ButtonAction.Tu, new ActorBinderBase.StopAction(this)),
 							new PredicateSet.GsCodeFilter(ButtonAction.TV, new ActorBinderBase.StopAction(this)),
-							new PredicateSet.GsCodeFilter(ButtonAction.tb, new ObjectAnyOf(new RuleNode<object>[] {
+							new PredicateSet.GsCodeFilter(ButtonAction.tb, new ObjectSequence(new RuleNode<object>[] {
 									new ActorBinderBase.StopAction(this),
 									new ActorBinderBase.WaitAction(this)
 							}))
 					})),
-					new PredicateSet.EgFilter(new ActorBinderBase.OwnerCheckBehavior(this, new ObjectAllOf(new RuleNode<object>[] {
+					new PredicateSet.EgFilter(new ActorBinderBase.OwnerCheckBehavior(this, new ObjectSelector(new RuleNode<object>[] {
 									new PredicateSet.EgModeFilter(true, new ActorBinderBase.PassTurnAction(this)),
 									new ActorBinderBase.AbortAction(this)
 							}))

@@ -6,11 +6,11 @@ namespace Behaviors
     /// Runs the children in order and stops at the first one that fails, so a list of actions runs
     /// in full and a leading guard keeps the rest from running. Succeeds when no child fails.
     /// </summary>
-    public class CompositeAny<T> : RuleNode<T>
+    public class CompositeSequence<T> : RuleNode<T>
     {
         private readonly RuleNode<T>[] children;
 
-        public CompositeAny(params RuleNode<T>[] children)
+        public CompositeSequence(params RuleNode<T>[] children)
         {
             this.children = children;
         }

@@ -7,11 +7,11 @@ namespace Behaviors
     /// as alternatives and a last unguarded child as the fallback. Fails when no child succeeds,
     /// which is always the case without children.
     /// </summary>
-    public class CompositeAll<T> : RuleNode<T>
+    public class CompositeSelector<T> : RuleNode<T>
     {
         private readonly RuleNode<T>[] children;
 
-        public CompositeAll(params RuleNode<T>[] children)
+        public CompositeSelector(params RuleNode<T>[] children)
         {
             this.children = children;
         }

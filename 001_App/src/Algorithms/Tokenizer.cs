@@ -70,8 +70,9 @@ namespace Algorithms
                 } 
                 else if (Char.IsLetter(text[textPos]) || text[textPos] == '_')
                 {
-                    // An identifier is a letter or underscore followed by letters or digits; the whole run is
-                    // consumed even when it matches no known name, leaving the kind None.
+                    // An identifier is a letter or underscore followed by letters or digits; the
+                    // whole run is consumed even when it matches no known name, leaving the kind
+                    // None.
                     tokenPos = textPos++;
                     while (textPos < text.Length && Char.IsLetterOrDigit(text[textPos]))
                     {

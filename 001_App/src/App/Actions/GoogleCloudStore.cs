@@ -56,7 +56,8 @@ namespace App.Actions
         }
 
         /// <summary>
-        /// Sets the toggle before storing the identifier. After this call, IsSwitchedOn reports true.
+        /// Sets the toggle before storing the identifier. After this call, IsSwitchedOn reports
+        /// true.
         /// </summary>
         public void SetToken(String playerPlatformIdentifier)
         {

@@ -48,8 +48,8 @@ namespace App.Actions
         /// </summary>
         public void Reset()
         {
-            // playback is set by Reset, Move and Rotate and cleared by Scale on completion. Once the
-            // clip is not playing, the next Scale call invokes the handler once.
+            // playback is set by Reset, Move and Rotate and cleared by Scale on completion. Once
+            // the clip is not playing, the next Scale call invokes the handler once.
             this.playback = true;
             this.animation.Play(Messages2.uO());
         }
@@ -132,8 +132,8 @@ namespace App.Actions
         /// </summary>
         public void Reset()
         {
-            // playback stays true until completion. The first Scale call where the clip is not playing
-            // invokes the handler.
+            // playback stays true until completion. The first Scale call where the clip is not
+            // playing invokes the handler.
             this.playback = true;
             this.animation.Play(Messages2.ul());
         }

@@ -345,7 +345,7 @@ namespace Collections
 			if( list == null ) {
 				throw new global::System.ArgumentNullException( Text2.Messages2.A() );
 			}
-			return new ReadOnlyDoubleList( list );
+			return new SynchronizedDoubleList( list );
 		}
 
 		/// <summary>Removes the first occurrence of a specific value from the DoubleList.</summary>
@@ -485,7 +485,7 @@ namespace Collections
 			if( list == null ) {
 				throw new global::System.ArgumentNullException( Text2.Messages2.A() );
 			}
-			return new SynchronizedDoubleList( list );
+			return new ReadOnlyDoubleList( list );
 		}
 
 		/// <summary>Copies the elements of the DoubleList to a new array of type System.Double.</summary>

@@ -1248,20 +1248,30 @@ namespace Collections
 
             public override void AddRange(ElementList value)
             {
-                // Every item is checked before any is added, so a rejected item leaves the wrapped
-                // list unchanged.
+                // Every item is checked, against the list and the items before it in the batch,
+                // before any is added, so a rejected item leaves the wrapped list unchanged.
+                int index = 0;
                 foreach (Common2.Complex item in value)
                 {
                     CheckInsert(item);
+                    if (value.LastIndexOf(item) < index++)
+                    {
+                        throw new System.NotSupportedException(Text2.Messages2.aEB());
+                    }
                 }
                 m_list.AddRange(value);
             }
 
             public override void AddRange(Common2.Complex[] value)
             {
+                int index = 0;
                 foreach (Common2.Complex item in value)
                 {
                     CheckInsert(item);
+                    if (System.Array.IndexOf(value, item) < index++)
+                    {
+                        throw new System.NotSupportedException(Text2.Messages2.aEB());
+                    }
                 }
                 m_list.AddRange(value);
             }

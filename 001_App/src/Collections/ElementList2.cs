@@ -1221,12 +1221,18 @@ namespace Collections
                 // Every item is checked before any is added, so a rejected batch leaves the list
                 // unchanged.
                 ElementEnumerator enumerator = collection.GetEnumerator();
+                int index = 0;
                 try
                 {
                     while (enumerator.MoveNext())
                     {
                         Element2 item = enumerator.Current;
                         CheckUnique(item);
+                        // An item that also stands earlier in the batch would be added twice.
+                        if (collection.LastIndexOf(item) < index++)
+                        {
+                            throw new System.NotSupportedException(Messages2.aEB());
+                        }
                     }
                 }
                 finally
@@ -1245,6 +1251,10 @@ namespace Collections
                 {
                     Element2 item = items[i];
                     CheckUnique(item);
+                    if (System.Array.IndexOf(items, item) < i)
+                    {
+                        throw new System.NotSupportedException(Messages2.aEB());
+                    }
                 }
                 _collection.AddRange(items);
             }

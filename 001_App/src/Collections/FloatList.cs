@@ -628,19 +628,29 @@ namespace Collections
             }
             public override void AddRange(FloatList col)
             {
-                // Every value is checked before anything is added, so a rejected value leaves the
-                // list unchanged.
+                // Every value is checked, against the list and the values before it in the batch,
+                // before anything is added, so a rejected value leaves the list unchanged.
+                int i = 0;
                 foreach (float o in col)
                 {
                     VerifyValue(o);
+                    if (col.LastIndexOf(o) < i++)
+                    {
+                        throw new NotSupportedException(Text2.Messages2.aEB());
+                    }
                 }
                 innerList.AddRange(col);
             }
             public override void AddRange(float[] col)
             {
+                int i = 0;
                 foreach (float o in col)
                 {
                     VerifyValue(o);
+                    if (Array.IndexOf(col, o) < i++)
+                    {
+                        throw new NotSupportedException(Text2.Messages2.aEB());
+                    }
                 }
                 innerList.AddRange(col);
             }

@@ -1470,14 +1470,19 @@ namespace Collections
             }
 
             /// <summary>
-            /// Every incoming value is checked before anything is added, so a rejected value leaves
-            /// the list unchanged.
+            /// Every incoming value is checked, against the list and the values before it in the
+            /// batch, before anything is added, so a rejected value leaves the list unchanged.
             /// </summary>
             public override void AddRange(IntArrayList list)
             {
+                int index = 0;
                 foreach (int value in list)
                 {
                     this.EnsureNotContained(value);
+                    if (list.LastIndexOf(value) < index++)
+                    {
+                        throw new NotSupportedException(Text2.Messages2.aEB());
+                    }
                 }
                 this._list.AddRange(list);
             }
@@ -1490,9 +1495,14 @@ namespace Collections
 
             public override void AddRange(int[] array)
             {
+                int index = 0;
                 foreach (int value in array)
                 {
                     this.EnsureNotContained(value);
+                    if (Array.IndexOf(array, value) < index++)
+                    {
+                        throw new NotSupportedException(Text2.Messages2.aEB());
+                    }
                 }
                 this._list.AddRange(array);
             }

@@ -1524,11 +1524,16 @@ namespace Collections
 
 			public override void AddRange(ComponentList list)
 			{
-				// Every incoming value is checked before anything is added, so a rejected batch
-				// leaves inner unchanged.
+				// Every incoming value is checked, against inner and the values before it in the
+				// batch, before anything is added, so a rejected batch leaves inner unchanged.
+				int index = 0;
 				foreach (Common2.AreaRect value in list)
 				{
 					this.CheckUnique(value);
+					if (list.LastIndexOf(value) < index++)
+					{
+						throw new System.NotSupportedException(Text2.Messages2.aEB());
+					}
 				}
 
 				inner.AddRange(list);
@@ -1536,9 +1541,14 @@ namespace Collections
 
 			public override void AddRange(Common2.AreaRect[] array)
 			{
+				int index = 0;
 				foreach (Common2.AreaRect value in array)
 				{
 					this.CheckUnique(value);
+					if (System.Array.IndexOf(array, value) < index++)
+					{
+						throw new System.NotSupportedException(Text2.Messages2.aEB());
+					}
 				}
 
 				inner.AddRange(array);

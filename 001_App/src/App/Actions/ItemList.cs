@@ -931,19 +931,23 @@ namespace App.Actions {
             }
 
             /// <summary>
-            /// Every incoming item is checked against the current contents before anything is
-            /// added, so a rejected item leaves the list unchanged.
+            /// Every incoming item is checked against the current contents and the items before it
+            /// in the batch before anything is added, so a rejected item leaves the list unchanged.
             /// </summary>
             public override void AddRange(ItemList c) {
+                int i = 0;
                 foreach (ListItem2 item in c) {
                     EnsureNotPresent(item);
+                    if (c.LastIndexOf(item) < i++) throw new NotSupportedException(Text2.Messages2.aEB());
                 }
                 list.AddRange(c);
             }
 
             public override void AddRange(ListItem2[] array) {
+                int i = 0;
                 foreach (ListItem2 item in array) {
                     EnsureNotPresent(item);
+                    if (Array.IndexOf(array, item) < i++) throw new NotSupportedException(Text2.Messages2.aEB());
                 }
                 list.AddRange(array);
             }

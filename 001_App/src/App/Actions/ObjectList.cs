@@ -1293,20 +1293,30 @@ namespace App.Actions
 			
 			public override void AddRange(ObjectList source)
 			{
-				// Every item is checked before any is added, so a clash with existing contents
-				// leaves the list unchanged.
+				// Every item is checked before any is added, so a clash with existing contents or
+				// with an earlier item of the batch leaves the list unchanged.
+				int index = 0;
 				foreach (ListItem current in source)
 				{
 					this.EnsureNotContained(current);
+					if (source.LastIndexOf(current) < index++)
+					{
+						throw new NotSupportedException(Text2.Messages2.aEB());
+					}
 				}
 				this.list.AddRange(source);
 			}
 			
 			public override void AddRange(ListItem[] source)
 			{
+				int index = 0;
 				foreach (ListItem current in source)
 				{
 					this.EnsureNotContained(current);
+					if (Array.IndexOf(source, current) < index++)
+					{
+						throw new NotSupportedException(Text2.Messages2.aEB());
+					}
 				}
 				this.list.AddRange(source);
 			}

@@ -559,7 +559,7 @@ namespace App.Scenes
         /// </summary>
         public override void Activate()
         {
-            ((Context<HintController>) this).B().Attach((IEntity)this, new string[] { EventKey<ElementStyled>.BCc, EventKey<Refreshed>.BCc });
+            ((Context<HintController>) this).B().Attach((IEntity)this, new string[] { EventKey<ElementStyled>.BCc, EventKey<ChildAttached>.BCc, EventKey<Refreshed>.BCc });
         }
 
         public override void HandleMessage(IMessage message)

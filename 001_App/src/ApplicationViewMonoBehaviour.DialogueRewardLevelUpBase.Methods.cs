@@ -198,12 +198,12 @@ public partial class ApplicationViewMonoBehaviour
 						bool isPending = -1 < component.DisplayName.IndexOf(
 							Text2.Messages2.acS(), StringComparison.OrdinalIgnoreCase);
 						// A component that already meets its requirements is skipped when a
-						// pending-unlock component exists and the buffer lookup for its owner
-						// returns a value.
+						// pending-unlock component of the same owner exists and the buffer lookup
+						// for its owner returns a value.
 						if(!isPending && component.MeetsRequirements(((Configuration.TrackerBase)GetFacade()).Context(), new ShortcutKey[0]))
 						{
 							Component2 pendingComponent = Enumerables.C<Component2>(
-								((Configuration.TrackerBase)GetFacade()).Store().Section12().GetItem(), IsPendingUnlock);
+								((Configuration.TrackerBase)GetFacade()).Store().Section12().GetItem(), candidate => IsPendingUnlock(candidate, component));
 							if(null != pendingComponent && 
 							   null != ((Configuration.TrackerBase)GetFacade()).Context().Buffers().GetByKey(component.GetOwner()))
 							{
@@ -312,13 +312,15 @@ public partial class ApplicationViewMonoBehaviour
 		}
 
 		/// <summary>
-		/// Determines whether the specified component is a pending unlock.
+		/// Determines whether the specified component is a pending unlock of the unlocked
+		/// component's owner.
 		/// </summary>
 		/// <returns>The boolean.</returns>
 		/// <param name="component">Component.</param>
-		private static bool IsPendingUnlock(Component2 component)
+		/// <param name="unlocked">The unlocked component.</param>
+		private static bool IsPendingUnlock(Component2 component, Component2 unlocked)
 		{
-			return component.GetOwner() == component.GetOwner() &&
+			return component.GetOwner() == unlocked.GetOwner() &&
 				-1 < component.DisplayName.IndexOf(
 				Text2.Messages2.acS(), StringComparison.OrdinalIgnoreCase);
 		}

@@ -72,8 +72,8 @@ public partial class ApplicationViewMonoBehaviour
 		public override void AssignFacade(ContactPresenter facade)
 		{
 			GetChildDialogues().Clear();
-			// ApplyTexts runs before the base assignment and reads RewardData directly, so
-			// ApplyCustomData must already have supplied a non-null GroupRecord.
+			// ApplyTexts runs before the base assignment and reads RewardData, which
+			// ApplyCustomData may have left null; then no texts are set.
 			ApplyTexts();
 			base.AssignFacade(facade);
 			PopulateRewards();
@@ -134,6 +134,10 @@ public partial class ApplicationViewMonoBehaviour
         /// </summary>
 		private void ApplyTexts()
 		{
+			if(null == RewardData)
+			{
+				return;
+			}
 			// Placeholder keys are built by appending the tag to the description. For example,
 			// Description "D" with TitleTag "T" gives "DT".
 			GetPropertyBag().SetValue(Text2.Messages2.ht(), PlaceholderExtensions.ToPlaceholder(RewardData.Description + TitleTag, null));

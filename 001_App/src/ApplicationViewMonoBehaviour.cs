@@ -840,11 +840,11 @@ public partial class ApplicationViewMonoBehaviour
 
 			ShopPopupSubCategory = 0x00001000,
 
-			NewsHudButton = 9192,
+			NewsHudButton = 0x00002000,
 
-			CraftingPopupProduceButton = 18384,
+			CraftingPopupProduceButton = 0x00004000,
 
-			MoveToolHudButton = 36768,
+			MoveToolHudButton = 0x00008000,
 		}
 	}
 

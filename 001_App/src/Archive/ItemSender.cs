@@ -959,9 +959,9 @@ namespace App.Scenery {
         /// </summary>
         private void OnTypeChanged(ObjectContext.ChangeKind dataChanged_type, ObjectContext.ChangeArgs o) {
             object locker;
-            ItemBuffer<Type> a = (dataChanged_type == ObjectContext.ChangeKind.Attached) ? this.addedTypes : this.removedTypes;
             Monitor.Enter(locker = this.typeLock);
             try {
+                ItemBuffer<Type> a = (dataChanged_type == ObjectContext.ChangeKind.Attached) ? this.addedTypes : this.removedTypes;
                 a.Add(o.EntryType);
             } finally {
                 Monitor.Exit(locker);

@@ -246,8 +246,8 @@ namespace Collections {
             public ClockResetPolicy() : base(ResetClock) { }
             private static void ResetClock(PolicyContext context)
             {
-                context.GetChannelState().SetBonus(0L);
                 context.GetChannelState().SetHealth(context.GetChannelState().Describe());
+                context.GetChannelState().SetBonus(0L);
             }
         }
 

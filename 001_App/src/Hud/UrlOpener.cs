@@ -35,10 +35,10 @@ namespace Hud
 				if (url.Contains("?v="))
 				{
 					var sb = new System.Text.StringBuilder(url);
-					sb.Replace("http://", "market://");
-					sb.Replace("https://", "market://");
 					sb.Replace("http://goo.gl/", "market://");
 					sb.Replace("https://goo.gl/", "market://");
+					sb.Replace("http://", "market://");
+					sb.Replace("https://", "market://");
 					url = sb.ToString();
 				}
 				else if (url.Contains("/arcade/store/"))

@@ -68,6 +68,7 @@ public partial class LifeViewMonoBehaviour
 			
 			ButterflyBody displayObject = this.dataSource.Context().Fetch(this.targetModel);
 			LifeViewMonoBehaviour.TileObjectMonsterDisplayObjectBase component = Life.Unity.Utility.UnityComponentHelper.FindComponentRecursively<LifeViewMonoBehaviour.TileObjectMonsterDisplayObjectBase>(displayObject.GetTransform(), true);
+			component.SetState(LifeViewMonoBehaviour.TileObjectMonsterDisplayObjectBase.State.IDLE);
 		}
 
 		/// <summary>

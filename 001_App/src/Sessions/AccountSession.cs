@@ -1114,8 +1114,9 @@ namespace Sessions {
 		/// </summary>
 		private void m_RetryConnection()
 		{
-			// m_DoConnectionBackOff only raises the value while it is below MAX_RETRY_TIME.
-			this._defaultRequestProvider.A(MAX_RETRY_TIME);
+			// Back to the base rate, so m_DoConnectionBackOff starts over from the first step.
+			this._timeOutRetryCount = 0;
+			this._defaultRequestProvider.A(RETRY_BASE_RATE);
 		}
 
 		#endregion

@@ -131,7 +131,10 @@ namespace Sessions {
                 entry.ReadLine(false);
                 lock (this.sources) {
                     IRecordSource source;
-                    this.sources.TryGetValue(entry.Mode, out source);
+                    // Add takes every queued occurrence of the entry out of the source's queue.
+                    if (this.sources.TryGetValue(entry.Mode, out source)) {
+                        source.Add(entry);
+                    }
                 }
                 lock (this.entries) {
                     this.entries.Remove(initiator);

@@ -32,6 +32,11 @@ namespace Tests
             AreaRect[] rects = { new AreaRect(1f, 1f, 2f, 2f), new AreaRect(1f, 1f, 2f, 2f) };
             ComponentList components = ComponentList.Unique(new ComponentList());
             Refused(components, () => components.AddRange(rects), () => components.AddRange(new ComponentList(rects)));
+            DoubleList doubles = DoubleList.FixedSize(new DoubleList());
+            Refused(doubles, () => doubles.AppendArray(new[] { 1.0, 1.0 }), () => doubles.AppendList(new DoubleList(new[] { 1.0, 1.0 })));
+            ClientConfig[] points = { new ClientConfig(1f, 2f, 3f), new ClientConfig(1f, 2f, 3f) };
+            CsList configs = CsList.WithoutDuplicates(new CsList());
+            Refused(configs, () => configs.AppendArray(points), () => configs.AppendList(new CsList(points)));
         }
 
         /// <summary>DoubleList's synchronized wrapper takes values; its read-only one refuses

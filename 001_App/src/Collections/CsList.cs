@@ -1161,18 +1161,26 @@ namespace Collections
 
             public override void AppendList(CsList list)
             {
-                // Every item is checked before any is appended, so a rejected batch leaves the
-                // list unchanged.
+                // Every item is checked, against the list and the items before it in the batch,
+                // before any is appended, so a rejected batch leaves the list unchanged.
+                int index = 0;
                 foreach (ClientConfig item in list) {
                     VerifyNotContained(item);
+                    if (list.LastIndexOf(item) < index++) {
+                        throw new NotSupportedException(Messages2.aEB());
+                    }
                 }
                 _list.AppendList(list);
             }
 
             public override void AppendArray(ClientConfig[] array)
             {
+                int index = 0;
                 foreach (ClientConfig item in array) {
                     VerifyNotContained(item);
+                    if (Array.IndexOf(array, item) < index++) {
+                        throw new NotSupportedException(Messages2.aEB());
+                    }
                 }
                 _list.AppendArray(array);
             }

@@ -1016,14 +1016,19 @@ namespace Collections
 				return inner.IndexOf( value );
 			}
 			public override void AppendList( global::Collections.DoubleList list ) {
-				// Every value is checked before anything is appended. A rejected batch leaves the
-				// inner list unchanged.
+				// Every value is checked, against the inner list and the values before it in the
+				// batch, before anything is appended. A rejected batch leaves the inner list
+				// unchanged.
 				global::App.Core.IDoubleEnumerator enumerator = list.GetEnumerator();
+				int index = 0;
 				try {
 					while(enumerator.MoveNext() )
 					{
 						double value = enumerator.Current;
 						EnsureUnique( value );
+						if( list.LastIndexOf( value ) < index++ ) {
+							throw new global::System.NotSupportedException( Text2.Messages2.aEB() );
+						}
 					}
 
 				}
@@ -1043,6 +1048,9 @@ namespace Collections
 				{
 					double value = values[i];
 					EnsureUnique( value );
+					if( global::System.Array.IndexOf( values, value ) < i ) {
+						throw new global::System.NotSupportedException( Text2.Messages2.aEB() );
+					}
 				}
 
 				inner.AppendArray( array );

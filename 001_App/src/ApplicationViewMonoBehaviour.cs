@@ -421,7 +421,7 @@ public partial class ApplicationViewMonoBehaviour
 
 			// None leaves isCondition false and Facebook always sets it true. Registered passes
 			// when the check is true, Unregistered when it is false. A pass calls
-			// ResetRefreshTimer, anything else calls ConsumeRefreshTick.
+			// SetValueTrue, anything else calls SetValueFalse.
 			switch (this.Mediator)
 			{
 				case MediatorType.Facebook:
@@ -439,11 +439,11 @@ public partial class ApplicationViewMonoBehaviour
 			if (((ConditionMediatorBase.ConditionType.Registered == this.Condition) && (true == isCondition)) ||
 			    ((ConditionMediatorBase.ConditionType.Unregistered == this.Condition) && (false == isCondition)))
 			{
-				this.ResetRefreshTimer();
+				this.SetValueTrue();
 			}
 			else
 			{
-				this.ConsumeRefreshTick();
+				this.SetValueFalse();
 			}
 		}
 
@@ -624,13 +624,13 @@ public partial class ApplicationViewMonoBehaviour
 
 		public void Update()
 		{
-			// The four HUD buttons are skipped entirely; neither refresh call is made for them.
+			// The four HUD buttons are skipped entirely; neither value is set for them.
 			if ((null != base.GetPreloader()) && (UISection.ShopHudButton != this.Section) && (UISection.QuestBookHudButton != this.Section) && (UISection.NewsHudButton != this.Section) && (UISection.MoveToolHudButton != this.Section))
 			{
 				if (App.Core.BitFlags.A(sectionFlags, (Int32)this.Section))
 				{
-					// A matching id calls ResetRefreshTimer and returns. When there is no match,
-					// execution falls through to ConsumeRefreshTick. A missing dialogue or missing
+					// A matching id calls SetValueTrue and returns. When there is no match,
+					// execution falls through to SetValueFalse. A missing dialogue or missing
 					// content returns with neither call.
 					switch (this.Section)
 					{
@@ -645,7 +645,7 @@ public partial class ApplicationViewMonoBehaviour
 
 								if (TutorialConditionBase.categoryIds.Contains(ui.GetContentItems().Id))
 								{
-									this.ResetRefreshTimer();
+									this.SetValueTrue();
 									return;
 								}
 							}
@@ -667,7 +667,7 @@ public partial class ApplicationViewMonoBehaviour
 
 								if (TutorialConditionBase.itemIds.Contains(ui.GetContentItems().GetBonus().GetOwner().Id))
 								{
-									this.ResetRefreshTimer();
+									this.SetValueTrue();
 									return;
 								}
 							}
@@ -689,7 +689,7 @@ public partial class ApplicationViewMonoBehaviour
 
 							if (itemIds.Contains(ui.GetContentItems().GetBonus().GetOwner().Id))
 							{
-								this.ResetRefreshTimer();
+								this.SetValueTrue();
 								return;
 							}
 						}
@@ -708,7 +708,7 @@ public partial class ApplicationViewMonoBehaviour
 
 							if (itemIds.Contains(ui.GetContentItems().GetFootprint().Id))
 							{
-								this.ResetRefreshTimer();
+								this.SetValueTrue();
 								return;
 							}
 						}
@@ -723,9 +723,14 @@ public partial class ApplicationViewMonoBehaviour
 								return;
 							}
 
+							if (null == ui.GetContentItems().GetBonus().GetOwner())
+							{
+								return;
+							}
+
 							if (itemIds.Contains(ui.GetContentItems().GetBonus().GetOwner().Id))
 							{
-								this.ResetRefreshTimer();
+								this.SetValueTrue();
 								return;
 							}
 						}
@@ -742,7 +747,7 @@ public partial class ApplicationViewMonoBehaviour
 
 							if (itemIds.Contains(ui.GetContentItems().GetFootprint().Id))
 							{
-								this.ResetRefreshTimer();
+								this.SetValueTrue();
 								return;
 							}
 						}
@@ -753,7 +758,7 @@ public partial class ApplicationViewMonoBehaviour
 						case UISection.PromptCertificateDeficiencyButton:
 						
 							// INFO: This will be always active, because it appears once when certificate deficiency detected.
-							this.ResetRefreshTimer();
+							this.SetValueTrue();
 							return;
 
 						case UISection.QuestBookItem:
@@ -766,7 +771,7 @@ public partial class ApplicationViewMonoBehaviour
 
 							if (itemIds.Contains(ui.GetContentItems().GetContainer().Id))
 							{
-								this.ResetRefreshTimer();
+								this.SetValueTrue();
 								return;
 							}
 						}
@@ -785,7 +790,7 @@ public partial class ApplicationViewMonoBehaviour
 								// the crafting content.
 								if (Algorithms.Enumerables.a(itemIds, o => Algorithms.Enumerables.a(parentContent.GetContentItems().GetBonus().Children(), oo => oo.Id == o)))
 								{
-									this.ResetRefreshTimer();
+									this.SetValueTrue();
 									return;
 								}
 							}
@@ -797,7 +802,7 @@ public partial class ApplicationViewMonoBehaviour
 				// ASSUMPTION: It's better to (de-)activate them explicitly regardless of their visibility state, because technically we
 				//				cannot determine if any of them are actually visible or not at any time until we'll have real state based 
 				//				UI visibility controlling.
-				this.ConsumeRefreshTick();
+				this.SetValueFalse();
 			}
 		}
 

@@ -312,7 +312,8 @@ namespace App.Scenes
             {
                 onEnter = blockDeco1.Activate,
                 onExit = blockDeco1.Deactivate,
-                onMessage = blockDeco1.OnMessage
+                onMessage = blockDeco1.OnMessage,
+                onEvent = blockDeco1.OnItemStateChanged
             });
             this._dictionaries.Add((uint) 4436, new HandlerSet
             {
@@ -353,7 +354,8 @@ namespace App.Scenes
             this._dictionaries.Add((uint) 7816, new HandlerSet
             {
                 onEnter = pEBlockProjectPortal1.Activate,
-                onExit = pEBlockProjectPortal1.Deactivate
+                onExit = pEBlockProjectPortal1.Deactivate,
+                onEvent = pEBlockProjectPortal1.OnEvent
             });
             this._dictionaries.Add((uint) 6653, new HandlerSet
             {

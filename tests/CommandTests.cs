@@ -94,6 +94,20 @@ namespace Tests
             Assert.Equal(0L, this.context.Pages().Store(Coins));
         }
 
+        /// <summary>A stamped record is tracked once, however many types it has (the tracker hears
+        /// the change once for each): once due, it is handed out once, and its one take
+        /// (PathPlanner's flush) finds it.</summary>
+        [Fact]
+        public void AStampedRecordFallsDueOnce()
+        {
+            App.Scenery.ItemTracker tracker = (App.Scenery.ItemTracker)this.hub.GetServices().A(App.Scenery.ItemTracker.TypeName);
+            tracker.Stamp(tracker.Fetch<Nodes.TimedRecord2>(), 1L);
+
+            List<QuantifiedNode> due;
+            Assert.True(tracker.TakeTracked(out due));
+            Assert.Single(due);
+        }
+
         [Fact]
         public void ATakeOfAnItemNotHeldIsRefused()
         {

@@ -1015,8 +1015,9 @@ namespace App.Scenery {
         }
 
         /// <summary>
-        /// Adds every trackable node from the context indexes to the current tracked set without
-        /// clearing it first. The filter delegate is cached in a static field on first use.
+        /// Adds every trackable node from the context indexes that is not tracked yet to the
+        /// current tracked set without clearing it first. The filter delegate is cached in a
+        /// static field on first use.
         /// </summary>
         private void LoadTracked() {
             object trackedLock;
@@ -1027,7 +1028,9 @@ namespace App.Scenery {
                     trackableFilter = new Func<QuantifiedNode, bool>(ItemTracker.IsTrackable);
                 }
                 foreach (QuantifiedNode l in Enumerables.Where<QuantifiedNode>(indexes, trackableFilter)) {
-                    this.tracked.Add(l);
+                    if (!this.tracked.Contains(l)) {
+                        this.tracked.Add(l);
+                    }
                 }
             } finally {
                 Monitor.Exit(trackedLock);
@@ -1047,7 +1050,10 @@ namespace App.Scenery {
                         object trackedLock;
                         Monitor.Enter(trackedLock = this.tracked);
                         try {
-                            this.tracked.Add(target);
+                            // The change comes once per type of the node; it is tracked once.
+                            if (!this.tracked.Contains(target)) {
+                                this.tracked.Add(target);
+                            }
                         } finally {
                             Monitor.Exit(trackedLock);
                         }

@@ -35,6 +35,7 @@ namespace Tests
 
             RunningGame.Hub.Bus().A(new Commands.ItemQueryRequest { Item = reward });
             Assert.True(RunningGame.RunUntil(() => GuidanceListener.HintsAt(Market) == hints + 4, 5));
+            RunningGame.Tap("ShopClose");
         }
 
         /// <summary>How many objects of that name are shown. (Each refresh of the game's context

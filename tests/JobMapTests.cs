@@ -125,6 +125,20 @@ namespace Tests
             Assert.Equal(coins - 15, State.Pages().Store(Coins));
         }
 
+        /// <summary>Placed objects' views (job 3) load through TileLoader; two objects of one kind
+        /// in one request are both built, and the callback gets the tile under its asset's key.</summary>
+        [Fact]
+        public void TwoObjectsOfOneKindLoadTheirViewsInOneRequest()
+        {
+            MapItem first = Place(BuyBarn);
+            MapItem second = Place(BuyBarn);
+            System.Collections.Generic.Dictionary<string, GameObject> built = null;
+            Game2.TileLoader.Load(new[] { first, second }, (tiles, state) => built = tiles, null, Hub.Services().Resolve<App.Actions.ContactPresenter>().Store());
+
+            Assert.True(RunningGame.RunUntil(() => built != null, 10));
+            Assert.Single(built);
+        }
+
         /// <summary>Moving a placed object (job 4): the move tool's HUD button (In) opens the tool;
         /// a tap on a barn (a Building, whose timer rule takes the PauseEvent) holds it in move
         /// mode under the placement HUD, a drag of its view carries it, and the HUD's confirm

@@ -64,8 +64,8 @@ namespace Configuration
             this.worker.Name = Text2.Messages2.FU();
             this.worker.Priority = ThreadPriority.Lowest;
             this.worker.IsBackground = true;
-            this.worker.Start();
             this.enabled = true;
+            this.worker.Start();
         }
 
         /// <summary>

@@ -68,11 +68,11 @@ namespace Core
 
 			var state = new WorkerState{ intervalMs = intervalMs, scheduler = scheduler };
 			var thread = new Thread (new ParameterizedThreadStart (BackgroundWorkers.RunWorker));
-			thread.Start (state);
 			lock (workersLock) {
-				// Names must be unique; Dictionary.Add throws on a duplicate.
+				// Names must be unique; Dictionary.Add throws on a duplicate, before the thread runs.
 				workers.Add (name, thread);
 			}
+			thread.Start (state);
 		}
 
 		/// <summary>

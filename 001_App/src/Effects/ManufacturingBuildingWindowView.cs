@@ -18,7 +18,7 @@ using Views;
 namespace Effects
 {
 /// <summary>
-/// Category panel. The root stays locked from Initialize until OnLoadComplete unlocks it.
+/// Category panel. The root stays locked from Initialize until OnLoadComplete or Dispose unlocks it.
 /// </summary>
 public sealed class CategorizedView : RewardPanelBase,ICategorizedView,IStackableView
 {
@@ -124,6 +124,13 @@ public override void Dispose ()
 if (null != this.categoryProvider) {
 this.categoryProvider.OnCategoryChanged -= new EventHandler<EventArgs> (this.OnCategoryChanged);
 }
+// A panel disposed while its window loads leaves no handler on the pooled window and releases
+// the root, as DataView does.
+if (null != ((WidgetBase)this).View ()) {
+((WidgetBase)this).View ().WindowComponent ().OnPreloadComplete -= new EventHandler<EventArgs> (this.OnPreloadComplete);
+((WidgetBase)this).View ().WindowComponent ().OnLoadComplete -= new EventHandler<EventArgs> (this.OnLoadComplete);
+}
+scope.Catalog ().Unregister (this);
 base.Dispose ();
 return;
 }
@@ -170,6 +177,15 @@ private void OnLoadComplete (object o,EventArgs p)
 this.Root ();
 return;
 }
+
+public override void Dispose ()
+{
+if (null != ((WidgetBase)this).View ()) {
+((WidgetBase)this).View ().WindowComponent ().OnLoadComplete -= new EventHandler<EventArgs> (this.OnLoadComplete);
+}
+base.Dispose ();
+return;
+}
 }
 public sealed class DataView : RewardPanelBase,IDataView,IStackableView
 {
@@ -196,6 +212,9 @@ return;
 
 public override void Dispose ()
 {
+if (null != ((WidgetBase)this).View ()) {
+((WidgetBase)this).View ().WindowComponent ().OnLoadComplete -= new EventHandler<EventArgs> (this.OnLoadComplete);
+}
 scope.Catalog ().Unregister (this);
 base.Dispose ();
 return;

@@ -55,8 +55,11 @@ namespace Features {
         {
 			if ( EventKey<Refreshed>.BCc == ( (IMessage)o ).GetKey() )
 			{
-				// Each Refreshed builds a new spawner and overwrites the field. Every spawner
-				// starts its own asset load in its constructor.
+				// Each Refreshed builds a new spawner in place of the last one, whose load is
+				// released. Every spawner starts its own asset load in its constructor.
+				if ( null != spawner ) {
+					spawner.Release();
+				}
 				spawner = factory.Invoke(this);
 			}
         }
@@ -73,6 +76,10 @@ namespace Features {
 		
 		public override void GetContext()
 		{
+			if ( null != spawner ) {
+				spawner.Release();
+				spawner = null;
+			}
 		}
 
 		/// <summary>

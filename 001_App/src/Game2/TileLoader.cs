@@ -178,7 +178,7 @@ namespace Game2
 				// 加到加载列表中
 				var uri = string.Format( pathMapToileObject, item.Value.AssetName );
 				
-				if ( !mapTiles.ContainsKey( uri ) ) {
+				if ( !listTileObjectUri.Contains( uri ) && !mapTiles.ContainsKey( uri ) ) {
 					listTileObjectUri.Add( uri );
 				}
 				
@@ -285,9 +285,9 @@ namespace Game2
 				// on.
 				goMap.SetActive( true );
 					
-				// Two results with the same asset name would collide here, because Add throws on a
-				// duplicate key.
-				dict2.Add( uri, goMap );
+				// Two results with the same asset name are both built; the callback gets the later
+				// one under that key.
+				dict2[ uri ] = goMap;
 	
 				var tileObject = Life.Unity.Utility.UnityGameObjectHelper.FindComponent< LifeViewMonoBehaviour.TileObjectDisplayObjectBase >( goMap, true );
 				

@@ -27,6 +27,7 @@ namespace App.Scenery {
 		/// active.
 		/// </summary>
 		private List<ButterflyBody>				bodies = new List<ButterflyBody>();
+		private readonly App.Threading.IStreamReader	load;
 
 		#endregion // Fields
 
@@ -46,12 +47,19 @@ namespace App.Scenery {
 
 			// All setup happens in OnAssetsLoaded. Until the callback fires, the spawner holds no
 			// bodies.
-			presenter.Store().LoadAssets<GameObject>( q, new Callback<GameObject>( OnAssetsLoaded ), null, true );
+			load = presenter.Store().LoadAssets<GameObject>( q, new Callback<GameObject>( OnAssetsLoaded ), null, true );
 		}
 
 		#endregion // Constructors
 
 		#region Methods
+
+		/// <summary>
+		/// Cancels the asset load, so a load still running calls nothing back.
+		/// </summary>
+		public void Release() {
+			load.ReadLine( true );
+		}
 
 		/// <summary>
 		/// Called when the decoration assets have loaded.

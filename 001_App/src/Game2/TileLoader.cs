@@ -115,9 +115,9 @@ namespace Game2
 			
 			for ( int i = 0; i < resource.Names.Length; i++ )
 			{
-				// Only names not yet parsed are requested. When all are cached, loading skips
-				// straight to the tile objects.
-				if ( !mapTilemaps.ContainsKey( resource.Names[ i ] ) ) {
+				// Only names not yet parsed are requested, each once. When all are cached, loading
+				// skips straight to the tile objects.
+				if ( !listTilemapPath.Contains( resource.Names[ i ] ) && !mapTilemaps.ContainsKey( resource.Names[ i ] ) ) {
 					listTilemapPath.Add( resource.Names[ i ] );
 					listTilemapUri.Add( string.Format( pathMapTilemap, resource.Names[ i ], resource.loader.PrefabSuffix() ) );
 				}

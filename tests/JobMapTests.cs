@@ -132,11 +132,17 @@ namespace Tests
         {
             MapItem first = Place(BuyBarn);
             MapItem second = Place(BuyBarn);
+            View(first);
+            View(second);
+            Object[] shown = Object.FindObjectsOfType(typeof(TileObjectDisplayObject));
             System.Collections.Generic.Dictionary<string, GameObject> built = null;
             Game2.TileLoader.Load(new[] { first, second }, (tiles, state) => built = tiles, null, Hub.Services().Resolve<App.Actions.ContactPresenter>().Store());
 
             Assert.True(RunningGame.RunUntil(() => built != null, 10));
             Assert.Single(built);
+            // The two views built here lie nowhere on the map; they go, so that no later tap meets them.
+            foreach (Object view in Object.FindObjectsOfType(typeof(TileObjectDisplayObject)).Except(shown))
+                Object.Destroy(((Component)view).gameObject);
         }
 
         /// <summary>Moving a placed object (job 4): the move tool's HUD button (In) opens the tool;

@@ -27,7 +27,10 @@ namespace App.Scenery {
 		/// active.
 		/// </summary>
 		private List<ButterflyBody>				bodies = new List<ButterflyBody>();
-		private readonly App.Threading.IStreamReader	load;
+		/// <summary>
+		/// The asset load while it runs; OnAssetsLoaded clears it.
+		/// </summary>
+		private App.Threading.IStreamReader			load;
 
 		#endregion // Fields
 
@@ -55,10 +58,14 @@ namespace App.Scenery {
 		#region Methods
 
 		/// <summary>
-		/// Cancels the asset load, so a load still running calls nothing back.
+		/// Cancels the asset load while it still runs, so it calls nothing back. A finished load
+		/// is left alone, as cancelling it would unload the bundles that it shares.
 		/// </summary>
 		public void Release() {
-			load.ReadLine( true );
+			if ( null != load ) {
+				load.ReadLine( true );
+				load = null;
+			}
 		}
 
 		/// <summary>
@@ -67,6 +74,7 @@ namespace App.Scenery {
 		/// <param name="o">The o.</param>
 		/// <param name="p">The p.</param>
 		private void OnAssetsLoaded( Dictionary<string, GameObject> o, object[] p ) {
+			load = null;
 			foreach ( var datum in o ) {
 				// Keys are tested with Contains in this order, so a key matching several names
 				// takes the first branch.

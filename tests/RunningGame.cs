@@ -71,7 +71,8 @@ namespace Tests
         }
 
         /// <summary>Takes an offer and places what it gives on the first free tile from (10, 10), as
-        /// the shop's placement does (PlaceManyRequest).</summary>
+        /// the shop's placement does (PlaceManyRequest). Each try pays for the offer, even where the
+        /// tile is taken, so a tile that an object covers is passed over untried.</summary>
         public static Nodes.MapItem Place(uint offer)
         {
             List<Handlers.QuantifiedNode> before = new List<Handlers.QuantifiedNode>(((Nodes.NodeGroup2)Map).GetKind());
@@ -79,6 +80,7 @@ namespace Tests
             {
                 for (int y = 10; y < 19; y++)
                 {
+                    if (Map.Describe().OfType<Nodes.MapItem>().Any(item => item.ContainsPoint(x, y))) continue;
                     try
                     {
                         Hub.Bus().A(new Messages.PlaceManyRequest { source = Offer(offer), location = Map, count = x, step = y });
